@@ -1,0 +1,9 @@
+namespace Moneylender3
+{
+    public class SampleReport
+    {
+        public SampleReport()
+        {
+        }
+    }
+}

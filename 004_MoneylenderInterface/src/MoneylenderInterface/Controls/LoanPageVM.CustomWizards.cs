@@ -1,0 +1,625 @@
+using MineDex;
+using MoneylenderEntities3;
+using MoneylenderEntities3.Records;
+using MoneylenderInterface.Common;
+using MoneylenderInterface.ViewModels.Wizards;
+using MoneylenderInterface.Views;
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml.Serialization;
+
+namespace MoneylenderInterface.Controls
+{
+  public partial class LoanPageVM : PageViewModel
+  {
+    void loanCommandAction(object param)
+    {
+      // The command parameter must be a string. Any other type throws on this cast, and an unknown
+      // string falls through without action.
+      string op = (string)param;
+      switch (op)
+      {
+        case "RefreshLoans":
+          Refresh();
+          break;
+                case "NewAmortizedLoan":
+                    NewLoan();
+                    break;
+                case "NewLineOfCredit":
+                    NewLine();
+                    break;
+                case "NewInformalLoan":
+                    NewInformal();
+                    break;
+                case "NewCashLoan":
+                    NewCash();
+                    break;
+                case "NewScratchLoan":
+                    NewScratch();
+                    break;
+                case "PayoffCalculator":
+                    PayoffCalculator();
+                    break;
+                case "RefinanceCalculator":
+                    RefinanceCalculator();
+                    break;
+                case "RecalculateLoan":
+                    // Every selected loan is recalculated, not just the one shown in the details
+                    // panel.
+                    if (IsOneOrMoreLoanSelected)
+                    {
+                        foreach (var item in ListVM.SelectedLoans)
+                        {
+                            data.calculateLoan(item.LoanID);
+                        }
+                    }
+                    break;
+                case "EditLoan":
+                    DetailsVM.EditLoanSettings();
+                    break;
+                case "CloseLoan":
+                    CloseLoan();
+                    break;
+                case "ReOpenLoan":
+                    if (ListVM.SelectedLoan != null)
+                    {
+                        // The new status is written before recalculation so the calculation sees
+                        // an open loan. The loan's own daily interest method is passed along with
+                        // the ID.
+                        MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
+                        loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Open;
+                        data.Write(loan);
+                        data.calculateLoan(loan.ID, loan.DailyInterestCalculationMethod);
+                        CanCloseLoan = true;
+                        CanOpenLoan = false;
+                    }
+                    break;
+                case "DeleteLoan":
+                    DeleteLoan();
+                    break;
+                case "NewPayment":
+                    DetailsVM.AddPayment();
+                    break;
+                case "ChangeRate":
+                    DetailsVM.ChangeRate();
+                    break;
+                case "NewFee":
+                    DetailsVM.AddFee(null);
+                    break;
+                case "ChangeRegularPayment":
+                    DetailsVM.changeRegularPayment();
+                    break;
+                case "ExportSelected":
+                    break;
+                case "NewLoanButton":
+                    // Only the four listed wizards are launched. Any other setting value makes the
+                    // button do nothing.
+                    MoneylenderEntities3.LoanWizards def = Common.currentSettings.DefaultLoanWizard();
+                    switch (def)
+                    {
+                        default:
+                            break;
+                        case MoneylenderEntities3.LoanWizards.StartLoan:
+                            NewLoan();
+                            break;
+                        case MoneylenderEntities3.LoanWizards.CashLoan:
+                            NewCash();
+                            break;
+                        case MoneylenderEntities3.LoanWizards.Informal:
+                            NewInformal();
+                            break;
+                        case MoneylenderEntities3.LoanWizards.LineOfCredit:
+                            NewLine();
+                            break;
+                    }
+                    break;
+                case "ApproveApplication":
+                    if (ListVM.SelectedLoan != null)
+                    {
+                        MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
+                        loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Open;
+                        // Approval moves the application to Open and resets the open date to
+                        // today, so interest is calculated from the approval date.
+                        loan.DateOpen = DateTime.Today;
+                        data.Write(loan);
+                        data.calculateLoan(loan.ID);
+                    }
+                    break;
+                case "DenyApplication":
+                    if (ListVM.SelectedLoan != null)
+                    {
+                        MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
+                        loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.ApplicationDenied;
+                        // Denial stamps today as the closed date. The record stays on file with
+                        // ApplicationDenied status.
+                        loan.DateClosed = DateTime.Today;
+                        data.Write(loan);
+                        data.calculateLoan(loan.ID);
+                    }
+                    break;
+                case "RevertApplication":
+                    if (ListVM.SelectedLoan != null)
+                    {
+                        MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
+                        // Reverting changes only the status and leaves DateOpen and DateClosed as
+                        // they were.
+                        loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Application;
+                        data.Write(loan);
+                        data.calculateLoan(loan.ID);
+                    }
+                    break;
+                case "CustomLoanSetups":
+                    CustomLoanWizards();
+                    break;
+                case "MarkCurrent":
+                    TriggerStateCurrent();
+                    break;
+                case "SelectFirstLoan":
+                    if (ListVM != null && ListVM.VisibleLoans != null && ListVM.VisibleLoans.Count > 0)
+                    {
+                        ListVM.SelectedItem = ListVM.VisibleItems[0];
+                    }
+                    break;
+                case "PushOnePayment":
+                    PushDisbursements();
+                    break;
+            }
+        }
+
+    public SmartCommand CustomNewLoan
+    {
+      get
+      {
+        if (DGDDQVPJVJJHSKJZSDCG == null)
+          DGDDQVPJVJJHSKJZSDCG = new SmartCommand(customNewLoanAction);
+        return DGDDQVPJVJJHSKJZSDCG;
+      }
+    }
+
+    void customNewLoanAction(object param)
+    {
+      // The parameter is the template ID text set on the custom menu item. A string that is not a
+      // GUID makes Guid.Parse throw.
+      Guid row = Guid.Parse((string)param);
+
+      MoneylenderEntities3.Records.NewLoanTemplate template = data.Read<MoneylenderEntities3.Records.NewLoanTemplate>(row);
+      // The template may have been deleted since the menu was built. In that case nothing happens.
+      if (template == null)
+        return;
+
+      Guid loanID = Guid.Empty;
+      switch (template.WizardType)
+      {
+        case LoanWizards.StartLoan:
+          loanID = MoneylenderInterface.ViewModels.Wizards.WizardManager.createStandardLoanApplicationWizard(data, mainView, template);
+          break;
+        case LoanWizards.CashLoan:
+          loanID = MoneylenderInterface.ViewModels.Wizards.WizardManager.createCashLoan(data, mainView, template);
+          break;
+        case LoanWizards.Informal:
+          loanID = MoneylenderInterface.ViewModels.Wizards.WizardManager.createInformalLoan(data, mainView, template);
+          break;
+        case LoanWizards.LineOfCredit:
+          loanID = MoneylenderInterface.ViewModels.Wizards.WizardManager.createLocLoan(data, mainView, template);
+          break;
+      }
+
+      // An empty ID means there is no new loan to select.
+      if (Guid.Empty != loanID)
+      {
+        SelectLoan(loanID);
+      }
+    }
+
+    void getCustomLoanOptions()
+    {
+      List<FrameworkElement> ret = new List<FrameworkElement>();
+
+      MenuItem loan = new MenuItem()
+      {
+        Command = LoanMenuChoice,
+        CommandParameter = "NewAmortizedLoan",
+        Header = getMenuHeader("Loan", "Mortgage, personal, auto, hard money, construction, student, interest-only.")
+      };
+      ret.Add(loan);
+
+      MenuItem loc = new MenuItem()
+      {
+        Command = LoanMenuChoice,
+        CommandParameter = "NewLineOfCredit",
+        Header = getMenuHeader("Line of Credit", "Create a loan with recurring interest / payment cycles, and occasional principal disbursals.")
+      };
+      ret.Add(loc);
+
+      MenuItem cash = new MenuItem()
+      {
+        Command = LoanMenuChoice,
+        CommandParameter = "NewCashLoan",
+        Header = getMenuHeader("Cash / Payday / Title Loan", "Payday loans, title loans, cash loans, bail bonds.  Interest might a flat percentage or fixed amount.")
+      };
+      ret.Add(cash);
+
+
+      MenuItem informal = new MenuItem()
+      {
+        Command = LoanMenuChoice,
+        CommandParameter = "NewInformalLoan",
+        Header = getMenuHeader("Informal Loan", "Money is loaned out with interest, but there is no due dates or amount due.")
+      };
+      ret.Add(informal);
+
+      ret.Add(new Separator());
+
+      // Custom loan types are listed only while a portfolio is open. Otherwise the menu holds just
+      // the built-in wizards and setup items.
+      if (null != data && data.ConnectionState == PortfolioConnectionStates.OpenPortfolio)
+      {
+        // Only templates flagged for the new-loan wizard appear, sorted by name.
+        var test = data.Matches<NewLoanTemplate>(rr => rr.UseDuringNewLoanWizard == true).OrderBy(rr => rr.TemplateName).ToList();
+        foreach (NewLoanTemplate item in test)
+        {
+          MenuItem menuItem = new MenuItem()
+          {
+            Command = CustomNewLoan,
+            CommandParameter = item.NewLoanTemplateID.ToString(),
+            Header = getMenuHeader(item.TemplateName, item.TemplateDescription)
+          };
+          ret.Add(menuItem);
+        }
+
+        // The second separator is added only when at least one custom item was listed, so
+        // separators are never doubled.
+        if (test.Count > 0)
+        {
+          ret.Add(new Separator());
+        }
+      }
+
+      MenuItem scratch = new MenuItem()
+      {
+        Command = LoanMenuChoice,
+        CommandParameter = "NewScratchLoan",
+        Header = getMenuHeader("Manual Loan Setup", "Advanced Users Only!!  Create the loan by adding configuration settings separately.")
+      };
+      ret.Add(scratch);
+
+      MenuItem manageDefaults = new MenuItem()
+      {
+        Command = LoanMenuChoice,
+        CommandParameter = "CustomLoanSetups",
+        Header = "Manage Custom Loan Types...",
+        ToolTip = "Create and edit custom loan types for having mutiple sets of default values in the loan wizard."
+      };
+      ret.Add(manageDefaults);
+
+
+
+      // The whole list is replaced instead of edited in place, so the setter raises a change
+      // notification for the bound menu.
+      NewLoanOptions = ret;
+    }
+
+    /// <summary>
+    /// The subhead line is dropped when the text is empty, so items without a description show only
+    /// the title.
+    /// </summary>
+    object getMenuHeader(string head, string subhead)
+    {
+      StackPanel ret = new StackPanel();
+
+      ret.Children.Add(new TextBlock()
+      {
+        FontSize = 18,
+        Text = head
+      });
+
+      if (!string.IsNullOrEmpty(subhead))
+      {
+        ret.Children.Add(new TextBlock()
+        {
+          FontSize = 10,
+          Text = subhead,
+          TextWrapping = TextWrapping.Wrap,
+          MaxWidth = 380,
+          Margin = new Thickness(0, 0, 0, 10)
+        });
+      }
+
+      return ret;
+
+    }
+
+    public List<FrameworkElement> NewLoanOptions
+    {
+      get { return WFNNHMQGFQCDTZZFVDBP; }
+      set { SetVal(() => NewLoanOptions, ref WFNNHMQGFQCDTZZFVDBP, value); }
+    }
+
+    public bool CanCloseLoan
+    {
+      // Both flags are also gated by AllowCloseLoans, so the stored values can be true while the
+      // buttons stay disabled.
+      get { return CWTGQHJBXTHVSRDXSQVD && AllowCloseLoans; }
+      set { SetVal(() => CanCloseLoan, ref CWTGQHJBXTHVSRDXSQVD, value); }
+    }
+
+    public bool CanOpenLoan
+    {
+      get { return FJDFGFNTKDFQCNFBLHXB && AllowCloseLoans; }
+      set { SetVal(() => CanOpenLoan, ref FJDFGFNTKDFQCNFBLHXB, value); }
+    }
+
+    public bool IsApplication
+    {
+      get { return DPJLKHLCVCMGHXKSSQBM; }
+      set { SetVal(() => IsApplication, ref DPJLKHLCVCMGHXKSSQBM, value); }
+    }
+
+    public bool IsNotApplication
+    {
+      get { return SNRVPRSGMDNMRTZQBSVX; }
+      set { SetVal(() => IsNotApplication, ref SNRVPRSGMDNMRTZQBSVX, value); }
+    }
+
+    void selectedLoansCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+      updateLoanSelection();
+    }
+
+    void listVM_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+      if (e.PropertyName == "SelectedLoan")
+      {
+        updateLoanSelection();
+      }
+    }
+
+    private void updateLoanSelection()
+    {
+      if (null == ListVM)
+      {
+        IsOneLoanSelected = false;
+        IsOneOrMoreLoanSelected = false;
+      }
+      else
+      {
+        // IsOneLoanSelected implies IsOneOrMoreLoanSelected. A null SelectedLoans collection
+        // counts as no selection.
+        IsOneLoanSelected = (ListVM.SelectedLoans != null && ListVM.SelectedLoans.Count == 1);
+        IsOneOrMoreLoanSelected = (ListVM.SelectedLoans != null && ListVM.SelectedLoans.Count > 0);
+      }
+
+      MoneylenderEntities3.Records.Loan theLoan = null;
+      if (null != ListVM && null != ListVM.SelectedLoan)
+      {
+        theLoan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
+      }
+
+
+
+      // The details panel is rebuilt only when exactly one loan is selected and it differs by ID
+      // from SLZJQZJDDMJTHMJQXMVR. Reselecting the same loan keeps the existing panel, and a
+      // multi-selection leaves the last single loan's panel in place.
+      if (null != theLoan &&
+        SLZJQZJDDMJTHMJQXMVR?.ID != theLoan.ID &&
+        IsOneLoanSelected)
+      {
+        SLZJQZJDDMJTHMJQXMVR = theLoan;
+
+        // The account tab chosen on the previous panel carries over to the new one, so moving
+        // between loans keeps the same view.
+        AccountType acct = AccountType.All;
+        if (null != DetailsVM)
+        {
+          acct = DetailsVM.SelectedAccount;
+        }
+
+        DetailsVM = new MoneylenderInterface.Controls.LoanDetailsPanelVM(data, theLoan, mainView)
+        {
+          SelectedAccount = acct
+        };
+        mainView.LoanDetails.DataContext = DetailsVM;
+
+        CanOpenLoan = theLoan.ClosedStatus != MoneylenderEntities3.LoanClosedStatuses.Open;
+        CanCloseLoan = !CanOpenLoan;
+
+      }
+      else if (null == theLoan && null != SLZJQZJDDMJTHMJQXMVR)
+      {
+        DetailsVM = new MoneylenderInterface.Controls.LoanDetailsPanelVM();
+        mainView.LoanDetails.DataContext = DetailsVM;
+
+        SLZJQZJDDMJTHMJQXMVR = null;
+        CanOpenLoan = CanCloseLoan = false;
+      }
+
+      // The flags are recomputed on every call, even when the panel was not rebuilt. After an
+      // approve, deny or reopen on the same loan, the buttons still follow the stored status.
+      if (null != theLoan)
+      {
+        IsApplication = theLoan.ClosedStatus == MoneylenderEntities3.LoanClosedStatuses.Application ||
+          theLoan.ClosedStatus == MoneylenderEntities3.LoanClosedStatuses.ApplicationDenied;
+        IsNotApplication = !IsApplication;
+
+        // Any status other than Open counts as reopenable, including applications and paid-off or
+        // charged-off loans.
+        CanOpenLoan = theLoan.ClosedStatus != MoneylenderEntities3.LoanClosedStatuses.Open;
+        CanCloseLoan = !CanOpenLoan;
+      }
+      else
+      {
+        IsApplication = false;
+        IsNotApplication = false;
+      }
+    }
+
+    public bool IsOneLoanSelected
+    {
+      get { return NGPRPBNNXTRZVCSHPKFQ; }
+      set { SetVal(() => IsOneLoanSelected, ref NGPRPBNNXTRZVCSHPKFQ, value); }
+    }
+
+    public bool IsOneOrMoreLoanSelected
+    {
+      get { return KPCBVSFGMKRNWDKNWHTQ; }
+      set { SetVal(() => IsOneOrMoreLoanSelected, ref KPCBVSFGMKRNWDKNWHTQ, value); }
+    }
+
+    private MoneylenderInterface.Controls.LoanDetailsPanelVM DetailsVM
+    {
+      get { return LVFKTJZFTBBPJFJXDPWV; }
+      // The old panel's handler is detached before the swap. Without this, replaced panels would
+      // keep receiving LoanRecalculated events and stay alive. A null value would throw on the
+      // subscribe below.
+      set
+      {
+        if (null != LVFKTJZFTBBPJFJXDPWV && null != data)
+          data.LoanRecalculated -= LVFKTJZFTBBPJFJXDPWV.OnLoanRecalculated;
+        LVFKTJZFTBBPJFJXDPWV = value;
+        if (null != data)
+          data.LoanRecalculated += LVFKTJZFTBBPJFJXDPWV.OnLoanRecalculated;
+      }
+    }
+
+    private void Refresh()
+    {
+      if (null != data && data.ConnectionState == PortfolioConnectionStates.OpenPortfolio)
+      {
+        List<LoanClosedStatuses> statuses = new List<LoanClosedStatuses>();
+        // Start from every status and remove the hidden groups. The groups overlap:
+        // ApplicationDenied goes if either applications or closed loans are hidden, and PaidOff
+        // and ChargedOff go if either open or closed loans are hidden. For example, with ShowOpen
+        // false and the other two true, Open, PaidOff and ChargedOff are removed, while
+        // Application, ApplicationDenied and any status not named here remain.
+        statuses.AddRange(Enum.GetValues(typeof(LoanClosedStatuses)).Cast<LoanClosedStatuses>());
+
+        if (!ShowOpen)
+        {
+          statuses.Remove(LoanClosedStatuses.Open);
+          statuses.Remove(LoanClosedStatuses.PaidOff);
+          statuses.Remove(LoanClosedStatuses.ChargedOff);
+        }
+
+        if (!ShowApplications)
+        {
+          statuses.Remove(LoanClosedStatuses.Application);
+          statuses.Remove(LoanClosedStatuses.ApplicationDenied);
+        }
+
+        if (!ShowClosed)
+        {
+          statuses.Remove(LoanClosedStatuses.ApplicationDenied);
+          statuses.Remove(LoanClosedStatuses.PaidOff);
+          statuses.Remove(LoanClosedStatuses.ChargedOff);
+        }
+
+        // This static setting is copied before the summaries are built, so they pick up the
+        // current highlight option.
+        LoanSummary.HighlightDueAccounts = Common.Settings.HighlightDueAccounts;
+        LoanSummary[] loans = data.GetLoans(statuses.ToArray());
+        ListVM.SetLoans(loans, Evlatia.TextFunctions.GetSearchTerms(SearchText));
+
+        // This counts every loan on file, regardless of the status filter or the search text.
+        VJBPCFCRRGLJPNGPKSGN = data.Count<MoneylenderEntities3.Records.Loan>();
+        // With 3 loans passing the filter and 10 on file, this reads "3 Visible / 10 Loans on
+        // File". With exactly 1 on file, the word is "Loan".
+        StatusText = ListVM.VisibleItems.Count().ToString() + " Visible / " + VJBPCFCRRGLJPNGPKSGN.ToString() + " Loan" + (VJBPCFCRRGLJPNGPKSGN == 1 ? "" : "s") + " on File";
+        return;
+      }
+
+      // This also covers the case where no portfolio is connected, so the loan list is left as it
+      // was.
+      StatusText = "No Portfolio Open";
+    }
+
+    private void CloseLoan()
+    {
+      var vm = new MoneylenderInterface.PayoffClosing.LoanClosingVM(data, data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID));
+
+      bool? accepted = new MoneylenderInterface.PayoffClosing.LoanClosingWindow()
+      {
+        DataContext = vm,
+        Owner = mainView
+      }.ShowDialog();
+
+      // The payoff runs only on an explicit OK. A false or null dialog result leaves the loan
+      // untouched.
+      if (accepted == true)
+      {
+        vm.PayoffPayment();
+        CanOpenLoan = true;
+        CanCloseLoan = false;
+      }
+    }
+
+        private void NewLoan()
+        {
+            Guid loanID = WizardManager.createStandardLoanApplicationWizard(data, mainView, null);
+            if (Guid.Empty != loanID)
+            {
+                SelectLoan(loanID);
+            }
+        }
+        private void NewLine()
+        {
+            Guid loanID = WizardManager.createLocLoan(data, mainView, null);
+            if (Guid.Empty != loanID)
+            {
+                SelectLoan(loanID);
+            }
+        }
+        private void NewInformal()
+        {
+            Guid loanID = WizardManager.createInformalLoan(data, mainView, null);
+            if (Guid.Empty != loanID)
+            {
+                SelectLoan(loanID);
+            }
+        }
+        private void NewCash()
+        {
+            Guid loanID = WizardManager.createCashLoan(data, mainView, null);
+            if (Guid.Empty != loanID)
+            {
+                SelectLoan(loanID);
+            }
+        }
+        private void NewScratch()
+        {
+            // The loan is built in memory and passed to the dialog. It is written only when the
+            // dialog completes, so cancelling stores nothing.
+            MoneylenderEntities3.Records.Loan newLoan = new MoneylenderEntities3.Records.Loan();
+            newLoan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Open;
+            newLoan.DailyInterestCalculationMethod = MoneylenderEntities3.DailyInterestModifier.AnnualRate;
+            newLoan.PreferredDueDay = int.MinValue;
+            newLoan.PreferredDueDayProrates = false;
+            newLoan.DateOpen = DateTime.Today;
+            newLoan.DateClosed = DateTime.Today;
+            newLoan.IsAdvisory = false;
+            newLoan.IsVariable = false;
+            newLoan.MinPayToInterestLag = 0;
+            newLoan.AmortizedPayments = false;
+            newLoan.LoanType = MoneylenderEntities3.Records.LoanType.AmortizedLoan;
+            MoneylenderEntities3.Records.Loan newLoanObj = newLoan;
+
+            MoneylenderInterface.Views.Loan.LoanDialog wiz = new MoneylenderInterface.Views.Loan.LoanDialog()
+            {
+                DataContext = new MoneylenderInterface.ViewModels.Wizards.NewLoanWizardVM(data, newLoanObj),
+                Owner = mainView
+            };
+
+            bool? complete = wiz.ShowDialog();
+
+            if (complete == true)
+            {
+                data.Write(newLoanObj);
+                SelectLoan(newLoanObj.ID);
+            }
+        }
+  }
+}

@@ -1,0 +1,27 @@
+using Microsoft.Win32;
+using MoneylenderEntities;
+using MoneylenderEntities.Models;
+using MoneylenderInterface.Interop.Excel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Microsoft.Office.Interop.Excel;
+using MineDex;
+using EvlatiaNetwork;
+
+namespace MoneylenderInterface.Interop.Excel.Loans
+{
+    /// <summary>
+    /// Interaction logic for WizardMapping.xaml
+    /// </summary>
+    public partial class WizardMapping : System.Windows.Controls.Page
+    {
+        /// <summary>
+        /// Loads the page markup; the markup defines no controls, so the page starts blank.
+        /// </summary>
+        public WizardMapping()
+        {
+            InitializeComponent();
+        }
+    }
+}

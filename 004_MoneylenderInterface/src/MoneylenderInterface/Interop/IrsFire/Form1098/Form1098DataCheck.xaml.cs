@@ -1,0 +1,35 @@
+using Microsoft.Win32;
+using MoneylenderEntities;
+using MoneylenderInterface.Business;
+using MoneylenderInterface.Chat.DataChecks;
+using MoneylenderInterface.Reporting;
+using MoneylenderInterface.Settings;
+using MoneylenderInterface.Settings.ELT;
+using MoneylenderInterface.Settings.MISMO;
+using MoneylenderInterface.Settings.Org;
+using MoneylenderInterface.Todo;
+using MoneylenderResources;
+using NyxBase;
+using NyxLicensing.more;
+using NyxLicensing.more.Enums;
+using NyxNetwork;
+using EVLATRA_IRMIS;
+using EVLATRA_IRMIS.Classes;
+using System.Data.Entity;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MoneylenderInterface.Interop.IrsFire.Form1098
+{
+    public partial class Form1098DataCheck : Page
+    {
+        /// <summary>
+        /// Page for the data check step before the statements are printed or filed. It only loads
+        /// its XAML.
+        /// </summary>
+        public Form1098DataCheck()
+        {
+            InitializeComponent();
+        }
+    }
+}

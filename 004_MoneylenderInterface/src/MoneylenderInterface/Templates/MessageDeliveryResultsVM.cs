@@ -1,0 +1,25 @@
+using System.Xml.Serialization;
+
+namespace MoneylenderInterface.Templates
+{
+    /// <summary>
+    /// Holds the outcome text after statements are sent; SetProperty raises change notices so bound
+    /// views update.
+    /// </summary>
+    public class MessageDeliveryResultsVM : Moneylender2.RoutableBase
+    {
+        string m_OverallResults;
+        public string OverallResults
+        {
+            get { return m_OverallResults; }
+            set { SetProperty(() => OverallResults, ref m_OverallResults, value); }
+        }
+
+        string m_FailureMessages;
+        public string FailureMessages
+        {
+            get { return m_FailureMessages; }
+            set { SetProperty(() => FailureMessages, ref m_FailureMessages, value); }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using MoneylenderInterface.Classes;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MoneylenderInterface.Tools
+{
+    /// <summary>
+    /// Interaction logic for ExportSelectedLoans.xaml
+    /// </summary>
+    public partial class ExportSelectedLoans : Window
+    {
+        public ExportSelectedLoans()
+        {
+            InitializeComponent();
+        }
+
+        private void OkayButton_Click(object sender, RoutedEventArgs e)
+        {
+            ExportSelectedLoansVM vm = DataContext as ExportSelectedLoansVM;
+            // A missing or non-matching DataContext skips the check and closes with true. When the
+            // fields are not filled, it returns and the dialog stays open.
+            if (vm != null && !vm.CheckFieldsFilled())
+                return;
+            // Setting DialogResult closes a window opened with ShowDialog and becomes that call's
+            // return value.
+            DialogResult = true;
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
+        }
+    }
+}

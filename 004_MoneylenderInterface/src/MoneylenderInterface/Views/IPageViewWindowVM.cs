@@ -1,0 +1,7 @@
+namespace MoneylenderInterface.Views
+{
+    internal interface IPageViewWindowVM
+    {
+        object CurrentContent { get; set; }
+    }
+}

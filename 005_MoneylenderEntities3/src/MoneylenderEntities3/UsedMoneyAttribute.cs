@@ -1,0 +1,23 @@
+using System;
+using System.IO.Compression;
+using System.Windows;
+using System.Windows.Controls;
+
+using MineDex;
+using Nyx.UI.Library;
+
+using Newtonsoft.Json;
+
+using MoneylenderEntities3.Records;
+using MoneylenderEntities3.Utilities;
+using Nyx.UI.Interface;
+
+
+namespace MoneylenderEntities3
+{
+/// <summary>
+/// Marker attribute with no members; it is read through reflection, if at all.
+/// </summary>
+public class UsedMoneyAttribute : Attribute
+    { }
+}

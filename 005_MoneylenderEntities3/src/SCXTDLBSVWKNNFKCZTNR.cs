@@ -1,0 +1,271 @@
+using Evlatia;
+using Nyx.Network;
+using System;
+
+/// <summary>
+/// The task that processes notices from the LMS hosting system.
+/// </summary>
+public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
+{
+
+    /// <summary>
+    /// Reference to the LMS instance that this task is processing data for.
+    /// </summary>
+    private WPPVLNRVGKRKVHLZNPNR lmsInstance;
+
+    /// <summary>
+    /// Whether this task is enabled to send notices.
+    /// </summary>
+    private bool isEnabled;
+
+    /// <summary>
+    /// Enumerates the different types of messages sent between the client, the server that stores the LMS configurations, and instances.
+    /// </summary>
+    private enum NoticeType : byte
+    {
+        Invalid = 0,
+
+        PortfolioClosing = 1,
+        /// <summary>
+        /// The message denotes that the given LMS instance was modified.
+        /// </summary>
+        LoanModified = 2,
+
+        QuicknoteCompleted = 3,
+
+        LoanAdded = 4,
+
+        LoanDeleted = 5,
+
+        PortfolioSettings = 6
+    }
+
+    /// <summary>
+    /// Empty constructor used on the instance side.
+    /// </summary>
+    public SCXTDLBSVWKNNFKCZTNR() : base(MultitaskRoles.InstanceSide)
+    {
+
+    }
+
+    /// <summary>
+    /// The standard constructor used on the client and server sides.
+    /// </summary>
+    /// <param name="MKBWLBTTTXDRNLLVBGHG">Reference to the LMS instance.</param>
+    public SCXTDLBSVWKNNFKCZTNR(WPPVLNRVGKRKVHLZNPNR MKBWLBTTTXDRNLLVBGHG) : base(MultitaskRoles.GenericSide)
+    {
+        // Only this constructor sets the LMS instance; the handlers call into it, so a task built
+        // with the empty constructor has no instance to apply notices to.
+        lmsInstance = MKBWLBTTTXDRNLLVBGHG;
+    }
+
+    /// <summary>
+    /// Enables this task so that it can send notices.
+    /// </summary>
+    public void TCSVVNPKMHZHPXVXJBFV()
+    {
+        isEnabled = true;
+    }
+
+    /// <summary>
+    /// Sends a message to all LMS instances that the given LMS instance was modified and must be refreshed.
+    /// </summary>
+    /// <param name="LKJNXVCPPMNBCMVFHPVK">Unique key of the LMS instance that was modified.</param>
+    public void LPTFZMFNTBDLZTPLQGCW(Guid LKJNXVCPPMNBCMVFHPVK)
+    {
+        SendNotice(LKJNXVCPPMNBCMVFHPVK, NoticeType.LoanModified);
+    }
+
+    /// <summary>
+    /// Sends a message to all LMS instances that the given LMS instance was added and must be refreshed.
+    /// </summary>
+    /// <param name="KPZJNCKNZLDBKSNKTWJL">Unique key of the LMS instance that was added.</param>
+    public void KBQLFNJVJLJDXHLBHHGD(Guid KPZJNCKNZLDBKSNKTWJL)
+    {
+        SendNotice(KPZJNCKNZLDBKSNKTWJL, NoticeType.LoanAdded);
+    }
+
+    /// <summary>
+    /// Sends a message to all LMS instances that the given LMS instance was deleted and must be refreshed.
+    /// </summary>
+    /// <param name="FTVXJHTFTBHKXVQDJVFF">Unique key of the LMS instance that was deleted.</param>
+    public void NHHDDKCTBTXBKSZVCJXC(Guid FTVXJHTFTBHKXVQDJVFF)
+    {
+        SendNotice(FTVXJHTFTBHKXVQDJVFF, NoticeType.LoanDeleted);
+    }
+
+    /// <summary>
+    /// Sends a message to all LMS instances about a modification that was done involving the given LMS instance.
+    /// </summary>
+    /// <param name="key">Unique key of the LMS instance that was involved in the modified done.</param>
+    /// <param name="noticeType">The type to apply to the message, so that the receiving instance knows what to do.</param>
+    private void SendNotice(Guid key, NoticeType noticeType)
+    {
+        // Notices are only sent after the enable method has run; until then every send request is
+        // silently discarded.
+        if (!isEnabled) { return; }
+        ZXRTPQPNJSFHWRZFDGSP stack = new ZXRTPQPNJSFHWRZFDGSP();
+        // The type byte must be written first, because the receiving side switches on byte 0 and
+        // reads the key starting at offset 1.
+        stack.LRTSRQLFGHMXWNCGMBND((byte)noticeType);
+        // Guid.ToByteArray always yields 16 bytes, which is what makes the 17-byte minimum on the
+        // receiving side hold.
+        stack.LRTSRQLFGHMXWNCGMBND(key.ToByteArray());
+        GRSGRJGKDQQPRFTFLRXZ(stack.FCVHRGMNHHFWDHKDQRTP());
+    }
+
+    /// <summary>
+    /// Sends a message to all instances that the portfolio settings have been changed and to refresh their portfolio.
+    /// </summary>
+    /// <param name="DKZGDNJWGZCWXMDMPMVT">The new settings to apply to all instances upon refresh.</param>
+    public void BDNXGZHGFQLTWQHNMZHR(NRKMVGPVDRVPXPDDXCFK DKZGDNJWGZCWXMDMPMVT)
+    {
+        if (!isEnabled) { return; }
+        ZXRTPQPNJSFHWRZFDGSP stack = new ZXRTPQPNJSFHWRZFDGSP();
+        // Settings notices carry a variable-length payload after the type byte instead of a Guid,
+        // so they are built here rather than through SendNotice.
+        stack.LRTSRQLFGHMXWNCGMBND((byte)NoticeType.PortfolioSettings);
+        stack.LRTSRQLFGHMXWNCGMBND(DKZGDNJWGZCWXMDMPMVT.VBVWJGFLGMMDMZSHDLSD());
+        GRSGRJGKDQQPRFTFLRXZ(stack.FCVHRGMNHHFWDHKDQRTP());
+    }
+
+    /// <summary>
+    /// Sends a message to all LMS instances that the given LMS instance has completed a quickloan and must refresh.
+    /// </summary>
+    /// <param name="RLZGNNVKNTXZDMDXWBTF">Unique key of the LMS instance that has completed a quickloan.</param>
+    public void NFNZMZDJBBRNFBWRDHVS(Guid RLZGNNVKNTXZDMDXWBTF)
+    {
+        if (!isEnabled) { return; }
+        ZXRTPQPNJSFHWRZFDGSP stack = new ZXRTPQPNJSFHWRZFDGSP();
+        stack.LRTSRQLFGHMXWNCGMBND((byte)NoticeType.QuicknoteCompleted);
+        stack.LRTSRQLFGHMXWNCGMBND(RLZGNNVKNTXZDMDXWBTF.ToByteArray());
+        GRSGRJGKDQQPRFTFLRXZ(stack.FCVHRGMNHHFWDHKDQRTP());
+    }
+
+    /// <summary>
+    /// This task type number.
+    /// </summary>
+    public override short TaskType
+    {
+        get
+        {
+            // Identifies this task type; it must stay the same on every side for notices to be
+            // routed to this task.
+            return 258;
+        }
+    }
+
+    /// <summary>
+    /// Handles data sent from the LMS instance to the remote server about a modification, deletion, or the period being completed.
+    /// </summary>
+    /// <param name="WXTBLRHZKBSPPVBQFPDP">The data to be handled.</param>
+    /// <returns>The data to return to the sender.</returns>
+    public override byte[] ServerHandleData(byte[] WXTBLRHZKBSPPVBQFPDP)
+    {
+
+        // Byte 0 is read as the notice type below, so a null or empty message returns null before
+        // any indexing.
+        if (WXTBLRHZKBSPPVBQFPDP == null || WXTBLRHZKBSPPVBQFPDP.Length < 1) { return null; }
+
+        if (DebugLogging.JZVHZRRHQMCGMVRPJPLH())
+        {
+            // The type name is logged before dispatch; an unknown byte value appears as its
+            // number.
+            DebugLogging.PXTDSMDTSSTNMVJZGMDD("PFLNOTE_HANDLE\t" + ((NoticeType)WXTBLRHZKBSPPVBQFPDP[0]).ToString() + "\t" + TQHRGVJDZGGBDHDMBHCM().ToString() + "\t" + RJLXJGSHHFCFJWQPMQBD().ToString());
+        }
+
+        // Types with no case here, including Invalid and PortfolioClosing, fall through and get an
+        // empty reply rather than null.
+        switch ((NoticeType)WXTBLRHZKBSPPVBQFPDP[0])
+        {
+
+            case NoticeType.LoanModified:
+                // All three loan types share one handler that re-dispatches on the same type byte.
+                return HandleLoanNotice(WXTBLRHZKBSPPVBQFPDP, (NoticeType)WXTBLRHZKBSPPVBQFPDP[0]);
+
+            case NoticeType.LoanAdded:
+                return HandleLoanNotice(WXTBLRHZKBSPPVBQFPDP, (NoticeType)WXTBLRHZKBSPPVBQFPDP[0]);
+
+            case NoticeType.LoanDeleted:
+                return HandleLoanNotice(WXTBLRHZKBSPPVBQFPDP, (NoticeType)WXTBLRHZKBSPPVBQFPDP[0]);
+
+            case NoticeType.QuicknoteCompleted:
+                return HandleQuicknoteCompleted(WXTBLRHZKBSPPVBQFPDP);
+
+            case NoticeType.PortfolioSettings:
+                return HandlePortfolioSettings(WXTBLRHZKBSPPVBQFPDP);
+        }
+
+        return new byte[] { };
+    }
+
+    /// <summary>
+    /// Handle a message about an addition, modification or deletion to an LMS instance.
+    /// </summary>
+    /// <param name="message">The message that was received.</param>
+    /// <param name="noticeType">The type to apply to the message, so that the instance knows what to do.</param>
+    /// <returns>The data to be sent back to the sender.</returns>
+    private byte[] HandleLoanNotice(byte[] message, NoticeType noticeType)
+    {
+
+        // A loan notice is one type byte followed by a 16-byte Guid, so anything shorter than 17
+        // bytes is dropped without reaching the LMS instance.
+        if (message.Length < 17) { return null; }
+
+        Guid key = Common.SMNLZHSGFQGKTPDPKLND(message, 1);
+
+        switch (noticeType)
+        {
+
+            case NoticeType.LoanModified:
+                lmsInstance.STWTLHSKNVPTTCDHBDGL(key);
+                break;
+
+            case NoticeType.LoanAdded:
+                lmsInstance.MSVKPSXWMVBNFFMXVKRJ(key);
+                break;
+
+            case NoticeType.LoanDeleted:
+                lmsInstance.FFMLBKZMXXRVQNRSPJMF(key);
+                break;
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// Handle a message about a quickloan being completed.
+    /// </summary>
+    /// <param name="message">The message that was received.</param>
+    /// <returns>The data to be sent back to the sender.</returns>
+    private byte[] HandleQuicknoteCompleted(byte[] message)
+    {
+
+        // Same layout as a loan notice: one type byte plus a 16-byte Guid, so fewer than 17 bytes
+        // are ignored.
+        if (message.Length < 17) { return null; }
+
+        Guid key = Common.SMNLZHSGFQGKTPDPKLND(message, 1);
+
+        lmsInstance.KRLHZHCVRGHQCSSQNQRS(key);
+
+        return null;
+    }
+
+    /// <summary>
+    /// Handle a message about new portfolio settings.
+    /// </summary>
+    /// <param name="message">The message that was received.</param>
+    /// <returns>The data to be sent back to the sender.</returns>
+    private byte[] HandlePortfolioSettings(byte[] message)
+    {
+        // Everything after the leading type byte is the serialized settings, so a message of N
+        // bytes yields N-1 settings bytes; a one-byte message gives an empty array.
+        byte[] settingsData = new byte[message.Length - 1];
+        Array.Copy(message, 1, settingsData, 0, settingsData.Length);
+        NRKMVGPVDRVPXPDDXCFK settings = new NRKMVGPVDRVPXPDDXCFK();
+        settings.XTPQTFJSWDCCBZQNJSCS(settingsData);
+        lmsInstance.JVSTPKKLKNPTTWWKLGNV(settings);
+        return null;
+    }
+}

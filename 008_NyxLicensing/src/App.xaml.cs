@@ -1,0 +1,5 @@
+using System.Windows;
+
+public partial class App : Application
+{
+}

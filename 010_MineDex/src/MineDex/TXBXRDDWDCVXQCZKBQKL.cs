@@ -1,0 +1,7 @@
+namespace MineDex
+{
+    /// <summary>
+    /// Callback with no arguments and no result, used for plain notifications.
+    /// </summary>
+    public delegate void NotificationHandler();
+}
