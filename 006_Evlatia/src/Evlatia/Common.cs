@@ -1,0 +1,42 @@
+using System;
+
+namespace Evlatia
+{
+    /// <summary>
+    /// Shared helpers of the Evlatia framework.
+    /// </summary>
+    public static class Common
+    {
+        /// <summary>
+        /// Writes a length as a 7-bit variable-length number, the form BinaryWriter uses for string lengths.
+        /// </summary>
+        public static byte[] RFPBDMJWXTGZWCLRQGRT(uint value)
+        {
+            var bytes = new System.Collections.Generic.List<byte>(5);
+            while (value >= 0x80)
+            {
+                bytes.Add((byte)(value | 0x80));
+                value >>= 7;
+            }
+            bytes.Add((byte)value);
+            return bytes.ToArray();
+        }
+
+        /// <summary>
+        /// Reads a 7-bit variable-length number written by RFPBDMJWXTGZWCLRQGRT and moves offset past it.
+        /// </summary>
+        public static uint FHFNBVZQGRVMLVMTMTQR(byte[] data, ref int offset)
+        {
+            uint value = 0;
+            int shift = 0;
+            byte b;
+            do
+            {
+                b = data[offset++];
+                value |= (uint)(b & 0x7F) << shift;
+                shift += 7;
+            } while ((b & 0x80) != 0);
+            return value;
+        }
+    }
+}

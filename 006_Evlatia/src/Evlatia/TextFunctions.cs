@@ -1,0 +1,29 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Evlatia
+{
+    /// <summary>
+    /// Text, key and hash helpers of the Evlatia framework.
+    /// </summary>
+    public static class TextFunctions
+    {
+        /// <summary>
+        /// A 16-byte hash of data (MD5), used as an AES-128 key or signature.
+        /// </summary>
+        public static byte[] Hash(byte[] data)
+        {
+            using (var md5 = MD5.Create())
+                return md5.ComputeHash(data);
+        }
+
+        /// <summary>
+        /// The 16-byte key made from a password or other text.
+        /// </summary>
+        public static byte[] GetKeyBytes(string text)
+        {
+            return Hash(Encoding.UTF8.GetBytes(text ?? ""));
+        }
+    }
+}
