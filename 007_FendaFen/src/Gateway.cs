@@ -13,6 +13,12 @@ public class Gateway {
 
     private const char delimiter = '|';
 
+    /// <summary>
+    /// The gateway's address: the AUTHORIZENET_URL environment setting when set (e.g. a stand-in on
+    /// this machine), otherwise the constant above.
+    /// </summary>
+    public static string GatewayUrl => Environment.GetEnvironmentVariable("AUTHORIZENET_URL") ?? gatewayUrl;
+
     string merchantLogin;
     string merchantTransactionKey;
 
@@ -28,7 +34,7 @@ public class Gateway {
         // Sets TLS 1.2 for the whole process, not only for this request.
         System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
         WebClient client = new WebClient();
-        byte[] responseBytes = client.UploadValues(gatewayUrl, values);
+        byte[] responseBytes = client.UploadValues(GatewayUrl, values);
         string[] responseData = System.Text.Encoding.UTF8.GetString(responseBytes).Split(delimiter);
 
         GatewayResponse response = new GatewayResponse();
@@ -86,7 +92,7 @@ public class Gateway {
          || transaction.TransactionType == TransactionType.PRIOR_AUTH_CAPTURE) {
             values.Add("x_trans_id", transaction.ReferenceTransactionID);
         }
-        else if (transaction.TransactionType == TransactionType.PRIOR_AUTH_CAPTURE) {
+        else if (transaction.TransactionType == TransactionType.CAPTURE_ONLY) {
             values.Add("x_auth_code", transaction.AuthCode);
         }
 

@@ -22,5 +22,14 @@ namespace Evlatia
         {
             return value == null || value is DBNull ? "" : value.ToString();
         }
+
+        /// <summary>
+        /// The text read as a decimal (invariant culture), or null for null, empty or unreadable text.
+        /// </summary>
+        public static decimal? ToNullableDecimal(string value)
+        {
+            decimal result;
+            return decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out result) ? result : (decimal?)null;
+        }
     }
 }

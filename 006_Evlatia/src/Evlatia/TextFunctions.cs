@@ -25,5 +25,16 @@ namespace Evlatia
         {
             return Hash(Encoding.UTF8.GetBytes(text ?? ""));
         }
+
+        /// <summary>
+        /// Only the digits of the text, e.g. "4111-1111 1111" becomes "411111111111"; null gives "".
+        /// </summary>
+        public static string NormalizeDigits(string text)
+        {
+            var digits = new StringBuilder();
+            foreach (char c in text ?? "")
+                if (c >= '0' && c <= '9') digits.Append(c);
+            return digits.ToString();
+        }
     }
 }

@@ -15,6 +15,12 @@ namespace FendaFen.Actum
         private const string _baseUrl = "https://join.actumprocessing.com/cgi-bin/dbs/man_trans.cgi";
 
         /// <summary>
+        /// The processor's address: the ACTUM_URL environment setting when set (e.g. a stand-in on
+        /// this machine), otherwise the constant above.
+        /// </summary>
+        public static string BaseUrl => Environment.GetEnvironmentVariable("ACTUM_URL") ?? _baseUrl;
+
+        /// <summary>
         /// Submits one check debit or credit, optionally recurring. Returns null when the post
         /// fails or the reply is empty, so callers must tell "no answer" apart from a Response
         /// whose Success is false.
@@ -86,7 +92,7 @@ namespace FendaFen.Actum
             nvc.Add("retry_fee_amt", orderRequest.RetryFeeAmount.ToString("F2"));
             nvc.Add("idempotence", orderRequest.IdempotenceID);
 
-            var resultString = UploadValues(_baseUrl, nvc);
+            var resultString = UploadValues(BaseUrl, nvc);
 
             if (string.IsNullOrEmpty(resultString))
                 return null;
@@ -141,7 +147,7 @@ namespace FendaFen.Actum
         /// </summary>
         public static StatusResponse GetStatus(string username, string password, string historyID)
         {
-            var resultString = UploadValues(_baseUrl, new NameValueCollection
+            var resultString = UploadValues(BaseUrl, new NameValueCollection
             {
                 { "username", username },
                 { "password", password },

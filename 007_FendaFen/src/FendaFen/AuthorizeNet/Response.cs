@@ -14,7 +14,7 @@ namespace FendaFen.AuthorizeNet
         public string AvsResponse { get; set; }
         public string CardCodeResponse { get; set; }
         public string CardholderAuthenticationVerificationResponse { get; set; }
-        public double BalanceOnCard { get; set; }
+        public decimal? BalanceOnCard { get; set; }
         public bool HighRiskResponse { get; set; }
     }
 }
