@@ -44,8 +44,8 @@ namespace IRS_FIRE
             sb.Append(LastFiling ? "1" : " ");
             // Always two characters. Unmapped types still fill the field with two blanks.
             sb.Append(ReturnTypeToString(ReturnType));
-            sb.Append(AmountInfo.ToCodes());
-            sb.Append(BLANK(8));
+            sb.Append(PAD(AmountInfo.ToCodes(), 18));
+            sb.Append(BLANK(6));
             sb.Append(ForeignEntity ? "1" : " ");
             sb.Append(PAD(FirstPayerName, 40));
             sb.Append(PAD(SecondPayerName, 40));

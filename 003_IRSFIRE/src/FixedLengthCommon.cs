@@ -274,7 +274,7 @@ namespace IRS_FIRE
                 // payee of this payer.
                 var CControlRecord = new DistributionFrameC
                 {
-                    AmountTotals = payer.AmountInfo,
+                    AmountTotals = new PayeeTotals(payer.AmountInfo, payer.Payees.Select(x => x.Amounts)),
                     NumberOfPayees = payer.Payees.Count,
                     PaymentYear = payer.PaymentYear,
                     RecordSequenceNumber = i++
@@ -294,6 +294,51 @@ namespace IRS_FIRE
             fire.Append(FControlRecord.ToFIRE());
 
             return fire.ToString();
+        }
+
+        // The record writers call these helpers under the names of the record bases they were
+        // written against; each forwards to the helper above that does the same job.
+        public static string PAD(string ptext, int length) => Blank(ptext, length);
+        public static string SpacePad(string ptext, int length) => Blank(ptext, length);
+        public static string alignChar(string ptext, int length) => Blank(ptext, length);
+        public static string BLANK(int length) => Blank(length);
+        public static string Spaces(int length) => Blank(length);
+        public static string alignBlank(int length) => Blank(length);
+        public static string PadSequence(int num, int length) => AlphaNumeric(num, length);
+        public static string NumberPad(int num, int length) => AlphaNumeric(num, length);
+        public static string alignNumeric(int num, int length) => AlphaNumeric(num, length);
+        public static string AmountFormat(double amount, int length) => Amount(amount, length);
+        public static string alignAmount(double amount, int length) => Amount(amount, length);
+        public static string DateToSumString(DateTime d) => FormatDate(d);
+        public static string alignDate(DateTime d) => FormatDate(d);
+
+        /// <summary>
+        /// The amount totals of one payer's control record: each of the 18 amount slots is the
+        /// sum of that slot over the payer's payee records, so the totals match the B records.
+        /// </summary>
+        private class PayeeTotals : DataRecord
+        {
+            private readonly DataRecord _form;
+            private readonly List<DataRecord> _payees;
+
+            public PayeeTotals(DataRecord form, IEnumerable<DataRecord> payees)
+            {
+                _form = form;
+                _payees = payees.ToList();
+            }
+
+            public override string ToCodes() => _form.ToCodes();
+            public override string Addendum() => _form.Addendum();
+            public override string ToAmounts(int length)
+            {
+                var sb = new StringBuilder();
+                for (int slot = 0; slot < 18; slot++)
+                {
+                    long cents = _payees.Sum(p => long.Parse(p.ToAmounts(length).Substring(slot * length, length)));
+                    sb.Append(cents.ToString().PadLeft(length, '0'));
+                }
+                return sb.ToString();
+            }
         }
 
         private class state
