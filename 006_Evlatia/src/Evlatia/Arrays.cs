@@ -63,7 +63,7 @@ namespace Evlatia
         /// </summary>
         public static long BinarySearch(Guid[] haystack, Guid needle, long endOfSentinels)
         {
-            if (haystack.Length == 0) return -1;
+            if (haystack.Length == 0 || endOfSentinels <= 0) return -1;
 
             var hi = endOfSentinels;
             var lo = -1L;
@@ -234,14 +234,15 @@ namespace Evlatia
 
         public static string ScrubJSONString(string str)
         {
+            str = str.Replace("\\\\", "\0");
             str = str.Replace("\\\"", "\"");
             str = str.Replace("\\/", "/");
             str = str.Replace("\\r", "\r");
             str = str.Replace("\\n", "\n");
             str = str.Replace("\\t", "\t");
-            // Escaped backslashes are turned back last, so an escaped backslash followed by n is
-            // not read as a newline by the earlier replacements.
-            str = str.Replace("\\\\", @"\");
+            // Escaped backslashes are set aside first and turned back last, so an escaped backslash
+            // followed by n is not read as a newline by the earlier replacements.
+            str = str.Replace("\0", @"\");
 
             return str;
         }
