@@ -10,7 +10,7 @@ using MoneylenderEntities3.Records;
 using Evlatia.Scheduling;
 using MineDex;
 
-public class Preferences
+public partial class Preferences
     {
         /// <summary>
         /// Builds columns at construction time, when CustomFields is still empty. They are built

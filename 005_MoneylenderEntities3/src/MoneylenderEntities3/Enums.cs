@@ -30,6 +30,7 @@ namespace MoneylenderEntities3
         ContinueNoLate = 2,
         [Description("Expect Payments and Late Fees Are Charged")]
         ContinueWithLateFees = 3,
+        Default = UsePortfolio,
     }
 
     [TypeConverter(typeof(EnumDescriptionTypeConverter))]

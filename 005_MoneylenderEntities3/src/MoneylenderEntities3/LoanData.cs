@@ -1,8 +1,5 @@
-using Nyx.Common;
 using FendaFen;
-using Nyx.Media;
 using Evlatia.Scheduling;
-using Nyx.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +11,7 @@ namespace MoneylenderEntities3
     /// used and then kept, so changes in the store after that are not seen unless a list is
     /// replaced through one of the Adjust or Set methods.
     /// </summary>
-    public class LoanData
+    public partial class LoanData
     {
         private Records.Loan loan;
         private List<Records.LoanBorrowerSetting> borrowersettings;
@@ -235,7 +232,7 @@ namespace MoneylenderEntities3
                             // made open-ended, so the cached RegularPayments list and DueDates
                             // keep their own end settings.
                             Records.LoanPaymentSetting lps = new Records.LoanPaymentSetting();
-                            CommonFunctions.AdjustProperties(lp, lps);
+                            Evlatia.Common.CopyProperties(lp, lps);
                             regular.Add(lps);
                         }
                         // Only the latest schedule, which is last because RegularPayments is

@@ -38,5 +38,31 @@ namespace Evlatia
             } while ((b & 0x80) != 0);
             return value;
         }
+    
+
+        /// <summary>
+        /// The date an amount due is due by: the later of the loan's current due date and its next
+        /// payment due date (MaxValue when nothing more falls due).
+        /// </summary>
+        public static DateTime GetAmountDueDate(DateTime currentDueDate, DateTime nextPaymentDue)
+        {
+            return currentDueDate > nextPaymentDue ? currentDueDate : nextPaymentDue;
+        }
+
+        /// <summary>
+        /// Copies every public property that target has under the same name and type, and can
+        /// write, from source.
+        /// </summary>
+        public static void CopyProperties(object source, object target)
+        {
+            foreach (var property in source.GetType().GetProperties())
+            {
+                if (!property.CanRead || property.GetIndexParameters().Length > 0)
+                    continue;
+                var targetProperty = target.GetType().GetProperty(property.Name);
+                if (targetProperty != null && targetProperty.CanWrite && targetProperty.PropertyType == property.PropertyType)
+                    targetProperty.SetValue(target, property.GetValue(source, null), null);
+            }
+        }
     }
 }

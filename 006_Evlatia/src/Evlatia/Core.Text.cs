@@ -24,6 +24,7 @@ namespace Evlatia
         /// <summary>
         /// Numbers only
         /// </summary>
-        NumbersOnly
+        NumbersOnly,
+        LargeAndSmallCaseLetters = AlphaOnly
     }
 }

@@ -36,5 +36,105 @@ namespace Evlatia
                 if (c >= '0' && c <= '9') digits.Append(c);
             return digits.ToString();
         }
+    
+
+        /// <summary>
+        /// A random string of the given length drawn from the kind of characters given.
+        /// </summary>
+        public static string RandomString(int length, RandomStringTypes types)
+        {
+            const string letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
+            const string digits = "0123456789";
+            const string symbols = "!#$%&()*+-./:;<=>?@[]^_{|}~";
+            string chars;
+            switch (types)
+            {
+                case RandomStringTypes.AlphaOnly: chars = letters; break;
+                case RandomStringTypes.NumbersOnly: chars = digits; break;
+                case RandomStringTypes.AlphanumericOnly: chars = letters + digits; break;
+                case RandomStringTypes.AlphanumericAndSymbols: chars = letters + digits + symbols; break;
+                default: chars = letters + digits + symbols + " \"'`,"; break;
+            }
+            var random = new byte[length];
+            using (var rng = RandomNumberGenerator.Create())
+                rng.GetBytes(random);
+            var result = new StringBuilder(length);
+            foreach (byte b in random)
+                result.Append(chars[b % chars.Length]);
+            return result.ToString();
+        }
+
+        private static readonly string[] s_ones = { "Zero", "One", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine", "Ten",
+            "Eleven", "Twelve", "Thirteen", "Fourteen", "Fifteen", "Sixteen", "Seventeen", "Eighteen", "Nineteen" };
+        private static readonly string[] s_tens = { "", "", "Twenty", "Thirty", "Forty", "Fifty", "Sixty", "Seventy", "Eighty", "Ninety" };
+        private static readonly string[] s_thousands = { "", " Thousand", " Million", " Billion", " Trillion" };
+
+        /// <summary>
+        /// The whole part of an amount in English words, e.g. 1234.56 gives "One Thousand Two
+        /// Hundred Thirty-Four".
+        /// </summary>
+        public static string NumToWord(double amount)
+        {
+            long whole = (long)Math.Abs(amount);
+            if (whole == 0)
+                return s_ones[0];
+            string words = "";
+            for (int group = 0; whole > 0; group++, whole /= 1000)
+            {
+                int part = (int)(whole % 1000);
+                if (part == 0)
+                    continue;
+                string text = part >= 100 ? s_ones[part / 100] + " Hundred" : "";
+                int rest = part % 100;
+                if (rest > 0)
+                    text += (text.Length > 0 ? " " : "") + (rest < 20 ? s_ones[rest] : s_tens[rest / 10] + (rest % 10 > 0 ? "-" + s_ones[rest % 10] : ""));
+                words = text + s_thousands[group] + (words.Length > 0 ? " " + words : "");
+            }
+            return words;
+        }
+
+        /// <summary>
+        /// The fraction of an amount as written on a check, e.g. 1234.56 with precision 2 gives
+        /// "56/100".
+        /// </summary>
+        public static string MoneyFractionToWord(double amount, int precision)
+        {
+            long scale = (long)Math.Pow(10, precision);
+            long fraction = (long)Math.Round(Math.Abs(amount) * scale) % scale;
+            return fraction.ToString(new string('0', precision)) + "/" + scale;
+        }
+
+        /// <summary>
+        /// An amount as written on a check, e.g. 1234.56 gives "One Thousand Two Hundred
+        /// Thirty-Four and 56/100".
+        /// </summary>
+        public static string AmountToWords(double amount)
+        {
+            double rounded = Math.Round(Math.Abs(amount), 2);
+            return NumToWord(rounded) + " and " + MoneyFractionToWord(rounded, 2);
+        }
+
+        public static string MoneyText(this double amount)
+        {
+            return AmountToWords(amount);
+        }
+
+        /// <summary>
+        /// A byte count with a 1024-step unit, e.g. 512 gives "512 bytes" and 1536 gives "1.5 KB".
+        /// </summary>
+        public static string EngineeringSpace(this long bytes)
+        {
+            string[] units = { "KB", "MB", "GB", "TB" };
+            if (Math.Abs(bytes) < 1024)
+                return bytes + " bytes";
+            double size = bytes;
+            int unit = -1;
+            while (Math.Abs(size) >= 1024 && unit < units.Length - 1)
+            {
+                size /= 1024;
+                unit++;
+            }
+            return size.ToString("0.#") + " " + units[unit];
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Evlatia;
-using Nyx.Network;
 using MineDex;
 
 namespace MoneylenderEntities3.Records

@@ -1,8 +1,6 @@
 using System;
 using Evlatia;
 using MineDex;
-using Nyx.Account;
-using Nyx.Backup;
 namespace MoneylenderEntities3.Records
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Moneylender.Store.Records;
 using MineDex;
 using System;
 
@@ -95,7 +94,7 @@ namespace MoneylenderEntities3.Records
         [FieldAttribute(FieldTypes.String, Length = 30)]
         public string MailingPostalCode { get; set; }
 
-        [FieldAttribute(FieldTypes.Object)]
+        [FieldAttribute(FieldTypes.Int32)]
         public int CreditScore { get; set; }
 
         [FieldAttribute(FieldTypes.String, Length = 16)]
@@ -131,13 +130,13 @@ namespace MoneylenderEntities3.Records
         [FieldAttribute(FieldTypes.String, Length = 1)]
         public string M2ResidenceCode { get; set; }
 
-        [FieldAttribute(FieldTypes.Object)]
+        [FieldAttribute(FieldTypes.Int32)]
         public Metro2ConsumerChanges M2ConsumerCurrentValues { get; set; }
 
         /// <summary>
         /// Starts from Metro2ConsumerChanges.New while the current values start as null.
         /// </summary>
-        [FieldAttribute(FieldTypes.Object)]
+        [FieldAttribute(FieldTypes.Int32)]
         public Metro2ConsumerChanges M2ConsumerPendingValues { get; set; } = Metro2ConsumerChanges.New;
 
         /// <summary>

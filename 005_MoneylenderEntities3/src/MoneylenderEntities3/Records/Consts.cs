@@ -349,7 +349,8 @@ namespace MoneylenderEntities3.Records
         /// <summary>
         /// This mode indicates the given amount is due on the loan, and the payment only excess or applied to expense, predicated upon the amount due being satisfied
         /// </summary>
-        InterestIsAmountDue
+        InterestIsAmountDue,
+        DailyInterest = FixedAmount
     }
 }
 

@@ -17,9 +17,9 @@ public class Error
     private System.Guid                                     errorID;
     private System.Guid                                     loanID;
     private System.Guid                                     sourceID;
-    private MineDex.RecordID                              sourceType;
+    private RecordID                              sourceType;
     private System.String                                   message;
-    private MoneylenderEntities3.Records.ErrorNumber        errorNumber;
+    private MoneylenderEntities3.ErrorNumber        errorNumber;
 
     [FieldDetails(FieldTypes.Guid)]
     public Guid ErrorID
@@ -45,7 +45,7 @@ public class Error
     /// SourceType together with SourceID names the source record; keep both set together.
     /// </summary>
     [FieldDetails(FieldTypes.Enum)]
-    public MineDex.RecordID SourceType
+    public RecordID SourceType
         {
         get { return sourceType;  }
         set { sourceType = value; }
@@ -62,7 +62,7 @@ public class Error
         }
 
     [FieldDetails(FieldTypes.Shorty)]
-    public MoneylenderEntities3.Records.ErrorNumber ErrorNumber
+    public MoneylenderEntities3.ErrorNumber ErrorNumber
         {
         get { return errorNumber;  }
         set { errorNumber = value; }

@@ -1,4 +1,3 @@
-using KFNQWKFLFRTLGQZVPHDY;
 using System;
 using Store = MineDex;
 

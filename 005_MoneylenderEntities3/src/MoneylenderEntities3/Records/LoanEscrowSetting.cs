@@ -34,7 +34,7 @@ namespace MoneylenderEntities3.Records
         /// LoanID is indexed as an object reference, which lets the settings of one loan be looked
         /// up by that loan's ID.
         /// </summary>
-        [Field(FieldTypes.Object, IndexType = IndexTypes.ObjectID)]
+        [Field(FieldTypes.ForeignKey, IndexType = IndexTypes.ObjectID)]
         public Guid LoanID
         {
             get
@@ -92,7 +92,7 @@ namespace MoneylenderEntities3.Records
         /// Builds a summary such as "1/1/2020 to 12/31/2020 - $1,200.00"; dates use the current
         /// culture's short format and the amount follows the given formatter.
         /// </summary>
-        public String ToDisplayString(MoneylenderEntities3.CurrencyFormatter formatter)
+        public String ToDisplayString(Preferences formatter)
         {
             return this.StartDate.ToShortDateString() + " to " + this.EndDate.ToShortDateString() + " - " + formatter.FormatCurrency(this.Amount);
         }
@@ -141,7 +141,7 @@ namespace MoneylenderEntities3.Records
         /// <summary>
         /// Indexed by loan, so all disbursements of one loan can be found through its ID.
         /// </summary>
-        [Field(FieldTypes.Object, IndexType = IndexTypes.ObjectID)]
+        [Field(FieldTypes.ForeignKey, IndexType = IndexTypes.ObjectID)]
         public Guid LoanID
         {
             get

@@ -71,7 +71,7 @@ public class LoanExpense
     /// "2020-03-05 - &lt;amount&gt; - Fee". Call it again after any of these change, because the
     /// label is not updated on its own.
     /// </summary>
-    public void MakeLabel(MoneylenderEntities3.Utilities.TextFormatter formatter)
+    public void MakeLabel(Preferences formatter)
         {TextLabel = ExpenseDate.ToString("yyyy-MM-dd") + " - " + formatter.CurrencyAsString(Amount) + " - " + Description;}
 
     /// <summary>

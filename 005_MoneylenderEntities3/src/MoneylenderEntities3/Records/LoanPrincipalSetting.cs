@@ -1,6 +1,5 @@
 using System;
 using MineDex;
-using Nyx.Account;
 using Evlatia;
 namespace MoneylenderEntities3.Records
 {

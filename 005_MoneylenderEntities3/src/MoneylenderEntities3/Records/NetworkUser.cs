@@ -20,7 +20,7 @@ public class NetworkUser
     private System.Byte[]                               passHash;
     private System.Byte[]                               unlockHash;
     private System.String                               userName;
-    private MoneylenderEntities3.Records.UserPermissions permissions;
+    private MoneylenderEntities3.UserPermissions permissions;
     private System.Boolean                              isPrimary;
 
     [FieldDetails(FieldTypes.Guid)]
@@ -68,7 +68,7 @@ public class NetworkUser
     /// Permissions are stored as a long, so flag values must fit in 64 bits.
     /// </summary>
     [FieldDetails(FieldTypes.Long)]
-    public MoneylenderEntities3.Records.UserPermissions Permissions
+    public MoneylenderEntities3.UserPermissions Permissions
         {
         get { return permissions;  }
         set { permissions = value; }

@@ -1,5 +1,4 @@
 #region 
-using Newtonsoft.Json;
 using MineDex;
 using Evlatia.ValueConverters;
 using System;

@@ -1,6 +1,5 @@
 using System;
 using MineDex;
-using MineDex.Attributes;
 
 namespace MoneylenderEntities3.Records
 {

@@ -2,9 +2,6 @@ using System;
 using System.Windows.Controls;
 using MoneylenderEntities3.Records;
 using Evlatia;
-using Nyx.Interfaces;
-using Nyx.Reflection;
-using Nyx.Reporting;
 
 namespace MoneylenderEntities3.Reporting
 {

@@ -57,7 +57,12 @@ namespace Evlatia.Scheduling
         /// Values 8 and 10 are set out of order, so Biennially follows Biweekly as 9 and no member
         /// is 8 twice.
         /// </summary>
-        Unknown = 255
+        Unknown = 255,
+        /// <summary>
+        /// Names callers use for a schedule with no dates.
+        /// </summary>
+        None = Unknown,
+        NoPayment = Unknown
     }
 
     /// <summary>

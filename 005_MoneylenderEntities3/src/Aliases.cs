@@ -1,0 +1,51 @@
+// Names under which this assembly's own code calls a class that stands under another name.
+
+// The storage attribute of the records (MineDex reads only this one).
+global using CXVCSWRNPZTHTGWPPNMQ = MineDex.FieldAttribute;
+global using FieldDetails = MineDex.FieldAttribute;
+global using DatabaseIndexField = MineDex.FieldAttribute;
+global using RecordStoreField = MineDex.FieldAttribute;
+global using DataField = MineDex.FieldAttribute;
+global using NotNull = MineDex.FieldAttribute;
+global using StoreItemProperty = MineDex.FieldAttribute;
+
+// Record markers.
+global using FieldMoney = MoneylenderEntities3.Records.MoneyFieldAttribute;
+global using MonetaryField = MoneylenderEntities3.Records.MoneyFieldAttribute;
+global using CurrencyAttribute = MoneylenderEntities3.Records.MoneyFieldAttribute;
+global using RateAttribute = MoneylenderEntities3.Records.RateFieldAttribute;
+
+// The portfolio settings.
+global using PortfolioSettings = Preferences;
+global using PortfolioSetting = Preferences;
+global using PortfolioConfiguration = Preferences;
+global using IPortfolioSettings = Preferences;
+global using VariablePortfolioSettings = Preferences;
+global using ConfigurationClass = Preferences;
+global using NRKMVGPVDRVPXPDDXCFK = Preferences;
+global using NPGGVTCPXJLFNHGQVSSP = Preferences;
+global using CompanySettings = Preferences;
+global using ReportHeaderFooter = Preferences;
+global using CurrencyFormatter = Preferences;
+global using NumberFormatter = Preferences;
+global using StringFormatHelper = Preferences;
+global using INyxCurrencyConfiguration = Preferences;
+global using ILoanFormulator = Preferences;
+global using Currency = Preferences;
+global using CSVColumnItem = ColumnDefinition;
+
+// The cached record set of one loan.
+global using LoanDetails = MoneylenderEntities3.LoanData;
+global using LoanContext = MoneylenderEntities3.LoanData;
+
+// The values of one printed check.
+global using CheckPrintData = MoneylenderEntities3.CheckData;
+global using PayABillRecord = MoneylenderEntities3.CheckData;
+global using CSGCSRDQRHLLDKVJZVQZ = MoneylenderEntities3.LoanData;
+global using XBZPXNHZQQRJGDNGPPJR = MoneylenderEntities3.LoanData;
+global using LoanBalanceSheet = MoneylenderEntities3.LoanData;
+global using LoanGetter = MoneylenderEntities3.LoanData;
+global using LoanTransactionAccessor = MoneylenderEntities3.LoanData;
+global using PortfolioAndSettings = MoneylenderEntities3.LoanData;
+global using LoanServicer = MoneylenderEntities3.LoanData;
+global using CompleteLoanRecord = MoneylenderEntities3.LoanData;
