@@ -358,4 +358,28 @@ public class ByteBuffer
     {
         get { return _length; }
     }
+
+    /// <summary>
+    /// Appends a byte (same as Append).
+    /// </summary>
+    public void MNKQJZPTNTLCSMWTMSCP(byte value)
+    {
+        Append(value);
+    }
+
+    /// <summary>
+    /// Appends a byte array (same as Append).
+    /// </summary>
+    public void MNKQJZPTNTLCSMWTMSCP(byte[] data)
+    {
+        Append(data);
+    }
+
+    /// <summary>
+    /// A copy of the bytes in this buffer (same as ToArray).
+    /// </summary>
+    public byte[] HHRKFZFMCQXJDVZLZMTC()
+    {
+        return ToArray();
+    }
 }

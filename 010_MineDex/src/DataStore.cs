@@ -9,7 +9,7 @@ using System.Threading;
 using Evlatia;
 
 
-internal class DataStore
+internal partial class DataStore
 {
     internal Dictionary<string, RecordTemplate> templatesByName;
 
@@ -49,7 +49,7 @@ internal class DataStore
     {
         encryptionKey = newKey;
         initVector = TextFunctions.DeriveIV(newKey);
-        initVector.Reverse();
+        Array.Reverse(initVector);
     }
 
     public void BeginEditing(string indexPath, long version)
@@ -374,7 +374,7 @@ internal class DataStore
                 caches.Add(template.ID, new RecordCache(CacheSize));
             }
 
-            caches[template.ID].Add(request.Result, request.Id);
+            caches[template.ID].Put(request.Result, request.Id);
             if (request.Done != null)
             {
                 request.Done.Release();
@@ -452,7 +452,7 @@ internal class DataStore
             }
 
             Guid id = index.AssignPosition(request.Record, position);
-            byte[] data = template.Serialize(request.Record);
+            byte[] data = template.WriteRow(request.Record);
             data = Encrypt(data);
             lock (writeStream)
             {
@@ -485,7 +485,7 @@ internal class DataStore
             }
             else
             {
-                caches[template.ID].Add(request.Record, id);
+                caches[template.ID].Put(request.Record, id);
             }
 
 

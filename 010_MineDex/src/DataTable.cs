@@ -10,7 +10,7 @@ using System.Reflection;
 /// Schema of one table: field names, types, stored byte lengths and index types, kept in four
 /// parallel lists that share one index per field.
 /// </summary>
-public class DataTable
+public partial class DataTable
 {
 
     #region Fields

@@ -411,7 +411,7 @@ public class EncryptedDataFile : DataFile
 		num += 4;
 		foreach (string name in templates.Keys)
 		{
-			byte[] array3 = Templates[name].Serialize();
+			byte[] array3 = Templates[name].GetSchemaBytes();
 			Array.Copy(BitConverter.GetBytes(array3.Length), 0, array2, num, 4);
 			num += 4;
 			Array.Copy(array3, 0, array2, num, array3.Length);
@@ -627,7 +627,7 @@ public class EncryptedDataFile : DataFile
 				IndexTypes indexTypes = subIndex.MyType;
 				Log(text + indexTypes.ToString(), LogVerbosity.Detail);
 				subIndex.IgnoreErrors = true;
-				subIndex.Unload();
+				subIndex.Stop();
 			}
 		}
 		InitializeIndexes();
@@ -808,7 +808,7 @@ public class EncryptedDataFile : DataFile
 			{
 				index.Add(request.Item, position);
 			}
-			byte[] array = template.SerializeRecord(request.Item);
+			byte[] array = template.WriteRow(request.Item);
 			array = Encrypt(array);
 			lock (writeStream)
 			{

@@ -76,6 +76,10 @@ class EvlatiaMemoryIndexSortedMemory : EvlatiaIndex
                 writer = (p, Writer) => Writer.Write(BitConverter.GetBytes((int)p));
                 break;
 
+            case FieldTypes.Int16:
+                writer = (p, Writer) => Writer.Write(BitConverter.GetBytes((short)p));
+                break;
+
             case FieldTypes.Int64:
                 writer = (p, Writer) => Writer.Write(BitConverter.GetBytes((long)p));
                 break;
@@ -101,7 +105,7 @@ class EvlatiaMemoryIndexSortedMemory : EvlatiaIndex
 
         // Every value is written as a 16-byte Guid from ToByteArray, matching ReadBytes(16) on
         // load.
-        this._index.Serialize(Stream, writer, (p, Writer) => Writer.Write(((Guid)p).ToByteArray()));
+        this._index.Save(Stream, writer, (p, Writer) => Writer.Write(((Guid)p).ToByteArray()));
     }
 
     public void ReadSecondaryIndex(BinaryReader Stream)
@@ -149,6 +153,10 @@ class EvlatiaMemoryIndexSortedMemory : EvlatiaIndex
                     keys[i] = Stream.ReadInt32();
                     break;
 
+                case FieldTypes.Int16:
+                    keys[i] = Stream.ReadInt16();
+                    break;
+
                 case FieldTypes.Unicode:
                 case FieldTypes.Text:
                     keys[i] = Stream.ReadString();
@@ -161,12 +169,12 @@ class EvlatiaMemoryIndexSortedMemory : EvlatiaIndex
         }
 
         // Loads all pairs at once instead of calling Add for each.
-        this._index.BulkLoad(keys, values);
+        this._index.AddBulk(keys, values);
     }
 
     protected override Guid[] Find(object Value)
     {
-        return this._index.Find((IComparable)Value);
+        return this._index.GetValuesBetween((IComparable)Value);
     }
 
     protected override Guid[] StartsWith(object Value)
@@ -181,12 +189,12 @@ class EvlatiaMemoryIndexSortedMemory : EvlatiaIndex
 
     protected override Guid[] LessThan(object Value)
     {
-        return this._index.LessThan((IComparable)Value);
+        return this._index.GetValuesLessThan((IComparable)Value);
     }
 
     protected override Guid[] GreaterThan(object Value)
     {
-        return this._index.GreaterThan((IComparable)Value);
+        return this._index.GetValuesGreaterThan((IComparable)Value);
     }
 
     protected override Guid[] InclusiveWithin(object Value)
@@ -208,7 +216,7 @@ class EvlatiaMemoryIndexSortedMemory : EvlatiaIndex
     {
         // Removes the entry for this id under the given key, then adds the id again under that
         // same key.
-        this._index.Remove(ID, (IComparable)Key);
+        this._index.RemoveValue(ID, (IComparable)Key);
         this._index.Add((IComparable)Key, ID);
     }
 
@@ -218,12 +226,21 @@ class EvlatiaMemoryIndexSortedMemory : EvlatiaIndex
 
     protected override Guid[] LessThanOrEqual(object Value)
     {
-        return this._index.LessThanInclusive((IComparable)Value);
+        return this._index.GetValuesLessThanEqualTo((IComparable)Value);
     }
 
     protected override Guid[] GreaterThanOrEqual(object Value)
     {
-        return this._index.GreaterThan((IComparable)Value);
+        return this._index.GetValuesGreaterThanEqualTo((IComparable)Value);
+    }
+
+    /// <summary>
+    /// Loads bulk pairs that were buffered but not yet loaded.
+    /// </summary>
+    private void EnsureIndexLoaded()
+    {
+        if (this._bulkKeys.Count > 0)
+            BulkAddComplete();
     }
 
     /// <summary>
@@ -237,11 +254,13 @@ class EvlatiaMemoryIndexSortedMemory : EvlatiaIndex
 
     protected override void BulkAddComplete()
     {
-        this._index.BulkLoad(this._bulkKeys.ToArray(), this._bulkValues.ToArray());
+        this._index.AddBulk(this._bulkKeys.ToArray(), this._bulkValues.ToArray());
+        this._bulkKeys.Clear();
+        this._bulkValues.Clear();
     }
 
     protected override void Remove(Guid ID, object Key)
     {
-        this._index.Remove(ID, (IComparable)Key);
+        this._index.RemoveValue(ID, (IComparable)Key);
     }
 }

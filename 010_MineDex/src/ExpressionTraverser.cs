@@ -214,7 +214,7 @@ public class ExpressionTraverser
                 return;
             }
 
-            CanOptimize = Structure.KeyField == FieldPosition || (byte)Structure.QRLPQFGLMDXNPPKRNPPF(FieldPosition) != 0;
+            CanOptimize = Structure.KeyField == FieldPosition || (byte)Structure.GetIndexType(FieldPosition) != 0;
 
         }
         else if (MemberEval.Expression.NodeType == ExpressionType.Call)
@@ -438,8 +438,8 @@ public class ExpressionTraverser
 
     /// <summary>
     /// Merges the field name and the constant from the two sides in either order, so both x.A &gt;
-    /// 5 and 5 &gt; x.A yield a field and a value; the operator is not flipped when the constant is
-    /// on the left.
+    /// 5 and 5 &gt; x.A yield a field and a value; with the constant on the left the operator is
+    /// turned round, so 5 &gt; x.A asks for x.A &lt; 5.
     /// </summary>
     private IFilterProcess preloadComparison()
     {
@@ -458,8 +458,16 @@ public class ExpressionTraverser
             var NewProcess = new TNHSRSMBWDDCGTMJHFCX(Structure);
             NewProcess.FieldPosition = Structure.JMCLLNWBDDGMFDZXRFJM(FieldName);
             NewProcess.TargetValue = Value;
-            
-            switch (SourceExpression.NodeType)
+
+            var NodeType = SourceExpression.NodeType;
+            if (Children.Count > 1 && Children[1].FieldName != null)
+            {
+                if (NodeType == ExpressionType.LessThan) NodeType = ExpressionType.GreaterThan;
+                else if (NodeType == ExpressionType.GreaterThan) NodeType = ExpressionType.LessThan;
+                else if (NodeType == ExpressionType.LessThanOrEqual) NodeType = ExpressionType.GreaterThanOrEqual;
+                else if (NodeType == ExpressionType.GreaterThanOrEqual) NodeType = ExpressionType.LessThanOrEqual;
+            }
+            switch (NodeType)
             {
                 case ExpressionType.Equal:
                     NewProcess.RequestType = IndexRequestType.ExactMatch;

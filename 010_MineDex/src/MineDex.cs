@@ -86,7 +86,7 @@ public class GhostList
 			fs.Write(BitConverter.GetBytes(Ghosts.Count), 0, 4);
 			foreach (TRJKWFRGCTFHJLXBFKXS ghost in Ghosts)
 			{
-				byte[] ghostData = ghost.ZTKBFXTFBKGJQDMNSTZG();
+				byte[] ghostData = ghost.GetSchemaBytes();
 				fs.Write(BitConverter.GetBytes(ghostData.Length), 0, 4);
 				fs.Write(ghostData, 0, ghostData.Length);
 			}

@@ -16,8 +16,8 @@ public class SortedFileIndex : SortedIndex {
 
 	public SortedFileIndex(RecordList recordList, MineDex.FieldTypes fieldType, int fieldMaxSize = 0) {
 		_fieldType = fieldType;
-		_fieldLength = FieldFunctions.FieldFixedLength(_fieldType, fieldMaxSize);
-		_recordLength = CryptoFunctions.FieldInnerLength(_fieldLength + 16);
+		_fieldLength = FieldFunctions.GetStorageLength(_fieldType, fieldMaxSize);
+		_recordLength = DataStore.GetPaddedLength(_fieldLength + 16);
 		_recordList = recordList;
 	}
 
@@ -257,6 +257,10 @@ public class SortedFileIndex : SortedIndex {
 			return ((int)value1).CompareTo((int)value2);
 		case MineDex.FieldTypes.Int64:
 			return ((long)value1).CompareTo((long)value2);
+		case MineDex.FieldTypes.Int16:
+			return ((short)value1).CompareTo((short)value2);
+		case MineDex.FieldTypes.Decimal:
+			return ((decimal)value1).CompareTo((decimal)value2);
 		case MineDex.FieldTypes.Key:
 		case MineDex.FieldTypes.ForeignKey:
 		case MineDex.FieldTypes.Guid:
@@ -273,7 +277,7 @@ public class SortedFileIndex : SortedIndex {
 
 	private long LessThanPoint(object value) {
 		if (_recordList.Count < 1) {
-			return -1;
+			return 0;
 		}
 		//---Binary search .... find the first match
 		long upper = _recordList.Count;
@@ -328,7 +332,7 @@ public class SortedFileIndex : SortedIndex {
 	}
 	#endregion
 	protected override Guid[] LessThan(object fieldValue) {
-		var keys = new Guid[LessThanPoint(fieldValue) + 1];
+		var keys = new Guid[LessThanPoint(fieldValue)];
 		for (long x = 0; x < keys.Length; x++) {
 			ReadPoint(x, out keys[x]);
 		}
@@ -337,9 +341,9 @@ public class SortedFileIndex : SortedIndex {
 
 	protected override Guid[] GreaterThan(object value) {
 		long point = GreaterThanPoint(value);
-		var keys = new Guid[_recordList.Count - point];
+		var keys = new Guid[_recordList.Count - point - 1];
 		for (long x = 0; x < keys.Length; x++) {
-			ReadPoint(x, out keys[x]);
+			ReadPoint(point + 1 + x, out keys[x]);
 		}
 		return keys;
 	}
@@ -426,7 +430,7 @@ public class SortedFileIndex : SortedIndex {
 	#endregion
 
 	protected override Guid[] LessThanOrEqual(object value) {
-		var keys = new Guid[GreaterThanPoint(value)];
+		var keys = new Guid[GreaterThanPoint(value) + 1];
 		for (long x = 0; x < keys.Length; x++) {
 			ReadPoint(x, out keys[x]);
 		}
@@ -434,7 +438,7 @@ public class SortedFileIndex : SortedIndex {
 	}
 
 	protected override Guid[] GreaterThanOrEqual(object value) {
-		long point = GreaterThanPoint(value);
+		long point = LessThanPoint(value) - 1;
 		var keys = new Guid[_recordList.Count - point - 1];
 		for (long x = point + 1; x < _recordList.Count; x++) {
 			ReadPoint(x, out keys[x - point - 1]);
@@ -447,5 +451,9 @@ public class SortedFileIndex : SortedIndex {
 	}
 
 	protected override void BulkAddComplete() {
+	}
+
+	void Flush() {
+		_fileStream.Flush();
 	}
 }

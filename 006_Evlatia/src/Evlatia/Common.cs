@@ -38,5 +38,42 @@ namespace Evlatia
             } while ((b & 0x80) != 0);
             return value;
         }
+    
+
+        /// <summary>
+        /// The 7-bit variable-length form of a length (same as RFPBDMJWXTGZWCLRQGRT).
+        /// </summary>
+        public static byte[] Compress(uint value)
+        {
+            return RFPBDMJWXTGZWCLRQGRT(value);
+        }
+
+        /// <summary>
+        /// AES-128 encryption (CBC, PKCS7) with the IV derived from the key, so the same key always
+        /// reads back what it wrote.
+        /// </summary>
+        public static byte[] NQRZZCHJMVGKXSMPFRKQ(byte[] key, byte[] plain)
+        {
+            using (var aes = System.Security.Cryptography.Aes.Create())
+            using (var encryptor = aes.CreateEncryptor(key, TextFunctions.DeriveIV(key)))
+                return encryptor.TransformFinalBlock(plain, 0, plain.Length);
+        }
+
+        /// <summary>
+        /// Decrypts what NQRZZCHJMVGKXSMPFRKQ wrote; a wrong key or damaged data gives null.
+        /// </summary>
+        public static byte[] RLPLWWHKGLTQWHNDJSPG(byte[] key, byte[] cipher)
+        {
+            try
+            {
+                using (var aes = System.Security.Cryptography.Aes.Create())
+                using (var decryptor = aes.CreateDecryptor(key, TextFunctions.DeriveIV(key)))
+                    return decryptor.TransformFinalBlock(cipher, 0, cipher.Length);
+            }
+            catch (System.Security.Cryptography.CryptographicException)
+            {
+                return null;
+            }
+        }
     }
 }

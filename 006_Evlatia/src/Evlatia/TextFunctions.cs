@@ -25,5 +25,44 @@ namespace Evlatia
         {
             return Hash(Encoding.UTF8.GetBytes(text ?? ""));
         }
+    
+
+        /// <summary>
+        /// The 16-byte key made from other key or password bytes.
+        /// </summary>
+        public static byte[] GetKeyBytes(byte[] data)
+        {
+            return Hash(data);
+        }
+
+        /// <summary>
+        /// The 16-byte initialisation vector that goes with a key (reversed by the callers that
+        /// want it so).
+        /// </summary>
+        public static byte[] DeriveIV(byte[] key)
+        {
+            return Hash(key);
+        }
+
+        /// <summary>
+        /// The 16-byte hash of a text (UTF-8) or of bytes.
+        /// </summary>
+        public static byte[] QNRLHSSDCXVNBTKLMWCG(string text)
+        {
+            return GetKeyBytes(text);
+        }
+
+        public static byte[] QNRLHSSDCXVNBTKLMWCG(byte[] data)
+        {
+            return Hash(data);
+        }
+
+        /// <summary>
+        /// The 16-byte key made from a password hash.
+        /// </summary>
+        public static byte[] DDWMNDLSBPNZGKLSBQHC(byte[] hash)
+        {
+            return GetKeyBytes(hash);
+        }
     }
 }

@@ -1,4 +1,3 @@
-using Evlatia.Base;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +12,11 @@ namespace MineDex
     public abstract class DBFile : IRecordAccess
     {
         public const string Head = "WTEF";
+        /// <summary>
+        /// The tag a new file gets in its common header; AbstractFromFile reads files tagged so
+        /// with the current format.
+        /// </summary>
+        public const string NYX_FILE_TAG = Head;
 
         public abstract bool TryPassword(string TestPassword);
         public abstract void Open();
@@ -190,13 +194,18 @@ namespace MineDex
         }
 
         /// <summary>
+        /// The length of a stored row of the given length once encrypted (see DataEndByte).
+        /// </summary>
+        public static int PaddedLength(int length) => DataEndByte(length);
+
+        /// <summary>
         /// Writes one CSV per table, named after the template, into an existing directory and
         /// silently does nothing if it is missing. Existing files with the same name are
         /// overwritten.
         /// </summary>
         public void ExportOptimized(string TargetDir)
         {
-            TargetDir = TargetDir.TrimEnd('\\');
+            TargetDir = TargetDir.TrimEnd('\\', '/');
             if (!Directory.Exists(TargetDir))
             {
                 return;
@@ -204,7 +213,7 @@ namespace MineDex
             foreach (string filename in Templates.Keys)
             {
                 Template CurrentTemplate = Templates[filename];
-                using (FileStream fs = File.Create(TargetDir + "\\" + filename + ".csv"))
+                using (FileStream fs = File.Create(Path.Combine(TargetDir, filename + ".csv")))
                 {
                     using (StreamWriter sw = new StreamWriter(fs))
                     {

@@ -1,4 +1,3 @@
-using Evlatia.Base;
 using System;
 
 namespace MineDex

@@ -32,6 +32,11 @@ namespace MineDex
         public bool Flagged;
 
         /// <summary>
+        /// Set when the record is deleted; the stored row keeps the flag.
+        /// </summary>
+        public bool IsDeleted { get; set; }
+
+        /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="definition">The definition of the record</param>

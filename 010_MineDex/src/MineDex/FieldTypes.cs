@@ -60,6 +60,22 @@ namespace MineDex
         /// <summary>
         /// 128bit  floating point decimal (Decimal)
         /// </summary>
-        Decimal = 20
+        Decimal = 20,
+
+        // Names the callers use for the types above (same values).
+        PrimaryKey = Key, Unique = Key, Identity = Key, UID = Key, UniqueIdentifier = Key,
+        Foreign = ForeignKey, ForeignUID = ForeignKey, Reference = ForeignKey, UniqueReference = ForeignKey,
+        Index = ForeignKey, Key128 = ForeignKey,
+        GUID = Guid, UUID = Guid,
+        String = Text, VarChar = Text, Char = Text, FString = Text, Blob = Text, Extension = Text,
+        Utf8String = Unicode, UTF8 = Unicode,
+        BytesText = Binary, Raw = Binary,
+        Logic = Boolean, Flag = Boolean,
+        Date = DateTime,
+        Currency = Double, Money = Double, Float = Double,
+        Int = Int32, Integer = Int32,
+        Long = Int64,
+        Short = Int16, Shorty = Int16,
+        UInt8 = Byte, Enum = Byte, Enumeration = Byte, PseudoEnum = Byte
 	}
 }

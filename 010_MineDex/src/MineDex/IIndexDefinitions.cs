@@ -8,7 +8,14 @@ namespace MineDex
         None = 0,
         SortedMemoryIndex = 1,
         SortedFileIndex = 2,
-        BucketMemoryIndex = 3
+        BucketMemoryIndex = 3,
+
+        // Names the callers use for an indexed field (any value but None makes a field indexable).
+        Ascending = SortedMemoryIndex, Duplicates = SortedMemoryIndex, Full = SortedMemoryIndex,
+        In = SortedMemoryIndex, Index = SortedMemoryIndex, Iterable = SortedMemoryIndex,
+        NonUnique = SortedMemoryIndex, ObjectID = SortedMemoryIndex, Plain = SortedMemoryIndex,
+        ScopedUnique = SortedMemoryIndex, Secondary = SortedMemoryIndex, Sortable = SortedMemoryIndex,
+        Standard = SortedMemoryIndex, Unique = SortedMemoryIndex
     }
 
     /// <summary>
@@ -36,6 +43,11 @@ namespace MineDex
         /// BulkInsertComplete is the request that follows a series of BulkInsert requests.
         /// </summary>
         BulkInsert = 12,
-        BulkInsertComplete = 13
+        BulkInsertComplete = 13,
+
+        // Names the callers use: the value is the minimum or maximum of the field.
+        Exact = ExactMatch,
+        MaximumExclusive = LessThan, MaximumInclusive = LessThanOrEqual,
+        MinimumExclusive = GreaterThan, MinimumInclusive = GreaterThanOrEqual
     }
 }

@@ -74,7 +74,7 @@ namespace MineDex
         {
             // The queue is created here and not in Start, so requests submitted before the thread
             // runs are kept and handed over in order.
-            pendingRequests = new Queue<IndexRequest>();
+            pendingRequests = new Queue<API.EvlatiaIndexRequest>();
             isRunning = false;
             isAccepting = true;
             // At 2000 ms Stop polls the thread about twenty times, 100 ms apart, before aborting
@@ -120,7 +120,7 @@ namespace MineDex
         /// Submits a request to the index thread
         /// </summary>
         /// <param name="request">The request to process</param>
-        public bool Submit(IndexRequest request)
+        public bool Submit(API.EvlatiaIndexRequest request)
         {
             // Once Stop clears isAccepting, requests are refused with false rather than queued on
             // a queue that is about to be set to null.
@@ -176,7 +176,7 @@ namespace MineDex
 
                 // Requests the worker never reached are completed with an empty array, so callers
                 // waiting on them get no results instead of waiting forever.
-                foreach (IndexRequest pendingRequest in pendingRequests)
+                foreach (API.EvlatiaIndexRequest pendingRequest in pendingRequests)
                 {
                     pendingRequest.Complete(new Guid[] { });
                 }
@@ -189,8 +189,9 @@ namespace MineDex
             requestSignal = null;
 
             // Abort is a subclass hook that runs last, after the worker has exited or been
-            // aborted, so it does not race with request handling.
-            Abort();
+            // aborted, so it does not race with request handling. An index unloaded after a
+            // failed load (IgnoreErrors set) is let go even when its hook fails.
+            try { Abort(); } catch { if (!IgnoreErrors) throw; }
         }
 
 
@@ -216,7 +217,7 @@ namespace MineDex
                     return;
                 }
 
-                IndexRequest request = null;
+                API.EvlatiaIndexRequest request = null;
 
                 lock (pendingRequests)
                 {
@@ -230,6 +231,10 @@ namespace MineDex
                     break;
                 }
 
+                // A request that fails completes without results, so its caller does not wait
+                // forever and the worker goes on with the next one.
+                try
+                {
                 switch (request.Type)
                 {
                     case IndexRequestType.Insert:
@@ -283,9 +288,14 @@ namespace MineDex
                         request.Complete(null);
                         break;
                     default:
-                        // An unknown type throws on the worker thread, which ends the thread, and
-                        // the request is never completed.
+                        // An unknown type fails like any other request: it completes without
+                        // results.
                         throw new Exception("Unsupported comparison type submitted for index retrieval.");
+                }
+                }
+                catch (Exception)
+                {
+                    request.Complete(null);
                 }
             }
         }
@@ -386,7 +396,7 @@ namespace MineDex
         /// <summary>
         /// The queue of pending requests
         /// </summary>
-        private Queue<IndexRequest> pendingRequests;
+        private Queue<API.EvlatiaIndexRequest> pendingRequests;
 
         /// <summary>
         /// The thread upon which the indexer operates

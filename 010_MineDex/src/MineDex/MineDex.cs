@@ -58,9 +58,9 @@ namespace MineDex
             builder.Append((byte)ProcessType);
             builder.Append(BitConverter.GetBytes(FieldPosition));
             builder.Append((byte)RequestType);
-            builder.Append(RecordTemplate.ToBytes(TargetValue, template.GetFieldType(FieldPosition), template.GetFieldLength(FieldPosition)));
+            builder.Append(RecordTemplate.WriteValue(TargetValue, template.GetFieldType(FieldPosition), template.GetFieldLength(FieldPosition)));
 
-            return builder.GetBytes();
+            return builder.ToArray();
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace MineDex
             RequestType = (IndexRequestType)source[sourceIndex++];
             // FieldPosition must be set before this line, since the field type and length used for
             // decoding depend on it.
-            TargetValue = RecordTemplate.FromBytes(source, ref sourceIndex, template.GetFieldType(FieldPosition), template.GetFieldLength(FieldPosition));
+            TargetValue = RecordTemplate.ReadValue(source, ref sourceIndex, template.GetFieldType(FieldPosition), template.GetFieldLength(FieldPosition));
         }
 
         public IEnumerable<Guid> Execute(IRecordAccess recordAccess)

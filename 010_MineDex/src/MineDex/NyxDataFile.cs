@@ -158,7 +158,7 @@ namespace MineDex
                     reader.Read(descriptorBytes, 0, 16);
 
                     Descriptor = new NyxFileDescriptor();
-                    Descriptor.UpdateFromBytes(descriptorBytes);
+                    Descriptor.Parse(descriptorBytes);
                 }
             }
         }
@@ -169,7 +169,7 @@ namespace MineDex
                 lock (writer)
                 {
                     writer.Seek(0, SeekOrigin.Begin);
-                    writer.Write(Descriptor.GetBytes(), 0, 16);
+                    writer.Write(Descriptor.CBArray(), 0, 16);
                 }
             }
         }
@@ -226,7 +226,7 @@ namespace MineDex
         }
         public void AddPasswordStorageData(int Slot, Guid UserID, string Password)
         {
-            AddPasswordStorageData(Slot, UserID, NyxUserFileInfo.HashRecord(Password));
+            AddPasswordStorageData(Slot, UserID, NyxUserFileInfo.KeyFromString(Password));
         }
         /// <summary>
         /// Slot must be 0-9. The slot changes only in memory until SavePasswordStorageData runs.
@@ -234,11 +234,31 @@ namespace MineDex
         public void AddPasswordStorageData(int Slot, Guid UserID, byte[] PasswordHash)
         {
             usersInfo[Slot].UserID = UserID;
-            usersInfo[Slot].SetHash(PasswordHash, password);
+            usersInfo[Slot].SetLicenseData(PasswordHash, password);
         }
         public void HidePasswordStorageData(int Slot)
         {
             usersInfo[Slot] = new NyxUserFileInfo();
+        }
+
+        /// <summary>
+        /// Gives a user a slot in a file of the current format and makes that user the one the
+        /// file is opened as.
+        /// </summary>
+        public void DeclareLatest(int Slot, Guid UserID, string Password)
+        {
+            AddPasswordStorageData(Slot, UserID, Password);
+            this.UserID = UserID;
+        }
+
+        /// <summary>
+        /// Writes the parts of a new file's header that stay in memory until then: the user slots
+        /// and the (empty) template area.
+        /// </summary>
+        public void SetupNewFile()
+        {
+            SavePasswordStorageData();
+            WriteTemplateFile();
         }
 
         //trys the user level and return true if the password provided is valid
@@ -247,7 +267,7 @@ namespace MineDex
             // The first slot whose hash matches wins. Its stored field becomes the file key in
             // place of the random key from CreateDatabase.
             foreach (NyxUserFileInfo info in usersInfo)
-                if (info.CheckHash(Password, out byte[] passwordfield))
+                if (info.GetLicenseData(Password, out byte[] passwordfield))
                 {
                     UserID = info.UserID;
                     password = passwordfield;
@@ -267,17 +287,17 @@ namespace MineDex
             // 100593.
             records = new NyxMultiRecordFile(reader, writer, RECORD_START)
             {
-                templates = templates,
-                templateIDs = templateIDs,
-                indexes = indexes
+                templatesByName = templates,
+                templateNamesById = templateIDs,
+                indexesByName = indexes
             };
-            records.Open(password);
+            records.SetKey(password);
             if (config.BeginReindex != null)
-                records.ReindexBegin += config.BeginReindex;
+                records.RebuildStarted += config.BeginReindex;
             if (config.EndReindex != null)
-                records.ReindexEnd += config.EndReindex;
+                records.RebuildFinished += config.EndReindex;
             if (config.UpdateReindex != null)
-                records.ReindexUpdate += config.UpdateReindex;
+                records.RebuildProgress += config.UpdateReindex;
 
             
             //This version has the ability to let the application know when the corruption happened
@@ -300,12 +320,12 @@ namespace MineDex
             {
                 // If the index file fails to load, a compaction without index updates runs and
                 // indexing is tried once more; a second failure propagates to the caller.
-                records.Index(config.AlternateIndexFile, corruptionflag);
+                records.BeginEditing(config.AlternateIndexFile, corruptionflag);
             }
             catch (Exception)
             {
                 CompressFile(false); //If index file corrupt, recreate it during a compress run
-                records.Index(config.AlternateIndexFile, corruptionflag);
+                records.BeginEditing(config.AlternateIndexFile, corruptionflag);
             }
 
             AssignCurrentStories();
@@ -330,7 +350,7 @@ namespace MineDex
                 // the next open.
                 long sessionswitch = DateTime.Now.Ticks;
                 if (records != null)
-                    records.ClosingIndex(sessionswitch, config.AlternateIndexFile);
+                    records.EndEditing(sessionswitch, config.AlternateIndexFile);
 
                 lock (writer)
                 {
@@ -510,7 +530,7 @@ namespace MineDex
                         RecordTemplate LookupTemplate;
 
                         //Read the record
-                        byte[] mainbytes = records.ReadBytes(out LookupTemplate);
+                        byte[] mainbytes = records.ReadRecord(out LookupTemplate);
 
                         //Check to see if it is eof
                         if (mainbytes == null)
@@ -525,7 +545,7 @@ namespace MineDex
                             // temporary; blank records are not copied and their space is
                             // reclaimed.
                             bool isblank = mainbytes[2] == 1 || LookupTemplate.IsTemporary;
-                            int recordLength = NyxFile.GetRecordLength(LookupTemplate.Length);
+                            int recordLength = NyxFile.DataEndByte(LookupTemplate.Length);
                             //This should work because it wouldn't be able to find an index enty if it was blank
                             if (!isblank && move.WriteSpot != move.ReadSpot)
                             {
@@ -537,9 +557,9 @@ namespace MineDex
                                 writer.Seek(move.WriteSpot, SeekOrigin.Begin);
                                 writer.Write(bytes, 0, recordLength);
 
-                                data = records.Encode(bytes);
+                                data = records.Decrypt(bytes);
 
-                                NyxRecord rec = LookupTemplate.ConvertToRecord(data);
+                                NyxRecord rec = LookupTemplate.ReadRow(data);
                                 if (rec != null)
                                 {
                                     Guid uid = (Guid)rec[LookupTemplate.KeyField];
@@ -625,7 +645,7 @@ namespace MineDex
             if (records != null)
                 try
                 {
-                    records.EndCompress(writer.Length);
+                    records.SetWritePosition(writer.Length);
                 }
                 catch
                 {
@@ -813,7 +833,7 @@ namespace MineDex
                     reader.Seek(HEADER_DATA_START, SeekOrigin.Begin);
                     byte[] hData = new byte[len];
                     reader.Read(hData, 0, len);
-                    return records.Encode(hData);
+                    return records.Decrypt(hData);
                 }
             }
             set
@@ -835,9 +855,9 @@ namespace MineDex
         public override bool IsLatest => true;
         public override bool copyFile(string FileName)
         {
-            // A name without a backslash is placed in the same folder as the data file.
-            if (FileName.IndexOf("\\") < 0)
-                FileName = Path.GetDirectoryName(config.FilePath) + "\\" + FileName;
+            // A bare file name is placed in the same folder as the data file.
+            if (Path.GetFileName(FileName) == FileName)
+                FileName = Path.Combine(Path.GetDirectoryName(config.FilePath), FileName);
             //If the directory don't exist, create it
             string dir = Path.GetDirectoryName(FileName);
             if (!Directory.Exists(dir))
@@ -923,7 +943,7 @@ namespace MineDex
                         break;
                     byte[] template = new byte[templatelen];
                     reader.Read(template, 0, templatelen);
-                    RecordTemplate loading = new RecordTemplate(records.Encode(template), 0);
+                    RecordTemplate loading = new RecordTemplate(records.Decrypt(template), 0);
                     // Entries with no fields or zero length are skipped.
                     if (loading != null && loading.FieldCount >= 1 && loading.Length >= 1)
                     {
@@ -950,7 +970,7 @@ namespace MineDex
                     writer.Write(BitConverter.GetBytes(Templates.Count), 0, 4);
                     foreach (string name in Templates.Keys)
                     {
-                        byte[] templatebytes = Templates[name].TemplateToBytes();
+                        byte[] templatebytes = Templates[name].GetSchemaBytes();
                         templatebytes = records.Encrypt(templatebytes);
                         writer.Write(BitConverter.GetBytes(templatebytes.Length), 0, 4);
                         writer.Write(templatebytes, 0, templatebytes.Length);

@@ -331,7 +331,7 @@ namespace MineDex {
 		/// Writes the count first, then key/value pairs in sorted order. Unlike other members this
 		/// does not take the lock.
 		/// </summary>
-		public void Save(BinaryWriter bw, global::WriteToBinary writeKey, global::WriteToBinary writeVal) {
+		public void Save(BinaryWriter bw, ObjectWriter writeKey, ObjectWriter writeVal) {
 			bw.Write(this.Count());
 			for (long z= 0; z < keys.Length; z++) {
 				for (long i = 0; i < keys[z].Length; i++) {

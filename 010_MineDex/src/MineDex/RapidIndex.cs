@@ -262,10 +262,10 @@ namespace MineDex
             Array.Copy((Array)Values[indecies[0]], 0, (Array)result, currentIndex, indecies[1]);
             return result;
         }
-        public U[] GetValuesGreaterThan(T k)
+        public U[] GetValuesGreaterThanEqualTo(T k)
         {
             long[] indecies = NearestSmallerIndecies(k);
-            // When the last smaller key is the final entry overall, nothing is greater.
+            // When the last smaller key is the final entry overall, nothing is greater or equal.
             if (indecies[0] < 0 || (indecies[0] == Keys.Length - 1 && indecies[1] == Keys[indecies[0]].Length - 1))
                 return new U[0];
             long valueArraySize = Keys[indecies[0]].Length - indecies[1] - 1;
@@ -283,12 +283,14 @@ namespace MineDex
             Array.Copy((Array)Values[indecies[0]], indecies[1] + 1, (Array)result, currentIndex, Values[indecies[0]].Length - indecies[1] - 1);
             return result;
         }
-        public U[] GetValuesGreaterThanEqualTo(T k)
+        public U[] GetValuesGreaterThan(T k)
         {
             long[] indecies = SimpleFindKey(k);
-            if (indecies[0] < 0 || (indecies[0] == Keys.Length - 1 && indecies[1] == Keys[indecies[0]].Length - 1))
+            // The slot is the one just past the last key <= k; in the last bin at its end, no key
+            // is greater.
+            if (indecies[0] < 0 || (indecies[0] == Keys.Length - 1 && indecies[1] == Keys[indecies[0]].Length))
                 return new U[0];
-            long valueArraySize = Keys[indecies[0]].Length - indecies[1] - 1;
+            long valueArraySize = Keys[indecies[0]].Length - indecies[1];
             for (long i = indecies[0] + 1; i < Keys.Length; i++)
             {
                 valueArraySize += Keys[i].Length;

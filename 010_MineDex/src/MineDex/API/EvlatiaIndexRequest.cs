@@ -26,7 +26,7 @@ namespace MineDex.API
 
             // Blocks only when the index accepts the request; otherwise the constructor returns
             // and Results stays null.
-            if (Index.EnqueueRequest(this))
+            if (Index.Submit(this))
                 this._lock.WaitOne();
         }
 
@@ -39,6 +39,11 @@ namespace MineDex.API
         {
             this._results = Results;
             this._lock.Release();
+        }
+
+        public void Complete(Guid[] Results)
+        {
+            SetResults(Results);
         }
     }
 }

@@ -164,7 +164,7 @@ namespace MineDex.Connectors
             {
                 try
                 {
-                    results = Read<T>(optimizer.BuildFilterProcess().Execute(recordAccess).ToArray());
+                    results = Read<T>(optimizer.CreateFilterProcess().Execute(recordAccess).ToArray());
                 }
                 catch
                 {
@@ -215,7 +215,7 @@ namespace MineDex.Connectors
                 builder.Append(chunk.Data);
             }
 
-            return builder.GetBytes(totalLength);
+            return builder.ToArray(totalLength);
         }
 
         public void WriteBinary(Guid sourceRecordId, string title, byte[] data)

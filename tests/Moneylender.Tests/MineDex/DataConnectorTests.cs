@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MineDex;
+using MineDex.Connectors;
+using Xunit;
+
+namespace Moneylender.Tests.MineDex
+{
+    public class DataConnectorTests
+    {
+        [Fact]
+        public void ObjectsWrittenAreFoundByIndexedPredicatesAfterReopening()
+        {
+            using (var t = new MineDexTestFile())
+            {
+                var loan = Guid.NewGuid();
+                var file = t.Create("secret");
+                file.EnsureTemplates(new List<DataTable> { new DataTable(typeof(Payment)) });
+                IDataConnector store = new DataConnector(file);
+                for (int i = 1; i <= 30; i++)
+                    store.Write(new Payment { LoanID = i % 3 == 0 ? loan : Guid.NewGuid(), Number = i, Memo = "p" + i, Amount = i * 1.5 });
+                file.Close();
+
+                file = (NyxDataFile)t.Open("secret");
+                store = new DataConnector(file);
+                Assert.Equal(30, store.Count<Payment>());
+                Assert.Equal(10, store.Matches<Payment>(p => p.LoanID == loan).Length);
+                Assert.Equal(new[] { 28, 29, 30 }, store.Matches<Payment>(p => p.Number > 27).Select(p => p.Number).OrderBy(n => n));
+                Assert.Equal(new[] { 1, 2 }, store.Matches<Payment>(p => 3 > p.Number).Select(p => p.Number).OrderBy(n => n));
+                var first = store.FirstOrDefault<Payment>(p => p.Number == 7);
+                Assert.Equal("p7", first.Memo);
+                Assert.Equal(first.Amount, store.Read<Payment>(first.PaymentID).Amount);
+                store.Delete(first);
+                Assert.Null(store.Read<Payment>(first.PaymentID));
+                Assert.Empty(store.Matches<Payment>(p => p.Number == 7));
+                file.Close();
+            }
+        }
+    }
+}
