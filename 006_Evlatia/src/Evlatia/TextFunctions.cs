@@ -25,5 +25,10 @@ namespace Evlatia
         {
             return Hash(Encoding.UTF8.GetBytes(text ?? ""));
         }
+
+        /// <summary>
+        /// The reply a task gets when its request is not answered in time (TaskSignals.ErrorSignal).
+        /// </summary>
+        public static readonly byte[] s_timeOutBytes = Evlatia.Network.TaskSignals.ErrorSignal;
     }
 }
