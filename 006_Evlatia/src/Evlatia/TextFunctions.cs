@@ -36,5 +36,38 @@ namespace Evlatia
                 if (c >= '0' && c <= '9') digits.Append(c);
             return digits.ToString();
         }
+
+        /// <summary>
+        /// The UTF-8 bytes of the text, each rotated left by one bit (0x81 becomes 0x03).
+        /// </summary>
+        public static byte[] RotateLeft(string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text ?? "");
+            for (int i = 0; i < bytes.Length; i++)
+                bytes[i] = (byte)((bytes[i] << 1) | (bytes[i] >> 7));
+            return bytes;
+        }
+
+        private static readonly object xorShiftLock = new object();
+        private static uint xorShiftState = (uint)Guid.NewGuid().GetHashCode() | 1;
+
+        /// <summary>
+        /// count pseudo-random bytes from a shared xorshift generator, seeded at random once per run.
+        /// </summary>
+        public static byte[] XorShift(int count)
+        {
+            var bytes = new byte[count];
+            lock (xorShiftLock)
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    xorShiftState ^= xorShiftState << 13;
+                    xorShiftState ^= xorShiftState >> 17;
+                    xorShiftState ^= xorShiftState << 5;
+                    bytes[i] = (byte)xorShiftState;
+                }
+            }
+            return bytes;
+        }
     }
 }

@@ -23,6 +23,12 @@ namespace Evlatia
 
         private const string ACTIVATION_SERVER = "7aHR0cHM6Ly9zdG9yZS53dGVjaC51cy9BY3RpdmF0aW9uLmFzcHg=";
 
+        /// <summary>
+        /// Where activation, update and check requests go: the NYX_ACTIVATION_SERVER environment setting
+        /// when set (e.g. the stand-in on this machine), otherwise the constant above.
+        /// </summary>
+        private string ActivationServer => Environment.GetEnvironmentVariable("NYX_ACTIVATION_SERVER") ?? Deobfuscate(ACTIVATION_SERVER);
+
         public LicenseManager()
         {
 
@@ -104,7 +110,7 @@ namespace Evlatia
             return localKeyValid.SequenceEqual(localKeyToCheck);
         }
 
-        private string GetHardwareSignature()
+        protected virtual string GetHardwareSignature()
         {
             string sig = string.Empty;
             ManagementClass mc = new ManagementClass(Deobfuscate("pd2luMzJfcHJvY2Vzc29y"));
@@ -286,7 +292,23 @@ namespace Evlatia
             return result;
         }
 
+        /// <summary>
+        /// The silent check. Where this machine's hardware cannot be read at all, as under Mono, whose
+        /// System.Management has no WMI, no key can be made for it, and it is not licensed.
+        /// </summary>
         public bool CheckLicense()
+        {
+            try
+            {
+                return CheckMachineLicense();
+            }
+            catch (NotImplementedException)
+            {
+                return false;
+            }
+        }
+
+        private bool CheckMachineLicense()
         {
             HarvestKey();
             if (!LocalKeyValid())
@@ -316,7 +338,7 @@ namespace Evlatia
                 nv.Add("ver", version.ToString());
 
                 WebClient client = new WebClient();
-                byte[] response = client.UploadValues(Deobfuscate(ACTIVATION_SERVER), nv);
+                byte[] response = client.UploadValues(ActivationServer, nv);
 
                 System.Version newVer = new System.Version(BitConverter.ToInt32(response, 0),
                                                            BitConverter.ToInt32(response, 4),
@@ -371,14 +393,14 @@ namespace Evlatia
             try
             {
                 WebClient client = new WebClient();
-                byte[] response = client.UploadValues(Deobfuscate(ACTIVATION_SERVER), nv);
+                byte[] response = client.UploadValues(ActivationServer, nv);
             }
             catch (Exception)
             {
             }
         }
 
-        public string ConfigFile
+        public virtual string ConfigFile
         {
             get
             {
@@ -410,7 +432,7 @@ namespace Evlatia
             }
             set 
             { 
-                base.SetValue(() => EmailAddress, ref emailAddress, value); 
+                base.SetProperty(() => EmailAddress, ref emailAddress, value); 
             }
         }
 
@@ -424,7 +446,7 @@ namespace Evlatia
             }
             set 
             { 
-                base.SetValue(() => Password, ref password, value); 
+                base.SetProperty(() => Password, ref password, value); 
             }
         }
 
@@ -457,7 +479,7 @@ namespace Evlatia
         public bool AllowDemo
         {
             get { return allowDemo; }
-            set { SetValue(() => AllowDemo, ref allowDemo, value); }
+            set { SetProperty(() => AllowDemo, ref allowDemo, value); }
         }
 
         private void RunActivation()
@@ -473,7 +495,7 @@ namespace Evlatia
             try
             {
                 WebClient client = new WebClient();
-                byte[] response = client.UploadValues(Deobfuscate(ACTIVATION_SERVER), nv);
+                byte[] response = client.UploadValues(ActivationServer, nv);
 
                 string strResp = Encoding.UTF8.GetString(response);
 
@@ -485,19 +507,27 @@ namespace Evlatia
                     {
                         LicenseActivated(this, EventArgs.Empty);
                     }
-                    MessageBox.Show("Your license has been successfully activated.");
+                    ShowMessage("Your license has been successfully activated.");
                 }
                 else
                 {
-                    MessageBox.Show(strResp);
+                    ShowMessage(strResp);
                 }
             }
             catch (Exception e)
             {
-                MessageBox.Show("There was a problem communicating with the server: " + e.Message);
+                ShowMessage("There was a problem communicating with the server: " + e.Message);
             }
 
 
+        }
+
+        /// <summary>
+        /// Shows the user a message of the activation, such as the server's answer.
+        /// </summary>
+        protected virtual void ShowMessage(string message)
+        {
+            MessageBox.Show(message);
         }
     }
 }

@@ -1,0 +1,2 @@
+// Names under which this assembly's own code calls a class that stands under another name.
+global using NotifyPropertyChangedBase = Evlatia.ViewModelBase;
