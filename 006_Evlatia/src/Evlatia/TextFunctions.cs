@@ -38,6 +38,49 @@ namespace Evlatia
         }
 
         /// <summary>
+        /// The reply a task gets when its request is not answered in time (TaskSignals.ErrorSignal).
+        /// </summary>
+        public static readonly byte[] s_timeOutBytes = Evlatia.Network.TaskSignals.ErrorSignal;
+
+        /// <summary>
+        /// The 16-byte key made from other key or password bytes.
+        /// </summary>
+        public static byte[] GetKeyBytes(byte[] data)
+        {
+            return Hash(data);
+        }
+
+        /// <summary>
+        /// The 16-byte initialisation vector that goes with a key (reversed by the callers that
+        /// want it so).
+        /// </summary>
+        public static byte[] DeriveIV(byte[] key)
+        {
+            return Hash(key);
+        }
+
+        /// <summary>
+        /// The 16-byte hash of a text (UTF-8) or of bytes.
+        /// </summary>
+        public static byte[] QNRLHSSDCXVNBTKLMWCG(string text)
+        {
+            return GetKeyBytes(text);
+        }
+
+        public static byte[] QNRLHSSDCXVNBTKLMWCG(byte[] data)
+        {
+            return Hash(data);
+        }
+
+        /// <summary>
+        /// The 16-byte key made from a password hash.
+        /// </summary>
+        public static byte[] DDWMNDLSBPNZGKLSBQHC(byte[] hash)
+        {
+            return GetKeyBytes(hash);
+        }
+
+        /// <summary>
         /// The UTF-8 bytes of the text, each rotated left by one bit (0x81 becomes 0x03).
         /// </summary>
         public static byte[] RotateLeft(string text)
