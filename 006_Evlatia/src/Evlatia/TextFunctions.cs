@@ -111,9 +111,8 @@ namespace Evlatia
                 }
             }
             return bytes;
+        }
 
-    
-    
 
         /// <summary>
         /// A random string of the given length drawn from the kind of characters given.
