@@ -1,6 +1,6 @@
 // Names under which this assembly's own code calls a class that stands under another name.
 
-// The storage attribute of the records (MineDex reads only this one).
+// The storage attribute of the records (MineDex reads only MineDex.FieldAttribute).
 global using CXVCSWRNPZTHTGWPPNMQ = MineDex.FieldAttribute;
 global using FieldDetails = MineDex.FieldAttribute;
 global using DatabaseIndexField = MineDex.FieldAttribute;
@@ -15,7 +15,7 @@ global using MonetaryField = MoneylenderEntities3.Records.MoneyFieldAttribute;
 global using CurrencyAttribute = MoneylenderEntities3.Records.MoneyFieldAttribute;
 global using RateAttribute = MoneylenderEntities3.Records.RateFieldAttribute;
 
-// The portfolio settings.
+// The portfolio settings, with their formats.
 global using PortfolioSettings = Preferences;
 global using PortfolioSetting = Preferences;
 global using PortfolioConfiguration = Preferences;
@@ -34,18 +34,6 @@ global using ILoanFormulator = Preferences;
 global using Currency = Preferences;
 global using CSVColumnItem = ColumnDefinition;
 
-// The cached record set of one loan.
-global using LoanDetails = MoneylenderEntities3.LoanData;
-global using LoanContext = MoneylenderEntities3.LoanData;
-
 // The values of one printed check.
 global using CheckPrintData = MoneylenderEntities3.CheckData;
 global using PayABillRecord = MoneylenderEntities3.CheckData;
-global using CSGCSRDQRHLLDKVJZVQZ = MoneylenderEntities3.LoanData;
-global using XBZPXNHZQQRJGDNGPPJR = MoneylenderEntities3.LoanData;
-global using LoanBalanceSheet = MoneylenderEntities3.LoanData;
-global using LoanGetter = MoneylenderEntities3.LoanData;
-global using LoanTransactionAccessor = MoneylenderEntities3.LoanData;
-global using PortfolioAndSettings = MoneylenderEntities3.LoanData;
-global using LoanServicer = MoneylenderEntities3.LoanData;
-global using CompleteLoanRecord = MoneylenderEntities3.LoanData;

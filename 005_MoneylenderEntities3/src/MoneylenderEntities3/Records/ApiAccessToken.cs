@@ -26,7 +26,7 @@ namespace MoneylenderEntities3.Records
             get => _insertdate;
             set => _insertdate = value;
         }
-        [Field(FieldTypes.Int32, IndexType = IndexTypes.NonUnique)]
+        [Field(FieldTypes.ForeignKey, IndexType = IndexTypes.NonUnique)]
         public Guid NetworkUserID
         {
             get => _networkuserid;

@@ -42,7 +42,7 @@ public class BinaryBlock
         set { sourceRecordID = value; }
         }
 
-    [FieldDetails(FieldTypes.Enum)]
+    [FieldDetails(FieldTypes.Int16)]
     public RecordID SourceType
         {
         get { return sourceType;  }

@@ -44,7 +44,7 @@ public class Error
     /// <summary>
     /// SourceType together with SourceID names the source record; keep both set together.
     /// </summary>
-    [FieldDetails(FieldTypes.Enum)]
+    [FieldDetails(FieldTypes.Int16)]
     public RecordID SourceType
         {
         get { return sourceType;  }
@@ -61,7 +61,7 @@ public class Error
         set { message = value; }
         }
 
-    [FieldDetails(FieldTypes.Shorty)]
+    [FieldDetails(FieldTypes.Int32)]
     public MoneylenderEntities3.ErrorNumber ErrorNumber
         {
         get { return errorNumber;  }

@@ -30,7 +30,7 @@ namespace MoneylenderEntities3.Records
         /// </summary>
         public const short DaysPerPeriod = 30;
         private LoanClosedStatuses closed;
-        [DatabaseIndexField(FieldTypes.Integer)]
+        [DatabaseIndexField(FieldTypes.Enum)]
         public LoanClosedStatuses Closed
         {
             get { return closed; }
@@ -163,7 +163,7 @@ namespace MoneylenderEntities3.Records
         }
 
         private LoanType loanType;
-        [DatabaseIndexField(FieldTypes.Integer)]
+        [DatabaseIndexField(FieldTypes.Enum)]
         public LoanType LoanType
         {
             get { return loanType; }
@@ -171,7 +171,7 @@ namespace MoneylenderEntities3.Records
         }
 
         private DailyInterestModifier dailyInterestModifier;
-        [DatabaseIndexField(FieldTypes.Integer)]
+        [DatabaseIndexField(FieldTypes.Enum)]
         public DailyInterestModifier DailyInterestModifier
         {
             get { return dailyInterestModifier; }
@@ -599,7 +599,7 @@ namespace MoneylenderEntities3.Records
         }
 
         private AutoContinuation continuation;
-        [DatabaseIndexField(FieldTypes.Integer)]
+        [DatabaseIndexField(FieldTypes.Enum)]
         public AutoContinuation Continuation
         {
             get { return continuation; }
@@ -620,7 +620,7 @@ namespace MoneylenderEntities3.Records
         }
 
         private ChildPacing wraparoundPacing;
-        [DatabaseIndexField(FieldTypes.Integer)]
+        [DatabaseIndexField(FieldTypes.Enum)]
         public ChildPacing WraparoundPacing
         {
             get { return wraparoundPacing; }

@@ -46,7 +46,7 @@ public class LoanAccount
     /// The enum is stored as an int field, so changing the underlying values of AccountType changes
     /// how stored rows read back.
     /// </summary>
-    [FieldDetails(FieldTypes.Int)]
+    [FieldDetails(FieldTypes.Enum)]
     public MoneylenderEntities3.Records.AccountType AccountType
         {
         get { return accountType;  }

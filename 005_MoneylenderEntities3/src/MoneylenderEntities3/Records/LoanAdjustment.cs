@@ -52,7 +52,7 @@ namespace MoneylenderEntities3.Records
 			}
 		}
 
-		[NotNull(FieldTypes.Text)]
+		[NotNull(FieldTypes.Enum)]
 		public AccountType Account
 		{
 			get
@@ -102,7 +102,7 @@ namespace MoneylenderEntities3.Records
 			}
 		}
 
-		[NotNull(FieldTypes.Text)]
+		[NotNull(FieldTypes.Enum)]
 		public AdjustmentSpecialMarkers SpecialMarker
 		{
 			get

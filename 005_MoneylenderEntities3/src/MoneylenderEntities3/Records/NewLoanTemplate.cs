@@ -109,7 +109,7 @@ namespace MoneylenderEntities3.Records
         [Field(FieldTypes.PrimaryKey)]
         public Guid NewLoanTemplateID { get => _newLoanTemplateID; set => _newLoanTemplateID = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public LoanWizards BaseWizard { get => _baseWizard; set => _baseWizard = value; }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace MoneylenderEntities3.Records
         /// Enum properties are marked Integer so the store writes their numeric value; renumbering
         /// ScheduleTypes or LateFeeTypes would change what saved templates load as.
         /// </summary>
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public ScheduleTypes AmortizedPaymentSchedule { get => _amortizedPaymentSchedule; set => _amortizedPaymentSchedule = value; }
 
         public int AmortizedPaymentCount { get => _amortizedPaymentCount; set => _amortizedPaymentCount = value; }
@@ -152,7 +152,7 @@ namespace MoneylenderEntities3.Records
 
         public bool AmortizedChargeLateFee { get => _amortizedChargeLateFee; set => _amortizedChargeLateFee = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public LateFeeTypes AmortizedLateFeeType { get => _amortizedLateFeeType; set => _amortizedLateFeeType = value; }
 
         public double AmortizedLateFeeAmount { get => _amortizedLateFeeAmount; set => _amortizedLateFeeAmount = value; }
@@ -167,7 +167,7 @@ namespace MoneylenderEntities3.Records
 
         public bool LineNoInterestIfPaid { get => _lineNoInterestIfPaid; set => _lineNoInterestIfPaid = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public ScheduleTypes LineDefaultRevolvingCycle { get => _lineDefaultRevolvingCycle; set => _lineDefaultRevolvingCycle = value; }
 
         public bool LinePaymentFromInterest { get => _linePaymentFromInterest; set => _linePaymentFromInterest = value; }
@@ -184,7 +184,7 @@ namespace MoneylenderEntities3.Records
 
         public bool LineChargeLateFee { get => _lineChargeLateFee; set => _lineChargeLateFee = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public LateFeeTypes LineLateFeeType { get => _lineLateFeeType; set => _lineLateFeeType = value; }
 
         public double LineLateFeeAmount { get => _lineLateFeeAmount; set => _lineLateFeeAmount = value; }
@@ -195,17 +195,17 @@ namespace MoneylenderEntities3.Records
 
         public bool InformalDailyInterest { get => _informalDailyInterest; set => _informalDailyInterest = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public ScheduleTypes InformalSchedule { get => _informalSchedule; set => _informalSchedule = value; }
 
         public double CashAmount { get => _cashAmount; set => _cashAmount = value; }
 
         public double CashRate { get => _cashRate; set => _cashRate = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public LoanInterestTypes CashRateType { get => _cashRateType; set => _cashRateType = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public ScheduleTypes CashSchedule { get => _cashSchedule; set => _cashSchedule = value; }
 
         public bool CashUsePortfolioGrace { get => _cashUsePortfolioGrace; set => _cashUsePortfolioGrace = value; }
@@ -214,14 +214,14 @@ namespace MoneylenderEntities3.Records
 
         public bool CashChargeLateFee { get => _cashChargeLateFee; set => _cashChargeLateFee = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public LateFeeTypes CashLateFeeType { get => _cashLateFeeType; set => _cashLateFeeType = value; }
 
         public double CashLateFeeAmount { get => _cashLateFeeAmount; set => _cashLateFeeAmount = value; }
 
         public int CashPaymentCount { get => _cashPaymentCount; set => _cashPaymentCount = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public LoanType CashLoanType { get => _cashLoanType; set => _cashLoanType = value; }
         #endregion
 

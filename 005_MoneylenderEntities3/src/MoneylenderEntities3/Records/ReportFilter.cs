@@ -40,7 +40,7 @@ namespace MoneylenderEntities3.Records
             set { reportTemplateID = value; }
         }
 
-        [Field(FieldTypes.Int)]
+        [Field(FieldTypes.Enum)]
         public ReportFilterTypes FilterType
         {
             get { return filterType; }

@@ -34,7 +34,7 @@ namespace MoneylenderEntities3.Records
 
         public int Order { get => _order; set => _order = value; }
 
-        [Field(FieldTypes.Integer)]
+        [Field(FieldTypes.Enum)]
         public ChainTypes ChainType { get => _chainType; set => _chainType = value; }
         #endregion
 
