@@ -3,6 +3,8 @@ using System.Runtime.CompilerServices;
 using Microsoft.VisualBasic.CompilerServices;
 using Moneylender2;
 
+namespace Moneylender2.Records;
+
 public class Borrower : LoanObject
 {
 	/// <summary>
@@ -170,11 +172,11 @@ public class Borrower : LoanObject
 	internal override int CompareWith(object other)
 	{
 		int result;
-		if (Operators.CompareString(ToString(), ToString(), TextCompare: false) > 0)
+		if (Operators.CompareString(ToString(), System.Convert.ToString(other), TextCompare: false) > 0)
 		{
 			result = 1;
 		}
-		else if (Operators.CompareString(ToString(), ToString(), TextCompare: false) < 0)
+		else if (Operators.CompareString(ToString(), System.Convert.ToString(other), TextCompare: false) < 0)
 		{
 			result = -1;
 		}
@@ -183,5 +185,18 @@ public class Borrower : LoanObject
 			result = 0;
 		}
 		return result;
+	}
+
+	/// <summary>
+	/// The company, or else the full name, as borrowers are sorted and shown.
+	/// </summary>
+	public override string ToString()
+	{
+		string company = Conversions.ToString(this["Company"]);
+		if (company.Length > 0)
+		{
+			return company;
+		}
+		return (Conversions.ToString(this["FirstName"]) + " " + Conversions.ToString(this["MiddleName"]) + " " + Conversions.ToString(this["LastName"])).Trim();
 	}
 }

@@ -24,7 +24,7 @@ public class CheckImageDocument : DocumentObject
 
     public override void Draw(Graphics graphics, float x, float y)
     {
-        FDGXBXCPGWDZDFPDQWKW tmpPicture = (FDGXBXCPGWDZDFPDQWKW)this["Document"];
+        FDGXBXCPGWDZDFPDQWKW tmpPicture = (FDGXBXCPGWDZDFPDQWKW)GetField("Document").RawValue;
 
         graphics.DrawImage(tmpPicture.Picture,
                            new RectangleF(x,

@@ -177,14 +177,14 @@ public static class Globals
                     }
                 case PaymentSchedules.Semiannually:
                     {
-                        PaymentFactor = 0;
-                        CalcInterval = DateInterval.Year;
+                        PaymentFactor = 6;
+                        CalcInterval = DateInterval.Month;
                         break;
                     }
                 case PaymentSchedules.Semimonthly:
                     {
-                        PaymentFactor = 0;
-                        CalcInterval = DateInterval.Month;
+                        PaymentFactor = 15;
+                        CalcInterval = DateInterval.Day;
                         break;
                     }
                 case PaymentSchedules.Weekly:

@@ -3,6 +3,8 @@ using System.Runtime.CompilerServices;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 
+namespace Moneylender2.Records;
+
 /// <summary>
 /// Loan record built on MLP2Object's named-field store; every value is read and written through the
 /// string indexer, so a misspelt field name is not caught at compile time.
@@ -18,8 +20,8 @@ public class Loan : MLP2Object
     // Settings.DefaultGracePeriod"; this default must be set after InitializeFields, which adds
     // the field.
     this["GracePeriod"] = (object) 255;
-    // CompoundWithPayment is declared as a byte field but seeded with a boolean here.
-    this["CompoundWithPayment"] = (object) true;
+    // CompoundWithPayment is a byte field, seeded with 1 (on).
+    this["CompoundWithPayment"] = (object) 1;
     this["SkipInt31"] = (object) false;
     this["PaymentFrequency"] = (object) Moneylender2.PaymentSchedules.Monthly;
   }

@@ -137,6 +137,54 @@ public abstract class LoanObject : IComparable
 			MLP2ObjectTypes type = objectType;
 			return type;
 		}
+		set
+		{
+			objectType = value;
+		}
+	}
+
+	// The record classes call some members above under other names.
+	public long ID
+	{
+		get => objectId;
+		set => objectId = value;
+	}
+
+	/// <summary>
+	/// The key of the record this one belongs to, as the record classes' constructors pass it. It
+	/// is not stored in the record.
+	/// </summary>
+	public long ParentID { get; set; }
+
+	public long Owner
+	{
+		get => ParentID;
+		set => ParentID = value;
+	}
+
+	protected long MKXNPBBNSSWKHDWBQGDH
+	{
+		get => objectId;
+		set => objectId = value;
+	}
+
+	protected MLP2ObjectTypes CSPBZQKJWKKRSTVWZFLL
+	{
+		get => objectType;
+		set => objectType = value;
+	}
+
+	protected bool QXWLBBZHXRSGBXHNRZNK
+	{
+		get => marked;
+		set => marked = value;
+	}
+
+	protected Collection ZCKNXMVXWNNLLMKDBWWQ => fields;
+
+	protected void WDNFGQDGNFJSNWJFBSMT(string fieldName, MLP2BaseDataTypes dataType, object sizeOrLength = null)
+	{
+		AddField(fieldName, dataType, sizeOrLength);
 	}
 
 	public string Title

@@ -456,4 +456,89 @@ public class MasterDataFile
         result = bytes;
         return result;
     }
+
+    /// <summary>
+    /// Writes the block as Load reads it. The parts Load reads only for later file versions are
+    /// written when FileVersion is that late, so Load reads back what was written.
+    /// </summary>
+    public void Save(BinaryWriter writer)
+    {
+        byte[] signature = new ASCIIEncoding().GetBytes("MLP2_" + FileSignatureTag);
+        writer.Write(signature);
+        writer.Write(DefaultLoanType);
+        writer.Write(DefaultPaymentFrequency);
+        writer.Write(DefaultPaymentCount);
+        writer.Write(DefaultSimpleInterest);
+        writer.Write(DefaultStartNumber);
+        writer.Write(AccountNumberPattern);
+        writer.Write(UseAuthority);
+        writer.Write((byte)UserAuthority);
+        writer.Write(TimerEnabled);
+        writer.Write(TimerInterval);
+        // The two values Load skips.
+        writer.Write((byte)0);
+        writer.Write("");
+        foreach (string label in new[] { CustomLabelA1, CustomLabelA2, CustomLabelA3, CustomLabelA4, CustomLabelB1, CustomLabelB2, CustomLabelB3, CustomLabelB4,
+            CustomLabelC1, CustomLabelC2, CustomLabelD1, CustomLabelD2, CustomLabelE1, CustomLabelE2, CustomLabelF1, CustomLabelF2, CustomLabelF3, CustomLabelF4,
+            CustomLabelG1, CustomLabelG2, CustomLabelG3, CustomLabelG4, CustomLabelH1, CustomLabelH2, CustomLabelH3, CustomLabelH4,
+            CustomLabelI1, CustomLabelI2, CustomLabelI3, CustomLabelI4, CustomLabelJ1, CustomLabelJ2, CustomLabelJ3, CustomLabelJ4,
+            CustomLabelK1, CustomLabelK2, CustomLabelK3, CustomLabelK4 })
+        {
+            writer.Write(ToFixedBytes(label));
+        }
+        writer.Write(SendCollectionNotices);
+        writer.Write(SendBalanceReminders);
+        writer.Write(CollectionNoticeMinDays);
+        writer.Write(SkipNoticeIfPaid);
+        writer.Write(NoticeOption);
+        writer.Write(signature);
+        writer.Write(FileVersion.Major);
+        writer.Write(FileVersion.Minor);
+        writer.Write(FileVersion.Build);
+        writer.Write(FileVersion.Revision);
+        writer.Write(BalanceReminderMinDays);
+        writer.Write(signature);
+        foreach (string label in new[] { NoteLabel0, NoteLabel1, NoteLabel2, NoteLabel3, NoteLabel4, NoteLabel5, NoteLabel6, NoteLabel7, NoteLabel8, NoteLabel9 })
+        {
+            writer.Write(ToFixedBytes(label));
+        }
+        writer.Write(ShowNotes);
+        if (FileVersion.CompareTo(new Version(2, 0, 0, 28)) > 0) {
+            writer.Write(FileDate.Ticks);
+        }
+        if (FileVersion.CompareTo(new Version(2, 0, 0, 45)) > 0) {
+            writer.Write((byte)ReceiptDelayMode);
+        }
+        if (FileVersion.CompareTo(new Version(2, 0, 0, 69)) > 0) {
+            writer.Write(PrintReceipts);
+            writer.Write(ReceiptSetting1);
+            writer.Write(OriginationReceipt);
+            writer.Write(SettlementReceipt);
+            writer.Write(ReceiptSetting2);
+            writer.Write(DefaultReceipt);
+            writer.Write(ReceiptSetting3);
+            writer.Write(ReceiptSetting4);
+            writer.Write(ReceiptSetting5);
+            writer.Write(ReceiptSetting6);
+            writer.Write(RefinanceReceipt);
+        }
+        if (FileVersion.CompareTo(new Version(2, 0, 0, 100)) > 0) {
+            writer.Write(UsesInternetConnection);
+        }
+        if (FileVersion.CompareTo(new Version(2, 0, 0, 118)) > 0) {
+            writer.Write(Conversions.ToByte(LoanTemplates["LoanType"]));
+            writer.Write(Conversions.ToBoolean(LoanTemplates["AllowCarryover"]));
+            writer.Write(Conversions.ToBoolean(LoanTemplates["LateFeeFirst"]));
+            writer.Write(Conversions.ToDouble(LoanTemplates["InitialRate"]));
+            writer.Write(Conversions.ToBoolean(LoanTemplates["SimpleInterest"]));
+            writer.Write(Conversions.ToInteger(LoanTemplates["PaymentCount"]));
+            writer.Write(Conversions.ToByte(LoanTemplates["PaymentFrequency"]));
+            writer.Write(Conversions.ToDouble(LoanTemplates["LateFee"]));
+            writer.Write(Conversions.ToBoolean(LoanTemplates["LateFeeIsPercent"]));
+            writer.Write(Conversions.ToByte(LoanTemplates["CompoundWithPayment"]));
+            writer.Write(Conversions.ToByte(LoanTemplates["InterestType"]));
+            writer.Write(Conversions.ToByte(LoanTemplates["CompoundFrequency"]));
+        }
+        writer.Write(ConfirmExit);
+    }
 }

@@ -110,6 +110,7 @@ public class PaletteImage
             if (!skipPixels)
             {
                 byte[] dummyPicture = new byte[this.StoredSize.Width * this.StoredSize.Height - 1 + 1];
+                Array.Copy(PixelData, dummyPicture, Math.Min(PixelData.Length, dummyPicture.Length));
                 writer.Write(dummyPicture);
             }
         }
@@ -117,17 +118,44 @@ public class PaletteImage
 
     public void LoadFromFile(string fileName)
     {
+        using (Bitmap source = new Bitmap(fileName))
+            LoadFromBitmap(source);
     }
 
+    /// <summary>
+    /// Shrinks the source to fit the stored size, keeping its shape, and keeps one palette index
+    /// per pixel, row by row at the stored width.
+    /// </summary>
     public void LoadFromBitmap(Bitmap source)
     {
+        double scale = Math.Min(1d, Math.Min((double)StoredSize.Width / source.Width, (double)StoredSize.Height / source.Height));
+        DisplaySize = new Size(Math.Max(1, (int)Math.Round(source.Width * scale)), Math.Max(1, (int)Math.Round(source.Height * scale)));
+        PixelData = new byte[StoredSize.Width * StoredSize.Height];
+        using (Bitmap scaled = new Bitmap(source, DisplaySize))
+        {
+            for (int y = 0; y < Math.Min(DisplaySize.Height, StoredSize.Height); y++)
+                for (int x = 0; x < Math.Min(DisplaySize.Width, StoredSize.Width); x++)
+                    PixelData[y * StoredSize.Width + x] = ColorToIndex(scaled.GetPixel(x, y));
+        }
+        CachedBitmap = null;
     }
 
+    /// <summary>
+    /// The stored pixels as a bitmap of the display size; blank where no pixels are held.
+    /// </summary>
     public Image Picture
     {
         get
         {
-            return new Bitmap(10, 10);
+            if (CachedBitmap == null)
+            {
+                CachedBitmap = new Bitmap(Math.Max(1, DisplaySize.Width), Math.Max(1, DisplaySize.Height));
+                for (int y = 0; y < Math.Min(DisplaySize.Height, StoredSize.Height); y++)
+                    for (int x = 0; x < Math.Min(DisplaySize.Width, StoredSize.Width); x++)
+                        if (y * StoredSize.Width + x < PixelData.Length)
+                            CachedBitmap.SetPixel(x, y, IndexToColor(PixelData[y * StoredSize.Width + x]));
+            }
+            return CachedBitmap;
         }
     }
 

@@ -166,6 +166,11 @@ public abstract class TemplateElement : MLP2Record
 		}
 	}
 
+	// The template items draw on the surface and at the offset set above.
+	protected Graphics PageCanvas => drawSurface;
+
+	protected PointF DocumentOffset => originOffset;
+
 	public bool Selected
 	{
 		get

@@ -214,11 +214,20 @@ namespace Moneylender2
 			this.AddField("Logo", MLP2BaseDataTypes.ImageType, new Size(250, 75));
 		}
 		
+		/// <summary>
+		/// The company, or else the payee name, as lenders are sorted and shown.
+		/// </summary>
+		public override string ToString()
+		{
+			string company = Conversions.ToString(this["Company"]);
+			return company.Length > 0 ? company : Conversions.ToString(this["PayableTo"]);
+		}
+
 		internal override int CompareWith(object other)
 		{
 			int getLateFeesAppliedReturn;
 			// Sorts by the text ToString gives, compared case-sensitively (CompareString with
-			// false). Neither Company nor PayableTo is read here.
+			// false): the company, or else the payee name.
 			if (Operators.CompareString(this.ToString(), Convert.ToString(other), false) > 0)
 			{
 				getLateFeesAppliedReturn = 1;

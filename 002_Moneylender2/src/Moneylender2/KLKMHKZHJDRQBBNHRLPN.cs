@@ -238,7 +238,7 @@ namespace Moneylender2
 							// Each assignment builds a new image of the stored size rather than
 							// changing the current one.
 							NQBDPBGRNRPJJFBMNNFT image = checked(new NQBDPBGRNRPJJFBMNNFT((int)fieldLength, (int)fieldHeight));
-							image.WVWXVTTHDHQXCNGNHBVV(Conversions.ToString(value));
+							image.LoadFromFile(Conversions.ToString(value));
 							fieldValue = image;
 							break;
 						}
@@ -293,9 +293,9 @@ namespace Moneylender2
 						// branch is taken below.
 						fieldValue = reader.ReadBytes(12);
 						long ticks = BitConverter.ToInt64((byte[])fieldValue, 0);
-						// When the first 8 bytes give ticks above DateTime.MinValue and below this
-						// bound, they are used directly as the date.
-						if (ticks > DateTime.MinValue.Ticks & ticks < 662379552000000000L)
+						// The writer leaves bytes 8-11 zero, so then the first 8 bytes are the
+						// ticks of the date, DateTime.MinValue for an empty date included.
+						if (BitConverter.ToInt32((byte[])fieldValue, 8) == 0 & ticks >= 0 & ticks <= DateTime.MaxValue.Ticks)
 						{
 							fieldValue = new DateTime(ticks);
 						}
@@ -305,7 +305,7 @@ namespace Moneylender2
 							// they are used as written. When it is not set, bytes 2–3 come before
 							// bytes 0–1. Bytes 4–7 are always the year, 8–9 the hour and 10–11 the
 							// minute.
-							if (FSFNSHBVGTCFHDTWSFGH.HSCTZNLGQNLFZHGBNQSD)
+							if (Globals.DateLiteralsSupported)
 							{
 								fieldValue = Conversions.ToDate("#" + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 0 }, null)))) + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 1 }, null)))) + "/" + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 2 }, null)))) + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 3 }, null)))) + "/" + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 4 }, null)))) + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 5 }, null)))) + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 6 }, null)))) + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 7 }, null)))) + " " + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 8 }, null)))) + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 9 }, null)))) + ":" + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 10 }, null)))) + Conversions.ToString(Strings.Chr(Conversions.ToInteger(NewLateBinding.LateIndexGet(fieldValue, new object[] { 11 }, null)))) + ":00#");
 							}
@@ -330,14 +330,14 @@ namespace Moneylender2
 				case MLP2BaseDataTypes.ImageType:
 					{
 						NQBDPBGRNRPJJFBMNNFT image = checked(new NQBDPBGRNRPJJFBMNNFT((int)fieldLength, (int)fieldHeight));
-						image.DZHXDSLLKJVQCTQBWFBF(reader, compressed);
+						image.ReadFrom(reader, compressed);
 						fieldValue = image;
 						break;
 					}
 				case MLP2BaseDataTypes.GrayscaleImageType:
 					{
 						FDGXBXCPGWDZDFPDQWKW grayImage = checked(new FDGXBXCPGWDZDFPDQWKW((int)fieldLength, (int)fieldHeight));
-						grayImage.DZHXDSLLKJVQCTQBWFBF(reader, compressed);
+						grayImage.ReadFrom(reader, compressed);
 						fieldValue = grayImage;
 						break;
 					}
@@ -413,8 +413,9 @@ namespace Moneylender2
 						break;
 					}
 				case MLP2BaseDataTypes.ImageType:
+				case MLP2BaseDataTypes.GrayscaleImageType:
 					{
-						((NQBDPBGRNRPJJFBMNNFT)fieldValue).JNSCVSLKVHWHBXZXZRBH(writer, compressed);
+						((NQBDPBGRNRPJJFBMNNFT)fieldValue).WriteTo(writer, compressed);
 						break;
 					}
 				case MLP2BaseDataTypes.IntegerDataType:

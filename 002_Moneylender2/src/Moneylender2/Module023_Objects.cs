@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.VisualBasic.CompilerServices;
 
-using static Moneylender2.Interface;
 
 namespace Moneylender2
 {
