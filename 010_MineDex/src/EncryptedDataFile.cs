@@ -163,7 +163,8 @@ public class EncryptedDataFile : DataFile
 	public bool TryPassword(byte[] password)
 	{
 		InitializeKeys(password);
-		bool headerValid = ReadHeader();
+		// A new file has no header yet; it is written below under this password.
+		bool headerValid = !WasOpened || ReadHeader();
 		if (headerValid)
 		{
 			closing = false;
@@ -345,9 +346,12 @@ public class EncryptedDataFile : DataFile
 		readStream?.Close();
 		if (writeStream != null)
 		{
-			WriteHeader();
+			// Header and indexes are written back only when a password opened the file, so a
+			// refused password never rewrites the header under its key.
+			bool unlocked = readThread != null;
+			if (unlocked) WriteHeader();
 			writeStream.Close();
-			SaveIndexes(indexFilePath);
+			if (unlocked) SaveIndexes(indexFilePath);
 		}
 	}
 

@@ -168,7 +168,8 @@ namespace MineDex.Connectors
                 }
                 catch
                 {
-                    results = new T[0];
+                    // An index that cannot answer leaves the full read to find the matches.
+                    results = Read<T>();
                 }
             }
             else
