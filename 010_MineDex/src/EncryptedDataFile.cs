@@ -163,7 +163,8 @@ public class EncryptedDataFile : DataFile
 	public bool TryPassword(byte[] password)
 	{
 		InitializeKeys(password);
-		bool headerValid = ReadHeader();
+		// A new file has no header yet; it is written below under this password.
+		bool headerValid = !WasOpened || ReadHeader();
 		if (headerValid)
 		{
 			closing = false;
@@ -345,9 +346,12 @@ public class EncryptedDataFile : DataFile
 		readStream?.Close();
 		if (writeStream != null)
 		{
-			WriteHeader();
+			// Header and indexes are written back only when a password opened the file, so a
+			// refused password never rewrites the header under its key.
+			bool unlocked = readThread != null;
+			if (unlocked) WriteHeader();
 			writeStream.Close();
-			SaveIndexes(indexFilePath);
+			if (unlocked) SaveIndexes(indexFilePath);
 		}
 	}
 
@@ -411,7 +415,7 @@ public class EncryptedDataFile : DataFile
 		num += 4;
 		foreach (string name in templates.Keys)
 		{
-			byte[] array3 = Templates[name].Serialize();
+			byte[] array3 = Templates[name].GetSchemaBytes();
 			Array.Copy(BitConverter.GetBytes(array3.Length), 0, array2, num, 4);
 			num += 4;
 			Array.Copy(array3, 0, array2, num, array3.Length);
@@ -627,7 +631,7 @@ public class EncryptedDataFile : DataFile
 				IndexTypes indexTypes = subIndex.MyType;
 				Log(text + indexTypes.ToString(), LogVerbosity.Detail);
 				subIndex.IgnoreErrors = true;
-				subIndex.Unload();
+				subIndex.Stop();
 			}
 		}
 		InitializeIndexes();
@@ -808,7 +812,7 @@ public class EncryptedDataFile : DataFile
 			{
 				index.Add(request.Item, position);
 			}
-			byte[] array = template.SerializeRecord(request.Item);
+			byte[] array = template.WriteRow(request.Item);
 			array = Encrypt(array);
 			lock (writeStream)
 			{

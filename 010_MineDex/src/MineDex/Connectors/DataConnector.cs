@@ -164,11 +164,12 @@ namespace MineDex.Connectors
             {
                 try
                 {
-                    results = Read<T>(optimizer.BuildFilterProcess().Execute(recordAccess).ToArray());
+                    results = Read<T>(optimizer.CreateFilterProcess().Execute(recordAccess).ToArray());
                 }
                 catch
                 {
-                    results = new T[0];
+                    // An index that cannot answer leaves the full read to find the matches.
+                    results = Read<T>();
                 }
             }
             else
@@ -215,7 +216,7 @@ namespace MineDex.Connectors
                 builder.Append(chunk.Data);
             }
 
-            return builder.GetBytes(totalLength);
+            return builder.ToArray(totalLength);
         }
 
         public void WriteBinary(Guid sourceRecordId, string title, byte[] data)
