@@ -849,6 +849,8 @@ namespace MineDex
                     writer.Write(BitConverter.GetBytes(encoded.Length), 0, 4);
                     writer.Seek(HEADER_DATA_START, SeekOrigin.Begin);
                     writer.Write(encoded, 0, encoded.Length);
+                    // Flushed at once, so the getter, which reads through the other stream, sees it.
+                    writer.Flush();
                 }
             }
         }

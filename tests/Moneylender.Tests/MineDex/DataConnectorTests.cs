@@ -37,5 +37,45 @@ namespace Moneylender.Tests.MineDex
                 file.Close();
             }
         }
+    
+
+        [Fact]
+        public void AnIndexThatCannotAnswerLeavesMatchesToAFullRead()
+        {
+            using (var t = new MineDexTestFile())
+            {
+                var file = t.Create("pw");
+                file.EnsureTemplates(new List<DataTable> { new DataTable(typeof(Payment)) });
+                var store = new DataConnector(file);
+                for (int i = 1; i <= 5; i++)
+                    store.Write(new Payment { Number = i });
+
+                // A long constant cannot be put into the Int32 index, so the index lookup fails.
+                Assert.Equal(new[] { 4, 5 }, store.Matches<Payment>(p => p.Number > 3L).Select(p => p.Number).OrderBy(n => n));
+                file.Close();
+            }
+        }
+
+        [Fact]
+        public void BinaryPayloadsAreStoredInChunksReadBackAndDeleted()
+        {
+            using (var t = new MineDexTestFile())
+            {
+                var file = t.Create("pw");
+                var store = new DataConnector(file);
+                var owner = Guid.NewGuid();
+                var data = Enumerable.Range(0, 4500).Select(i => (byte)(i * 7)).ToArray();
+                store.WriteBinary(owner, "scan", data);
+                Assert.Equal(3, store.Count<BinaryChunk>());
+                Assert.Equal(data, store.ReadBinary(owner, "scan"));
+
+                store.WriteBinary(owner, "scan", data.Take(10).ToArray());
+                Assert.Equal(data.Take(10).ToArray(), store.ReadBinary(owner, "scan"));
+                store.DeleteBinary(owner, "scan");
+                Assert.Null(store.ReadBinary(owner, "scan"));
+                Assert.Equal(0, store.Count<BinaryChunk>());
+                file.Close();
+            }
+        }
     }
 }
