@@ -157,6 +157,35 @@ namespace Moneylender.Tests.Moneylender2
             provider.Close();
         }
 
+        [Fact]
+        public void EveryRecordTypeReadsBack()
+        {
+            var provider = new phFileProvider(path);
+            Assert.True(provider.Open());
+            var types = new System.Collections.Generic.List<MLP2ObjectTypes>();
+            foreach (MLP2ObjectTypes type in Enum.GetValues(typeof(MLP2ObjectTypes)))
+            {
+                LoanObject blank = provider.CreateObject(type);
+                if (blank == null)
+                    continue;
+                blank[1] = blank.GetField(1).Type == MLP2BaseDataTypes.TextDataType ? (object)"first" : 1;
+                provider[100 + (int)type, type] = blank;
+                types.Add(type);
+            }
+            provider.Close();
+
+            Assert.True(provider.Open());
+            foreach (MLP2ObjectTypes type in types)
+            {
+                LoanObject record = provider[100 + (int)type, type];
+                Assert.Equal(type, record.ObjectType);
+                Assert.Equal(provider.CreateObject(type).GetType(), record.GetType());
+                Assert.Equal(record.GetField(1).Type == MLP2BaseDataTypes.TextDataType ? "first" : "1", Convert.ToString(record[1]));
+            }
+            Assert.Equal(21, types.Count);
+            provider.Close();
+        }
+
         [Theory]
         [InlineData(0, 1)]
         [InlineData(3, 0)]
