@@ -36,4 +36,27 @@ public partial class DataTable
     public static object FieldFromBytes(byte[] data, ref int position, MineDex.FieldTypes fieldType, int length) => ReadValue(data, ref position, fieldType, length);
 
     public static byte[] ToByteArray(object value, MineDex.FieldTypes fieldType, int length) => WriteValue(value, fieldType, length);
+
+    public string TypeName() => Name;
+
+    public short GetTableID() => ID;
+
+    public int UniqueIDField() => KeyField;
+
+    public byte[] RecordToBytes(MineDex.DynamicRecord row) => WritePackedRow(row);
+
+    /// <summary>
+    /// The 16 bytes of a record's key.
+    /// </summary>
+    public byte[] KeyBytes(MineDex.DynamicRecord row) => ((Guid)row[KeyField]).ToByteArray();
+
+    /// <summary>
+    /// A record that holds only the key given as 16 bytes, enough to find or delete it.
+    /// </summary>
+    public MineDex.DynamicRecord RecordFromKeyBytes(byte[] key)
+    {
+        MineDex.DynamicRecord row = new MineDex.DynamicRecord(this);
+        row[KeyField] = new Guid(key);
+        return row;
+    }
 }
