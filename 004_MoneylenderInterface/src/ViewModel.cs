@@ -14,7 +14,7 @@ using System.Windows;
 /// Backs the inventory window. SelectedLoan may be null; it only gates tagging items to an existing
 /// loan.
 /// </summary>
-public class ViewModel : ObservableObject {
+public class InventoryListViewModel : ObservableObject {
 	IPortfolioAccess _pa;
 	Window _myview;
 	public Window MyView { get => _myview; set => _myview = value; }
@@ -36,9 +36,9 @@ public class ViewModel : ObservableObject {
 	RelayCommand _doSomething;
 
 
-	public ViewModel() { }
+	public InventoryListViewModel() { }
 
-	public ViewModel(IPortfolioAccess pa, Loan selectedLoan)
+	public InventoryListViewModel(IPortfolioAccess pa, Loan selectedLoan)
 	{
 		this._pa = pa;
 		this.SelectedLoan = selectedLoan;

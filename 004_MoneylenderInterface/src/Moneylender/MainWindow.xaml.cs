@@ -10,38 +10,22 @@ using System.Windows.Threading;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using MoneylenderInterface;
-using MoneylenderInterface.BackplaneProcess;
-using MoneylenderInterface.Backup;
-using MoneylenderInterface.Common;
 using MoneylenderInterface.Controls;
-using MoneylenderInterface.File;
-using MoneylenderInterface.Interop.Csv;
-using MoneylenderInterface.Interop.Excel;
-using MoneylenderInterface.Interop.Excel.Borrowers;
-using MoneylenderInterface.Interop.Excel.Loans;
-using MoneylenderInterface.Interop.Excel.Payments;
-using MoneylenderInterface.Interop.ImportMLP2Wizard;
 using MoneylenderInterface.Networking;
-using MoneylenderInterface.ServerAccess;
 using MoneylenderInterface.Views;
 using MoneylenderInterface.Views.File;
-using MoneylenderInterface.Views.Gadgets.Templates;
-using MoneylenderInterface.Views.Wizards;
-using MoneylenderPortfolioServer;
-using Nyx.Core;
-using Nyx.Core.Interop.Forms;
 using MineDex;
 using Common = MoneylenderInterface.Common;
 
-namespace Moneylender
+namespace MoneylenderInterface
 {
-    public partial class MainWindow : MainWindowBase
+    public partial class MainVM
     {
         private void SetData()
         {
             IsPortfolioConnected = data != null;
 
-            CheckBackupStatus();
+            PromptForOverdueBackup(data as FilePortfolio);
 
             ListVM = new LoanVMList(data);
             PopulateColumnsMenu();
@@ -50,11 +34,11 @@ namespace Moneylender
 
             if (data == null)
             {
-                mainView.Title = APP_TITLE;
+                mainView.Title = Program;
                 IsFilePortfolioConnected = false;
                 CanOpenNetwork = false;
                 Common.currentSettings = new MoneylenderPortfolio();
-                EnableWriteOperations(UserPermissions.NoLogInRequired | UserPermissions.Delete | UserPermissions.ReadWrite | UserPermissions.IndirectRead);
+                SetControls(~UserPermissions.None);
                 DetailsVM = new LoanDetailsPanelVM();
 
                 ElectronicPaymentEnabled = false;
@@ -66,14 +50,14 @@ namespace Moneylender
 
             data.PortfolioSettings.ShowPromissoryNote = true;
             foreach (string columnName in Common.Settings.Columns)
-                data.PortfolioSettings.AddColumn(columnName);
+                data.PortfolioSettings.FlagColumn(columnName);
             Common.currentSettings = data.PortfolioSettings;
 
-            mainView.ListColumns.SetColumns();
+            mainView.ListColumns.LoadHeader();
             LoanListItem.ResetStandardBrushes();
             data.ResetDisplayLoans();
 
-            ElectronicPaymentEnabled = data.PortfolioSettings.ElectronicPayments;
+            ElectronicPaymentEnabled = data.PortfolioSettings.EnableAutoPay;
 
             if (mainView != null && mainView.noteViewer != null)
                 mainView.noteViewer.UpdateImageList();
@@ -81,9 +65,9 @@ namespace Moneylender
             IsFilePortfolioConnected = data.PortfolioType == PortfolioTypes.File;
             CanOpenNetwork = data.PortfolioType == PortfolioTypes.File;
 
-            mainView.Title = $"{APP_TITLE} - {data}";
+            mainView.Title = $"{Program} - {data}";
 
-            EnableWriteOperations(data.CurrentPermissions);
+            SetControls(data.CurrentPermissions);
 
             UpdateItemChangedDate();
 
@@ -94,16 +78,16 @@ namespace Moneylender
 
             SavePortfolioSettings();
 
-            if (IsFilePortfolioConnected && data.PortfolioSettings.ConnectToNetworkOnStartup)
+            if (IsFilePortfolioConnected && data.PortfolioSettings.AutoOpenNetwork)
                 OpenNetwork();
 
-            BackupNotifier.SetPortfolio(data);
+            BackupNotifier.PortfolioSettingsChanged(data);
             ApplyLegacyCalcFixes();
             EraseMissingPreviousLoanNumber();
         }
         private void ApplyLegacyCalcFixes()
         {
-            if (data.PortfolioSettings.LastMLP3VersionUsed >= new Version(3, 0, 214) || data.PortfolioType != PortfolioTypes.File)
+            if (data.PortfolioSettings.ApplicationVersion >= new Version(3, 0, 214) || data.PortfolioType != PortfolioTypes.File)
                 return;
 
             bool doRecalc = data.Matches<MoneylenderEntities3.Records.Loan>(ll => ll.Flags == LoanFlags.EnabledWithSubloans || ll.Flags == LoanFlags.DisabledWithSubloans).Length < 100;
@@ -149,20 +133,9 @@ namespace Moneylender
                 
             }
         }
-        private void UpgradeTemplatesFile()
-        {
-            using (var templates = new TemplatesPortfolio(Common.DefaultTemplatesFile))
-            {
-                foreach (var t in templates.Read<Template>())
-                    TemplatesPortfolio.CopyOrUpdate(templates, data, t.TemplateID);
-
-                foreach (var t in templates.Read<ReportTemplate>())
-                    TemplatesPortfolio.CopyOrUpdate(templates, data, t.TemplateId);
-            }
-        }
         private void OpenPortfolio()
         {
-            var openPortfolioDlg = GetFileDialog("Open Portfolio");
+            var openPortfolioDlg = GetOpenFileDialog("Open Portfolio");
             if (openPortfolioDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 if (openPortfolioDlg.FileName.EndsWith(".mlp"))
@@ -198,9 +171,9 @@ namespace Moneylender
             var checkHost = new NetworkPortfolioClient();
             if (!checkHost.TestConnection(hostName, portNumber))
             {
-                if (checkHost.ConnectionState == PortfolioConnectionStates.HostVersionMismatch)
+                if (checkHost.ConnectionState == PortfolioConnectionStates.VersionMismatch)
                 {
-                    Common.ReportError($"The host is running a different version of Moneylender.  You have version {MoneylenderEntities3.Common.ProgramVersion} and the host is using version { checkHost.HostVersion }. Both computers must be running the same version of Moneylender to share data over the network.");
+                    Common.ReportError($"The host is running a different version of Moneylender.  You have version {MoneylenderEntities3.Common.ApplicationVersion} and the host is using version { checkHost.HostVersion }. Both computers must be running the same version of Moneylender to share data over the network.");
                     checkHost.Close();
                     ConnectToNetwork(hostName, portNumber);
                     return;
@@ -349,7 +322,7 @@ namespace Moneylender
             if (portfolio == null || portfolio.ConnectionState != PortfolioConnectionStates.Open)
                 return;
 
-            int daysSinceBackup = (int)DateTime.Now.Subtract(portfolio.PortfolioSettings.LastBackupDate).TotalDays;
+            int daysSinceBackup = (int)DateTime.Now.Subtract(portfolio.PortfolioSettings.LastBackup).TotalDays;
             if (daysSinceBackup >= 90 && Common.QueryUser($"It has been {daysSinceBackup} days since this portfolio was last backed up.  Would you like to make a backup now?", "Backup Portfolio?"))
                 BackupData();
         }
@@ -368,44 +341,6 @@ namespace Moneylender
             mainView.Dispatcher.Invoke(new Action(OpenPortfolioFileSavingAfterUpgrade));
         }
 
-        /// <summary>
-        /// Imports a Moneylender 2 portfolio into the current portfolio.
-        /// </summary>
-        public void UpgradeMLP2File(string mlp2FilePath)
-        {
-            if (data?.ConnectionState == PortfolioConnectionStates.Open)
-            {
-                ImportFromMLP2Wizard(mlp2FilePath);
-                return;
-            }
-
-
-            if (!Common.QueryUser("Do you want to upgrade this Moneylender 2 portfolio?", "Upgrade Portfolio"))
-                return;
-
-            string defaultMLP3FileName = mlp2FilePath + "3";
-            if (File.Exists(defaultMLP3FileName))
-            {
-                if (Common.QueryUser("You already have a Moneylender 3 portfolio with this name. Erase it and import your loans from Moneylender 2?", "Confirm Delete"))
-                    File.Delete(defaultMLP3FileName);
-                else
-                    return;
-
-            }
-            var mlp3 = new FilePortfolio();
-            mlp3.Open(defaultMLP3FileName);
-            mlp3.OptimizedSave();
-            mlp3.OpenActualFileWithPassword(FilePortfolio.DefaultPassword);
-
-            data = mlp3;
-            UpgradeTemplatesFile();
-
-            Common.Settings.LastPortfolio = defaultMLP3FileName;
-            Common.Settings.Save();
-
-            SetData();
-            ImportFromMLP2Wizard(mlp2FilePath);
-        }
 
         private void ChangeServerSettings(bool launchSettingsWindow = false)
         {
@@ -423,8 +358,8 @@ namespace Moneylender
                 dlgObj.ApplyChanges();
                 ListFontSize = Common.Settings.ListOfLoansFontSize;
                 foreach (string columnName in Common.Settings.Columns)
-                    Common.currentSettings.AddColumn(columnName);
-                mainView.ListColumns.SetColumns();
+                    Common.currentSettings.FlagColumn(columnName);
+                mainView.ListColumns.LoadHeader();
                 LoanListItem.ResetStandardBrushes();
 
                 if (data == null)
@@ -435,61 +370,6 @@ namespace Moneylender
             }
         }
         
-        private void ImportFromMLP2Wizard(string importMLP2FileName = null)
-        {
-            if (data == null)
-                return;
-
-            var importWindow = new MainWizardWindow();
-            importWindow.Owner = mainView;
-            importWindow.Title = "Import Moneylender 2 Data";
-            
-            var importVM = new ImportFromMLP2VM(data, importWindow.AdornerCanvas.Dispatcher, importMLP2FileName);
-            importWindow.DataContext = importVM;
-
-            importWindow.ShowDialog();
-            importVM.Dispose();
-            RefreshPortfolio();
-            SavePortfolioSettings();
-        }
-        private void ImportBorrowersFromExcel()
-        {
-            using (var importVM = new ImportBorrowersVM(data))
-            {
-                var importWindow = new MultistepWindow()
-                {
-                    DataContext = importVM,
-                    Owner = mainView,
-                    Title = "Import Borrowers from Excel"
-                };
-
-                importWindow.ShowDialog();
-            }
-        }
-        private void ImportPaymentsFromExcel()
-        {
-            var importVM = new ImportPaymentsVM(data);
-            importVM.SelectedLoan = IsOneLoanSelected ? data.Read<Loan>(ListVM.SelectedLoan.LoanID) : null;
-
-            using (var vm = importVM)
-            {
-                var importWindow = new MultistepWindow()
-                {
-                    DataContext = vm,
-                    Owner = mainView,
-                    Title = "Import Payments from Excel"
-                };
-
-                importWindow.ShowDialog();
-            }
-        }
-        private void ImportLoansFromExcel()
-        {
-            var importVM = new ImportLoanWizardVM();
-            importVM.ImportExcelLoans(mainView, data);
-
-            importVM.Dispose();
-        }
 
         private void BackupData()
         {
@@ -531,14 +411,14 @@ namespace Moneylender
             }
             catch
             {
-                Common.BrowseTo(gettingStartedDocumentUri);
+                Common.BrowseTo(AlternateUpdateDownloadURL);
                 return;
             }
 
             WebClient client = new WebClient();
             client.DownloadFileCompleted += Client_DownloadFileCompleted;
             client.DownloadProgressChanged += Client_DownloadProgressChanged;
-            client.DownloadFileAsync(new Uri(applicationUpdateLocation), downloadPath);
+            client.DownloadFileAsync(new Uri(UpdateDownloadURL), downloadPath);
 
             UpgradeInProgress = true;
             IsNewerVersionAvailable = false;

@@ -3,10 +3,15 @@ using MoneylenderInterface;
 
 namespace Moneylender
 {
-    public partial class PortfolioFileOperations : EvlatiaBase.ViewModel
+    public partial class PortfolioFileOperations : ViewModel
     {
-        public partial class PortfolioProgress : EvlatiaBase.ViewModel
+        public partial class PortfolioProgress : ViewModel
         {
+            private BackgroundWorker HHGLGXJCFVKFVPXLBSVZ;
+            private MoneylenderInterface.Views.Tools.ProgressWindow VPKZXHRJTNPMJXBXBNPL;
+            private int ZZXKVHBLRGNVGBDRWHMX;
+            private int HZHQHWVWNZKMFLZWRBDQ;
+
             /// <summary>
             /// Must be called on the UI thread: it creates the window, and the worker then raises
             /// its progress and completion events back on this thread.

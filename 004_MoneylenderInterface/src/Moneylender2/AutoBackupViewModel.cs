@@ -256,7 +256,7 @@ namespace Moneylender2
             // With no portfolio there is no last backup date to read, so the existing schedule and
             // messages are left as they are.
             if (portfolio == null) return;
-            LastBackupDate = portfolio.PortfolioSettings.GetLastBackupDate();
+            LastBackupDate = portfolio.PortfolioSettings.LastBackup;
             UpdateLastBackupMessage();
             ScheduleNextBackup();
         }
@@ -271,7 +271,7 @@ namespace Moneylender2
                 return;
             }
 
-            LastBackupDisplayDate = ActivePortfolio.PortfolioSettings.GetLastBackupDate();
+            LastBackupDisplayDate = ActivePortfolio.PortfolioSettings.LastBackup;
             // The date uses the current culture's short date format, and the time always uses a
             // 12-hour clock with AM/PM.
             LastBackupMessage = "Last backup at " + LastBackupDisplayDate.ToString("d") + " " + LastBackupDisplayDate.ToString("h:mm tt") + ".";

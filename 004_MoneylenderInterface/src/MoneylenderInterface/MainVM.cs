@@ -33,7 +33,7 @@ namespace MoneylenderInterface
 			_allowViewLoans ,
 			_allowBulk ;
 
-		private Utility . TimerNotifier
+		private TimerNotifier
 			_backupNotifier ;
 
 		private LikeMVVM
@@ -267,8 +267,8 @@ namespace MoneylenderInterface
 			InitializeCommands ( ) ;
 			ListFontSize = Common . Settings . ListOfLoansFontSize ;
 
-			Nyx . LicenseManager
-				licenseManager = new Nyx . LicenseManager ( "Moneylender Professional\\config300.dat" , Common . ProductCode , true ) ;
+			Evlatia . LicenseManager
+				licenseManager = new Evlatia . LicenseManager ( "Moneylender Professional\\config300.dat" , Common . ProductCode , true ) ;
 
 			// The program starts in demo mode. Only a successful IsLicensed call returning true
 			// lifts it, and any exception from the licence check keeps demo mode.
@@ -276,7 +276,7 @@ namespace MoneylenderInterface
 
 			try
 			{
-				_isLicensed = licenseManager . IsLicensed ( ) ;
+				_isLicensed = licenseManager . CheckLicense ( ) ;
 
 				if ( ! _isLicensed )
 				{
@@ -290,11 +290,11 @@ namespace MoneylenderInterface
 			}
 
 			// The version check runs whatever the licensing outcome was.
-			IsNewerVersionAvailable = licenseManager . IsNewerVersionAvailable ( Common . ProgramVersion ) ;
+			IsNewerVersionAvailable = licenseManager . CheckForUpdate ( Common . ProgramVersion ) ;
 
-			BackupNotifier = new Utility . TimerNotifier ( ) ;
-			BackupNotifier . RequestBackup += BackupNotifier_RequestBackup ;
-			BackupNotifier . Backup += BackupPortfolio ;
+			BackupNotifier = new TimerNotifier ( ) ;
+			BackupNotifier . OnShowSettings += BackupNotifier_RequestBackup ;
+			BackupNotifier . OnBackupRequested += BackupPortfolio ;
 			// The notifier is registered for settings changes so it can follow changes to backup
 			// settings made while the program runs.
 			Common . Settings . AddSettingsChangedHandler ( BackupNotifier . SettingsChanged ) ;
@@ -326,7 +326,7 @@ namespace MoneylenderInterface
 
 			if ( Common . Settings . NetworkDebugLogging )
 			{
-				Nyx . DebugLogging . Log ( "Moneylender Started" ) ;
+				Evlatia . DebugLogging . Log ( "Moneylender Started" ) ;
 			}
 
 			Common . Settings . Save ( ) ;
@@ -441,7 +441,7 @@ namespace MoneylenderInterface
 		#endregion Properties
 
 		internal
-			Utility . TimerNotifier
+			TimerNotifier
 			BackupNotifier { get => _backupNotifier ; set { Set ( ( ) => BackupNotifier , ref _backupNotifier , value ) ; } }
 
 		private void BackupNotifier_RequestBackup (
@@ -449,10 +449,10 @@ namespace MoneylenderInterface
 		{
 			// A backup request from the timer opens the settings view with true, while the menu
 			// opens it with false.
-			ShowSettings ( true ) ;
+			ChangeServerSettings ( true ) ;
 		}
 
-		void BackupPortfolio ( object Sender , Utility . TimerNotifier . TimerObjectArgs TOA )
+		void BackupPortfolio ( object Sender , TimerNotifier . BackupRequestedEventArgs TOA )
 		{
 			// Having no portfolio open is reported as success, so the timer does not treat it as a
 			// failed backup.
@@ -465,11 +465,11 @@ namespace MoneylenderInterface
 			}
 
 			var
-				d = this . data as DirectFile . Portfolio ;
+				d = this . data as MoneylenderEntities3 . FilePortfolio ;
 
 			// An unmodified portfolio counts as a successful backup but is flagged inactive. This
 			// lets the notifier tell idle from failed.
-			if ( ! d . IsModified )
+			if ( ! d . IsModified ( ) )
 			{
 				TOA . PortfolioInactive = true ;
 				TOA . BackupSuccessful = true ;
@@ -494,24 +494,25 @@ namespace MoneylenderInterface
 			// backslash in the setting from doubling the separator.
 			string
 				tmpFileName = Common . Settings . BackupFolder . TrimEnd ( '\\' ) + @"\" +
-				d . Filename . Replace ( ".mlp3" ,
+				Path . GetFileName ( d . GetFileName ( ) ) . Replace ( ".mlp3" ,
 					@"-" + DateTime . Now . ToString ( "yyyyMMddHHmmss" ) + ".mlp3" ) ;
 
-			TOA . BackupSuccessful = d . ExportPortfolio ( tmpFileName ) ;
+			TOA . BackupSuccessful = d . BackupTo ( tmpFileName ) ;
 			// The flag is cleared whatever ExportPortfolio returned, so the next timer tick skips
 			// the backup unless the portfolio changes again.
-			d . IsModified = false ;
+			d . SetModified ( false ) ;
 
 			// Clean up older backups so we don't fill the user's disk drive!
 
 			var
 				BackupFiles = Directory . GetFiles ( Common . Settings . BackupFolder ,
-				d . Filename . Replace ( ".mlp3" , @"-??????????????.mlp3" ) ) ;
+				Path . GetFileName ( d . GetFileName ( ) ) . Replace ( ".mlp3" , @"-??????????????.mlp3" ) ) ;
+			Array . Sort ( BackupFiles , StringComparer . OrdinalIgnoreCase ) ;
 
 			// BackupCount is the number of backups kept. This loop deletes the entries at indices
 			// Length-BackupCount-1 down to 0. For example, with 7 matches and BackupCount 5 it
 			// deletes indices 1 and 0. The timestamp suffix makes name order match age order, so
-			// when the array is in name order these are the oldest backups.
+			// with the listing sorted by name above, these are the oldest backups.
 			if ( BackupFiles . Length > Common . Settings . BackupCount )
 			{
 				for ( int i = Common . Settings . BackupCount ; i < BackupFiles . Length ; i ++ )
@@ -559,7 +560,7 @@ namespace MoneylenderInterface
 
 					if ( ! int . TryParse ( bits [ 1 ] , out port ) ) return ;
 
-					AutoOpenNetPortfolio ( bits [ 0 ] , port ) ;
+					BeginConnectToNetwork ( bits [ 0 ] , port ) ;
 
 					return ;
 				}
@@ -572,7 +573,7 @@ namespace MoneylenderInterface
 				// the program, the next start will not try to reopen it.
 				Common . Settings . LastPortfolio = "" ;            // To prevent crash-that-wouldn't-go-away
 				Common . Settings . Save ( ) ;
-				OpenExistingFile ( fileName ) ;
+				OpenFilePortfolio ( fileName ) ;
 			}
 		}
 
@@ -599,7 +600,7 @@ namespace MoneylenderInterface
 			return new System . Windows . Forms . OpenFileDialog
 			{
 				Filter = "Moneylender3 Portfolios (*.mlp3)|*.mlp3|All Files (*.*)|*.*" ,
-				DefaultExt = "Moneylender3 Portfolios (*.mlp3)|*.mlp3" ,
+				DefaultExt = "mlp3" ,
 				InitialDirectory = dfPath ,
 				Title = Title
 			} ;
@@ -625,7 +626,7 @@ namespace MoneylenderInterface
 			return new System . Windows . Forms . SaveFileDialog
 			{
 				Filter = "Moneylender3 Portfolios (*.mlp3)|*.mlp3|All Files (*.*)|*.*" ,
-				DefaultExt = "Moneylender3 Portfolios (*.mlp3)|*.mlp3" ,
+				DefaultExt = "mlp3" ,
 				InitialDirectory = dfPath ,
 				Title = Title
 			} ;
@@ -636,17 +637,17 @@ namespace MoneylenderInterface
 			CurrentPermission = permissions ;
 			// Setting AllowBorrowers and AllowLenders in turn also recomputes
 			// AllowBorrowersOrLenders through their setters.
-			AllowBorrowers = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . AccessBorrowers ) ;
-			AllowLenders = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . AccessLenders ) ;
-			AllowLoanSettings = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . AccessLoanSettings ) ;
-			AllowLoans = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . AccessLoans ) ;
+			AllowBorrowers = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . EditBorrowers ) ;
+			AllowLenders = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . EditLenders ) ;
+			AllowLoanSettings = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . EditLoans ) ;
+			AllowLoans = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . ViewLoans ) ;
 			AllowCloseLoans = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . CloseLoans ) ;
 			AllowImport = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . ImportData ) ;
 
 			// View access follows AccessLoans, the same flag as AllowLoans.
-			AllowViewLoans = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . AccessLoans ) ;
+			AllowViewLoans = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . ViewLoans ) ;
 			// Bulk access follows AccessLoanSettings, the same flag as AllowLoanSettings.
-			AllowBulk = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . AccessLoanSettings ) ;
+			AllowBulk = permissions . HasFlag ( MoneylenderEntities3 . UserPermissions . EditLoans ) ;
 		}
 
 		/// <summary>
@@ -658,53 +659,53 @@ namespace MoneylenderInterface
 			switch ( ( string ) item )
 			{
 				case "FileNewPortfolio" :
-					FileNEW ( ) ;
+					NewPortfolio ( ) ;
 
 					break ;
 
 				case "FileOpenPortfolio" :
-					FileOpen ( ) ;
+					OpenPortfolio ( ) ;
 
 					break ;
 
 				case "FileOpenNetworkPortfolio" :
 					// Called with no host and port -1.
-					FileOpenNetwork ( null , -1 ) ;
+					ConnectToNetwork ( null , -1 ) ;
 
 					break ;
 
 				case "FileBackupPortfolio" :
-					FileBackup ( ) ;
+					BackupData ( ) ;
 
 					break ;
 
 				case "FileClosePortfolio" :
-					FileClose ( ) ;
+					ClosePortfolio ( ) ;
 
 					break ;
 
 				case "FileImportMLP2" :
-					FileImportMLP2 ( null ) ;
+					ImportFromMLP2Wizard ( null ) ;
 
 					break ;
 
 				case "FileImportPayments" :
-					FileImportPayments ( ) ;
+					ImportPaymentsFromExcel ( ) ;
 
 					break ;
 
 				case "FileImportBorrowers" :
-					FileImportBorrowers ( ) ;
+					ImportBorrowersFromExcel ( ) ;
 
 					break ;
 
 				case "FileImportLoans" :
-					FileImportLoans ( ) ;
+					ImportLoansFromExcel ( ) ;
 
 					break ;
 
 				case "FileMoneylenderSettings" :
-					ShowSettings ( false ) ;
+					ChangeServerSettings ( false ) ;
 
 					break ;
 
@@ -717,16 +718,16 @@ namespace MoneylenderInterface
 					break ;
 
 				case "FileUpdateMoneylender" :
-					UpdateMoneylender ( ) ;
+					UpgradeSoftware ( ) ;
 
 					break ;
 
-				// This choice currently does nothing.
 				case "FilePurchaseActivate" :
+					PurchaseActivate ( ) ;
 					break ;
 
 				case "FileExportDatabase" :
-					GenerateFullDatabaseReport ( ) ;
+					ExportData ( ) ;
 
 					break ;
 			}

@@ -212,5 +212,14 @@ namespace Evlatia
             }
             return size.ToString("0.#") + " " + units[unit];
         }
+
+        /// <summary>
+        /// The words of a search text, lower-cased: "Smith  Auto" gives { "smith", "auto" }; empty or
+        /// null text gives none.
+        /// </summary>
+        public static string[] GetSearchTerms(string text)
+        {
+            return (text ?? "").ToLowerInvariant().Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using Moneylender3.Common;
 using MoneylenderEntities3.Records;
 using MoneylenderInterface.Controls;
 using MineDex;
@@ -48,11 +47,11 @@ namespace Moneylender3.Admin
 		{
 			System.Windows.Application.Current.Dispatcher.Invoke(() =>
 			{
-				if (Loans == null || PortfolioItem == null || PortfolioItem.ConnectionState != MoneylenderEntities3.PortfolioConnectionStates.Connected)
+				if (Loans == null || PortfolioItem == null || PortfolioItem.ConnectionState != MoneylenderEntities3.PortfolioConnectionStates.Open)
 					return;
-				if (Loans.ContainsKey(portfolioLoanID))
+				if (Loans.Exists(portfolioLoanID))
 				{
-					Loan loan = Loans[portfolioLoanID];
+					Loan loan = Loans.Get(portfolioLoanID);
 					PortfolioLoan portfolioLoan = PortfolioItem.GetLoan(portfolioLoanID);
 					if (loan == null || portfolioLoan == null)
 						return;
@@ -64,17 +63,16 @@ namespace Moneylender3.Admin
 		{
 			System.Windows.Application.Current.Dispatcher.Invoke(() =>
 			{
-				if (Loans.ContainsKey(portfolioLoanID))
+				if (Loans.Exists(portfolioLoanID))
 					return;
 				MoneylenderEntities3.Records.Loan loan = ((IDataConnector)PortfolioItem).Read<MoneylenderEntities3.Records.Loan>(portfolioLoanID);
 				if (loan == null)
 					return;
 
-				PortfolioLoan recordAccess = new PortfolioLoan();
-				recordAccess.ProvideAccess(new MoneylenderVirtual.Records.Loan(PortfolioItem, loan));
+				PortfolioLoan recordAccess = PortfolioItem.GetLoan(portfolioLoanID);
 
 				Loan loanItem = new Loan(recordAccess);
-				Loans.Add(loan.GetRecordID(), loanItem);
+				Loans.Set(loan.LoanID, loanItem);
 				if (loanItem.MatchesFilter(this.Filter))
 				{
 					VisibleLoans.Add(loanItem);
@@ -88,8 +86,8 @@ namespace Moneylender3.Admin
 		{
 			System.Windows.Application.Current.Dispatcher.Invoke(() =>
 			{
-				if (Loans.ContainsKey(portfolioLoanID))
-					Loans.Remove(portfolioLoanID);
+				if (Loans.Exists(portfolioLoanID))
+					Loans.RemoveByKey(portfolioLoanID);
 				VisibleLoans.RemoveAll(L => L.LoanID == portfolioLoanID);
 				VisibleLoans = VisibleLoans;
 			});
@@ -102,7 +100,7 @@ namespace Moneylender3.Admin
 			Filter = filter;
 			long counter = 0;
 			List<Loan> visibleLoans = new List<Loan>();
-			foreach (Loan loan in Loans.GetValues())
+			foreach (Loan loan in Loans.ListOfValues())
 			{
 				if (loan.MatchesFilter(filter))
 				{
@@ -117,7 +115,7 @@ namespace Moneylender3.Admin
 		public void ApplyCollection(PortfolioLoan[] portfolioLoans, string[] filter)
 		{
 			PortfolioLoan[] loanArray = portfolioLoans;
-			System.Guid[] keys = portfolioLoans.Select(S => S.GetRecordID()).ToArray();
+			System.Guid[] keys = portfolioLoans.Select(S => S.LoanID).ToArray();
 			// Sorts the loans in step with their IDs, so the dictionary gets keys and values in
 			// matching ascending order.
 			System.Array.Sort(keys, loanArray);
@@ -148,7 +146,7 @@ namespace Moneylender3.Admin
 				return;
 
 			// A LoansToAdd of zero means no cap; a list shorter than the cap is shown in full.
-			if (PortfolioItem.PortfolioSettings.LoansToAdd() == 0 || VisibleLoans.Count < PortfolioItem.PortfolioSettings.LoansToAdd())
+			if (PortfolioItem.PortfolioSettings.DisplayLoanCount == 0 || VisibleLoans.Count < PortfolioItem.PortfolioSettings.DisplayLoanCount)
 			{
 				if (render)
 					return;
@@ -159,11 +157,11 @@ namespace Moneylender3.Admin
 			long pinnedCount = VisibleLoans.Count(L => L.IsSelected);
 			// Number of unselected loans to drop from the shown list. Example: 10 visible, 2
 			// selected, cap 6 gives min(8, 4) = 4 dropped, 6 shown.
-			long addCount = System.Math.Min(VisibleLoans.Count() - pinnedCount, VisibleLoans.Count() - PortfolioItem.PortfolioSettings.LoansToAdd());
+			long addCount = System.Math.Min(VisibleLoans.Count() - pinnedCount, VisibleLoans.Count() - PortfolioItem.PortfolioSettings.DisplayLoanCount);
 
 			// With render set, the shown list stays as it is while it already holds every selected
 			// loan and is not over the cap.
-			if (render && pinnedCount <= VisibleItems.Count && VisibleLoans.Where(L => L.IsSelected).All(FilterItem) && VisibleItems.Count <= PortfolioItem.PortfolioSettings.LoansToAdd())
+			if (render && pinnedCount <= VisibleItems.Count && VisibleLoans.Where(L => L.IsSelected).All(FilterItem) && VisibleItems.Count <= PortfolioItem.PortfolioSettings.DisplayLoanCount)
 				return;
 
 			if (addCount <= 0)
@@ -200,7 +198,7 @@ namespace Moneylender3.Admin
 		public void AddLoan(PortfolioLoan loan)
 		{
 			Loan loanItem = new Loan(loan);
-			Loans.Add(loan.GetRecordID(), loanItem);
+			Loans.Set(loan.LoanID, loanItem);
 			VisibleLoans.Add(loanItem);
 			VisibleLoans = VisibleLoans;
 		}
@@ -227,17 +225,17 @@ namespace Moneylender3.Admin
 			}
 			int compareRow = 0;
 			if (LoanOrder == 0)
-				compareRow = MoneylenderInterface.Common.currentSettings.toColumnIndex("LoanAccountNumber");
+				compareRow = MoneylenderInterface.Common.currentSettings.GetColumnIndex("LoanAccountNumber");
 			else
-				compareRow = MoneylenderInterface.Common.currentSettings.toColumnIndex(MoneylenderInterface.Common.Settings.VisibleColumns.Split(';')[LoanOrder - 1]);
+				compareRow = MoneylenderInterface.Common.currentSettings.GetColumnIndex(MoneylenderInterface.Common.Settings.VisibleColumns.Split(';')[LoanOrder - 1]);
 			// A column name that doesn't map to an index falls back to account number.
 			if (compareRow < 0)
-				compareRow = MoneylenderInterface.Common.currentSettings.toColumnIndex("LoanAccountNumber");
+				compareRow = MoneylenderInterface.Common.currentSettings.GetColumnIndex("LoanAccountNumber");
 
 			if (LoanOrderInverted)
-				visibleLoans = VisibleLoans.OrderByDescending(L => ((object[])L.ColumnData.GetValues())[compareRow]).ToList();
+				visibleLoans = VisibleLoans.OrderByDescending(L => L.Summary.SortValues[compareRow]).ToList();
 			else
-				visibleLoans = VisibleLoans.OrderBy(L => ((object[])L.ColumnData.GetValues())[compareRow]).ToList();
+				visibleLoans = VisibleLoans.OrderBy(L => L.Summary.SortValues[compareRow]).ToList();
 		}
 
 		public bool ZeroLoans { get { return zeroLoans; } set { OnPropertyChanged(() => ZeroLoans, ref zeroLoans, value); } }

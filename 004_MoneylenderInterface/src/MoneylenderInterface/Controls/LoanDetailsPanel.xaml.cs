@@ -13,6 +13,7 @@ namespace MoneylenderInterface.Controls
     using MoneylenderInterface.ViewModels.Loans;
     using MoneylenderInterface.Views.Loan;
     using Evlatia;
+    using Common = MoneylenderInterface.Common;
     using Evlatia.Scheduling;
     using MineDex;
     using System;

@@ -9,7 +9,7 @@ using System.Collections.ObjectModel;
 using Nyx.Printers;
 using Evlatia.Scheduling;
 using static Evlatia.Common;
-using static Common;
+using static MoneylenderInterface.Common;
 using NyxUI;
 using NyxUI.Utility;
 using MoneylenderEntities3;

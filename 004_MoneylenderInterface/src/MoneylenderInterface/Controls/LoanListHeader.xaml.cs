@@ -35,10 +35,10 @@ namespace MoneylenderInterface.Controls
 
         public void LoadHeader()
         {
-            //remove all the controls but the first three as they are set as resources
-            int FixedCols = 3;
-            // Children past the third are rebuilt on every call, so calling this again does not
-            // duplicate columns.
+            //remove all the controls but the first two as they are set as resources
+            int FixedCols = 2;
+            // Children past the second (the first label and its resizer) are rebuilt on every
+            // call, so calling this again does not duplicate columns.
             if (HeaderPanel.Children.Count > FixedCols)
             {
                 HeaderPanel.Children.RemoveRange(FixedCols, HeaderPanel.Children.Count - FixedCols);

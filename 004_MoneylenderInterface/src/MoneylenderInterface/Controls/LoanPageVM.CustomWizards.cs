@@ -1,7 +1,7 @@
 using MineDex;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
-using MoneylenderInterface.Common;
+using MoneylenderInterface.Controls;
 using MoneylenderInterface.ViewModels.Wizards;
 using MoneylenderInterface.Views;
 using System;
@@ -13,11 +13,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 
-namespace MoneylenderInterface.Controls
+namespace MoneylenderInterface
 {
-  public partial class LoanPageVM : PageViewModel
+  public partial class MainVM
   {
-    void loanCommandAction(object param)
+    partial void loanCommandAction(object param)
     {
       // The command parameter must be a string. Any other type throws on this cast, and an unknown
       // string falls through without action.
@@ -216,7 +216,7 @@ namespace MoneylenderInterface.Controls
       }
     }
 
-    void getCustomLoanOptions()
+    partial void getCustomLoanOptions()
     {
       List<FrameworkElement> ret = new List<FrameworkElement>();
 
@@ -366,20 +366,8 @@ namespace MoneylenderInterface.Controls
       set { SetVal(() => IsNotApplication, ref SNRVPRSGMDNMRTZQBSVX, value); }
     }
 
-    void selectedLoansCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-    {
-      updateLoanSelection();
-    }
 
-    void listVM_PropertyChanged(object sender, PropertyChangedEventArgs e)
-    {
-      if (e.PropertyName == "SelectedLoan")
-      {
-        updateLoanSelection();
-      }
-    }
-
-    private void updateLoanSelection()
+    partial void updateLoanSelection()
     {
       if (null == ListVM)
       {
@@ -470,72 +458,6 @@ namespace MoneylenderInterface.Controls
       set { SetVal(() => IsOneOrMoreLoanSelected, ref KPCBVSFGMKRNWDKNWHTQ, value); }
     }
 
-    private MoneylenderInterface.Controls.LoanDetailsPanelVM DetailsVM
-    {
-      get { return LVFKTJZFTBBPJFJXDPWV; }
-      // The old panel's handler is detached before the swap. Without this, replaced panels would
-      // keep receiving LoanRecalculated events and stay alive. A null value would throw on the
-      // subscribe below.
-      set
-      {
-        if (null != LVFKTJZFTBBPJFJXDPWV && null != data)
-          data.LoanRecalculated -= LVFKTJZFTBBPJFJXDPWV.OnLoanRecalculated;
-        LVFKTJZFTBBPJFJXDPWV = value;
-        if (null != data)
-          data.LoanRecalculated += LVFKTJZFTBBPJFJXDPWV.OnLoanRecalculated;
-      }
-    }
-
-    private void Refresh()
-    {
-      if (null != data && data.ConnectionState == PortfolioConnectionStates.OpenPortfolio)
-      {
-        List<LoanClosedStatuses> statuses = new List<LoanClosedStatuses>();
-        // Start from every status and remove the hidden groups. The groups overlap:
-        // ApplicationDenied goes if either applications or closed loans are hidden, and PaidOff
-        // and ChargedOff go if either open or closed loans are hidden. For example, with ShowOpen
-        // false and the other two true, Open, PaidOff and ChargedOff are removed, while
-        // Application, ApplicationDenied and any status not named here remain.
-        statuses.AddRange(Enum.GetValues(typeof(LoanClosedStatuses)).Cast<LoanClosedStatuses>());
-
-        if (!ShowOpen)
-        {
-          statuses.Remove(LoanClosedStatuses.Open);
-          statuses.Remove(LoanClosedStatuses.PaidOff);
-          statuses.Remove(LoanClosedStatuses.ChargedOff);
-        }
-
-        if (!ShowApplications)
-        {
-          statuses.Remove(LoanClosedStatuses.Application);
-          statuses.Remove(LoanClosedStatuses.ApplicationDenied);
-        }
-
-        if (!ShowClosed)
-        {
-          statuses.Remove(LoanClosedStatuses.ApplicationDenied);
-          statuses.Remove(LoanClosedStatuses.PaidOff);
-          statuses.Remove(LoanClosedStatuses.ChargedOff);
-        }
-
-        // This static setting is copied before the summaries are built, so they pick up the
-        // current highlight option.
-        LoanSummary.HighlightDueAccounts = Common.Settings.HighlightDueAccounts;
-        LoanSummary[] loans = data.GetLoans(statuses.ToArray());
-        ListVM.SetLoans(loans, Evlatia.TextFunctions.GetSearchTerms(SearchText));
-
-        // This counts every loan on file, regardless of the status filter or the search text.
-        VJBPCFCRRGLJPNGPKSGN = data.Count<MoneylenderEntities3.Records.Loan>();
-        // With 3 loans passing the filter and 10 on file, this reads "3 Visible / 10 Loans on
-        // File". With exactly 1 on file, the word is "Loan".
-        StatusText = ListVM.VisibleItems.Count().ToString() + " Visible / " + VJBPCFCRRGLJPNGPKSGN.ToString() + " Loan" + (VJBPCFCRRGLJPNGPKSGN == 1 ? "" : "s") + " on File";
-        return;
-      }
-
-      // This also covers the case where no portfolio is connected, so the loan list is left as it
-      // was.
-      StatusText = "No Portfolio Open";
-    }
 
     private void CloseLoan()
     {

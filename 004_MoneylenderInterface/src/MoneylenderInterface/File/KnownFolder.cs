@@ -1,4 +1,4 @@
-namespace MoneylenderInterface.File
+namespace MoneylenderInterface
 {
     /// <summary>
     /// Members are named values only; any path lookup happens in code that maps them.

@@ -1,0 +1,20 @@
+// Names under which this assembly's own code calls a class that stands under another name.
+
+// The one base of the view models, under the names the view models give it.
+global using MVVMViewModel = MoneylenderInterface.ViewModelBase;
+global using ViewModel = MoneylenderInterface.ViewModelBase;
+global using NotificationHelper = MoneylenderInterface.ViewModelBase;
+global using BaseObject = MoneylenderInterface.ViewModelBase;
+
+// The one command: it hands its parameter to the view model's handler.
+global using RelayCommand = Evlatia.RelayCommand;
+global using LikeMVVM = Evlatia.RelayCommand;
+
+// The main window's parts.
+global using TimerNotifier = Moneylender2.AutoBackupViewModel;
+global using LoanVMList = Moneylender3.Admin.DataModel;
+global using MoneylenderPortfolio = Preferences;
+global using BackgroundRunnerDialog = Moneylender.PortfolioFileOperations.PortfolioProgress;
+global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
+global using PortfolioLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
+global using PortfolioSettings = Preferences;

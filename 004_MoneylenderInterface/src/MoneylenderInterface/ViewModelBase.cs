@@ -1,0 +1,28 @@
+using System;
+using System.Linq.Expressions;
+
+namespace MoneylenderInterface
+{
+    /// <summary>
+    /// The one base of the program's view models (the other base-class names are aliases of it, see
+    /// Aliases.cs). The setter is spelled many ways in the view models; each spelling stores the value
+    /// and notifies the property named by the expression when it changed, returning whether it did.
+    /// </summary>
+    public abstract class ViewModelBase : Evlatia.ViewModelBase
+    {
+        protected bool Set<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool SetVal<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool SetValue<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool SetField<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool NotifyPropertyChanged<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool OnPropertyChanged<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+
+        /// <summary>
+        /// Notifies the property named by the expression without setting anything.
+        /// </summary>
+        protected void OnPropertyChanged<T>(Expression<Func<T>> property)
+        {
+            OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
+        }
+    }
+}
