@@ -90,7 +90,7 @@ namespace MoneylenderInterface
             if (data.PortfolioSettings.ApplicationVersion >= new Version(3, 0, 214) || data.PortfolioType != PortfolioTypes.File)
                 return;
 
-            bool doRecalc = data.Matches<MoneylenderEntities3.Records.Loan>(ll => ll.Flags == LoanFlags.EnabledWithSubloans || ll.Flags == LoanFlags.DisabledWithSubloans).Length < 100;
+            bool doRecalc = data.Matches<MoneylenderEntities3.Records.Loan>(ll => ll.ParentLoanID != Guid.Empty).Length < 100;
             if (!doRecalc)
             {
                 doRecalc = Common.QueryUser("Recalculate balances to apply important fixes to balance calculations?  You can work while this runs.", "Apply Calculation Fixes");

@@ -32,6 +32,7 @@ namespace MoneylenderInterface
         private long totalDownloadBytes;
         private long downloadedBytes;
         private List<FrameworkElement> columnsMenu;
+        private LoanRefreshScheduler refresher;
 
         // File ▸ Import (MainWindow.Imports.cs).
         partial void ImportFromMLP2Wizard(string importMLP2FileName = null);
@@ -91,6 +92,8 @@ namespace MoneylenderInterface
         /// </summary>
         private void ClosePortfolio()
         {
+            refresher?.Stop();
+            _networkListener?.Stop();
             data = null;
             SetData();
         }
@@ -140,6 +143,27 @@ namespace MoneylenderInterface
                 Common.currentSettings = settings;
                 Refresh();
             }));
+        }
+
+        /// <summary>
+        /// Brings the portfolio's loans up to date in the background (each loan's amount due, or its
+        /// calculation up to the horizon), once a day while it stays open.
+        /// </summary>
+        private void RefreshPortfolio()
+        {
+            refresher?.Stop();
+            refresher = new LoanRefreshScheduler(data);
+            refresher.Start();
+        }
+
+        /// <summary>
+        /// Shares the open portfolio with other Moneylender instances on the network.
+        /// </summary>
+        private void OpenNetwork()
+        {
+            _networkListener?.Stop();
+            _networkListener = new NetworkListener(data);
+            _networkListener.Start();
         }
 
         private void SavePortfolioSettings()
@@ -294,5 +318,18 @@ namespace MoneylenderInterface
                 portfolio.Close();
             }
         }
+    }
+}
+
+namespace MoneylenderInterface
+{
+    /// <summary>
+    /// Where an import that the main view model runs stands.
+    /// </summary>
+    public enum ImportState
+    {
+        NotStarted,
+        Running,
+        Finished
     }
 }
