@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using MineDex;
-using ValteLin;
+using Evlatia.Network;
 using Evlatia.ValueConverters;
 using Evlatia;
 
@@ -219,7 +219,7 @@ public class RecordsConnection : NixConnection
 
         recordAccess.Write(record);
 
-        return ((Guid)record.GetValue(template.UniqueIDField())).ToByteArray();
+        return ((Guid)record[template.UniqueIDField()]).ToByteArray();
     }
 
     private byte[] HandleDelete(byte[] data)
