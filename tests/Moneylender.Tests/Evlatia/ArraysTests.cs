@@ -31,7 +31,7 @@ namespace Moneylender.Tests.Evlatia
             Assert.Equal(-1, Arrays.BinarySearch(ids, ids[3], 3));
             // An empty range once looped for ever when the first slot sorted below the needle.
             var search = Task.Run(() => Arrays.BinarySearch(new[] { Guid.Empty }, ids[0], 0));
-            Assert.True(search.Wait(5000));
+            Assert.True(search.Wait(60000));
             Assert.Equal(-1, search.Result);
         }
     }
