@@ -1,5 +1,4 @@
 #region 
-using Newtonsoft.Json;
 using MineDex;
 using Evlatia.ValueConverters;
 using System;
@@ -41,7 +40,7 @@ namespace MoneylenderEntities3.Records
             set { reportTemplateID = value; }
         }
 
-        [Field(FieldTypes.Int)]
+        [Field(FieldTypes.Enum)]
         public ReportFilterTypes FilterType
         {
             get { return filterType; }
