@@ -112,5 +112,16 @@ namespace Evlatia
             }
             return bytes;
         }
+
+        /// <summary>
+        /// count bytes from the cryptographic random generator, e.g. a fresh challenge.
+        /// </summary>
+        public static byte[] GenerateRandomBytes(int count)
+        {
+            var bytes = new byte[count];
+            using (var rng = RandomNumberGenerator.Create())
+                rng.GetBytes(bytes);
+            return bytes;
+        }
     }
 }

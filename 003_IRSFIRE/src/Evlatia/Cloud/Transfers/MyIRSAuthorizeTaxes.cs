@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using Evlatia.BuddyControl;
 using Evlatia.Cloud.Transfer;
 using Evlatia.Network;
 using System.Security.Cryptography.X509Certificates;
-using Evlatia.Server;
 
 namespace Evlatia.Cloud.Transfers
 {
