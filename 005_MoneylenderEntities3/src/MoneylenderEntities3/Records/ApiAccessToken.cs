@@ -1,6 +1,5 @@
 using System;
 using Evlatia;
-using Nyx.Network;
 using MineDex;
 
 namespace MoneylenderEntities3.Records
@@ -27,7 +26,7 @@ namespace MoneylenderEntities3.Records
             get => _insertdate;
             set => _insertdate = value;
         }
-        [Field(FieldTypes.Int32, IndexType = IndexTypes.NonUnique)]
+        [Field(FieldTypes.ForeignKey, IndexType = IndexTypes.NonUnique)]
         public Guid NetworkUserID
         {
             get => _networkuserid;
