@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Nyx.Network;
 using MineDex;
+namespace Nyx.Network;
 
 public class AutoPayBankAccount
 {
@@ -118,9 +119,9 @@ public class AutoPayClient : IDisposable
         if(!EnsureConnected())
             return new List<AutoPayIntercom.PaymentStatusUpdate>();
 
-        autoPayService.GetSyncToken(out syncToken);
+        autoPayService.Keepalive(out syncToken);
 
-        return autoPayService.GetPaymentStatusUpdates(since);
+        return autoPayService.GetStatusUpdates(since);
     }
 
     public bool RemoveLoan(Guid loanId)
@@ -147,7 +148,7 @@ public class AutoPayClient : IDisposable
         if(!EnsureConnected())
             return AutoPayIntercom.AddPaymentResponses.Failure;
 
-        return autoPayService.AddLoan(loan);
+        return autoPayService.SendLoan(loan);
     }
 
     public AutoPayIntercom.AddPaymentResponses AddBorrower(AutoPayIntercom.AutoPayBorrower borrower)
@@ -155,14 +156,14 @@ public class AutoPayClient : IDisposable
         if(!EnsureConnected())
             return AutoPayIntercom.AddPaymentResponses.Failure;
 
-        return autoPayService.AddBorrower(borrower);
+        return autoPayService.SendBorrower(borrower);
     }
     public AutoPayIntercom.AddPaymentResponses AddLender(AutoPayIntercom.AutoPayLender lender)
     {
         if(!EnsureConnected())
             return AutoPayIntercom.AddPaymentResponses.Failure;
 
-        return autoPayService.AddLender(lender);
+        return autoPayService.SendLender(lender);
     }
 
     /// <summary>

@@ -17,10 +17,25 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
                 // The host is resolved only once, on first use, and its first address is cached
                 // for the life of the process. Later address changes are not picked up. If the
                 // lookup fails, the exception reaches the caller and nothing is cached.
-                _autoPayEndpoint = new System.Net.IPEndPoint(System.Net.Dns.GetHostEntry(_autoPayHost).AddressList[0], AutoPayPort);
+                _autoPayEndpoint = AutoPayServerSetting() ?? new System.Net.IPEndPoint(System.Net.Dns.GetHostEntry(_autoPayHost).AddressList[0], AutoPayPort);
             }
             return _autoPayEndpoint;
         }
+    }
+
+    /// <summary>
+    /// The AUTOPAY_SERVER setting ("host" or "host:port", e.g. 127.0.0.1:18049 for the stand-in)
+    /// points the client at another AutoPay service; unset, the service's own address is used.
+    /// </summary>
+    private static System.Net.IPEndPoint AutoPayServerSetting()
+    {
+        string setting = System.Environment.GetEnvironmentVariable("AUTOPAY_SERVER");
+        if (string.IsNullOrEmpty(setting))
+        {
+            return null;
+        }
+        string[] parts = setting.Split(':');
+        return new System.Net.IPEndPoint(System.Net.Dns.GetHostAddresses(parts[0])[0], parts.Length > 1 ? int.Parse(parts[1]) : AutoPayPort);
     }
 
     private System.Guid _portfolioId = System.Guid.Empty;
@@ -230,7 +245,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
 
             // A response equal to this marker is turned into null, so the ToInt32 below throws and
             // the catch returns an empty list, the same as any malformed reply.
-            if (System.Linq.Enumerable.SequenceEqual(ZCVRDCFPKZNNBRSTRWXW.NJCSZKVLMGCKXXNCNNBZ, response))
+            if (System.Linq.Enumerable.SequenceEqual(Evlatia.Network.TaskSignals.ErrorSignal, response))
             {
                 response = null;
             }
@@ -375,6 +390,46 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         // Only the SuccessNow result returns true. Any other enrollment result returns false, as
         // does a failed request.
         return SendCommand(AutoPayIntercom.AutoPayCommand.SendBankAccount, bankAccount) == (byte)AutoPayIntercom.EnrollBankAccountResponses.SuccessNow;
+    }
+
+    /// <summary>
+    /// Cancels a payment not yet made; true when the service cancelled it.
+    /// </summary>
+    public bool DeletePayment(System.Guid paymentId)
+    {
+        return SendId(AutoPayIntercom.AutoPayCommand.DeletePayment, paymentId);
+    }
+
+    /// <summary>
+    /// Tells the service that the payment's status changes have been taken in, so they are not
+    /// listed again.
+    /// </summary>
+    public bool AcknowledgePayment(System.Guid paymentId)
+    {
+        return SendId(AutoPayIntercom.AutoPayCommand.AcknowledgePayment, paymentId);
+    }
+
+    public bool RemoveLoan(System.Guid loanId)
+    {
+        return SendId(AutoPayIntercom.AutoPayCommand.RemoveLoan, loanId);
+    }
+
+    public bool RemovePaymentMethod(System.Guid paymentMethodId)
+    {
+        return SendId(AutoPayIntercom.AutoPayCommand.RemovePaymentMethod, paymentMethodId);
+    }
+
+    /// <summary>
+    /// Sends the command with one id; true when the reply is the single byte 1.
+    /// </summary>
+    private bool SendId(AutoPayIntercom.AutoPayCommand command, System.Guid id)
+    {
+        TKSBMVBBWQGHLLZBKMCH request = new TKSBMVBBWQGHLLZBKMCH();
+        request.MNKQJZPTNTLCSMWTMSCP((byte)command);
+        request.MNKQJZPTNTLCSMWTMSCP(id.ToByteArray());
+
+        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        return response.Length == 1 && response[0] == 1;
     }
 
     /// <summary>

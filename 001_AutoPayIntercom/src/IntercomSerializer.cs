@@ -49,7 +49,7 @@ public class IntercomSerializer
         }
         TRJKWFRGCTFHJLXBFKXS descriptor = _Descriptors[typeof(T)];
         SLTCJQSPGFPXTWNGWXBR record = new SLTCJQSPGFPXTWNGWXBR(descriptor, item);
-        return descriptor.XSDNCJFDFHWZVVLDDLPR(record);
+        return descriptor.WritePackedRow(record);
     }
 
     /// <summary>
@@ -61,7 +61,7 @@ public class IntercomSerializer
         {
             return default(T);
         }
-        return (T)_Descriptors[typeof(T)].CSSLLLLSMKLTWVWVJJLR(data).GPGZLXFDWHQFNZWRQWGF(typeof(T));
+        return (T)_Descriptors[typeof(T)].ReadPackedRow(data).ToObject(typeof(T));
     }
 
     /// <summary>
@@ -112,4 +112,10 @@ public class IntercomSerializer
         }
         return items;
     }
+
+    public byte[] KQZGJTNVFJBNCLKSWNJZ<T>(T item) => Serialize<T>(item);
+
+    public T RRBDVKGCNTKHDKZNVNJB<T>(byte[] data) => Deserialize<T>(data);
+
+    public List<T> HQZRGFHLHCFVKWMLTMLV<T>(byte[] data) => DeserializeList<T>(data);
 }

@@ -376,6 +376,14 @@ public class ByteBuffer
     }
 
     /// <summary>
+    /// Appends a 32-bit integer (same as Append).
+    /// </summary>
+    public void MNKQJZPTNTLCSMWTMSCP(Int32 value)
+    {
+        Append(value);
+    }
+
+    /// <summary>
     /// A copy of the bytes in this buffer (same as ToArray).
     /// </summary>
     public byte[] HHRKFZFMCQXJDVZLZMTC()

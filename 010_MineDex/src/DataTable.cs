@@ -483,7 +483,7 @@ public partial class DataTable
                     value = 0;
                 }
 
-                result = BitConverter.GetBytes((int) value);
+                result = BitConverter.GetBytes(Convert.ToInt32(value));
                 break;
             case MineDex.FieldTypes.Text:
                 if (value == null)

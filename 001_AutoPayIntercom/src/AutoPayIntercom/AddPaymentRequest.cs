@@ -1,10 +1,5 @@
 using MineDex;
-using Nyx.Api;
 using Evlatia.Scheduling;
-using Nyx.Managers;
-using Nyx.Workflows;
-using Nyx.Utils;
-using Nyx.Interoperability;
 using Nyx.Network;
 using Evlatia;
 using System;

@@ -163,9 +163,9 @@ namespace AutoPayIntercom
             }
 
             // The cache id is read before the update list, on the same connection.
-            autoPayApi.GetCacheUuid(out cacheUuid);
+            autoPayApi.Keepalive(out cacheUuid);
 
-            return autoPayApi.GetPaymentUpdates(since);
+            return autoPayApi.GetStatusUpdates(since);
         }
 
         public Boolean DeletePayment(Guid paymentId)
@@ -193,7 +193,7 @@ namespace AutoPayIntercom
                 return AddPaymentResponses.Failure;
             }
 
-            return autoPayApi.AddLoan(loan);
+            return autoPayApi.SendLoan(loan);
         }
 
         public AddPaymentResponses AddBorrower(AutoPayBorrower borrower)
@@ -203,7 +203,7 @@ namespace AutoPayIntercom
                 return AddPaymentResponses.Failure;
             }
 
-            return autoPayApi.AddBorrower(borrower);
+            return autoPayApi.SendBorrower(borrower);
         }
 
         public AddPaymentResponses AddLender(AutoPayLender lender)
@@ -213,7 +213,7 @@ namespace AutoPayIntercom
                 return AddPaymentResponses.Failure;
             }
 
-            return autoPayApi.AddLender(lender);
+            return autoPayApi.SendLender(lender);
         }
 
         public List<AutoPayPaymentMethod> GetPaymentMethods(Guid ownerId)
@@ -238,7 +238,7 @@ namespace AutoPayIntercom
                 return EnrollmentResponse.RequestFailed;
             }
 
-            return autoPayApi.Enroll(portfolioId, name, email, out enrollmentData);
+            return autoPayApi.EnrollPortfolio(portfolioId, name, email, out enrollmentData);
         }
 
         /// <summary>

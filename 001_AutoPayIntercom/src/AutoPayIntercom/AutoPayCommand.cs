@@ -22,6 +22,17 @@ namespace AutoPayIntercom
 		CancelRecurrence,
 		GetBorrowerPaymentMethods,
 		SendBankAccount,
-		UpdateToken
+		UpdateToken,
+		Keepalive,
+		Unenroll,
+		CancelPrecalculatedRecurrence,
+		MakePayment,
+		RemoveLoan,
+		RemovePaymentMethod,
+		AcknowledgePayment,
+		Identify = IdentifyClient,
+		Status = GetUpdates,
+		GetPortfolioStatus = GetLoanDigest,
+		GetPaymentMethods = GetBorrowerPaymentMethods
 	}
 }

@@ -10,6 +10,10 @@ namespace AutoPayIntercom
 		NotEligible,
 		EligibleNotEnrolled,
 		PortfolioSuccess,
-		PortfolioFail
+		PortfolioFail,
+		/// <summary>
+		/// Enrolled; the reply carries the portfolio's new AutoPay key after this byte.
+		/// </summary>
+		SuccessNeedR2
 	}
 }

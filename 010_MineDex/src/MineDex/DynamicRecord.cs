@@ -219,7 +219,7 @@ namespace MineDex
                 {
                     // SetValue throws when the stored value's type cannot be assigned to the
                     // property.
-                    property.SetValue(result, this[i], null);
+                    property.SetValue(result, property.PropertyType.IsEnum ? Enum.ToObject(property.PropertyType, this[i]) : this[i], null);
                 }
             }
 
