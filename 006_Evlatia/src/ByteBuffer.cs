@@ -382,4 +382,31 @@ public class ByteBuffer
     {
         return ToArray();
     }
+
+    /// <summary>
+    /// Appends ASCII text (same as Append; the name the NACHA file writer calls).
+    /// </summary>
+    public void WriteString(string value)
+    {
+        Append(value);
+    }
+
+    /// <summary>
+    /// Appends ASCII text, one ASCII character or bytes (same as Append; the names the NACHA batch
+    /// and entry writers call).
+    /// </summary>
+    public void Write(string value)
+    {
+        Append(value);
+    }
+
+    public void Write(char value)
+    {
+        Append(value);
+    }
+
+    public void Write(byte[] data)
+    {
+        Append(data);
+    }
 }

@@ -15,7 +15,7 @@ namespace FendaFen.NACHA
 		[SField(FieldTypes.Foreign, IndexType = IndexTypes.Index)] public Guid FileID { get; set; }
 
 		// list of transction in this batch
-		[SField(FieldTypes.List, Exclude = true)]
+		[SField(FieldTypes.Binary, Exclude = true)]
 		public List<AchTransaction> Transactions { get; set; } = new List<AchTransaction>();
 
 		// direction of this ach batch.
@@ -42,9 +42,10 @@ namespace FendaFen.NACHA
 
 		/// <summary>
 		/// Builds the header, one detail line per transaction and the control line, each ending in
-		/// CRLF; calling this also overwrites every transaction's TraceNumber.
+		/// CRLF; calling this also overwrites every transaction's TraceNumber, counting on from
+		/// firstTrace (the entries of the file's earlier batches).
 		/// </summary>
-		public byte[] CreateMessage()
+		public byte[] CreateMessage(int firstTrace = 0)
 		{
 			// open buffer
 			Buffer Buffer = new Buffer();
@@ -83,10 +84,9 @@ namespace FendaFen.NACHA
 			Buffer.Write("\r\n");
 
 			// batch content
-			int T = 0;
-			// Each entry's trace number is overwritten here as the ODFI number (8) plus a 1-based
-			// counter (7), so the 15-character trace repeats across batches that share an ODFI
-			// number.
+			int T = firstTrace;
+			// Each entry's trace number is overwritten here as the ODFI number (8) plus a counter
+			// (7) that goes on from firstTrace, so traces stay unique across a file's batches.
 			foreach(AchTransaction Transaction in Transactions)
 			{ 
 				// increase
@@ -116,10 +116,10 @@ namespace FendaFen.NACHA
 			Buffer.Write(AchTransaction.NumberFit(EntryTotal, 10));
 		
 			// debit sum, based on number of decimals
-			Buffer.Write(AchTransaction.NumberFit(Convert.ToInt64(Transactions.Where(t => t.Direction == AchDirection.Debit).Sum(t => t.Amount * 100)), 12));
+			Buffer.Write(AchTransaction.NumberFit(Convert.ToInt64(Transactions.Where(t => t.Direction == AchDirection.Debit).Sum(t => decimal.Round(t.Amount, 2) * 100)), 12));
 		
 			// credit sum, based on number of decimals
-			Buffer.Write(AchTransaction.NumberFit(Convert.ToInt64(Transactions.Where(t => t.Direction == AchDirection.Credit).Sum(t => t.Amount * 100)), 12));
+			Buffer.Write(AchTransaction.NumberFit(Convert.ToInt64(Transactions.Where(t => t.Direction == AchDirection.Credit).Sum(t => decimal.Round(t.Amount, 2) * 100)), 12));
 		
 			// write company id
 			Buffer.Write(AchTransaction.StringFit(CompanyIdNumber, 10));
@@ -137,7 +137,7 @@ namespace FendaFen.NACHA
 			Buffer.Write("\r\n");
 
 			// send
-			return Buffer.ToByteArray();
+			return Buffer.ToArray();
 		}
 
 		/// <summary>

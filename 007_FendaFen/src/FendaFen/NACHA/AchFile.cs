@@ -107,7 +107,7 @@ namespace FendaFen.NACHA {
 
             // --------------------- File Header Record -------------------
 
-            Evlatia.BufferWriter writer = new Evlatia.BufferWriter();
+            ByteBuffer writer = new ByteBuffer();
 
             // Header starts with record type 1 and priority 01. Each following field is padded to
             // a fixed width, so a longer value shifts every later column.
@@ -115,8 +115,9 @@ namespace FendaFen.NACHA {
             // The leading space makes the routing field a space plus the number; LeftPad then fits
             // the result to 10 characters.
             writer.WriteString(AchTransaction.LeftPad(" " + OdfiRoutingNumber, 10));
-            writer.WriteString(AchTransaction.LeftPad(" " + BankIssuedOriginNumber, 10));
-            writer.WriteString(AchTransaction.ShortDate(DateTime.Today));
+            // The origin is right-aligned in 10, so a 10-digit company number keeps all its digits.
+            writer.WriteString(AchTransaction.LeftPad((BankIssuedOriginNumber ?? "").PadLeft(10), 10));
+            writer.Append(AchTransaction.WriteDate(DateTime.Today));
             // Hour and minute come from a second clock read, separate from the date on the line
             // above. A run across midnight can pair the old date with the new time.
             writer.WriteString(DateTime.Now.Hour.ToString("00") + DateTime.Now.Minute.ToString("00"));
@@ -136,7 +137,7 @@ namespace FendaFen.NACHA {
             // already on a batch is overwritten, so reordering Batches renumbers them.
             foreach (AchBatch batch in Batches) {
                 batch.BatchNumber = batchNumber++;
-                writer.WriteBytes(batch.Render());
+                writer.Append(batch.CreateMessage(Batches.TakeWhile(b => b != batch).Sum(b => b.Transactions.Count)));
             }
 
             // --------------------- File Control Record -------------------
@@ -160,7 +161,7 @@ namespace FendaFen.NACHA {
             hashTotal = 0;
 
             foreach (AchBatch batch in Batches) {
-                AchBatch.HashAdd(ref hashTotal, batch.Transactions); // Hash
+                AchBatch.AddHash(ref hashTotal, batch.Transactions); // Hash
             }
 
             // ZeroPad writes this total into a 10-character field.
@@ -176,7 +177,11 @@ namespace FendaFen.NACHA {
 
             // Fills the rest of the control line with 39 spaces.
             writer.WriteString(new string(' ', 39) + "\r\n");
-            return writer.GetBytes();
+
+            // Filler lines of nines complete the last block of ten lines.
+            for (long line = blockCount; line % 10 != 0; line++)
+                writer.WriteString(new string('9', 94) + "\r\n");
+            return writer.ToArray();
         }
     }
 }

@@ -30,8 +30,8 @@ namespace FendaFen.NACHA
 		[SField(FieldTypes.String, Length= 9)] public string RoutingNumber { get; set; }
 		[SField(FieldTypes.String, Length=17)] public string AccountNumber { get; set; }
 		/// <summary>
-		/// Amount is turned into cents and the cast drops any fraction of a cent, e.g. 12.345
-		/// becomes 1234; amounts above int range overflow this cast.
+		/// Amount is rounded to cents as the batch and file totals are, e.g. 12.345 becomes 1234
+		/// under banker's rounding.
 		/// </summary>
 		public decimal Amount { get; set; }
 		[SField(FieldTypes.String, Length=15)] public string TransactionNumber { get; set; }
@@ -70,7 +70,7 @@ namespace FendaFen.NACHA
 			Buffer.Write(StringFit(AccountNumber, 17));
 
 			// the amount in cents
-			Buffer.Write(NumberFit((int)(Amount * 100), 10));
+			Buffer.Write(NumberFit((long)(decimal.Round(Amount, 2) * 100), 10));
 
 			// the transaction number used as identification
 			Buffer.Write(StringFit(TransactionNumber, 15));
@@ -88,7 +88,7 @@ namespace FendaFen.NACHA
 			Buffer.Write("\r\n");
 
 			// done
-			return Buffer.ToByteArray();
+			return Buffer.ToArray();
 		}
 
 		//
@@ -181,6 +181,22 @@ namespace FendaFen.NACHA
 
 			// as date
 			return Encoding.ASCII.GetBytes(DateString);
+		}
+
+		/// <summary>
+		/// FormatString under the name AchFile calls it by.
+		/// </summary>
+		public static string LeftPad(string String, int Length)
+		{
+			return FormatString(String, Length);
+		}
+
+		/// <summary>
+		/// FormatNumber under the name AchFile calls it by.
+		/// </summary>
+		public static string ZeroPad(long Number, int Length)
+		{
+			return FormatNumber(Number, Length);
 		}
 	}
 }
