@@ -37,3 +37,13 @@ global using CSVColumnItem = ColumnDefinition;
 // The values of one printed check.
 global using CheckPrintData = MoneylenderEntities3.CheckData;
 global using PayABillRecord = MoneylenderEntities3.CheckData;
+
+// Statements, letters and templates.
+global using EscrowAnalysisLine = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
+global using MoneylenderChannel = Preferences;
+global using UsaForm1098Data = InterestStatement;
+global using TaxForm1098 = InterestStatement;
+global using Form1098 = InterestStatement;
+global using UsaForm1096Data = FormReportSummary;
+global using TaxForm1096 = FormReportSummary;
+global using Form1096TransmissionInformation = FormReportSummary;

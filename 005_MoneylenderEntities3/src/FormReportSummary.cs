@@ -1,10 +1,5 @@
 using MineDex;
-using MineDex.Definitions;
-using PdfSharp;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
 using System.Data.SqlTypes;
-using System.Windows.Forms;
 
 /// <summary>
 /// Totals of filed forms, with no validation of either value.

@@ -1,7 +1,5 @@
 using System;
 using Evlatia;
-using Nyx.Reflection;
-using Nyx.Reporting;
 
 namespace MoneylenderEntities3.Statements
 {

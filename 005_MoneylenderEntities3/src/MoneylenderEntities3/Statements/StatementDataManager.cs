@@ -1,18 +1,5 @@
-using Nyx.AI;
-using Nyx.AI.Authority;
-using Nyx.AI.Interop;
-using FendaFen.Attributes;
-using System.Printing;
-using Nyx.AI.Interfaces;
-using PdfSharp.Drawing.Layout;
-using Nyx.AI.Authority.Utilities;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using Nyx.AI.Exceptions;
 using MoneylenderEntities3.Records;
 using Evlatia;
-using PdfSharp.Pdf;
-using PdfSharp.Drawing;
 using System.IO.Compression;
 
 namespace MoneylenderEntities3.Statements {
