@@ -47,3 +47,36 @@ global using Form1098 = InterestStatement;
 global using UsaForm1096Data = FormReportSummary;
 global using TaxForm1096 = FormReportSummary;
 global using Form1096TransmissionInformation = FormReportSummary;
+
+// Reports: the report base, the heading values and the heading arguments under the report
+// classes' names.
+global using TimedReportBase = MoneylenderEntities3.ReportRun;
+global using GeneralDatabaseReport = MoneylenderEntities3.ReportRun;
+global using ReportGroup = MoneylenderEntities3.ReportRun;
+global using MultiLoanStatement = MoneylenderEntities3.ReportRun;
+global using TextManager = MoneylenderEntities3.ReportTextManager;
+global using TextRecordsManager = MoneylenderEntities3.ReportTextManager;
+global using DocumentTextManager = MoneylenderEntities3.ReportTextManager;
+global using ReportTextData = MoneylenderEntities3.Reporting.ReportHeader;
+global using ReportTransactionQuery = MoneylenderEntities3.Reporting.ReportHeader;
+global using FieldManager = MoneylenderEntities3.Reporting.ReportHeader;
+global using ReportContext = MoneylenderEntities3.Reporting.ReportHeader;
+global using ReportGenerator = MoneylenderEntities3.Reporting.ReportHeader;
+global using ReportConfiguration = MoneylenderEntities3.Reporting.ReportHeader;
+global using ReportData = MoneylenderEntities3.Reporting.ReportHeader;
+
+// Metro 2: the builder's names for the record, its segments and their one field attribute.
+global using SLXWKBFNGDFGNRHVZNVL = Metro2Record;
+global using MKCKNFNJVNSZCWHGZLSN = MoneylenderEntities3.Interop.Metro2.Metro2BaseSegment;
+global using Metro2SecondaryBorrowerSegment = MoneylenderEntities3.Interop.Metro2.J2Segment;
+global using JDCLDRJDLGSRFLXKWZQF = MoneylenderEntities3.Interop.Metro2.J2Segment;
+global using Metro2OriginalCreditorSegment = MoneylenderEntities3.Interop.Metro2.K1Segment;
+global using FDDNSLJHJXKBHJBVLSCJ = MoneylenderEntities3.Interop.Metro2.K1Segment;
+global using Metro2BoughtSoldSegment = MoneylenderEntities3.Interop.Metro2.K2Segment;
+global using WKNZGCBNFXHDBBFDLLDD = MoneylenderEntities3.Interop.Metro2.K2Segment;
+global using Metro2MortgageSegment = MoneylenderEntities3.Interop.Metro2.K3Segment;
+global using JBSXPWLCZBWGSPVRKJLB = MoneylenderEntities3.Interop.Metro2.K3Segment;
+global using ZFGRHDCLGBBRTKGVPZVD = Metro2EmployerSegment;
+global using Metro2Attribute = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
+global using QDDPRWPMXJWMGQPSNZRR = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
+global using LoanPaymentSettingsManager = MoneylenderEntities3.Reporting.PaymentScheduleLoader;

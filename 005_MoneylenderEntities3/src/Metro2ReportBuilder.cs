@@ -11,7 +11,7 @@ using System.Text;
 /// line. Building records also moves each borrower, borrower setting and loan to a "reported" state
 /// for `reportDate`, so rerunning with the same `reportDate` gives the same output.
 /// </summary>
-public class Metro2ReportBuilder
+public partial class Metro2ReportBuilder
 {
     private static System.DateTime ProgramRevisionDate = new System.DateTime(2017, 10, 18);
     private static string[] ClearedConsumerInformationIndicators = new string[] { "Q", "S", "U" };
@@ -217,7 +217,7 @@ public class Metro2ReportBuilder
             }
             value = digitsOnly;
         }
-        int number = Evlatia.Nulls.BQVNJFQMVVPLFPCNHPLD(value);
+        long number = Evlatia.Nulls.BQVNJFQMVVPLFPCNHPLD(value);
         number = Math.Max(0, number);
         string numberText = number.ToString();
         // Too-long numbers keep their rightmost digits. For example, 1234567 in 5 places gives
@@ -548,13 +548,13 @@ public class Metro2ReportBuilder
                         frequency = "Y";
                         break;
                     }
-                case Evlatia.Scheduling.ScheduleTypes.Biweekly:
+                case Evlatia.Scheduling.ScheduleTypes.Bimonthly:
                     {
                         monthsPerPayment = 2;
                         frequency = "L";
                         break;
                     }
-                case Evlatia.Scheduling.ScheduleTypes.ECpm:
+                case Evlatia.Scheduling.ScheduleTypes.Biweekly:
                     {
                         monthsPerPayment = 0.4629629629629629;
                         frequency = "B";
@@ -566,7 +566,7 @@ public class Metro2ReportBuilder
                         frequency = "M";
                         break;
                     }
-                case Evlatia.Scheduling.ScheduleTypes.None:
+                case Evlatia.Scheduling.ScheduleTypes.Unknown:
                     {
                         monthsPerPayment = 0;
                         frequency = "P";
@@ -578,13 +578,13 @@ public class Metro2ReportBuilder
                         frequency = "Q";
                         break;
                     }
-                case Evlatia.Scheduling.ScheduleTypes.SemiAnnually:
+                case Evlatia.Scheduling.ScheduleTypes.Semiannually:
                     {
                         monthsPerPayment = 6;
                         frequency = "S";
                         break;
                     }
-                case Evlatia.Scheduling.ScheduleTypes.Single:
+                case Evlatia.Scheduling.ScheduleTypes.Once:
                     {
                         monthsPerPayment = 0;
                         frequency = "E";
@@ -612,6 +612,8 @@ public class Metro2ReportBuilder
                 monthlyPayment = lastDue.Amount;
                 // The last scheduled amount due is converted to a monthly amount. For example, a
                 // quarterly 300 becomes 100.
+                // A single-payment schedule (0 months) keeps the whole amount.
+                if (monthsPerPayment > 0)
                 monthlyPayment /= monthsPerPayment;
             }
         }
@@ -743,6 +745,7 @@ public class Metro2ReportBuilder
             if (context.Loan.Closed == MoneylenderEntities3.LoanClosedStatuses.Unsatisfied && context.Loan.ChargeOffAmount > 0 && context.Loan.ClosedDate >= monthEnd.AddMonths(-1))
             {
                 history += "L";
+                continue;
             }
             System.DateTime oldestDue = this.GetOldestUnpaidDueDate(context, monthEnd);
             // History stops at the first month that has no due date on or before its end. The
@@ -756,6 +759,7 @@ public class Metro2ReportBuilder
                 if (context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate < monthEnd && t.TransactionDate >= monthEnd.AddMonths(-1)).All(t => t.AccountBalance <= 0))
                 {
                     history += "E";
+                    continue;
                 }
             }
 

@@ -36,8 +36,8 @@ public class Metro2EmployerSegment : IMetro2Segment
 public class Metro2Record
 {
     /// <summary>
-    /// Record length is 426 plus the lengths of any secondary borrower, original creditor and
-    /// employer segments present. For example, one employer segment alone gives 426 + 146 = 572.
+    /// Record length is 426 plus the lengths of any secondary borrower, original creditor,
+    /// employer, bought/sold and mortgage segments present. For example, one employer segment alone gives 426 + 146 = 572.
     /// </summary>
     public int RecordLength
     {
@@ -58,6 +58,14 @@ public class Metro2Record
             if (Employer != null)
             {
                 num += Employer.SegmentLength;
+            }
+            if (BoughtSold != null)
+            {
+                num += BoughtSold.SegmentLength;
+            }
+            if (Mortgage != null)
+            {
+                num += Mortgage.SegmentLength;
             }
             return num;
         }

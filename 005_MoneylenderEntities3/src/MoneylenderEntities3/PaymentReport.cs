@@ -18,7 +18,7 @@ namespace MoneylenderEntities3
             // loop would skip the element after each removal.
             for (int i = items.Count - 1; i >= 0; i--)
             {
-                if (!option.FilterMatches(items[i], Report.EndDate))
+                if (!option.FilterPasses(items[i], Report.EndDate))
                     items.RemoveAt(i);
             }
         }
@@ -77,7 +77,7 @@ namespace MoneylenderEntities3
 
             var loan = (CurrentLoan.HasValue) ? data.Read<Records.Loan>(CurrentLoan.Value) : null;
 
-            mgr.CalculateValues(fm, loan, data);
+            mgr.Set(fm, loan, data);
 
             return mgr;
         }

@@ -30,7 +30,7 @@ namespace MoneylenderEntities3
             // stay valid.
             foreach (var option in arrOptions) // loop through the options,  loan status and payment applied,  etc
                 for (int i = txns.Count - 1; i >= 0; i--) // loop backwards through Items,  remove ones we don't want
-                    if (!option.FilterMatches(txns[i], Report.EndDate))
+                    if (!option.FilterPasses(txns[i], Report.EndDate))
                         txns.RemoveAt(i);
 
 
@@ -67,7 +67,7 @@ namespace MoneylenderEntities3
             TextRecordsManager mgr = new TextRecordsManager(TemplateType.ReportHeaderLoan, data.PortfolioSettings);
 
             if (CurrentLoan.HasValue)
-                mgr.CalculateValues(fm, data.Read<Records.Loan>(CurrentLoan.Value), data);
+                mgr.Set(fm, data.Read<Records.Loan>(CurrentLoan.Value), data);
 
             return mgr;
         }

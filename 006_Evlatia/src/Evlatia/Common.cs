@@ -102,5 +102,13 @@ namespace Evlatia
                     targetProperty.SetValue(target, property.GetValue(source, null), null);
             }
         }
+
+        /// <summary>
+        /// The later of two dates.
+        /// </summary>
+        public static DateTime MaxDate(DateTime first, DateTime second)
+        {
+            return first > second ? first : second;
+        }
     }
 }

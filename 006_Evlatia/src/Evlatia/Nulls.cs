@@ -31,5 +31,29 @@ namespace Evlatia
             decimal result;
             return decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out result) ? result : (decimal?)null;
         }
+
+        /// <summary>
+        /// The value's text, or "" for null (the name the Metro 2 builder calls).
+        /// </summary>
+        public static string MDKZDNTTVKFGHSFTRRSZ(object value)
+        {
+            return Nullify(value);
+        }
+
+        /// <summary>
+        /// The value as a whole number (numbers rounded, text of digits read), or 0 for null or
+        /// a value that is no number.
+        /// </summary>
+        public static long BQVNJFQMVVPLFPCNHPLD(object value)
+        {
+            try
+            {
+                return Convert.ToInt64(value, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            catch (Exception)
+            {
+                return 0;
+            }
+        }
     }
 }

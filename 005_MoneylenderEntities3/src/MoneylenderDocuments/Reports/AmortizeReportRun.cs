@@ -6,7 +6,6 @@ using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Reporting;
 using MoneylenderEntities3.Calculator;
-using NyxBase;
 
 namespace MoneylenderDocuments.Reports
 {
@@ -95,7 +94,7 @@ namespace MoneylenderDocuments.Reports
         protected override DocumentTextManager CreateTextManager(ReportTextData report)
         {
             DocumentTextManager dtm = new DocumentTextManager(TemplateType.ReportHeaderLoan, data.PortfolioSettings);
-            dtm.Configure(report, CurrentLoan == null ? null : data.Read<Loan>(CurrentLoan.Value), data);
+            dtm.Set(report, CurrentLoan == null ? null : data.Read<Loan>(CurrentLoan.Value), data);
             return dtm;
         }
     }

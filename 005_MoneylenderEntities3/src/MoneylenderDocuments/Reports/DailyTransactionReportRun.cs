@@ -1,7 +1,6 @@
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Calculator;
-using NyxBase.Collections;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -78,7 +77,7 @@ namespace MoneylenderDocuments.Reports
         protected override DocumentTextManager CreateTextManager(ReportTextData report)
         {
             DocumentTextManager dtm = new DocumentTextManager(TemplateType.ReportHeaderLoan, data.PortfolioSettings);
-            dtm.Configure(report, CurrentLoan == null ? null : data.Read<Loan>(CurrentLoan.Value), data);
+            dtm.Set(report, CurrentLoan == null ? null : data.Read<Loan>(CurrentLoan.Value), data);
             return dtm;
         }
 
@@ -96,7 +95,7 @@ namespace MoneylenderDocuments.Reports
             // Walks backwards so RemoveAt does not shift the indexes still to be visited.
             for (int i = payments.Count - 1; i >= 0; i--)
             {
-                if (!filter.Includes(payments[i], Report.EndDate))
+                if (!filter.FilterPasses(payments[i], Report.EndDate))
                 {
                     payments.RemoveAt(i);
                 }

@@ -15,7 +15,7 @@ namespace MoneylenderEntities3.Reporting
         public Records.Lender Lender { get; set; }
     }
 
-    public class ActiveLoanPortfolioReport : TimedReportBase, IClipLoans, IClipLender {
+    public partial class ActiveLoanPortfolioReport : TimedReportBase, IClipLoans, IClipLender {
         public ReportFilterLoanStatus LoanFilterOption { get; set; }
 
         public Records.Lender TargetLender { get; set; }
@@ -28,7 +28,7 @@ namespace MoneylenderEntities3.Reporting
             // testing a row once one filter has removed it.
             for (var i = records.Count - 1; i >= 0; i--) {
                 foreach (var filter in filters) {
-                    if (!filter.Passes(records[i], Report.EndDate)) {
+                    if (!filter.FilterPasses(records[i], Report.EndDate)) {
                         records.RemoveAt(i);
                         break;
                     }
@@ -57,7 +57,7 @@ namespace MoneylenderEntities3.Reporting
         protected override TextManager CreateTextManager(ReportTransactionQuery query) {
             TextManager result = new TextManager(TemplateType.ReportHeaderLender, data.PortfolioSettings);
 
-            result.ParseTemplate(
+            result.Set(
                 query, // IReportParamResolve,
                 TargetLender != null ? TargetLender : new Records.Lender() { Company = "Portfolio Total", PayableTo = "Portfolio Total" }, // Lender, 
                 data); // IFinancialLookup

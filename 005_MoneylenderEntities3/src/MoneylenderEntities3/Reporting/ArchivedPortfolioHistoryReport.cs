@@ -5,7 +5,7 @@ using MoneylenderEntities3.Records;
 
 
 namespace MoneylenderEntities3.Reporting {
-    public class ArchivedPortfolioHistoryReport : TimedReportBase, IClipLoans, IClipLender {
+    public partial class ArchivedPortfolioHistoryReport : TimedReportBase, IClipLoans, IClipLender {
         public ReportFilterLoanStatus LoanFilterOption { get; set; }
 
         public Lender TargetLender { get; set; }
@@ -19,7 +19,7 @@ namespace MoneylenderEntities3.Reporting {
             // failing filter drops the row.
             for (var i = records.Count - 1; i >= 0; i--) {
                 foreach (var filter in filters) {
-                    if (!filter.Passes(records[i], end)) {
+                    if (!filter.FilterPasses(records[i], end)) {
                         records.RemoveAt(i);
                         break;
                     }
@@ -49,7 +49,7 @@ namespace MoneylenderEntities3.Reporting {
             
             TextManager result = new TextManager(TemplateType.ReportHeaderLender, data.PortfolioSettings);
 
-            result.ParseTemplate(
+            result.Set(
                 query, // IReportParamResolve,
                 TargetLender != null ? TargetLender : new Records.Lender() { Company = "Portfolio Total", PayableTo = "Portfolio Total" }, // Lender, 
                 data); // IFinancialLookup

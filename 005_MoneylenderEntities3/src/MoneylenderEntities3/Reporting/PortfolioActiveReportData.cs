@@ -4,13 +4,12 @@ using System.Linq;
 
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3;
-using MoneylenderEntities3.Design;
 using MoneylenderEntities3.Calculator;
 
 namespace MoneylenderEntities3.Reporting
 {
     //Portfolio Active
-    public partial class PortfolioActiveReportData : ReportData, IClipLoans, IClipLender
+    public partial class PortfolioActiveReportData : ReportRun, IClipLoans, IClipLender
     {
         protected override void addRows(ReportFilter[] filters)
         {
@@ -56,9 +55,9 @@ namespace MoneylenderEntities3.Reporting
             // because the row calculation reads them as the current context. Keep this order.
             foreach (var kv in _dataSummaryOfFinances)
             {
-                LenderID = kv.LenderTransactionID;
-                BorrowerID = kv.BorrowerTransactionID;
-                _actualLoanID = kv.LoanTransactionID;
+                LenderID = kv.HRKCZDQTFDJDNJQPLDCW;
+                BorrowerID = kv.XHXGSJQZPNZPDKCRKKVR;
+                _actualLoanID = kv.BNKLQQTMNKCGFMRZSDKR;
                 addCalculatedRow(kv);
             }
         }
@@ -209,7 +208,7 @@ namespace MoneylenderEntities3.Reporting
             {
                 // The record is kept only when the filter reports that it contains it as of the
                 // report's end date.
-                if (i_reportFltr.ContainsTime(i_toBeFiltered[i], Report.EndDate) == false)
+                if (i_reportFltr.FilterPasses(i_toBeFiltered[i], Report.EndDate) == false)
                     i_toBeFiltered.RemoveAt(i);
             }
         }
@@ -327,7 +326,7 @@ namespace MoneylenderEntities3.Reporting
             s.OverallEndingBalance = 0;
             // DateTime.MinValue fetches the whole history, so the balance as of startDate can be
             // found from entries dated before it.
-            var transactions = getTransactions(g, AccountType.Balance, out Guid balanceID, DateTime.MinValue);
+            var transactions = getTransactions(g, AccountType.Ledger, out Guid balanceID, DateTime.MinValue);
             if (transactions.Count > 0)
             {
                 // The beginning balance is the running balance of the last entry strictly before
@@ -474,7 +473,7 @@ namespace MoneylenderEntities3.Reporting
                 {
                     if (del < 30)
                     {
-                        s.LoanStatus = (LoanStatusType)gra;
+                        s.LoanStatus = gra;
                         return;
                     }
                     else
@@ -515,7 +514,7 @@ namespace MoneylenderEntities3.Reporting
         {
             // The principal balance used is the latest one on or before the loan's end date. With
             // no such entry, the per-diem is 0.
-            LoanTransaction tky = getTransactions(g, AccountType.PrincipalBalance, out _, DateTime.MinValue)
+            LoanTransaction tky = getTransactions(g, AccountType.InterestBearing, out _, DateTime.MinValue)
                 .LastOrDefault(a => a.TransactionDate <= g.endDate);
             double loanBalance = 0;
             if (tky != null)
@@ -643,7 +642,7 @@ namespace MoneylenderEntities3.Reporting
             ReportTextManager bl = new ReportTextManager(TemplateType.ReportHeaderLender);
             // With no target lender, the header is built for a placeholder lender labelled as the
             // portfolio total.
-            bl.LoadLenderHeader(i_rg, (TargetLender != null ? TargetLender : new Lender { Company = "Portfolio Total", PayableTo = "Portfolio Total" }), data);
+            bl.Set(i_rg, (TargetLender != null ? TargetLender : new Lender { Company = "Portfolio Total", PayableTo = "Portfolio Total" }), data);
             return bl;
         }
 

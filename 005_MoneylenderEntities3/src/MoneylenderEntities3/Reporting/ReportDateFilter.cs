@@ -1,15 +1,4 @@
 using System;
-using Nyx.AI;
-using Nyx.AI.Authority;
-using Nyx.AI.Interop;
-using FendaFen.Attributes;
-using System.Printing;
-using Nyx.AI.Interfaces;
-using PdfSharp.Drawing.Layout;
-using Nyx.AI.Authority.Utilities;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using Nyx.AI.Exceptions;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Reporting;
 using Evlatia;

@@ -1,20 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Nyx.AI;
-using Nyx.AI.Authority;
-using Nyx.AI.Interop;
-using FendaFen.Attributes;
-using System.Printing;
-using Nyx.AI.Interfaces;
-using PdfSharp.Drawing.Layout;
-using Nyx.AI.Authority.Utilities;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using Nyx.AI.Exceptions;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Reporting;
 using Evlatia;
-using Nyx.AI.Report.Prototypes;
 using System.Linq;
 
 namespace MoneylenderEntities3.Reporting
@@ -40,7 +28,7 @@ public class ReportExpenses : GeneralDatabaseReport
         // removed slot.
         for (int i = records.Count - 1; i >= 0; i--)
         {
-            if (!filter.IsMatch(records[i], Report.EndDate))
+            if (!filter.FilterPasses(records[i], Report.EndDate))
             {
                 records.RemoveAt(i);
             }

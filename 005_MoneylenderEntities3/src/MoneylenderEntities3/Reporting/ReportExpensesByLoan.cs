@@ -1,16 +1,5 @@
 using System;
-using Nyx.AI;
-using Nyx.AI.Authority;
-using Nyx.AI.Interop;
-using FendaFen.Attributes;
-using System.Printing;
 using System.Collections.Generic;
-using Nyx.AI.Interfaces;
-using PdfSharp.Drawing.Layout;
-using Nyx.AI.Authority.Utilities;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using Nyx.AI.Exceptions;
 using MoneylenderEntities3.Records;
 using Evlatia;
 using System.Linq;
@@ -36,7 +25,7 @@ namespace MoneylenderEntities3.Reporting {
 		/// </summary>
 		private void filterRecords(ReportFilter filter, List<ReportData> records) {
 			for(int i = records.Count - 1; i >= 0; i--) {
-				if(!filter.IsMatch(records[i], Report.EndDate)) {
+				if(!filter.FilterPasses(records[i], Report.EndDate)) {
 					records.RemoveAt(i);
 				}
 			}

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using MoneylenderEntities3;
-using MoneylenderEntities3.Data;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Calculator;
 
@@ -155,13 +154,13 @@ namespace MoneylenderEntities3.Reporting
             // The loop walks backward so that RemoveAt does not shift rows that have not been
             // checked yet. Filters remove rows from the list in place.
             for (int i = rows.Count - 1; i >= 0; i--)
-                if (!filter.Matches(rows[i], Report.EndDate))
+                if (!filter.FilterPasses(rows[i], Report.EndDate))
                     rows.RemoveAt(i);
         }
 
         void calculateInterest(SummaryOfFinancesRecord record, LoanShare share)
         {
-            List<LoanTransaction> transactions = getTransactions(share, AccountType.InterestDueAccount);
+            List<LoanTransaction> transactions = getTransactions(share, AccountType.Interest);
 
             if (transactions.Count > 0)
             {
@@ -198,7 +197,7 @@ namespace MoneylenderEntities3.Reporting
 
         void calculateFees(SummaryOfFinancesRecord record, LoanShare share)
         {
-            List<LoanTransaction> transactions = getTransactions(share, AccountType.FeesAccount);
+            List<LoanTransaction> transactions = getTransactions(share, AccountType.Fees);
 
             if (transactions.Count > 0)
             {
@@ -245,7 +244,7 @@ namespace MoneylenderEntities3.Reporting
             Guid accountId;
             // Passing DateTime.MinValue fetches the full history, so the balance before the share
             // began can be found. The list is then cut back to the share's period.
-            List<LoanTransaction> transactions = getTransactions(share, AccountType.PrincipalAccount, out accountId, DateTime.MinValue);
+            List<LoanTransaction> transactions = getTransactions(share, AccountType.Principal, out accountId, DateTime.MinValue);
 
             if (transactions.Count > 0)
             {
@@ -278,7 +277,7 @@ namespace MoneylenderEntities3.Reporting
         void calculateAmountDue(SummaryOfFinancesRecord record, LoanShare share)
         {
             Guid accountId;
-            List<LoanTransaction> transactions = getTransactions(share, AccountType.PrincipalDueAccount, out accountId, DateTime.MinValue);
+            List<LoanTransaction> transactions = getTransactions(share, AccountType.AmountDue, out accountId, DateTime.MinValue);
 
             record.AmountDue = record.AmountDueInitial = 0;
             record.Aging0 =
@@ -386,25 +385,25 @@ namespace MoneylenderEntities3.Reporting
             // A loan that is not open is always marked Current, however old its next due date is.
             // An open loan counts as late only once it is at least a whole day past due.
             if (share.Loan.Closed != LoanClosedStatuses.Open || daysLate < 1)
-                record.LoanStatus = ReportFilter.AgingCategoryFilter.Current;
+                record.LoanStatus = LoanStatusType.CurrentSettled;
             else if (daysLate < gracePeriod)
-                record.LoanStatus = ReportFilter.AgingCategoryFilter.OneDaysLate;
+                record.LoanStatus = LoanStatusType.GracePeriod;
             else if (daysLate < 30)
                 record.LoanStatus = gracePeriod;
             else if (daysLate < 60)
-                record.LoanStatus = ReportFilter.AgingCategoryFilter.ThirtyDaysLate;
+                record.LoanStatus = LoanStatusType.PastDue31to60;
             else if (daysLate < 90)
-                record.LoanStatus = ReportFilter.AgingCategoryFilter.SixtyDaysLate;
+                record.LoanStatus = LoanStatusType.PastDue61to90;
             else if (daysLate < 120)
-                record.LoanStatus = ReportFilter.AgingCategoryFilter.NinetyDaysLate;
+                record.LoanStatus = LoanStatusType.PastDue91to120;
             else
-                record.LoanStatus = ReportFilter.AgingCategoryFilter.OneHundredAndTwentyDaysLate;
+                record.LoanStatus = LoanStatusType.PastDue121More;
         }
 
         void calculatePerDiemInterest(SummaryOfFinancesRecord record, LoanShare share)
         {
             Guid accountId;
-            List<LoanTransaction> transactions = getTransactions(share, AccountType.InterestAccount, out accountId, DateTime.MinValue);
+            List<LoanTransaction> transactions = getTransactions(share, AccountType.InterestBearing, out accountId, DateTime.MinValue);
             // The balance used is the last one on or before the share's end date. If there is
             // none, the balance is 0.
             LoanTransaction lastTransaction = transactions.LastOrDefault(transaction => transaction.TransactionDate <= share.endDate);
@@ -531,14 +530,14 @@ namespace MoneylenderEntities3.Reporting
             // If no lender is targeted, the header uses a placeholder lender named for the
             // portfolio total.
             if (TargetLender != null)
-                textManager.LoadLenderFields(context, TargetLender, data);
+                textManager.Set(context, TargetLender, data);
             else
             {
                 Lender portfolioLender = new Lender();
                 portfolioLender.Company = "Portfolio Total";
                 portfolioLender.PayableTo = "Portfolio Total";
 
-                textManager.LoadLenderFields(context, portfolioLender, data);
+                textManager.Set(context, portfolioLender, data);
             }
 
             return textManager;

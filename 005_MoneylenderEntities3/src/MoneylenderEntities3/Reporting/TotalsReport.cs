@@ -7,7 +7,7 @@ namespace MoneylenderEntities3.Reporting
     /// <summary>
     /// A report that returns totals for a time period
     /// </summary>
-    public class TotalsReport : ReportGroup, IClipLoans, IClipLender
+    public partial class TotalsReport : ReportGroup, IClipLoans, IClipLender
     {
         List<SummaryOfPaymentsRecord> srpcds;
 
@@ -40,7 +40,7 @@ namespace MoneylenderEntities3.Reporting
 
             // The header is built from a stand-alone Lender named Portfolio Total, so lender
             // fields in the template show portfolio-wide text rather than a real lender.
-            mgr.CalculateValues(fm, new Records.Lender { Company = "Portfolio Total", PayableTo = "Portfolio Total" }, data);
+            mgr.Set(fm, new Records.Lender { Company = "Portfolio Total", PayableTo = "Portfolio Total" }, data);
 
             return mgr;
         }
@@ -48,16 +48,15 @@ namespace MoneylenderEntities3.Reporting
         // convert the Report.LoanFilterOption to the list of loans we are going to put in the report
         List<Records.Loan> filterLoans(List<Records.Loan> loans)
         {
-            // AllLoans returns the input list itself, not a copy, so callers that change the
+            // AllRecords returns the input list itself, not a copy, so callers that change the
             // result change the source list.
-            if (LoanFilterOption == ReportFilterLoanStatus.AllLoans) return loans; // most common,  done
+            if (LoanFilterOption == ReportFilterLoanStatus.AllRecords) return loans; // most common,  done
 
             var result = new List<Records.Loan>();
 
             switch (LoanFilterOption)
             {
-                // Not reached, since AllLoans returns earlier; applications and denied
-                // applications would be excluded here.
+                // Applications and denied applications are excluded here.
                 case ReportFilterLoanStatus.AllLoans:
                     foreach (var loan in loans)
                         if (loan.Closed == LoanClosedStatuses.Open ||
@@ -115,7 +114,7 @@ namespace MoneylenderEntities3.Reporting
             // Walk backwards so removals do not shift unchecked items; each option removes records
             // it does not match.
             for (int i = Items.Count - 1; i >= 0; i--) // loop backwards through pmts items,  remove ones we don't want
-                if (!RFOption.FilterMatches(Items[i], Report.EndDate))
+                if (!RFOption.FilterPasses(Items[i], Report.EndDate))
                     Items.RemoveAt(i);
         }
     }
