@@ -79,4 +79,3 @@ global using JBSXPWLCZBWGSPVRKJLB = MoneylenderEntities3.Interop.Metro2.K3Segmen
 global using ZFGRHDCLGBBRTKGVPZVD = Metro2EmployerSegment;
 global using Metro2Attribute = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
 global using QDDPRWPMXJWMGQPSNZRR = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
-global using LoanPaymentSettingsManager = MoneylenderEntities3.Reporting.PaymentScheduleLoader;

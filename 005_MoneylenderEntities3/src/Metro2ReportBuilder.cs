@@ -302,8 +302,9 @@ public partial class Metro2ReportBuilder
         segment.DateOpened = context.Loan.OriginationDate;
         SetCreditAmounts(segment, context);
         SetTerms(segment, context);
-        // Only payments dated on or after `periodStart` and before `reportDate` count.
-        segment.ActualPaymentAmount = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Ledger).Where(t => t.TransactionDate >= this.periodStart && t.TransactionDate < this.reportDate && t.SourceRecordType == MoneylenderEntities3.RecordID.Payment).Sum(t => t.Amount);
+        // Only payments dated on or after `periodStart` and before `reportDate` count. Payments are
+        // booked on the ledger as negative amounts, so they are summed negated.
+        segment.ActualPaymentAmount = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Ledger).Where(t => t.TransactionDate >= this.periodStart && t.TransactionDate < this.reportDate && t.SourceRecordType == MoneylenderEntities3.RecordID.Payment).Sum(t => -t.Amount);
         this.SetStatusAndHistory(segment, context);
         segment.SpecialComment = context.Loan.M2SpecialComment;
         // A compliance condition of "XR" is reported only on the report date it was first reported
@@ -375,6 +376,8 @@ public partial class Metro2ReportBuilder
     private SLXWKBFNGDFGNRHVZNVL BuildRecord(MoneylenderEntities3.IPortfolioAccess portfolio, MoneylenderEntities3.Records.Lender lender, MoneylenderEntities3.Records.Loan loan, bool saveChanges)
     {
         CSGCSRDQRHLLDKVJZVQZ context = new CSGCSRDQRHLLDKVJZVQZ(portfolio, loan);
+        // With the borrowers loaded, ServicingBorrower is one instance: the one advanced, saved and reported.
+        _ = context.Borrowers;
         SLXWKBFNGDFGNRHVZNVL record = new SLXWKBFNGDFGNRHVZNVL();
         record.Base = this.BuildBaseSegment(context, portfolio, saveChanges);
         var bs = context.BorrowerSettings.Where(s => !s.IsPrimary);

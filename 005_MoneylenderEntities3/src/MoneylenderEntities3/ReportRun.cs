@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
-using MoneylenderDocuments.Reports;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Reporting;
 
@@ -86,9 +85,6 @@ namespace MoneylenderEntities3
                 case ReportTemplateTypes.Transaction: return new TransactionReport();
                 case ReportTemplateTypes.Payment: return new PaymentReport();
                 case ReportTemplateTypes.PaymentSummary: return new TotalsReport();
-                case ReportTemplateTypes.FinancialSummary: return new SummaryOfFinancesReport();
-                case ReportTemplateTypes.Amortization: return new AmortizeReportRun();
-                case ReportTemplateTypes.PortfolioTransactions: return new ActiveLoanPortfolioReport();
                 case ReportTemplateTypes.LoanExpenses: return new ReportExpenses();
                 case ReportTemplateTypes.PortfolioExpenses: return new ReportExpensesByLoan();
                 default: return null;
@@ -157,6 +153,14 @@ namespace MoneylenderEntities3
                     value = null;
             }
             return value;
+        }
+
+        /// <summary>
+        /// The day after an end date, so that the end date counts as a whole day.
+        /// </summary>
+        internal static DateTime DayAfter(DateTime end)
+        {
+            return end < DateTime.MaxValue.AddDays(-1) ? end.Date.AddDays(1) : DateTime.MaxValue;
         }
 
         private object ContextRecord(string name)

@@ -5,40 +5,6 @@ using Evlatia;
 
 namespace MoneylenderEntities3.Reporting {
 	/// <summary>
-	/// Holds the period a report covers. StartDate and EndDate are only described as used when
-	/// FilterDates is Custom; this interface does not enforce that.
-	/// </summary>
-	public interface IReportDateRanger {
-
-		/// <summary>
-		/// The default value for filtering
-		/// </summary>
-		ReportFilterDateTypes FilterDates {
-			get;
-			set;
-		}
-
-		/// <summary>
-		/// The starting date for the filter to use when it
-		/// is set to Custom
-		/// </summary>
-		DateTime StartDate {
-			get;
-			set;
-		}
-
-		/// <summary>
-		/// The ending date for the filter to use when it
-		/// is set to Custom
-		/// </summary>
-		DateTime EndDate {
-			get;
-			set;
-		}
-
-	}
-
-	/// <summary>
 	/// Plain holder for the date range. No check keeps StartDate at or before EndDate, so callers
 	/// must order them.
 	/// </summary>

@@ -20,4 +20,15 @@ namespace MoneylenderEntities3.Reporting
     {
         Lender TargetLender { get; set; }
     }
+
+    /// <summary>
+    /// A report filtered by a date range. FilterDates selects how StartDate and EndDate are
+    /// applied.
+    /// </summary>
+    public interface IReportDateRanger
+    {
+        ReportFilterDateTypes FilterDates { get; set; }
+        DateTime StartDate { get; set; }
+        DateTime EndDate { get; set; }
+    }
 }

@@ -42,14 +42,6 @@ namespace MoneylenderEntities3.Reporting
     internal static class ReportRecords
     {
         /// <summary>
-        /// The day after the end date, so the end date counts as a whole day.
-        /// </summary>
-        internal static DateTime After(DateTime end)
-        {
-            return end < DateTime.MaxValue.AddDays(-1) ? end.Date.AddDays(1) : DateTime.MaxValue;
-        }
-
-        /// <summary>
         /// The loans with the status asked for, and with a share held by the lender when one is
         /// given.
         /// </summary>
@@ -66,7 +58,7 @@ namespace MoneylenderEntities3.Reporting
         /// </summary>
         internal static List<TempRecord> Transactions(IPortfolioAccess data, ReportTemplate report, ReportFilterLoanStatus status, Lender lender)
         {
-            DateTime after = After(report.EndDate);
+            DateTime after = ReportRun.DayAfter(report.EndDate);
             List<TempRecord> records = new List<TempRecord>();
             foreach (LoanData loan in Loans(data, status, lender))
                 foreach (LoanTransaction transaction in loan.AccountTransactions(report.DefaultAccount).Where(t => t.TransactionDate >= report.StartDate && t.TransactionDate < after))
@@ -140,7 +132,7 @@ namespace MoneylenderEntities3.Reporting
             accountId = account == null ? Guid.Empty : account.AccountID;
             if (account == null)
                 return new List<LoanTransaction>();
-            DateTime after = After(end);
+            DateTime after = ReportRun.DayAfter(end);
             return data.GetTransactions(account.AccountID).Where(t => t.TransactionDate >= from && t.TransactionDate < after).OrderBy(t => t.TransactionSortableNumber).ToList();
         }
     }
@@ -158,33 +150,6 @@ namespace MoneylenderEntities3.Reporting
         protected override void compileRows(BackgroundWorker worker, DoWorkEventArgs e)
         {
             records = ReportRecords.Transactions(data, Report, LoanFilterOption, TargetLender);
-        }
-    }
-
-    public partial class TotalsReport
-    {
-        /// <summary>
-        /// The payments collected in the report's period on the loans with the report's status (and
-        /// the target lender's loans), each with its loan and the loan's servicing borrower and
-        /// lender.
-        /// </summary>
-        protected override void compileRows(BackgroundWorker worker, DoWorkEventArgs e)
-        {
-            DateTime after = ReportRecords.After(Report.EndDate);
-            srpcds = new List<SummaryOfPaymentsRecord>();
-            foreach (Loan loan in filterLoans(data.Read<Loan>().ToList()))
-            {
-                LoanData bundle = new LoanData(data, loan);
-                if (TargetLender != null && !bundle.LenderSettings.Any(s => s.LenderID == TargetLender.LenderID))
-                    continue;
-                foreach (Payment payment in bundle.Payments)
-                {
-                    SummaryOfPaymentsRecord record = new SummaryOfPaymentsRecord { Payment = payment, Loan = loan, Borrower = bundle.ServicingBorrower, Lender = bundle.ServicingLender };
-                    if (record.DateCollected >= Report.StartDate && record.DateCollected < after)
-                        srpcds.Add(record);
-                }
-            }
-            srpcds = srpcds.OrderBy(r => r.DateCollected).ToList();
         }
     }
 
