@@ -205,7 +205,7 @@ namespace MoneylenderEntities3
             {
                 case ReportColumnFormats.ShortDate: return string.Format("{0:d}", value);
                 case ReportColumnFormats.DateTime: return string.Format("{0:g}", value);
-                case ReportColumnFormats.Currency: return string.Format(settings.CurrencyStringFormat, value);
+                case ReportColumnFormats.Currency: return settings.CurrencyToString(Convert.ToDouble(value));
                 case ReportColumnFormats.CleanCurrency: return string.Format("{0:#,##0.00}", value);
                 case ReportColumnFormats.Rate: return string.Format(settings.InterestStringFormat, value);
                 case ReportColumnFormats.Integer: return string.Format("{0:0}", value);

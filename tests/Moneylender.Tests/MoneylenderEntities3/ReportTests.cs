@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using MoneylenderEntities3;
+using MoneylenderEntities3.Records;
+using Xunit;
+
+namespace Moneylender.Tests.MoneylenderEntities3
+{
+    [Collection("Portfolio files")]
+    public class ReportTests
+    {
+        static Loan AddLoan(IPortfolioAccess portfolio, Lender lender, string accountNumber, string lastName, LoanClosedStatuses status, params (DateTime Date, double Amount)[] payments)
+        {
+            var borrower = new Borrower { BorrowerID = Guid.NewGuid(), LastName = lastName };
+            portfolio.Write(borrower);
+            var loan = PortfolioFiles.AddLoan(portfolio, borrower, lender, accountNumber);
+            loan.Closed = status;
+            portfolio.Write(loan);
+            foreach (var payment in payments)
+                portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = payment.Date, Amount = payment.Amount });
+            return loan;
+        }
+
+        static ReportTemplate NewTemplate(IPortfolioAccess portfolio, ReportTemplateTypes type, params ReportColumn[] columns)
+        {
+            var template = new ReportTemplate { ReportTemplateID = Guid.NewGuid(), ReportName = "Collections", ReportType = type, DefaultDates = ReportFilterDateTypes.Custom, StartDate = new DateTime(2024, 2, 1), EndDate = new DateTime(2024, 3, 31) };
+            portfolio.Write(template);
+            for (int i = 0; i < columns.Length; i++)
+            {
+                columns[i].ReportColumnID = Guid.NewGuid();
+                columns[i].ReportTemplateID = template.ReportTemplateID;
+                columns[i].ColumnSortNumber = i;
+                portfolio.Write(columns[i]);
+            }
+            return template;
+        }
+
+        [Fact]
+        public void APaymentSummaryListsThePaymentsOfItsDatesAndFiltersWithTheirTotals()
+        {
+            using (var files = new PortfolioFiles())
+            {
+                var portfolio = files.Open("reports.mlp3");
+                var lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending" };
+                portfolio.Write(lender);
+                AddLoan(portfolio, lender, "A-1", "Lee", LoanClosedStatuses.Open, (new DateTime(2024, 2, 15), 250), (new DateTime(2024, 3, 15), 250));
+                AddLoan(portfolio, lender, "B-1", "Moss", LoanClosedStatuses.Open, (new DateTime(2024, 3, 10), 400), (new DateTime(2024, 3, 20), 50));
+                AddLoan(portfolio, lender, "C-1", "Nash", LoanClosedStatuses.Satisfied, (new DateTime(2024, 1, 20), 100));
+                AddLoan(portfolio, lender, "D-1", "Orr", LoanClosedStatuses.Application, (new DateTime(2024, 3, 5), 300));
+                var template = NewTemplate(portfolio, ReportTemplateTypes.PaymentSummary,
+                    new ReportColumn { ColumnHeading = "Loan", ColumnDefinition = "Loan:AccountNumber", SummationOption = ReportSummationOption.StaticText, SummationText = "Total" },
+                    new ReportColumn { ColumnHeading = "Borrower", ColumnDefinition = "Borrower:LastName", SummationOption = ReportSummationOption.Count },
+                    new ReportColumn { ColumnHeading = "Collected", ColumnDefinition = "DateCollected", Format = ReportColumnFormats.ShortDate },
+                    new ReportColumn { ColumnHeading = "Amount", ColumnDefinition = "Payment:Amount", SummationOption = ReportSummationOption.Sum, Format = ReportColumnFormats.Currency });
+                portfolio.Write(new ReportFilter { ReportFilterID = Guid.NewGuid(), ReportTemplateID = template.ReportTemplateID, FieldName = "Payment:Amount", FilterType = ReportFilterTypes.GreaterEqual, Value = "100" });
+
+                // C-1 was paid before the report's dates, D-1 is an application (not one of "all
+                // loans"), and B-1's 50 is under the template's filter.
+                var report = ReportRun.Create(template.ReportType);
+                report.Run(portfolio, template, null);
+                Assert.Equal(new[] { "A-1", "B-1", "A-1" }, report.Rows.Select(r => r.Values[0]));
+                Assert.Equal(new[] { "Lee", "Moss", "Lee" }, report.Rows.Select(r => r.Values[1]));
+                Assert.Equal(new object[] { 250.0, 400.0, 250.0 }, report.Rows.Select(r => r.Values[3]));
+                Assert.Equal(new object[] { "Total", 3, 900.0, }, new[] { report.Totals[0], report.Totals[1], report.Totals[3] });
+                Assert.Null(report.Totals[2]);
+                Assert.Equal(portfolio.PortfolioSettings.CurrencyToString(900), report.FormatValue(report.Columns[3], report.Totals[3]));
+                Assert.Equal("Collections", report.Heading.Tags["ReportTitle"]);
+                Assert.Equal("Portfolio Total", report.Heading.Tags["LenderCompany"]);
+
+                // A shorter period leaves out February, and with it the first payment of A-1.
+                template.StartDate = new DateTime(2024, 3, 1);
+                report.Run(portfolio, template, null);
+                Assert.Equal(650.0, report.Totals[3]);
+                portfolio.Close();
+            }
+        }
+    }
+}
