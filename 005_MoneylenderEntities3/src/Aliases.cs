@@ -37,3 +37,30 @@ global using CSVColumnItem = ColumnDefinition;
 // The values of one printed check.
 global using CheckPrintData = MoneylenderEntities3.CheckData;
 global using PayABillRecord = MoneylenderEntities3.CheckData;
+
+// The cached record set of one loan.
+global using LoanDetails = MoneylenderEntities3.LoanData;
+global using LoanContext = MoneylenderEntities3.LoanData;
+global using CSGCSRDQRHLLDKVJZVQZ = MoneylenderEntities3.LoanData;
+global using XBZPXNHZQQRJGDNGPPJR = MoneylenderEntities3.LoanData;
+global using LoanBalanceSheet = MoneylenderEntities3.LoanData;
+global using LoanGetter = MoneylenderEntities3.LoanData;
+global using LoanTransactionAccessor = MoneylenderEntities3.LoanData;
+global using PortfolioAndSettings = MoneylenderEntities3.LoanData;
+global using LoanServicer = MoneylenderEntities3.LoanData;
+global using CompleteLoanRecord = MoneylenderEntities3.LoanData;
+
+// MineDex's schema, record and index under the names the portfolio code uses.
+global using RecordTemplate = DataTable;
+global using TemplateWrapper = DataTable;
+global using RecordBlob = MineDex.DynamicRecord;
+global using Entity = MineDex.DynamicRecord;
+global using IndexBase = MineDex.TableIndex;
+
+// The byte packer of the loan package.
+global using BytePacker = ByteBuffer;
+global using ByteArrayWrapperList = ByteBuffer;
+
+// A row of the loan list.
+global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
+global using DisplayLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;

@@ -188,7 +188,7 @@ public class PortableLoan
     private byte[] PackRecord(object record, RecordTemplate template)
     {
         RecordBlob blob = new RecordBlob(template, record);
-        return template.Serialize(blob);
+        return template.WriteRow(blob);
     }
 
     private T UnpackRecord<T>(byte[] data, Dictionary<String, RecordTemplate> templates)
@@ -198,7 +198,7 @@ public class PortableLoan
     }
     private T UnpackRecord<T>(byte[] data, RecordTemplate template)
     {
-        return (T)template.Deserialize(data).ToRecord(typeof(T));
+        return (T)template.Deserialize(data).ToObject(typeof(T));
     }
 
     public Loan Loan { get; set; }

@@ -13,4 +13,9 @@ public partial class Preferences
     /// </summary>
     public string FormatPercent(double rate) => InterestRateToStringFormatSideOnly(rate);
     public string FormatPercentDecimals(double rate) => InterestRateToStringFormatSideOnly(rate);
+
+    /// <summary>
+    /// Which of Columns the loan list shows (the flags set by FlagColumn).
+    /// </summary>
+    public System.Collections.BitArray ColumnEnabled => ColumnFlags;
 }

@@ -382,4 +382,61 @@ public class ByteBuffer
     {
         return ToArray();
     }
+
+    /// <summary>
+    /// Appends a block with its length (same as AppendDataWithLength).
+    /// </summary>
+    public void AddBlock(byte[] data)
+    {
+        AppendDataWithLength(data);
+    }
+
+    /// <summary>
+    /// A copy of the bytes in this buffer (same as ToArray).
+    /// </summary>
+    public byte[] GetBytes()
+    {
+        return ToArray();
+    }
+
+    /// <summary>
+    /// Reads a block written by AddBlock and moves offset past it (same as ReadDataWithLength).
+    /// </summary>
+    public static byte[] ReadBlock(byte[] data, ref int offset)
+    {
+        return ReadDataWithLength(data, ref offset);
+    }
+
+    /// <summary>
+    /// Appends a value (same as Append; the names the loan list rows use).
+    /// </summary>
+    public void AddData(double value) { Append(value); }
+    public void AddData(int value) { Append(value); }
+    public void AddData(bool value) { Append(value); }
+    public void AddData(byte value) { Append(value); }
+    public void AddData(byte[] data) { Append(data); }
+
+    /// <summary>
+    /// Appends UTF-8 text with its length (same as AppendUtf8WithLength).
+    /// </summary>
+    public void AddEncodedString(string value)
+    {
+        AppendUtf8WithLength(value ?? "");
+    }
+
+    /// <summary>
+    /// A copy of the bytes in this buffer (same as ToArray).
+    /// </summary>
+    public byte[] ToByteArray()
+    {
+        return ToArray();
+    }
+
+    /// <summary>
+    /// Reads text written by AddEncodedString and moves offset past it (same as ReadUtf8WithLength).
+    /// </summary>
+    public static string ReadEncodedString(byte[] data, ref int offset)
+    {
+        return ReadUtf8WithLength(data, ref offset);
+    }
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using MineDex;
-using Nyx.UI.Interface;
-using Nyx.UI.Library;
 
 namespace MoneylenderEntities3
 {

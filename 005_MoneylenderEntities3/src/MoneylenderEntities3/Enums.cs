@@ -119,6 +119,7 @@ namespace MoneylenderEntities3
         Application = 3,
         [Description("Denied Application")]
         DeniedApplication = 4,
+        None = Open,
     }
 
     [TypeConverter(typeof(EnumDescriptionTypeConverter))]
@@ -206,6 +207,7 @@ namespace MoneylenderEntities3
         Closing = 3,
         Closed = 4,
         VersionMismatch = 5,
+        PasswordRequired = Opening,
     }
 
     public enum PortfolioOpenOutcome : int

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace MoneylenderEntities3
 {
@@ -9,6 +11,18 @@ namespace MoneylenderEntities3
     {
         public IPortfolioAccess Portfolio => Access;
 
+        public IPortfolioAccess ConnectedPortfolio => Access;
+
         public List<Records.LoanTransaction> GetTransactions(Records.AccountType account) => AccountTransactions(account);
+
+        /// <summary>
+        /// The custom value of that name on the record, with its full text, or null.
+        /// </summary>
+        public Records.CustomValue FindCustomField(Guid recordID, RecordID recordType, string name)
+        {
+            var value = Access.Matches<Records.CustomValue>(v => v.ParentID == recordID).FirstOrDefault(v => v.RecordType == recordType && v.Name == name);
+            value?.RetrieveExtraBinaryData(Access);
+            return value;
+        }
     }
 }

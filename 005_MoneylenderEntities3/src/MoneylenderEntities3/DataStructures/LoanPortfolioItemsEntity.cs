@@ -1,15 +1,10 @@
-using Nyx.Wrappers;
 using System;
 using System.Collections;
 using System.Linq;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.DataStructures;
-using MoneylenderEntities3.DataStructures.DisplayClasses;
-using Nyx.Common;
 using Evlatia.ValueConverters;
-using Nyx.Dialogs;
 using System.Windows;
-using Nyx.WPF;
 using MineDex;
 
 namespace MoneylenderEntities3.DataStructures
@@ -376,7 +371,7 @@ namespace MoneylenderEntities3.DataStructures
                     }
                     // The initial rate is read at the later of the rate's start date and the
                     // loan's origination date.
-                    return initialRate.GetRate(initialRate.FirstInstance.MaxDate(portfolio.Loan.OriginationDate), portfolio.ConnectedPortfolio);
+                    return initialRate.GetRate(initialRate.FirstInstance > portfolio.Loan.OriginationDate ? initialRate.FirstInstance : portfolio.Loan.OriginationDate, portfolio.ConnectedPortfolio);
                 }
                 else if (column.ColumnName == "LoanCurrentRate")
                 {
@@ -468,7 +463,7 @@ namespace MoneylenderEntities3.DataStructures
             ErrorMessage = ByteArrayWrapperList.ReadEncodedString(data, ref offset);
             HasErrors = BitConverter.ToBoolean(data, offset); offset += 1;
             DisplayStatus = (ListOfLoans.LoanDisplayStatus)data[offset]; offset += 1;
-            LoanID = data.ToGuid(offset); offset += 16;
+            LoanID = new Guid(data.Skip(offset).Take(16).ToArray()); offset += 16;
             Closed = (LoanClosedStatuses)data[offset]; offset += 1;
             // The arrays are sized by the enabled-column bits, not by the settings' column count,
             // and disabled slots stay null.

@@ -6,7 +6,7 @@ using System.Linq.Expressions;
 
 namespace MoneylenderEntities3.Records
 {
-    public class LoanInterestSetting : ISchedule
+    public partial class LoanInterestSetting : ISchedule
     {
         /// <summary>
         /// Public value used by other code; nothing in this class reads it.

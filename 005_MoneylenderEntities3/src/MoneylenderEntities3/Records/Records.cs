@@ -184,7 +184,7 @@ namespace MoneylenderEntities3.Records {
 		[Field(FieldTypes.Text, Length = MaximumDescriptionLength)]
 		public string Description { get; set; }
 
-		[Field(FieldTypes.Integer)]
+		[Field(FieldTypes.Enum)]
 		public PaymentTypes PaymentType { get; set; }
 
 		/// <remarks>
@@ -256,7 +256,7 @@ namespace MoneylenderEntities3.Records {
 		[Field(FieldTypes.UniqueReference, IndexType = IndexTypes.Sortable)]
 		public Guid ParentID { get; set; }
 
-		[Field(FieldTypes.Enum)]
+		[Field(FieldTypes.Int16)]
 		public RecordID RecordType { get; set; }
 
 		[Field(FieldTypes.Text, Length = 100)]
