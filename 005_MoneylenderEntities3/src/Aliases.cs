@@ -64,3 +64,6 @@ global using ByteArrayWrapperList = ByteBuffer;
 // A row of the loan list.
 global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using DisplayLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
+
+// The portfolio kept in a file.
+global using HTKRPMFLMFMMQMMVKMDG = MoneylenderEntities3.FilePortfolio;

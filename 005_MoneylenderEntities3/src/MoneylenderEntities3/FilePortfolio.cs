@@ -51,6 +51,7 @@ namespace MoneylenderEntities3
         private DBFile file;
         private DataConnector store;
         private Preferences settings = new Preferences();
+        private Preferences settingsBefore;
         private bool modified;
         private readonly Dictionary<Guid, LoanSummary> displayLoans = new Dictionary<Guid, LoanSummary>();
         private PortfolioConnectionStates connectionState = PortfolioConnectionStates.NotOpen;
@@ -95,7 +96,9 @@ namespace MoneylenderEntities3
 
         /// <summary>
         /// Unlocks the file with the password; a file that was just created takes it as its
-        /// password. False (and still waiting for a password) when the password is wrong.
+        /// password. False (and still waiting for a password) when the password is wrong. The
+        /// portfolio's settings become the program's current ones (Common.Settings) until it
+        /// closes.
         /// </summary>
         public bool OpenActualFileWithPassword(string password)
         {
@@ -126,6 +129,7 @@ namespace MoneylenderEntities3
                 settings.Deserialize(savedSettings);
             else
                 file.HeaderData = settings.Serialize();
+            settingsBefore = Common.Settings;
             Common.Settings = settings;
 
             connectionState = PortfolioConnectionStates.Open;
@@ -147,6 +151,8 @@ namespace MoneylenderEntities3
             {
                 connectionState = PortfolioConnectionStates.Closing;
                 file.Close();
+                if (Common.Settings == settings && settingsBefore != null)
+                    Common.Settings = settingsBefore;
             }
             file = null;
             store = null;
@@ -165,6 +171,7 @@ namespace MoneylenderEntities3
         public bool IsUpgradeNecessary() => file != null && !file.IsLatest;
 
         public string GetFileName() => config?.FilePath;
+        public string FileName => GetFileName();
         public bool IsModified() => modified;
         public void SetModified(bool isModified) { modified = isModified; }
 

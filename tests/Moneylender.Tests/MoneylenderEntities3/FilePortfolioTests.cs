@@ -71,6 +71,7 @@ namespace Moneylender.Tests.MoneylenderEntities3
                 Assert.Equal("L-0041", portfolio.nextAccountNumber());
                 portfolio.Close();
 
+                var before = Common.Settings;
                 portfolio = files.Open("settings.mlp3");
                 settings = portfolio.PortfolioSettings;
                 Assert.Same(settings, Common.Settings);
@@ -82,6 +83,7 @@ namespace Moneylender.Tests.MoneylenderEntities3
                 Assert.Contains(settings.Columns, c => c.ColumnName == "LoanAmountDue" && c.IsCurrency);
                 Assert.Equal("L-0042", portfolio.nextAccountNumber());
                 portfolio.Close();
+                Assert.Same(before, Common.Settings);
             }
         }
 
