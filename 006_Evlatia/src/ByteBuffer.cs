@@ -384,6 +384,33 @@ public class ByteBuffer
     }
 
     /// <summary>
+    /// Appends ASCII text (same as Append; the name the NACHA file writer calls).
+    /// </summary>
+    public void WriteString(string value)
+    {
+        Append(value);
+    }
+
+    /// <summary>
+    /// Appends ASCII text, one ASCII character or bytes (same as Append; the names the NACHA batch
+    /// and entry writers call).
+    /// </summary>
+    public void Write(string value)
+    {
+        Append(value);
+    }
+
+    public void Write(char value)
+    {
+        Append(value);
+    }
+
+    public void Write(byte[] data)
+    {
+        Append(data);
+    }
+
+    /// <summary>
     /// Appends a block with its length (same as AppendDataWithLength).
     /// </summary>
     public void AddBlock(byte[] data)
