@@ -67,3 +67,13 @@ global using DisplayLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItem
 
 // The portfolio kept in a file.
 global using HTKRPMFLMFMMQMMVKMDG = MoneylenderEntities3.FilePortfolio;
+
+// Statements, letters and templates.
+global using EscrowAnalysisLine = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
+global using MoneylenderChannel = Preferences;
+global using UsaForm1098Data = InterestStatement;
+global using TaxForm1098 = InterestStatement;
+global using Form1098 = InterestStatement;
+global using UsaForm1096Data = FormReportSummary;
+global using TaxForm1096 = FormReportSummary;
+global using Form1096TransmissionInformation = FormReportSummary;
