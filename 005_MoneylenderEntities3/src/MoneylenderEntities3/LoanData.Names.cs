@@ -15,6 +15,8 @@ namespace MoneylenderEntities3
 
         public List<Records.LoanTransaction> GetTransactions(Records.AccountType account) => AccountTransactions(account);
 
+        public List<Records.LoanTransaction> HSPWCTMMTQFVJTSSRFTH(Records.AccountType account) => AccountTransactions(account);
+
         /// <summary>
         /// The custom value of that name on the record, with its full text, or null.
         /// </summary>
