@@ -35,8 +35,9 @@ global using Currency = Preferences;
 global using CSVColumnItem = ColumnDefinition;
 
 // The values of one printed check.
-global using CheckPrintData = MoneylenderEntities3.CheckData;
-global using PayABillRecord = MoneylenderEntities3.CheckData;
+global using CheckData = NewPayment;
+global using CheckPrintData = NewPayment;
+global using PayABillRecord = NewPayment;
 
 // The cached record set of one loan.
 global using LoanDetails = MoneylenderEntities3.LoanData;

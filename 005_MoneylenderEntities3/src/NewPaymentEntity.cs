@@ -1,7 +1,5 @@
 using AutoPayIntercom;
 using MineDex;
-using MineDex.Definitions;
-using MineDex.RelationalTables;
 using System.Data.SqlTypes;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,13 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 
 using MineDex;
-using Nyx.UI.Library;
 
-using Newtonsoft.Json;
 
 using MoneylenderEntities3.Records;
-using MoneylenderEntities3.Utilities;
-using Nyx.UI.Interface;
 
 
 namespace MoneylenderEntities3
