@@ -14,6 +14,12 @@ namespace MoneylenderEntities3
         public IPortfolioAccess ConnectedPortfolio => Access;
 
         public List<Records.LoanTransaction> GetTransactions(Records.AccountType account) => AccountTransactions(account);
+        public List<Records.LoanTransaction> Transactions(Records.AccountType account) => AccountTransactions(account);
+        public List<Records.LoanTransaction> HSPWCTMMTQFVJTSSRFTH(Records.AccountType account) => AccountTransactions(account);
+        public List<Records.LoanTransaction> GCPZBRNBFKRWSBLFFXBW(Records.AccountType account) => AccountTransactions(account);
+        public void HNTCPNPJSDCQHVRVSLJZ(List<Records.Payment> payments) => AdjustPaymentList(payments);
+        public void MLLMHHSKGNRQKHWNRLPP(List<Records.Payment> payments) => SetPaymentCollection(payments);
+        public IPortfolioAccess RXSGPCKVHNJLGHRQFHTW => Access;
 
         /// <summary>
         /// The custom value of that name on the record, with its full text, or null.
