@@ -214,6 +214,17 @@ namespace Evlatia
         }
 
         /// <summary>
+        /// count bytes from the cryptographic random generator, e.g. a fresh challenge.
+        /// </summary>
+        public static byte[] GenerateRandomBytes(int count)
+        {
+            var bytes = new byte[count];
+            using (var rng = RandomNumberGenerator.Create())
+                rng.GetBytes(bytes);
+            return bytes;
+        }
+
+        /// <summary>
         /// The words of a search text, lower-cased: "Smith  Auto" gives { "smith", "auto" }; empty or
         /// null text gives none.
         /// </summary>

@@ -57,13 +57,36 @@ namespace MoneylenderInterface
         {
           listVM.SelectedLoans.CollectionChanged -= selectedLoansCollectionChanged;
           listVM.PropertyChanged -= listVM_PropertyChanged;
+          Follow(listVM, false);
         }
         Set(() => ListVM, ref listVM, value);
         if (listVM != null)
         {
           listVM.SelectedLoans.CollectionChanged += selectedLoansCollectionChanged;
           listVM.PropertyChanged += listVM_PropertyChanged;
+          Follow(listVM, true);
         }
+      }
+    }
+
+    /// <summary>
+    /// The list follows the loans its portfolio recalculates, adds and deletes.
+    /// </summary>
+    private static void Follow(LoanVMList list, bool follow)
+    {
+      if (list.PortfolioItem == null)
+        return;
+      if (follow)
+      {
+        list.PortfolioItem.LoanRecalculated += list.ReRenderLoan;
+        list.PortfolioItem.LoanAdded += list.AddLoan;
+        list.PortfolioItem.LoanDeleted += list.DeleteLoan;
+      }
+      else
+      {
+        list.PortfolioItem.LoanRecalculated -= list.ReRenderLoan;
+        list.PortfolioItem.LoanAdded -= list.AddLoan;
+        list.PortfolioItem.LoanDeleted -= list.DeleteLoan;
       }
     }
 
