@@ -226,7 +226,7 @@ namespace Moneylender2
             // The next backup is never less than one minute away, even when the last backup is
             // long overdue or LastBackupDate is still default. This stops an immediate backup
             // right after settings or the portfolio change.
-            AutoBackupDate = Evlatia.Common.Max(DateTime.Now.AddMinutes(1), LastBackupDate.AddMilliseconds(BackupSpan));
+            AutoBackupDate = Evlatia.Common.MaxDate(DateTime.Now.AddMinutes(1), LastBackupDate.AddMilliseconds(BackupSpan));
             RescheduleTimer();
         }
 

@@ -106,11 +106,7 @@ namespace Evlatia
         /// <summary>
         /// The later of two dates.
         /// </summary>
-<<<<<<< HEAD
-        public static DateTime Max(DateTime first, DateTime second)
-=======
         public static DateTime MaxDate(DateTime first, DateTime second)
->>>>>>> main
         {
             return first > second ? first : second;
         }
