@@ -40,6 +40,7 @@ public partial class Preferences
         public DateTime AutoPayLastSync { get; set; } = DateTime.MinValue;
         public bool UseLongDates { get; set; }
         public bool CCSender { get; set; }
+        public bool ShowPromissoryNote { get; set; }
         public int LeadDaysForMaturityWarning { get; set; } = 65;
         public bool DefaultInterestOnDayOfClosing { get; set; }
         public bool LenientLateFees { get; set; } = true;

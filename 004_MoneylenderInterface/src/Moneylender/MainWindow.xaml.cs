@@ -331,7 +331,7 @@ namespace MoneylenderInterface
         {
             var ptf = data as FilePortfolio;
 
-            var outputStream = StorageManager.OpenMemoryStream(ptf.GetSource() as StorageManager, FilePortfolio.DefaultPassword, FilePortfolio.DefaultNewDatabasePassword);
+            var outputStream = ptf.OpenMemoryStream(FilePortfolio.DefaultNewDatabasePassword);
             if (outputStream == null)
                 return;
 

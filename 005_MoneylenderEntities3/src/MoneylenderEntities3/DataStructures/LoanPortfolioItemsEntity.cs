@@ -17,6 +17,10 @@ namespace MoneylenderEntities3.DataStructures
         public int GracePeriod { get; set; }
         public int LatenessValue { get; set; }
         public static bool SupportedByAutoPay = true;
+        /// <summary>
+        /// Whether the loan list colours the rows of due and late loans (the user's setting).
+        /// </summary>
+        public static bool HighlightDueAccounts = true;
         public bool AutoPayDisabled { get; set; } = true;
         public bool AutoPaySyncNeeded { get; set; }
         public bool AutoPayScheduled { get; set; }
