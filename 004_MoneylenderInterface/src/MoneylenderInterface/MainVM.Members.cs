@@ -4,13 +4,15 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shell;
-using System.Windows.Threading;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
+
+[assembly: InternalsVisibleTo("Moneylender.Tests")]
 
 namespace MoneylenderInterface
 {
@@ -73,7 +75,7 @@ namespace MoneylenderInterface
             if (File.Exists(demoPath))
                 File.Delete(demoPath);
             CommonTasks.New.Create(new CommonOpenOptions(), demoPath);
-            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => OpenFilePortfolio(demoPath)));
+            SynchronizationContext.Current?.Post(state => OpenFilePortfolio(demoPath), null);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace MoneylenderInterface.Controls
         public LoanListItem(Row row)
         {
             DataContext = row;
-            Render();
+            Loaded += (sender, e) => Render();
         }
 
         /// <summary>
