@@ -37,3 +37,72 @@ global using CSVColumnItem = ColumnDefinition;
 // The values of one printed check.
 global using CheckPrintData = MoneylenderEntities3.CheckData;
 global using PayABillRecord = MoneylenderEntities3.CheckData;
+
+// The loan calculator: one class, under the names its modules, engines and callers use.
+global using GGLVLXTZVKQPPWPMKPVM = MoneylenderEntities3.Calculator.LoanCalculator;
+global using LoanTransactionEngine = MoneylenderEntities3.Calculator.LoanCalculator;
+global using TransactionProcessor = MoneylenderEntities3.Calculator.LoanCalculator;
+global using TransactionRecorder = MoneylenderEntities3.Calculator.LoanCalculator;
+global using LoanCore = MoneylenderEntities3.Calculator.LoanCalculator;
+global using LoanEvents = MoneylenderEntities3.Calculator.LoanCalculator;
+global using IPersistence = MoneylenderEntities3.Calculator.LoanCalculator;
+global using ILoanPaymentSetter = MoneylenderEntities3.Calculator.LoanCalculator;
+global using EvergreenCalc = MoneylenderEntities3.Calculator.LoanCalculator;
+global using LoanCalculatorProcessor = MoneylenderEntities3.Calculator.LoanCalculator;
+global using ProcessedLoan = MoneylenderEntities3.Calculator.LoanCalculator;
+global using BalanceData = MoneylenderEntities3.Calculator.LoanCalculator;
+
+// The payoff quote the modules fill.
+global using RCSFWSBBRVKJTSXRSFVV = PayoffQuote;
+global using LoanQuoteState = PayoffQuote;
+global using ILoanPayment = PayoffQuote;
+global using ILoanTransaction = PayoffQuote;
+global using PaymentOptionsState = PayoffQuote;
+global using LoanPayoff = PayoffQuote;
+global using PayoffAmounts = PayoffQuote;
+global using PayoffComponents = PayoffQuote;
+global using ICharges = PayoffQuote;
+
+// The engines of the amortized and payday, line-of-credit and informal loans.
+global using GGRWSNNNGDFKJHSBZGVW = AmortizedLoanEngine;
+global using ZFJKPBNLGZJBNFBZQHHK = LineOfCreditEngine;
+global using PRXJNFPCDCDFCBSKSHDQ = ScheduledLoanEngine;
+
+// The modules, by the slot the engines put them in (readable and obfuscated names).
+global using ReportSupport = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
+global using XZFDRMHVSTMDRXGJQWBW = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
+global using RegularPaymentModule = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
+global using PaymentDateGenerator = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
+global using ScheduledPayment = MoneylenderEntities3.Calculator.EvergreenPaymentModule.ScheduledPaymentItem;
+global using VPVHVQHXPDNQKLJTVBRK = MoneylenderEntities3.Calculator.PaymentDateGeneratorModule;
+global using KZRJKNTWJZMRZXBBLDXZ = MoneylenderEntities3.Calculator.DailyAdbAccrualModule;
+global using MonthlyInterestModule = MoneylenderEntities3.Calculator.DailyAdbAccrualModule;
+global using ScheduledInterestModule = MoneylenderEntities3.Calculator.DailyAdbAccrualModule;
+global using LZQFXCDXSGZCFQLFWNDD = MoneylenderEntities3.DailyInterestLoanModule;
+global using DailyInterestModule = MoneylenderEntities3.DailyInterestLoanModule;
+global using HTHHQHNGPWZVWGHBZCPX = MoneylenderEntities3.Calculator.PrincipalModule;
+global using ZJFRJTZZRHLHKBXTFBLG = MoneylenderEntities3.Calculator.LateFeesv2;
+global using PaymentModule = MoneylenderEntities3.Calculator.LateFeesv2;
+global using PCKBCVSJTWLKDQXZRLPP = MoneylenderEntities3.OtherFees;
+global using FeeModule = MoneylenderEntities3.OtherFees;
+global using TPSZRHHNKBTHRKNKHRLW = MoneylenderEntities3.Extension;
+global using CustomChargeModule = MoneylenderEntities3.Extension;
+global using MonthlyEscrowDueModule = MoneylenderEntities3.DPZFMKGZZGZLQMSPJFRJ;
+global using QRWVDKQMTHXQFLDCZHLB = MoneylenderEntities3.Calculator.EscrowDueModule;
+global using DailyEscrowDueModule = MoneylenderEntities3.Calculator.EscrowDueModule;
+global using SJFDBVKFNMLGMPWMTSCJ = MoneylenderEntities3.BrameviaDeserialization.Escrow;
+global using EscrowDisbursementModule = MoneylenderEntities3.BrameviaDeserialization.Escrow;
+global using KPMBMRMSVBBJVSMPJRJH = MoneylenderEntities3.Calculator.LoanAdjustmentModule;
+global using AdjustmentModule = MoneylenderEntities3.Calculator.LoanAdjustmentModule;
+global using HXHFRTWXMCMCRNJGRTLT = MoneylenderEntities3.Calculator.CapitalizeInterestModule;
+global using BalanceModule = MoneylenderEntities3.Calculator.CapitalizeInterestModule;
+global using KSTZFVDBFKRCGGBRGXLD = MoneylenderEntities3.Calculator.LoanTerminationPaymentReader;
+global using WBRNMJKFVCJGTLZNHLCG = MoneylenderEntities3.AmortizedLoan;
+global using DailyLateFeeModule = MoneylenderEntities3.AmortizedLoan;
+global using MonthlyLateFeeModule = MoneylenderEntities3.AmortizedLoan;
+global using DFTNVBCVWZNCFDQTHHFD = MoneylenderEntities3.Calculator.SpecialCircumstance_Calculator;
+global using DelinquencyModule = MoneylenderEntities3.Calculator.SpecialCircumstance_Calculator;
+global using PMKKWKZQNSTCXRCSXTJW = MoneylenderEntities3.Calculator.CompletePayoff_Calculator;
+global using PayoffModule = MoneylenderEntities3.Calculator.CompletePayoff_Calculator;
+global using BCBKSMTQKWMKCFJMDHCR = MoneylenderEntities3.Calculator.RuleOf78Module;
+global using ScheduleEventSource = Evlatia.Scheduling.Schedule;

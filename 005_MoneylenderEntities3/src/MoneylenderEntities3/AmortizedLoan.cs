@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MoneylenderEntities3.Records;
-using MoneylenderEntities3.Reports;
 using Evlatia;
 
 namespace MoneylenderEntities3
@@ -90,7 +89,7 @@ namespace MoneylenderEntities3
                     if (setting == null)
                         setting = context.FTBMHFNTMTJRMGZVTLDN.rpMod.FMSZQGPMBVZNWPFWBJFJ();
 
-                    if (setting.PaymentMode == PaymentModes.DebitBilling)
+                    if (setting.PaymentMode == PaymentMode.FixedAmount)
                     {
                         // Example: payment 400 plus fixed additional 100 at ratio 0.25 gives a
                         // threshold of 125.

@@ -37,6 +37,34 @@ namespace MoneylenderEntities3
         public static string CurrencyStringTaxFormat => Settings.CurrencyStringTaxFormat;
         public static string GenericCurrencyFormat => Settings.GenericCurrencyFormat;
 
+        /// <summary>
+        /// An amount rounded as the open portfolio rounds money.
+        /// </summary>
+        public static double RoundAmount(double amount) => Settings.RoundAmount(amount);
+
+        /// <summary>
+        /// An amount written in the open portfolio's currency format.
+        /// </summary>
+        public static string FormatAmount(double amount) => Settings.FormatCurrency(amount);
+
+        // Dates and copies the calculator takes from here.
+        public static DateTime MinDate(DateTime first, DateTime second) => Evlatia.Common.MinDate(first, second);
+        public static DateTime Min(DateTime first, DateTime second) => Evlatia.Common.MinDate(first, second);
+        public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) => Evlatia.Common.MaxDate(first, second);
+
+        /// <summary>
+        /// Copies the public properties of source to target, except the names listed.
+        /// </summary>
+        public static void BTMKFLVFKMJPJJCJXJHG(object source, object target, string[] except)
+        {
+            foreach (var property in source.GetType().GetProperties())
+            {
+                if (Array.IndexOf(except, property.Name) >= 0 || !property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0)
+                    continue;
+                property.SetValue(target, property.GetValue(source, null), null);
+            }
+        }
+
         public void SetDemoMode(bool demoMode)
         {
             Limits.SetDemoMode(demoMode);

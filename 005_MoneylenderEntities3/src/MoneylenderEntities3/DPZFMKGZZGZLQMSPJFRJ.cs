@@ -20,6 +20,20 @@ namespace MoneylenderEntities3
 		public void PreInitialize(GGLVLXTZVKQPPWPMKPVM ledger, IPortfolioAccess portfolio, Loan loan)
 		{
 		}
+		/// <summary>
+		/// Takes the loan's escrow charges and its closing date, and charges escrow with each regular
+		/// payment billed.
+		/// </summary>
+		public void Initialize(GGLVLXTZVKQPPWPMKPVM ledger, IPortfolioAccess portfolio, Loan loan)
+		{
+			escrowSettings = ledger.Data.EscrowCharges;
+			closeDate = loan.Closed != LoanClosedStatuses.Open ? loan.ClosedDate : DateTime.MaxValue;
+			loanId = loan.LoanID;
+			if (escrowSettings.Count > 0)
+			{
+				ledger.GWRJGBRZSLMJBXKVGRHR += OnTransactionPosted;
+			}
+		}
 		private void OnTransactionPosted(GGLVLXTZVKQPPWPMKPVM ledger, AccountType accountType, double amount, DateTime date, RecordID recordType, Guid recordId)
 		{
 			if (recordType != RecordID.LoanPaymentSetting)

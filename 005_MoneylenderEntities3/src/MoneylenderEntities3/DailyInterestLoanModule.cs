@@ -46,6 +46,25 @@ namespace MoneylenderEntities3
             portfolioAccess = PortfolioAccessItem;
         }
 
+        /// <summary>
+        /// Takes the loan's interest settings and their posting dates, the loan's day count and
+        /// rounding, and its closing date, after which no interest accrues; accrual starts at the
+        /// first disbursement. Payments and postings to the balance accrue interest up to their date.
+        /// </summary>
+        public void Initialize(ProcessedLoan LoanItem, IPortfolioAccess PortfolioAccessItem, Loan CopyLoan)
+        {
+            interestSettings = LoanItem.Data.Rates;
+            interestBearing = CopyLoan.CompoundingInterest;
+            dailyInterestModifier = CopyLoan.DailyInterestModifier;
+            roundDailyInterest = CopyLoan.MatchMlp2DailyCalculations;
+            thirtyDayMonths = CopyLoan.SkipInterestOn31;
+            endDate = CopyLoan.Closed != LoanClosedStatuses.Open ? CopyLoan.ClosedDate : DateTime.MaxValue;
+            interestDates = Evlatia.Scheduling.ScheduleManager.GetOccurrences(interestSettings.Select(setting => (Evlatia.Scheduling.ISchedule)setting).ToList(), DateTime.Today.AddYears(100));
+            if (LoanItem.Data.Principal.Any()) lastInterestDate = LoanItem.Data.Principal.Min(principal => principal.DatePaid);
+            LoanItem.AddInterest += OnAddInterest;
+            LoanItem.TransactionAdded += OnTransactionAdded;
+        }
+
         private void OnAdvanceDate(ProcessedLoan loan, DateTime date)
         {
             if (finished) return;
@@ -122,7 +141,7 @@ namespace MoneylenderEntities3
             // A zero or credit balance accrues no interest.
             if (LoanBalance <= 0) return;
 
-            double InterestAmount = CalculateInterest(LoanBalance, TransactionDays, dailyInterestModifier, InterestItem.InterestRate(date, loan.LastInterestDate), roundDailyInterest, InterestItem.InterestType == LoanInterestTypes.AnnualDailyContinuous, out string InterestTransactionDescription, portfolioAccess.PortfolioSettings);
+            double InterestAmount = CalculateInterest(LoanBalance, TransactionDays, dailyInterestModifier, InterestItem.GetInterestRate(date, portfolioAccess), roundDailyInterest, InterestItem.InterestType == LoanInterestTypes.AnnualDailyContinuous, out string InterestTransactionDescription, portfolioAccess.PortfolioSettings);
 
             if (InterestAmount <= 0) return;
 
@@ -204,7 +223,7 @@ namespace MoneylenderEntities3
 
             if (interestSettings.Count < 1) return;
 
-            if (loan.Transactions.Count < 1 || loan.FundedTransactions.Count < 1) return;
+            if (loan.LedgerTransactions.Count < 1 || loan.FundedTransactions.Count < 1) return;
 
             // The quote uses the latest setting already in effect on the payoff date.
             LoanInterestSetting InterestItem = interestSettings.LastOrDefault(setting => setting.FirstInstance <= QuoteDate);
@@ -215,11 +234,10 @@ namespace MoneylenderEntities3
             
             DateTime? LastDate;
 
-            LoanTransaction TransactionItem = loan.Transactions.LastOrDefault(transaction => transaction.TransactionDate <= QuoteDate && transaction.SourceRecordType == RecordID.LoanInterestSetting);
+            LoanTransaction TransactionItem = loan.LedgerTransactions.LastOrDefault(transaction => transaction.TransactionDate <= QuoteDate && transaction.SourceRecordType == RecordID.LoanInterestSetting);
 
-            // With no interest posted yet, the start date is the quote date shifted by the gap
-            // between the first setting's start and the first funding date.
-            if (TransactionItem == null) LastDate = QuoteDate.SafeAdd(interestSettings[0].FirstInstance.SafeSubtraction(loan.FundedTransactions.First().TransactionDate));
+            // With no interest posted yet, interest runs from the first funding date.
+            if (TransactionItem == null) LastDate = loan.FundedTransactions.First().TransactionDate;
             else LastDate = TransactionItem.TransactionDate;
 
             // This uses the balance after the last funded transaction on or before the quote date.
@@ -235,13 +253,13 @@ namespace MoneylenderEntities3
             if (NumberOfDays <= 0) return;
 
             // Per-diem is one day's rounded interest on the balance, independent of NumberOfDays.
-            payoffAmounts.PerDiemInterest = portfolioAccess.PortfolioSettings.RoundValueByPortfolioSettings(CalculatorManager.GetDailyModifier(loan.LoanSettings.DailyInterestModifier, portfolioAccess.PortfolioSettings.InterestModifier) * InterestItem.InterestRate(QuoteDate, loan.LastInterestDate) / 100 * LastBalance);
-            double InterestAmount = CalculateInterest(LastBalance, NumberOfDays, dailyInterestModifier, InterestItem.InterestRate(QuoteDate, loan.LastInterestDate), roundDailyInterest, InterestItem.InterestType == LoanInterestTypes.AnnualDailyContinuous, out string interestDescription, portfolioAccess.PortfolioSettings);
+            payoffAmounts.PerDiemInterest = portfolioAccess.PortfolioSettings.RoundValueByPortfolioSettings(CalculatorManager.GetDailyModifier(loan.LoanSettings.DailyInterestModifier, portfolioAccess.PortfolioSettings.InterestModifier) * InterestItem.GetInterestRate(QuoteDate, portfolioAccess) / 100 * LastBalance);
+            double InterestAmount = CalculateInterest(LastBalance, NumberOfDays, dailyInterestModifier, InterestItem.GetInterestRate(QuoteDate, portfolioAccess), roundDailyInterest, InterestItem.InterestType == LoanInterestTypes.AnnualDailyContinuous, out string interestDescription, portfolioAccess.PortfolioSettings);
 
             if (InterestAmount <= 0) return;
 
             payoffAmounts.DailyInterest = InterestAmount;
-            payoffAmounts.DailyInterestDescription = portfolioAccess.PortfolioSettings.ValueToString(InterestAmount) + " (" + portfolioAccess.PortfolioSettings.ValueToString(LastBalance) + " @ " + portfolioAccess.PortfolioSettings.RateToString(InterestItem.InterestRate(QuoteDate, loan.LastInterestDate)) + " for " + NumberOfDays.ToString("N0") + " days)";
+            payoffAmounts.DailyInterestDescription = portfolioAccess.PortfolioSettings.ValueToString(InterestAmount) + " (" + portfolioAccess.PortfolioSettings.ValueToString(LastBalance) + " @ " + portfolioAccess.PortfolioSettings.RateToString(InterestItem.GetInterestRate(QuoteDate, portfolioAccess)) + " for " + NumberOfDays.ToString("N0") + " days)";
         }
 
         public void setStartingDate(ProcessedLoan loan, DateTime startDate, DateTime workDate)

@@ -37,6 +37,14 @@ namespace MoneylenderEntities3
         {
         }
 
+        /// <summary>
+        /// Takes the loan's settings for this module's extension account.
+        /// </summary>
+        public void Initialize(BalanceData engine, IPortfolioAccess access, Loan loan)
+        {
+            _settings = engine.Data.ExtensionSettings.Where(setting => setting.ExtensionAccountNumber == _accountNumber).ToArray();
+        }
+
         public void PerformTansaction(BalanceData engine, DateTime forDate)
         {
             if (_schedule == null) return;
@@ -84,7 +92,7 @@ namespace MoneylenderEntities3
 
             foreach (LoanExtensionAccountSetting setting in _settings)
             {
-                if (setting.ScheduleType == ScheduleTypes.OneTime)
+                if (setting.ScheduleType == ScheduleTypes.Once)
                 {
                     // One-time charges before minDate are dropped so recalculating from a later
                     // date does not repeat them.

@@ -35,6 +35,17 @@ namespace MoneylenderEntities3
             _access = access;
         }
 
+        /// <summary>
+        /// Takes the loan's fee settings; fees paid at closing are booked once the loan is closed,
+        /// on its closing date.
+        /// </summary>
+        public void Initialize(BalanceData engine, IPortfolioAccess access, Loan loan)
+        {
+            _settings = engine.Data.OtherFees.ToArray();
+            _applyClosingFees = loan.Closed != LoanClosedStatuses.Open;
+            _closingDate = loan.ClosedDate;
+        }
+
         public void PerformTansaction(BalanceData engine, DateTime forDate)
         {
             if (_schedule == null) return;
@@ -119,7 +130,7 @@ namespace MoneylenderEntities3
                 }
                 else
                 {
-                    if (setting.ScheduleType == ScheduleTypes.OneTime)
+                    if (setting.ScheduleType == ScheduleTypes.Once)
                     {
                         // One-time fees dated before minDate are never scheduled, so a restart
                         // after that date does not charge them again.

@@ -102,5 +102,25 @@ namespace Evlatia
                     targetProperty.SetValue(target, property.GetValue(source, null), null);
             }
         }
+
+        /// <summary>
+        /// The later of two dates.
+        /// </summary>
+        public static DateTime MaxDate(DateTime first, DateTime second)
+        {
+            return first > second ? first : second;
+        }
+
+        /// <summary>
+        /// The earlier of two dates.
+        /// </summary>
+        public static DateTime MinDate(DateTime first, DateTime second)
+        {
+            return first < second ? first : second;
+        }
+
+        // Names the loan calculator and the refresh scheduler call.
+        public static DateTime VBZTVVXNHHMWXJCLDKKD(DateTime first, DateTime second) { return MinDate(first, second); }
+        public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) { return MaxDate(first, second); }
     }
 }

@@ -25,12 +25,20 @@ namespace MoneylenderEntities3.BrameviaDeserialization
 			get { return _nextDate; }
 		}
 
-		public void PreInitialize(Loan loan, IPortfolioAccess access, MoneylenderEntities3.Records.Loan unused)
+		public void PreInitialize(LoanCalculator loan, IPortfolioAccess access, MoneylenderEntities3.Records.Loan unused)
 		{
 			this.access = access;
 		}
 
-		public void PerformTansaction(Loan l, DateTime transactDate)
+		/// <summary>
+		/// Takes the loan's escrow disbursements.
+		/// </summary>
+		public void Initialize(LoanCalculator l, IPortfolioAccess access, MoneylenderEntities3.Records.Loan loan)
+		{
+			escrows = l.Data.EscrowDisbursements;
+		}
+
+		public void PerformTansaction(LoanCalculator l, DateTime transactDate)
 		{
 			// Takes every disbursement dated on or before transactDate; unpaid ones are passed
 			// over and never revisited.
@@ -55,9 +63,9 @@ namespace MoneylenderEntities3.BrameviaDeserialization
 			}
 		}
 
-		public void QuotePayoff(Loan l, DateTime pretendDate, DateTime pretendSince, PayoffStatement answer)
+		public void QuotePayoff(LoanCalculator l, DateTime pretendDate, DateTime pretendSince, PayoffQuote answer)
 		{
-			LoanTransaction q = l.Transactions.LastOrDefault(t => t.TransactionDate <= pretendDate);
+			LoanTransaction q = l.AccountTransactions(AccountType.Escrow).LastOrDefault(t => t.TransactionDate <= pretendDate);
 			// No transaction by the quote date, or a non-negative balance, means no shortfall to
 			// report.
 			if (q == null || q.AccountBalance >= 0)
@@ -73,13 +81,13 @@ namespace MoneylenderEntities3.BrameviaDeserialization
 			}
 		}
 
-		public void Unload(Loan loan, IPortfolioAccess access)
+		public void Unload(LoanCalculator loan, IPortfolioAccess access)
 		{
 		}
 
 		#endregion
 
-		public void setStartingDate(Loan _unused, DateTime transactFrom, DateTime since)
+		public void setStartingDate(LoanCalculator _unused, DateTime transactFrom, DateTime since)
 		{
 			index = 0;
 			// Disbursements dated before transactFrom are skipped without being recorded.

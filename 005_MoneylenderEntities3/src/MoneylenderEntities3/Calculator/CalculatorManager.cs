@@ -93,7 +93,7 @@ namespace MoneylenderEntities3.Calculator
             // reads the scheduled dates and amounts.
             calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.PreInitialize(calculator, portfolio, loanCopy);
             calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.Initialize(calculator, portfolio, loanCopy);
-            foreach (XZFDRMHVSTMDRXGJQWBW.RQMKFKZSNNPNZMLKLCGS scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments()
+            foreach (XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments()
             )
             {
                 payments.Add(new Payment
@@ -180,7 +180,7 @@ namespace MoneylenderEntities3.Calculator
             // The amount is set on the first entry after Initialize, so Initialize cannot replace
             // it before the payments are generated.
             calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.QKGXVHVSRZFTDQXTLSCQ[0].PaymentAmount = paymentAmount;
-            foreach (XZFDRMHVSTMDRXGJQWBW.RQMKFKZSNNPNZMLKLCGS scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments())
+            foreach (XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments())
             {
                 payments.Add(new Payment
                 {
@@ -272,7 +272,7 @@ namespace MoneylenderEntities3.Calculator
 
             calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.PreInitialize(calculator, portfolio, loanCopy);
             calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.Initialize(calculator, portfolio, loanCopy);
-            foreach (XZFDRMHVSTMDRXGJQWBW.RQMKFKZSNNPNZMLKLCGS scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments()
+            foreach (XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments()
                          .Where(item =>
                              item.Date >= schedule.AmortizationPaymentBeginDate))
             {
@@ -663,17 +663,17 @@ namespace MoneylenderEntities3.Calculator
                     return GetDailyRateFactor(dailyInterestModifier, defaultModifier) * 7.0;
                 case ScheduleTypes.Biweekly:
                     return GetDailyRateFactor(dailyInterestModifier, defaultModifier) * 14.0;
-                case ScheduleTypes.SemiMonthly:
+                case ScheduleTypes.Semimonthly:
                     return 0.041666666666666664;
                 case ScheduleTypes.Quarterly:
                     return 0.25;
                 case ScheduleTypes.Bimonthly:
                     return 0.16666666666666666;
-                case ScheduleTypes.Biyearly:
+                case ScheduleTypes.Biennially:
                     return 2.0;
-                case ScheduleTypes.SemiYearly:
+                case ScheduleTypes.Semiannually:
                     return 0.5;
-                case ScheduleTypes.Yearly:
+                case ScheduleTypes.Annually:
                     return 1.0;
                 default:
                     throw new Exception("APR Interest schedule not supported for schedule " +
@@ -683,7 +683,7 @@ namespace MoneylenderEntities3.Calculator
 
         /// <summary>
         /// Returns 1 divided by the day-count basis: 366, 365.25, 365, 360 or 336. Default uses
-        /// defaultModifier in its place, so a defaultModifier of Default would recurse without end.
+        /// defaultModifier in its place, and 365 days when that is Default too.
         /// </summary>
         public static double GetDailyRateFactor(DailyInterestModifier dailyInterestModifier,
             DailyInterestModifier defaultModifier)
@@ -691,7 +691,7 @@ namespace MoneylenderEntities3.Calculator
             switch (dailyInterestModifier)
             {
                 case DailyInterestModifier.Default:
-                    return GetDailyRateFactor(defaultModifier, defaultModifier);
+                    return GetDailyRateFactor(defaultModifier, DailyInterestModifier.Days365);
                 case DailyInterestModifier.Days366:
                     return 0.00273224043715847;
                 case DailyInterestModifier.Days36525:
@@ -716,9 +716,9 @@ namespace MoneylenderEntities3.Calculator
         {
             switch (scheduleType)
             {
-                case ScheduleTypes.Yearly:
+                case ScheduleTypes.Annually:
                     return 0.002777777777777778;
-                case ScheduleTypes.Biyearly:
+                case ScheduleTypes.Biennially:
                     return 0.001388888888888889;
                 case ScheduleTypes.Bimonthly:
                     return 0.016666666666666666;
@@ -732,9 +732,9 @@ namespace MoneylenderEntities3.Calculator
                     return 1.0;
                 case ScheduleTypes.Quarterly:
                     return 0.011111111111111112;
-                case ScheduleTypes.SemiYearly:
+                case ScheduleTypes.Semiannually:
                     return 0.005555555555555556;
-                case ScheduleTypes.SemiMonthly:
+                case ScheduleTypes.Semimonthly:
                     return 0.06666666666666667;
                 case ScheduleTypes.Weekly:
                     return 0.14285714285714285;
@@ -761,23 +761,29 @@ namespace MoneylenderEntities3.Calculator
                     return 0.019230769230769232;
                 case ScheduleTypes.Biweekly:
                     return 0.038461538461538464;
-                case ScheduleTypes.SemiMonthly:
+                case ScheduleTypes.Semimonthly:
                     return 0.041666666666666664;
                 case ScheduleTypes.Quarterly:
                     return 0.25;
                 case ScheduleTypes.Bimonthly:
                     return 0.16666666666666666;
-                case ScheduleTypes.Biyearly:
+                case ScheduleTypes.Biennially:
                     return 2.0;
-                case ScheduleTypes.SemiYearly:
+                case ScheduleTypes.Semiannually:
                     return 0.5;
-                case ScheduleTypes.Yearly:
+                case ScheduleTypes.Annually:
                     return 1.0;
                 default:
                     throw new Exception("APR Interest schedule not supported for schedule " +
                                         scheduleType.ToString());
             }
         }
+
+        // Names the modules and the API handler call.
+        public static double GetDailyModifier(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
+        public static double GetDailyFactor(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
+        public static double GetDailyFactor(ScheduleTypes scheduleType, DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetPeriodRateFactor(scheduleType, dailyInterestModifier, defaultModifier); }
+        public static GGLVLXTZVKQPPWPMKPVM RXHPRGLQBRCTJLHSGFDR(IPortfolioAccess portfolio, Loan loan) { return GetCalculator(portfolio, loan); }
 
         /// <summary>
         /// Line-of-credit, informal, payday and explicit-amortization loans return false, and so
@@ -805,9 +811,9 @@ namespace MoneylenderEntities3.Calculator
 
         public static void RecalculateAndSave(IPortfolioAccess portfolio, Loan loan)
         {
-            // A loan type with no calculator makes CreateCalculator return null, and this call
-            // then throws.
-            CreateCalculator(portfolio, loan).TZRHNZFGXFDCRWWPMQTV(portfolio);
+            // A loan type with no calculator makes CreateCalculator return null, and the loan is
+            // written as it is.
+            CreateCalculator(portfolio, loan)?.TZRHNZFGXFDCRWWPMQTV(portfolio);
             portfolio.Write(loan);
         }
     }

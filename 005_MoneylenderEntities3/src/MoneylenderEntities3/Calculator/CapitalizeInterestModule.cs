@@ -89,7 +89,7 @@ namespace MoneylenderEntities3.Calculator
         {
             // With no schedule, nextDate is MaxValue, so PerformTansaction never runs and
             // capitalizeDates is never used.
-            if (scheduleType == ScheduleTypes.None || scheduleType == ScheduleTypes.Undefined)
+            if (scheduleType == ScheduleTypes.None || scheduleType == ScheduleTypes.Unknown)
             {
                 nextDate = DateTime.MaxValue;
                 return;
@@ -102,7 +102,7 @@ namespace MoneylenderEntities3.Calculator
             // whatever the start date.
             schedule.FirstInstance = originationDate;
 
-            schedule.NoEnd = ScheduleEndTypes.DoNotEnd;
+            schedule.NoEnd = ScheduleEndTypes.NoEnd;
             schedule.LastInstance = endDate;
 
             capitalizeDates = ScheduleManager.GetScheduleDates((ISchedule)schedule, endDate);

@@ -1,4 +1,3 @@
-using MoneylenderEntities3.SettingsXML;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +18,16 @@ namespace MoneylenderEntities3.Calculator
         {
             Settings = Portfolio.PortfolioSettings;
             this.IgnoreFutureDays = ParentLoan.IgnoreFutureDaysForOverpayment;
+        }
+
+        /// <summary>
+        /// Takes the loan's payments and checks each billed regular payment for an overpayment.
+        /// </summary>
+        public void Initialize(LoanEvents LEvents, IPortfolioAccess Portfolio, Loan ParentLoan)
+        {
+            Payments = LEvents.Data.Payments;
+            LoanID = ParentLoan.LoanID;
+            LEvents.CommitTransaction += OnTransactionCommitted;
         }
 
         void OnTransactionCommitted(LoanEvents Event, MoneylenderEntities3.Records.AccountType Account, double SourceValue, DateTime EffectiveDate, RecordID SourceType, Guid SourceId)
@@ -55,7 +64,7 @@ namespace MoneylenderEntities3.Calculator
             if (LastAmountDue == null || LastAmountDue.AccountBalance >= 0)
                 return;
             var amountdue = -LastAmountDue.AccountBalance;
-            var applyablepayments = Payments.Where(k => k.PaymentDate > DateChargedTill && k.PaymentDate < EffectiveDate && (k.PaymentType == PaymentTypes.Standard || k.PaymentType == PaymentTypes.InterestOnly || k.PaymentType == PaymentTypes.Payoff)).ToList();
+            var applyablepayments = Payments.Where(k => k.PaymentDate > DateChargedTill && k.PaymentDate < EffectiveDate && (k.PaymentType == PaymentTypes.Regular || k.PaymentType == PaymentTypes.InterestOnly || k.PaymentType == PaymentTypes.Payoff)).ToList();
 
             // OldBalance comes from the committed payment-setting value; adding the escrow charge
             // gives the most an overpayment may offset.

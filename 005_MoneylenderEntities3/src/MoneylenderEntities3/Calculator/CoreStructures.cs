@@ -1,4 +1,3 @@
-using Nyx.Tools.Calculator;
 using System;
 using System.Collections.Generic;
 using MoneylenderEntities3.Records;

@@ -1,4 +1,3 @@
-using Nyx.Common;
 using Evlatia.Scheduling;
 using MoneylenderEntities3.Records;
 using System;
@@ -36,6 +35,23 @@ namespace MoneylenderEntities3.Calculator
         public void PreInitialize(LoanTransactionEngine dailyInterestPerformer, IPortfolioAccess portfolioAccess, Loan recordInterest)
         {
             // no-op
+        }
+
+        /// <summary>
+        /// Takes the loan's interest settings, whose schedules give the dates interest is booked on,
+        /// and its day count; the first period runs from the first disbursement. Interest compounds
+        /// into the interest-bearing balance when the loan says so.
+        /// </summary>
+        public void Initialize(LoanTransactionEngine dailyInterestPerformer, IPortfolioAccess portfolioAccess, Loan recordInterest)
+        {
+            loanInterestSettings = dailyInterestPerformer.Data.Rates;
+            ddInterestModifier = recordInterest.DailyInterestModifier;
+            InterestSheduleIsAsset = recordInterest.CompoundingInterest;
+            lastScheduleDates = ScheduleManager.GetOccurrences(loanInterestSettings.Select(setting => (ISchedule)setting).ToList(), DateTime.Today.AddYears(100));
+            settingNdx = 0;
+            currentScheduleNdx = 0;
+            mnextDate = lastScheduleDates.Count > 0 ? lastScheduleDates[0] : DateTime.MaxValue;
+            LastInterestDate = dailyInterestPerformer.Data.Principal.Any() ? dailyInterestPerformer.Data.Principal.Min(principal => principal.DatePaid) : mnextDate;
         }
 
         public void PerformTansaction(LoanTransactionEngine dailyInterestPerformer, DateTime dailyDate)
@@ -102,7 +118,7 @@ namespace MoneylenderEntities3.Calculator
             }
 
             double dd = CalculatorManager.GetDailyFactor(lis.ScheduleType, ddInterestModifier, dailyInterestPerformer.PortfolioInterface.PortfolioSettings.InterestModifier);
-            double annualPercentage = lis.GetAnnualRate(dailyDate, dailyInterestPerformer.PortfolioInterface);
+            double annualPercentage = lis.GetInterestRate(dailyDate, dailyInterestPerformer.PortfolioInterface);
             dd *= annualPercentage / 100;
 
             double adb = GetADB(dailyInterestPerformer);
@@ -151,7 +167,7 @@ namespace MoneylenderEntities3.Calculator
             {
                 // Clamping to LastInterestDate keeps days before the period out of the sum, and
                 // the loop then ends.
-                DateTime st = Evlatia.Common.NyxDateUtils.Min(dailyInterestPerformer.LoanTransactionList[trNdx].TransactionDate, LastInterestDate);
+                DateTime st = Evlatia.Common.MaxDate(dailyInterestPerformer.LoanTransactionList[trNdx].TransactionDate, LastInterestDate);
                 ts = day.Subtract(st);
                 int numDays = ts.Days;
                 // Transactions after NextDate give non-positive spans and are skipped, though day
@@ -207,7 +223,7 @@ namespace MoneylenderEntities3.Calculator
             // The per-diem is always one day's interest on the ADB, set even when the
             // remaining-days quote below returns zero.
             payoff.PerDiemInterest = dailyInterestPerformer.PortfolioInterface.PortfolioSettings.TruncateCurrency(CalculatorManager.GetDailyFactor(dailyInterestPerformer.LoanRecord.DailyInterestModifier,
-                dailyInterestPerformer.PortfolioInterface.PortfolioSettings.InterestModifier) * lis.GetAnnualRate(quoteDateRange, dailyInterestPerformer.PortfolioInterface) / 100 * adb);
+                dailyInterestPerformer.PortfolioInterface.PortfolioSettings.InterestModifier) * lis.GetInterestRate(quoteDateRange, dailyInterestPerformer.PortfolioInterface) / 100 * adb);
 
             // Counts the closing day as an interest day.
             if (payoff.InterestOnDayOfClosing) quoteDateRange = quoteDateRange.AddDays(1);
@@ -216,13 +232,13 @@ namespace MoneylenderEntities3.Calculator
 
             double di = dailyInterestPerformer.PortfolioInterface.PortfolioSettings.TruncateCurrency(CalculatorManager.GetDailyFactor(dailyInterestPerformer.LoanRecord.DailyInterestModifier,
                 dailyInterestPerformer.PortfolioInterface.PortfolioSettings.InterestModifier) *
-                lis.GetAnnualRate(quoteDateRange, dailyInterestPerformer.PortfolioInterface) / 100 * adb * daysRemaining);
+                lis.GetInterestRate(quoteDateRange, dailyInterestPerformer.PortfolioInterface) / 100 * adb * daysRemaining);
 
             if (di <= 0) return;
 
             payoff.DailyInterest = di;
             payoff.DailyInterestDescription = dailyInterestPerformer.PortfolioInterface.PortfolioSettings.FormatCurrency(di) + " (" +
-                dailyInterestPerformer.PortfolioInterface.PortfolioSettings.FormatCurrency(adb) + " ADB @ " + dailyInterestPerformer.PortfolioInterface.PortfolioSettings.FormatPercentage(lis.GetAnnualRate(quoteDateRange, dailyInterestPerformer.PortfolioInterface)) + " for " + daysRemaining.ToString("N0") + " days)";
+                dailyInterestPerformer.PortfolioInterface.PortfolioSettings.FormatCurrency(adb) + " ADB @ " + dailyInterestPerformer.PortfolioInterface.PortfolioSettings.FormatPercentage(lis.GetInterestRate(quoteDateRange, dailyInterestPerformer.PortfolioInterface)) + " for " + daysRemaining.ToString("N0") + " days)";
         }
 
         public void setStartingDate(LoanTransactionEngine dailyInterestPerformer, DateTime nextDate, DateTime rollOverDate)

@@ -28,11 +28,27 @@ namespace MoneylenderEntities3.Calculator
 		{
 		}
 
+		/// <summary>
+		/// Takes the loan's escrow charges and its closing date; escrow is charged with a regular
+		/// payment received before its due date, or else when the due date is billed.
+		/// </summary>
+		public void Initialize(ILoanPaymentSetter lps, IPortfolioAccess access, Loan l)
+		{
+			_listSettings = lps.Data.EscrowCharges;
+			_dtInitial = l.Closed != LoanClosedStatuses.Open ? l.ClosedDate : DateTime.MaxValue;
+			_loanID = l.LoanID;
+			if (_listSettings.Count > 0)
+			{
+				lps.LoanPaid += new ILoanPaymentSetter.LoanReleasedEvent(ReleaseEscrow);
+				lps.PaymentStarting += Charge;
+			}
+		}
+
 		void Charge(ILoanPaymentSetter lps, double dAmount, DateTime tsCharge, PaymentTypes ptType, Payment pmt)
 		{
 			// At most one pending escrow charge is booked at a time. It is skipped while escrow is
 			// still due, for non-regular payments, or when there are no settings.
-			if (lps.EscrowDue.Balance > 0 || ptType != PaymentTypes.RegularPayment || _listSettings.Count < 1 || _dPendingCharge > 0)
+			if (lps.EscrowDue.Balance > 0 || ptType != PaymentTypes.Regular || _listSettings.Count < 1 || _dPendingCharge > 0)
 				return;
 			
 			LoanEscrowSetting s = _listSettings.LastOrDefault(r => r.StartDate <= tsCharge && r.EndDate >= tsCharge);

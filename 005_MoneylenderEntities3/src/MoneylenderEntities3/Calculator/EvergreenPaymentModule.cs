@@ -158,7 +158,7 @@ namespace MoneylenderEntities3.Calculator
             return Math.Max( 0, Math.Min(InterestDue, MaturedInterest.Value + MaturedAsset.Value + Charges.Value - Principal.Value));
         }
         
-        public void QuotePayoff(EvergreenCalc TI_ACC, DateTime TI_Date, DateTime TI_Through, LoanSummary TI_SummAc)
+        public void QuotePayoff(EvergreenCalc TI_ACC, DateTime TI_Date, DateTime TI_Through, PayoffQuote TI_SummAc)
         {
         }
 

@@ -46,6 +46,19 @@ namespace MoneylenderEntities3.Calculator
             _portfolio = portfolio;
         }
 
+        /// <summary>
+        /// Takes the loan's late fee settings and grace period (int.MinValue on the loan means the
+        /// portfolio's), stops late fees at the closing date of a closed loan, and listens for the
+        /// amounts due that the regular payments bill.
+        /// </summary>
+        public void Initialize(LoanCore sender, IPortfolioAccess portfolio, Loan cl)
+        {
+            _fees = sender.Data.LateFees;
+            _defaultGrace = cl.GracePeriod == int.MinValue ? portfolio.PortfolioSettings.GracePeriod : cl.GracePeriod;
+            if (cl.Closed != LoanClosedStatuses.Open) _finalDateDt = cl.ClosedDate;
+            sender.BalanceComputed += Overall_BalanceComputed;
+        }
+
         void Overall_BalanceComputed(LoanCore sender, AccountType type, double amount, DateTime date, RecordID forID, Guid forRecord)
         {
             // Only amount-due events from payment settings create late entries. This also keeps
@@ -122,10 +135,10 @@ namespace MoneylenderEntities3.Calculator
                 LoanLateFeeSetting fee = _loanLates.First(x => x.LateDate <= loanLateMax).FeeSetting;
                 _loanLates.Remove(_loanLates.First(x => x.LateDate <= loanLateMax));
 
-                // TakePortfolio uses the portfolio's flag. Otherwise only an explicit True waives.
+                // UsePortfolio uses the portfolio's flag. Otherwise only an explicit True waives.
                 // The percent below is taken from the fee only when it is explicitly True, and
                 // from the portfolio in every other case.
-                bool noFeesWithReg = fee.NoLateFeeIfRegPayment == NoLateFeeIfRegPayment.TakePortfolio ? _portfolio.PortfolioSettings.NoLateFeeIfRegPaymentReceived : fee.NoLateFeeIfRegPayment == NoLateFeeIfRegPayment.True;
+                bool noFeesWithReg = fee.NoLateFeeIfRegPayment == NoLateFeeIfRegPayment.UsePortfolio ? _portfolio.PortfolioSettings.NoLateFeeIfRegPaymentReceived : fee.NoLateFeeIfRegPayment == NoLateFeeIfRegPayment.True;
                 int percentForNoFees = _portfolio.PortfolioSettings.NoLateFeeIfPaymentPercent;
                 if (fee.NoLateFeeIfRegPayment == NoLateFeeIfRegPayment.True) percentForNoFees = fee.NoLateFeeIfPaymentPercent;
                 if (!CheckNoFees(sender, forgiveness, date, lDate, amount, noFeesWithReg, percentForNoFees))
@@ -176,16 +189,16 @@ namespace MoneylenderEntities3.Calculator
                                 // Repeating fees stop re-queuing when the same late date was just
                                 // charged, and they stop two months beyond today. The repeating
                                 // kinds would otherwise queue new entries without end.
-                                if (fee.LastLateFDate == lDate || lDate > DateTime.Today.AddMonths(2)) break;
+                                if (fee.FinalSettlementLateDate == lDate || lDate > DateTime.Today.AddMonths(2)) break;
                                 LoanLate newLoanLate = new LoanLate() { DueDate = date, LateDate = lDate.AddDays(1), ForgivenessDate = forgiveness, PaymentAmount = amount, FeeSetting = fee };
                                 _loanLates.Add(newLoanLate);
 
                                 AddLateFee(sender, lDate, fee.FeeAmount, fee.LateFeeID, fee.AlwaysEarnsInterest, fee.FeesAreNotDue);
-                                fee.LastLateFDate = lDate;
+                                fee.FinalSettlementLateDate = lDate;
                                 break;
                             case LateFeeTypes.PerDiemWeekdays:
                                 {
-                                    if (fee.LastLateFDate == lDate || lDate > DateTime.Today.AddMonths(2)) break;
+                                    if (fee.FinalSettlementLateDate == lDate || lDate > DateTime.Today.AddMonths(2)) break;
                                     LoanLate ln = new LoanLate() { DueDate = date, LateDate = lDate.AddDays(1), ForgivenessDate = forgiveness, PaymentAmount = amount, FeeSetting = fee };
                                     // The next weekday charge skips the weekend. Friday plus one
                                     // day is Saturday, which moves to Monday. Sunday only occurs
@@ -195,7 +208,7 @@ namespace MoneylenderEntities3.Calculator
                                     _loanLates.Add(ln);
 
                                     AddLateFee(sender, lDate, fee.FeeAmount, fee.LateFeeID, fee.AlwaysEarnsInterest, fee.FeesAreNotDue);
-                                    fee.LastLateFDate = lDate;
+                                    fee.FinalSettlementLateDate = lDate;
                                     break;
                                 }
                             case LateFeeTypes.MonthlyRecurring:
@@ -203,12 +216,12 @@ namespace MoneylenderEntities3.Calculator
                                     // Monthly recurring fees may be queued up to thirteen months
                                     // beyond today, further than the two-month limit used for the
                                     // per-diem kinds.
-                                    if (fee.LastLateFDate == lDate || lDate > DateTime.Today.AddMonths(13)) break;
+                                    if (fee.FinalSettlementLateDate == lDate || lDate > DateTime.Today.AddMonths(13)) break;
                                     LoanLate ln = new LoanLate() { DueDate = date, LateDate = lDate.AddMonths(1), ForgivenessDate = forgiveness, PaymentAmount = amount, FeeSetting = fee };
                                     _loanLates.Add(ln);
 
                                     AddLateFee(sender, lDate, fee.FeeAmount, fee.LateFeeID, fee.AlwaysEarnsInterest, fee.FeesAreNotDue);
-                                    fee.LastLateFDate = lDate;
+                                    fee.FinalSettlementLateDate = lDate;
                                     break;
                                 }
                         }

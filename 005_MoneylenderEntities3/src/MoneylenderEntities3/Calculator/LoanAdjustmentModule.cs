@@ -23,6 +23,16 @@ namespace MoneylenderEntities3.Calculator
 
         public void PreInitialize(TransactionProcessor Processor, IPortfolioAccess Portfolio, Loan Loan) { }
 
+        /// <summary>
+        /// Interest and fee adjustments also move the interest-bearing balance when the loan's
+        /// interest compounds.
+        /// </summary>
+        public void Initialize(TransactionProcessor Processor, IPortfolioAccess Portfolio, Loan Loan)
+        {
+            payOffs = Processor.Data.Adjustments;
+            principalBearsInterest = Loan.CompoundingInterest;
+        }
+
         public void PerformTansaction(TransactionProcessor Processor, DateTime Date)
         {
             // Posts every adjustment dated on or before Date, assuming payOffs is in date order.

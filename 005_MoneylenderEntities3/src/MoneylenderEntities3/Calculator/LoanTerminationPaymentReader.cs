@@ -44,6 +44,22 @@ namespace MoneylenderEntities3.Calculator
         }
 
         /// <summary>
+        /// Takes the loan's payments. Interest paid lowers the interest-bearing balance when the
+        /// loan's interest compounds into it.
+        /// </summary>
+        public virtual void Initialize(LoanCalculatorProcessor processor, IPortfolioAccess access, Loan loan)
+        {
+            paymentsCollection = processor.Data.Payments;
+            reduceAmountDue = loan.CompoundingInterest;
+        }
+
+        // The names under which the payment-holding module derived from this one reaches it.
+        protected List<Payment> RMWNPKQVCTWTXRZWFFGQ => paymentsCollection;
+        protected int QNFPPXGGXFSFPFTJZZXZ { get => nextPaymentIndex; set => nextPaymentIndex = value; }
+        protected DateTime HSSWBJJCTDFDKKPFHHXR { get => nextDate; set => nextDate = value; }
+        protected void VCWPRBZRTZDLZMXPTBFD(LoanCalculatorProcessor loanAccount, Payment paymentRecord, DateTime currentDate) { ApplyPayment(loanAccount, paymentRecord, currentDate); }
+
+        /// <summary>
         /// Performs the transaction expected
         /// </summary>
         /// <param name="loanAccount"></param>

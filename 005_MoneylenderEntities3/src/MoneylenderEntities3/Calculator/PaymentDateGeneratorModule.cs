@@ -1,4 +1,3 @@
-using Nyx.Common;
 using Evlatia.Scheduling;
 using MoneylenderEntities3.Records;
 using System;

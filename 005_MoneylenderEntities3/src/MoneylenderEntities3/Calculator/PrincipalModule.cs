@@ -24,6 +24,17 @@ namespace MoneylenderEntities3.Calculator {
         public void PreInitialize(IPersistence persistence, IPortfolioAccess portfolio, Loan loan) {
         }
 
+        /// <summary>
+        /// Takes the loan's disbursements and, for a loan closed unsatisfied, its charge-off on the
+        /// closing date.
+        /// </summary>
+        public void Initialize(IPersistence persistence, IPortfolioAccess portfolio, Loan loan) {
+            loanID = loan.LoanID;
+            principalSettings = persistence.Data.Principal;
+            chargeOffAmount = loan.ChargeOffAmount;
+            chargeOffDate = loan.Closed == LoanClosedStatuses.Unsatisfied && chargeOffAmount != 0 ? loan.ClosedDate : System.DateTime.MaxValue;
+        }
+
         public void PerformTansaction(IPersistence persistence, DateTime date) {
             if (date < nextDate) {
                 return;
@@ -82,12 +93,11 @@ namespace MoneylenderEntities3.Calculator {
             principalIndex = 0;
             while (principalIndex < principalSettings.Count && principalSettings[principalIndex].DatePaid < startDate) principalIndex++;
 
-            if (principalSettings.Count < 1) {
+            if (principalIndex == principalSettings.Count) {
                 nextDate = Common.MinDate(DateTime.MaxValue, chargeOffDate);
             } else {
-                // This uses the first setting rather than the one at the index, so after skipping,
-                // nextDate can be earlier than the first setting still to post.
-                nextDate = Common.MinDate(principalSettings[0].DatePaid, chargeOffDate);
+                // The first setting still to post gives the next date.
+                nextDate = Common.MinDate(principalSettings[principalIndex].DatePaid, chargeOffDate);
             }
         }
 

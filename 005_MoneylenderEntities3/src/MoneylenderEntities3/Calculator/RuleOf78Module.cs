@@ -1,4 +1,3 @@
-using Nyx.Common;
 using MoneylenderEntities3.Records;
 using System;
 using System.Linq;
@@ -10,8 +9,7 @@ namespace MoneylenderEntities3.Calculator
         public DateTime NextDate => mnextDate;
 
         /// <summary>
-        /// This flag is never assigned in this class, so QuotePayoff returns early unless it is set
-        /// elsewhere.
+        /// Set from the loan's rule-of-78s flag; without it QuotePayoff rebates nothing.
         /// </summary>
         private bool ActivateModule;
 
@@ -22,6 +20,16 @@ namespace MoneylenderEntities3.Calculator
         private DateTime RollOverDate;
 
         private IPortfolioSettings portfSettings;
+
+        /// <summary>
+        /// The precomputed interest is booked on the first disbursement; the payoff quote rebates
+        /// unearned interest by the rule of 78s when the loan uses it.
+        /// </summary>
+        public void Initialize(LoanTransactionEngine dailyInterestPerformer, IPortfolioAccess portfolioAccess, Loan recordInterest)
+        {
+            ActivateModule = recordInterest.RuleOf78s;
+            RollOverDate = dailyInterestPerformer.Data.Principal.Any() ? dailyInterestPerformer.Data.Principal.Min(principal => principal.DatePaid) : DateTime.MaxValue;
+        }
 
         public void PerformTansaction(LoanTransactionEngine dailyInterestPerformer, DateTime dailyDate)
         {

@@ -1,4 +1,3 @@
-using MoneylenderEntities3.SettingsXML;
 using System;
 using System.Linq;
 using MoneylenderEntities3.Records;
@@ -113,25 +112,25 @@ namespace MoneylenderEntities3.Calculator
 
         void HandleDeferredEscrow(LoanEvents LEvents, LoanSpecialSetting Special)
         {
-            var balance = LEvents.EscrowAccount.Balance;
+            var balance = LEvents.EscrowDue.Balance;
             if (balance <= 0)
                 return;
 
             if (Special.EscrowHandling == SpecialEscrowHandling.Waive)
-                LEvents.IssueTransaction(AccountType.EscrowCharge, -balance, Special.ReturnToNormalDate.AddDays(-1), Special.SpecialID, RecordID.LoanSpecialSetting, "Escrow Payments Waived");
+                LEvents.IssueTransaction(AccountType.EscrowDue, -balance, Special.ReturnToNormalDate.AddDays(-1), Special.SpecialID, RecordID.LoanSpecialSetting, "Escrow Payments Waived");
         }
 
         /// <summary>
-        /// Reinstating clears any positive late fee balance; otherwise captured charges are
+        /// Reinstating clears any positive amount due; otherwise captured charges are
         /// reissued at activation.
         /// </summary>
         void HandleReinstatement(LoanEvents LEvents, LoanSpecialSetting Special)
         {
             if (Special.ReinstateLoan)
             {
-                var balance = LEvents.LateFeeAccount.Balance;
+                var balance = LEvents.AmountDueAccount.Balance;
                 if (balance > 0)
-                    LEvents.IssueTransaction(AccountType.LateFee, -balance, Special.ReturnToNormalDate.AddDays(-1), Special.SpecialID, RecordID.LoanSpecialSetting, "Loan Reinstated");
+                    LEvents.IssueTransaction(AccountType.AmountDue, -balance, Special.ReturnToNormalDate.AddDays(-1), Special.SpecialID, RecordID.LoanSpecialSetting, "Loan Reinstated");
             }
             else
             {   
@@ -151,19 +150,31 @@ namespace MoneylenderEntities3.Calculator
 
                     if (activetran.SourceRecordType == RecordID.LoanPaymentSetting)
                         pushdateamount = Settings.ApplyFractionsToAmountDue(pushdateamount + activetran.Amount);
-                    else if (Special.EscrowHandling == SpecialEscrowHandling.Accrue && activetran.SourceRecordType == RecordID.LoanEscrowSetting)
+                    else if (Special.EscrowHandling == SpecialEscrowHandling.Nothing && activetran.SourceRecordType == RecordID.LoanEscrowSetting)
                         pushdateamount = Settings.ApplyFractionsToAmountDue(pushdateamount + activetran.Amount);                    
                 }
                 //This assumes that even if an escrow payment is found at some point in time, it is not dated from the far future. This should not be a problem since if the system 
                 //gets that far along it would need to jump to the next day first. This same sequence will calculate the payments in the future for this payment as well
                 if (pushdateamount > 0)
-                    LEvents.IssueTransaction(AccountType.LateFee, pushdateamount, Special.ReturnToNormalDate.AddDays(-1), Special.SpecialID, RecordID.LoanSpecialSetting, "Forbearance Concluded");
+                    LEvents.IssueTransaction(AccountType.AmountDue, pushdateamount, Special.ReturnToNormalDate.AddDays(-1), Special.SpecialID, RecordID.LoanSpecialSetting, "Forbearance Concluded");
             }
         }
 
         public void PreInitialize(LoanEvents LEvents, IPortfolioAccess Portfolio, Loan ParentLoan)
         {
             Settings = Portfolio.PortfolioSettings;
+        }
+
+        /// <summary>
+        /// Takes the loan's special circumstances in the order they return to normal, and watches
+        /// the postings they waive.
+        /// </summary>
+        public void Initialize(LoanEvents LEvents, IPortfolioAccess Portfolio, Loan ParentLoan)
+        {
+            Specials = Portfolio.Matches<LoanSpecialSetting>(special => special.LoanID == ParentLoan.LoanID).OrderBy(special => special.ReturnToNormalDate).ToArray();
+            current = 0;
+            LEvents.PaymentApplied += OnPaymentApplied;
+            LEvents.TransactionIssued += OnTransactionIssued;
         }
 
 
