@@ -1,8 +1,5 @@
 namespace MoneylenderEntities3
 {
-    using NyxBase.XBiAccess;
-    using NyxNetwork;
-    using MineDex.JNBiAccess;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -70,7 +67,7 @@ namespace MoneylenderEntities3
         public void Stop()
         {
             stopRequested = true;
-            if (refreshThread != null && refreshThread.ThreadState == System.Threading.ThreadState.Running)
+            if (refreshThread != null && refreshThread.IsAlive)
             {
                 refreshThread.Abort();
             }
@@ -108,7 +105,7 @@ namespace MoneylenderEntities3
                    {
                        // Counted before the skip checks, so closed and skipped loans still advance
                        // the progress.
-                       processed++;
+                       Interlocked.Increment(ref processed);
                        if (stopRequested)
                        {
                            return;
@@ -117,7 +114,7 @@ namespace MoneylenderEntities3
                        {
                            return;
                        }
-                       if (loan.Closed)
+                       if (loan.Closed != LoanClosedStatuses.Open)
                        {
                            return;
                        }

@@ -176,8 +176,9 @@ namespace MoneylenderEntities3.Calculator
                 day = st;
             }
 
-            // A zero-day period divides by zero, giving NaN or infinity rather than an exception.
-            return adb / totalDays;
+            // A zero-day period (an interest date on the first disbursement) has no balance to
+            // average.
+            return totalDays > 0 ? adb / totalDays : 0;
         }
 
         public void Unload(LoanTransactionEngine dailyInterestPerformer, IPortfolioAccess portfolioAccess)

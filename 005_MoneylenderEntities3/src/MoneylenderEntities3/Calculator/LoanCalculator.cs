@@ -258,19 +258,23 @@ namespace MoneylenderEntities3.Calculator
         }
 
         /// <summary>
-        /// Each step takes the earliest date a module asks for (from on, later than the last step)
-        /// and gives it to every module in order; it ends when none is left up to to.
+        /// Each step takes the earliest date a module asks for (from on, not before the last step)
+        /// and gives it to every module in order; it ends when none is left up to to. A date is
+        /// given again while a module still asks for it (a payment held to that same due date), at
+        /// most once per module.
         /// </summary>
         private void Run(DateTime from, DateTime to)
         {
             DateTime last = DateTime.MinValue;
             bool started = false;
+            int repeats = 0;
             CalculatedThrough = from;
             while (true)
             {
-                DateTime next = Engine.Modules.Select(m => m.NextDate).Where(d => d >= from && (!started || d > last)).DefaultIfEmpty(DateTime.MaxValue).Min();
+                DateTime next = Engine.Modules.Select(m => m.NextDate).Where(d => d >= from && (!started || d > last || (d == last && repeats < Engine.Modules.Count))).DefaultIfEmpty(DateTime.MaxValue).Min();
                 if (next == DateTime.MaxValue || next > to)
                     break;
+                repeats = started && next == last ? repeats + 1 : 0;
                 foreach (ILoanModule module in Engine.Modules)
                 {
                     running = module;

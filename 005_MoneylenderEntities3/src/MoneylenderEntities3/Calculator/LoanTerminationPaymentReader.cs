@@ -67,9 +67,9 @@ namespace MoneylenderEntities3.Calculator
         public virtual void PerformTansaction(LoanCalculatorProcessor loanAccount, DateTime currentDate)
         {
             // Payments are assumed sorted by date. Every remaining payment is applied once
-            // currentDate reaches the loan's closed date, even one dated later. Each payment is
-            // applied on its own date rather than on currentDate.
-            while (nextPaymentIndex < paymentsCollection.Count && (paymentsCollection[nextPaymentIndex].PaymentDate <= currentDate || currentDate >= loanAccount.loan.ClosedDate))
+            // currentDate reaches the closed date of a closed loan, even one dated later. Each
+            // payment is applied on its own date rather than on currentDate.
+            while (nextPaymentIndex < paymentsCollection.Count && (paymentsCollection[nextPaymentIndex].PaymentDate <= currentDate || (closedStatuses.Contains(loanAccount.loan.Closed) && currentDate >= loanAccount.loan.ClosedDate)))
             {
                 var payment = paymentsCollection[nextPaymentIndex];
                 ApplyPayment(loanAccount, payment, payment.PaymentDate);
