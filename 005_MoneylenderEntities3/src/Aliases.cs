@@ -106,3 +106,13 @@ global using PMKKWKZQNSTCXRCSXTJW = MoneylenderEntities3.Calculator.CompletePayo
 global using PayoffModule = MoneylenderEntities3.Calculator.CompletePayoff_Calculator;
 global using BCBKSMTQKWMKCFJMDHCR = MoneylenderEntities3.Calculator.RuleOf78Module;
 global using ScheduleEventSource = Evlatia.Scheduling.Schedule;
+
+// Statements, letters and templates.
+global using EscrowAnalysisLine = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
+global using MoneylenderChannel = Preferences;
+global using UsaForm1098Data = InterestStatement;
+global using TaxForm1098 = InterestStatement;
+global using Form1098 = InterestStatement;
+global using UsaForm1096Data = FormReportSummary;
+global using TaxForm1096 = FormReportSummary;
+global using Form1096TransmissionInformation = FormReportSummary;

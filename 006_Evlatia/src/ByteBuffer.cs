@@ -376,10 +376,45 @@ public class ByteBuffer
     }
 
     /// <summary>
+    /// Appends a 32-bit integer (same as Append).
+    /// </summary>
+    public void MNKQJZPTNTLCSMWTMSCP(Int32 value)
+    {
+        Append(value);
+    }
+
+    /// <summary>
     /// A copy of the bytes in this buffer (same as ToArray).
     /// </summary>
     public byte[] HHRKFZFMCQXJDVZLZMTC()
     {
         return ToArray();
+    }
+
+    /// <summary>
+    /// Appends ASCII text (same as Append; the name the NACHA file writer calls).
+    /// </summary>
+    public void WriteString(string value)
+    {
+        Append(value);
+    }
+
+    /// <summary>
+    /// Appends ASCII text, one ASCII character or bytes (same as Append; the names the NACHA batch
+    /// and entry writers call).
+    /// </summary>
+    public void Write(string value)
+    {
+        Append(value);
+    }
+
+    public void Write(char value)
+    {
+        Append(value);
+    }
+
+    public void Write(byte[] data)
+    {
+        Append(data);
     }
 }
