@@ -12,11 +12,8 @@ namespace MoneylenderEntities3
     /// </summary>
     public partial class FilePortfolio
     {
-        // Until the loan calculator (CalculatorManager, 005 issue 13) and the AutoPay enrolment of
-        // loans are in the build, these refuse instead of pretending to work.
-        public void calculateLoan(Guid loanID) => throw new InvalidOperationException("The loan calculator is not in this build yet.");
-        public void calculateLoan(Guid loanID, DateTime date) => throw new InvalidOperationException("The loan calculator is not in this build yet.");
-        public void refreshAmountDue(Guid loanID) => throw new InvalidOperationException("The loan calculator is not in this build yet.");
+        // Until the AutoPay enrolment of loans is in the build, these refuse instead of pretending
+        // to work.
         public bool AutoPayReInvite(Guid loanID) => throw new InvalidOperationException("AutoPay invitations are not in this build yet.");
         public bool AutoPayEnrollLoan(Guid loanID, out string message) => throw new InvalidOperationException("AutoPay enrolment of loans is not in this build yet.");
         public AutoPayIntercom.EnrollmentResponse AutoPayEnrollPortfolio(string userName, string password) => throw new InvalidOperationException("AutoPay enrolment is not in this build yet.");
