@@ -12,12 +12,6 @@ namespace MoneylenderEntities3
     /// </summary>
     public partial class FilePortfolio
     {
-        // Until the AutoPay enrolment of loans is in the build, these refuse instead of pretending
-        // to work.
-        public bool AutoPayReInvite(Guid loanID) => throw new InvalidOperationException("AutoPay invitations are not in this build yet.");
-        public bool AutoPayEnrollLoan(Guid loanID, out string message) => throw new InvalidOperationException("AutoPay enrolment of loans is not in this build yet.");
-        public AutoPayIntercom.EnrollmentResponse AutoPayEnrollPortfolio(string userName, string password) => throw new InvalidOperationException("AutoPay enrolment is not in this build yet.");
-
         public Guid copyLoan(Guid loanID) => copyLoan(loanID, this, false);
 
         /// <summary>
