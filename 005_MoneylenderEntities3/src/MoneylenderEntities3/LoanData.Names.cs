@@ -30,12 +30,5 @@ namespace MoneylenderEntities3
             value?.RetrieveExtraBinaryData(Access);
             return value;
         }
-
-        // Names CalculatorManager uses for the store and the payment lists of a projected schedule.
-        public IPortfolioAccess RXSGPCKVHNJLGHRQFHTW => Access;
-
-        public void HNTCPNPJSDCQHVRVSLJZ(List<Records.Payment> payments) => AdjustPaymentList(payments);
-
-        public void MLLMHHSKGNRQKHWNRLPP(List<Records.Payment> payments) => SetPaymentCollection(payments);
     }
 }
