@@ -21,8 +21,6 @@ namespace MoneylenderEntities3
         public void MLLMHHSKGNRQKHWNRLPP(List<Records.Payment> payments) => SetPaymentCollection(payments);
         public IPortfolioAccess RXSGPCKVHNJLGHRQFHTW => Access;
 
-        public List<Records.LoanTransaction> HSPWCTMMTQFVJTSSRFTH(Records.AccountType account) => AccountTransactions(account);
-
         /// <summary>
         /// The custom value of that name on the record, with its full text, or null.
         /// </summary>
