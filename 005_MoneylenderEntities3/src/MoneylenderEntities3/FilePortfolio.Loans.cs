@@ -12,12 +12,6 @@ namespace MoneylenderEntities3
     /// </summary>
     public partial class FilePortfolio
     {
-        // Until the loan calculator (CalculatorManager, 005 issue 13) is in the build, these refuse
-        // instead of pretending to work.
-        public void calculateLoan(Guid loanID) => throw new InvalidOperationException("The loan calculator is not in this build yet.");
-        public void calculateLoan(Guid loanID, DateTime date) => throw new InvalidOperationException("The loan calculator is not in this build yet.");
-        public void refreshAmountDue(Guid loanID) => throw new InvalidOperationException("The loan calculator is not in this build yet.");
-
         public Guid copyLoan(Guid loanID) => copyLoan(loanID, this, false);
 
         /// <summary>
