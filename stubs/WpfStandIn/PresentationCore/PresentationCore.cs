@@ -7,6 +7,10 @@ namespace System.Windows.Media
     public abstract class Visual : DependencyObject
     {
     }
+
+    public abstract class Brush
+    {
+    }
 }
 
 namespace System.Windows

@@ -1,6 +1,7 @@
 // Stand-in for WPF's PresentationFramework, for the tests only (see PresentationCore.cs): the window and
 // control classes the tested view models hold in fields, with the members those tests reach. Nothing is
-// drawn; a control keeps its DataContext and never becomes loaded.
+// drawn and no XAML is loaded: a control keeps its DataContext and never becomes loaded, and a dialog,
+// which no one can answer here, closes as cancelled.
 namespace System.Windows
 {
     public class FrameworkElement : UIElement
@@ -12,6 +13,19 @@ namespace System.Windows
 
     public class Window : Controls.ContentControl
     {
+        public Window Owner { get; set; }
+
+        public bool? ShowDialog()
+        {
+            return false;
+        }
+    }
+
+    public class Application
+    {
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+        }
     }
 }
 
