@@ -18,3 +18,4 @@ global using BackgroundRunnerDialog = Moneylender.PortfolioFileOperations.Portfo
 global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioSettings = Preferences;
+global using NetworkListener = MoneylenderEntities3.NetworkListener;

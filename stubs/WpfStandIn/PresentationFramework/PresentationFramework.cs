@@ -51,6 +51,10 @@ namespace System.Windows.Controls
     {
     }
 
+    public class PasswordBox : Control
+    {
+    }
+
     public class Panel : FrameworkElement
     {
     }

@@ -298,6 +298,7 @@ namespace MoneylenderEntities3.DataStructures
                     //Servicing Borrower only.
                     recordType = typeof(Borrower);
                     record = portfolio.ServicingBorrower;
+                    ((Borrower)record)?.FormatFormattedName(portfolio.ConnectedPortfolio.PortfolioSettings);
                     recordId = portfolio.ServicingBorrower == null ? Guid.Empty : portfolio.ServicingBorrower.BorrowerID;
                     recordKind = RecordID.Borrower;
                 }
