@@ -67,3 +67,22 @@ global using DisplayLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItem
 
 // The portfolio kept in a file.
 global using HTKRPMFLMFMMQMMVKMDG = MoneylenderEntities3.FilePortfolio;
+
+// The network framework under the names the portfolio tasks use.
+global using PersistentNetTask = Evlatia.Network.MultitaskHandler;
+global using PRQSBRGCHLPJNDZPCBXC = Evlatia.Network.MultitaskHandler;
+global using MultitaskRoles = Evlatia.Network.MultitaskRoles;
+global using TaskSignals = Evlatia.Network.TaskSignals;
+
+// The byte packer of the portfolio tasks.
+global using BinaryFormatter = ByteBuffer;
+global using BufferHelper = ByteBuffer;
+global using ZXRTPQPNJSFHWRZFDGSP = ByteBuffer;
+global using LocalByteArray = ByteBuffer;
+
+// What the portfolio task of a host serves, the loan package its details request carries (with
+// the record templates it is read with), and the client the change notices are applied to.
+global using PortfolioSystemData = MoneylenderEntities3.IPortfolioAccess;
+global using PortfolioDetails = PortableLoan;
+global using CustomValueCollection = DataTable;
+global using WPPVLNRVGKRKVHLZNPNR = MoneylenderEntities3.NetworkPortfolioClient;

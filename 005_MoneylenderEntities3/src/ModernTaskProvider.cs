@@ -13,7 +13,7 @@ using AutoPayIntercom;
 using MoneylenderEntities3;
 
 
-public class ModernTaskProvider : TaskModule.BaseTaskModule
+public class ModernTaskProvider : Evlatia.Network.MultitaskHandler
 {
     #region PrivateMembers
     //Passed into Constructor
@@ -52,7 +52,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
             return (new byte[]{});
 
         // LOG THE PACKET
-        Evlatia.DebugLogging.Log("PFL_HANDLE\t" + (RequestType)rData[0] + "\t" + base.GetTaskID().ToString() + "\t" + base.GetConnectionID().ToString());
+        Evlatia.DebugLogging.Log("PFL_HANDLE\t" + (RequestType)rData[0] + "\t" + base.LocalIndex.ToString() + "\t" + base.RemoteIndex.ToString());
 
         try
         {
@@ -71,6 +71,9 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
 
                 case RequestType.CalculateLoan:
                     return serverCalculateLoan(rData);
+
+                case RequestType.CopyLoan:
+                    return serverCopyLoan(rData);
 
                 case RequestType.GetCustomValue:
                     return serverGetCustomValue(rData);
@@ -149,12 +152,12 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
 
         // Create the settings with the Bytes sent back
         VariablePortfolioSettings vp = new VariablePortfolioSettings();
-        vp.SetBytes(b);
+        vp.Deserialize(b);
         return vp;
     }
     private byte[] serverGetVPSettings()
     {
-        return portfolioData.PortfolioSettings.GetBytes();
+        return portfolioData.PortfolioSettings.Serialize();
     }
 
     // Doesn't exactly return by ref, but it makes things easier by returning the base VPSettings object the Server code is using
@@ -163,7 +166,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
     {
         BinaryFormatter bf = new BinaryFormatter();
         bf.AddBytes((byte)1);
-        bf.AddBytes(nvps.GetBytes());
+        bf.AddBytes(nvps.Serialize());
 
         byte[] b = base.SendReceiveData(bf.GetBytes());
         checkForError(b, RequestType.SetPortfolioSettings);
@@ -176,9 +179,9 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
             Array.Copy(rData, 1, b, 0, b.Length);
 
             VariablePortfolioSettings nvps = new VariablePortfolioSettings();
-            nvps.SetBytes(b);
+            nvps.Deserialize(b);
 
-            Evlatia.Common.AssignMatchingValues(nvps, portfolioData.PortfolioSettings, ProtectedSettings);
+            Evlatia.Common.CopyProperties(nvps, portfolioData.PortfolioSettings, ProtectedSettings);
             portfolioData.PortfolioSettings = portfolioData.PortfolioSettings; // this will force a Save
         }
         return Server_BS;
@@ -278,7 +281,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
         String valueName = Encoding.ASCII.GetString(SB);
 
         String value = portfolioData.GetCustomValue(typeID, recordGuid, valueName);
-        return UTF8Encoding.UTF8.GetBytes(Evlatia.Nulls.ToStringOrEmpty(value));
+        return UTF8Encoding.UTF8.GetBytes(Evlatia.Nulls.Nullify(value));
     }
 
     internal void SetCustomValue(RecordID typeID, Guid recordGuid, String name, String value)
@@ -438,14 +441,14 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
     #endregion
 
     #region AutoPay
-    internal void ResendAutoPayInvite(Guid loanID)
+    internal bool ResendAutoPayInvite(Guid loanID)
     {
         BinaryFormatter bf = new BinaryFormatter();
         bf.AddBytes((byte)10);
         bf.AddBytes(loanID.ToByteArray());
 
         byte[] b = base.SendReceiveData(bf.GetBytes());
-        checkForError(b, RequestType.AutoPayResendInvite);
+        return !checkForError(b, RequestType.AutoPayResendInvite);
     }
     private byte[] serverResendAutoPayInvite(byte[] rData)
     {
@@ -492,7 +495,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
             return new byte[]{1};
        
         BinaryFormatter bf = new BinaryFormatter();
-        bf.AddBytes(0);
+        bf.AddBytes((byte)0);
         bf.AddBytes(error.Length); // the string's length
         bf.AddBytes(error); // he string
         return bf.GetBytes();
@@ -547,7 +550,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
     {
         BinaryFormatter bf = new BinaryFormatter();
         bf.AddBytes((byte)14);
-        bf.AddBlock(bitsToBytes(vps.DisplayColumns));
+        bf.AddBlock(bitsToBytes(vps.ColumnFlags));
         bf.AddBytes(query.Cast<Byte>().ToArray());
 
         byte[] b = base.SendReceiveData(bf.GetBytes());
@@ -565,7 +568,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
             byte[] lBytes = BinaryFormatter.ReadBlock(b, ref cPos);
 
             DisplayLoan loan = new DisplayLoan();
-            loan.ReadBytes(vps.DisplayColumns, lBytes, vps);
+            loan.FromBytes(vps.ColumnFlags, lBytes, vps);
             loans[i] = loan;
         }
 
@@ -586,7 +589,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
         bf.AddBytes((Int64)loans.Length); // The number of loans.
 
         foreach (DisplayLoan loan in loans)
-            bf.AddBlock(loan.GetBytes(accepted, vps));
+            bf.AddBlock(loan.ToBytes(accepted, vps));
 
         return bf.GetBytes();
     }
@@ -601,7 +604,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
     {
         BinaryFormatter bf = new BinaryFormatter();
         bf.AddBytes((byte)15);
-        bf.AddBlock(bitsToBytes(vps.DisplayColumns));
+        bf.AddBlock(bitsToBytes(vps.ColumnFlags));
         bf.AddBytes(loanID.ToByteArray());
 
         byte[] b = base.SendReceiveData(bf.GetBytes());
@@ -609,7 +612,7 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
             return null;
 
         DisplayLoan loan = new DisplayLoan();
-        loan.ReadBytes(vps.DisplayColumns, b, vps);
+        loan.FromBytes(vps.ColumnFlags, b, vps);
         return loan;
     }
     private byte[] serverGetDisplayLoan(byte[] rData)
@@ -620,13 +623,13 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
 
         acceptColumns(accepted);
         DisplayLoan loan = portfolioData.GetLoan(loanID);
-        return loan.GetBytes(accepted, portfolioData.PortfolioSettings);
+        return loan.ToBytes(accepted, portfolioData.PortfolioSettings);
     }
     private void acceptColumns(BitArray accepted)
     {
-        for (int i = 0; i < portfolioData.PortfolioSettings.DisplayColumns.Count; i++)
+        for (int i = 0; i < portfolioData.PortfolioSettings.ColumnFlags.Count; i++)
             if (accepted[i])
-                portfolioData.PortfolioSettings.EnableColumn(i);
+                portfolioData.PortfolioSettings.FlagColumn(i);
     }
 
     internal EnrollmentResponse EnrollPortfolioInAutoPay(String token, String name)
@@ -665,15 +668,15 @@ public class ModernTaskProvider : TaskModule.BaseTaskModule
         if (b.Length <= 1)
             return new PortfolioDetails();
         PortfolioDetails PD = new PortfolioDetails();
-        PD.ReadBytes(b, CustomValues);
+        PD.Unpack(b, CustomValues);
         return PD;
     }
     private byte[] serverGetLoanDetails(byte[] rData)
     {
         Guid loanID = Evlatia.Common.ReadGuid(rData, 1);
         PortfolioDetails PD = new PortfolioDetails();
-        PD.Load(portfolioData, loanID);
-        return PD.GetBytes(portfolioData.GetSource());
+        PD.LoadFromPortfolio(portfolioData, loanID);
+        return PD.Pack(portfolioData.GetSource());
     }
     #endregion
     #region StaticMembers

@@ -125,7 +125,7 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
         // Settings notices carry a variable-length payload after the type byte instead of a Guid,
         // so they are built here rather than through SendNotice.
         stack.LRTSRQLFGHMXWNCGMBND((byte)NoticeType.PortfolioSettings);
-        stack.LRTSRQLFGHMXWNCGMBND(DKZGDNJWGZCWXMDMPMVT.VBVWJGFLGMMDMZSHDLSD());
+        stack.LRTSRQLFGHMXWNCGMBND(DKZGDNJWGZCWXMDMPMVT.Serialize());
         GRSGRJGKDQQPRFTFLRXZ(stack.FCVHRGMNHHFWDHKDQRTP());
     }
 
@@ -167,11 +167,11 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
         // any indexing.
         if (WXTBLRHZKBSPPVBQFPDP == null || WXTBLRHZKBSPPVBQFPDP.Length < 1) { return null; }
 
-        if (DebugLogging.JZVHZRRHQMCGMVRPJPLH())
+        if (DebugLogging.Enabled)
         {
             // The type name is logged before dispatch; an unknown byte value appears as its
             // number.
-            DebugLogging.PXTDSMDTSSTNMVJZGMDD("PFLNOTE_HANDLE\t" + ((NoticeType)WXTBLRHZKBSPPVBQFPDP[0]).ToString() + "\t" + TQHRGVJDZGGBDHDMBHCM().ToString() + "\t" + RJLXJGSHHFCFJWQPMQBD().ToString());
+            DebugLogging.Log("PFLNOTE_HANDLE\t" + ((NoticeType)WXTBLRHZKBSPPVBQFPDP[0]).ToString() + "\t" + LocalIndex.ToString() + "\t" + RemoteIndex.ToString());
         }
 
         // Types with no case here, including Invalid and PortfolioClosing, fall through and get an
@@ -212,7 +212,7 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
         // bytes is dropped without reaching the LMS instance.
         if (message.Length < 17) { return null; }
 
-        Guid key = Common.SMNLZHSGFQGKTPDPKLND(message, 1);
+        Guid key = Common.ReadGuid(message, 1);
 
         switch (noticeType)
         {
@@ -245,7 +245,7 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
         // are ignored.
         if (message.Length < 17) { return null; }
 
-        Guid key = Common.SMNLZHSGFQGKTPDPKLND(message, 1);
+        Guid key = Common.ReadGuid(message, 1);
 
         lmsInstance.KRLHZHCVRGHQCSSQNQRS(key);
 
@@ -264,7 +264,7 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
         byte[] settingsData = new byte[message.Length - 1];
         Array.Copy(message, 1, settingsData, 0, settingsData.Length);
         NRKMVGPVDRVPXPDDXCFK settings = new NRKMVGPVDRVPXPDDXCFK();
-        settings.XTPQTFJSWDCCBZQNJSCS(settingsData);
+        settings.Deserialize(settingsData);
         lmsInstance.JVSTPKKLKNPTTWWKLGNV(settings);
         return null;
     }

@@ -466,4 +466,42 @@ public class ByteBuffer
     {
         return ReadUtf8WithLength(data, ref offset);
     }
+
+    /// <summary>
+    /// Appends a byte, bytes, a 32- or 64-bit integer or ASCII text (same as Append; the names
+    /// the portfolio tasks pack their requests with).
+    /// </summary>
+    public void AddBytes(byte value) { Append(value); }
+    public void AddBytes(byte[] data) { Append(data); }
+    public void AddBytes(int value) { Append(value); }
+    public void AddBytes(long value) { Append(value); }
+    public void AddBytes(string value) { Append(value); }
+    public void Insert(byte value) { Append(value); }
+    public void Insert(byte[] data) { Append(data); }
+    public void Insert(int value) { Append(value); }
+    public void Insert(long value) { Append(value); }
+    public void Insert(string value) { Append(value); }
+    public void LRTSRQLFGHMXWNCGMBND(byte value) { Append(value); }
+    public void LRTSRQLFGHMXWNCGMBND(byte[] data) { Append(data); }
+
+    /// <summary>
+    /// Appends UTF-8 text with its length (same as AppendUtf8WithLength); ReadString and
+    /// FromBuffer read it back.
+    /// </summary>
+    public void AddString(string value) { AppendUtf8WithLength(value ?? ""); }
+    public void InsertString(string value) { AppendUtf8WithLength(value ?? ""); }
+    public static string ReadString(byte[] data, ref int offset) => ReadUtf8WithLength(data, ref offset);
+    public static string FromBuffer(byte[] data, ref int offset) => ReadUtf8WithLength(data, ref offset);
+
+    /// <summary>
+    /// Appends a block with its length (same as AppendDataWithLength); ToBuffer reads it back.
+    /// </summary>
+    public void InsertBuffer(byte[] data) { AppendDataWithLength(data); }
+    public static byte[] ToBuffer(byte[] data, ref int offset) => ReadDataWithLength(data, ref offset);
+
+    /// <summary>
+    /// A copy of the bytes in this buffer (same as ToArray).
+    /// </summary>
+    public byte[] GetBuffer() => ToArray();
+    public byte[] FCVHRGMNHHFWDHKDQRTP() => ToArray();
 }

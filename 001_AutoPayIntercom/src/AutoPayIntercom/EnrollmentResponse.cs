@@ -10,6 +10,10 @@ namespace AutoPayIntercom
 		NotEligible,
 		EligibleNotEnrolled,
 		PortfolioSuccess,
-		PortfolioFail
+		PortfolioFail,
+		/// <summary>
+		/// The request got no answer (the name the portfolio tasks use).
+		/// </summary>
+		LocalError = RequestFailed
 	}
 }

@@ -78,8 +78,8 @@ namespace MoneylenderEntities3
                 // at 16 and Int32 permissions at 32, so at least 36 bytes.
                 if (data.Length != 0)
                 {
-                    sessionid = Evlatia.Common.BytesToGuid(data, 0);
-                    CurrentUserID = Evlatia.Common.BytesToGuid(data, 16);
+                    sessionid = Evlatia.Common.ReadGuid(data, 0);
+                    CurrentUserID = Evlatia.Common.ReadGuid(data, 16);
                     CurrentPermission = (UserPermissions)BitConverter.ToInt32(data, 32);
                     result = CurrentPermission;
                 }
@@ -88,6 +88,46 @@ namespace MoneylenderEntities3
             {
             }
             return result;
+        }
+
+        /// <summary>
+        /// The host's side of Login. The name is looked up among the portfolio's network users
+        /// and the password checked against its hash; a blank name is the anonymous user, with the
+        /// portfolio's AnonymousPermission. A user whose permissions include Login gets the
+        /// connection's session, the user's ID and the permissions; anyone else an empty reply.
+        /// </summary>
+        public override byte[] ServerHandleData(byte[] networkData)
+        {
+            int offset = 1 + networkData[0];
+            string username = Encoding.ASCII.GetString(networkData, 1, networkData[0]);
+            string password = Encoding.ASCII.GetString(networkData, offset + 1, networkData[offset]);
+
+            var permissions = UserPermissions.None;
+            var userID = Guid.Empty;
+            if (username.Length == 0)
+            {
+                permissions = _portfolio.PortfolioSettings.AnonymousPermission;
+            }
+            else
+            {
+                var user = _portfolio.Read<Records.NetworkUser>().FirstOrDefault(u => string.Equals(u.LoginID, username, StringComparison.OrdinalIgnoreCase));
+                if (user != null && PasswordHasher.Verify(password, user.PassHash))
+                {
+                    permissions = user.Permissions;
+                    userID = user.UserID;
+                }
+            }
+            if (!permissions.HasFlag(UserPermissions.Login))
+                return new byte[0];
+
+            CurrentUserID = userID;
+            CurrentPermission = permissions;
+            PermissionsChanged?.Invoke(this, EventArgs.Empty);
+            var reply = new LocalByteArray();
+            reply.Append(new Guid(MyConnection.SessionId).ToByteArray());
+            reply.Append(userID.ToByteArray());
+            reply.Append((int)permissions);
+            return reply.ToArray();
         }
 
         /// <summary>

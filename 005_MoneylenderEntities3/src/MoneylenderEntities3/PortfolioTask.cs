@@ -36,12 +36,12 @@ namespace MoneylenderEntities3
         private static byte[] EmptyResponse = new byte[] { 0, 1, 0, 1, 0, 1, 0, 1 };
         private static string[] AutoPaySettingNames = new string[] { "AutoPayToken", "AutoPayLastSync", "EnableAutoPay" };
 
-        private Store store;
+        private IPortfolioAccess store;
         private Guid clientId;
         private UserPermissions permissions;
 
         public PortfolioTask() : base(MultitaskRoles.Client) { }
-        public PortfolioTask(Store store, Guid clientId, 
+        public PortfolioTask(IPortfolioAccess store, Guid clientId, 
             UserPermissions permissions)
             : base(MultitaskRoles.Server)
         {
@@ -113,7 +113,7 @@ namespace MoneylenderEntities3
         {
             var response = SendRequest(new byte[1]);
             var settings = new PortfolioSettings();
-            settings.FromBytes(response);
+            settings.Deserialize(response);
 
             return settings;
         }
@@ -123,7 +123,7 @@ namespace MoneylenderEntities3
         /// </summary>
         private byte[] HandleGetPortfolioSettings()
         {
-            return store.PortfolioSettings.ToBytes();
+            return store.PortfolioSettings.Serialize();
         }
 
         #endregion
@@ -141,7 +141,7 @@ namespace MoneylenderEntities3
             var buffer = new BufferHelper();
 
             buffer.Insert((byte)1);
-            buffer.Insert(settings.ToBytes());
+            buffer.Insert(settings.Serialize());
 
             SendCommand(buffer.GetBuffer());
         }
@@ -157,10 +157,10 @@ namespace MoneylenderEntities3
                 Array.Copy(data, 1, settingsData, 0, settingsData.Length);
 
                 var settings = new PortfolioSettings();
-                settings.FromBytes(settingsData);
+                settings.Deserialize(settingsData);
 
-                Evlatia.Common.CopyProperties(settings, Common.PortfolioSettings, AutoPaySettingNames);
-                store.PortfolioSettings = Common.PortfolioSettings;
+                Evlatia.Common.CopyProperties(settings, store.PortfolioSettings, AutoPaySettingNames);
+                store.PortfolioSettings = store.PortfolioSettings;
             }
             return EmptyResponse;
         }
@@ -287,7 +287,7 @@ namespace MoneylenderEntities3
 
             var value = store.GetCustomValue(recordType, recordId, fieldName);
 
-            return Encoding.UTF8.GetBytes(Evlatia.Nulls.ToStringOrEmpty(value));
+            return Encoding.UTF8.GetBytes(Evlatia.Nulls.Nullify(value));
         }
 
         #endregion
@@ -412,7 +412,7 @@ namespace MoneylenderEntities3
 
             if (response == null || response.Length < 1
                 || EmptyResponse.SequenceEqual(response)
-                || BinaryData.NullValue.SequenceEqual(response))
+                || TaskSignals.ErrorSignal.SequenceEqual(response))
                 return null;
 
             return response;
@@ -595,7 +595,7 @@ namespace MoneylenderEntities3
 
             BufferHelper buffer = new BufferHelper();
             //not successful so build a string
-            buffer.Insert(0);
+            buffer.Insert((byte)0);
             buffer.Insert(message.Length);
             buffer.Insert(message);
 
@@ -691,7 +691,7 @@ namespace MoneylenderEntities3
                 var loanData = BufferHelper.ToBuffer(response, ref offset);
 
                 var loan = new DisplayLoan();
-                loan.FromBytes(fields, loanData);
+                loan.FromBytes(fields, loanData, Common.Settings);
 
                 loans[i] = loan;
             }
@@ -720,7 +720,7 @@ namespace MoneylenderEntities3
 
             foreach (var loan in loans)
             {
-                result.InsertBuffer(loan.ToBytes(fields));
+                result.InsertBuffer(loan.ToBytes(fields, store.PortfolioSettings));
             }
 
             return result.GetBuffer();
@@ -753,7 +753,7 @@ namespace MoneylenderEntities3
             var response = SendRequest(buffer.GetBuffer());
 
             var loan = new DisplayLoan();
-            loan.FromBytes(fields, response);
+            loan.FromBytes(fields, response, Common.Settings);
 
             return loan;
         }
@@ -768,7 +768,7 @@ namespace MoneylenderEntities3
             var loanId = Evlatia.Common.ReadGuid(data, offset);
             PrepareFields(fields);
             var loan = store.GetLoan(loanId);
-            return loan.ToBytes(fields);
+            return loan.ToBytes(fields, store.PortfolioSettings);
         }
 
         /// <summary>
@@ -776,11 +776,11 @@ namespace MoneylenderEntities3
         /// </summary>
         private void PrepareFields(BitArray fields)
         {
-            for (int i = 0; i < store.PortfolioSettings.Fields.Count; i++)
+            for (int i = 0; i < store.PortfolioSettings.ColumnFlags.Count; i++)
             {
                 if (fields[i])
                 {
-                    store.PortfolioSettings.PrepareField(i);
+                    store.PortfolioSettings.FlagColumn(i);
                 }
             }
         }
@@ -803,7 +803,7 @@ namespace MoneylenderEntities3
 
             var response = SendRequest(buffer.GetBuffer());
             if (response.Length != 1)
-                return EnrollmentResponse.None;
+                return EnrollmentResponse.LocalError;
             else
                 return (EnrollmentResponse)response[0];
         }

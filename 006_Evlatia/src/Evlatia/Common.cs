@@ -102,5 +102,30 @@ namespace Evlatia
                     targetProperty.SetValue(target, property.GetValue(source, null), null);
             }
         }
+
+        /// <summary>
+        /// CopyProperties, leaving the properties named in exceptNames as they are on target.
+        /// </summary>
+        public static void CopyProperties(object source, object target, string[] exceptNames)
+        {
+            foreach (var property in source.GetType().GetProperties())
+            {
+                if (!property.CanRead || property.GetIndexParameters().Length > 0 || Array.IndexOf(exceptNames, property.Name) >= 0)
+                    continue;
+                var targetProperty = target.GetType().GetProperty(property.Name);
+                if (targetProperty != null && targetProperty.CanWrite && targetProperty.PropertyType == property.PropertyType)
+                    targetProperty.SetValue(target, property.GetValue(source, null), null);
+            }
+        }
+
+        /// <summary>
+        /// The Guid written (Guid.ToByteArray) in the 16 bytes from offset.
+        /// </summary>
+        public static Guid ReadGuid(byte[] data, int offset)
+        {
+            var bytes = new byte[16];
+            Array.Copy(data, offset, bytes, 0, 16);
+            return new Guid(bytes);
+        }
     }
 }

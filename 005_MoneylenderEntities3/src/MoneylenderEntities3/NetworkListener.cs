@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using Nyx.Server;
+
+namespace MoneylenderEntities3
+{
+    /// <summary>
+    /// Hosts an open portfolio for other Moneylender instances (NetworkPortfolioClient) on the
+    /// portfolio's NetworkPort: the version check (task 254), the login (225), and for a logged-in
+    /// connection the portfolio task (257), the record task (RecordsConnection) and the change
+    /// notices (258), which announce the portfolio's events to every logged-in client. With
+    /// EnableApiAccess set it also serves the HTTP API (ApiRequestHandler) on ApiPort.
+    /// </summary>
+    public class NetworkListener
+    {
+        private readonly IPortfolioAccess portfolio;
+        private readonly Dictionary<ClientConnection, PortfolioProtocol> logins = new Dictionary<ClientConnection, PortfolioProtocol>();
+        private readonly List<SCXTDLBSVWKNNFKCZTNR> notices = new List<SCXTDLBSVWKNNFKCZTNR>();
+        private MultitaskServer server;
+
+        public NetworkListener(IPortfolioAccess portfolio)
+        {
+            this.portfolio = portfolio;
+            portfolio.LoanRecalculated += id => Announce(n => n.LPTFZMFNTBDLZTPLQGCW(id));
+            portfolio.LoanAdded += id => Announce(n => n.KBQLFNJVJLJDXHLBHHGD(id));
+            portfolio.LoanDeleted += id => Announce(n => n.NHHDDKCTBTXBKSZVCJXC(id));
+            portfolio.NoteCompleted += id => Announce(n => n.NFNZMZDJBBRNFBWRDHVS(id));
+            portfolio.SettingsChanged += (sender, settings) => Announce(n => n.BDNXGZHGFQLTWQHNMZHR(settings));
+        }
+
+        /// <summary>
+        /// The port listened on (the actual one when NetworkPort is 0).
+        /// </summary>
+        public int Port => server.LocalEndpoint.Port;
+
+        public void Start()
+        {
+            server = new MultitaskServer(IPAddress.Any, portfolio.PortfolioSettings.NetworkPort);
+            server.RegisterTask(254, connection => new ClientUpdateProtocol(MultitaskRoles.Server));
+            server.RegisterTask(225, Login);
+            server.RegisterTask(257, connection => LoggedIn(connection, login => new ModernTaskProvider(portfolio, new Guid(connection.SessionId), login.CurrentPermission)));
+            server.RegisterTask(RecordsConnection.TaskID, connection => LoggedIn(connection, login => new RecordsConnection(portfolio.GetSource())));
+
+            server.Start();
+        }
+
+        public void Stop()
+        {
+            server?.Stop();
+            server = null;
+        }
+
+        /// <summary>
+        /// A successful login also gives the connection the task that sends it the notices.
+        /// </summary>
+        private PortfolioProtocol Login(ClientConnection connection)
+        {
+            var login = new PortfolioProtocol(portfolio, connection);
+            login.PermissionsChanged += (sender, e) =>
+            {
+                var notice = new SCXTDLBSVWKNNFKCZTNR();
+                notice.TCSVVNPKMHZHPXVXJBFV();
+                connection.RegisterService(notice);
+                lock (notices)
+                    notices.Add(notice);
+            };
+            lock (logins)
+                logins[connection] = login;
+            return login;
+        }
+
+        /// <summary>
+        /// The task for a connection whose user has logged in; none before.
+        /// </summary>
+        private Evlatia.Network.MultitaskHandler LoggedIn(ClientConnection connection, Func<PortfolioProtocol, Evlatia.Network.MultitaskHandler> task)
+        {
+            PortfolioProtocol login;
+            lock (logins)
+                logins.TryGetValue(connection, out login);
+            return login != null && login.CurrentPermission.HasFlag(UserPermissions.Login) ? task(login) : null;
+        }
+
+        private void Announce(Action<SCXTDLBSVWKNNFKCZTNR> send)
+        {
+            lock (notices)
+            {
+                notices.RemoveAll(n => n.Connection == null || n.Connection.GetState() != System.Data.ConnectionState.Open);
+                foreach (var notice in notices)
+                    send(notice);
+            }
+        }
+    }
+}
