@@ -86,3 +86,9 @@ global using PortfolioSystemData = MoneylenderEntities3.IPortfolioAccess;
 global using PortfolioDetails = PortableLoan;
 global using CustomValueCollection = DataTable;
 global using WPPVLNRVGKRKVHLZNPNR = MoneylenderEntities3.NetworkPortfolioClient;
+
+// The API's names for MineDex's table and row, and for the record markers it reads.
+global using LRSGGDHNCZCLKSNBKWPX = DataTable;
+global using WGZFVKWFGFHLTMFTXGJP = MineDex.DynamicRecord;
+global using RLGXRKFPCHHVVDPWPQFZ = MoneylenderEntities3.Records.CalculatedFieldAttribute;
+global using VMNHHNLJFVDJLCDXMFDW = MoneylenderEntities3.Records.DateFieldAttribute;

@@ -24,7 +24,7 @@ public partial class ApiRequestHandler
    private XWHRGCJFZNXSJBTGJVNN server;
 
    // Access-specific log directory name.
-   private string logDirectory = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + "\\Moneylender Portfolios\\Access Logs";
+   private string logDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "Moneylender Portfolios", "Access Logs");
 
    //--------------// PUBLIC FIELDS // -----------------//
 
@@ -80,7 +80,7 @@ public partial class ApiRequestHandler
 
       // One log file per calendar day, named from DateTime.Today, so a request just after midnight
       // lands in the next day's file.
-      string logFile = logDirectory + "\\Moneylender API Access Log " + DateTime.Today.ToString("yyyy-MM-dd") + ".log";
+      string logFile = Path.Combine(logDirectory, "Moneylender API Access Log " + DateTime.Today.ToString("yyyy-MM-dd") + ".log");
 
       // The header is written only when the day's file is first created, so each daily file starts
       // with one header row.
@@ -137,12 +137,12 @@ public partial class ApiRequestHandler
 
                case "login":
 
-                  // Login calls are serialized through a one-slot semaphore. If the login call
-                  // throws, Release is never reached and every later login blocks, because the
-                  // catch below does not release it.
+                  // Login calls are serialized through a one-slot semaphore, released also when
+                  // the login call throws.
                   this.LoginLock.WaitOne();
-                  string result = BQCLSPWPWWGCVBRSKGWH(authenticatedUser, request, segments);
-                  this.LoginLock.Release();
+                  string result;
+                  try { result = BQCLSPWPWWGCVBRSKGWH(authenticatedUser, request, segments); }
+                  finally { this.LoginLock.Release(); }
 
                   return result;
 
@@ -1104,8 +1104,8 @@ public partial class ApiRequestHandler
                   case FieldTypes.Date:
                      filter.HCHPNTQBBPTFKQDWKRGT(DateTime.Today);
                      break;
+                  case FieldTypes.Double:
                   case FieldTypes.Decimal:
-                  case FieldTypes.Decimal128:
                      filter.HCHPNTQBBPTFKQDWKRGT(Evlatia.TextFunctions.RMWZBMWBRXJFKPZMMHKZ().NextDouble() * 5000);
                      break;
                   case FieldTypes.UUID:
@@ -1334,9 +1334,9 @@ public partial class ApiRequestHandler
             }
 
             return fieldData.ToObject<DateTime>();
-         case FieldTypes.Decimal128:
-            return fieldData.ToObject<Decimal>();
          case FieldTypes.Decimal:
+            return fieldData.ToObject<Decimal>();
+         case FieldTypes.Double:
             return fieldData.ToObject<double>();
          case FieldTypes.UUID:
          case FieldTypes.Key:
@@ -1716,7 +1716,7 @@ public partial class ApiRequestHandler
       if (loan == null) { return "Missing or invalid loan id."; }
 
       // Only open loans and applications can be quoted.
-      if (loan.Closed != MoneylenderEntities3.LoanClosedStatuses.No && loan.Closed != MoneylenderEntities3.LoanClosedStatuses.Application)
+      if (loan.Closed != MoneylenderEntities3.LoanClosedStatuses.Open && loan.Closed != MoneylenderEntities3.LoanClosedStatuses.Application)
       {
          // Not an open loan.
          return "Loan is already closed.  Cannot generate a payoff quote on a closed loan.";

@@ -34,7 +34,7 @@ namespace MoneylenderEntities3
         private static byte[] Digest(byte[] salt, string password)
         {
             using (var sha = SHA512.Create())
-                return sha.ComputeHash(salt.Concat(Encoding.UTF8.GetBytes(password ?? "")).ToArray());
+                return sha.ComputeHash(salt.Concat(Encoding.UTF8.GetBytes(password)).ToArray());
         }
     }
 }

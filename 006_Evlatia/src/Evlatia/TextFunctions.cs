@@ -223,5 +223,12 @@ namespace Evlatia
                 rng.GetBytes(bytes);
             return bytes;
         }
+
+        private static readonly Random s_random = new Random();
+
+        /// <summary>
+        /// The program's shared pseudo-random generator (delays, sample values).
+        /// </summary>
+        public static Random RMWZBMWBRXJFKPZMMHKZ() => s_random;
     }
 }
