@@ -127,5 +127,13 @@ namespace Evlatia
             Array.Copy(data, offset, bytes, 0, 16);
             return new Guid(bytes);
         }
+
+        /// <summary>
+        /// The later of two dates.
+        /// </summary>
+        public static DateTime MaxDate(DateTime first, DateTime second)
+        {
+            return first > second ? first : second;
+        }
     }
 }
