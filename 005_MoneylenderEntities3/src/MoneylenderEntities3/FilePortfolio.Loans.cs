@@ -32,12 +32,20 @@ namespace MoneylenderEntities3
             source.LoadFromPortfolio(this, loanID);
             var package = new PortableLoan();
             package.Unpack(source.Pack(GetSource()), GetSource().Templates);
+            return CopyPackage(this, package, loanID, destination, keepIDs);
+        }
 
+        /// <summary>
+        /// The rest of a copy, from the loan's package out of the source portfolio: this file, or
+        /// the host of a network portfolio.
+        /// </summary>
+        internal static Guid CopyPackage(IPortfolioAccess source, PortableLoan package, Guid loanID, IPortfolioAccess destination, bool keepIDs)
+        {
             var records = PackageRecords(package).ToList();
             var newIDs = new Dictionary<Guid, Guid>();
             foreach (var record in records)
             {
-                Guid id = RecordKey(record);
+                Guid id = RecordKey(source, record);
                 newIDs[id] = keepIDs ? id : Guid.NewGuid();
             }
             foreach (var record in records)
@@ -50,15 +58,15 @@ namespace MoneylenderEntities3
             }
 
             foreach (var setting in package.Borrowers)
-                CopyMissing<Borrower>(setting.BorrowerID, destination, RecordID.Borrower);
+                CopyMissing<Borrower>(source, setting.BorrowerID, destination, RecordID.Borrower);
             foreach (var setting in package.Lenders)
-                CopyMissing<Lender>(setting.LenderID, destination, RecordID.Lender);
+                CopyMissing<Lender>(source, setting.LenderID, destination, RecordID.Lender);
             foreach (var record in records)
                 destination.Write(record);
 
             foreach (var pair in newIDs)
-                CopyBinaries(pair.Key, pair.Value, destination);
-            foreach (var value in GetCustomValues(RecordID.Loan, loanID))
+                CopyBinaries(source, pair.Key, pair.Value, destination);
+            foreach (var value in source.GetCustomValues(RecordID.Loan, loanID))
                 destination.SetCustomValue(RecordID.Loan, newIDs[loanID], value.Key, value.Value);
 
             destination.NoteNewLoan(newIDs[loanID]);
@@ -78,7 +86,7 @@ namespace MoneylenderEntities3
                     if (record is LoanAccount account)
                         foreach (var transaction in GetTransactions(account.AccountID))
                             Delete(transaction);
-                    Guid id = RecordKey(record);
+                    Guid id = RecordKey(this, record);
                     foreach (var block in store.Matches<BinaryBlock>(b => b.SourceRecordID == id))
                         Delete(block);
                     foreach (var value in store.Matches<CustomValue>(v => v.ParentID == id))
@@ -102,9 +110,9 @@ namespace MoneylenderEntities3
             }
         }
 
-        private Guid RecordKey(object record)
+        private static Guid RecordKey(IPortfolioAccess source, object record)
         {
-            var template = store.GetTemplate(record.GetType().Name);
+            var template = source.GetTemplate(record.GetType().Name);
             return (Guid)record.GetType().GetProperty(template.GetFieldName(template.KeyField)).GetValue(record, null);
         }
 
@@ -120,23 +128,23 @@ namespace MoneylenderEntities3
             return ((Array)matches.Invoke(this, new object[] { filter })).Cast<object>().ToArray();
         }
 
-        private void CopyMissing<T>(Guid id, IPortfolioAccess destination, RecordID recordType)
+        private static void CopyMissing<T>(IPortfolioAccess source, Guid id, IPortfolioAccess destination, RecordID recordType)
         {
-            if (destination == this || destination.Read<T>(id) != null)
+            if (destination == source || destination.Read<T>(id) != null)
                 return;
-            T record = Read<T>(id);
+            T record = source.Read<T>(id);
             if (record == null)
                 return;
             destination.Write(record);
-            CopyBinaries(id, id, destination);
-            foreach (var value in GetCustomValues(recordType, id))
+            CopyBinaries(source, id, id, destination);
+            foreach (var value in source.GetCustomValues(recordType, id))
                 destination.SetCustomValue(recordType, id, value.Key, value.Value);
         }
 
-        private void CopyBinaries(Guid fromID, Guid toID, IPortfolioAccess destination)
+        private static void CopyBinaries(IPortfolioAccess source, Guid fromID, Guid toID, IPortfolioAccess destination)
         {
-            foreach (var named in store.Matches<BinaryBlock>(b => b.SourceRecordID == fromID).GroupBy(b => new { b.SourceType, b.Title }).ToList())
-                destination.saveBinary(toID, named.Key.SourceType, named.Key.Title, readBinary(fromID, named.Key.SourceType, named.Key.Title));
+            foreach (var named in source.Matches<BinaryBlock>(b => b.SourceRecordID == fromID).GroupBy(b => new { b.SourceType, b.Title }).ToList())
+                destination.saveBinary(toID, named.Key.SourceType, named.Key.Title, source.readBinary(fromID, named.Key.SourceType, named.Key.Title));
         }
     }
 }

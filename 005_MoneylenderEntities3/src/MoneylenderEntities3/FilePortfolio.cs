@@ -120,6 +120,7 @@ namespace MoneylenderEntities3
             file.Open();
             var access = new AnnotatedData(file);
             access.WatchWrites += record => modified = true;
+            access.WatchWrites += CheckDemoLimits;
             store = new DataConnector(access);
             CheckFileStructure();
 
@@ -278,17 +279,25 @@ namespace MoneylenderEntities3
 
         #region Records (IDataConnector)
 
-        /// <summary>
-        /// In demo mode (Common.Limits) a loan takes no more payments than the limit.
-        /// </summary>
         public void Write(object target)
         {
-            if (target is Payment payment && Common.Limits.PaymentsPerLoan < int.MaxValue &&
-                store.Matches<Payment>(p => p.LoanID == payment.LoanID).Count(p => p.PaymentID != payment.PaymentID) >= Common.Limits.PaymentsPerLoan)
+            store.Write(target);
+        }
+
+        /// <summary>
+        /// In demo mode (Common.Limits) a loan takes no more payments than the limit, whoever
+        /// writes them (this program, a network client through the host, the API).
+        /// </summary>
+        private void CheckDemoLimits(MineDex.DynamicRecord record)
+        {
+            if (record.Template.Name != nameof(Payment) || Common.Limits.PaymentsPerLoan == int.MaxValue)
+                return;
+            var loanID = (Guid)record[nameof(Payment.LoanID)];
+            var paymentID = (Guid)record[nameof(Payment.PaymentID)];
+            if (store.Matches<Payment>(p => p.LoanID == loanID).Count(p => p.PaymentID != paymentID) >= Common.Limits.PaymentsPerLoan)
             {
                 throw new InvalidOperationException("When running as a demo, you are limited to " + Common.Limits.PaymentsPerLoan + " payments on any loan.");
             }
-            store.Write(target);
         }
 
         public void Delete(object target)

@@ -170,6 +170,17 @@ namespace MoneylenderEntities3
         public void refreshAmountDue(Guid loanID) => tasks.recalculateLoan(loanID, DateTime.Today);
 
         public Guid copyLoan(Guid loanID) => tasks.copyLoan(loanID);
+
+        /// <summary>
+        /// Within the hosted portfolio the host copies the loan; into another portfolio the loan's
+        /// package comes from the host (its loan details) and is written there.
+        /// </summary>
+        public Guid copyLoan(Guid loanID, IPortfolioAccess destination, bool keepIDs = false)
+        {
+            if (destination == this && !keepIDs)
+                return copyLoan(loanID);
+            return FilePortfolio.CopyPackage(this, tasks.GetLoanDetails(loanID, records.templates), loanID, destination, keepIDs);
+        }
         public void deleteLoan(Guid loanID) => tasks.DeleteLoan(loanID);
         public void NoteNewLoan(Guid loanID) => tasks.noteNewLoan(loanID);
         public void QuickBackup(string path) => tasks.BackupData(path);
@@ -296,10 +307,5 @@ namespace MoneylenderEntities3
         }
 
         #endregion
-
-        public Guid copyLoan(Guid loanID, IPortfolioAccess destination, bool keepIDs = false)
-        {
-            throw new NotSupportedException();
-        }
     }
 }

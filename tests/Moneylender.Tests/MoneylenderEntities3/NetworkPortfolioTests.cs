@@ -147,6 +147,54 @@ namespace Moneylender.Tests.MoneylenderEntities3
         }
 
         [Fact]
+        public void ALoanIsCopiedByTheHostAndOutOfItIntoAnotherPortfolio()
+        {
+            var ann = Connect("ann", "apple");
+            var local = files.Open("local.mlp3");
+            try
+            {
+                var borrower = new Borrower { BorrowerID = Guid.NewGuid(), LastName = "Lee" };
+                var lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending" };
+                portfolio.Write(borrower);
+                portfolio.Write(lender);
+                var loan = PortfolioFiles.AddLoan(portfolio, borrower, lender, "C-1");
+                portfolio.saveBinary(loan.LoanID, RecordID.Loan, "Scan", new byte[] { 7, 8 });
+
+                Guid copy = ann.copyLoan(loan.LoanID);
+                Assert.NotEqual(loan.LoanID, copy);
+                Assert.Equal("C-1", portfolio.Read<Loan>(copy).AccountNumber);
+
+                Assert.Equal(loan.LoanID, ann.copyLoan(loan.LoanID, local, true));
+                Assert.Equal("C-1", local.Read<Loan>(loan.LoanID).AccountNumber);
+                Assert.Equal("Lee", local.GetDetails(loan.LoanID).ServicingBorrower.LastName);
+                Assert.Equal(new byte[] { 7, 8 }, local.readBinary(loan.LoanID, RecordID.Loan, "Scan"));
+            }
+            finally
+            {
+                local.Close();
+                ann.Close();
+            }
+        }
+
+        [Fact]
+        public void ADemoHostKeepsItsPaymentLimitForNetworkClients()
+        {
+            Common.Limits.SetDemoMode(true);
+            var ann = Connect("ann", "apple");
+            try
+            {
+                var loanID = Guid.NewGuid();
+                for (int i = 0; i < 4; i++)
+                    ann.Write(new Payment { LoanID = loanID, Amount = 100 });
+                Assert.Equal(3, portfolio.Matches<Payment>(p => p.LoanID == loanID).Length);
+            }
+            finally
+            {
+                ann.Close();
+            }
+        }
+
+        [Fact]
         public void SettingsSentToAHostReachItsPortfolioOnly()
         {
             var other = files.Open("other.mlp3");
