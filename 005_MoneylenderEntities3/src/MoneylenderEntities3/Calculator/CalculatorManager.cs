@@ -784,6 +784,19 @@ namespace MoneylenderEntities3.Calculator
         public static double GetDailyFactor(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
         public static double GetDailyFactor(ScheduleTypes scheduleType, DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetPeriodRateFactor(scheduleType, dailyInterestModifier, defaultModifier); }
         public static GGLVLXTZVKQPPWPMKPVM RXHPRGLQBRCTJLHSGFDR(IPortfolioAccess portfolio, Loan loan) { return GetCalculator(portfolio, loan); }
+        public static double SGCBQBDSDQRLDLVNHHKN(double amount, double rate, ScheduleTypes scheduleType, DailyInterestModifier dailyInterestModifier, int decimals, DailyInterestModifier defaultModifier) { return CalculatePeriodInterest(amount, rate, scheduleType, dailyInterestModifier, decimals, defaultModifier); }
+        public static double LSCWPJSXVBWJFKKDLJFN(double principal, double rate, ScheduleTypes scheduleType, int paymentCount, DailyInterestModifier dailyInterestModifier, int decimals, DailyInterestModifier defaultModifier) { return CalculatePaymentAmount(principal, rate, scheduleType, paymentCount, dailyInterestModifier, decimals, defaultModifier); }
+
+        // Names the statements, reports and the loan details panel call.
+        public static CSGCSRDQRHLLDKVJZVQZ GetAmortizationSchedule(IPortfolioAccess portfolio, Loan loan) { return BuildAmortizationSchedule(portfolio, loan); }
+        public static CSGCSRDQRHLLDKVJZVQZ CreateLoanCalculator(IPortfolioAccess portfolio, Loan loan) { return BuildAmortizationSchedule(portfolio, loan); }
+        public static double GetYearsPerPeriod(ScheduleTypes scheduleType) { return GetPeriodYearFraction(scheduleType); }
+        public static double BetaRatio(ScheduleTypes scheduleType) { return GetPeriodYearFraction(scheduleType); }
+        public static double GetPeriodsPerDay(ScheduleTypes scheduleType) { return GetPeriodDayFactor(scheduleType); }
+        public static double AccrualBasis(ScheduleTypes scheduleType) { return GetPeriodDayFactor(scheduleType); }
+        public static double GetDailyInterestFactor(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
+        public static double GetIntervalFactor(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
+        public static bool KSRSWPRVJMMWBSSPGMZJ(Loan loan) { return IsAmortizing(loan); }
 
         /// <summary>
         /// Line-of-credit, informal, payday and explicit-amortization loans return false, and so
