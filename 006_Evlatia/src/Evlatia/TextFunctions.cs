@@ -224,6 +224,13 @@ namespace Evlatia
             return bytes;
         }
 
+        private static readonly Random s_random = new Random();
+
+        /// <summary>
+        /// The program's shared pseudo-random generator (delays, sample values).
+        /// </summary>
+        public static Random RMWZBMWBRXJFKPZMMHKZ() => s_random;
+
         /// <summary>
         /// The words of a search text, lower-cased: "Smith  Auto" gives { "smith", "auto" }; empty or
         /// null text gives none.
