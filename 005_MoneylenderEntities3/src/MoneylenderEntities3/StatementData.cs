@@ -275,7 +275,7 @@ namespace MoneylenderEntities3
         /// Each AddLoanData overload first fills the payoff block as of a date taken from its own
         /// data, then adds the tags specific to that document.
         /// </summary>
-        public void AddLoanData(CheckData data, Records.Loan loan, IPortfolioAccess portfolio)
+        public void AddLoanData(PayoffQuote data, Records.Loan loan, IPortfolioAccess portfolio)
         {
             populateGroupPayoffBlock(loan, portfolio, data.PayoffTargetDate);
             populateCheckGroup(data);

@@ -6,12 +6,10 @@ using Evlatia;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Statements;
-using MoneylenderEntities3.Payments;
-using MoneylenderEntities3.Amortization;
 using System.Globalization;
 
 namespace MoneylenderEntities3 {
-	public partial class StatementProcessor {
+	public partial class StatementData {
 		private List<LoanBorrowerSetting> LoanBorrowers {
 			get {
 				// Built lazily and cached: only included borrowers, sorted by flag and then by
@@ -239,19 +237,19 @@ namespace MoneylenderEntities3 {
 			Strings["CheckAmountWrittenFraction"].TagValue = TextFunctions.WriteCurrencyFractionOnlyAsText(c.Amount, (int)TheConfig.CurrencyPrecision);
 			Strings["CheckAmountWhole"].TagValue = (long)c.Amount;
 			// Keeps only the fractional part scaled to the configured precision. With precision 2
-			// and an amount of 123.45, Facs is 100, giving 12345 % 100 = 45. The cast truncates
-			// rather than rounds, so a double stored just below the cent gives one less.
-			Strings["CheckAmountFraction"].TagValue = (long)(c.Amount * Facs) % Facs;
+			// and an amount of 123.45, Facs is 100, giving 12345 % 100 = 45. The scaled amount is
+			// rounded first, so 12.34 (stored just below 1234 cents) still gives 34.
+			Strings["CheckAmountFraction"].TagValue = (long)Math.Round(c.Amount * Facs) % Facs;
 			Strings["CheckDate"].TagValue = c.Date;
 			Strings["CheckPayToTheOrderOf"].TagValue = c.PayTo;
 			Strings["CheckNumber"].TagValue = c.CheckNumber;
 			Strings["CheckNote"].TagValue = c.Note;
 			// Shows what would be left in the main fund after this check, using the fund balance
 			// at the end of the check date minus the check amount.
-			Strings["CheckOtherFunds"].TagValue = TheConfig.CurrencyFormat(GetBalanceAtDate(AccountType.MainFund,c.Date) - c.Amount);
+			Strings["CheckOtherFunds"].TagValue = TheConfig.CurrencyFormat(GetBalanceAtDate(AccountType.Principal,c.Date) - c.Amount);
 		}
 
-		private void PopulatePaymentTags(PaymentSchedule.Item item) {
+		private void PopulatePaymentTags(DueDateEntry item) {
 			Strings["PaymentNumber"].TagValue = item.Number;
 			Strings["PaymentAmount"].TagValue = item.Amount;
 			Strings["PaymentDueDate"].TagValue = item.DueDate;
@@ -285,7 +283,7 @@ namespace MoneylenderEntities3 {
 			AddOverwriteTag("1096FormCountNoBusiness", "The number of loans that this lender received a payment from in the previous year, not counting any loans that have non-blank company fields.", GetTaxFormTagValue, null);
 			AddOverwriteTag("1096Form1098Total", "The sum of interest and fees from all payments reported on form 1098", GetTaxFormTagValue, TheConfig.CurrencyStringTaxFormat);
 			AddOverwriteTag("1096Form1098TotalNoBusiness", "The sum of interest and fees from all payments reported on form 1098, but omitting all loans where the borrower's Company field is not blank.", GetTaxFormTagValue, TheConfig.CurrencyStringTaxFormat);
-			AddOverwriteTag("1098OwnershipDate", "Date of ownership on the loan if different from the origination date and within the previous calendar year, otherwise blank.", GetTaxFormTagValue, ThisAppVersion);
+			AddOverwriteTag("1098OwnershipDate", "Date of ownership on the loan if different from the origination date and within the previous calendar year, otherwise blank.", GetTaxFormTagValue, safeDateFormat);
 		}
 	}
 }

@@ -223,5 +223,30 @@ namespace Evlatia
                 rng.GetBytes(bytes);
             return bytes;
         }
+
+        /// <summary>
+        /// The digits of a text only, e.g. "123-45-6789" gives "123456789".
+        /// </summary>
+        public static string Digits(string text) => NormalizeDigits(text);
+
+        /// <summary>
+        /// A number safe to print: its last four digits after four stars, e.g. "123-45-6789" gives
+        /// "****6789"; no digits give "".
+        /// </summary>
+        public static string GetSafeSSN(string text)
+        {
+            string digits = NormalizeDigits(text);
+            return digits.Length == 0 ? "" : "****" + digits.Substring(Math.Max(0, digits.Length - 4));
+        }
+
+        /// <summary>
+        /// The whole part of an amount as written on a check (see NumToWord).
+        /// </summary>
+        public static string WriteCurrencyAsText(double amount) => NumToWord(amount);
+
+        /// <summary>
+        /// The fraction of an amount as written on a check (see MoneyFractionToWord).
+        /// </summary>
+        public static string WriteCurrencyFractionOnlyAsText(double amount, int precision) => MoneyFractionToWord(amount, precision);
     }
 }
