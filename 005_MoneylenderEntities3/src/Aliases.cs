@@ -67,6 +67,7 @@ global using DisplayLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItem
 
 // The portfolio kept in a file.
 global using HTKRPMFLMFMMQMMVKMDG = MoneylenderEntities3.FilePortfolio;
+
 // Statements, letters and templates.
 global using EscrowAnalysisLine = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
 global using MoneylenderChannel = Preferences;
@@ -76,3 +77,13 @@ global using Form1098 = InterestStatement;
 global using UsaForm1096Data = FormReportSummary;
 global using TaxForm1096 = FormReportSummary;
 global using Form1096TransmissionInformation = FormReportSummary;
+global using StatementProcessor = MoneylenderEntities3.StatementData;
+global using Check = MoneylenderEntities3.CheckData;
+global using AccountBalanceData = MoneylenderEntities3.CheckData;
+global using CheckReportDetail = MoneylenderEntities3.CheckData;
+global using NaaRequest = DueDateEntry;
+global using PayoffQuoteData = PayoffQuote;
+global using PayoffQuoteReport = PayoffQuote;
+global using EscrowStatementInformation = MoneylenderEntities.EscrowAnalysis;
+global using PrinterHeader = MoneylenderEntities3.TemplateDocument;
+global using TemplateSubstitutions = MoneylenderEntities3.GraphicsDocumentFormat;

@@ -1,5 +1,4 @@
 using MineDex;
-using MineDex.Definitions;
 using System;
 using System.Data.SqlTypes;
 

@@ -44,6 +44,7 @@ namespace MoneylenderEntities3
             typeof(Attachment), typeof(AttachmentFolder), typeof(BinaryBlock), typeof(Error), typeof(InventoryItem),
             typeof(NetworkUser), typeof(ApiAccessToken), typeof(NewLoanTemplate), typeof(Template),
             typeof(TemplateChain), typeof(ReportTemplate), typeof(ReportColumn), typeof(ReportFilter),
+            typeof(TemplateText), typeof(TemplateShape), typeof(TemplateImage),
             typeof(PrimeIndex), typeof(PrimeRate)
         };
 

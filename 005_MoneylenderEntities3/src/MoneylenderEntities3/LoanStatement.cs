@@ -1,8 +1,5 @@
-using Moneylender.Forms;
 using MoneylenderEntities3.Calculator;
-using MoneylenderEntities3.PDF;
 using MoneylenderEntities3.Records;
-using MoneylenderEntities3.References;
 using MoneylenderEntities3.Statements;
 using Evlatia;
 using Evlatia.Scheduling;
@@ -47,7 +44,7 @@ namespace MoneylenderEntities3
 
             // Reversed payments are skipped, so the offset counts only standing payments in list
             // order.
-            var payments = Report.Payments.Where(p => !p.Reversed).ToArray();
+            var payments = Report.Payments.Where(p => !p.Returned).ToArray();
             if (payments.Length < paymentOffset) return null;
             Payment payment = payments[payments.Length - paymentOffset];
             // Removes the prefix and then one more character, the offset digit or separator,
@@ -81,13 +78,13 @@ namespace MoneylenderEntities3
             switch (TagName)
             {
                 case "EscrowBalance":
-                    return GetBorrowerBalance(AccountType.EscrowBalance, Report.Loan.AmountDueDate);
+                    return GetBorrowerBalance(AccountType.Escrow, Report.Loan.AmountDueDate);
                 case "EscrowBalanceToday":
-                    return GetBorrowerBalance(AccountType.EscrowBalance, DateTime.Today);
+                    return GetBorrowerBalance(AccountType.Escrow, DateTime.Today);
                 case "EscrowDeficitBalance":
                     // Balance taken over all dates. A positive balance means no deficit; otherwise
                     // the deficit is reported as a positive amount.
-                    var deficit = GetBorrowerBalance(AccountType.EscrowBalance, DateTime.MaxValue);
+                    var deficit = GetBorrowerBalance(AccountType.Escrow, DateTime.MaxValue);
                     if (deficit > 0) return 0.0;
                     return -deficit;
                 case "EscrowCurrentCharge":
@@ -109,9 +106,9 @@ namespace MoneylenderEntities3
                     if (effectiveChargeToday.EndDate < EscrowChargeTodayDate) return 0;
                     return effectiveChargeToday.Amount;
                 case "EscrowTotalDue":
-                    return GetBorrowerBalance(AccountType.TotalDue, Report.Loan.AmountDueDate);
+                    return GetBorrowerBalance(AccountType.EscrowDue, Report.Loan.AmountDueDate);
                 case "EscrowTotalDueToday":
-                    return GetBorrowerBalance(AccountType.TotalDue, DateTime.Today);
+                    return GetBorrowerBalance(AccountType.EscrowDue, DateTime.Today);
                 default:
                     return null;
             }
@@ -241,7 +238,7 @@ namespace MoneylenderEntities3
                     LoanInterestSetting FirstRate = Report.Rates.FirstOrDefault();
                     if (FirstRate != null) guess = FirstRate.GetInterestRate(FirstRate.FirstInstance, Access);
                     // terms always in years, but need to account for frequency in case payments are daily or weekly
-                    ScheduleTypes scheduleType = ScheduleTypes.MONTHLY;
+                    ScheduleTypes scheduleType = ScheduleTypes.Monthly;
                     LoanPaymentSetting schedule = Report.RegularPayments.FirstOrDefault();
                     if (schedule != null)
                     {
@@ -323,7 +320,7 @@ namespace MoneylenderEntities3
                                 sb.Append(" payment");
                                 if (k > 1) sb.Append("s");
                                 sb.Append(" of ");
-                                sb.Append(Common.FormatCurrency(amount));
+                                sb.Append(Common.FormatAmount(amount));
                                 sb.Append("\r\n");
                             }
                             k = 1;
@@ -340,7 +337,7 @@ namespace MoneylenderEntities3
                         sb.Append(" payment");
                         if (k > 1) sb.Append("s");
                         sb.Append(" of ");
-                        sb.Append(Common.FormatCurrency(amount));
+                        sb.Append(Common.FormatAmount(amount));
                         sb.Append("\r\n");
                     }
                     // Trim drops the trailing line break.
@@ -353,7 +350,7 @@ namespace MoneylenderEntities3
                     double amortizedFinanceCharge = (double)Tags["LoanAmortizedInterest"].TagValue
                         + (double)Tags["LoanAmortizedFees"].TagValue
                         + Report.Loan.PointsPaid;
-                    return Common.CalculateCurrency(amortizedFinanceCharge);
+                    return Common.RoundAmount(amortizedFinanceCharge);
                 default:
                     return null;
             }
@@ -367,7 +364,7 @@ namespace MoneylenderEntities3
                 {
                     // Primary borrowers come first because false sorts before true, then by
                     // addition date. Only active borrowers count. Built once per statement.
-                    _loanBorrowers = Report.BorrowerSettings.Where(lbs => lbs.Active).OrderBy(lbs => !lbs.Primary).ThenBy(lbs => lbs.AdditionDate).ToList();
+                    _loanBorrowers = Report.BorrowerSettings.Where(lbs => lbs.DateBeginning <= DateTime.Today && lbs.DateEnding >= DateTime.Today).OrderBy(lbs => !lbs.IsPrimary).ThenBy(lbs => lbs.DateBeginning).ToList();
                 }
                 return _loanBorrowers;
             }

@@ -64,6 +64,9 @@ namespace MoneylenderEntities3
 
             switch (type)
             {
+                case TemplateType.Statement:
+                    loanStatement.RegisterAmortizationTags();
+                    break;
                 case TemplateType.PayoffQuote:
                     populateGroupPayoff();
                     break;
@@ -206,8 +209,9 @@ namespace MoneylenderEntities3
         /// </summary>
         private void populateGroupCustomNaaRequest(DueDateEntry payment) => PopulatePaymentTags(payment);
 
-        // Borrowers counted on the target date, primary first, then by when they joined the loan.
-        private bool IsBorrowerIncluded(LoanBorrowerSetting setting) => setting.DateBeginning <= targetDate && setting.DateEnding >= targetDate;
+        // Borrowers on the loan on the target date (an unset end date, MinValue, has not come),
+        // primary first, then by when they joined the loan.
+        private bool IsBorrowerIncluded(LoanBorrowerSetting setting) => setting.DateBeginning <= targetDate && (setting.DateEnding >= targetDate || setting.DateEnding == DateTime.MinValue);
         private bool BorrowerSortFlag(LoanBorrowerSetting setting) => !setting.IsPrimary;
         private DateTime BorrowerSortDate(LoanBorrowerSetting setting) => setting.DateBeginning;
     }

@@ -227,7 +227,7 @@ namespace MoneylenderEntities3
                 PortfolioAccess.Write(atta1);
                 // ClearData runs after Write so the attachment bytes are no longer kept on the
                 // object once they are stored.
-                atta1.ClearData(PortfolioAccess);
+                atta1.WriteRecordBinaries(PortfolioAccess);
             }
             catch (Exception ex)
             {
@@ -303,13 +303,13 @@ namespace MoneylenderEntities3
                                 // The report is included unless its type is in
                                 // NotRequireDateBreaking, and limiting it to one borrower includes
                                 // it anyway.
-                                if (!ReportTemplate.NotRequireDateBreaking.Contains(childreport.ReportType) || childreport.LimitToOneBorrower)
+                                if (!ReportTemplate.ValidReports.Contains(childreport.ReportType) || childreport.LimitToOneBorrower)
                                 {
                                     ReportDisplay rd = ReportDisplay.StartReport(childreport, PortfolioAccess);
                                     rd.CurrentLoan = Loan.LoanID;
                                     DailyReportDisplayParameters dailyReportDisplayParameters1 = new DailyReportDisplayParameters();
                                     dailyReportDisplayParameters1.FilterDates = childreport.DefaultDates;
-                                    ReportTemplate.AssignDailyReportDisplayParameters(dailyReportDisplayParameters1);
+                                    ReportTemplate.ApplyDates(dailyReportDisplayParameters1);
                                     childreport.StartDate = dailyReportDisplayParameters1.StartDate;
                                     childreport.EndDate = dailyReportDisplayParameters1.EndDate;
                                     ReportTitlePages rp = new ReportTitlePages() { ReportTitle = childreport.ReportName, ReportDescription = childreport.Description, ReportEnd = dailyReportDisplayParameters1.EndDate, ReportTarget = dailyReportDisplayParameters1.StartDate };
@@ -319,50 +319,7 @@ namespace MoneylenderEntities3
                                     }
                                     else
                                     {
-                                        rd.InitializeReportControl(rp, true);
-                                        rd.InitializeReportDocument(null, null);
-                                        rd.MakeReportDocument();
-                                        IDocumentPaginatorSource source = rd.ReportDocument;
-                                        DocumentPaginator docPag = source.DocumentPaginator;
-                                        bool Landscape;
-                                        SizeF pl = ReportDisplay.GetPageSize(childreport.DefaultPrintSettings, out Landscape);
-                                        // The report's page size comes from its own print
-                                        // settings, not from the template paper, and is scaled by
-                                        // this template's PixRes.
-                                        docPag.PageSize = new System.Windows.Size(pl.Width * PixRes, pl.Height * PixRes);
-                                        rd.ReportDocument.ColumnWidth = docPag.PageSize.Width;
-                                        Package pk = Package.Open(new MemoryStream(), FileMode.Create,
-                                        FileAccess.ReadWrite);
-                                        Guid DocId = Guid.NewGuid();
-                                        // Each temporary report package gets its own Guid in its
-                                        // URI so that several reports can be registered in
-                                        // PackageStore at once.
-                                        Uri DocPackageURI = new Uri("pack://mlp3_temp_report" + DocId.ToString() + ".xps");
-                                        PackageStore.AddPackage(DocPackageURI, pk);
-                                        XpsDocument xDoc = new XpsDocument(pk, CompressionOption.NotCompressed, DocPackageURI.ToString());
-                                        XpsDocumentWriter xw = XpsDocument.CreateXpsDocumentWriter(xDoc);
-                                        xw.Write(docPag);
-                                        FixedDocument docout = xDoc.GetFixedDocumentSequence().References[0].GetDocument(true);
-                                        // The package stays registered so its pages can still be
-                                        // loaded; ClearTempCreatedReports removes it later by this
-                                        // same id.
-                                        TempReportsToClear.Add(DocId);
-                                        foreach (PageContent cnt in docout.Pages)
-                                        {
-                                            // Each page is copied into a new PageContent that
-                                            // points at the same source and base URI, because a
-                                            // PageContent can belong to only one FixedDocument.
-                                            PageContent clone = new PageContent();
-                                            clone.Source = cnt.Source;
-                                            ((IUriContext)clone).BaseUri = ((IUriContext)cnt).BaseUri;
-                                            FixedPage fxp = clone.GetPageRoot(true);
-                                            // The page size is set on both the clone and its root
-                                            // page so the report pages match the report's page
-                                            // size in the combined document.
-                                            clone.Width = fxp.Width = docPag.PageSize.Width;
-                                            clone.Height = fxp.Height = docPag.PageSize.Height;
-                                            Document.FixedDocument.Pages.Add(clone);
-                                        }
+                                        PrintReportToFixedDocument(rd, rp, childreport, Document);
 
                                     }
                                 }
@@ -419,7 +376,7 @@ namespace MoneylenderEntities3
                 }
                 else
                 {
-                    Doc.currentFixedPageTemplate.Children.Add(tt.Draw(Doc.CurrentStartGridPoint));
+                    AddToFixedPage(Doc, tt);
                 }
             }
         }
@@ -455,17 +412,7 @@ namespace MoneylenderEntities3
             }
             else
             {
-                grDoc.currentFixedPageTemplate = new FixedPage();
-                grDoc.currentFixedPageTemplate.Width = Template.PaperWidth * PixRes;
-                grDoc.currentFixedPageTemplate.Height = Template.PaperHeight * PixRes;
-                // In layout mode the page is only kept as the current page; otherwise it is
-                // appended to the output document.
-                if (!grDoc.AddToLayout)
-                {
-                    PageContent pc = new PageContent();
-                    pc.Child = grDoc.currentFixedPageTemplate;
-                    grDoc.FixedDocument.Pages.Add(pc);
-                }
+                CreateEmptyFixedPage(grDoc);
             }
         }
 

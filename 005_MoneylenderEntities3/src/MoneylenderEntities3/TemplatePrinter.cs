@@ -11,7 +11,6 @@ using System.Windows.Media;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Statements;
 using Evlatia;
-using Nyx.EmailMarketing;
 using MineDex;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -143,7 +142,7 @@ namespace MoneylenderEntities3
                     // Written only after Send succeeds, so a failed send leaves no attachment
                     // record.
                     Portfolio.Write(att);
-                    att.AfterSaveRecord(Portfolio);
+                    att.WriteRecordBinaries(Portfolio);
                 }
                 return true;
             }

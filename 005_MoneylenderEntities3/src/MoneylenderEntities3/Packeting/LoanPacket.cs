@@ -9,9 +9,6 @@ using Evlatia;
 using Evlatia.Scheduling;
 using PdfSharp;
 using PdfSharp.Drawing;
-using Nyx.Serialization;
-using Nyx.Inputs;
-using Nyx.Outputs;
 
 namespace MoneylenderEntities3.Packeting
 {
@@ -47,7 +44,7 @@ namespace MoneylenderEntities3.Packeting
 							lst.AppendLine("<" + tg.Value.TagName + ">: " + value + " <- " + tg.Value.Description);
 						}
 					}
-					Clipboard.SetText(lst.ToString());
+					System.Windows.Forms.Clipboard.SetText(lst.ToString());
 					return "Tags and values have been put on the clipboard.  Open a text editor and choose Paste to review the tags and values.";
 				case "LoanAccountNumber":
 					return this.CurrentLoan.Loan.AccountNumber;
@@ -87,14 +84,13 @@ namespace MoneylenderEntities3.Packeting
 								}
 								if (this.CurrentLoan.Payments.Any(x => x.PaymentDate <= prevDue))
 								{
-									// This takes the latest payment overall, not just the latest
-									// on or before prevDue, so a later payment can move the date
-									// past it.
-									prevDue = this.CurrentLoan.Payments.Max(x => x.PaymentDate);
+									// The latest payment on or before prevDue, so a later payment
+									// does not move the date past it.
+									prevDue = this.CurrentLoan.Payments.Where(x => x.PaymentDate <= prevDue).Max(x => x.PaymentDate);
 								}
 								// Capping at the total balance keeps the amount due from showing
 								// more than the whole loan owes.
-								return Math.Min(this.PostPaymentBalanceForDate(AccountType.Total, prevDue.Value),
+								return Math.Min(this.PostPaymentBalanceForDate(AccountType.Ledger, prevDue.Value),
 									this.PostPaymentBalanceForDate(AccountType.AmountDue, prevDue.Value));
 							}
 							else
@@ -105,7 +101,7 @@ namespace MoneylenderEntities3.Packeting
 
 						if (this.CurrentLoan.Payments.Any(x => x.PaymentDate <= prevDue))
 						{
-							prevDue = this.CurrentLoan.Payments.Max(x => x.PaymentDate);
+							prevDue = this.CurrentLoan.Payments.Where(x => x.PaymentDate <= prevDue).Max(x => x.PaymentDate);
 						}
 						return this.PostPaymentBalanceForDate(AccountType.AmountDue, prevDue.Value);
 					}
@@ -134,7 +130,7 @@ namespace MoneylenderEntities3.Packeting
 					return this.CurrentLoan.Principal[0].CheckNumber;
 				case "LoanClosed":
 					// Any status other than Open reads as "Closed".
-					if (this.CurrentLoan.Loan.Closed != LoanStatus.Open)
+					if (this.CurrentLoan.Loan.Closed != LoanClosedStatuses.Open)
 					{
 						return "Closed";
 					}
@@ -148,7 +144,7 @@ namespace MoneylenderEntities3.Packeting
 						// Only the last rate with a positive interest rate counts, while
 						// LoanCompoundWithPayment and LoanCurrentRate use the last rate with a
 						// nonzero base rate, so the chosen rows can differ.
-						var li = this.CurrentLoan.Rates.LastOrDefault(x => x.InterestRate > 0);
+						var li = this.CurrentLoan.Rates.LastOrDefault(x => x.Rate > 0);
 						if (li == null) { return ""; }
 						if (li.FollowPaymentSchedule)
 						{
@@ -158,7 +154,7 @@ namespace MoneylenderEntities3.Packeting
 					}
 				case "LoanCompoundWithPayment": {
 						if (this.CurrentLoan.Rates.Count < 1) { return ""; }
-						var li = this.CurrentLoan.Rates.LastOrDefault(x => x.BaseRate != 0);
+						var li = this.CurrentLoan.Rates.LastOrDefault(x => x.Rate != 0);
 						if (li == null) { return ""; }
 						if (!li.FollowPaymentSchedule)
 						{
@@ -194,7 +190,7 @@ namespace MoneylenderEntities3.Packeting
 						{
 							return null;
 						}
-						var li = this.CurrentLoan.Rates.LastOrDefault(x => x.BaseRate != 0);
+						var li = this.CurrentLoan.Rates.LastOrDefault(x => x.Rate != 0);
 						return li?.GetInterestRate(this.CurrentLoan.Loan.AmountDueDate, RateSettings);
 					}
 				case "LoanCycle":
@@ -294,7 +290,7 @@ namespace MoneylenderEntities3.Packeting
 						// Last year runs from January 1 up to, but not including, the next January
 						// 1. Origination points are added only when the loan originated within
 						// that year.
-						var res = this.CurrentLoan.Payments.Where(x => x.PaymentDate >= q && x.PaymentDate < q.AddYears(1)).Sum(x => x.Interest+x.Points);
+						var res = this.CurrentLoan.Payments.Where(x => x.PaymentDate >= q && x.PaymentDate < q.AddYears(1)).Sum(x => x.Interest);
 						if (this.CurrentLoan.Loan.OriginationDate >= q && this.CurrentLoan.Loan.OriginationDate < q.AddYears(1))
 						{
 							res += this.CurrentLoan.Loan.PointsPaid;
@@ -304,7 +300,7 @@ namespace MoneylenderEntities3.Packeting
 				case "LoanInterestAndPointsPaidYTD": {
 						var q = new DateTime(this.TodaysDate.Year, 1, 1);
 						// Year to date includes payments dated on TodaysDate itself.
-						var res = this.CurrentLoan.Payments.Where(x => x.PaymentDate >= q && x.PaymentDate <= this.TodaysDate).Sum(x => x.Interest + x.Points);
+						var res = this.CurrentLoan.Payments.Where(x => x.PaymentDate >= q && x.PaymentDate <= this.TodaysDate).Sum(x => x.Interest);
 						if (this.CurrentLoan.Loan.OriginationDate >= q && this.CurrentLoan.Loan.OriginationDate <= this.TodaysDate)
 						{
 							res += this.CurrentLoan.Loan.PointsPaid;
@@ -346,7 +342,7 @@ namespace MoneylenderEntities3.Packeting
 					var pay = this.CurrentLoan.LateFees.LastOrDefault(x => x.FeeAmount > 0);
 					if (pay != null)
 					{
-						return pay.GetFeeAsText(this.CurrentLoan);
+						return pay.RetrieveLateFeeValueText(this.CurrentLoan);
 					}
 					return "None";
 				case "LoanMaturationDate":
@@ -357,15 +353,15 @@ namespace MoneylenderEntities3.Packeting
 						// The start date is moved to the latest intended date of a scheduled
 						// payment, combined with the extended previous due date through Compare.
 						// Without an extended date, the latest actual payment date is used.
-						if (this.CurrentLoan.Payments.Any(x => x.ScheduledPayment))
+						if (this.CurrentLoan.Payments.Any(x => x.PaymentType == PaymentTypes.Regular))
 						{
 							if (pd.HasValue)
 							{
-								pd = this.CurrentLoan.Payments.Where(x => x.ScheduledPayment).Max(x => x.GetIntendedPaymentDate(this.CurrentLoan)).Compare(pd.Value);
+								pd = new[] { this.CurrentLoan.Payments.Where(x => x.PaymentType == PaymentTypes.Regular).Max(x => x.OldestDueDate), pd.Value }.Max();
 							}
 							else
 							{
-								pd = this.CurrentLoan.Payments.Where(x => x.ScheduledPayment).Max(x => x.PaymentDate);
+								pd = this.CurrentLoan.Payments.Where(x => x.PaymentType == PaymentTypes.Regular).Max(x => x.PaymentDate);
 							}
 						}
 
@@ -401,7 +397,7 @@ namespace MoneylenderEntities3.Packeting
 					return this.CurrentLoan.DueDates.Count();
 				case "LoanPaymentFrequency":
 					if (this.CurrentLoan.RegularPayments.Count < 1) { return null; }
-					return ScheduleManager.GetScheduleAsText(this.CurrentLoan.RegularPayments.LastOrDefault(x => x.PaymentMode != PaymentMode.Manual));
+					return ScheduleManager.GetScheduleAsText(this.CurrentLoan.RegularPayments.LastOrDefault(x => x.FirstInstance <= this.CurrentLoan.Loan.CurrentDueDate));
 				case "LoanPointsPaid":
 					return this.CurrentLoan.Loan.PointsPaid;
 				case "LoanPointsPaidYTD": {
@@ -447,20 +443,20 @@ namespace MoneylenderEntities3.Packeting
 					// double for the cast.
 					return (Double)AllTemplateTags["LoanPrincipal"].TagValue + (Double)AllTemplateTags["LoanDownPayment"].TagValue;
 				case "LoanRegularPayment": {
-						var li = this.CurrentLoan.RegularPayments.LastOrDefault(x => x.PaymentMode != PaymentMode.Manual);
+						var li = this.CurrentLoan.RegularPayments.LastOrDefault(x => x.FirstInstance <= this.CurrentLoan.Loan.AmountDueDate);
 						if (li == null)
 						{
 							return 0d;
 						}
 						switch (li.PaymentMode)
 						{
-							case PaymentMode.TotalIsAmountPerPayment:
-							case PaymentMode.InterestPlusAmountPerPayment:
+							case PaymentMode.FixedAmount:
+							case PaymentMode.ForcedInterest:
 								return li.PaymentAmount + li.FixedAdditional;
 							case PaymentMode.InterestIsAmountDue:
 								// In interest-as-amount-due mode, the regular payment is the last
 								// amount-due entry on or before the schedule's first payment date.
-								var li2 = this.CurrentLoan.Transactions(AccountType.AmountDue).LastOrDefault(x => x.TransactionDate <= li.FirstPaymentDate);
+								var li2 = this.CurrentLoan.Transactions(AccountType.AmountDue).LastOrDefault(x => x.TransactionDate <= li.FirstInstance);
 								if (li2 == null) { return 0d; }
 								if (li2 == null) { return 0d; }
 								return li2.Amount;
@@ -479,7 +475,7 @@ namespace MoneylenderEntities3.Packeting
 				case "LoanTodaysOverallBalance":
 					// The "today" tags use the system clock's DateTime.Today, whereas the
 					// year-based tags use TodaysDate, so the two can differ.
-					return this.PostPaymentBalanceForDate(AccountType.Total, DateTime.Today);
+					return this.PostPaymentBalanceForDate(AccountType.Ledger, DateTime.Today);
 				case "LoanTodaysOtherFees":
 				case "LoanTodaysFees":
 					return this.PostPaymentBalanceForDate(AccountType.Fees, DateTime.Today);
@@ -492,17 +488,17 @@ namespace MoneylenderEntities3.Packeting
 				case "LoanTodaysInterestBearing":
 					return this.PostPaymentBalanceForDate(AccountType.InterestBearing, DateTime.Today);
 				case "LoanTodaysExtension1Balance":
-					return this.PostPaymentBalanceForDate(AccountType.Extension1, DateTime.Today);
+					return this.PostPaymentBalanceForDate(AccountType.ExtensionAccount1, DateTime.Today);
 				case "LoanTodaysExtension2Balance":
-					return this.PostPaymentBalanceForDate(AccountType.Extension2, DateTime.Today);
+					return this.PostPaymentBalanceForDate(AccountType.ExtensionAccount2, DateTime.Today);
 				case "LoanTodaysExtension3Balance":
-					return this.PostPaymentBalanceForDate(AccountType.Extension3, DateTime.Today);
+					return this.PostPaymentBalanceForDate(AccountType.ExtensionAccount3, DateTime.Today);
 				case "LoanTotalDue":
 					return AllTemplateTags["LoanAmountDue"].TagValue;
 				case "LoanTotalLateFeesCharged":
 					// Late fees are recognised by a description prefix, so changing the late-fee
 					// description text changes this total.
-					return this.CurrentLoan.Transactions(AccountType.Fees).Where(x => x.Amount > 0 && x.Description.StartsWith(GetAmountDueDescription(PaymentType.LateFee))).Sum(x => x.Amount);
+					return this.CurrentLoan.Transactions(AccountType.Fees).Where(x => x.Amount > 0 && x.SourceRecordType == RecordID.LoanLateFeeSetting).Sum(x => x.Amount);
 				case "LoanTotalFeesCharged":
 					return this.CurrentLoan.Transactions(AccountType.Fees).Where(x => x.Amount > 0).Sum(x => x.Amount);
 				case "LoanTotalFees":
@@ -510,17 +506,17 @@ namespace MoneylenderEntities3.Packeting
 				case "LoanTotalPaidLastYear": {
 						// total paid
 						var q2 = new DateTime(this.TodaysDate.Year - 1, 1, 1);
-						return this.CurrentLoan.Payments.Where(x => x.PaymentDate >= q2 && x.PaymentDate < q2.AddYears(1)).Sum(x => x.TotalRepayment);
+						return this.CurrentLoan.Payments.Where(x => x.PaymentDate >= q2 && x.PaymentDate < q2.AddYears(1)).Sum(x => x.Amount);
 					}
 				case "LoanTotalPaidYTD":
 					{
 						// total paid
 						var q = new DateTime(this.TodaysDate.Year, 1, 1);
-						return this.CurrentLoan.Payments.Where(x => x.PaymentDate >= q && x.PaymentDate <= this.TodaysDate).Sum(x => x.TotalRepayment);
+						return this.CurrentLoan.Payments.Where(x => x.PaymentDate >= q && x.PaymentDate <= this.TodaysDate).Sum(x => x.Amount);
 					}
 				case "LoanTotalPaidAllTime":
 					// Payments dated after TodaysDate are left out.
-					return this.CurrentLoan.Payments.Where(x => x.PaymentDate <= this.TodaysDate).Sum(x => x.TotalRepayment);
+					return this.CurrentLoan.Payments.Where(x => x.PaymentDate <= this.TodaysDate).Sum(x => x.Amount);
 				case "LoanCreditLimit":
 					return this.CurrentLoan.Loan.CreditLimit;
 				case "LoanAvailableCredit":

@@ -1,0 +1,173 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using MoneylenderEntities3;
+using MoneylenderEntities3.Records;
+using netDumbster.smtp;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace Moneylender.Tests.MoneylenderEntities3
+{
+    /// <summary>
+    /// Statements, letters and checks built from templates for a loan: tags filled, PDF drawn.
+    /// </summary>
+    [Collection("Portfolio files")]
+    public class StatementTests
+    {
+        /// <summary>
+        /// A loan of Jane Q. Borrower with First Lending: balance 9,876.54, next due 15 Apr 2024,
+        /// payments of 250.00 on 15 Feb and 260.10 on 15 Mar 2024.
+        /// </summary>
+        internal static Loan StatementLoan(FilePortfolio portfolio)
+        {
+            var borrower = new Borrower { BorrowerID = Guid.NewGuid(), FirstName = "Jane", MiddleName = "Q.", LastName = "Borrower", EmailAddress = "jane@borrower.example" };
+            var lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending", EmailAddress = "service@lending.example" };
+            portfolio.Write(borrower);
+            portfolio.Write(lender);
+            Loan loan = PortfolioFiles.AddLoan(portfolio, borrower, lender, "A-100");
+            loan.OverallBalance = 9876.54;
+            loan.NextPaymentDue = new DateTime(2024, 4, 15);
+            portfolio.Write(loan);
+            portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = new DateTime(2024, 2, 15), Amount = 250 });
+            portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = new DateTime(2024, 3, 15), Amount = 260.10 });
+            return loan;
+        }
+
+        /// <summary>
+        /// A one-page letter-size template with one text box holding the given text.
+        /// </summary>
+        internal static Template TextTemplate(FilePortfolio portfolio, TemplateType type, string text)
+        {
+            var template = new Template { TemplateID = Guid.NewGuid(), Title = "Statement", TemplateType = type, PaperWidth = 8.5, PaperHeight = 11, Width = 8.5, Height = 11, EmailSubject = "Statement for <Borrower1FormattedName>", EmailBody = "Your balance is <LoanOverallBalance>." };
+            portfolio.Write(template);
+            portfolio.Write(new TemplateText { TemplateTextID = Guid.NewGuid(), TemplateID = template.TemplateID, PageNumber = 1, Left = 96, Top = 96, Width = 600, Height = 300, Data = text });
+            return template;
+        }
+
+        /// <summary>
+        /// The text shown by a PDF's pages (the strings of its text operators).
+        /// </summary>
+        internal static string PdfText(byte[] pdf, out int pages)
+        {
+            var document = PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.Import);
+            pages = document.PageCount;
+            var text = new StringBuilder();
+            foreach (var page in document.Pages)
+                for (int i = 0; i < page.Contents.Elements.Count; i++)
+                {
+                    string content = Encoding.GetEncoding(1252).GetString(page.Contents.Elements.GetDictionary(i).Stream.UnfilteredValue);
+                    foreach (Match m in Regex.Matches(content, @"\((.*?)\)\s*Tj"))
+                        text.Append(m.Groups[1].Value.Replace(@"\(", "(").Replace(@"\)", ")")).Append(' ');
+                }
+            return text.ToString();
+        }
+
+        [Fact]
+        public void ATemplatesTagsAreFilledFromTheLoan()
+        {
+            using (var files = new PortfolioFiles())
+            {
+                var portfolio = files.Open("tags.mlp3");
+                Loan loan = StatementLoan(portfolio);
+                var template = TextTemplate(portfolio, TemplateType.Statement, "");
+
+                GraphicsDocumentFormat document;
+                new TemplateDocument(template, portfolio, DateTime.Today, DateTime.MaxValue).ToPDF(loan, out document, null);
+                string text = document.ReplaceStringsWith("Dear <Borrower1FormattedName>: balance <LoanOverallBalance>, next due <LoanNextPaymentDate>. Paid <LoanRecentPayment1Amount> on <LoanRecentPayment1Date>, <LoanRecentPayment2Amount> on <LoanRecentPayment2Date>.<Borrower2Ampersand>");
+
+                Assert.Equal(string.Format("Dear Jane Q. Borrower: balance $9,876.54, next due {0:d}. Paid $260.10 on {1:d}, $250.00 on {2:d}.",
+                    new DateTime(2024, 4, 15), new DateTime(2024, 3, 15), new DateTime(2024, 2, 15)), text);
+                portfolio.Close();
+            }
+        }
+
+        [Fact]
+        public void AStatementForALoanIsDrawnAsAPdf()
+        {
+            using (var files = new PortfolioFiles())
+            {
+                var portfolio = files.Open("pdf.mlp3");
+                Loan loan = StatementLoan(portfolio);
+                var template = TextTemplate(portfolio, TemplateType.Statement, "<Borrower1FormattedName>\r\nBalance: <LoanOverallBalance>");
+                portfolio.Write(new TemplateShape { TemplateShapeID = Guid.NewGuid(), TemplateID = template.TemplateID, PageNumber = 2, Left = 96, Top = 96, Width = 200, Height = 2, BorderColor = System.Drawing.Color.Black.ToArgb(), BorderThickness = 1, ShapeType = TemplateShapeTypes.Line });
+
+                byte[] pdf = new TemplateDocument(template, portfolio, DateTime.Today, DateTime.MaxValue).ToPDF(loan);
+
+                int pages;
+                string text = PdfText(pdf, out pages);
+                Assert.Equal(2, pages);
+                Assert.Contains("Jane Q. Borrower", text);
+                Assert.Contains("Balance: $9,876.54", text);
+                portfolio.Close();
+            }
+        }
+
+        [Fact]
+        public void ACheckShowsItsAmountInWordsAndDigits()
+        {
+            using (var files = new PortfolioFiles())
+            {
+                var portfolio = files.Open("check.mlp3");
+                Loan loan = StatementLoan(portfolio);
+                var template = TextTemplate(portfolio, TemplateType.Check, "");
+                var check = new CheckData { Amount = 12.34, CheckNumber = 1001, Date = new DateTime(2024, 3, 1), PayTo = "County Tax Office" };
+
+                GraphicsDocumentFormat document;
+                new TemplateDocument(template, portfolio, DateTime.Today, DateTime.MaxValue) { AdditionalPrintData = check }.ToPDF(loan, out document, null);
+
+                Assert.Equal("Pay County Tax Office Twelve and 34/100 (12.34) $12.34 #1001",
+                    document.ReplaceStringsWith("Pay <CheckPayToTheOrderOf> <CheckAmountWrittenWhole> and <CheckAmountWrittenFraction> (<CheckAmountWhole>.<CheckAmountFraction>) <CheckAmount> #<CheckNumber>"));
+                portfolio.Close();
+            }
+        }
+            [Fact]
+        public void AStatementIsEmailedWithItsPdfThroughSmtp()
+        {
+            // netDumbster's threads fail to read mail under Mono when the locale (e.g. C.UTF-8)
+            // names no culture; they are given the invariant one.
+            var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                SendStatementByEmail();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
+        }
+
+        private void SendStatementByEmail()
+        {
+            using (var files = new PortfolioFiles())
+            using (var server = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build())
+            {
+                var portfolio = files.Open("mail.mlp3");
+                Loan loan = StatementLoan(portfolio);
+                var template = TextTemplate(portfolio, TemplateType.Statement, "Balance: <LoanOverallBalance>");
+                var smtp = new TemplatePrinter.SmtpEmailParameters { SmtpServer = "127.0.0.1", SmtpPort = server.Configuration.Port, SmtpEmailAddress = "statements@lending.example", SmtpAccount = "statements", SmtpPassword = "secret" };
+
+                string error;
+                Assert.True(new TemplatePrinter(template, portfolio, DateTime.Today).SendEmail("First Lending", "jane@borrower.example", "service@lending.example", loan, null, smtp, out error), error);
+
+                for (int wait = 0; server.ReceivedEmailCount == 0 && wait < 50; wait++)
+                    System.Threading.Thread.Sleep(100);
+                var mail = MailMessageMimeParser.ParseMessage(server.ReceivedEmail.Single().Data);
+                Assert.Equal("Statement for Jane Q. Borrower", mail.Subject);
+                Assert.Equal("jane@borrower.example", mail.To.Single().Address);
+                Assert.Equal("service@lending.example", mail.ReplyToList.Single().Address);
+                var attachment = mail.Attachments.Single();
+                Assert.Equal("Statement.pdf", attachment.Name);
+                var pdf = new MemoryStream();
+                attachment.ContentStream.CopyTo(pdf);
+                int pages;
+                Assert.Contains("Balance: $9,876.54", PdfText(pdf.ToArray(), out pages));
+                portfolio.Close();
+            }
+        }
+    }
+}
