@@ -35,8 +35,9 @@ global using Currency = Preferences;
 global using CSVColumnItem = ColumnDefinition;
 
 // The values of one printed check.
-global using CheckPrintData = MoneylenderEntities3.CheckData;
-global using PayABillRecord = MoneylenderEntities3.CheckData;
+global using CheckData = NewPayment;
+global using CheckPrintData = NewPayment;
+global using PayABillRecord = NewPayment;
 
 // The cached record set of one loan.
 global using LoanDetails = MoneylenderEntities3.LoanData;
@@ -78,9 +79,9 @@ global using UsaForm1096Data = FormReportSummary;
 global using TaxForm1096 = FormReportSummary;
 global using Form1096TransmissionInformation = FormReportSummary;
 global using StatementProcessor = MoneylenderEntities3.StatementData;
-global using Check = MoneylenderEntities3.CheckData;
-global using AccountBalanceData = MoneylenderEntities3.CheckData;
-global using CheckReportDetail = MoneylenderEntities3.CheckData;
+global using Check = NewPayment;
+global using AccountBalanceData = NewPayment;
+global using CheckReportDetail = NewPayment;
 global using NaaRequest = DueDateEntry;
 global using PayoffQuoteData = PayoffQuote;
 global using PayoffQuoteReport = PayoffQuote;

@@ -114,7 +114,7 @@ namespace Moneylender.Tests.MoneylenderEntities3
                 var portfolio = files.Open("check.mlp3");
                 Loan loan = StatementLoan(portfolio);
                 var template = TextTemplate(portfolio, TemplateType.Check, "");
-                var check = new CheckData { Amount = 12.34, CheckNumber = 1001, Date = new DateTime(2024, 3, 1), PayTo = "County Tax Office" };
+                var check = new NewPayment { Amount = 12.34, CheckNumber = 1001, Date = new DateTime(2024, 3, 1), PayTo = "County Tax Office" };
 
                 GraphicsDocumentFormat document;
                 new TemplateDocument(template, portfolio, DateTime.Today, DateTime.MaxValue) { AdditionalPrintData = check }.ToPDF(loan, out document, null);
