@@ -1,13 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
-using netDumbster.smtp;
 using PdfSharp.Pdf.IO;
+using SmtpSink;
 using Xunit;
 
 namespace Moneylender.Tests.MoneylenderEntities3
@@ -127,45 +126,29 @@ namespace Moneylender.Tests.MoneylenderEntities3
             [Fact]
         public void AStatementIsEmailedWithItsPdfThroughSmtp()
         {
-            // netDumbster's threads fail to read mail under Mono when the locale (e.g. C.UTF-8)
-            // names no culture; they are given the invariant one.
-            var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
-            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-            try
-            {
-                SendStatementByEmail();
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
-            }
-        }
-
-        private void SendStatementByEmail()
-        {
             using (var files = new PortfolioFiles())
-            using (var server = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build())
+            using (var server = new SmtpSinkServer())
             {
                 var portfolio = files.Open("mail.mlp3");
                 Loan loan = StatementLoan(portfolio);
                 var template = TextTemplate(portfolio, TemplateType.Statement, "Balance: <LoanOverallBalance>");
-                var smtp = new TemplatePrinter.SmtpEmailParameters { SmtpServer = "127.0.0.1", SmtpPort = server.Configuration.Port, SmtpEmailAddress = "statements@lending.example", SmtpAccount = "statements", SmtpPassword = "secret" };
+                var smtp = new TemplatePrinter.SmtpEmailParameters { SmtpServer = "127.0.0.1", SmtpPort = server.Port, SmtpEmailAddress = "statements@lending.example", SmtpAccount = "statements", SmtpPassword = "secret" };
 
                 string error;
                 Assert.True(new TemplatePrinter(template, portfolio, DateTime.Today).SendEmail("First Lending", "jane@borrower.example", "service@lending.example", loan, null, smtp, out error), error);
 
-                for (int wait = 0; server.ReceivedEmailCount == 0 && wait < 50; wait++)
-                    System.Threading.Thread.Sleep(100);
-                var mail = MailMessageMimeParser.ParseMessage(server.ReceivedEmail.Single().Data);
-                Assert.Equal("Statement for Jane Q. Borrower", mail.Subject);
-                Assert.Equal("jane@borrower.example", mail.To.Single().Address);
-                Assert.Equal("service@lending.example", mail.ReplyToList.Single().Address);
-                var attachment = mail.Attachments.Single();
-                Assert.Equal("Statement.pdf", attachment.Name);
-                var pdf = new MemoryStream();
-                attachment.ContentStream.CopyTo(pdf);
+                Assert.True(server.WaitForMessages(1, 5000));
+                string mail = server.Messages.Single();
+                Func<string, string> header = name => Regex.Match(mail, "^" + name + @":\s*(.*?)\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase).Groups[1].Value;
+                Assert.Equal("Statement for Jane Q. Borrower", header("Subject"));
+                Assert.Contains("jane@borrower.example", header("To"));
+                Assert.Contains("service@lending.example", header("Reply-To"));
+                string boundary = Regex.Match(mail, @"boundary=""?([^"";\r\n]+)").Groups[1].Value;
+                string part = mail.Split(new[] { "--" + boundary }, StringSplitOptions.None).Single(p => p.Contains("application/pdf"));
+                Assert.Equal("Statement.pdf", Regex.Match(part, @"name=""?([^"";\r\n]+)").Groups[1].Value);
+                byte[] pdf = Convert.FromBase64String(Regex.Replace(part.Substring(part.IndexOf("\r\n\r\n") + 4), @"\s", ""));
                 int pages;
-                Assert.Contains("Balance: $9,876.54", PdfText(pdf.ToArray(), out pages));
+                Assert.Contains("Balance: $9,876.54", PdfText(pdf, out pages));
                 portfolio.Close();
             }
         }
