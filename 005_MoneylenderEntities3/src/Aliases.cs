@@ -184,3 +184,5 @@ global using JBSXPWLCZBWGSPVRKJLB = MoneylenderEntities3.Interop.Metro2.K3Segmen
 global using ZFGRHDCLGBBRTKGVPZVD = Metro2EmployerSegment;
 global using Metro2Attribute = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
 global using QDDPRWPMXJWMGQPSNZRR = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
+global using ReportTitlePages = MoneylenderEntities3.Reporting.ReportHeader;
+global using DailyReportDisplayParameters = MoneylenderEntities3.Reporting.ReportDateFilter;

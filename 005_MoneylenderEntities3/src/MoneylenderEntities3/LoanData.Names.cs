@@ -21,8 +21,6 @@ namespace MoneylenderEntities3
         public void MLLMHHSKGNRQKHWNRLPP(List<Records.Payment> payments) => SetPaymentCollection(payments);
         public IPortfolioAccess RXSGPCKVHNJLGHRQFHTW => Access;
 
-        public List<Records.LoanTransaction> HSPWCTMMTQFVJTSSRFTH(Records.AccountType account) => AccountTransactions(account);
-
         /// <summary>
         /// The custom value of that name on the record, with its full text, or null.
         /// </summary>
@@ -32,12 +30,5 @@ namespace MoneylenderEntities3
             value?.RetrieveExtraBinaryData(Access);
             return value;
         }
-
-        // Names CalculatorManager uses for the store and the payment lists of a projected schedule.
-        public IPortfolioAccess RXSGPCKVHNJLGHRQFHTW => Access;
-
-        public void HNTCPNPJSDCQHVRVSLJZ(List<Records.Payment> payments) => AdjustPaymentList(payments);
-
-        public void MLLMHHSKGNRQKHWNRLPP(List<Records.Payment> payments) => SetPaymentCollection(payments);
     }
 }

@@ -20,7 +20,7 @@ namespace MoneylenderEntities3
 
             if (FullAmortizationSummary == null)
             {
-                FullAmortizationSummary = CalculatorManager.CreateLoanCalculator(Access, Report.Loan);
+                FullAmortizationSummary = CalculatorManager.BuildAmortizationSchedule(Access, Report.Loan);
             }
 
             if (FullAmortizationSummary != null &&
@@ -209,7 +209,7 @@ namespace MoneylenderEntities3
             // shares the same cache.
             if (FullAmortizationSummary == null)
             {
-                FullAmortizationSummary = CalculatorManager.CreateLoanCalculator(Access, Report.Loan);
+                FullAmortizationSummary = CalculatorManager.BuildAmortizationSchedule(Access, Report.Loan);
             }
             switch(TagName)
             {
@@ -249,11 +249,11 @@ namespace MoneylenderEntities3
                     // = 0.00001.
                     double maxError = Math.Pow(0.1, Common.GlobalSettings.InterestPrecision) / 100;
                     int iteration = 0;
-                    double periodYears = CalculatorManager.GetYearsPerPeriod(scheduleType);
+                    double periodYears = CalculatorManager.GetPeriodYearFraction(scheduleType);
                     double x0 = guess;
                     double xf = double.MaxValue;
                     double epsilon = 0.1;
-                    double dayFraction = CalculatorManager.GetPeriodsPerDay(scheduleType);
+                    double dayFraction = CalculatorManager.GetPeriodDayFactor(scheduleType);
                     int principalOddDays = 0;
                     int paymentOddDays = 0;
                     int adjustedOddDays = 0;

@@ -172,7 +172,7 @@ namespace MoneylenderEntities3.Packeting
 						}
 						// A daily modifier of zero means the calculator default is used, and the
 						// rate is then scaled by the interval factor between the two modifiers.
-						return CalculatorManager.GetIntervalFactor(this.CurrentLoan.Loan.DailyInterestModifier == 0 ? NyxCalculator.InterestModifier : this.CurrentLoan.Loan.DailyInterestModifier, NyxCalculator.InterestModifier) * rate;
+						return CalculatorManager.GetDailyRateFactor(this.CurrentLoan.Loan.DailyInterestModifier == 0 ? NyxCalculator.InterestModifier : this.CurrentLoan.Loan.DailyInterestModifier, NyxCalculator.InterestModifier) * rate;
 					}
 				case "LoanCurrentFees":
 					return this.PostPaymentBalanceForDate(AccountType.Fees, this.CurrentLoan.Loan.CurrentDueDate);
