@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Evlatia.Scheduling;
 using MoneylenderEntities3;
+using MoneylenderEntities3.Calculator;
 using MoneylenderEntities3.Records;
 using PdfSharp.Pdf.IO;
 using SmtpSink;
@@ -101,6 +103,35 @@ namespace Moneylender.Tests.MoneylenderEntities3
                 Assert.Equal(2, pages);
                 Assert.Contains("Jane Q. Borrower", text);
                 Assert.Contains("Balance: $9,876.54", text);
+                portfolio.Close();
+            }
+        }
+
+        [Fact]
+        public void APayoffStatementShowsTheCalculatorsPayoffAmount()
+        {
+            using (var files = new PortfolioFiles())
+            {
+                var portfolio = files.Open("payoff.mlp3");
+                // 1000 lent on Jan 1 2024 at 12%, two payments of 88.85: 841.51 owed after Mar 1,
+                // and 15 days of interest (4.14) to Mar 16.
+                var borrower = new Borrower { BorrowerID = Guid.NewGuid(), FirstName = "Jane", LastName = "Borrower" };
+                portfolio.Write(borrower);
+                var loan = new Loan { LoanID = Guid.NewGuid(), AccountNumber = "P-1", LoanType = LoanType.Amortized, OriginationDate = new DateTime(2024, 1, 1), GracePeriod = 10, DailyInterestModifier = DailyInterestModifier.Days365, PaymentCount = 12 };
+                portfolio.Write(loan);
+                portfolio.Write(new LoanBorrowerSetting { LoanBorrowerID = Guid.NewGuid(), LoanID = loan.LoanID, BorrowerID = borrower.BorrowerID, IsPrimary = true });
+                portfolio.Write(new LoanPrincipalSetting { LoanPrincipalID = Guid.NewGuid(), LoanID = loan.LoanID, PrincipalAmount = 1000, DatePaid = loan.OriginationDate });
+                portfolio.Write(new LoanInterestSetting { LoanInterestID = Guid.NewGuid(), LoanID = loan.LoanID, Rate = 12, InterestType = LoanInterestTypes.AnnualRate, ScheduleType = ScheduleTypes.Monthly, FirstInstance = loan.OriginationDate });
+                portfolio.Write(new LoanPaymentSetting { LoanPaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentAmount = 88.85, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Monthly, FirstInstance = new DateTime(2024, 2, 1), NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 12 });
+                portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = new DateTime(2024, 2, 1), Amount = 88.85 });
+                portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = new DateTime(2024, 3, 1), Amount = 88.85 });
+                PayoffQuote quote = CalculatorManager.GetCalculator(portfolio, loan).GetPayoffQuote(new DateTime(2024, 3, 16), false, false);
+                var template = TextTemplate(portfolio, TemplateType.PayoffQuote, "<Borrower1FormattedName> pays <PayoffAmount>: <PayoffBalanceAmount> and <PayoffDailyInterestAmount> interest");
+
+                byte[] pdf = new TemplateDocument(template, portfolio, DateTime.Today, DateTime.MaxValue) { AdditionalPrintData = quote }.ToPDF(loan);
+
+                int pages;
+                Assert.Contains("Jane Borrower pays $845.65: $841.51 and $4.14 interest", PdfText(pdf, out pages));
                 portfolio.Close();
             }
         }
