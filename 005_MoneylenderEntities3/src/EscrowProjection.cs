@@ -1,5 +1,4 @@
 using MineDex;
-using MineDex.Definitions;
 using PdfSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
