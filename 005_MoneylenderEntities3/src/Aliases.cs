@@ -186,3 +186,28 @@ global using Metro2Attribute = MoneylenderEntities3.Interop.Metro2.FieldAttribut
 global using QDDPRWPMXJWMGQPSNZRR = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
 global using ReportTitlePages = MoneylenderEntities3.Reporting.ReportHeader;
 global using DailyReportDisplayParameters = MoneylenderEntities3.Reporting.ReportDateFilter;
+
+// The network framework under the names the portfolio tasks use.
+global using PersistentNetTask = Evlatia.Network.MultitaskHandler;
+global using PRQSBRGCHLPJNDZPCBXC = Evlatia.Network.MultitaskHandler;
+global using MultitaskRoles = Evlatia.Network.MultitaskRoles;
+global using TaskSignals = Evlatia.Network.TaskSignals;
+
+// The byte packer of the portfolio tasks.
+global using BinaryFormatter = ByteBuffer;
+global using BufferHelper = ByteBuffer;
+global using ZXRTPQPNJSFHWRZFDGSP = ByteBuffer;
+global using LocalByteArray = ByteBuffer;
+
+// What the portfolio task of a host serves, the loan package its details request carries (with
+// the record templates it is read with), and the client the change notices are applied to.
+global using PortfolioSystemData = MoneylenderEntities3.IPortfolioAccess;
+global using PortfolioDetails = PortableLoan;
+global using CustomValueCollection = DataTable;
+global using WPPVLNRVGKRKVHLZNPNR = MoneylenderEntities3.NetworkPortfolioClient;
+
+// The API's names for MineDex's table and row, and for the record markers it reads.
+global using LRSGGDHNCZCLKSNBKWPX = DataTable;
+global using WGZFVKWFGFHLTMFTXGJP = MineDex.DynamicRecord;
+global using RLGXRKFPCHHVVDPWPQFZ = MoneylenderEntities3.Records.CalculatedFieldAttribute;
+global using VMNHHNLJFVDJLCDXMFDW = MoneylenderEntities3.Records.DateFieldAttribute;

@@ -248,5 +248,11 @@ namespace Evlatia
         /// The fraction of an amount as written on a check (see MoneyFractionToWord).
         /// </summary>
         public static string WriteCurrencyFractionOnlyAsText(double amount, int precision) => MoneyFractionToWord(amount, precision);
+        private static readonly Random s_random = new Random();
+
+        /// <summary>
+        /// The program's shared pseudo-random generator (delays, sample values).
+        /// </summary>
+        public static Random RMWZBMWBRXJFKPZMMHKZ() => s_random;
     }
 }
