@@ -525,7 +525,7 @@ namespace MoneylenderEntities3.Reporting
             // Per-diem interest is the daily factor times the rate as a fraction times the owned
             // balance. For example, with a factor of 1/365, a rate of 10 and a balance of 36,500,
             // the result is 10.00. It relies on CurrentInterestRate being set before this call.
-            s.PerDiemInterest = Common.RoundCurrency(CalculatorManager.DailyInterestFactor(g.Loan.DailyInterestModifier) * s.CurrentInterestRate / 100 * loanBalance);
+            s.PerDiemInterest = Common.RoundCurrency(CalculatorManager.GetDailyRateFactor(g.Loan.DailyInterestModifier, Common.Settings.InterestModifier) * s.CurrentInterestRate / 100 * loanBalance);
         }
 
         private void addExtensionColumns(SummaryOfFinancesRecord s, LoanHolding g, int ExtNum)
