@@ -28,7 +28,8 @@ namespace MoneylenderEntities3
     /// template's columns and filters, lets the report gather its records (compileRows), filter and
     /// add them as rows (addRows), and adds up the columns as each column's summation option says.
     /// A column definition is a property path such as "Amount" or "Loan:AccountNumber"; on a row
-    /// whose object has no Loan, Borrower or Lender, those records are read from the row's IDs.
+    /// whose object has no Loan, Borrower or Lender, those records are read from the row's IDs (the
+    /// loan of a loan report when the row names none).
     /// </summary>
     public abstract class ReportRun
     {
@@ -167,7 +168,7 @@ namespace MoneylenderEntities3
         {
             switch (name)
             {
-                case "Loan": return loanID == Guid.Empty ? null : data.Read<Loan>(loanID);
+                case "Loan": return loanID != Guid.Empty ? data.Read<Loan>(loanID) : CurrentLoan.HasValue ? data.Read<Loan>(CurrentLoan.Value) : null;
                 case "Borrower": return borrowerID == Guid.Empty ? null : data.Read<Borrower>(borrowerID);
                 case "Lender": return lenderID == Guid.Empty ? null : data.Read<Lender>(lenderID);
                 default: return null;

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using Evlatia.Scheduling;
 using MoneylenderEntities3;
+using MoneylenderEntities3.Calculator;
 using MoneylenderEntities3.Records;
 using Xunit;
 
@@ -71,6 +73,57 @@ namespace Moneylender.Tests.MoneylenderEntities3
                 template.StartDate = new DateTime(2024, 3, 1);
                 report.Run(portfolio, template, null);
                 Assert.Equal(650.0, report.Totals[3]);
+                portfolio.Close();
+            }
+        }
+        /// <summary>
+        /// Lends 1000 on 1 January 2024 at 12% a year, billed 88.85 on the 1st of each month from
+        /// February; pays the bills given and calculates the loan.
+        /// </summary>
+        static Loan AddCalculatedLoan(IPortfolioAccess portfolio, Lender lender, string accountNumber, params DateTime[] paid)
+        {
+            var borrower = new Borrower { BorrowerID = Guid.NewGuid(), LastName = accountNumber };
+            portfolio.Write(borrower);
+            var start = new DateTime(2024, 1, 1);
+            var loan = new Loan { LoanID = Guid.NewGuid(), AccountNumber = accountNumber, LoanType = LoanType.Amortized, Closed = LoanClosedStatuses.Open, OriginationDate = start, GracePeriod = 10, DailyInterestModifier = DailyInterestModifier.Days365, PaymentCount = 12 };
+            portfolio.Write(loan);
+            portfolio.Write(new LoanBorrowerSetting { LoanBorrowerID = Guid.NewGuid(), LoanID = loan.LoanID, BorrowerID = borrower.BorrowerID, IsPrimary = true });
+            portfolio.Write(new LoanLenderSetting { LoanLenderID = Guid.NewGuid(), LoanID = loan.LoanID, LenderID = lender.LenderID, IsServicingLender = true, OwnershipRatio = 1 });
+            portfolio.Write(new LoanPrincipalSetting { LoanPrincipalID = Guid.NewGuid(), LoanID = loan.LoanID, PrincipalAmount = 1000, DatePaid = start });
+            portfolio.Write(new LoanInterestSetting { LoanInterestID = Guid.NewGuid(), LoanID = loan.LoanID, Rate = 12, InterestType = LoanInterestTypes.AnnualRate, ScheduleType = ScheduleTypes.Monthly, FirstInstance = start });
+            portfolio.Write(new LoanPaymentSetting { LoanPaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentAmount = 88.85, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Monthly, FirstInstance = start.AddMonths(1), NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 12 });
+            foreach (var date in paid)
+                portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = date, Amount = 88.85, PaymentType = PaymentTypes.Regular });
+            CalculatorManager.RecalculateLoan(portfolio, loan, DateTime.MinValue);
+            return loan;
+        }
+
+        [Fact]
+        public void AFinancialSummaryAddsUpEachLoansCalculatedAccounts()
+        {
+            using (var files = new PortfolioFiles())
+            {
+                var portfolio = files.Open("summary.mlp3");
+                var lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending" };
+                portfolio.Write(lender);
+                AddCalculatedLoan(portfolio, lender, "A-1", new DateTime(2024, 2, 1), new DateTime(2024, 3, 1));
+                AddCalculatedLoan(portfolio, lender, "B-1", new DateTime(2024, 2, 1));
+                var template = NewTemplate(portfolio, ReportTemplateTypes.FinancialSummary,
+                    new ReportColumn { ColumnDefinition = "AccountNumber", IsPrimary = true },
+                    new ReportColumn { ColumnDefinition = "InterestEarned", SummationOption = ReportSummationOption.Sum },
+                    new ReportColumn { ColumnDefinition = "InterestRepaid", SummationOption = ReportSummationOption.Sum },
+                    new ReportColumn { ColumnDefinition = "OverallEndingBalance", SummationOption = ReportSummationOption.Sum },
+                    new ReportColumn { ColumnDefinition = "AmountDue", SummationOption = ReportSummationOption.Sum },
+                    new ReportColumn { ColumnDefinition = "RegularPaymentAmount" },
+                    new ReportColumn { ColumnDefinition = "PerDiemInterest" });
+                template.StartDate = new DateTime(2024, 1, 1);
+
+                var report = ReportRun.Create(template.ReportType);
+                report.Run(portfolio, template, null);
+                // B-1 left its 1 March bill (9.21 interest, 79.64 principal) unpaid.
+                Assert.Equal(new object[] { "A-1", 19.21, 19.21, 841.51, 0.0, 88.85, 0.28 }, report.Rows[0].Values);
+                Assert.Equal(new object[] { "B-1", 19.21, 10.0, 921.15, 88.85, 88.85, 0.30 }, report.Rows[1].Values);
+                Assert.Equal(new[] { 38.42, 29.21, 1762.66, 88.85 }, report.Totals.Skip(1).Take(4).Select(t => Math.Round((double)t, 2)));
                 portfolio.Close();
             }
         }

@@ -362,9 +362,9 @@ namespace MoneylenderEntities3.Reporting
             columns of the Asset Summary Report. */
         private void addAmountDueColumns(SummaryOfFinancesRecord s, LoanHolding i_loan)
         {
-            // Principal transactions are read from the start of history, so the amount due before
+            // Amount-due transactions are read from the start of history, so the amount due before
             // startDate can be taken from earlier entries.
-            List<LoanTransaction> transactions = getTransactions(i_loan, AccountType.Principal, out Guid principalID, DateTime.MinValue);
+            List<LoanTransaction> transactions = getTransactions(i_loan, AccountType.AmountDue, out Guid principalID, DateTime.MinValue);
             DateTime dt = DateTime.Today;
             Evlatia.Common.MaxDate(dt.AddDays(1), Report.StartDate);
             // Due and aging figures are reset so that a loan with no principal transactions
