@@ -44,6 +44,22 @@ namespace MoneylenderEntities3.Calculator
         }
 
         /// <summary>
+        /// Takes the loan's payments. Interest paid lowers the interest-bearing balance when the
+        /// loan's interest compounds into it.
+        /// </summary>
+        public virtual void Initialize(LoanCalculatorProcessor processor, IPortfolioAccess access, Loan loan)
+        {
+            paymentsCollection = processor.Data.Payments;
+            reduceAmountDue = loan.CompoundingInterest;
+        }
+
+        // The names under which the payment-holding module derived from this one reaches it.
+        protected List<Payment> RMWNPKQVCTWTXRZWFFGQ => paymentsCollection;
+        protected int QNFPPXGGXFSFPFTJZZXZ { get => nextPaymentIndex; set => nextPaymentIndex = value; }
+        protected DateTime HSSWBJJCTDFDKKPFHHXR { get => nextDate; set => nextDate = value; }
+        protected void VCWPRBZRTZDLZMXPTBFD(LoanCalculatorProcessor loanAccount, Payment paymentRecord, DateTime currentDate) { ApplyPayment(loanAccount, paymentRecord, currentDate); }
+
+        /// <summary>
         /// Performs the transaction expected
         /// </summary>
         /// <param name="loanAccount"></param>
@@ -51,9 +67,9 @@ namespace MoneylenderEntities3.Calculator
         public virtual void PerformTansaction(LoanCalculatorProcessor loanAccount, DateTime currentDate)
         {
             // Payments are assumed sorted by date. Every remaining payment is applied once
-            // currentDate reaches the loan's closed date, even one dated later. Each payment is
-            // applied on its own date rather than on currentDate.
-            while (nextPaymentIndex < paymentsCollection.Count && (paymentsCollection[nextPaymentIndex].PaymentDate <= currentDate || currentDate >= loanAccount.loan.ClosedDate))
+            // currentDate reaches the closed date of a closed loan, even one dated later. Each
+            // payment is applied on its own date rather than on currentDate.
+            while (nextPaymentIndex < paymentsCollection.Count && (paymentsCollection[nextPaymentIndex].PaymentDate <= currentDate || (closedStatuses.Contains(loanAccount.loan.Closed) && currentDate >= loanAccount.loan.ClosedDate)))
             {
                 var payment = paymentsCollection[nextPaymentIndex];
                 ApplyPayment(loanAccount, payment, payment.PaymentDate);
