@@ -159,6 +159,8 @@ global using ReportContext = MoneylenderEntities3.Reporting.ReportHeader;
 global using ReportGenerator = MoneylenderEntities3.Reporting.ReportHeader;
 global using ReportConfiguration = MoneylenderEntities3.Reporting.ReportHeader;
 global using ReportData = MoneylenderEntities3.Reporting.ReportHeader;
+global using CalculatedLoan = MoneylenderEntities3.LoanData;
+global using LoanPaymentSettingsManager = MoneylenderEntities3.Reporting.PaymentScheduleLoader;
 
 // Metro 2: the builder's names for the record, its segments and their one field attribute.
 global using SLXWKBFNGDFGNRHVZNVL = Metro2Record;

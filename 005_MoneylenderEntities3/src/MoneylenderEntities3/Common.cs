@@ -41,6 +41,7 @@ namespace MoneylenderEntities3
         /// An amount rounded as the open portfolio rounds money.
         /// </summary>
         public static double RoundAmount(double amount) => Settings.RoundAmount(amount);
+        public static double RoundCurrency(double amount) => Settings.RoundCurrency(amount);
 
         /// <summary>
         /// An amount written in the open portfolio's currency format.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using MoneylenderDocuments.Reports;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Reporting;
 
@@ -86,6 +87,9 @@ namespace MoneylenderEntities3
                 case ReportTemplateTypes.Transaction: return new TransactionReport();
                 case ReportTemplateTypes.Payment: return new PaymentReport();
                 case ReportTemplateTypes.PaymentSummary: return new TotalsReport();
+                case ReportTemplateTypes.FinancialSummary: return new SummaryOfFinancesReport();
+                case ReportTemplateTypes.Amortization: return new AmortizeReportRun();
+                case ReportTemplateTypes.PortfolioTransactions: return new ActiveLoanPortfolioReport();
                 case ReportTemplateTypes.LoanExpenses: return new ReportExpenses();
                 case ReportTemplateTypes.PortfolioExpenses: return new ReportExpensesByLoan();
                 default: return null;

@@ -51,7 +51,7 @@ namespace MoneylenderDocuments.Reports
 
             // This report is built from the loan settings, while the daily transaction report is
             // built from the calculated payments.
-            CalculatedLoan calcLoan = CalculatorManager.CalculateFromSettings(data, data.Read<Loan>(CurrentLoan.Value));
+            CalculatedLoan calcLoan = CalculatorManager.BuildAmortizationSchedule(data, data.Read<Loan>(CurrentLoan.Value));
 
             lines = new List<AmortizeReportPayment>();
             int c = 1;

@@ -829,5 +829,15 @@ namespace MoneylenderEntities3.Calculator
             CreateCalculator(portfolio, loan)?.TZRHNZFGXFDCRWWPMQTV(portfolio);
             portfolio.Write(loan);
         }
+
+        /// <summary>
+        /// The loan calculated and saved, with its records (the daily transaction report reads its
+        /// payments).
+        /// </summary>
+        public static CSGCSRDQRHLLDKVJZVQZ Calculate(IPortfolioAccess portfolio, Loan loan)
+        {
+            RecalculateAndSave(portfolio, loan);
+            return new CSGCSRDQRHLLDKVJZVQZ(portfolio, loan);
+        }
     }
 }

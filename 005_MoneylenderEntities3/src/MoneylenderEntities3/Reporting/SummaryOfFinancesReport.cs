@@ -419,7 +419,7 @@ namespace MoneylenderEntities3.Reporting
             // Per-diem interest is the daily factor times the rate as a fraction times the owned
             // balance. For example, a factor of 1/365, a rate of 10 and a balance of 36,500 give
             // 10 per day.
-            record.PerDiemInterest = data.PortfolioSettings.RoundCurrency(CalculatorManager.GetDailyRateFactor(share.Loan.DailyInterestModifier, data.PortfolioSettings.InterestModifier) * record.CurrentInterestRate / 100 * balance);
+            record.PerDiemInterest = data.PortfolioSettings.RoundCurrency(CalculatorManager.GetDailyInterestFactor(share.Loan.DailyInterestModifier, data.PortfolioSettings.InterestModifier) * record.CurrentInterestRate / 100 * balance);
         }
 
         void calculateExtension(SummaryOfFinancesRecord record, LoanShare share, int extension)
