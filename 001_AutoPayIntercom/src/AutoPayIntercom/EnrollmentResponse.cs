@@ -14,6 +14,10 @@ namespace AutoPayIntercom
 		/// <summary>
 		/// Enrolled; the reply carries the portfolio's new AutoPay key after this byte.
 		/// </summary>
-		SuccessNeedR2
+		SuccessNeedR2,
+		/// <summary>
+		/// The request got no answer (the name the portfolio tasks use).
+		/// </summary>
+		LocalError = RequestFailed
 	}
 }
