@@ -142,6 +142,16 @@ global using Form1098 = InterestStatement;
 global using UsaForm1096Data = FormReportSummary;
 global using TaxForm1096 = FormReportSummary;
 global using Form1096TransmissionInformation = FormReportSummary;
+global using StatementProcessor = MoneylenderEntities3.StatementData;
+global using Check = NewPayment;
+global using AccountBalanceData = NewPayment;
+global using CheckReportDetail = NewPayment;
+global using NaaRequest = DueDateEntry;
+global using PayoffQuoteData = PayoffQuote;
+global using PayoffQuoteReport = PayoffQuote;
+global using EscrowStatementInformation = MoneylenderEntities.EscrowAnalysis;
+global using PrinterHeader = MoneylenderEntities3.TemplateDocument;
+global using TemplateSubstitutions = MoneylenderEntities3.GraphicsDocumentFormat;
 
 // Reports: the report base, the heading values and the heading arguments under the report
 // classes' names.
@@ -176,6 +186,8 @@ global using JBSXPWLCZBWGSPVRKJLB = MoneylenderEntities3.Interop.Metro2.K3Segmen
 global using ZFGRHDCLGBBRTKGVPZVD = Metro2EmployerSegment;
 global using Metro2Attribute = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
 global using QDDPRWPMXJWMGQPSNZRR = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
+global using ReportTitlePages = MoneylenderEntities3.Reporting.ReportHeader;
+global using DailyReportDisplayParameters = MoneylenderEntities3.Reporting.ReportDateFilter;
 
 // The network framework under the names the portfolio tasks use.
 global using PersistentNetTask = Evlatia.Network.MultitaskHandler;
