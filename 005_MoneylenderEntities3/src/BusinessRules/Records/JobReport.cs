@@ -2,7 +2,6 @@ using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using System;
 using System.Collections.Generic;
-using MoneylenderEntities3.Results;
 
 namespace BusinessRules.Records
 {
