@@ -97,5 +97,10 @@ namespace MoneylenderEntities3
             /// </summary>
             public static bool KeepsLongText => !DemoMode;
         }
+
+        /// <summary>
+        /// The AutoPay service's page where a lender applies for AutoPay.
+        /// </summary>
+        public const string AutoPayApplyLink = "https://autopay.example/apply";
     }
 }

@@ -147,5 +147,24 @@ namespace Evlatia
         // Names the loan calculator and the refresh scheduler call.
         public static DateTime VBZTVVXNHHMWXJCLDKKD(DateTime first, DateTime second) { return MinDate(first, second); }
         public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) { return MaxDate(first, second); }
+
+        /// <summary>
+        /// An ABA routing number: nine digits whose check sum (weights 3, 7, 1 repeated) is a
+        /// multiple of ten, e.g. "021000021".
+        /// </summary>
+        public static bool IsValidRoutingNumber(string routing)
+        {
+            if (routing == null || routing.Length != 9)
+                return false;
+            int[] weights = { 3, 7, 1 };
+            int sum = 0;
+            for (int i = 0; i < 9; i++)
+            {
+                if (!char.IsDigit(routing[i]))
+                    return false;
+                sum += weights[i % 3] * (routing[i] - '0');
+            }
+            return sum % 10 == 0;
+        }
     }
 }

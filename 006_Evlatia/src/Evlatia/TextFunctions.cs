@@ -263,5 +263,27 @@ namespace Evlatia
         {
             return (text ?? "").ToLowerInvariant().Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
+
+        /// <summary>
+        /// A phone number that can be dialled: at least ten digits, e.g. "(555) 987-6543".
+        /// </summary>
+        public static bool IsValidPhone(string phone)
+        {
+            return NormalizeDigits(phone ?? "").Length >= 10;
+        }
+
+        /// <summary>
+        /// A text as an ACH (NACHA) file may carry it: upper case, printable ASCII only; null gives "".
+        /// </summary>
+        public static string ToAchText(string text)
+        {
+            var ach = new StringBuilder();
+            foreach (char c in (text ?? "").ToUpperInvariant())
+            {
+                if (c >= ' ' && c <= '~')
+                    ach.Append(c);
+            }
+            return ach.ToString();
+        }
     }
 }

@@ -2,9 +2,6 @@ using System;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
-using MoneylenderInterface.Accounts;
-using MoneylenderResources;
-using MoneylenderInterface.Select;
 
 namespace MoneylenderInterface.Portfolio;
 
@@ -48,7 +45,7 @@ public class AutoPayEnrollVM : ViewModelBase
         _portfolioAccess = pa;
 
         // This shows the current enrollment state when the dialog opens.
-        Enrolled = pa.PortfolioSettings.AutoPayEnrolled();
+        Enrolled = pa.PortfolioSettings.EnableAutoPay;
     }
 
     #endregion
@@ -186,28 +183,28 @@ public class AutoPayEnrollVM : ViewModelBase
         // when they are empty.
         AutoPayIntercom.EnrollmentResponse et = _portfolioAccess!.AutoPayEnrollPortfolio(EmailAddress!, Password!);
 
-        // Each response shows only a message; the Enrolled property is never updated here. A
-        // response value not listed below shows nothing.
+        // Each response shows a message; an enrolment also marks the portfolio enrolled and
+        // closes the dialog. A response value not listed below shows nothing.
         switch (et)
         {
-            case AutoPayIntercom.EnrollmentResponse.UnableToCommunicate:
+            case AutoPayIntercom.EnrollmentResponse.RequestFailed:
                 Common.MessageBoxExclaim("Unable to communicate with the AutoPay service.  Check your internet connection and firewall settings and try again.");
                 break;
-            case AutoPayIntercom.EnrollmentResponse.UnknownEmailPasswordCombo:
+            case AutoPayIntercom.EnrollmentResponse.BadLogin:
                 Common.MessageBoxExclaim("Unknown Email/Password combination.  Check your email and password and try again.");
                 break;
-            // Ineligible and NotMember give the user the same guidance.
-            case AutoPayIntercom.EnrollmentResponse.Ineligible:
+            case AutoPayIntercom.EnrollmentResponse.NotEligible:
                 Common.MessageBoxExclaim("You have not applied for AutoPay or your application has not yet been approved.  Complete your application by logging into you account and the Zaldelix Technological store and following the steps to apply.");
                 break;
-            case AutoPayIntercom.EnrollmentResponse.NotMember:
-                Common.MessageBoxExclaim("You have not applied for AutoPay or your application has not yet been approved.  Complete your application by logging into you account and the Zaldelix Technological store and following the steps to apply.");
-                break;
-            case AutoPayIntercom.EnrollmentResponse.Eligible:
+            case AutoPayIntercom.EnrollmentResponse.PortfolioFail:
+            case AutoPayIntercom.EnrollmentResponse.EligibleNotEnrolled:
                 Common.MessageBoxExclaim("Your account is eligible for AutoPay but this portfolio could not be enrolled.  Please contact Zaldelix Technological for more information.");
                 break;
-            case AutoPayIntercom.EnrollmentResponse.Enrolled:
+            case AutoPayIntercom.EnrollmentResponse.PortfolioSuccess:
+            case AutoPayIntercom.EnrollmentResponse.SuccessNeedR2:
                 Common.MessageBoxExclaim("AutoPay was successfully enabled on this portfolio.");
+                Enrolled = true;
+                _dialogOK?.Invoke(this, EventArgs.Empty);
                 break;
         }
     }

@@ -90,6 +90,15 @@ namespace MoneylenderInterface.Interop.Metro2
             dialog.FileName = "Loan Data " + DateTime.Today.ToString("yyyyMMdd") + ".m2";
             bool? showDialogResult = dialog.ShowDialog();
             if (showDialogResult == true)
+                Export(dialog.FileName);
+        }
+
+        /// <summary>
+        /// Writes the chosen lender's Metro 2 file for the reporting period, saving what the report
+        /// changes on the loans.
+        /// </summary>
+        public void Export(string fileName)
+        {
             {
                 Metro2Export m2 = new Metro2Export();
                 List<string> m2Skipped;
@@ -97,9 +106,9 @@ namespace MoneylenderInterface.Interop.Metro2
                 // with the skipped-loans notice; the boolean argument is the only difference from
                 // the preview call.
                 List<Metro2Record> m2Records = m2.GenerateM2Records(iPA, SelectedLender, ReportStart, ReportEnd, true, out m2Skipped);
-                File.WriteAllText(dialog.FileName, m2.GenerateM2FileContents(m2Records, SelectedLender));
+                File.WriteAllText(fileName, m2.GenerateM2FileContents(m2Records, SelectedLender));
 
-                Common.ShowMessage("Metro2 file created." + (m2Skipped.Count > 0 ? m2Skipped.Count.ToString() + " records were skipped." : ""));
+                Common.ShowMessage("Metro2 file created. " + (m2Skipped.Count > 0 ? m2Skipped.Count.ToString() + " records were skipped." : ""));
             }
         }
         private void GeneratePreview()

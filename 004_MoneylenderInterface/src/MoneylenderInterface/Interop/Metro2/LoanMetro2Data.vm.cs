@@ -148,37 +148,36 @@ namespace MoneylenderInterface.Interop.Metro2
 		/// </summary>
 		public void SyncToModel(MoneylenderEntities3.Records.Loan Loan)
 		{
-			// The portfolio type is written as the full display string, such as "I - Installment",
-			// while LoadFromModel matches it by prefix. Both forms therefore resolve to the same
-			// choice when read back.
-			Loan.SetPortfolioType(PortfolioType);
-			Loan.SetAccountType(AccountType?.GetName());
+			// The portfolio type is stored as its one-letter code, such as "I" for "I - Installment",
+			// the form the Metro 2 export switches on; LoadFromModel matches it by prefix.
+			Loan.M2PortfolioType = PortfolioType?.Substring(0, 1);
+			Loan.M2AccountType = AccountType?.GetName();
 			// The ongoing fields are written only when they are shown, so a view without them
 			// cannot blank the loan's stored creditor and mortgage data.
 			if (ShowOngoingValues)
 			{
 				// A null status or special comment leaves the loan's stored value as it is instead
 				// of clearing it. The other ongoing fields are always written, nulls included.
-				if (AccountStatus != null) Loan.SetAccountStatus(AccountStatus.GetName());
+				if (AccountStatus != null) Loan.M2AccountStatusCode = AccountStatus.GetName();
 				// The special comment is stored as its code, taken from the value side of the
 				// pair. This is the opposite of the account type and status, which are stored by
 				// name.
-				if (SpecialComment != null) Loan.SetSpecialComment((string)SpecialComment.GetValue());
-				Loan.SetComplianceCondition(ComplianceCondition);
-				Loan.SetMortgageAgencyID(MortgageAgencyID);
-				Loan.SetMortgageAgencyCode(MortgageAgencyCode);
-				Loan.SetMortgageNumber(MortgageNumber);
-				Loan.SetOriginalCreditor(OriginalCreditor);
-				Loan.SetCreditorCode(CreditorCode);
+				if (SpecialComment != null) Loan.M2SpecialComment = (string)SpecialComment.GetValue();
+				Loan.M2ComplianceCondition = ComplianceCondition;
+				Loan.M2SecondaryAgencyAccount = MortgageAgencyID;
+				Loan.M2SecondaryAgencyCode = MortgageAgencyCode;
+				Loan.M2MortgageID = MortgageNumber;
+				Loan.M2OriginalLender = OriginalCreditor;
+				Loan.M2OriginalLenderClassification = CreditorCode;
 				// Changing the counterparty clears its recorded date to DateTime.MinValue, so a
 				// date never stays attached to a different name. The comparison has to read the
 				// loan's current value before SetBoughtFrom overwrites it.
-				if (BoughtFrom != Loan.BoughtFrom()) Loan.SetBoughtFromDate(DateTime.MinValue);
-				Loan.SetBoughtFrom(BoughtFrom);
+				if (BoughtFrom != Loan.M2BoughtFrom) Loan.M2BoughtFromReported = DateTime.MinValue;
+				Loan.M2BoughtFrom = BoughtFrom;
 				// Same rule as BoughtFrom: reading the old value before it is overwritten is what
 				// lets a changed buyer reset the sold-to date.
-				if (SoldTo != Loan.SoldTo()) Loan.SetSoldToDate(DateTime.MinValue);
-				Loan.SetSoldTo(SoldTo);
+				if (SoldTo != Loan.M2SoldTo) Loan.M2SoldToReported = DateTime.MinValue;
+				Loan.M2SoldTo = SoldTo;
 			}
 		}
 
@@ -192,30 +191,30 @@ namespace MoneylenderInterface.Interop.Metro2
 			// type is loaded, because setting PortfolioType rebuilds AccountTypeChoices, and the
 			// account type lookup searches that rebuilt list. An empty stored type leaves the
 			// current portfolio type and its choice lists unchanged.
-			if (!string.IsNullOrEmpty(Loan.GetPortfolioType())) PortfolioType = PortfolioTypeChoices.FirstOrDefault(x => x.StartsWith(Loan.GetPortfolioType()));
+			if (!string.IsNullOrEmpty(Loan.M2PortfolioType)) PortfolioType = PortfolioTypeChoices.FirstOrDefault(x => x.StartsWith(Loan.M2PortfolioType));
 			// The account type is looked up only among the choices for the current portfolio type.
 			// A stored code outside that subset yields null, and the next save then writes a null
 			// account type back to the loan.
-			if (!string.IsNullOrEmpty(Loan.GetAccountType())) AccountType = AccountTypeChoices.FirstOrDefault(x => x.GetName() == Loan.GetAccountType());
+			if (!string.IsNullOrEmpty(Loan.M2AccountType)) AccountType = AccountTypeChoices.FirstOrDefault(x => x.GetName() == Loan.M2AccountType);
 			// Unlike the account type, the status is always reloaded, even when ShowOngoingValues
 			// is false. A stored status not in AccountStatusChoicesList gives null, which
 			// SyncToModel then skips rather than writing.
-			AccountStatus = AccountStatusChoices.FirstOrDefault(x => x.GetName() == Loan.GetAccountStatus());
+			AccountStatus = AccountStatusChoices.FirstOrDefault(x => x.GetName() == Loan.M2AccountStatusCode);
 			if (ShowOngoingValues)
 			{
 				// SpecialCommentCodes depends on both the portfolio type and the account type, so
 				// this lookup has to come after both are set. Codes are compared by value, such as
 				// "AU", not by the description. The empty code matches the "Blank" entry whenever
 				// the current portfolio list offers it.
-				SpecialComment = SpecialCommentCodes.FirstOrDefault(x => (string)x.GetValue() == Loan.GetSpecialComment());
-				ComplianceCondition = Loan.GetComplianceCondition();
-				OriginalCreditor = Loan.GetOriginalCreditor();
-				CreditorCode = Loan.GetCreditorCode();
-				MortgageAgencyCode = Loan.GetMortgageAgencyCode();
-				MortgageAgencyID = Loan.GetMortgageAgencyID();
-				MortgageNumber = Loan.GetMortgageNumber();
-				BoughtFrom = Loan.BoughtFrom();
-				SoldTo = Loan.SoldTo();
+				SpecialComment = SpecialCommentCodes.FirstOrDefault(x => (string)x.GetValue() == Loan.M2SpecialComment);
+				ComplianceCondition = Loan.M2ComplianceCondition;
+				OriginalCreditor = Loan.M2OriginalLender;
+				CreditorCode = Loan.M2OriginalLenderClassification;
+				MortgageAgencyCode = Loan.M2SecondaryAgencyCode;
+				MortgageAgencyID = Loan.M2SecondaryAgencyAccount;
+				MortgageNumber = Loan.M2MortgageID;
+				BoughtFrom = Loan.M2BoughtFrom;
+				SoldTo = Loan.M2SoldTo;
 			}
 		}
 

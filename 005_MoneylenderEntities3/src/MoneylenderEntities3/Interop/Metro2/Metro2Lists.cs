@@ -306,5 +306,21 @@ namespace MoneylenderEntities3.Interop.Metro2
 "Military in Europe, Middle East, Africa, Canada AE",
 "Military in the Pacific Theater AP"
         };
+
+        /// <summary>
+        /// The two-letter code of a state given by its code or its name, any case: "il" or
+        /// "Illinois" gives "IL"; anything else gives "".
+        /// </summary>
+        public static string StateCode(string state)
+        {
+            state = (state ?? "").Trim();
+            foreach (string entry in StateCodes)
+            {
+                string code = entry.Substring(entry.Length - 2);
+                if (state.Length > 0 && (string.Equals(code, state, System.StringComparison.OrdinalIgnoreCase) || string.Equals(entry.Substring(0, entry.Length - 3), state, System.StringComparison.OrdinalIgnoreCase)))
+                    return code;
+            }
+            return "";
+        }
     }
 }
