@@ -98,6 +98,7 @@ namespace MoneylenderInterface
             _networkListener?.Stop();
             data = null;
             SetData();
+            Refresh();
         }
 
         private void NewPortfolioWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -184,10 +185,16 @@ namespace MoneylenderInterface
             _lastUpdateTicks = DateTime.Now.Ticks;
         }
 
+        /// <summary>
+        /// The portfolio computes the account number, the list's first column, and the columns the
+        /// menu offers are those of the portfolio.
+        /// </summary>
         private void PopulateColumnsMenu()
         {
+            var settings = data?.PortfolioSettings ?? Common.currentSettings;
+            settings.FlagColumn("LoanAccountNumber");
             var items = new List<FrameworkElement>();
-            foreach (ColumnDefinition column in Common.currentSettings.Columns)
+            foreach (ColumnDefinition column in settings.Columns)
             {
                 string name = column.ColumnName;
                 if (name == "LoanAccountNumber")
