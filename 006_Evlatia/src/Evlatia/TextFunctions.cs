@@ -254,5 +254,14 @@ namespace Evlatia
         /// The program's shared pseudo-random generator (delays, sample values).
         /// </summary>
         public static Random RMWZBMWBRXJFKPZMMHKZ() => s_random;
+
+        /// <summary>
+        /// The words of a search text, lower-cased: "Smith  Auto" gives { "smith", "auto" }; empty or
+        /// null text gives none.
+        /// </summary>
+        public static string[] GetSearchTerms(string text)
+        {
+            return (text ?? "").ToLowerInvariant().Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
     }
 }
