@@ -19,3 +19,13 @@ global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItem
 global using PortfolioLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioSettings = Preferences;
 global using NetworkListener = MoneylenderEntities3.NetworkListener;
+
+// The report and template screens: their base, command and password names, and the file of
+// templates opened beside the portfolio under the names its callers give it.
+global using BaseNotify = MoneylenderInterface.ViewModelBase;
+global using ActOnIt = Evlatia.RelayCommand;
+global using PasswordData = MoneylenderInterface.Views.File.PasswordPanel;
+global using PortfolioFile = MoneylenderInterface.OneFileStore;
+global using TemplatesPortfolio = MoneylenderInterface.OneFileStore;
+global using MoneylenderStore = MoneylenderInterface.OneFileStore;
+global using PortfolioDatabase = MoneylenderInterface.OneFileStore;

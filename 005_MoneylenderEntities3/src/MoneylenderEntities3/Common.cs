@@ -66,6 +66,14 @@ namespace MoneylenderEntities3
             }
         }
 
+        /// <summary>
+        /// The WPF colour of a colour stored as ARGB (template items keep their colours so).
+        /// </summary>
+        public static System.Windows.Media.Color GetColor(int argb)
+        {
+            return System.Windows.Media.Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
+        }
+
         public void SetDemoMode(bool demoMode)
         {
             Limits.SetDemoMode(demoMode);

@@ -73,6 +73,11 @@ namespace MoneylenderEntities3
             return run;
         }
 
+        /// <summary>
+        /// The report's rows, totals and heading (the report is run on first use).
+        /// </summary>
+        public ReportRun Results => Rows();
+
         private string Period(ReportTitlePages rp)
         {
             if (rp == null || rp.ReportTarget == DateTime.MinValue)
@@ -86,6 +91,7 @@ namespace MoneylenderEntities3
         /// </summary>
         public void PrintPDFReport(PdfDocument pdf, ReportTitlePages rp)
         {
+            PdfFontResolver.Install();
             ReportRun rows = Rows();
             bool landscape;
             SizeF paper = GetPageSize(report.DefaultPrintSettings, out landscape);

@@ -141,7 +141,7 @@ namespace MoneylenderInterface.Templates
 				{
 					case ".mlp3":
 						PortfolioDatabase pdb = new PortfolioDatabase();
-						bool success = pdb.open(ofd.FileName);
+						bool success = pdb.Open(ofd.FileName);
 						if (!success)
 						{
 							Common.NotifyUser("This file cannot be accessed.  It may be in use by another process, or you may not have access to the file.");
@@ -151,7 +151,7 @@ namespace MoneylenderInterface.Templates
 						// Tries the master password first so the user is only prompted when that
 						// fails. The loop repeats the dialog until a password unlocks the file or
 						// the dialog is cancelled.
-						success = pdb.unlock(PortfolioDatabase.MasterPassword);
+						success = pdb.OpenActualFileWithPassword(PortfolioDatabase.DefaultPassword);
 						while (!success)
 						{
 							PasswordData pd = new PasswordData();
@@ -161,7 +161,7 @@ namespace MoneylenderInterface.Templates
 								pdb.Close();
 								return;
 							}
-							success = pdb.unlock(pd.Password);
+							success = pdb.OpenActualFileWithPassword(pd.Password);
 						}
 						if (success)
 						{
@@ -216,10 +216,10 @@ namespace MoneylenderInterface.Templates
 			{
 				temp.Add(new itemtoimport()
 				{
-					Descripiton = t.desc,
+					Descripiton = t.Description,
 					IsSelected = false,
 					Name = t.name,
-					sourceGuid = t.Guid
+					sourceGuid = t.TemplateID
 				});
 			}
 			Templates = temp;
@@ -232,10 +232,10 @@ namespace MoneylenderInterface.Templates
 			{
 				temp.Add(new itemtoimport()
 				{
-					Descripiton = t.Type.ToString(),
+					Descripiton = t.ReportType.ToString(),
 					IsSelected = false,
 					Name = t.name,
-					sourceGuid = t.Guid
+					sourceGuid = t.ReportTemplateID
 				});
 			}
 			Templates = temp;
@@ -266,7 +266,7 @@ namespace MoneylenderInterface.Templates
 			// Appends a counter to the original name until no other template in the portfolio
 			// shares it, so a clash with "Loan" gives "Loan2", then "Loan3". The match itself is
 			// excluded by Guid.
-			while (((IDataConnector)portfolio).Matches<Template>(tt => tt.name == match.name && tt.Guid != target).Length > 0)
+			while (((IDataConnector)portfolio).Matches<Template>(tt => tt.name == match.name && tt.TemplateID != target).Length > 0)
 			{
 				version++;
 				match.name = name + version.ToString();
@@ -287,7 +287,7 @@ namespace MoneylenderInterface.Templates
 			int version = 1;
 			// Appends a counter to the original name until no other report template shares it, so
 			// a clash with "Summary" gives "Summary2". The match itself is excluded by Guid.
-			while (((IDataConnector)portfolio).Matches<ReportTemplate>(tt => tt.name == match.name && tt.Guid != target).Length > 0)
+			while (((IDataConnector)portfolio).Matches<ReportTemplate>(tt => tt.name == match.name && tt.ReportTemplateID != target).Length > 0)
 			{
 				version++;
 				match.name = name + version.ToString();

@@ -195,6 +195,16 @@ namespace MoneylenderEntities3.Records
 
         [Field(FieldTypes.DateTime, Exclude = true)]
         public DateTime EndDate { get; set; }
+
+        // The names 004's report manager and template import call these by.
+        [Field(FieldTypes.Guid, Exclude = true)]
+        public Guid Uid { get => ReportTemplateID; set => ReportTemplateID = value; }
+        [Field(FieldTypes.Boolean, Exclude = true)]
+        public bool IsVisible { get => ShowOnMenu; set => ShowOnMenu = value; }
+        [Field(FieldTypes.Int32, Exclude = true)]
+        public int IndexNo { get => SortOrder; set => SortOrder = value; }
+        [Field(FieldTypes.String, Exclude = true)]
+        public string name { get => ReportName; set => ReportName = value; }
     }
 
 }

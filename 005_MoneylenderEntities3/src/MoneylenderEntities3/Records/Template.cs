@@ -50,5 +50,11 @@ namespace MoneylenderEntities3.Records
         /// PDF; the other flags default to false.
         /// </summary>
         public bool AttachPdf { get; set; } = true;
+
+        /// <summary>
+        /// The name 004's template import calls the title by.
+        /// </summary>
+        [Field(FieldTypes.String, Exclude = true)]
+        public string name { get => Title; set => Title = value; }
     }
 }

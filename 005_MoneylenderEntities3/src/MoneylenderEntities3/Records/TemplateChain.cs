@@ -36,6 +36,14 @@ namespace MoneylenderEntities3.Records
 
         [Field(FieldTypes.Enum)]
         public ChainTypes ChainType { get => _chainType; set => _chainType = value; }
+
+        // The names 004's new-template wizard calls these by.
+        [Field(FieldTypes.Enum, Exclude = true)]
+        public ChainTypes ActualChainType { get => ChainType; set => ChainType = value; }
+        [Field(FieldTypes.Guid, Exclude = true)]
+        public Guid ChainedId { get => ChildID; set => ChildID = value; }
+        [Field(FieldTypes.Guid, Exclude = true)]
+        public Guid OwnerGuid { get => TemplateID; set => TemplateID = value; }
         #endregion
 
         #region Enumerations
@@ -46,7 +54,10 @@ namespace MoneylenderEntities3.Records
         public enum ChainTypes : byte
         {
             Template = 1,
-            Report = 2
+            Report = 2,
+            // The names 004's new-template wizard gives them.
+            InsertTemplate = Template,
+            InsertReport = Report
         }
         #endregion
     }

@@ -184,11 +184,11 @@ namespace MoneylenderInterface.Reports.ViewModels
         {
             // Filters and columns reference the report by ReportUid, so they are removed before
             // the template to avoid leaving orphan rows.
-            foreach (var flt in m_portfolio.Matches<ReportFilter>(ff => ff.ReportUid == item.Uid))
+            foreach (var flt in m_portfolio.Matches<ReportFilter>(ff => ff.ReportTemplateID == item.Uid))
             {
                 m_portfolio.Delete(flt);
             }
-            foreach (var col in m_portfolio.Matches<ReportColumn>(cc => cc.ReportUid == item.Uid))
+            foreach (var col in m_portfolio.Matches<ReportColumn>(cc => cc.ReportTemplateID == item.Uid))
             {
                 m_portfolio.Delete(col);
             }
@@ -202,7 +202,12 @@ namespace MoneylenderInterface.Reports.ViewModels
                 "Confirm Reset All Reports");
             if (res == false) return;
 
-            // The reset deletes columns and templates but leaves ReportFilter rows untouched.
+            // The reset deletes filters, columns and templates, so no filter is left to attach to a
+            // shipped template that comes back under its old Uid.
+            foreach (var item in m_portfolio.Read<ReportFilter>())
+            {
+                m_portfolio.Delete(item);
+            }
             foreach (var item in m_portfolio.Read<ReportColumn>())
             {
                 m_portfolio.Delete(item);
@@ -331,7 +336,7 @@ namespace MoneylenderInterface.Reports.ViewModels
             {
                 // Only an existing file ending in .mlp3 is treated as a portfolio. Any other name,
                 // including a new file, is written as a standalone template store.
-                if (File.Exists(dlg.FileName) && dlg.FileName.EndsWith(".mlp3"))
+                if (System.IO.File.Exists(dlg.FileName) && dlg.FileName.EndsWith(".mlp3"))
                 {
                     // Portfolio - open and ask for the password until it is accepted
                     MoneylenderStore target = new MoneylenderStore();
@@ -341,16 +346,16 @@ namespace MoneylenderInterface.Reports.ViewModels
                     // open without a prompt. The loop ends only when the password is accepted or
                     // the dialog is cancelled, and on cancel the portfolio is closed before
                     // returning.
-                    string pw = MoneylenderStore.c_defaultPassword;
-                    while (target.IsOpen(pw) == false)
+                    string pw = MoneylenderStore.DefaultPassword;
+                    while (target.OpenActualFileWithPassword(pw) == false)
                     {
-                        var pwd = new PasswordDialog();
+                        var pwd = new PasswordDialog() { DataContext = new PasswordData() };
                         if (pwd.ShowDialog() == false)
                         {
                             target.Close();
                             return;
                         }
-                        pw = pwd.PasswordRecord.Password;
+                        pw = ((PasswordData)pwd.DataContext).Password;
                     }
 
                     // Copy report templates
@@ -384,7 +389,7 @@ namespace MoneylenderInterface.Reports.ViewModels
         /// <summary>
         /// Only the reports in SelectedReports are exported, each copied by Uid into the target.
         /// </summary>
-        private void Export(IDataConnector target)
+        public void Export(IDataConnector target)
         {
             foreach (var item in SelectedReports)
             {

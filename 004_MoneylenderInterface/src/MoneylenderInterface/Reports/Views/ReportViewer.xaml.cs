@@ -1,5 +1,4 @@
 using MoneylenderInterface.Reports.ViewModels;
-using EvlatiaBase.Themes.ViewModels;
 using System.ComponentModel;
 using System.Windows;
 
@@ -10,6 +9,11 @@ public partial class ReportViewer : Window
     public ReportViewer()
     {
         InitializeComponent();
+    }
+
+    private void CloseButton_Click(object sender, RoutedEventArgs e)
+    {
+        Close();
     }
 
     private void Window_Closing(object sender, CancelEventArgs e)
