@@ -45,6 +45,11 @@ namespace MoneylenderInterface
         /// </summary>
         public string ColumnWidths { get; set; } = "";
 
+        /// <summary>
+        /// The SMTP server and sender that templates are e-mailed through.
+        /// </summary>
+        public MoneylenderEntities3.TemplatePrinter.SmtpEmailParameters EmailSettings { get; set; } = new MoneylenderEntities3.TemplatePrinter.SmtpEmailParameters { SmtpPort = 25 };
+
         private event EventHandler SettingsChanged;
 
         public void AddSettingsChangedHandler(EventHandler handler)

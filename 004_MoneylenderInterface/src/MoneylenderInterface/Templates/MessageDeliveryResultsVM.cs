@@ -6,7 +6,7 @@ namespace MoneylenderInterface.Templates
     /// Holds the outcome text after statements are sent; SetProperty raises change notices so bound
     /// views update.
     /// </summary>
-    public class MessageDeliveryResultsVM : Moneylender2.RoutableBase
+    public class MessageDeliveryResultsVM : ViewModelBase
     {
         string m_OverallResults;
         public string OverallResults

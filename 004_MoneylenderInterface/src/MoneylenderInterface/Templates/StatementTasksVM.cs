@@ -8,7 +8,7 @@ namespace MoneylenderInterface.Templates
     /// One row of statement work for a loan, tracking whether it will be emailed or printed and how
     /// emailing went.
     /// </summary>
-    public class StatementTasksVM : Moneylender2.RoutableBase
+    public class StatementTasksVM : ViewModelBase
     {
         Loan m_Loan;
         public Loan Loan
@@ -25,15 +25,13 @@ namespace MoneylenderInterface.Templates
         }
 
         /// <summary>
-        /// Returns null when the generator finds no contact for the loan.
+        /// The e-mail address of the loan's primary borrower; null when the loan has none.
         /// </summary>
         public string ContactInfo( IPortfolioAccess pManager )
         {
-            var top = new Common.TemplateGenerator(pManager, Loan);
-            // Contact() is called twice; both calls must give the same contact for the null check
-            // to hold.
-            if (top.Contact() != null)
-                return top.Contact().FormattedData();
+            var top = new LoanData(pManager, Loan);
+            if (top.ServicingBorrower != null)
+                return top.ServicingBorrower.EmailAddress;
             return null;
         }
 
