@@ -1,0 +1,23 @@
+using System;
+using System.Linq;
+using MoneylenderEntities3;
+using MoneylenderEntities3.Records;
+
+namespace MoneylenderInterface.ViewModels.OtherRecords
+{
+    /// <summary>
+    /// Records ▸ Manage Borrowers, and the list a loan's borrower is picked from.
+    /// </summary>
+    public class ManageBorrowersVM : ManageRecordsVM<Borrower>
+    {
+        public ManageBorrowersVM(IPortfolioAccess data) : base(data) { }
+
+        public Borrower SelectedBorrower { get => Selected; set => Selected = value; }
+
+        protected override Guid IdOf(Borrower record) => record.BorrowerID;
+
+        protected override string Describe(Borrower record) => record.FormattedName;
+
+        protected override bool IsInUse(Borrower record) => data.Matches<LoanBorrowerSetting>(setting => setting.BorrowerID == record.BorrowerID).Any();
+    }
+}
