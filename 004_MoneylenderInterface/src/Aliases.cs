@@ -29,3 +29,15 @@ global using PortfolioFile = MoneylenderInterface.OneFileStore;
 global using TemplatesPortfolio = MoneylenderInterface.OneFileStore;
 global using MoneylenderStore = MoneylenderInterface.OneFileStore;
 global using PortfolioDatabase = MoneylenderInterface.OneFileStore;
+
+// The Tools menu's windows: their bases and command, the loan records they read (one loan's
+// record set), the portfolio file loans are exported to, and the main view model they are handed.
+global using NotifyingObject = MoneylenderInterface.ViewModelBase;
+global using NotifyBase = MoneylenderInterface.ViewModelBase;
+global using DelegateCommand = Evlatia.RelayCommand;
+global using LoanManager = MoneylenderEntities3.LoanData;
+global using LoanLateFeeSettingsSetter = MoneylenderEntities3.LoanData;
+global using LoanBundle = MoneylenderEntities3.LoanData;
+global using VaultFile = MoneylenderEntities3.FilePortfolio;
+global using MainWindowVM = MoneylenderInterface.MainVM;
+global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;

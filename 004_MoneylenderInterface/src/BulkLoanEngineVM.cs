@@ -13,7 +13,7 @@ public class BulkLoanEngineVM : NotifyBase
     private Guid[] SelectedLoans;
     private int _loanCount;
     private bool _overpaymentCarry = false;
-    private LoanType _loanEngine = LoanType.Fixed;
+    private LoanType _loanEngine = LoanType.Amortized;
 
     public BulkLoanEngineVM() { }
     /// <summary>
@@ -62,7 +62,7 @@ public class BulkLoanEngineVM : NotifyBase
             // Both values are overwritten on every loan. With OverpaymentCarry left false, carry
             // is turned off on all of them.
             loan.LoanType = NewEngine;
-            loan.OverPaymentCarry = OverpaymentCarry;
+            loan.OverpaymentsCarryForward = OverpaymentCarry;
             Portfolio.Write(loan);
             // Each loan is recalculated right after its write, so a failure stops the run with the
             // earlier loans already changed.

@@ -21,6 +21,12 @@ namespace MoneylenderEntities3
         public void MLLMHHSKGNRQKHWNRLPP(List<Records.Payment> payments) => SetPaymentCollection(payments);
         public IPortfolioAccess RXSGPCKVHNJLGHRQFHTW => Access;
 
+        // The names the Tools menu's bulk changes read the loan and its settings by.
+        public Records.Loan GetBaseSetting() => Loan;
+        public List<Records.LoanPaymentSetting> GetPayments() => RegularPayments;
+        public List<Records.LoanInterestSetting> GetInterests() => Rates;
+        public List<Records.LoanLateFeeSetting> GetLoanLateFeeSettings() => LateFees;
+
         /// <summary>
         /// The custom value of that name on the record, with its full text, or null.
         /// </summary>

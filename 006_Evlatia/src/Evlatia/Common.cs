@@ -147,5 +147,19 @@ namespace Evlatia
         // Names the loan calculator and the refresh scheduler call.
         public static DateTime VBZTVVXNHHMWXJCLDKKD(DateTime first, DateTime second) { return MinDate(first, second); }
         public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) { return MaxDate(first, second); }
+
+        /// <summary>
+        /// CopyProperties, and the public fields target has under the same name and type as well.
+        /// </summary>
+        public static void CopyFieldsAndProperties(object source, object target)
+        {
+            CopyProperties(source, target);
+            foreach (var field in source.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+            {
+                var targetField = target.GetType().GetField(field.Name);
+                if (targetField != null && !targetField.IsInitOnly && !targetField.IsStatic && targetField.FieldType == field.FieldType)
+                    targetField.SetValue(target, field.GetValue(source));
+            }
+        }
     }
 }

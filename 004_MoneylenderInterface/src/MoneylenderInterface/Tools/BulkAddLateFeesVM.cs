@@ -6,7 +6,6 @@ using MineDex;
 
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
-using MoneylenderDomain;
 using MoneylenderInterface.CustomDataTypes;
 using MoneylenderInterface.Views.File;
 
@@ -16,9 +15,9 @@ namespace MoneylenderInterface.Tools
 	{	
 		readonly IPortfolioAccess DataContext;
 		readonly IEnumerable<Loan> CommonLoans;
-		private double amount = Common.currentSettings.DefaultLateFeeAmount;
+		private double amount = Common.currentSettings.AmortizedLateFeeAmount;
 		public double Amount { get { return amount; } set { SetField(() => Amount, ref amount, value); } }
-		private LateFeeTypes feeTypes = Common.currentSettings.DefaultLateFeeType;
+		private LateFeeTypes feeTypes = Common.currentSettings.AmortizedLateFeeType;
 		public LateFeeTypes FeeTypes { get { return feeTypes; } set { SetField(() => FeeTypes, ref feeTypes, value); } }
 		private DateTime effectiveDate = DateTime.Today;
 		public DateTime EffectiveDate { get { return effectiveDate; } set { SetField(() => EffectiveDate, ref effectiveDate, value); } }
@@ -67,39 +66,38 @@ namespace MoneylenderInterface.Tools
 			// Applications with errors and closed loans are included only when IncludeClosed is
 			// also set; statuses not listed fall through and are processed.
 			foreach (var loan in loans) {
-				switch (loan.GetLoanClosedStatus()) {
+				switch (loan.Closed) {
 					case LoanClosedStatuses.Application:
 						if (!Applications) continue;
 						break;
-					case LoanClosedStatuses.ApplicationWithErrors:
+					case LoanClosedStatuses.DeniedApplication:
 						if (!(Applications && IncludeClosed)) continue;
 						break;
-					case LoanClosedStatuses.NotClosed:
+					case LoanClosedStatuses.Open:
 						if (!Loans) continue;
 						break;
-					case LoanClosedStatuses.ClosedOrPaidOff:
-					case LoanClosedStatuses.ClosedOrPaidOffWithErrors:
+					case LoanClosedStatuses.Satisfied:
+					case LoanClosedStatuses.Unsatisfied:
 						if (!(Loans && IncludeClosed)) continue;
 						break;
 				}
 				LoanLateFeeSetting llfs;
 				// With OnlyBlankLoans, any existing late-fee setting for the loan skips it,
 				// whatever its dates.
-				if (OnlyBlankLoans && DataContext.Matches<LoanLateFeeSetting>(ff => ff.getLoanGUID() == loan.getLoanGUID()).Any())
+				if (OnlyBlankLoans && DataContext.Matches<LoanLateFeeSetting>(ff => ff.LoanID == loan.LoanID).Any())
 					continue;
 				llfs = new LoanLateFeeSetting();
-				llfs.setLateFeeAmount(Amount);
-				llfs.setEffectiveDate(EffectiveDate);
+				llfs.FeeAmount = Amount;
+				llfs.EffectiveDate = EffectiveDate;
 				// DateTime.MaxValue leaves the setting open-ended from EffectiveDate.
-				llfs.setEndDate(DateTime.MaxValue);
-				llfs.setLateFeeType(FeeTypes);
-				llfs.setLoanGUID(loan.getLoanGUID());
-				llfs.setNoLateFeeIfRegPayment(0);
-				llfs.setMakePaymentByDate(0);
+				llfs.FinalDate = DateTime.MaxValue;
+				llfs.FeeType = FeeTypes;
+				llfs.LoanID = loan.LoanID;
+				llfs.NoLateFeeIfRegPayment = 0;
 				DataContext.Write(llfs);
 				// Recalculates from EffectiveDate so the new fee applies to schedule entries on or
 				// after it.
-				DataContext.calculateLoan(loan.getLoanGUID(), EffectiveDate);
+				DataContext.calculateLoan(loan.LoanID, EffectiveDate);
 			}
 			// Raised only after all loans are processed, which closes the window; the confirmation
 			// cancel returns without closing.

@@ -99,16 +99,16 @@ namespace MoneylenderInterface.Tools
                     Evlatia.Common.CopyFieldsAndProperties(rec, rec2);
                     // Clearing the ID makes each write a new record instead of overwriting the
                     // source loan's setting.
-                    rec2.setLoanLateFeeSettingID(Guid.Empty);
+                    rec2.LateFeeID = Guid.Empty;
                     // Rebinds the copy to the target loan; without this every copy would still
                     // point at the source loan.
-                    rec2.setLoanID(setter.Loan().getLoanID());
+                    rec2.LoanID = setter.Loan.LoanID;
                     ((IDataConnector)VM.data).Write(rec2);
                 }
 
                 // Recalculation runs per loan after its settings change, so each loan's balances
                 // reflect the new fees.
-                VM.data.calculateLoan(setter.Loan().getLoanID());
+                VM.data.calculateLoan(setter.Loan.LoanID);
             }
 
             Common.MessageBoxShow("Copy complete.");

@@ -1,6 +1,5 @@
 using System;
 using MoneylenderEntities3;
-using MoneylenderDomain;
 using MoneylenderEntities3.Records;
 using MineDex;
 

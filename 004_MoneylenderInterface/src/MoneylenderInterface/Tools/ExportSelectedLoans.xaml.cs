@@ -1,4 +1,4 @@
-using MoneylenderInterface.Classes;
+using MoneylenderInterface.CustomDataTypes;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -13,6 +13,11 @@ namespace MoneylenderInterface.Tools
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The loans to export, set before the view model is made.
+        /// </summary>
+        public System.Collections.Generic.List<LoanComboItem> SelectedLoans { get; set; } = new System.Collections.Generic.List<LoanComboItem>();
 
         private void OkayButton_Click(object sender, RoutedEventArgs e)
         {

@@ -75,14 +75,13 @@ namespace MoneylenderInterface.Tools
 			// A missing file is created and protected with the default password; an existing file
 			// is tried with the default password first.
 			if (!System.IO.File.Exists(TargetPortfolio)) {
-				if (!target_portfolio.OpenVault(TargetPortfolio))
+				if (!target_portfolio.Open(TargetPortfolio))
 					return false;
-				target_portfolio.Create();
-				target_portfolio.Authenticate(VaultFile.DefaultPassword);
+				target_portfolio.OpenActualFileWithPassword(VaultFile.DefaultPassword);
 			}
 			else {
-				target_portfolio.OpenVault(TargetPortfolio);
-				bool success = target_portfolio.Authenticate(VaultFile.DefaultPassword);
+				target_portfolio.Open(TargetPortfolio);
+				bool success = target_portfolio.OpenActualFileWithPassword(VaultFile.DefaultPassword);
 				// Keeps prompting until a password authenticates or the user cancels the dialog,
 				// which aborts the export with false.
 				while (!success) {
@@ -90,7 +89,7 @@ namespace MoneylenderInterface.Tools
 					var result = new PasswordDialog() { DataContext = passwordVM }.ShowDialog();
 					if (result != true)
 						break;
-					success = target_portfolio.Authenticate(passwordVM.Password);
+					success = target_portfolio.OpenActualFileWithPassword(passwordVM.Password);
 				}
 				if (!success)
 					return false;
@@ -98,15 +97,25 @@ namespace MoneylenderInterface.Tools
 
 			// Copy each of the loans to the target file.
 			foreach(LoanComboItem item in parent.SelectedLoans){
-				// When KeepIDs is false the third argument is true, so copies get new IDs in the
-				// target.
-				DataContext.copyLoan(item.LoanID, target_portfolio, !KeepIDs);
+				// When KeepIDs is false the copies get new IDs in the target.
+				DataContext.copyLoan(item.LoanID, target_portfolio, KeepIDs);
 			}
 
 			// Closed only on the success path; the early returns leave the vault as they found it.
 			target_portfolio.Close();
 			Common.DisplayMessageBox("Export completed successfully.");
 			return true;
+		}
+
+		/// <summary>
+		/// The export needs the portfolio file to export to; without one the user is told so.
+		/// </summary>
+		public bool CheckFieldsFilled()
+		{
+			if (!string.IsNullOrWhiteSpace(TargetPortfolio))
+				return true;
+			Common.ShowMessage("Choose the portfolio to export the loans to.");
+			return false;
 		}
 	}
 }

@@ -188,7 +188,7 @@ namespace MoneylenderInterface.Tools
                 var loanId = SelectedLoans[i];
                 LoanManager loanMgr = new LoanManager(Portfolio, loanId);
 
-                string accountNumber = loanMgr.GetBaseSetting().GetLoanNumberOrSerialID();
+                string accountNumber = loanMgr.GetBaseSetting().AccountNumber;
                 string feedbackPayment = "";
                 string subsequentPayment = "";
                 string additionalPayment = "";
@@ -207,18 +207,18 @@ namespace MoneylenderInterface.Tools
                 if (payment1 == null)
                 {
                     // Make new individual payment
-                    var p = new LoanPaymentSetting { Amount = 1, FirstInstance = NewMaturityDate, Loan = loanId, NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 1, PaymentType = PaymentMode.Normal, ScheduleType = ScheduleTypes.Singular };
+                    var p = new LoanPaymentSetting { PaymentAmount = 1, FirstInstance = NewMaturityDate, LoanID = loanId, NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 1, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Once };
                     // A one-occurrence singular payment placed on the new maturity date.
                     Portfolio.Write(p);
 
                     feedbackPayment = "No Payment Settings";
                     subsequentPayment = "Added single payment on maturity date.";
                 }
-                else if (payment1.ScheduleType == ScheduleTypes.Singular)
+                else if (payment1.ScheduleType == ScheduleTypes.Once)
                 {
                     // Only individual payments exist, so they are never moved. A new payment is
                     // added only when the final one falls before the new maturity date.
-                    if (payment2 == null || payment2.ScheduleType == ScheduleTypes.Singular)
+                    if (payment2 == null || payment2.ScheduleType == ScheduleTypes.Once)
                     {
                         feedbackPayment = payment2 == null ? "One Payment Only" : "Individually Scheduled Payments";
 
@@ -227,7 +227,7 @@ namespace MoneylenderInterface.Tools
                         else
                         {
                             // Make new individual payment
-                            var p = new LoanPaymentSetting { Amount = 1, FirstInstance = NewMaturityDate, Loan = loanId, NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 1, PaymentType = PaymentMode.Normal, ScheduleType = ScheduleTypes.Singular };
+                            var p = new LoanPaymentSetting { PaymentAmount = 1, FirstInstance = NewMaturityDate, LoanID = loanId, NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 1, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Once };
                             Portfolio.Write(p);
 
                             subsequentPayment = "Added single payment on new maturity date.";
@@ -250,7 +250,7 @@ namespace MoneylenderInterface.Tools
                         {
                             // The end type switches to a date end so that LastInstance bounds the
                             // schedule.
-                            payment2.NoEnd = ScheduleEndTypes.DateTime;
+                            payment2.NoEnd = ScheduleEndTypes.EndingDate;
                             payment2.LastInstance = NewMaturityDate;
                             additionalPayment = "Extended recurring payment schedule.";
                             Portfolio.Write(payment2);
@@ -268,7 +268,7 @@ namespace MoneylenderInterface.Tools
                     if (payment1.LastInstance < NewMaturityDate)
                     {
                         payment1.LastInstance = NewMaturityDate;
-                        payment1.NoEnd = ScheduleEndTypes.DateTime;
+                        payment1.NoEnd = ScheduleEndTypes.EndingDate;
                         Portfolio.Write(payment1);
                         subsequentPayment = "Payment Extended";
                     }
@@ -283,7 +283,7 @@ namespace MoneylenderInterface.Tools
                         // part must agree.
                         if (!ScheduleManager.GetOccurrences(payment1).Any(DR => DR == NewMaturityDate))
                         {
-                            var p = new LoanPaymentSetting { Amount = 1, FirstInstance = NewMaturityDate, Loan = loanId, NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 1, PaymentType = PaymentMode.Normal, ScheduleType = ScheduleTypes.Singular };
+                            var p = new LoanPaymentSetting { PaymentAmount = 1, FirstInstance = NewMaturityDate, LoanID = loanId, NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 1, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Once };
                             Portfolio.Write(p);
                             additionalPayment = "Single Payment Added on Maturity";
                         }
@@ -308,10 +308,10 @@ namespace MoneylenderInterface.Tools
                         {
                             feedbackInterest = "Loan has no interest.";
                         }
-                        else if (interest1.ScheduleType == ScheduleTypes.Daily && !interest1.RecordNeedsTruncation())
+                        else if (interest1.ScheduleType == ScheduleTypes.Daily && !interest1.FollowPaymentSchedule)
                         {
                             // is there a second one we can use?
-                            if (interest2 != null && interest2.ScheduleType != ScheduleTypes.Daily && !interest2.RecordNeedsTruncation() && interest2.ScheduleType != ScheduleTypes.Singular)
+                            if (interest2 != null && interest2.ScheduleType != ScheduleTypes.Daily && !interest2.FollowPaymentSchedule && interest2.ScheduleType != ScheduleTypes.Once)
                             {
                                 // yes, we can shift the start date of the daily interest to the end of the last interest occurrence before the new maturity.
                                 var occurrences = ScheduleManager.GetOccurrences(interest2, NewMaturityDate);
@@ -327,7 +327,7 @@ namespace MoneylenderInterface.Tools
                             else
                                 feedbackInterest = "Previous interest daily, missing, uses payment schedule or occurs once.";
                         }
-                        else if (!interest1.RecordNeedsTruncation() && interest1.ScheduleType != ScheduleTypes.Singular)
+                        else if (!interest1.FollowPaymentSchedule && interest1.ScheduleType != ScheduleTypes.Once)
                         {
                             // else we'll need to end it.
                             var occurrences = ScheduleManager.GetOccurrences(interest1, NewMaturityDate);
@@ -338,6 +338,9 @@ namespace MoneylenderInterface.Tools
                                 // create new daily interest starting at the last occurrence.
                                 var n = new LoanInterestSetting();
                                 Evlatia.Common.CopyProperties(interest1, n);
+                                // A new record: the copied ID is cleared, or the write would
+                                // overwrite the schedule it was copied from.
+                                n.LoanInterestID = Guid.Empty;
                                 n.ScheduleType = ScheduleTypes.Daily;
 
                                 n.FirstInstance = occurrences.Last();
@@ -397,15 +400,14 @@ namespace MoneylenderInterface.Tools
                             Evlatia.Common.CopyProperties(lastInterest, newInterest);
                             // The copied Id is cleared so the new record does not carry its
                             // source's identity.
-                            newInterest.Id = Guid.Empty;
+                            newInterest.LoanInterestID = Guid.Empty;
                         }
                         else
                         {
-                            newInterest.Loan = loanMgr.GetBaseSetting().GetId();
-                            newInterest.Active = true;
+                            newInterest.LoanID = loanMgr.GetBaseSetting().LoanID;
                             newInterest.ScheduleType = ScheduleTypes.Monthly;
                             newInterest.NoEnd = ScheduleEndTypes.NoEnd;
-                            newInterest.Amount = 0;
+                            newInterest.AdditionalFixedAmount = 0;
                         }
 
                         // The new record starts on the change date and carries the new rate.
