@@ -149,6 +149,20 @@ namespace Evlatia
         public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) { return MaxDate(first, second); }
 
         /// <summary>
+        /// CopyProperties, and the public fields target has under the same name and type as well.
+        /// </summary>
+        public static void CopyFieldsAndProperties(object source, object target)
+        {
+            CopyProperties(source, target);
+            foreach (var field in source.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+            {
+                var targetField = target.GetType().GetField(field.Name);
+                if (targetField != null && !targetField.IsInitOnly && !targetField.IsStatic && targetField.FieldType == field.FieldType)
+                    targetField.SetValue(target, field.GetValue(source));
+            }
+        }
+
+        /// <summary>
         /// An ABA routing number: nine digits whose check sum (weights 3, 7, 1 repeated) is a
         /// multiple of ten, e.g. "021000021".
         /// </summary>
