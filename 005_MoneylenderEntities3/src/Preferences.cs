@@ -650,7 +650,7 @@ public partial class Preferences
         /// <summary>
         /// One user-defined field per record table. The name forms part of the report column name.
         /// </summary>
-        public class CustomField
+        public partial class CustomField
         {
             public string FieldName { get; set; }
             public int DisplayHeight { get; set; }

@@ -53,6 +53,9 @@ namespace MoneylenderEntities3
         Default = 0,
         SymbolRight = 1,
         UseCommas = 2,
+        // The names the portfolio settings window gives them.
+        Right = SymbolRight,
+        Comma = UseCommas,
     }
 
     /// <summary>

@@ -263,5 +263,15 @@ namespace Evlatia
         {
             return (text ?? "").ToLowerInvariant().Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
+
+        /// <summary>
+        /// The words of a search text (GetSearchTerms), under the name the loan picker gives them.
+        /// </summary>
+        public static string[] Words(string text) => GetSearchTerms(text);
+
+        /// <summary>
+        /// The 16-byte key a password unlocks (GetKeyBytes), as a network user's record keeps it.
+        /// </summary>
+        public static byte[] Encode(string password) => GetKeyBytes(password);
     }
 }

@@ -416,11 +416,11 @@ namespace MoneylenderInterface.Portfolio
 		void ChooseCert()
 		{
 			var certDialog = new CertificateBrowser() { Owner = Application.Current.MainWindow };
-			certDialog.Setup(Settings.StoreLocation, Settings.StoreName, Settings.Subject);
+			certDialog.Call(Settings.StoreLocation, Settings.StoreName, Settings.Subject);
 			if (certDialog.ShowDialog() == true)
 			{
 				StoreLocation storeLocation;
-				X509Certificate cert = certDialog.GetSelected(out storeLocation);
+				X509Certificate cert = certDialog.DoWork(out storeLocation);
 				// Only location and subject are taken from the dialog; StoreName keeps its prior
 				// value. Location is stored as a byte and cast back to StoreLocation for display.
 				Settings.StoreLocation = (byte)storeLocation;
@@ -478,7 +478,7 @@ namespace MoneylenderInterface.Portfolio
 			DailyInterestModifier[] o = Enum.GetValues(typeof(DailyInterestModifier)) as DailyInterestModifier[];
 			InterestModifierChoices = o.ToList();
 			// Leaves None out of the choices, so the user cannot pick it.
-			InterestModifierChoices.Remove(DailyInterestModifier.None);
+			InterestModifierChoices.Remove(DailyInterestModifier.Default);
 			// load in fee schedule
 			foreach (string feeName in ps.CustomerFeeSchedule.Keys.OrderBy(k => k))
 			{
