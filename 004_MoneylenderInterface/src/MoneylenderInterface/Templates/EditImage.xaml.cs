@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
 using MoneylenderEntities3;
-using NyxBase;
 
 using Window = System.Windows.Window;
 using MessageBox = System.Windows.MessageBox;

@@ -41,8 +41,8 @@ public partial class EditShape
             BorderOnlyRadio.IsChecked = true;
         }
 
-        if ( hasFill)   FillColorButton.Background   = new System.Windows.Media.SolidColorBrush(MoneylenderEntities3.Common.GXJSGNJKXSGVSLPBTTZL(_viewModel.Shape.FillColor));
-        if ( hasBorder) BorderColorButton.Background = new System.Windows.Media.SolidColorBrush(MoneylenderEntities3.Common.GXJSGNJKXSGVSLPBTTZL(_viewModel.Shape.BorderColor));
+        if ( hasFill)   FillColorButton.Background   = new System.Windows.Media.SolidColorBrush(MoneylenderEntities3.Common.GetColor(_viewModel.Shape.FillColor));
+        if ( hasBorder) BorderColorButton.Background = new System.Windows.Media.SolidColorBrush(MoneylenderEntities3.Common.GetColor(_viewModel.Shape.BorderColor));
     }
 
     private void OkButton_Click(object sender, RoutedEventArgs e)
@@ -78,18 +78,18 @@ public partial class EditShape
     private void FillColorButton_Click(object sender, RoutedEventArgs e)
     {
         _viewModel.Shape.FillColor   = PickColor (Color.FromArgb (_viewModel.Shape.FillColor)).ToArgb();
-        FillColorButton.Background = new System.Windows.Media.SolidColorBrush(MoneylenderEntities3.Common.GXJSGNJKXSGVSLPBTTZL(_viewModel.Shape.FillColor));
+        FillColorButton.Background = new System.Windows.Media.SolidColorBrush(MoneylenderEntities3.Common.GetColor(_viewModel.Shape.FillColor));
     }
 
     private Color PickColor(Color initialColor)
     {
-        ColorDialog dialog    = new() { Color = initialColor, CustomColors = Common.KWXTQHXHBDHSBXSBWLWL };
+        ColorDialog dialog    = new() { Color = initialColor, CustomColors = Common.UserCustomColors };
 
         // Custom colours are saved back only when the picker is confirmed; cancelling keeps the
         // previous set and the initial colour.
         if (dialog.ShowDialog() is System.Windows.Forms.DialogResult.OK)
         {
-            Common.KWXTQHXHBDHSBXSBWLWL = dialog.CustomColors; return dialog.Color;
+            Common.UserCustomColors = dialog.CustomColors; return dialog.Color;
         }
 
         return initialColor;
@@ -98,6 +98,6 @@ public partial class EditShape
     private void BorderColorButton_Click(object sender, RoutedEventArgs e)
     {
         _viewModel.Shape.BorderColor = PickColor (Color.FromArgb (_viewModel.Shape.BorderColor)).ToArgb();
-        BorderColorButton.Background = new System.Windows.Media.SolidColorBrush(MoneylenderEntities3.Common.GXJSGNJKXSGVSLPBTTZL(_viewModel.Shape.BorderColor));
+        BorderColorButton.Background = new System.Windows.Media.SolidColorBrush(MoneylenderEntities3.Common.GetColor(_viewModel.Shape.BorderColor));
     }
 }

@@ -52,6 +52,7 @@ namespace MoneylenderInterface.Templates
             }
 
             UpdateFontSelection();
+            txtText.Text = vm.Text.Data;
 
             btnTextColor.Background = new SolidColorBrush(
                 MoneylenderEntities3.Common.GetColor(vm.Text.GetTextColor()));
@@ -86,6 +87,7 @@ namespace MoneylenderInterface.Templates
                 vm.Text.FillColor = TemplateText.NoColor;
             }
 
+            vm.Text.SetData(txtText.Text);
             DialogResult = true;
         }
 
@@ -104,7 +106,7 @@ namespace MoneylenderInterface.Templates
                 new System.Windows.Forms.FontDialog();
 
             FontStyle fontStyle =
-                vm.Text.GetSelectedFontStyle();
+                (FontStyle)vm.Text.GetSelectedFontStyle();
 
             fontDialog.Font = new System.Drawing.Font(
                 vm.Text.GetSelectedFontFamilyName(),

@@ -31,8 +31,8 @@ namespace MoneylenderInterface.Templates
         {
             this.InitializeComponent();
 
-            var builder = new TemplateVariableReportBuilder(type, new MessageDeliveryOptions());
-            m_ItemsSource = builder.TagList().OrderBy(t => t.TagName).ToList();
+            var builder = new StatementData(type, MoneylenderEntities3.Common.Settings);
+            m_ItemsSource = builder.copyTags.OrderBy(t => t.TagName).ToList();
             // Passing a null sender makes the filter treat the search as empty and show the full
             // list.
             SearchText_KeyUp(null, null);
