@@ -87,6 +87,10 @@ namespace System.Windows.Controls
     public class StackPanel : Panel
     {
     }
+
+    public class Page : FrameworkElement
+    {
+    }
 }
 
 namespace System.Windows.Controls.Primitives

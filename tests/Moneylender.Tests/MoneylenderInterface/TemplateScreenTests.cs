@@ -9,6 +9,7 @@ using SmtpSink;
 using Xunit;
 using Common = global::MoneylenderInterface.Common;
 using Limits = global::MoneylenderEntities3.Common.Limits;
+using BackplaneTemplate = global::MoneylenderInterface.Templates.NewTemplate.BackplaneTemplate;
 using PrintTemplateVM = global::MoneylenderInterface.Templates.PrintTemplateVM;
 
 namespace Moneylender.Tests.MoneylenderInterface
@@ -98,6 +99,44 @@ namespace Moneylender.Tests.MoneylenderInterface
                     portfolio.Close();
                 }
             }
+        }
+
+        [Fact]
+        public void TheNewTemplateWizardSavesTheTemplateWithItsChainedReport()
+        {
+            var portfolio = files.Open("wizard.mlp3");
+            var report = new ReportTemplate { ReportTemplateID = Guid.NewGuid(), ReportName = "Payments", ReportType = ReportTemplateTypes.Payment };
+            portfolio.Write(report);
+            var wizard = new BackplaneTemplate(portfolio);
+
+            // The first page needs a name and a paper, and a custom paper its size.
+            wizard.TemplateName = "Welcome Letter";
+            Assert.False(wizard.CanNext);
+            Assert.False(wizard.CanFinish);
+            wizard.PaperType = TemplatePaperType.Custom;
+            Assert.False(wizard.CanNext);
+            wizard.CustomWidth = 6;
+            wizard.CustomHeight = 4;
+            Assert.True(wizard.CanNext);
+            Assert.Equal(6, wizard.PaperWidth);
+            wizard.TemplateWidth = 6;
+            wizard.TemplateHeight = 4;
+            wizard.EmailSubject = "Welcome, <Borrower1FormattedName>";
+            wizard.SelectedReport = wizard.ReportList.Single();
+            wizard.ChainCommand.Execute("chainReport");
+            var saved = wizard.Finish();
+
+            var template = portfolio.Read<Template>(saved.TemplateID);
+            Assert.Equal("Welcome Letter", template.Title);
+            Assert.Equal(TemplateType.Statement, template.TemplateType);
+            Assert.Equal(new[] { 6d, 4d, 6d, 4d }, new[] { template.PaperWidth, template.PaperHeight, template.Width, template.Height });
+            Assert.Equal("Welcome, <Borrower1FormattedName>", template.EmailSubject);
+            Assert.True(template.ShowOnMenu);
+            var chain = portfolio.Matches<TemplateChain>(c => c.TemplateID == template.TemplateID).Single();
+            Assert.Equal(TemplateChain.ChainTypes.Report, chain.ChainType);
+            Assert.Equal(report.ReportTemplateID, chain.ChildID);
+            Assert.Equal(1, chain.Order);
+            portfolio.Close();
         }
     }
 }

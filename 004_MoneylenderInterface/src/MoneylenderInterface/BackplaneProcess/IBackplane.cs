@@ -1,5 +1,3 @@
-using MoneylenderInterface.NewLoan;
-
 namespace MoneylenderInterface.BackplaneProcess
 {
     /// <summary>

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using Microsoft.Win32;
 using Moneylender3;
-using Moneylender3.Records;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using MoneylenderInterface.BackplaneProcess;
@@ -33,14 +32,14 @@ namespace MoneylenderInterface.Templates.NewTemplate
 		/// the only types that may finish straight from the size step.
 		/// </summary>
 		private static readonly TemplateType[] ValidEmailTypes = {
-			TemplateType.Successful_Loan, TemplateType.Refused_Loan,
-			TemplateType.LateReminder,    TemplateType.Subscription,
+			TemplateType.Coupon, TemplateType.Check, TemplateType.Envelope, TemplateType.Labels, TemplateType.ReportHeaderLoan,
+			TemplateType.ReportHeaderLender, TemplateType.PayoffQuote, TemplateType.Escrow, TemplateType.USAForm1098, TemplateType.USAForm1096,
 		};
 
 		/// <inheritdoc/>
 		public event EventHandler DrawPreview;
 
-		private TemplateType templateType = TemplateType.Successful_Loan;
+		private TemplateType templateType = TemplateType.Statement;
 		private bool         portraitLayout  = true;
 		private bool         isCustomInches  = true;
 
@@ -66,7 +65,7 @@ namespace MoneylenderInterface.Templates.NewTemplate
 			// single TemplateSize view. The preview handler is subscribed here once and never
 			// removed.
 			templateSize              =  new TemplateSize {DataContext = this};
-			DrawPreview               += templateSize.OnDrawPreview;
+			DrawPreview               += templateSize.Update;
 			CurrentStep               =  TemplateWizardSteps.TemplateName;
 		}
 
@@ -229,12 +228,12 @@ namespace MoneylenderInterface.Templates.NewTemplate
 						this.PaperWidth  = this.CustomWidth;
 						this.PaperHeight = this.CustomHeight;
 						break;
-					case TemplatePaperType.Card:
+					case TemplatePaperType.Envelope10:
 						this.IsCustomInches = true;
 						this.PaperWidth     = 9.5;
 						this.PaperHeight    = 4.125;
 						break;
-					case TemplatePaperType.EX_Card:
+					case TemplatePaperType.Envelope9:
 						this.IsCustomInches = true;
 						this.PaperWidth     = 8.875;
 						this.PaperHeight    = 3.875;
@@ -611,14 +610,14 @@ namespace MoneylenderInterface.Templates.NewTemplate
 					if(chainTemplate == null) return null;
 					
 					// Set the display of the search-result appropriately for templates
-					tcvm.Display = $"Template: {chainTemplate.TemplateName}";
+					tcvm.Display = $"Template: {chainTemplate.Title}";
 					break;
 				case TemplateChain.ChainTypes.InsertReport:
 					var chainReport = dataConnector.Read<ReportTemplate>( tc.ChainedId );
 					if(chainReport == null) return null;
 
 					// Set the display of the search-result appropriately for reports
-					tcvm.Display = $"Report: {chainReport.Name}";
+					tcvm.Display = $"Report: {chainReport.ReportName}";
 					break;
 			}
 
@@ -760,7 +759,7 @@ namespace MoneylenderInterface.Templates.NewTemplate
 			var chainTemplate = new TemplateChain
 			{
 				ActualChainType = TemplateChain.ChainTypes.InsertTemplate,
-				ChainedId = this.SelectedTemplate.UniqueId
+				ChainedId = this.SelectedTemplate.TemplateID
 			};
 
 			this.chains.Add( CreateChainViewModel( chainTemplate ) );
@@ -772,7 +771,7 @@ namespace MoneylenderInterface.Templates.NewTemplate
 			var chainReport = new TemplateChain
 			{
 				ActualChainType = TemplateChain.ChainTypes.InsertReport,
-				ChainedId = this.SelectedReport.UniqueId
+				ChainedId = this.SelectedReport.ReportTemplateID
 			};
 
 			this.chains.Add( CreateChainViewModel( chainReport ) );
@@ -887,6 +886,53 @@ namespace MoneylenderInterface.Templates.NewTemplate
 			CanNext   = tmp1;
 			CanFinish = tmp2;
 			CanBack   = tmp3;
+		}
+
+		/// <summary>
+		/// The wizard for a new template of the portfolio, offering its report templates and
+		/// templates to chain.
+		/// </summary>
+		public BackplaneTemplate(IPortfolioAccess portfolio)
+		{
+			dataConnector = portfolio;
+			ReportList    = portfolio.Read<ReportTemplate>().OrderBy( r => r.ReportName ).ToList();
+			TemplateList  = portfolio.Read<Template>().OrderBy( t => t.Title ).ToList();
+		}
+
+		/// <summary>
+		/// Finish: writes the new template (last on the Templates menu) with its paper, size,
+		/// e-mail and chained templates and reports, and returns it.
+		/// </summary>
+		public Template Finish()
+		{
+			var template = new Template
+			{
+				TemplateID        = Guid.NewGuid(),
+				Title             = TemplateName,
+				Description       = Description,
+				TemplateType      = TemplateType,
+				PaperType         = PaperType,
+				PaperWidth        = PaperWidth,
+				PaperHeight       = PaperHeight,
+				PaperMetric       = !IsCustomInches,
+				PortraitLayout    = PortraitLayout,
+				Width             = TemplateWidth,
+				Height            = TemplateHeight,
+				LeftOffset        = OffsetLeft,
+				TopOffset         = OffsetTop,
+				HorizontalSpacing = HorizontalSpacing,
+				VerticalSpacing   = VerticalSpacing,
+				EmailSubject      = EmailSubject,
+				EmailBody         = EmailBody,
+				IsEmailHtml       = IsEmailHtml,
+				AttachPdf         = AttachPdf,
+				PdfPassword       = PdfPassword,
+				ShowOnMenu        = true,
+				MenuOrder         = dataConnector.Read<Template>().Select( t => t.MenuOrder ).DefaultIfEmpty( 0 ).Max() + 1
+			};
+			dataConnector.Write( template );
+			DeleteChainById( template.TemplateID );
+			return template;
 		}
 
 		#endregion
