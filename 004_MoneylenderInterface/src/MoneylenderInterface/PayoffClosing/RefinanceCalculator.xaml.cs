@@ -21,8 +21,13 @@ namespace MoneylenderInterface.PayoffClosing
             Common.LockText(NewLoanAmountBox, TextBox.TextProperty, false);
         }
 
-        private void CloseButton_Click(object sender, RoutedEventArgs e) {
+        private void OKButton_Click(object sender, RoutedEventArgs e) {
+            (DataContext as RefinanceCalculatorVM).Refinance();
             DialogResult = true;
+        }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e) {
+            DialogResult = false;
         }
     }
 }
