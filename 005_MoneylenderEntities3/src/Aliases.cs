@@ -142,6 +142,16 @@ global using Form1098 = InterestStatement;
 global using UsaForm1096Data = FormReportSummary;
 global using TaxForm1096 = FormReportSummary;
 global using Form1096TransmissionInformation = FormReportSummary;
+global using StatementProcessor = MoneylenderEntities3.StatementData;
+global using Check = NewPayment;
+global using AccountBalanceData = NewPayment;
+global using CheckReportDetail = NewPayment;
+global using NaaRequest = DueDateEntry;
+global using PayoffQuoteData = PayoffQuote;
+global using PayoffQuoteReport = PayoffQuote;
+global using EscrowStatementInformation = MoneylenderEntities.EscrowAnalysis;
+global using PrinterHeader = MoneylenderEntities3.TemplateDocument;
+global using TemplateSubstitutions = MoneylenderEntities3.GraphicsDocumentFormat;
 
 // Reports: the report base, the heading values and the heading arguments under the report
 // classes' names.
@@ -159,6 +169,8 @@ global using ReportContext = MoneylenderEntities3.Reporting.ReportHeader;
 global using ReportGenerator = MoneylenderEntities3.Reporting.ReportHeader;
 global using ReportConfiguration = MoneylenderEntities3.Reporting.ReportHeader;
 global using ReportData = MoneylenderEntities3.Reporting.ReportHeader;
+global using CalculatedLoan = MoneylenderEntities3.LoanData;
+global using LoanPaymentSettingsManager = MoneylenderEntities3.Reporting.PaymentScheduleLoader;
 
 // Metro 2: the builder's names for the record, its segments and their one field attribute.
 global using SLXWKBFNGDFGNRHVZNVL = Metro2Record;
@@ -174,3 +186,30 @@ global using JBSXPWLCZBWGSPVRKJLB = MoneylenderEntities3.Interop.Metro2.K3Segmen
 global using ZFGRHDCLGBBRTKGVPZVD = Metro2EmployerSegment;
 global using Metro2Attribute = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
 global using QDDPRWPMXJWMGQPSNZRR = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
+global using ReportTitlePages = MoneylenderEntities3.Reporting.ReportHeader;
+global using DailyReportDisplayParameters = MoneylenderEntities3.Reporting.ReportDateFilter;
+
+// The network framework under the names the portfolio tasks use.
+global using PersistentNetTask = Evlatia.Network.MultitaskHandler;
+global using PRQSBRGCHLPJNDZPCBXC = Evlatia.Network.MultitaskHandler;
+global using MultitaskRoles = Evlatia.Network.MultitaskRoles;
+global using TaskSignals = Evlatia.Network.TaskSignals;
+
+// The byte packer of the portfolio tasks.
+global using BinaryFormatter = ByteBuffer;
+global using BufferHelper = ByteBuffer;
+global using ZXRTPQPNJSFHWRZFDGSP = ByteBuffer;
+global using LocalByteArray = ByteBuffer;
+
+// What the portfolio task of a host serves, the loan package its details request carries (with
+// the record templates it is read with), and the client the change notices are applied to.
+global using PortfolioSystemData = MoneylenderEntities3.IPortfolioAccess;
+global using PortfolioDetails = PortableLoan;
+global using CustomValueCollection = DataTable;
+global using WPPVLNRVGKRKVHLZNPNR = MoneylenderEntities3.NetworkPortfolioClient;
+
+// The API's names for MineDex's table and row, and for the record markers it reads.
+global using LRSGGDHNCZCLKSNBKWPX = DataTable;
+global using WGZFVKWFGFHLTMFTXGJP = MineDex.DynamicRecord;
+global using RLGXRKFPCHHVVDPWPQFZ = MoneylenderEntities3.Records.CalculatedFieldAttribute;
+global using VMNHHNLJFVDJLCDXMFDW = MoneylenderEntities3.Records.DateFieldAttribute;

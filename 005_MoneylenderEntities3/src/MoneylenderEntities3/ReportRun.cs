@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using MoneylenderDocuments.Reports;
 using MoneylenderEntities3.Records;
 using MoneylenderEntities3.Reporting;
 
@@ -28,7 +29,8 @@ namespace MoneylenderEntities3
     /// template's columns and filters, lets the report gather its records (compileRows), filter and
     /// add them as rows (addRows), and adds up the columns as each column's summation option says.
     /// A column definition is a property path such as "Amount" or "Loan:AccountNumber"; on a row
-    /// whose object has no Loan, Borrower or Lender, those records are read from the row's IDs.
+    /// whose object has no Loan, Borrower or Lender, those records are read from the row's IDs (the
+    /// loan of a loan report when the row names none).
     /// </summary>
     public abstract class ReportRun
     {
@@ -85,6 +87,9 @@ namespace MoneylenderEntities3
                 case ReportTemplateTypes.Transaction: return new TransactionReport();
                 case ReportTemplateTypes.Payment: return new PaymentReport();
                 case ReportTemplateTypes.PaymentSummary: return new TotalsReport();
+                case ReportTemplateTypes.FinancialSummary: return new SummaryOfFinancesReport();
+                case ReportTemplateTypes.Amortization: return new AmortizeReportRun();
+                case ReportTemplateTypes.PortfolioTransactions: return new ActiveLoanPortfolioReport();
                 case ReportTemplateTypes.LoanExpenses: return new ReportExpenses();
                 case ReportTemplateTypes.PortfolioExpenses: return new ReportExpensesByLoan();
                 default: return null;
@@ -167,7 +172,7 @@ namespace MoneylenderEntities3
         {
             switch (name)
             {
-                case "Loan": return loanID == Guid.Empty ? null : data.Read<Loan>(loanID);
+                case "Loan": return loanID != Guid.Empty ? data.Read<Loan>(loanID) : CurrentLoan.HasValue ? data.Read<Loan>(CurrentLoan.Value) : null;
                 case "Borrower": return borrowerID == Guid.Empty ? null : data.Read<Borrower>(borrowerID);
                 case "Lender": return lenderID == Guid.Empty ? null : data.Read<Lender>(lenderID);
                 default: return null;
