@@ -124,7 +124,7 @@ namespace MoneylenderInterface.PayoffClosing
             if (NewLoanAmount > PayoffAmount)
                 data.Write(new LoanPrincipalSetting { LoanPrincipalID = Guid.NewGuid(), LoanID = loan.LoanID, PrincipalAmount = settings.RoundCurrency(NewLoanAmount - PayoffAmount), DatePaid = today, Description = "Loan Disbursed" });
             data.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = old.LoanID, PaymentDate = today, Amount = PayoffAmount, PaymentType = PaymentTypes.Payoff, Description = "Refinanced as " + loan.AccountNumber });
-            data.calculateLoan(old.LoanID, today);
+            data.calculateLoan(old.LoanID);
             data.calculateLoan(loan.LoanID);
             NewLoanID = loan.LoanID;
         }

@@ -1,0 +1,165 @@
+using System;
+using System.Linq;
+using Evlatia.Scheduling;
+using MoneylenderEntities3;
+using MoneylenderEntities3.Calculator;
+using MoneylenderEntities3.Records;
+using Moneylender.Tests.MoneylenderEntities3;
+using Xunit;
+using LoanClosingVM = global::MoneylenderInterface.PayoffClosing.LoanClosingVM;
+using PayoffCalculatorVM = global::MoneylenderInterface.PayoffClosing.PayoffCalculatorVM;
+using RefinanceCalculatorVM = global::MoneylenderInterface.PayoffClosing.RefinanceCalculatorVM;
+
+namespace Moneylender.Tests.MoneylenderInterface
+{
+    /// <summary>
+    /// The payoff calculator, the refinance calculator and the loan-closing wizard through their view
+    /// models, on loans of a portfolio file made here: 1000 lent on the first day at 12% a year,
+    /// billed 88.85 a month from the next month (12 times), in demo mode.
+    /// </summary>
+    [Collection("Portfolio files")]
+    public sealed class PayoffClosingTests : IDisposable
+    {
+        static readonly DateTime Jan1 = new DateTime(2024, 1, 1), Feb1 = new DateTime(2024, 2, 1), Mar1 = new DateTime(2024, 3, 1);
+        readonly PortfolioFiles files = new PortfolioFiles();
+        readonly FilePortfolio portfolio;
+        readonly Borrower borrower = new Borrower { BorrowerID = Guid.NewGuid(), FirstName = "Ann", LastName = "Smith" };
+        readonly Lender lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending" };
+
+        public PayoffClosingTests()
+        {
+            portfolio = files.Open("payoff.mlp3");
+            portfolio.Write(borrower);
+            portfolio.Write(lender);
+        }
+
+        public void Dispose()
+        {
+            portfolio.Close();
+            files.Dispose();
+        }
+
+        Loan NewLoan(LoanType type, DateTime from)
+        {
+            var loan = new Loan { LoanID = Guid.NewGuid(), AccountNumber = "P-1", LoanType = type, OriginationDate = from, GracePeriod = 10, DailyInterestModifier = DailyInterestModifier.Days365, PaymentCount = 12 };
+            portfolio.Write(loan);
+            portfolio.Write(new LoanBorrowerSetting { LoanBorrowerID = Guid.NewGuid(), LoanID = loan.LoanID, BorrowerID = borrower.BorrowerID, IsPrimary = true });
+            portfolio.Write(new LoanLenderSetting { LoanLenderID = Guid.NewGuid(), LoanID = loan.LoanID, LenderID = lender.LenderID, IsServicingLender = true, OwnershipRatio = 1 });
+            portfolio.Write(new LoanPrincipalSetting { LoanPrincipalID = Guid.NewGuid(), LoanID = loan.LoanID, PrincipalAmount = 1000, DatePaid = from });
+            portfolio.Write(new LoanInterestSetting { LoanInterestID = Guid.NewGuid(), LoanID = loan.LoanID, Rate = 12, InterestType = LoanInterestTypes.AnnualRate, ScheduleType = ScheduleTypes.Monthly, FirstInstance = from });
+            portfolio.Write(new LoanPaymentSetting { LoanPaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentAmount = 88.85, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Monthly, FirstInstance = from.AddMonths(1), NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 12 });
+            return loan;
+        }
+
+        void Pay(Loan loan, DateTime date, double amount)
+        {
+            portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = date, Amount = amount, PaymentType = PaymentTypes.Regular });
+        }
+
+        [Fact]
+        public void ThePayoffOnADateIsThePrincipalTheInterestToThatDayAndTheFees()
+        {
+            var loan = NewLoan(LoanType.AmortizedDailyInterest, Jan1);
+            portfolio.Write(new LoanLateFeeSetting { LateFeeID = Guid.NewGuid(), LoanID = loan.LoanID, FeeAmount = 25, FeeType = LateFeeTypes.FixedAmount, EffectiveDate = Jan1 });
+            var vm = new PayoffCalculatorVM(portfolio, loan);
+            Assert.Equal("P-1", vm.LoanNumber);
+            Assert.Equal("First Lending", vm.LenderName);
+
+            // 20 days on 1000 at 12%/365 = 6.58, nothing due yet.
+            vm.TargetPayoffDate = new DateTime(2024, 1, 21);
+            Assert.Equal(1006.58, vm.PayoffQuote.TotalPayoff, 2);
+            Assert.Equal(0, vm.PayoffQuote.Fees);
+
+            // Feb 1 went unpaid: 25 late on Feb 11; 50 days of interest = 10.19 charged on Feb 1 and 6.25 since.
+            vm.TargetPayoffDate = new DateTime(2024, 2, 20);
+            Assert.Equal(1000, vm.PayoffQuote.Principal, 2);
+            Assert.Equal(16.44, vm.PayoffQuote.Interest + vm.PayoffQuote.DailyInterest, 2);
+            Assert.Equal(25, vm.PayoffQuote.Fees, 2);
+            Assert.Equal(1041.44, vm.PayoffQuote.TotalPayoff, 2);
+        }
+
+        [Fact]
+        public void ClosingAnOverpaidLoanRefundsTheSurplusAndClosesItSatisfied()
+        {
+            var loan = NewLoan(LoanType.Amortized, Jan1);
+            Pay(loan, Feb1, 88.85);
+            // 10.00 interest on Feb 1 and 9.21 on Mar 1 leave 921.15 + 9.21 = 930.36 owed: 20 too much.
+            Pay(loan, Mar1, 950.36);
+            var vm = new LoanClosingVM(portfolio, loan) { ClosingDate = new DateTime(2024, 3, 5) };
+
+            vm.NextStep();
+            Assert.Equal(LoanClosingVM.ClosingSteps.BalanceSurplus, vm.CurrentStep);
+            Assert.Equal(20, vm.BalanceSurplus, 2);
+            Assert.Equal(LoanClosedStatuses.Satisfied, vm.ClosedStatus);
+            vm.NextStep();
+            Assert.Equal(LoanClosingVM.ClosingSteps.Overview, vm.CurrentStep);
+            vm.PreviousStep();
+            Assert.Equal(LoanClosingVM.ClosingSteps.BalanceSurplus, vm.CurrentStep);
+            vm.NextStep();
+            vm.NextStep();
+            Assert.Equal(LoanClosingVM.ClosingSteps.Complete, vm.CurrentStep);
+            vm.Finish();
+
+            loan = portfolio.Read<Loan>(loan.LoanID);
+            Assert.Equal(LoanClosedStatuses.Satisfied, loan.Closed);
+            Assert.Equal(new DateTime(2024, 3, 5), loan.ClosedDate);
+            Assert.Equal(0, loan.ChargeOffAmount);
+            Assert.Equal(0, loan.OverallBalance, 2);
+            var refund = portfolio.Matches<LoanAdjustment>(aa => aa.LoanID == loan.LoanID).Single();
+            Assert.Equal(20, refund.Amount, 2);
+            Assert.Equal(AccountType.Principal, refund.Account);
+        }
+
+        [Fact]
+        public void ClosingALoanThatStillOwesChargesOffItsPrincipal()
+        {
+            var loan = NewLoan(LoanType.Amortized, Jan1);
+            Pay(loan, Feb1, 88.85);
+            var vm = new LoanClosingVM(portfolio, loan) { ClosingDate = new DateTime(2024, 2, 10) };
+
+            vm.NextStep();
+            Assert.Equal(LoanClosingVM.ClosingSteps.Overview, vm.CurrentStep);
+            Assert.Equal(921.15, vm.Principal, 2);
+            Assert.Equal(LoanClosedStatuses.Unsatisfied, vm.ClosedStatus);
+            vm.Finish();
+
+            loan = portfolio.Read<Loan>(loan.LoanID);
+            Assert.Equal(LoanClosedStatuses.Unsatisfied, loan.Closed);
+            Assert.Equal(921.15, loan.ChargeOffAmount, 2);
+            Assert.Equal(0, loan.PrincipalBalance, 2);
+        }
+
+        [Fact]
+        public void RefinancingMakesANewLoanForTheOldBalanceAndPaysTheOldLoanOff()
+        {
+            DateTime start = DateTime.Today.AddMonths(-2);
+            var old = NewLoan(LoanType.Amortized, start);
+            var vm = new RefinanceCalculatorVM(new LoanData(portfolio, old));
+            double payoff = CalculatorManager.GetCalculator(portfolio, old).GetPayoffQuote(DateTime.Today, false, false).TotalPayoff;
+            Assert.Equal(payoff, vm.PayoffAmount, 2);
+            Assert.True(payoff > 1000);
+
+            vm.NewRate = 6;
+            vm.Term = 24;
+            vm.NewLoanAmount = payoff + 500;
+            Assert.Equal(CalculatorManager.CalculatePaymentAmount(payoff + 500, 6, ScheduleTypes.Monthly, 24, DailyInterestModifier.Days365, 2, DailyInterestModifier.Days365), vm.NewPayment, 2);
+            vm.Refinance();
+
+            var loan = portfolio.Read<Loan>(vm.NewLoanID);
+            Assert.True(loan.IsRefinance);
+            Assert.Equal(LoanClosedStatuses.Open, loan.Closed);
+            Assert.Equal(payoff + 500, loan.PrincipalBalance, 2);
+            Assert.Equal(borrower.BorrowerID, portfolio.Matches<LoanBorrowerSetting>(bb => bb.LoanID == loan.LoanID).Single().BorrowerID);
+            var principal = portfolio.Matches<LoanPrincipalSetting>(pp => pp.LoanID == loan.LoanID).OrderBy(pp => pp.PrincipalAmount).ToArray();
+            Assert.Equal(new[] { 500, payoff }, principal.Select(pp => Math.Round(pp.PrincipalAmount, 2)));
+            Assert.Equal(RefinanceCalculatorVM.PayoffDescription, principal[1].Description);
+            var payment = portfolio.Matches<LoanPaymentSetting>(pp => pp.LoanID == loan.LoanID).Single();
+            Assert.Equal(24, payment.OccurrenceCount);
+            Assert.Equal(vm.NewPayment, payment.PaymentAmount);
+
+            old = portfolio.Read<Loan>(old.LoanID);
+            Assert.Equal(0, old.OverallBalance, 2);
+            Assert.Equal(PaymentTypes.Payoff, portfolio.Matches<Payment>(pp => pp.LoanID == old.LoanID).Single().PaymentType);
+        }
+    }
+}
