@@ -30,6 +30,14 @@ global using TemplatesPortfolio = MoneylenderInterface.OneFileStore;
 global using MoneylenderStore = MoneylenderInterface.OneFileStore;
 global using PortfolioDatabase = MoneylenderInterface.OneFileStore;
 
+// The new-loan, borrower and lender wizards: their base and command names, and the plain schedule
+// the amortized wizard places its first payment with.
+global using BaseViewModel = MoneylenderInterface.ViewModelBase;
+global using DoSomethingCommand = Evlatia.RelayCommand;
+global using DoSomethingCmd = Evlatia.RelayCommand;
+global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
+global using BackplaneBase = MoneylenderInterface.ViewModelBase;
+
 // The Tools menu's windows: their bases and command, the loan records they read (one loan's
 // record set), the portfolio file loans are exported to, and the main view model they are handed.
 global using NotifyingObject = MoneylenderInterface.ViewModelBase;

@@ -265,6 +265,16 @@ namespace Evlatia
         }
 
         /// <summary>
+        /// The words of a search text (GetSearchTerms), under the name the loan picker gives them.
+        /// </summary>
+        public static string[] Words(string text) => GetSearchTerms(text);
+
+        /// <summary>
+        /// The 16-byte key a password unlocks (GetKeyBytes), as a network user's record keeps it.
+        /// </summary>
+        public static byte[] Encode(string password) => GetKeyBytes(password);
+
+        /// <summary>
         /// A phone number that can be dialled: at least ten digits, e.g. "(555) 987-6543".
         /// </summary>
         public static bool IsValidPhone(string phone)
