@@ -10,6 +10,9 @@ using Xunit;
 using Common = global::MoneylenderInterface.Common;
 using Limits = global::MoneylenderEntities3.Common.Limits;
 using BackplaneTemplate = global::MoneylenderInterface.Templates.NewTemplate.BackplaneTemplate;
+using ImportTemplatesVM = global::MoneylenderInterface.Templates.ImportTemplatesVM;
+using ManageTemplatesVM = global::MoneylenderInterface.Templates.ManageTemplatesVM;
+using OneFileStore = global::MoneylenderInterface.OneFileStore;
 using PrintTemplateVM = global::MoneylenderInterface.Templates.PrintTemplateVM;
 
 namespace Moneylender.Tests.MoneylenderInterface
@@ -137,6 +140,47 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal(report.ReportTemplateID, chain.ChildID);
             Assert.Equal(1, chain.Order);
             portfolio.Close();
+        }
+
+        [Fact]
+        public void ATemplateIsCopiedExportedImportedElsewhereAndDeletedWithItsItems()
+        {
+            string saved = Common.DefaultTemplatesFile;
+            try
+            {
+                var first = files.Open("first.mlp3");
+                var letter = StatementTests.TextTemplate(first, TemplateType.Statement, "Dear <Borrower1FormattedName>");
+                var manager = new ManageTemplatesVM(first);
+                manager.SelectedTemplates = manager.Templates.ToList();
+                manager.DoSomething.Execute("TemplateCopy");
+                var copy = first.Read<Template>().Single(t => t.TemplateID != letter.TemplateID);
+                Assert.Equal("Statement2", copy.Title);
+                Assert.Equal("Dear <Borrower1FormattedName>", first.Matches<TemplateText>(t => t.TemplateID == copy.TemplateID).Single().Data);
+
+                manager.SelectedTemplates = manager.Templates.Where(t => t.TemplateID == letter.TemplateID).ToList();
+                string exported = files.PathOf("letters.mlp3template");
+                using (var file = new OneFileStore(exported))
+                    manager.Export(file);
+                manager.DoSomething.Execute("TemplateDelete");
+                Assert.Equal(copy.TemplateID, first.Read<Template>().Single().TemplateID);
+                Assert.Single(first.Read<TemplateText>());
+                first.Close();
+
+                var second = files.Open("second.mlp3");
+                Common.DefaultTemplatesFile = exported;
+                using (var import = new ImportTemplatesVM(second) { ShowStatements = true })
+                {
+                    import.DoSomething.Execute("all");
+                    import.DoSomething.Execute("ImportItems");
+                }
+                Assert.Equal("Statement", second.Read<Template>(letter.TemplateID).Title);
+                Assert.Equal("Dear <Borrower1FormattedName>", second.Matches<TemplateText>(t => t.TemplateID == letter.TemplateID).Single().Data);
+                second.Close();
+            }
+            finally
+            {
+                Common.DefaultTemplatesFile = saved;
+            }
         }
     }
 }
