@@ -49,3 +49,7 @@ global using LoanBundle = MoneylenderEntities3.LoanData;
 global using VaultFile = MoneylenderEntities3.FilePortfolio;
 global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
+
+// Imports, exports and AutoPay.
+global using NotifyPropertyChangedBase = MoneylenderInterface.ViewModelBase;
+global using Metro2Export = Metro2ReportBuilder;

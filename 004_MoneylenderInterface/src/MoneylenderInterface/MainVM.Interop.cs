@@ -1,9 +1,10 @@
+using MoneylenderInterface.Interop.Metro2;
 using MoneylenderInterface.Portfolio;
 
 namespace MoneylenderInterface
 {
     /// <summary>
-    /// The Portfolio menu of the main view model: the portfolio's AutoPay enrolment.
+    /// The Portfolio menu of the main view model: the portfolio's AutoPay enrolment and its exports.
     /// </summary>
     public partial class MainVM
     {
@@ -16,7 +17,10 @@ namespace MoneylenderInterface
             switch ((string)choice)
             {
                 case "AutoPay":
-                    new AutoPayEnroll { DataContext = new AutoPayEnrollVM(data), Owner = mainView }.ShowDialog();
+                    Common.ShowDialog(() => new AutoPayEnroll(), new AutoPayEnrollVM(data), mainView);
+                    break;
+                case "Metro2":
+                    Common.ShowDialog(() => new ExportMetro2(), new ExportMetro2VM(data), mainView);
                     break;
             }
         }));
