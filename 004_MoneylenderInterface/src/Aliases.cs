@@ -18,3 +18,20 @@ global using BackgroundRunnerDialog = Moneylender.PortfolioFileOperations.Portfo
 global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioSettings = Preferences;
+
+// The loan details panel, its dialogs and escrow.
+global using RCWBLRXZCLWXTDPWVFJL = MoneylenderInterface.ViewModelBase;
+global using UIReadyMVVMBase = MoneylenderInterface.ViewModelBase;
+global using PropertyChangedNotifierBase = MoneylenderInterface.ViewModelBase;
+global using VMBase = MoneylenderInterface.ViewModelBase;
+global using NotifyUIBase = MoneylenderInterface.ViewModelBase;
+global using NotifyPropertyChangedBase = MoneylenderInterface.ViewModelBase;
+global using LQXSSBMXLKKQXVBBVDRD = Evlatia.RelayCommand;
+global using GHLRNBNTXVPNLWKZRHSX = LineItem;
+global using QuickNoteViewModel = QuickNoteVM;
+global using AddEditNoteVM = QuickNoteVM;
+global using RegularPaymentDesignerVM = LoanImport;
+global using AttachmentTreeTest = MoneylenderInterface.Escrow.ViewModels.AttachmentVM;
+global using KHWLKLPQRLCCWQSBVQWB = MoneylenderEntities.EscrowAnalysis;
+global using SPGWJGZSNLTMDNLVFXQF = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
+global using XZFDRMHVSTMDRXGJQWBW = MoneylenderEntities3.Calculator.EvergreenPaymentModule;

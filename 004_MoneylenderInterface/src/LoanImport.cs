@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Evlatia.Scheduling;
-using bytes.evlatia.MoneyLenderEntities;
-using bytes.evlatia.MoneyLender;
+using MoneylenderInterface;
 
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using MoneylenderInterface;
 using MoneylenderEntities3.Records;
 using MoneylenderInterface.Controls;
-using EvlatiaApp.WPF;
 
 public class LineItem : ViewModelBase, IIsEnabled
 {
@@ -30,26 +29,26 @@ public class LineItem : ViewModelBase, IIsEnabled
 
 		string Prefix = " - ";
 		// Types not listed keep the plain " - " marker.
-		switch (Pay.TypeOfPayment())
+		switch (Pay.PaymentType)
 		{
-			case MoneylenderEntities3.PaymentTypes.Extension:
+			case MoneylenderEntities3.PaymentTypes.EscrowOnly:
 				Prefix = " -E- ";
 				break;
-			case MoneylenderEntities3.PaymentTypes.Interest:
+			case MoneylenderEntities3.PaymentTypes.InterestOnly:
 				Prefix = " -I- ";
 				break;
-			case MoneylenderEntities3.PaymentTypes.Principal:
+			case MoneylenderEntities3.PaymentTypes.PrincipalOnly:
 				Prefix = " -P- ";
 				break;
-			case MoneylenderEntities3.PaymentTypes.Fine:
+			case MoneylenderEntities3.PaymentTypes.Payoff:
 				Prefix = " -F- ";
 				break;
-			case MoneylenderEntities3.PaymentTypes.Application:
+			case MoneylenderEntities3.PaymentTypes.PrepaidInterest:
 				Prefix = " -PP- ";
 				break;
 				
 		}
-		PaymentDescription = Pay.PaymentDate().ToString("yyyy-MM-dd") + Prefix + Common.FormatMoney(Pay.Amount()) + ((Pay.Note() == null || Pay.Note().Length < 1) ? "" : " (" + Pay.Note() + ")");
+		PaymentDescription = Pay.PaymentDate.ToString("yyyy-MM-dd") + Prefix + Common.FormatMoney(Pay.Amount) + ((Pay.Description == null || Pay.Description.Length < 1) ? "" : " (" + Pay.Description + ")");
 	}
 
 	public Payment Payment

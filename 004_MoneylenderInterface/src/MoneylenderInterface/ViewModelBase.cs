@@ -24,5 +24,24 @@ namespace MoneylenderInterface
         {
             OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
+
+        // The spellings of the loan details panel, its dialogs and the escrow screens.
+        protected bool LTJJQQTHSVDPMVBBFXHQ<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool SetConditionalProperty<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool UpdateAndNotify<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected void BVFRMFVBFKBPQHKQXVSS<T>(Expression<Func<T>> property) => OnPropertyChanged(property);
+
+        /// <summary>
+        /// Sets the property as SetProperty does and, when it changed, also notifies the properties
+        /// named in alsoNotify, which may be null.
+        /// </summary>
+        protected bool NotifyChanged<T>(Expression<Func<T>> property, ref T field, T value, string[] alsoNotify)
+        {
+            if (!SetProperty(property, ref field, value))
+                return false;
+            foreach (var name in alsoNotify ?? new string[0])
+                OnPropertyChanged(name);
+            return true;
+        }
     }
 }

@@ -122,5 +122,35 @@ namespace Evlatia
         // Names the loan calculator and the refresh scheduler call.
         public static DateTime VBZTVVXNHHMWXJCLDKKD(DateTime first, DateTime second) { return MinDate(first, second); }
         public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) { return MaxDate(first, second); }
-    }
+
+        // Names the loan details panel, its dialogs and the escrow screens give the copy and the
+        // earlier date.
+        public static void BTMKFLVFKMJPJJCJXJHG(object source, object target) { CopyProperties(source, target); }
+        public static void CopyAllFields(object source, object target) { CopyProperties(source, target); }
+        public static void OverwriteObject(object source, object target) { CopyProperties(source, target); }
+        public static void copyobject(object source, object target) { CopyProperties(source, target); }
+        public static void Copy(object source, object target) { CopyProperties(source, target); }
+        public static DateTime Earlier(DateTime first, DateTime second) { return MinDate(first, second); }
+        public static DateTime Min(DateTime first, DateTime second) { return MinDate(first, second); }
+        public static DateTime EarliestDate(DateTime first, DateTime second) { return MinDate(first, second); }
+
+        /// <summary>
+        /// Copies the public properties as CopyProperties does, leaving out those named in except.
+        /// </summary>
+        public static void CopyProperties(object source, object target, string[] except)
+        {
+            foreach (var property in source.GetType().GetProperties())
+            {
+                if (!property.CanRead || property.GetIndexParameters().Length > 0 || Array.IndexOf(except, property.Name) >= 0)
+                    continue;
+                var targetProperty = target.GetType().GetProperty(property.Name);
+                if (targetProperty != null && targetProperty.CanWrite && targetProperty.PropertyType == property.PropertyType)
+                    targetProperty.SetValue(target, property.GetValue(source, null), null);
+            }
+        }
+
+        public static void CopyPropertiesTo(this object source, object target, params string[] except) { CopyProperties(source, target, except); }
+        public static void CopyPublicFieldsTo(this object source, object target) { CopyProperties(source, target); }
+        public static DateTime Earliest(this DateTime first, DateTime second) { return MinDate(first, second); }
+}
 }

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Reporting.WinForms;
 using System.Windows;
 using System.Windows.Documents;
 using MoneylenderEntities3.Records;
 using MineDex;
 using Evlatia.ValueConverters;
-using Interop = Microsoft.Office.Interop.Excel;
 using FontWeights = System.Windows.FontWeights;
-using MoneylenderInterface.DataVisualizations;
 using MoneylenderInterface.Templates;
 using MoneylenderInterface.Escrow;
 
@@ -21,7 +18,7 @@ namespace MoneylenderInterface.Escrow
 		private Loan loan;
 		private double recalcBalance;
 		private List<System.DateTime> ddates;
-		private List<XZFDRMHVSTMDRXGJQWBW.RQMKFKZSNNPNZMLKLCGS> instruments;
+		private List<XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem> instruments;
 		private System.DateTime tDate;
 		private double openingBalance;
 		private double totalDisbursals;
@@ -84,7 +81,7 @@ namespace MoneylenderInterface.Escrow
 			var settings = new XZFDRMHVSTMDRXGJQWBW();
 			settings.loadPaymentSettings(this.loanFile, this.loan);
 			instruments = settings.GetScheduledPayments();
-			return settings.NCHFJSSFJZMXRBPSJKFF;
+			return settings.DueDates;
 		}
 
 
@@ -110,7 +107,7 @@ namespace MoneylenderInterface.Escrow
 				return;
 			}
 
-			XZFDRMHVSTMDRXGJQWBW.RQMKFKZSNNPNZMLKLCGS thLine = this.instruments.FirstOrDefault(this.IsOnOrAfterTargetDate);
+			XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem thLine = this.instruments.FirstOrDefault(this.IsOnOrAfterTargetDate);
 			// the first scheduled line on or after the target recalculation date gives the balance to work from.
 
 			if (thLine != null) {
@@ -434,14 +431,10 @@ namespace MoneylenderInterface.Escrow
 			}
 
 			var dc = new PrintTemplateVM(this.loanFile, this.loan, printThis);
-			Window pq = new PrintTemplate() {
-				DataContext = dc,
-				Owner = Application.Current.MainWindow
-			};
-			pq.ShowDialog();
+			Common.ShowDialog(() => new PrintTemplate(), dc);
 		}
 
-		private bool IsOnOrAfterTargetDate(XZFDRMHVSTMDRXGJQWBW.RQMKFKZSNNPNZMLKLCGS line)
+		private bool IsOnOrAfterTargetDate(XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem line)
 		{
 			return line.TDBBNVVHVGFQJPTPGTCT() >= TargetRecalcDate;
 		}

@@ -1,6 +1,4 @@
 using MoneylenderEntities3.Records;
-using Evlatia.Server.Common;
-using Evlatia.Tools;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -34,7 +32,7 @@ namespace MoneylenderInterface.Escrow
 
             // Zero is allowed; a missing or non-LoanEscrowSetting DataContext skips the amount
             // check and the dialog still closes with success.
-            if (blo != null && blo.amount < 0)
+            if (blo != null && blo.Amount < 0)
             {
                 Common.ErrorBox("The Amount cannot be less than zero.");
                 return;

@@ -1,12 +1,6 @@
-using Interface;
 using MoneylenderEntities3.Records;
-using MoneylenderInterface.Escrow.Reports;
 using MoneylenderInterface.Escrow.Views;
-using MoneylenderInterface.Resources;
-using Evlatia.Server.Common;
 using MineDex;
-using Evlatia.Tools;
-using Evlatia.Tools.Expressions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +37,7 @@ namespace MoneylenderInterface.Escrow
             #region load charges
             // Charges for this loan, ordered by start date; a new list is assigned on each refresh
             // so Set raises a change notification.
-            Charges = this.portfolioAccess.Matches<MoneylenderEntities3.Records.LoanEscrowSetting>(dd => dd.escrowAccountID == this.loan.Identifier()).OrderBy(dd => dd.startDate).ToList();
+            Charges = this.portfolioAccess.Matches<MoneylenderEntities3.Records.LoanEscrowSetting>(dd => dd.LoanID == this.loan.LoanID).OrderBy(dd => dd.StartDate).ToList();
             #endregion
         }
 
@@ -137,19 +131,18 @@ namespace MoneylenderInterface.Escrow
             MoneylenderEntities3.Records.LoanEscrowSetting baseObject = new MoneylenderEntities3.Records.LoanEscrowSetting();
             // Defaults a new charge to run one year from today, e.g. a start of 1 March ends the
             // next 1 March.
-            baseObject.startDate = DateTime.Today;
-            baseObject.endDate = DateTime.Today.AddYears(1);
-            baseObject.escrowAccountID = loan.Identifier();
+            baseObject.StartDate = DateTime.Today;
+            baseObject.EndDate = DateTime.Today.AddYears(1);
+            baseObject.LoanID = loan.Identifier();
 
             // open the charge dialog
-            var adig = new EscrowChargeDialog() { Owner = Application.Current.MainWindow, DataContext = baseObject };
-            if (adig.ShowDialog() == true)
+            if (Common.ShowDialog(() => new EscrowChargeDialog(), baseObject) == true)
             {
                 // write the charge object
                 this.portfolioAccess.Write(baseObject);
 
                 // calculate the loan --- which calculates the charge
-                this.portfolioAccess.calculateLoan(loan.Identifier(), baseObject.startDate);
+                this.portfolioAccess.calculateLoan(loan.Identifier(), baseObject.StartDate);
 
                 // refresh data
                 refreshData();
@@ -162,7 +155,7 @@ namespace MoneylenderInterface.Escrow
                 return;
 
             // the currentStartDate
-            DateTime currentStartDate = SelectedCharge.startDate;
+            DateTime currentStartDate = SelectedCharge.StartDate;
 
             // create a new charge object
             LoanEscrowSetting newLoanLimit = new LoanEscrowSetting();
@@ -171,14 +164,13 @@ namespace MoneylenderInterface.Escrow
             Evlatia.Common.copyobject(SelectedCharge, newLoanLimit);
 
             // open the dialog
-            var adig = new EscrowChargeDialog() { Owner = Application.Current.MainWindow, DataContext = newLoanLimit };
-            if (adig.ShowDialog() == true)
+            if (Common.ShowDialog(() => new EscrowChargeDialog(), newLoanLimit) == true)
             {
                 // write the charge object
                 this.portfolioAccess.Write(newLoanLimit);
 
                 // calculate the loan
-                this.portfolioAccess.calculateLoan(loan.Identifier(), Evlatia.Common.EarliestDate(currentStartDate, newLoanLimit.startDate));
+                this.portfolioAccess.calculateLoan(loan.Identifier(), Evlatia.Common.EarliestDate(currentStartDate, newLoanLimit.StartDate));
 
                 // refresh data
                 refreshData();
@@ -203,7 +195,7 @@ namespace MoneylenderInterface.Escrow
                     }
 
                     // calculate the loan
-                    this.portfolioAccess.calculateLoan(loan.Identifier(), SelectedCharge.startDate);
+                    this.portfolioAccess.calculateLoan(loan.Identifier(), SelectedItems.Min(item => item.StartDate));
 
                     // refresh data
                     refreshData();
@@ -212,12 +204,12 @@ namespace MoneylenderInterface.Escrow
             else
             {
                 // confirm deletion
-                if (Common.QuestionBox("Delete the escrow charge setting " + SelectedCharge.getLabel(this.portfolioAccess.PortfolioSettings) + "?", "Confirm Delete"))
+                if (Common.QuestionBox("Delete the escrow charge setting " + SelectedCharge.ToDisplayString(this.portfolioAccess.PortfolioSettings) + "?", "Confirm Delete"))
                 {
                     this.portfolioAccess.Delete(SelectedCharge);
 
                     // calculate the loan
-                    this.portfolioAccess.calculateLoan(loan.Identifier(), SelectedCharge.startDate);
+                    this.portfolioAccess.calculateLoan(loan.Identifier(), SelectedCharge.StartDate);
 
                     // refresh data
                     refreshData();

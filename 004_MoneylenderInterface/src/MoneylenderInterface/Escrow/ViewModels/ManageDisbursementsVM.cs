@@ -1,12 +1,8 @@
 using Microsoft.Win32;
 using MoneylenderEntities3;
-using MoneylenderEntities3.Encryption;
 using MoneylenderEntities3.Records;
-using MoneylenderEntities3.Views;
 using Evlatia;
-using Evlatia.Licensing;
 using MineDex;
-using Evlatia.UI.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +34,7 @@ namespace MoneylenderInterface.Escrow.ViewModels
         {
             // Newest first by date; rebuilt after every change so the list matches what was
             // written.
-            Disbursements = portfolioAccess.Matches<EscrowDisbursement>((EscrowDisbursement dd) => dd.LoanId == loan.LoanId).OrderByDescending((EscrowDisbursement d) => d.DispursementDate).ToList();
+            Disbursements = portfolioAccess.Matches<EscrowDisbursement>((EscrowDisbursement dd) => dd.LoanID == loan.LoanID).OrderByDescending((EscrowDisbursement d) => d.Date).ToList();
         }
 
         public List<EscrowDisbursement> Disbursements
@@ -117,22 +113,16 @@ namespace MoneylenderInterface.Escrow.ViewModels
             // New entries default to today, this loan and Pending, so they never trigger a
             // recurrence until edited to Approved.
             EscrowDisbursement disbursement = new EscrowDisbursement();
-            disbursement.DispursementDate = DateTime.Today;
-            disbursement.LoanId = loan.LoanId;
-            disbursement.Status = EscrowDisbursementStates.Pending;
+            disbursement.Date = DateTime.Today;
+            disbursement.LoanID = loan.LoanID;
+            disbursement.State = EscrowDisbursementStates.EstimatedAmount;
 
-            EscrowDisbursementDialog dialog = new EscrowDisbursementDialog
-            {
-                Owner = Application.Current.MainWindow,
-                DataContext = disbursement,
-            };
-
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new EscrowDisbursementDialog(), disbursement) == true)
             {
                 portfolioAccess.Write(disbursement);
                 // Recalculation starts at the new entry's date, since earlier balances are
                 // unaffected.
-                portfolioAccess.calculateLoan(loan.LoanId, disbursement.DispursementDate);
+                portfolioAccess.calculateLoan(loan.LoanID, disbursement.Date);
                 DataIsLoaded();
             }
         }
@@ -141,35 +131,28 @@ namespace MoneylenderInterface.Escrow.ViewModels
         {
             if (SelectedDisbursement == null) return;
 
-            EscrowDisbursementDialog dialog = new EscrowDisbursementDialog
-            {
-                Owner = Application.Current.MainWindow,
-            };
-
             // Kept before the dialog opens because the user may move the date; the recalculation
             // starts from whichever of the old and new dates is earlier, so entries between them
             // are recomputed.
-            DateTime date = SelectedDisbursement.DispursementDate;
+            DateTime date = SelectedDisbursement.Date;
             // The dialog edits a copy, so cancelling leaves the selected record and the list
             // untouched; only an accepted dialog writes the copy back.
             EscrowDisbursement newDisbursement = new EscrowDisbursement();
             SelectedDisbursement.CopyPropertiesTo(newDisbursement, Array.Empty<string>());
-            dialog.DataContext = newDisbursement;
-
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new EscrowDisbursementDialog(), newDisbursement) == true)
             {
                 // Schedules the next occurrence only once per record: NotJustOnce is set on this
                 // record and cleared on the new one, so approving the same payment again adds no
                 // second follow-up, while the follow-up can itself spawn one when approved.
-                if (newDisbursement.Status == EscrowDisbursementStates.Approved && newDisbursement.Recurrence != EscrowRecurrence.NoRecurrence && !newDisbursement.NotJustOnce)
+                if (newDisbursement.State == EscrowDisbursementStates.Paid && newDisbursement.Recurrence != EscrowRecurrence.Once && !newDisbursement.CopiedForward)
                 {
                     // insert a new record at the next recurrence date
-                    newDisbursement.NotJustOnce = true;
+                    newDisbursement.CopiedForward = true;
 
                     // Recurrences other than Monthly and Annually leave the date unchanged, so the
                     // follow-up would fall on the same day. AddMonths clamps to the month's end,
                     // e.g. Jan 31 gives Feb 28 or 29.
-                    DateTime next = newDisbursement.DispursementDate;
+                    DateTime next = newDisbursement.Date;
                     switch (newDisbursement.Recurrence)
                     {
                         case EscrowRecurrence.Monthly:
@@ -187,26 +170,26 @@ namespace MoneylenderInterface.Escrow.ViewModels
 
                     IPortfolioAccess pa = portfolioAccess;
                     EscrowDisbursement ed = new EscrowDisbursement();
-                    ed.Payment = newDisbursement.Payment;
-                    ed.PaymentTo = newDisbursement.PaymentTo;
-                    ed.NotJustOnce = false;
-                    ed.DispursementDate = next;
+                    ed.Amount = newDisbursement.Amount;
+                    ed.PayableTo = newDisbursement.PayableTo;
+                    ed.CopiedForward = false;
+                    ed.Date = next;
                     ed.Recurrence = newDisbursement.Recurrence;
-                    ed.RecurrenceMonths = newDisbursement.RecurrenceMonths;
-                    ed.LoanId = loan.LoanId;
-                    ed.PaymentMemo = newDisbursement.PaymentMemo;
+                    ed.HappensAnnually = newDisbursement.HappensAnnually;
+                    ed.LoanID = loan.LoanID;
+                    ed.AccountNumber = newDisbursement.AccountNumber;
                     ed.CheckNumber = newDisbursement.CheckNumber;
-                    ed.Type = newDisbursement.Type;
+                    ed.DisbursementType = newDisbursement.DisbursementType;
                     // The follow-up starts as Pending so it does not recur until someone approves
                     // it.
-                    ed.Status = EscrowDisbursementStates.Pending;
+                    ed.State = EscrowDisbursementStates.EstimatedAmount;
 
                     pa.Write(ed);
                 }
 
                 // Written after the follow-up so that the saved record carries NotJustOnce = true.
                 portfolioAccess.Write(newDisbursement);
-                portfolioAccess.calculateLoan(loan.LoanId, date.Earliest(newDisbursement.DispursementDate));
+                portfolioAccess.calculateLoan(loan.LoanID, date.Earliest(newDisbursement.Date));
                 DataIsLoaded();
             }
         }
@@ -215,12 +198,12 @@ namespace MoneylenderInterface.Escrow.ViewModels
         {
             if (SelectedDisbursement == null) return;
 
-            if (Common.Confirm("Delete the escrow account disbursement " + SelectedDisbursement.DisplayFor(portfolioAccess.PortfolioSettings) + "?", "Confirm Delete"))
+            if (Common.Confirm("Delete the escrow account disbursement " + SelectedDisbursement.ToDisplayString(portfolioAccess.PortfolioSettings) + "?", "Confirm Delete"))
             {
                 portfolioAccess.Delete(SelectedDisbursement);
                 // Uses the date of the record just deleted; SelectedDisbursement still holds it
                 // because the list is reloaded only afterwards.
-                portfolioAccess.calculateLoan(loan.LoanId, SelectedDisbursement.DispursementDate);
+                portfolioAccess.calculateLoan(loan.LoanID, SelectedDisbursement.Date);
                 DataIsLoaded();
             }
         }
@@ -229,14 +212,8 @@ namespace MoneylenderInterface.Escrow.ViewModels
         {
             if (SelectedDisbursement == null) return;
 
-            MoneylenderInterface.Templates.PrintTemplateVM vm = new MoneylenderInterface.Templates.PrintTemplateVM( portfolioAccess, loan, SelectedDisbursement.PrintTemplate());
-            MoneylenderInterface.Templates.PrintTemplate pv = new Templates.PrintTemplate()
-            {
-                DataContext = vm,
-                Owner = Application.Current.MainWindow,
-            };
-
-            pv.ShowDialog();
+            MoneylenderInterface.Templates.PrintTemplateVM vm = new MoneylenderInterface.Templates.PrintTemplateVM( portfolioAccess, loan, SelectedDisbursement.ToCheckPrintData());
+            Common.ShowDialog(() => new Templates.PrintTemplate(), vm);
         }
 
     }

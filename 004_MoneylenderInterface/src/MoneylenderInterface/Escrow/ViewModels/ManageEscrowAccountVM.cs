@@ -47,24 +47,24 @@ namespace MoneylenderInterface.Escrow.ViewModels
         {
             //Load the escrow account
             var EscrowAccount = PortfolioAccess.FirstOrDefault<LoanAccount>(
-                aa => aa.LoanID() == SelectedLoan.LoanID() &&
-                    (int)aa.LoanAccountTypeID() == 2);
+                aa => aa.LoanID == SelectedLoan.LoanID &&
+                    (int)aa.AccountType == 2);
             // With no escrow account for the loan, every displayed property keeps its previous
             // value. On the first load that leaves the lists null and the strings unset.
             if (EscrowAccount == null)
                 return;
 
             //Set the balance
-            this.EscrowBalance = EscrowAccount.AccountBalance();
+            this.EscrowBalance = EscrowAccount.Balance;
 
             //Calculate the pending disbursements
-            var Disbursements = this.PortfolioAccess.Matches<EscrowDisbursement>(dd => dd.LoanID() == SelectedLoan.LoanID() &&
-                (int)dd.IsDeleted() != 2).OrderBy(dd => dd.DueDate())
-                .ThenBy(dd => dd.Amount()).ToList();
+            var Disbursements = this.PortfolioAccess.Matches<EscrowDisbursement>(dd => dd.LoanID == SelectedLoan.LoanID &&
+                dd.State != EscrowDisbursementStates.Paid).OrderBy(dd => dd.Date)
+                .ThenBy(dd => dd.Amount).ToList();
 
             // Totals all non-deleted disbursements. The list is ordered by due date, then by
             // amount. An empty list gives a total of 0 and a single placeholder line.
-            this.ScheduledDisbursements = Disbursements.Sum(dd => dd.Amount());
+            this.ScheduledDisbursements = Disbursements.Sum(dd => dd.Amount);
             if (Disbursements.Count < 1)
                 this.PendingDisbursements = new List<string> { "There are no unpaid disbursements on this loan." };
             else
@@ -75,18 +75,18 @@ namespace MoneylenderInterface.Escrow.ViewModels
                 //Generate descriptions
                 foreach (var ss in Disbursements)
                 {
-                    string Text = Moneylender2.Common.FormatCurrency(ss.Amount()) + " on " + ss.DueDate().ToShortDateString();
+                    string Text = Common.FormatMoney(ss.Amount) + " on " + ss.Date.ToShortDateString();
                     // User-defined disbursements show their own description. When it is empty, the
                     // line has only the amount and the date.
-                    if (ss.EscrowDisbursementTypeID() == EscrowDisbursementType.UserDefined)
+                    if (ss.DisbursementType == EscrowDisbursementType.NotSet)
                     {
-                        if (!string.IsNullOrEmpty(ss.Description()))
-                            Text += " for " + ss.Description();
+                        if (!string.IsNullOrEmpty(ss.Description))
+                            Text += " for " + ss.Description;
                     }
                     else
                     {
                         // Other types use the description attached to the enum value.
-                        Text += " for " + DisbursementTypeConverter.ConvertToString(ss.EscrowDisbursementTypeID());
+                        Text += " for " + DisbursementTypeConverter.ConvertToString(ss.DisbursementType);
                     }
                     Items.Add(Text);
                 }
@@ -94,27 +94,27 @@ namespace MoneylenderInterface.Escrow.ViewModels
             }
 
             //Get the settings for the escrow account
-            var Settings = this.PortfolioAccess.Matches<LoanEscrowSetting>(ss => ss.LoanID() == SelectedLoan.LoanID())
-                .OrderBy(ss => ss.DateApproved()).ToList();
+            var Settings = this.PortfolioAccess.Matches<LoanEscrowSetting>(ss => ss.LoanID == SelectedLoan.LoanID)
+                .OrderBy(ss => ss.StartDate).ToList();
             // Current is the most recently approved setting dated today or earlier. Future is the
             // earliest setting approved after today. With settings approved 30 days ago and 10
             // days ahead, the first is current and the second is future.
-            var CurrentSetting = Settings.LastOrDefault(ss => ss.DateApproved() <= DateTime.Today);
-            var FutureSetting = Settings.FirstOrDefault(ss => ss.DateApproved() > DateTime.Today);
+            var CurrentSetting = Settings.LastOrDefault(ss => ss.StartDate <= DateTime.Today);
+            var FutureSetting = Settings.FirstOrDefault(ss => ss.StartDate > DateTime.Today);
 
             if (CurrentSetting != null)
             {
-                this.ChargeAmount = CurrentSetting.ChargeAmount();
+                this.ChargeAmount = CurrentSetting.Amount;
                 //The current setting is expiring
                 if (FutureSetting == null)
                 {
                     // With no later setting, the current one's expiry date is shown instead of a
                     // change.
-                    this.ChargeEnding = "Expires on " + CurrentSetting.DateExpired().ToShortDateString();
+                    this.ChargeEnding = "Expires on " + CurrentSetting.EndDate.ToShortDateString();
                 }
                 else
                 {
-                    this.ChargeEnding = "Changes to " + Moneylender2.Common.FormatCurrency(FutureSetting.ChargeAmount()) + " on " + FutureSetting.DateApproved().ToShortDateString();
+                    this.ChargeEnding = "Changes to " + Common.FormatMoney(FutureSetting.Amount) + " on " + FutureSetting.StartDate.ToShortDateString();
                 }
             }
             else
@@ -123,7 +123,7 @@ namespace MoneylenderInterface.Escrow.ViewModels
                 // still announced.
                 this.ChargeAmount = 0;
                 if (FutureSetting != null)
-                    this.ChargeEnding = "Changes to " + Moneylender2.Common.FormatCurrency(FutureSetting.ChargeAmount()) + " on " + FutureSetting.DateApproved().ToShortDateString();
+                    this.ChargeEnding = "Changes to " + Common.FormatMoney(FutureSetting.Amount) + " on " + FutureSetting.StartDate.ToShortDateString();
                 else
                     this.ChargeEnding = "";
             }
@@ -186,33 +186,24 @@ namespace MoneylenderInterface.Escrow.ViewModels
         private void ManageDisbursements()
         {
             var VM = new ManageDisbursementsVM(PortfolioAccess, SelectedLoan);
-            var Win = new ManageDisbursementsDialog();
-            Win.Owner = Application.Current.MainWindow;
-            Win.DataContext = VM;
-            Win.ShowDialog();
+            Common.ShowDialog(() => new ManageDisbursementsDialog(), VM);
             // Runs after the dialog closes however it was closed, recalculating from 100 days
             // before today. Refresh comes next so the display reflects the recalculated loan.
-            PortfolioAccess.calculateLoan(SelectedLoan.LoanID(), DateTime.Today.AddDays(-100));
+            PortfolioAccess.calculateLoan(SelectedLoan.LoanID, DateTime.Today.AddDays(-100));
             Refresh();
         }
         private void ManageCharges()
         {
             var VM = new ManageChargesVM(PortfolioAccess, SelectedLoan);
-            var Win = new ManageEscrowCharges();
-            Win.Owner = Application.Current.MainWindow;
-            Win.DataContext = VM;
-            Win.ShowDialog();
-            PortfolioAccess.calculateLoan(SelectedLoan.LoanID(), DateTime.Today.AddDays(-100));
+            Common.ShowDialog(() => new ManageEscrowCharges(), VM);
+            PortfolioAccess.calculateLoan(SelectedLoan.LoanID, DateTime.Today.AddDays(-100));
             Refresh();
         }
 
         private void ManageChargeCalculator()
         {
             var VM = new EscrowChargeCalculatorVM(PortfolioAccess, SelectedLoan);
-            var Win = new EscrowChargeCalculator();
-            Win.DataContext = VM;
-            Win.Owner = Application.Current.MainWindow;
-            Win.ShowDialog();
+            Common.ShowDialog(() => new EscrowChargeCalculator(), VM);
             // No loan recalculation follows the calculator; only the display is reloaded.
             Refresh();
         }

@@ -1,8 +1,3 @@
-using Interface;
-using MoneylenderInterface.Escrow.Reports;
-using MoneylenderInterface.Resources;
-using Evlatia.Server.Common;
-using Evlatia.Tools;
 using System.Windows;
 using System.Windows.Controls;
 
