@@ -160,23 +160,23 @@ public class RegularPaymentCalculatorModel : ObservableModelBase
 	/// </summary>
 	public void Calculate()
 	{
-		Amortized = MoneylenderEntities3.Calculator.CalculatorManager.CalculateAmortizedPayment(Balance, Rate, PaymentSchedule, PaymentCount, Modifier, (int)settings.GetDayCountBasis(), settings.GetRoundingOption());
-		Interest = MoneylenderEntities3.Calculator.CalculatorManager.CalculateInterestPayment(Balance, Rate, PaymentSchedule, Modifier, (int)settings.GetDayCountBasis(), settings.GetRoundingOption());
+		Amortized = MoneylenderEntities3.Calculator.CalculatorManager.CalculatePaymentAmount(Balance, Rate, PaymentSchedule, PaymentCount, Modifier, settings.CurrencyPrecision, settings.InterestModifier);
+		Interest = MoneylenderEntities3.Calculator.CalculatorManager.CalculatePeriodInterest(Balance, Rate, PaymentSchedule, Modifier, settings.CurrencyPrecision, settings.InterestModifier);
 		// A second set of figures is worth showing only for a positive balance that differs from
 		// Balance; an equal balance would repeat the first row. HasAmortized is never cleared
 		// here.
 		if (AmortizedBalance > 0.0 && AmortizedBalance != Balance)
 		{
 			HasAmortized = true;
-			AmortizedRegular = MoneylenderEntities3.Calculator.CalculatorManager.CalculateAmortizedPayment(AmortizedBalance, Rate, PaymentSchedule, PaymentCount, Modifier, (int)settings.GetDayCountBasis(), settings.GetRoundingOption());
-			AmortizedInterest = MoneylenderEntities3.Calculator.CalculatorManager.CalculateInterestPayment(AmortizedBalance, Rate, PaymentSchedule, Modifier, (int)settings.GetDayCountBasis(), settings.GetRoundingOption());
+			AmortizedRegular = MoneylenderEntities3.Calculator.CalculatorManager.CalculatePaymentAmount(AmortizedBalance, Rate, PaymentSchedule, PaymentCount, Modifier, settings.CurrencyPrecision, settings.InterestModifier);
+			AmortizedInterest = MoneylenderEntities3.Calculator.CalculatorManager.CalculatePeriodInterest(AmortizedBalance, Rate, PaymentSchedule, Modifier, settings.CurrencyPrecision, settings.InterestModifier);
 		}
 		// Once HasAdvanced is true it stays true, even if OddDays later returns to zero. A caller
 		// can also set it beforehand to force the odd-day figure.
 		HasAdvanced = HasAdvanced || OddDays != 0;
 		if (HasAdvanced)
 		{
-			Advanced = MoneylenderEntities3.Calculator.CalculatorManager.CalculateAdvancedPayment(Balance, Rate, PaymentSchedule, PaymentCount, Modifier, OddDays, FullFirstCycle, (int)settings.GetDayCountBasis(), settings.GetRoundingOption());
+			Advanced = MoneylenderEntities3.Calculator.CalculatorManager.CalculateLevelPaymentAmount(Balance, Rate, PaymentSchedule, PaymentCount, Modifier, OddDays, FullFirstCycle, settings.CurrencyPrecision, settings.InterestModifier);
 		}
 	}
 

@@ -40,5 +40,41 @@ namespace MoneylenderInterface
 
         public static DateTime TDBBNVVHVGFQJPTPGTCT(this EvergreenPaymentModule.ScheduledPaymentItem item) => item.Date;
         public static double VMLLBGMSCRDKJTNWHVLM(this EvergreenPaymentModule.ScheduledPaymentItem item) => item.Amount;
+        public static DateTime ZSQHWHTCFCNXLXCFTRSW(this Loan loan) => loan.CalculationDate;
+        public static DateTime JDJVPBSPQFKWXKJLJXWP(this Loan loan) => loan.CurrentDueDate;
+        public static double DMLVGFVLXMWFFWSCNWKR(this Loan loan) => loan.AmountDue;
+
+        public static Guid KLZRRSNHNZHRNXLVGCNP(this Payment payment) => payment.PaymentID;
+        public static DateTime DNVVPFRHJPHHVKTKBKZH(this Payment payment) => payment.PaymentDate;
+        public static bool VMJBJJCHPCJWFRKKVXDC(this Payment payment) => payment.Returned;
+        public static void QLVGXPNHDNFBKNVTLQPR(this Payment payment, Guid loanID) => payment.LoanID = loanID;
+        public static void XPCLLDLXJRGZRFPCLNXB(this Payment payment, DateTime date) => payment.PaymentDate = date;
+        public static void RCZMXQLTRNRKDKQKPBBW(this Payment payment, double amount) => payment.Amount = amount;
+        public static void WJGGDVXXMCZKDQSFSMSG(this Payment payment, MoneylenderEntities3.PaymentTypes type) => payment.PaymentType = type;
+
+        public static DateTime MTLKSHPGQFKQLFGZDKFK(this LoanTransaction transaction) => transaction.TransactionDate;
+        public static MoneylenderEntities3.RecordID CSQZKGPNQPZGBRFMVNLQ(this LoanTransaction transaction) => transaction.SourceRecordType;
+        public static double CPXRXDQXRXNFWMKNHZPT(this LoanTransaction transaction) => transaction.Amount;
+
+        public static void RSJKNSNFTTFKZXVWGWSZ(this LoanPaymentSetting setting, Guid loanID) => setting.LoanID = loanID;
+        public static void HKVFZKHVRLPQSXDXJLVC(this LoanPaymentSetting setting, double amount) => setting.PaymentAmount = amount;
+
+        public static void XVBSHCKNSFPLTNXCSDKQ(this Controls.CustomValuesVM values, Guid recordID) => values.Save(recordID);
+        public static string Name(this Attachment attachment) => attachment.FileName;
+        public static DateTime CreationDate(this Attachment attachment) => attachment.FileDate;
+        public static Guid GetFolderID(this Attachment attachment) => attachment.AttachmentFolderID;
+        public static byte[] GetData(this Attachment attachment) => attachment.Data;
+        public static void RetrieveDataFrom(this Attachment attachment, MoneylenderEntities3.IPortfolioAccess portfolio) => attachment.ReadRecordBinaries(portfolio);
+        public static void SetLink(this Attachment attachment, MoneylenderEntities3.IPortfolioAccess portfolio) => attachment.WriteRecordBinaries(portfolio);
+        public static void SetData(this Attachment attachment, byte[] data) => attachment.Data = data;
+        public static void SetName(this Attachment attachment, string name) => attachment.FileName = name;
+        public static void SetAttachmentDate(this Attachment attachment, DateTime date) => attachment.AttachmentDate = date;
+        public static void SetCreationDate(this Attachment attachment, DateTime date) => attachment.FileDate = date;
+        public static void SetTargetLoanID(this Attachment attachment, Guid loanID) => attachment.LoanID = loanID;
+        public static void SetFolderID(this Attachment attachment, Guid folderID) => attachment.AttachmentFolderID = folderID;
+
+        public static Guid ID(this AttachmentFolder folder) => folder.AttachmentFolderID;
+        public static Guid GetDestinationFolderID(this AttachmentFolder folder) => folder.ParentFolderID;
+        public static void SetDestinationFolderID(this AttachmentFolder folder, Guid parentID) => folder.ParentFolderID = parentID;
     }
 }

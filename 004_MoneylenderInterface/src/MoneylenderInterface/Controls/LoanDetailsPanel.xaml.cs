@@ -8,8 +8,6 @@ namespace MoneylenderInterface.Controls
     using MoneylenderInterface.Escrow.Views;
     using MoneylenderInterface.Interop.AutoPay;
     using MoneylenderInterface.LoanRecords;
-    using MoneylenderInterface.LoanRecords.LoanTransactions;
-    using MoneylenderInterface.Reporting;
     using MoneylenderInterface.ViewModels.Loans;
     using MoneylenderInterface.Views.Loan;
     using Evlatia;
@@ -38,11 +36,7 @@ namespace MoneylenderInterface.Controls
             Evlatia.Common.BTMKFLVFKMJPJJCJXJHG(Loan, newLoan);
             var newLoanVM = new QTVNQGCZHJCZLDNNFDDM(XQWPJMRFJSXKSBHTDVZL, newLoan);
 
-            var w = new MoneylenderInterface.Views.Loan.LoanDialog();
-            w.Owner = LQTLVZJLDNRCBHSHNRND;
-            w.DataContext = newLoanVM;
-
-            var result = w.ShowDialog();
+            var result = Common.ShowDialog(() => new MoneylenderInterface.Views.Loan.LoanDialog(), newLoanVM, LQTLVZJLDNRCBHSHNRND);
 
             if (result == true)
             {
@@ -63,11 +57,7 @@ namespace MoneylenderInterface.Controls
         void KZKBFMJSRMHQGWDBMRQJ() // ManageEscrow
         {
             var evm = new ManageEscrowAccountVM(XQWPJMRFJSXKSBHTDVZL, Loan);
-            var eView = new ManageEscrowAccount();
-            eView.Owner = LQTLVZJLDNRCBHSHNRND;
-            eView.DataContext = evm;
-
-            eView.ShowDialog();
+            Common.ShowDialog(() => new ManageEscrowAccount(), evm, LQTLVZJLDNRCBHSHNRND);
         }
 
         /// <summary>
@@ -82,7 +72,7 @@ namespace MoneylenderInterface.Controls
             CSGCSRDQRHLLDKVJZVQZ tl = new CSGCSRDQRHLLDKVJZVQZ(XQWPJMRFJSXKSBHTDVZL, Loan); // timeline
             // The merge below walks this list once through the shared index. It relies on the
             // timeline and the payments both coming in ascending date order.
-            m.PKNBZPVZLGKVWVZVGTXD = tl.HSPWCTMMTQFVJTSSRFTH(AccountType.Principal);
+            m.PKNBZPVZLGKVWVZVGTXD = tl.HSPWCTMMTQFVJTSSRFTH(AccountType.AmountDue);
 
             m.TCQPLDKJVMGFRPTZFFJS = 0;
 
@@ -103,7 +93,7 @@ namespace MoneylenderInterface.Controls
                     RecordID id = m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].CSQZKGPNQPZGBRFMVNLQ();
                     switch (id)
                     {
-                        case RecordID.LateFee:
+                        case RecordID.LoanLateFeeSetting:
                             var Late = new GHLRNBNTXVPNLWKZRHSX() { Late = true };
                             Late.Description = "Late fee on " + m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].MTLKSHPGQFKQLFGZDKFK().ToShortDateString();
                             var charge = Late;
@@ -116,7 +106,7 @@ namespace MoneylenderInterface.Controls
                             }
                             loanTransactions.Add(charge);
                             break;
-                        case RecordID.Principal:
+                        case RecordID.LoanPaymentSetting:
                             // "paymentEffectLate" set to true here means the due date is not
                             // reported as missed. Only a false value adds a "No payments" row.
                             paymentEffectLate = false;
@@ -131,12 +121,12 @@ namespace MoneylenderInterface.Controls
                                 // leaves it reported as missed.
                                 for (int j = m.TCQPLDKJVMGFRPTZFFJS + 1; j < m.PKNBZPVZLGKVWVZVGTXD.Count; j++)
                                 {
-                                    if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.Payoff)
+                                    if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.Loan)
                                     {
                                         paymentEffectLate = true;
                                         break;
                                     }
-                                    else if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.Principal)
+                                    else if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.LoanPaymentSetting)
                                     {
                                         break;
                                     }
@@ -181,25 +171,27 @@ namespace MoneylenderInterface.Controls
                 RecordID id = m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].CSQZKGPNQPZGBRFMVNLQ();
                 switch (id)
                 {
-                    case RecordID.LateFee:
+                    case RecordID.LoanLateFeeSetting:
                         var Late = new GHLRNBNTXVPNLWKZRHSX() { Late = true };
                         Late.Description = "Late fee on " + m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].MTLKSHPGQFKQLFGZDKFK().ToShortDateString();
                         var charge = Late;
                         charge.Waived = m.PKNBZPVZLGKVWVZVGTXD.Any(m.GGDTTTVPKKRGLHSSLMSD);
+                        if (charge.Waived)
+                            charge.Description += " (waived)";
                         loanTransactions.Add(charge);
                         break;
-                    case RecordID.Principal:
+                    case RecordID.LoanPaymentSetting:
                         bool effectLate = false;
                         if (m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].CPXRXDQXRXNFWMKNHZPT() > 0.0)
                         {
                             for (int j = m.TCQPLDKJVMGFRPTZFFJS + 1; j < m.PKNBZPVZLGKVWVZVGTXD.Count; j++)
                             {
-                                if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.Payoff)
+                                if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.Loan)
                                 {
                                     effectLate = true;
                                     break;
                                 }
-                                else if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.Principal)
+                                else if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.LoanPaymentSetting)
                                 {
                                     break;
                                 }
@@ -317,13 +309,13 @@ namespace MoneylenderInterface.Controls
                 //Adjustments
                 //############
                 case "AdjustmentNew":
-                    XRZRHGZCXVWWHTFHGXTF();
+                    addAdjustment();
                     break;
                 case "AdjustmentEdit":
-                    NVZSHCMTLPZHZQFVVVDH();
+                    editAdjustment();
                     break;
                 case "AdjustmentDelete":
-                    RZXMMCGTLMPKHKDCSHKG();
+                    removeAdjustments();
                     break;
                 //##################
                 //Regular Payments
@@ -335,100 +327,100 @@ namespace MoneylenderInterface.Controls
                     JSSGZDHLLDKNNBTPHNTJ();
                     break;
                 case "RegularPaymentDelete":
-                    VGCMZQLBPBKWJHWPDVXH();
+                    removeRegularPayment();
                     break;
                 //##########
                 //Principals
                 //##########
                 case "PrincipalNew":
-                    TJGMDXBQZTXVPPPQKSBV();
+                    addPrincipalDisbursed();
                     break;
                 case "PrincipalEdit":
-                    WQXQRLVKHSZJFJNKCKJV();
+                    editPrincipalDisbursed();
                     break;
                 case "PrincipalDelete":
-                    MQHKHPXBWVGKHHCFLPVR();
+                    removePrincipalDisbursed();
                     break;
                 case "PrincipalPrint":
-                    CRJGVPRGBGNBLFKGJPJC();
+                    printPrincipal();
                     break;
                 //##############
                 //InterestRates
                 //##############
                 case "InterestRateNew":
-                    WSKZBPZQNDCNLXPMJNQV();
+                    addInterestRate();
                     break;
                 case "InterestRateEdit":
-                    GQFBBFPVVPFGCGKBTRKH();
+                    editInterestRate();
                     break;
                 case "InterestRateDelete":
-                    QGDMHZZWWBHKWKXHNJZW();
+                    removeInterestRate();
                     break;
                 //##########
                 //Late Fees
                 //##########
                 case "LateFeeNew":
-                    FSXTHTKRHDMMSNHMMFNM();
+                    addLateFee();
                     break;
                 case "LateFeeEdit":
-                    NTJJKQFMFXTTPXRHGZQF();
+                    editLateFee();
                     break;
                 case "LateFeeDelete":
-                    MTXLCGWRDSNJFHNLKPLR();
+                    removeLateFee();
                     break;
                 //#########
                 //OtherFees
                 //#########
                 case "OtherFeeNew":
-                    SMKMKMQJKGXQNZNPHNDK(null);
+                    addFee(null);
                     break;
                 case "OtherFeeEdit":
-                    DPMQCQXPVKMJVWVRQGBJ();
+                    editFee();
                     break;
                 case "OtherFeeDelete":
-                    RTZPRMJHCLCGPGHTQGCV();
+                    removeFee();
                     break;
                 //############
                 //Extensions
                 //############
                 case "ExtensionNew":
-                    VJLLMJBGNRZRJHGNRDVQ(null);
+                    AddExtension(null);
                     break;
                 case "ExtensionEdit":
-                    THGJSQBWRFKQHVGDRJRL();
+                    EditSelectedExtension();
                     break;
                 case "ExtensionDelete":
-                    LLJJNKJXRHJSZHVQMHKC();
+                    DeleteSelectedExtension();
                     break;
                 //############
                 // Attachments
                 //############
                 case "AttachmentNew":
-                    WVMVLCLRWJPQPGRXDLKB();
+                    AddAttachments();
                     break;
                 case "AttachmentExport":
-                    VHXNVMFSBPGXLLZXNHTT();
+                    ExportAttachment();
                     break;
                 case "AttachmentDelete":
-                    ZCNPTFMGWTDDMTFBHJNT();
+                    RemoveAttachment();
                     break;
                 case "AttachmentFolder":
-                    MPLMCKDJDJNLDKKXVZZQ();
+                    AddDocumentFolder();
                     break;
                 case "AttachmentEdit":
-                    VMHDZHVMTCWHTFXJKZTC();
+                    EditDocumentFolder();
                     break;
                 //########
                 // Notes
                 //########
                 case "NotesNew":
-                    GLGVQRDJQPQXNLZGQNSQ();
+                    AddNote();
                     break;
                 case "NotesEdit":
-                    QGBSPGMJGZVQQFTPJFLB();
+                    EditNote();
                     break;
                 case "NotesDelete":
-                    JRVXDPDQHHTVZVXZLMHK();
+                    RemoveNote();
                     break;
                 //########################
                 //ひ Escrow
@@ -440,64 +432,64 @@ namespace MoneylenderInterface.Controls
                 //ひ Metro2
                 //#####################
                 case "Metro2":
-                    DGZXJGRLMGMJZQFJPXXP();
+                    setupMetro2();
                     break;
                 //#########################################
                 //ひ Borrower
                 //#########################################
                 case "BorrowerNew":
-                    KQXRJQMVJWHWMTKRBTDJ();
+                    AddBorrowerCommandExecute();
                     break;
                 case "BorrowerEdit":
-                    TTQJBPXJLLDFZCSGLVGZ();
+                    UpadteBorrowerCommandExecute();
                     break;
                 case "BorrowerDelete":
-                    QFZWXQBSMNSNZVHPZPQT();
+                    DeleteBorrowerCommandExecute();
                     break;
                 case "BorrowerPrimary":
-                    RFLWTCWKCFHGNFRPVSKL();
+                    MakePrimaryBorrowerCommandExecute();
                     break;
                 //#########################################
                 //ひ Lender
                 //#########################################
                 case "LenderNew":
-                    LFTXZRXBCXLCKRLVWFKP();
+                    AddLenderCommandExecute();
                     break;
                 case "LenderEdit":
-                    PQGZNQRWTHLSWQCQGMFQ();
+                    UpadteLenderCommandExecute();
                     break;
                 case "LenderDelete":
-                    HFMWFHMWGQPZFMKVXTKK();
+                    DeleteLenderCommandExecute();
                     break;
                 case "LenderPrimary":
-                    BBHVNRFSPVPKBSJLFJVG();
+                    MakePrimaryLenderCommandExecute();
                     break;
                 //#########################################
                 //ひ  Special
                 //#########################################
                 case "SpecialNew":
-                    CGZTJGZBDDQTXSXBXGQV();
+                    AddSpecialCommandExecute();
                     break;
                 case "SpecialEdit":
-                    SHJKGGMFLWQFSXGKXHMT();
+                    ModifySpecialCommandExecute();
                     break;
                 case "SpecialDelete":
-                    JBVKXFLWHSKRKFHVWPPC();
+                    DeleteSpecialCommandExecute();
                     break;
                 //#########################################################
                 //ひ Expenses
                 //#########################################################
                 case "TransactionCommand":
-                    VSNPSMBJQFMWHPTWMVFP();
+                    ActOnSelectedTransaction();
                     break;
                 case "ExpenseNew":
-                    CKKTLXNHGMBZBQGJCWVT();
+                    AddLoanExpense();
                     break;
                 case "ExpenseEdit":
-                    HDHVFHSTWGGCSMVLPXWF();
+                    EditLoanExpense();
                     break;
                 case "ExpenseDelete":
-                    RSSJQTJGPBJMMXZZCNQD();
+                    DeleteLoanExpense();
                     break;
             }
         }
@@ -516,42 +508,39 @@ namespace MoneylenderInterface.Controls
             newPayment.QLVGXPNHDNFBKNVTLQPR(Loan.ZSJRRGXQXBTZLCJDMPXM());
 
             //Determine the date
-            var date = Common.currentSettings.CJLXZKWGKCXDJLXNCJVH();
+            var date = Common.currentSettings.PaymentDefaultDate;
             // Any default-date setting other than the two handled here leaves the payment's own
             // initial date in place.
             switch (date)
             {
-                case PaymentDefaultDate.Today:
+                case PaymentDefaultDate.DateToday:
                     newPayment.XPCLLDLXJRGZRFPCLNXB(DateTime.Today);
                     break;
-                case PaymentDefaultDate.LastDue:
+                case PaymentDefaultDate.DateDue:
                     newPayment.XPCLLDLXJRGZRFPCLNXB(Loan.JDJVPBSPQFKWXKJLJXWP());
                     break;
             }
 
 
             //Determine the amount
-            var amount = Common.currentSettings.SRZQCCTGFMKBVQTSSFRF();
+            var amount = Common.currentSettings.PaymentDefaultAmount;
             // Any default-amount setting other than the two handled here leaves the payment's own
             // initial amount in place.
             switch (amount)
             {
-                case PaymentDefaultAmount.zero:
+                case PaymentDefaultAmount.AmountZero:
                     newPayment.RCZMXQLTRNRKDKQKPBBW(0D);
                     break;
-                case PaymentDefaultAmount.Amortized:
+                case PaymentDefaultAmount.AmountDue:
                     newPayment.RCZMXQLTRNRKDKQKPBBW(Loan.DMLVGFVLXMWFFWSCNWKR());
                     break;
             }
 
-            newPayment.WJGGDVXXMCZKDQSFSMSG(Common.currentSettings.MXJSHRJWHBTZVQRDNWPL());
+            newPayment.WJGGDVXXMCZKDQSFSMSG(Common.currentSettings.PaymentDefaultType);
 
             //Open the window for editing the new payment.
-            var w = new PaymentDialog();
             var vm = new PaymentDialogVM(newPayment, XQWPJMRFJSXKSBHTDVZL);
-            w.DataContext = vm;
-            w.Owner = LQTLVZJLDNRCBHSHNRND;
-            var result = w.ShowDialog();
+            var result = Common.ShowDialog(() => new PaymentDialog(), vm, LQTLVZJLDNRCBHSHNRND);
 
             if (result == true)
             {
@@ -575,16 +564,13 @@ namespace MoneylenderInterface.Controls
 
             var newPayment = new Payment();
             Evlatia.Common.BTMKFLVFKMJPJJCJXJHG(oldPayment, newPayment);
-            var w = new PaymentDialog();
             var vm = new PaymentDialogVM(newPayment, XQWPJMRFJSXKSBHTDVZL);
 
             // The original date is captured before the dialog, so the recalculation can take both
             // the old and the new payment date into account.
             DateTime lowestDate = oldPayment.DNVVPFRHJPHHVKTKBKZH();
             oldPayment.VMJBJJCHPCJWFRKKVXDC();
-            w.DataContext = vm;
-            w.Owner = LQTLVZJLDNRCBHSHNRND;
-            var result = w.ShowDialog();
+            var result = Common.ShowDialog(() => new PaymentDialog(), vm, LQTLVZJLDNRCBHSHNRND);
 
             if (result == true)
             {
@@ -597,7 +583,7 @@ namespace MoneylenderInterface.Controls
                 //If changed was made from unlocked to locked, recalculates
                 if (!oldPayment.VMJBJJCHPCJWFRKKVXDC() && newPayment.VMJBJJCHPCJWFRKKVXDC())
                 {
-                    refreshGrid = SMKMKMQJKGXQNZNPHNDK(date);
+                    refreshGrid = addFee(date);
                 }
 
                 // The normal recalculation runs unless the call above reported that it already
@@ -651,8 +637,7 @@ namespace MoneylenderInterface.Controls
         void BXVNBGHGFPVBKTFHTJKS() // ManagePayments
         {
             var vm = new ManagePaymentsVM(XQWPJMRFJSXKSBHTDVZL, Loan);
-            var w = new ManagePaymentsDialog() { DataContext = vm };
-            var result = w.ShowDialog();
+            var result = Common.ShowDialog(() => new ManagePaymentsDialog(), vm, LQTLVZJLDNRCBHSHNRND);
 
             // The loan is reloaded whatever the dialog result, because the dialog may already have
             // saved changes. Setting Loan and raising the change notification refreshes the panel.
@@ -664,7 +649,7 @@ namespace MoneylenderInterface.Controls
         void TFZXJXTXVBCJFLPPGHRC() // AutoPay
         {
             // AutoPay is offered only when the portfolio setting allows it.
-            if (XQWPJMRFJSXKSBHTDVZL.PortfolioSettings.WQDJRHDWWPZWXMNXLHXK())
+            if (XQWPJMRFJSXKSBHTDVZL.PortfolioSettings.EnableAutoPay)
             {
                 var borrowers = new CSGCSRDQRHLLDKVJZVQZ(XQWPJMRFJSXKSBHTDVZL, Loan);
 
@@ -682,18 +667,16 @@ namespace MoneylenderInterface.Controls
                 }
 
                 var vm = new AutoPayWindowVM(borrowers, LQTLVZJLDNRCBHSHNRND);
-                var w = new AutoPayWindow() { DataContext = vm, Owner = LQTLVZJLDNRCBHSHNRND };
-                var result = w.ShowDialog();
+                var result = Common.ShowDialog(() => new AutoPayWindow(), vm, LQTLVZJLDNRCBHSHNRND);
                 // This runs after the window closes, whatever the dialog result.
-                vm.NTKCWZQPXMBCMRGQBGXC();
+                vm.SaveReturnFee();
             }
         }
 
         void NKSPPDRXWZQXSQNVXWGC() // PaymentSplit
         {
             var vm = new SplitPaymentsVM(XQWPJMRFJSXKSBHTDVZL, Loan);
-            var w = new SplitPayments() { DataContext = vm, Owner = LQTLVZJLDNRCBHSHNRND };
-            var result = w.ShowDialog();
+            var result = Common.ShowDialog(() => new SplitPayments(), vm, LQTLVZJLDNRCBHSHNRND);
 
             if (result == true)
             {
@@ -714,7 +697,7 @@ namespace MoneylenderInterface.Controls
         {
             // The list is cleared first so that rebuilding it does not duplicate entries.
             RegularPaymentSettings.Clear();
-            (KXVPSJTQFZDSRVMJWLTJ.RKJZCBRWMMBWJQGMKNTS()).ToList().ForEach(BVTDXLLGDMRPMZTZSNVD);
+            (KXVPSJTQFZDSRVMJWLTJ.RKJZCBRWMMBWJQGMKNTS()).ToList().ForEach(AddPeriodPaymentSetting);
         }
 
         public void HWBWLFQPWSQKCQRFZPCD() // RegularPaymentNew
@@ -728,13 +711,10 @@ namespace MoneylenderInterface.Controls
             setting.RSJKNSNFTTFKZXVWGWSZ(Loan.ZSJRRGXQXBTZLCJDMPXM());
             setting.HKVFZKHVRLPQSXDXJLVC(Loan.DMLVGFVLXMWFFWSCNWKR());
             setting.FirstInstance = DateTime.Today;
-            setting.NoEnd = ScheduleEndTypes.Overlapping;
+            setting.NoEnd = ScheduleEndTypes.NoEnd;
 
             var vm = new RegularPaymentVM(XQWPJMRFJSXKSBHTDVZL, setting);
-            var w = new RegularPaymentDialog();
-            w.DataContext = vm;
-            w.Owner = LQTLVZJLDNRCBHSHNRND;
-            var result = w.ShowDialog();
+            var result = Common.ShowDialog(() => new RegularPaymentDialog(), vm, LQTLVZJLDNRCBHSHNRND);
 
             if (result == true)
             {
@@ -757,12 +737,9 @@ namespace MoneylenderInterface.Controls
             var setting = new LoanPaymentSetting();
             // The dialog edits a copy of the selected schedule, so cancelling leaves it unchanged.
             Evlatia.Common.BTMKFLVFKMJPJJCJXJHG(SelectedRegularPayment, setting);
-            setting.NoEnd = ScheduleEndTypes.Overlapping;
+            setting.NoEnd = ScheduleEndTypes.NoEnd;
             var vm = new RegularPaymentVM(XQWPJMRFJSXKSBHTDVZL, setting);
-            var w = new RegularPaymentDialog();
-            w.DataContext = vm;
-            w.Owner = LQTLVZJLDNRCBHSHNRND;
-            var result = w.ShowDialog();
+            var result = Common.ShowDialog(() => new RegularPaymentDialog(), vm, LQTLVZJLDNRCBHSHNRND);
 
             if (result == true)
             {

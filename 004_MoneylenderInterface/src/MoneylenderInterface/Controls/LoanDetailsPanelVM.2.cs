@@ -1,25 +1,11 @@
 using Microsoft.Win32;
 using MoneylenderEntities3;
-using MoneylenderEntities3.ItemsSource;
+using Evlatia;
 using MoneylenderEntities3.Records;
-using Nyx.Common.FixedWidthParser;
-using Nyx.Common.FixedWidthParser.BlockHandlers;
-using Nyx.Common.FixedWidthParser.Csv;
-using Nyx.Common.FixedWidthParser.Parsers;
-using Nyx.Common.FixedWidthParser.Validators;
 using MoneylenderInterface.LoanRecords;
-using MoneylenderInterface.Report;
-using MoneylenderInterface.Services;
-using Nyx.Common;
-using Nyx.Common.Exceptions;
-using Nyx.Common.Extensions;
-using Nyx.Common.Interfaces;
-using Nyx.Common.Logging;
-using Nyx.Common.SimpleClasses;
-using Nyx.Common.Tasking;
-using Nyx.Common.ThirdParties;
+using MoneylenderInterface.ViewModels.Loans;
+using MoneylenderInterface.Views.Loan;
 using MineDex;
-using Nyx.Common.ViewModel;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -70,7 +56,7 @@ namespace MoneylenderInterface.Controls
 					{
 						BorrowerSetting = current,
 						BorrowerID = Guid.Empty,
-						BorrowerSettingID = current.LoanBorrowerSettingID,
+						BorrowerSettingID = current.LoanBorrowerID,
 						Borrower = null,
 						Display = "-Missing Borrower-",
 						IsPrimary = false
@@ -83,15 +69,15 @@ namespace MoneylenderInterface.Controls
 					{
 						BorrowerSetting = current,
 						BorrowerID = borrower.BorrowerID,
-						BorrowerSettingID = current.LoanBorrowerSettingID,
+						BorrowerSettingID = current.LoanBorrowerID,
 						Borrower = borrower,
-						Display = borrower.DisplayName(),
+						Display = borrower.FormattedName,
 						IsPrimary = current.IsPrimary
 					};
 					results.Add(record);
 					if (current.IsPrimary)
 					{
-						this.BorrowerNotes = borrower.Notes();
+						this.BorrowerNotes = borrower.Notes;
 					}
 				}
 			}
@@ -157,29 +143,22 @@ namespace MoneylenderInterface.Controls
 		{
 			EditBorrowerSettingsVM vm = new EditBorrowerSettingsVM(this._entities)
 			{
-				ShowMetro2 = Common.currentSettings.CollectMetro2Fields()
+				ShowMetro2 = Common.currentSettings.EnableMetro2
 			};
-			EditBorrowerSetting dialog = new EditBorrowerSetting()
-			{
-				DataContext = vm,
-				Owner = this._mainWindow
-			};
-			vm.myView = dialog;
-
-			bool? result = dialog.ShowDialog();
+			bool? result = Common.ShowDialog(() => vm.OwnerWindow = new EditBorrowerSetting(), vm, this._mainWindow);
 			if (result != null && result == true)
 			{
 				IPortfolioAccess portfolio = this._entities;
 				LoanBorrowerSetting lbs = new LoanBorrowerSetting();
 				lbs.BorrowerID = vm.SelectedBorrower.BorrowerID;
-				lbs.StartDate = vm.StartDate;
+				lbs.DateBeginning = vm.StartDate;
 				// New borrowers are never added as primary. Use the make-primary command
 				// afterwards.
 				lbs.IsPrimary = false;
-				lbs.EndDate = vm.EndDate;
+				lbs.DateEnding = vm.EndDate;
 				lbs.LoanID = this.Loan.LoanID;
-				lbs.IncludeOnCredit = vm.IncludeOnCredit;
-				lbs.AlwaysEmail = vm.AlwaysEmail;
+				lbs.IncludeOnCreditReport = vm.IncludeOnCredit;
+				lbs.AlwaysCCBorrowerOnStatements = vm.AlwaysEmail;
 				portfolio.Write(lbs);
 				this.RefreshBorrowerAssignments(true);
 			}
@@ -201,32 +180,25 @@ namespace MoneylenderInterface.Controls
 			EditBorrowerSettingsVM vm = new EditBorrowerSettingsVM(this._entities)
 			{
 				SelectedBorrower = selectedBorrower,
-				StartDate = setting.StartDate,
-				EndDate = setting.EndDate,
-				AllTime = (setting.StartDate == DateTime.MinValue && setting.EndDate == DateTime.MaxValue),
-				IncludeOnCredit = setting.IncludeOnCredit,
-				ECOACode = setting.ECOACode,
-				ConsumerInformationIndicator = setting.ConsumerInformationIndicator,
-				ShowMetro2 = Common.currentSettings.CollectMetro2Fields(),
-				AlwaysEmail = setting.AlwaysEmail
+				StartDate = setting.DateBeginning,
+				EndDate = setting.DateEnding,
+				AllTime = (setting.DateBeginning == DateTime.MinValue && setting.DateEnding == DateTime.MaxValue),
+				IncludeOnCredit = setting.IncludeOnCreditReport,
+				ECOACode = setting.M2ECOACode,
+				ConsumerInformationIndicator = setting.M2ConsumerInformationIndicator,
+				ShowMetro2 = Common.currentSettings.EnableMetro2,
+				AlwaysEmail = setting.AlwaysCCBorrowerOnStatements
 			};
-			EditBorrowerSetting dialog = new EditBorrowerSetting()
-			{
-				DataContext = vm,
-				Owner = this._mainWindow
-			};
-			vm.myView = dialog;
-
-			bool? result = dialog.ShowDialog();
+			bool? result = Common.ShowDialog(() => vm.OwnerWindow = new EditBorrowerSetting(), vm, this._mainWindow);
 			if (result != null && result == true)
 			{
-				setting.IncludeOnCredit = vm.IncludeOnCredit;
+				setting.IncludeOnCreditReport = vm.IncludeOnCredit;
 				setting.BorrowerID = vm.SelectedBorrower.BorrowerID;
-				setting.StartDate = vm.StartDate;
-				setting.EndDate = vm.EndDate;
-				setting.ECOACode = vm.ECOACode;
-				setting.ConsumerInformationIndicator = vm.ConsumerInformationIndicator;
-				setting.AlwaysEmail = vm.AlwaysEmail;
+				setting.DateBeginning = vm.StartDate;
+				setting.DateEnding = vm.EndDate;
+				setting.M2ECOACode = vm.ECOACode;
+				setting.M2ConsumerInformationIndicator = vm.ConsumerInformationIndicator;
+				setting.AlwaysCCBorrowerOnStatements = vm.AlwaysEmail;
 				this._entities.Write(setting);
 			}
 			// The list is reloaded whether or not the dialog was accepted.
@@ -248,7 +220,7 @@ namespace MoneylenderInterface.Controls
 			if (Common.ConfirmMessage("Permanently detach " + this.SelectedBorrower.Display + " from this loan?", "Confirm Delete"))
 			{
 				IPortfolioAccess portfolio = this._entities;
-				portfolio.Delete<LoanBorrowerSetting>(this.SelectedBorrower.BorrowerSetting);
+				portfolio.Delete(this.SelectedBorrower.BorrowerSetting);
 				this.RefreshBorrowerAssignments(true);
 			}
 		}
@@ -269,11 +241,11 @@ namespace MoneylenderInterface.Controls
 				if (item.IsPrimary && item != this.SelectedBorrower)
 				{
 					item.IsPrimary = (item.BorrowerSetting.IsPrimary = false);
-					this._entities.Write<LoanBorrowerSetting>(item.BorrowerSetting);
+					this._entities.Write(item.BorrowerSetting);
 				}
 			}
 			this.SelectedBorrower.IsPrimary = (this.SelectedBorrower.BorrowerSetting.IsPrimary = true);
-			this._entities.Write<LoanBorrowerSetting>(this.SelectedBorrower.BorrowerSetting);
+			this._entities.Write(this.SelectedBorrower.BorrowerSetting);
 			prevSelId = new
 			{
 				Id = this.SelectedBorrower.BorrowerSettingID
@@ -282,7 +254,7 @@ namespace MoneylenderInterface.Controls
 			// CanBorrowerPrimary, which is now false because this record just became primary. The
 			// prevSelId captured by the lambda holds the ID read after the write.
 			this.SelectedBorrower = this.BorrowerSettings.FirstOrDefault((BorrowerSettingsRecord x) => x.BorrowerSettingID == prevSelId.Id);
-			this.BorrowerNotes = this.SelectedBorrower.Borrower.Notes();
+			this.BorrowerNotes = this.SelectedBorrower.Borrower.Notes;
 		}
 
 		private void RefreshLenderAssignments()
@@ -306,14 +278,14 @@ namespace MoneylenderInterface.Controls
 					{
 						LenderSetting = current,
 						LenderID = current.LenderID,
-						LenderSettingID = current.LoanLenderSettingID,
+						LenderSettingID = current.LoanLenderID,
 						Lender = new Lender
 						{
-							FirstName = "RECORD_MISSING",
-							LastName = "RECORD_MISSING"
+							Company = "RECORD_MISSING",
+							PayableTo = "RECORD_MISSING"
 						},
 						Display = "LENDER_MISSING",
-						IsPrimary = current.IsPrimary
+						IsPrimary = current.IsServicingLender
 					};
 					results.Add(record);
 				}
@@ -323,20 +295,20 @@ namespace MoneylenderInterface.Controls
 					{
 						LenderSetting = current,
 						LenderID = lender.LenderID,
-						LenderSettingID = current.LoanLenderSettingID,
+						LenderSettingID = current.LoanLenderID,
 						Lender = lender,
 						Display = lender.ToString(),
-						IsPrimary = current.IsPrimary
+						IsPrimary = current.IsServicingLender
 					};
 					results.Add(record);
-					if (current.IsPrimary)
+					if (current.IsServicingLender)
 					{
-						this.LenderNotes = lender.Notes();
+						this.LenderNotes = lender.Notes;
 					}
 				}
 			}
 			results = (from item in results
-					   orderby item.Lender.CurrentInterestStarter.GetValueOrDefault(DateTime.MinValue), item.Display
+					   orderby item.LenderSetting.InterestBegins, item.Display
 					   select item).ToList<LenderSettingsRecord>();
 			this.LenderSettings = results;
 		}
@@ -394,27 +366,20 @@ namespace MoneylenderInterface.Controls
 		private void AddLenderCommandExecute()
 		{
 			EditLenderSettingVM vm = new EditLenderSettingVM(this._entities);
-			EditLenderSetting dialog = new EditLenderSetting()
-			{
-				DataContext = vm,
-				Owner = this._mainWindow
-			};
-			vm.myView = dialog;
-
-			bool? result = dialog.ShowDialog();
+			bool? result = Common.ShowDialog(() => vm.myView = new EditLenderSetting(), vm, this._mainWindow);
 			if (result != null && result == true)
 			{
 				IPortfolioAccess portfolio = this._entities;
 				LoanLenderSetting lls = new LoanLenderSetting();
 				lls.LenderID = vm.SelectedLender.LenderID;
-				lls.InterestStart = vm.InterestStart;
+				lls.InterestBegins = vm.InterestStart;
 				// New lenders are never added as primary.
-				lls.IsPrimary = false;
-				lls.InterestEnd = vm.InterestEnd;
+				lls.IsServicingLender = false;
+				lls.InterestEnds = vm.InterestEnd;
 				lls.LoanID = this.Loan.LoanID;
 				// The dialog works in whole percent and the store keeps a fraction. For example,
 				// 25 in the dialog is stored as 0.25.
-				lls.OwnershipPercent = vm.OwnershipPercent / 100.0;
+				lls.OwnershipRatio = vm.OwnershipPercent / 100.0;
 				lls.PurchasePrice = vm.PurchasePrice;
 				portfolio.Write(lls);
 				// The loan is recalculated from the new lender's interest start onward.
@@ -428,31 +393,24 @@ namespace MoneylenderInterface.Controls
 			EditLenderSettingVM vm = new EditLenderSettingVM(this._entities)
 			{
 				SelectedLender = this.SelectedLender.Lender,
-				InterestStart = this.SelectedLender.LenderSetting.InterestStart,
-				InterestEnd = this.SelectedLender.LenderSetting.InterestEnd,
-				AllTime = (this.SelectedLender.LenderSetting.InterestStart == DateTime.MinValue && this.SelectedLender.LenderSetting.InterestEnd == DateTime.MaxValue),
+				InterestStart = this.SelectedLender.LenderSetting.InterestBegins,
+				InterestEnd = this.SelectedLender.LenderSetting.InterestEnds,
+				AllTime = (this.SelectedLender.LenderSetting.InterestBegins == DateTime.MinValue && this.SelectedLender.LenderSetting.InterestEnds == DateTime.MaxValue),
 				PurchasePrice = this.SelectedLender.LenderSetting.PurchasePrice,
-				OwnershipPercent = this.SelectedLender.LenderSetting.OwnershipPercent * 100.0
+				OwnershipPercent = this.SelectedLender.LenderSetting.OwnershipRatio * 100.0
 			};
 			// The start is saved before the dialog, because on OK the setting is overwritten in
 			// place.
-			var prevStart = this.SelectedLender.LenderSetting.InterestStart;
-			EditLenderSetting dialog = new EditLenderSetting()
-			{
-				DataContext = vm,
-				Owner = this._mainWindow
-			};
-			vm.myView = dialog;
-
-			bool? result = dialog.ShowDialog();
+			var prevStart = this.SelectedLender.LenderSetting.InterestBegins;
+			bool? result = Common.ShowDialog(() => vm.myView = new EditLenderSetting(), vm, this._mainWindow);
 			if (result != null && result == true)
 			{
 				// The dialog value is converted back from percent to a fraction. For example, 40
 				// becomes 0.4.
-				this.SelectedLender.LenderSetting.OwnershipPercent = vm.OwnershipPercent / 100.0;
+				this.SelectedLender.LenderSetting.OwnershipRatio = vm.OwnershipPercent / 100.0;
 				this.SelectedLender.LenderSetting.LenderID = vm.SelectedLender.LenderID;
-				this.SelectedLender.LenderSetting.InterestStart = vm.InterestStart;
-				this.SelectedLender.LenderSetting.InterestEnd = vm.InterestEnd;
+				this.SelectedLender.LenderSetting.InterestBegins = vm.InterestStart;
+				this.SelectedLender.LenderSetting.InterestEnds = vm.InterestEnd;
 				this.SelectedLender.LenderSetting.PurchasePrice = vm.PurchasePrice;
 				this._entities.Write(this.SelectedLender.LenderSetting);
 			}
@@ -477,12 +435,12 @@ namespace MoneylenderInterface.Controls
 			{
 				if (item.IsPrimary && item != this.SelectedLender)
 				{
-					item.IsPrimary = (item.LenderSetting.IsPrimary = false);
-					this._entities.Write<LoanLenderSetting>(item.LenderSetting);
+					item.IsPrimary = (item.LenderSetting.IsServicingLender = false);
+					this._entities.Write(item.LenderSetting);
 				}
 			}
-			this.SelectedLender.IsPrimary = (this.SelectedLender.LenderSetting.IsPrimary = true);
-			this._entities.Write<LoanLenderSetting>(this.SelectedLender.LenderSetting);
+			this.SelectedLender.IsPrimary = (this.SelectedLender.LenderSetting.IsServicingLender = true);
+			this._entities.Write(this.SelectedLender.LenderSetting);
 			prevSelId = new
 			{
 				Id = this.SelectedLender.LenderSettingID
@@ -490,7 +448,7 @@ namespace MoneylenderInterface.Controls
 			// Reassigning the same record reruns the setter so CanLenderPrimary is recomputed as
 			// false for the new primary.
 			this.SelectedLender = this.LenderSettings.FirstOrDefault((LenderSettingsRecord x) => x.LenderSettingID == prevSelId.Id);
-			this.LenderNotes = this.SelectedLender.Lender.Notes();
+			this.LenderNotes = this.SelectedLender.Lender.Notes;
 		}
 
 		public ObservableCollection<LoanSpecialSetting> SpecialSettings
@@ -544,13 +502,7 @@ namespace MoneylenderInterface.Controls
 		private void AddSpecialCommandExecute()
 		{
 			SpecialVM vm = new SpecialVM(new ObservableLoanSummary(this._entities, this.Loan));
-			SpecialDialog dialog = new SpecialDialog()
-			{
-				DataContext = vm,
-				Owner = this._mainWindow
-			};
-
-			bool? result = dialog.ShowDialog();
+			bool? result = Common.ShowDialog(() => new SpecialDialog(), vm, this._mainWindow);
 			if (result != null && result == true)
 			{
 				LoanSpecialSetting ss = new LoanSpecialSetting();
@@ -568,13 +520,7 @@ namespace MoneylenderInterface.Controls
 		{
 			if (this.SelectedSpecialSettings == null) { return; }
 			SpecialVM vm = new SpecialVM(this.SelectedSpecialSettings, new ObservableLoanSummary(this._entities, this.Loan));
-			SpecialDialog dialog = new SpecialDialog()
-			{
-				DataContext = vm,
-				Owner = this._mainWindow
-			};
-
-			bool? result = dialog.ShowDialog();
+			bool? result = Common.ShowDialog(() => new SpecialDialog(), vm, this._mainWindow);
 			if (result != null && result == true)
 			{
 				// The dialog writes its values into the selected setting in place before it is

@@ -3,13 +3,13 @@ using MoneylenderEntities3.Records;
 using MoneylenderInterface.LoanRecords;
 using Evlatia;
 using MineDex;
-using MineDex.Query;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows;
+using Attachment = MoneylenderInterface.Escrow.ViewModels.AttachmentVM;
 
 namespace MoneylenderInterface.Controls
 {
@@ -52,7 +52,7 @@ namespace MoneylenderInterface.Controls
       // reload or not.
       foreach (LoanExpense item in fLoanPhase.DataModelExpenses())
       {
-        item.SetExpenseFeeProperty(db.PortfolioSettings);
+        item.MakeLabel(db.PortfolioSettings);
         Expenses.Add(item);
       }
     }
@@ -61,15 +61,10 @@ namespace MoneylenderInterface.Controls
     {
       LoanExpense expense = new LoanExpense
       {
-        LoanId = this.Loan.DataModelId(),
+        LoanID = this.Loan.LoanID,
         ExpenseDate = DateTime.Today
       };
-      LoanExpenseDialog loanExpenseDialog = new LoanExpenseDialog
-      {
-        DataContext = expense,
-        Owner = mainWindow
-      };
-      bool? nullable = loanExpenseDialog.ShowDialog();
+      bool? nullable = Common.ShowDialog(() => new LoanExpenseDialog(), expense, mainWindow);
       bool flag = true;
       // ShowDialog returns bool?; only an explicit true counts as OK, and false or null both mean
       // cancel.
@@ -79,7 +74,7 @@ namespace MoneylenderInterface.Controls
         UpdateExpensesList(true);
         // The list was rebuilt with new instances, so the saved expense is found again by Id to
         // keep it selected.
-        SelectedExpense = Expenses.FirstOrDefault(m => m.Id == expense.Id);
+        SelectedExpense = Expenses.FirstOrDefault(m => m.ExpenseID == expense.ExpenseID);
       }
     }
 
@@ -90,18 +85,13 @@ namespace MoneylenderInterface.Controls
       // The dialog edits a copy, so cancelling leaves the selected expense as it was.
       LoanExpense expense = new LoanExpense();
       SelectedExpense.CopyPublicFieldsTo(expense);
-      LoanExpenseDialog loanExpenseDialog = new LoanExpenseDialog
-      {
-        DataContext = expense,
-        Owner = mainWindow
-      };
-      bool? nullable = loanExpenseDialog.ShowDialog();
+      bool? nullable = Common.ShowDialog(() => new LoanExpenseDialog(), expense, mainWindow);
       bool flag = true;
       if (nullable.GetValueOrDefault() == flag & nullable.HasValue)
       {
         db.Write(expense);
         UpdateExpensesList(true);
-        SelectedExpense = Expenses.FirstOrDefault(m => m.Id == expense.Id);
+        SelectedExpense = Expenses.FirstOrDefault(m => m.ExpenseID == expense.ExpenseID);
       }
     }
 
@@ -111,7 +101,7 @@ namespace MoneylenderInterface.Controls
         return;
       LoanExpense model = SelectedExpense;
       if (!Common.Confirm("Are you sure you want to permanently delete the expense " +
-        model.Text() + "?", "Confirm Delete"))
+        model.TextLabel + "?", "Confirm Delete"))
         return;
       db.Delete(model);
       // Selection is cleared before the rebuild so HasExpense turns false and nothing points at
@@ -183,7 +173,7 @@ namespace MoneylenderInterface.Controls
       var records = fLoanPhase.DataModelNotes().ToList();
       records.ForEach(n =>
       {
-        n.SetExpenseFeeProperty(db);
+        n.RetrieveExtraBinaryData(db);
         Notes.Add(n);
       });
     }
@@ -192,30 +182,26 @@ namespace MoneylenderInterface.Controls
     {
       var note = new QuickNote
       {
-        LoanId = this.Loan.DataModelId(),
-        Date = DateTime.Now,
-        Save = false,
-        NoteId = "",
-        Notes = ""
+        LoanID = this.Loan.LoanID,
+        NoteDate = DateTime.Now,
+        Reminder = false,
+        rawText = "",
+        Text = ""
       };
       AddEditNoteVM viewModel = new AddEditNoteVM
       {
         Note = note,
-        SelectedTime = note.NoteTime()
+        SelectedTime = note.NoteDate
       };
-      bool? nullable = new QuickNoteDialog
-      {
-        Owner = mainWindow,
-        DataContext = viewModel
-      }.ShowDialog();
+      bool? nullable = Common.ShowDialog(() => new QuickNoteDialog(), viewModel, mainWindow);
       bool flag = true;
       if (nullable.GetValueOrDefault() == flag & nullable.HasValue)
       {
         // FixDateTime runs before the write so the stored Date reflects the time picked in the
         // dialog.
-        note.FixDateTime();
+        note.sync_from_raw();
         db.Write(note);
-        note.SetCollectionsReferences(db);
+        note.SaveExtraBinaryData(db);
         UpdateNotesList(true);
       }
     }
@@ -225,24 +211,20 @@ namespace MoneylenderInterface.Controls
       if (SelectedNote == null)
         return;
       QuickNote note = SelectedNote;
-      // DeleteFile runs before the dialog opens, so it happens even if the edit is then cancelled.
-      note.DeleteFile(db);
+      // The note's full text is read before the dialog opens, so the dialog edits all of it.
+      note.RetrieveExtraBinaryData(db);
       AddEditNoteVM viewModel = new AddEditNoteVM
       {
         Note = note,
-        SelectedTime = note.NoteTime()
+        SelectedTime = note.NoteDate
       };
-      bool? nullable = new QuickNoteDialog
-      {
-        Owner = mainWindow,
-        DataContext = viewModel
-      }.ShowDialog();
+      bool? nullable = Common.ShowDialog(() => new QuickNoteDialog(), viewModel, mainWindow);
       bool flag = true;
       if (nullable.GetValueOrDefault() == flag & nullable.HasValue)
       {
-        note.FixDateTime();
+        note.sync_from_raw();
         db.Write(note);
-        note.SetCollectionsReferences(db);
+        note.SaveExtraBinaryData(db);
         UpdateNotesList(true);
       }
     }
@@ -255,8 +237,8 @@ namespace MoneylenderInterface.Controls
         SelectedNote?.ToString() + "?", "Confirm Delete"))
         return;
       // NoteId is cleared and collection references updated before the delete.
-      SelectedNote.NoteId = null;
-      SelectedNote.SetCollectionsReferences(db);
+      SelectedNote.rawText = null;
+      SelectedNote.SaveExtraBinaryData(db);
       db.Delete(SelectedNote);
       Notes.Remove(SelectedNote);
     }
@@ -307,15 +289,15 @@ namespace MoneylenderInterface.Controls
       // RecurseAttachmentFolders, so each folder appears once under its parent.
       var attachFolders =
         fLoanPhase.DataModelAttachmentFolders()
-        .Where(f => !f.ParentFolderId.HasValue)
-        .OrderBy(f => f.FolderName);
+        .Where(f => f.ParentFolderID == Guid.Empty)
+        .OrderBy(f => f.Name);
       foreach (AttachmentFolder folder in attachFolders)
         attachments.AddRange(RecurseAttachmentFolders(folder, 0));
       // Loose files with no folder come after every folder tree, newest first, and carry the
       // default FolderDepth.
       fLoanPhase.DataModelAttachments()
-        .Where(a => !a.AttachmentFolderId.HasValue)
-        .OrderByDescending(a => a.ModifiedDate).ToList()
+        .Where(a => a.AttachmentFolderID == Guid.Empty)
+        .OrderByDescending(a => a.FileDate).ToList()
         .ForEach(a => attachments.Add(new Attachment(a)));
       // The list is built fully before being copied into the bound collection, so the UI sees
       // folders and files in their final tree order.
@@ -323,24 +305,24 @@ namespace MoneylenderInterface.Controls
     }
     /// <summary>
     /// Builds the flattened tree for one folder: the folder row at folderDepth, then its subfolders
-    /// recursively (each by name), then its own files at folderDepth + 1 ordered by ModifiedDate
+    /// recursively (each by name), then its own files at folderDepth + 1 ordered by FileDate
     /// then FileName. A root folder holding one subfolder with one file yields depths 0, 1, 2.
     /// </summary>
     private List<Attachment> RecurseAttachmentFolders(AttachmentFolder folder, int folderDepth)
     {
       var folders = new List<Attachment>();
       folders.Add(new Attachment(folder) { FolderDepth = folderDepth });
-      // A folder whose HasContent() is false is emitted alone, without querying for children.
-      if (!folder.HasContent())
+      // A folder with no subfolder and no file is emitted alone.
+      if (!fLoanPhase.DataModelAttachmentFolders().Any(f => f.ParentFolderID == folder.AttachmentFolderID) && !fLoanPhase.DataModelAttachments().Any(a => a.AttachmentFolderID == folder.AttachmentFolderID))
         return folders;
       var subFolders = fLoanPhase.DataModelAttachmentFolders()
-        .Where(f => f.ParentFolderId == folder.Id)
-        .OrderBy(f => f.FolderName).ToList();
+        .Where(f => f.ParentFolderID == folder.AttachmentFolderID)
+        .OrderBy(f => f.Name).ToList();
       foreach (AttachmentFolder subFolder in subFolders)
         folders.AddRange(RecurseAttachmentFolders(subFolder, folderDepth + 1));
       var moreFolders = fLoanPhase.DataModelAttachments()
-        .Where(a => a.AttachmentFolderId == folder.Id)
-        .OrderBy(a => a.ModifiedDate).ThenBy(a => a.FileName).ToList();
+        .Where(a => a.AttachmentFolderID == folder.AttachmentFolderID)
+        .OrderBy(a => a.FileDate).ThenBy(a => a.FileName).ToList();
       foreach (var moreFolder in moreFolders)
         folders.Add(new Attachment(moreFolder) { FolderDepth = folderDepth + 1 });
       return folders;
@@ -358,7 +340,7 @@ namespace MoneylenderInterface.Controls
       // they go into a folder only when a folder row is selected.
       var fldrId = Guid.Empty;
       if (SelectedAttachment != null && SelectedAttachment.IsGroup && SelectedAttachment.Folder != null)
-        fldrId = SelectedAttachment.Folder.Id;
+        fldrId = SelectedAttachment.Folder.AttachmentFolderID;
 
       bool? nullable = openFileDialog1.ShowDialog();
       bool flag = true;
@@ -370,20 +352,16 @@ namespace MoneylenderInterface.Controls
     {
       AttachmentFolder folder = new AttachmentFolder
       {
-        LoanId = this.Loan.DataModelId(),
-        FolderName = "New Folder"
+        LoanID = this.Loan.LoanID,
+        Name = "New Folder"
       };
 
       // A new folder nests under the selected folder; with a file or nothing selected it becomes a
       // root folder.
       if (SelectedAttachment != null && SelectedAttachment.IsGroup && SelectedAttachment.Folder != null)
-        folder.ParentFolderId = SelectedAttachment.Folder.Id;
+        folder.ParentFolderID = SelectedAttachment.Folder.AttachmentFolderID;
 
-      bool? nullable = new EditFolder
-      {
-        Owner = mainWindow,
-        DataContext = folder
-      }.ShowDialog();
+      bool? nullable = Common.ShowDialog(() => new EditFolder(), folder, mainWindow);
       bool flag = true;
       if (nullable.GetValueOrDefault() == flag & nullable.HasValue)
       {
@@ -399,11 +377,7 @@ namespace MoneylenderInterface.Controls
         // is the copy written and the tree reloaded.
         var folder = new AttachmentFolder();
         SelectedAttachment.Folder.CopyPublicFieldsTo(folder);
-        bool? nullable = new EditFolder
-        {
-          Owner = mainWindow,
-          DataContext = folder
-        }.ShowDialog();
+        bool? nullable = Common.ShowDialog(() => new EditFolder(), folder, mainWindow);
         bool flag = true;
         if (nullable.GetValueOrDefault() == flag & nullable.HasValue)
         {
@@ -424,7 +398,7 @@ namespace MoneylenderInterface.Controls
           return;
         // Contents are removed before the folder record itself, so no file or subfolder is left
         // pointing at a deleted folder id.
-        DeleteFolderContents(SelectedAttachment.Folder.Id);
+        DeleteAttachmentFolder(SelectedAttachment.Folder.AttachmentFolderID);
         db.Delete(SelectedAttachment.Folder);
         UpdateAttachments(true);
       }
@@ -433,7 +407,7 @@ namespace MoneylenderInterface.Controls
         if (!Common.Confirm("Are you sure you want to permanently delete the attachment " +
           SelectedAttachment.Attachment.FileName + "?", "Confirm Delete"))
           return;
-        RemoveAttachment(SelectedAttachment.Attachment);
+        DeleteAttachment(SelectedAttachment.Attachment);
         // The row is removed at once, and the list is then rebuilt from the database so that
         // depths and ordering stay consistent.
         Attachments.Remove(SelectedAttachment);

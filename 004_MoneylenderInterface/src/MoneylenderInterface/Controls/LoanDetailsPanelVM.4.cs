@@ -6,15 +6,11 @@ using System.Windows;
 using System.IO;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
-using Nyx.Printers;
 using Evlatia.Scheduling;
 using static Evlatia.Common;
 using static MoneylenderInterface.Common;
-using NyxUI;
-using NyxUI.Utility;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
-using MoneylenderInterface.Utility;
 using Microsoft.Win32;
 using MoneylenderInterface.LoanRecords;
 
@@ -260,7 +256,7 @@ namespace MoneylenderInterface.Controls
 	        if( AF.GetDestinationFolderID() == DestinationFolder )
 				return;
 
-	        if( IsAttachmentFolderAncestor( AF.GetDestinationFolderID(), DestinationFolder ) )
+	        if( IsAttachmentFolderAncestor( AF.ID(), DestinationFolder ) )
 	        {
 		        return;
 	        }
@@ -272,19 +268,19 @@ namespace MoneylenderInterface.Controls
         }
 
         /// <summary>
-        /// Walks the folder-level groups in the attachment tree and returns true if any of them,
-        /// directly or through the recursive step, has the given destination.
+        /// Walks up the attachment tree from the destination folder through its parents and returns
+        /// true if the potential ancestor is met, i.e. the move would put a folder inside itself.
         /// </summary>
         private bool IsAttachmentFolderAncestor( Guid PotentialAncestorID, Guid DestinationFolderID )
         {
-	        foreach (AttachmentTreeTest A in this.Attachments.Where(x => x.IsGroup && x.Level == Common.ATTACHMENT_FOLDER_LEVEL))
+	        foreach (AttachmentTreeTest A in this.Attachments.Where(x => x.IsGroup && x.Folder.ID() == DestinationFolderID))
 	        {
-		        if( A.Folder.GetDestinationFolderID() == DestinationFolderID )
+		        if( A.Folder.ID() == PotentialAncestorID )
 		        {
 			        return true;
 		        }
 
-		        if( IsAttachmentFolderAncestor(A.Folder.GetDestinationFolderID(), DestinationFolderID) )
+		        if( IsAttachmentFolderAncestor(PotentialAncestorID, A.Folder.GetDestinationFolderID()) )
 		        {
 			        return true;
 		        }
@@ -325,9 +321,9 @@ namespace MoneylenderInterface.Controls
 	        
 			// The defaults offered in the dialog are a monthly schedule starting today with a
 			// one-day grace period.
-			var NewSetting = new LoanExtensionAccountSetting { LoanID = Loan.ID(), FirstInstance = DateTime.Today, ScheduleType = ScheduleTypes.Monthly, GracePeriodDays = 1 };
+			var NewSetting = new LoanExtensionAccountSetting { LoanID = Loan.ID(), FirstInstance = DateTime.Today, ScheduleType = ScheduleTypes.Monthly, DayQuantity = 1 };
 			
-			bool? Saved = new ExtensionDialog { DataContext = NewSetting, Owner = CallingWindow }.ShowDialog();
+			bool? Saved = Common.ShowDialog( () => new ExtensionDialog(), NewSetting, CallingWindow );
 			
 			if( Saved == true )
 			{
@@ -359,7 +355,7 @@ namespace MoneylenderInterface.Controls
 	        var EditedSetting = new LoanExtensionAccountSetting();
 			OverwriteObject( SelectedExtension, EditedSetting );
 
-			bool? Saved = new ExtensionDialog { DataContext = EditedSetting, Owner = CallingWindow }.ShowDialog();
+			bool? Saved = Common.ShowDialog( () => new ExtensionDialog(), EditedSetting, CallingWindow );
 			
 			if( Saved == true )
 			{
@@ -380,7 +376,7 @@ namespace MoneylenderInterface.Controls
 	        }
 	        
 	        // The prompt identifies the setting by its WhenValuesString text.
-	        bool Confirmed = ConfirmPrompt("Are you sure you want to delete the extension setting " + SelectedExtension.WhenValuesString() + "?", "Confirm Delete");
+	        bool Confirmed = ConfirmPrompt("Are you sure you want to delete the extension setting " + SelectedExtension.TextLabel + "?", "Confirm Delete");
 
 			if( Confirmed )
 			{
@@ -421,43 +417,42 @@ namespace MoneylenderInterface.Controls
         {
 	        // Each setting is linked to the portfolio settings before it is added to its
 	        // collection. The other add helpers below follow the same pattern.
-	        InLoanBorrowerSetting.SetLink( PortfolioAccess.PortfolioSettings );
-        	BorrowerSettings.Add( InLoanBorrowerSetting );
+        	BorrowerSettings.Add( new BorrowerItem { BorrowerSetting = InLoanBorrowerSetting, BorrowerID = InLoanBorrowerSetting.BorrowerID, BorrowerSettingID = InLoanBorrowerSetting.LoanBorrowerID, IsPrimary = InLoanBorrowerSetting.IsPrimary } );
         }
         
         private void AddPeriodPaymentSetting( LoanPaymentSetting InPaymentSetting )
         {
-	        InPaymentSetting.SetLink( PortfolioAccess.PortfolioSettings );
+	        InPaymentSetting.CreateTextLabel( PortfolioAccess.PortfolioSettings );
         	RegularPaymentSettings.Add( InPaymentSetting );
         }
         
 		private void AddPeriodPrincipalChangesSetting(LoanPrincipalSetting InPrincipalSetting)
 		{
-	        InPrincipalSetting.SetLink( PortfolioAccess.PortfolioSettings );
+	        InPrincipalSetting.FormatTextLabel( PortfolioAccess.PortfolioSettings );
 			PrincipalSettings.Add(InPrincipalSetting);
 		}
 		
         private void AddPeriodAdjustment( LoanAdjustment InAdjustment )
         {
-	        InAdjustment.SetLink( PortfolioAccess.PortfolioSettings );
+	        InAdjustment.SetTextLabel( PortfolioAccess.PortfolioSettings );
         	Adjustments.Add( InAdjustment );
         }
         
 		private void AddPeriodInterestChangesSetting(LoanInterestSetting InInterestSetting)
 		{
-	        InInterestSetting.SetLink( PortfolioAccess.PortfolioSettings );
+	        InInterestSetting.InitTextLabel( PortfolioAccess.PortfolioSettings );
 			InterestRateSettings.Add(InInterestSetting);
 		}
 		
 		private void AddPeriodLateFeeChangesSetting(LoanLateFeeSetting InLateFeeSetting)
 		{
-	        InLateFeeSetting.SetLink( PortfolioAccess.PortfolioSettings );
+	        InLateFeeSetting.CreateLateFeeTextLabel( PortfolioAccess.PortfolioSettings );
 			LateFeeSettings.Add(InLateFeeSetting);
 		}
 		
 		private void AddPeriodOtherFeeChangesSetting(LoanOtherFeeSettings InOtherFeeSettings)
 		{
-	        InOtherFeeSettings.SetLink( PortfolioAccess.PortfolioSettings );
+	        InOtherFeeSettings.CreateTextLabel( PortfolioAccess.PortfolioSettings );
 			OtherFeeSettings.Add(InOtherFeeSettings);
 		}
 		
@@ -475,7 +470,7 @@ namespace MoneylenderInterface.Controls
 		
 		private void AddExtensionSetting(LoanExtensionAccountSetting InExtensionSetting)
 		{
-	        InExtensionSetting.SetLink( PortfolioAccess.PortfolioSettings );
+	        InExtensionSetting.FormatTextLabel( PortfolioAccess.PortfolioSettings );
 			ExtensionSettings.Add(InExtensionSetting);
 		}
 		
@@ -485,25 +480,25 @@ namespace MoneylenderInterface.Controls
 	        // falls through the switch and nothing happens.
 	        if( SelectedTransaction is null ) return;
 	        
-			switch ( SelectedTransaction.RecordType() )
+			switch ( SelectedTransaction.SourceRecordType )
 			{
-              case RecordID.LateFee : //Add Waive Late Fee Option
-	                if( ! ConfirmPrompt("Waive the late fee on " + SelectedTransaction.Date().ToShortDateString() + "?", "Waive Fee") ) break;
+              case RecordID.LoanLateFeeSetting : //Add Waive Late Fee Option
+	                if( ! ConfirmPrompt("Waive the late fee on " + SelectedTransaction.Date.ToShortDateString() + "?", "Waive Fee") ) break;
 
 	                // A waiver is an offsetting adjustment on the same date rather than a deletion
 	                // of the fee. For example, a 25.00 fee gets a -25.00 adjustment.
-	                LoanAdjustment Waive = new LoanAdjustment { LoanID = Loan.ID(), AccountID = AccountType.LateFee, Date = SelectedTransaction.Date(), Amount = -SelectedTransaction.OriginalAmount(), Memo = "Waived Late Fee", SpecialMarkers = 0 };
+	                LoanAdjustment Waive = new LoanAdjustment { AdjustmentID = Guid.NewGuid(), LoanID = Loan.ID(), Account = AccountType.Fees, AdjustmentDate = SelectedTransaction.Date, Amount = -SelectedTransaction.Amount, Description = "Waived Late Fee", SpecialMarker = 0 };
 	                PortfolioAccess.Write( Waive );
 						
 					// The whole loan is recalculated so that balances after the waived fee reflect
 					// it.
 					PortfolioAccess.calculateLoan( Loan.ID() );
                     break;
-              case RecordID.Installment : //Skip Payment
-	                if( ! ConfirmPrompt("Defer the " + ToAmountString(SelectedTransaction.OriginalAmount()) + " payment due on " + SelectedTransaction.Date().ToShortDateString() + "?", "Confirm Delete") ) break;
+              case RecordID.LoanPaymentSetting : //Skip Payment
+	                if( ! ConfirmPrompt("Defer the " + ToAmountString(SelectedTransaction.Amount) + " payment due on " + SelectedTransaction.Date.ToShortDateString() + "?", "Confirm Delete") ) break;
 	                // A deferral is recorded as a negative adjustment for the full installment,
 	                // flagged with the Deferral marker and posted to the DeferredPayment account.
-	                LoanAdjustment Delayed = new LoanAdjustment { LoanID = Loan.ID(), AccountID = AccountType.DeferredPayment, Date = SelectedTransaction.Date(), Amount = -SelectedTransaction.OriginalAmount(), Memo = "Payment Deferred", SpecialMarkers = AdjustmentSpecialMarkers.Deferral };
+	                LoanAdjustment Delayed = new LoanAdjustment { AdjustmentID = Guid.NewGuid(), LoanID = Loan.ID(), Account = AccountType.AmountDue, AdjustmentDate = SelectedTransaction.Date, Amount = -SelectedTransaction.Amount, Description = "Payment Deferred", SpecialMarker = AdjustmentSpecialMarkers.Deferral };
 	                PortfolioAccess.Write( Delayed );
 					
 					PortfolioAccess.calculateLoan( Loan.ID() );
@@ -516,7 +511,7 @@ namespace MoneylenderInterface.Controls
 
 		#region BLOCK - Borrower
 		
-        public partial class BorrowerBindingItem : VMBase
+        public partial class BorrowerItem : VMBase
         {
 	        public Guid                 BorrowerID              { get; set; }
 	        public Guid                 BorrowerSettingID       { get; set; }

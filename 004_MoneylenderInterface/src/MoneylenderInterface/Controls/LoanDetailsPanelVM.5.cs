@@ -1,5 +1,4 @@
 using MoneylenderEntities3.Records;
-using Nyx.Controls.Interchange;
 using System;
 using System.Windows;
 
@@ -82,7 +81,7 @@ namespace MoneylenderInterface.Controls
                     // DateTime.MinValue marks a setting with no start date, so the share counts
                     // "From Beginning"; any other value is shown in the current culture's short
                     // date format. LenderSetting must be set before this is read, or it throws.
-                    return this.LenderSetting.StartingDate == DateTime.MinValue ? "From Beginning" : this.LenderSetting.StartingDate.ToShortDateString();
+                    return this.LenderSetting.InterestBegins == DateTime.MinValue ? "From Beginning" : this.LenderSetting.InterestBegins.ToShortDateString();
                 }
             }
             #endregion

@@ -19,12 +19,12 @@ namespace MoneylenderInterface.Controls
             if (SelectedRegularPayment == null) return;
             // The confirmation happens before the delete. The setting's FirstInstance is still
             // read after deletion to set the recalculation start.
-            if (Common.WarningQuestion("Are you sure you want to delete the payment setting for " + SelectedRegularPayment.getPaymentDescription() + "?", "Confirm Delete"))
+            if (Common.WarningQuestion("Are you sure you want to delete the payment setting for " + SelectedRegularPayment.TextLabel + "?", "Confirm Delete"))
             {
                 XQWPJMRFJSXKSBHTDVZL.Delete(SelectedRegularPayment);
                 // Recalculation runs from the deleted setting's first date, since earlier periods
                 // are unaffected.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, SelectedRegularPayment.FirstInstance);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedRegularPayment.FirstInstance);
             }
         }
 
@@ -40,7 +40,7 @@ namespace MoneylenderInterface.Controls
             {
                 FirstInstance = dates.Min(),
                 ScheduleType = RegularPaymentSettings.First().ScheduleType,
-                NoEnd = ScheduleEndTypes.Occurrences,
+                NoEnd = ScheduleEndTypes.OccurrenceCount,
                 OccurrenceCount = dates.Count
             };
             var choices = ScheduleManager.getAllPaymentDates(schedule);
@@ -73,13 +73,12 @@ namespace MoneylenderInterface.Controls
                     PaymentSchedule = schedule.ScheduleType,
                 };
                 foreach (var i in RegularPaymentSettings)
-                    dialogVM.Payments.Add(new RegularPaymentDesignerVM.RegularPaymentItem()
+                    dialogVM.Payments.Add(new RegularPaymentDesignerVM.LoanPayment()
                     {
-                        Amount = i.getAmount(),
+                        Amount = i.PaymentAmount,
                         Starting = i.FirstInstance
                     });
-                var dialog = new RegularPaymentDesigner() { DataContext = dialogVM, Owner = System.Windows.Application.Current.MainWindow };
-                dialog.ShowDialog();
+                Common.ShowDialog(() => new RegularPaymentDesigner(), dialogVM);
             }
             else
                 Common.WarningMessage("The scheduled payments on this loan must be unbroken " +
@@ -94,7 +93,7 @@ namespace MoneylenderInterface.Controls
             PrincipalSettings.Clear();
             // Each stored principal modification is re-added through addPrincipalDisbursed after
             // the list is cleared.
-            KXVPSJTQFZDSRVMJWLTJ.getPrincipalMods().ToList().ForEach(addPrincipalDisbursed);
+            KXVPSJTQFZDSRVMJWLTJ.getPrincipalMods().ToList().ForEach(AddPeriodPrincipalChangesSetting);
         }
 
         public void addPrincipalDisbursed()
@@ -102,16 +101,15 @@ namespace MoneylenderInterface.Controls
             if (Loan == null) return;
             var principalSetting = new MoneylenderEntities3.Records.LoanPrincipalSetting()
             { 
-                LoanOid = Loan.Oid, 
-                FirstInstance = DateTime.Today, 
-                DisplayName = "Principal Disbursed", 
-                IsDisbursal = true 
+                LoanID = Loan.LoanID, 
+                DatePaid = DateTime.Today, 
+                Description = "Principal Disbursed", 
+                ShouldDisburse = true 
             };
-            var dialog = new PrincipalDialog() { Owner = LQTLVZJLDNRCBHSHNRND, DataContext = principalSetting };
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new PrincipalDialog(), principalSetting, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(principalSetting);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, principalSetting.FirstInstance);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, principalSetting.DatePaid);
             }
         }
 
@@ -120,18 +118,17 @@ namespace MoneylenderInterface.Controls
             if (SelectedPrincipal == null) return;
             // The old date is saved before the edit, so a disbursal moved earlier or later is
             // recalculated from whichever date comes first.
-            DateTime oldDate = SelectedPrincipal.FirstInstance;
+            DateTime oldDate = SelectedPrincipal.DatePaid;
             var newMod = new MoneylenderEntities3.Records.LoanPrincipalSetting();
             // The dialog edits a copy, so cancelling leaves the selected record unchanged. Only an
             // accepted dialog writes the copy.
             Evlatia.Common.CopyAllFields(SelectedPrincipal, newMod);
-            var dialog = new PrincipalDialog() { Owner = LQTLVZJLDNRCBHSHNRND, DataContext = newMod };
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new PrincipalDialog(), newMod, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(newMod);
                 // Recalculating from the earlier of the two dates covers both the old position,
                 // whose effect is removed, and the new one.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, Evlatia.Common.Earlier(newMod.FirstInstance, oldDate));
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(newMod.DatePaid, oldDate));
             }
         }
 
@@ -139,10 +136,10 @@ namespace MoneylenderInterface.Controls
         {
             if (SelectedPrincipal == null) return;
             if (Common.WarningQuestion("Are you sure you want to delete the principal disbursal for " +
-                SelectedPrincipal.getDescription() + "?", "Confirm Delete"))
+                SelectedPrincipal.TextLabel + "?", "Confirm Delete"))
             {
                 XQWPJMRFJSXKSBHTDVZL.Delete(SelectedPrincipal);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, SelectedPrincipal.FirstInstance);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedPrincipal.DatePaid);
             }
         }
 
@@ -153,18 +150,17 @@ namespace MoneylenderInterface.Controls
             // If there is no primary borrower, or it has no Borrower record, the agreement prints
             // with an empty borrower name.
             var primary = BorrowerSettings.FirstOrDefault(x => x.IsPrimaryBorrower);
-            if (primary != null && primary.Borrower != null) borrower = primary.Borrower.getName();
+            if (primary != null && primary.Borrower != null) borrower = primary.Borrower.FormattedName;
             var context = new MoneylenderInterface.Templates.DisbursalAgreementContextVM()
             {
-                Amount = SelectedPrincipal.Amount,
-                InterestRate = SelectedPrincipal.InterestRate,
-                StartDate = SelectedPrincipal.FirstInstance,
-                WrittenDate = SelectedPrincipal.WrittenDate,
+                Amount = SelectedPrincipal.PrincipalAmount,
+                InterestRate = InterestRateSettings.LastOrDefault(r => r.FirstInstance <= SelectedPrincipal.DatePaid)?.Rate ?? 0,
+                StartDate = SelectedPrincipal.DatePaid,
+                WrittenDate = DateTime.Today,
                 Borrower = borrower
             };
             var template = new MoneylenderInterface.Templates.PrintTemplateVM(XQWPJMRFJSXKSBHTDVZL, Loan, context);
-            var dialog = new MoneylenderInterface.Templates.PrintTemplate() { DataContext = template, Owner = LQTLVZJLDNRCBHSHNRND };
-            dialog.ShowDialog();
+            Common.ShowDialog(() => new MoneylenderInterface.Templates.PrintTemplate(), template, LQTLVZJLDNRCBHSHNRND);
         }
 
         #endregion
@@ -173,7 +169,7 @@ namespace MoneylenderInterface.Controls
         private void refreshAdjustments()
         {
             Adjustments.Clear();
-            KXVPSJTQFZDSRVMJWLTJ.getAdjustmentMods().ToList().ForEach(addAdjustment);
+            KXVPSJTQFZDSRVMJWLTJ.getAdjustmentMods().ToList().ForEach(AddPeriodAdjustment);
         }
 
         public void addAdjustment()
@@ -181,18 +177,17 @@ namespace MoneylenderInterface.Controls
             if (Loan == null) return;
             var adjustment = new MoneylenderEntities3.Records.LoanAdjustment()
             {
-                LoanOid = Loan.Oid,
-                FirstInstance = DateTime.Today,
-                AccountEffect = MoneylenderEntities3.Records.AccountType.Unknown,
-                SpecialCode = MoneylenderEntities3.AdjustmentSpecialMarkers.None,
+                LoanID = Loan.LoanID,
+                AdjustmentDate = DateTime.Today,
+                Account = MoneylenderEntities3.Records.AccountType.Principal,
+                SpecialMarker = MoneylenderEntities3.AdjustmentSpecialMarkers.None,
                 Amount = 0,
             };
-            var dialog = new AdjustmentDialog() { DataContext = adjustment, Owner = LQTLVZJLDNRCBHSHNRND};
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new AdjustmentDialog(), adjustment, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(adjustment);
-                // Adjustments recalculate from Prior rather than FirstInstance.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, adjustment.Prior);
+                // Adjustments recalculate from their own date.
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, adjustment.AdjustmentDate);
             }
         }
 
@@ -201,14 +196,13 @@ namespace MoneylenderInterface.Controls
             if (!HasAdjustment) return;
             // Prior is read before copying, because the dialog may change the copy's Prior.
             // Recalculation needs the earlier of the old and new values.
-            var oldPrior = SelectedAdjustment.Prior;
+            var oldPrior = SelectedAdjustment.AdjustmentDate;
             var newAdjustment = new MoneylenderEntities3.Records.LoanAdjustment();
             Evlatia.Common.CopyAllFields(SelectedAdjustment, newAdjustment);
-            var dialog = new AdjustmentDialog() { DataContext = newAdjustment, Owner = LQTLVZJLDNRCBHSHNRND };
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new AdjustmentDialog(), newAdjustment, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(newAdjustment);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, Evlatia.Common.Earlier(oldPrior, newAdjustment.Prior));
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(oldPrior, newAdjustment.AdjustmentDate));
             }
         }
 
@@ -220,10 +214,10 @@ namespace MoneylenderInterface.Controls
             if (SelectedAdjustments.Count < 2)
             {
                 if (Common.WarningQuestion("Are you sure you want to delete the adjustment "
-                    + SelectedAdjustment.getDescription() + "?", "Confirm Delete"))
+                    + SelectedAdjustment.TextLabel + "?", "Confirm Delete"))
                 {
                     XQWPJMRFJSXKSBHTDVZL.Delete(SelectedAdjustment);
-                    XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, SelectedAdjustment.Prior);
+                    XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedAdjustment.AdjustmentDate);
                 }
             }
             else
@@ -237,10 +231,10 @@ namespace MoneylenderInterface.Controls
                     var prior = DateTime.MaxValue;
                     foreach (var ld in SelectedAdjustments)
                     {
-                        prior = Evlatia.Common.Earlier(prior, ld.Prior);
+                        prior = Evlatia.Common.Earlier(prior, ld.AdjustmentDate);
                         XQWPJMRFJSXKSBHTDVZL.Delete(ld);
                     }
-                    XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, prior);
+                    XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, prior);
                 }
             }
         }
@@ -251,7 +245,7 @@ namespace MoneylenderInterface.Controls
         private void refreshInterestRates()
         {
             InterestRateSettings.Clear();
-            KXVPSJTQFZDSRVMJWLTJ.getInterestRateMods().ToList().ForEach(addInterestRate);
+            KXVPSJTQFZDSRVMJWLTJ.getInterestRateMods().ToList().ForEach(AddPeriodInterestChangesSetting);
         }
 
         public void addInterestRate()
@@ -260,31 +254,30 @@ namespace MoneylenderInterface.Controls
 
             var newRate = new MoneylenderEntities3.Records.LoanInterestSetting()
             {
-                LoanOid = Loan.Oid,
+                LoanID = Loan.LoanID,
                 FirstInstance = DateTime.Today,
                 ScheduleType = ScheduleTypes.Monthly,
             };
 
-            // The first listed rate supplies the default settings, so a new rate carries forward
-            // the same rate terms and schedule and only needs a new date.
-            var last = InterestRateSettings.FirstOrDefault();
+            // The latest rate (the list is oldest first) supplies the default settings, so a new
+            // rate carries forward the same rate terms and schedule and only needs a new date.
+            var last = InterestRateSettings.LastOrDefault();
             if (last != null)
             {
                 // Pre-populate with default settings.
-                newRate.AnnualRate = last.AnnualRate;
-                newRate.MarginRate = last.MarginRate;
-                newRate.AccrueInAdvance = last.AccrueInAdvance;
+                newRate.Rate = last.Rate;
+                newRate.MinVariableRate = last.MinVariableRate;
+                newRate.FollowPaymentSchedule = last.FollowPaymentSchedule;
                 newRate.InterestType = last.InterestType;
-                newRate.DayOfMonth = last.DayOfMonth;
-                newRate.LookBackDays = last.LookBackDays;
+                newRate.VariableRate = last.VariableRate;
+                newRate.PrimeIndexID = last.PrimeIndexID;
                 newRate.ScheduleType = last.ScheduleType;
             }
             var vm = new InterestVM(XQWPJMRFJSXKSBHTDVZL, Loan, newRate);
-            var dialog = new InterestDialog() { DataContext = vm, Owner = LQTLVZJLDNRCBHSHNRND };
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new InterestDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(newRate);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, newRate.FirstInstance);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, newRate.FirstInstance);
             }
         }
 
@@ -297,23 +290,22 @@ namespace MoneylenderInterface.Controls
             // recalculated from the earliest affected point.
             var oldDate = SelectedInterestRate.FirstInstance;
             var vm = new InterestVM(XQWPJMRFJSXKSBHTDVZL, Loan, editRate);
-            var dialog = new InterestDialog() { DataContext = vm, Owner = LQTLVZJLDNRCBHSHNRND };
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new InterestDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 // A non-advance, non-constant rate on the Occurrence (Once) schedule that starts
                 // on or after the first principal disbursal produces zero interest. The user is
                 // warned, but the record is still saved.
-                if (!editRate.AccrueInAdvance && editRate.ScheduleType == ScheduleTypes.Occurrence
-                    && editRate.InterestType != MoneylenderEntities3.Records.LoanInterestTypes.Constant 
+                if (!editRate.FollowPaymentSchedule && editRate.ScheduleType == ScheduleTypes.Once
+                    && editRate.InterestType != MoneylenderEntities3.Records.LoanInterestTypes.FixedCurrencyAmount 
                     && PrincipalSettings.Any() &&
-                    PrincipalSettings.Min(p => p.FirstInstance) >= editRate.FirstInstance)
+                    PrincipalSettings.Min(p => p.DatePaid) >= editRate.FirstInstance)
                     Common.WarningMessage("Warning: Using the selected settings, the interest from this setting "
                         + "will be zero.  Interest is earned over time, which is counter-intuitive when using the "
                         + "Once schedule type.  If you do not want the interest to be zero, set the Effective Date "
                         + "on this record to the date of the first payment.");
                 
                 XQWPJMRFJSXKSBHTDVZL.Write(editRate);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, Evlatia.Common.Earlier(editRate.FirstInstance, oldDate));
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(editRate.FirstInstance, oldDate));
             }
         }
 
@@ -321,10 +313,10 @@ namespace MoneylenderInterface.Controls
         {
             if (SelectedInterestRate == null) return;
             if (Common.WarningQuestion("Are you sure you want to delete the interest rate " +
-                SelectedInterestRate.getDescription() + "?", "Confirm Delete"))
+                SelectedInterestRate.TextLabel + "?", "Confirm Delete"))
             {
                 XQWPJMRFJSXKSBHTDVZL.Delete(SelectedInterestRate);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, SelectedInterestRate.FirstInstance);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedInterestRate.FirstInstance);
             }
         }
 
@@ -334,7 +326,7 @@ namespace MoneylenderInterface.Controls
         private void refreshLateFees()
         {
             LateFeeSettings.Clear();
-            KXVPSJTQFZDSRVMJWLTJ.getLateFeeMods().ToList().ForEach(addLateFee);
+            KXVPSJTQFZDSRVMJWLTJ.getLateFeeMods().ToList().ForEach(AddPeriodLateFeeChangesSetting);
         }
 
         public void addLateFee()
@@ -343,17 +335,16 @@ namespace MoneylenderInterface.Controls
 
             var newFee = new MoneylenderEntities3.Records.LoanLateFeeSetting()
             {
-                LoanOid = Loan.Oid,
-                FirstInstance = DateTime.Today,
+                LoanID = Loan.LoanID,
+                EffectiveDate = DateTime.Today,
             };
             var vm = new LoanLateFeeVM(newFee,
-                Loan.UseCustomGracePeriod == int.MinValue
-                ? Common.currentSettings.GracePeriod : Loan.UseCustomGracePeriod);
-            var dialog = new LoanLateFeeDialog() { Owner = LQTLVZJLDNRCBHSHNRND, DataContext = vm };
-            if (dialog.ShowDialog() == true)
+                Loan.GracePeriod == int.MinValue
+                ? Common.currentSettings.GracePeriod : Loan.GracePeriod);
+            if (Common.ShowDialog(() => new LoanLateFeeDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(newFee);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, newFee.Prior);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, newFee.EffectiveDate);
             }
         }
 
@@ -363,17 +354,16 @@ namespace MoneylenderInterface.Controls
             var newFee = new MoneylenderEntities3.Records.LoanLateFeeSetting();
             Evlatia.Common.CopyAllFields(SelectedLateFee, newFee);
             var vm = new LoanLateFeeVM(newFee,
-                Loan.UseCustomGracePeriod == int.MinValue
-                ? Common.currentSettings.GracePeriod : Loan.UseCustomGracePeriod);
+                Loan.GracePeriod == int.MinValue
+                ? Common.currentSettings.GracePeriod : Loan.GracePeriod);
 
-            var dialog = new LoanLateFeeDialog() { Owner = LQTLVZJLDNRCBHSHNRND, DataContext = vm };
-            var oldRealPrior = newFee.Prior;
+            var oldRealPrior = newFee.EffectiveDate;
             // Captured before the dialog opens, because the dialog edits newFee in place and its
-            // Prior may change; recalculation starts from the earlier of the old and new Prior.
-            if (dialog.ShowDialog() == true)
+            // date may change; recalculation starts from the earlier of the old and new date.
+            if (Common.ShowDialog(() => new LoanLateFeeDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(newFee);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, Evlatia.Common.Earlier(newFee.Prior, oldRealPrior));
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(newFee.EffectiveDate, oldRealPrior));
             }
         }
 
@@ -381,10 +371,10 @@ namespace MoneylenderInterface.Controls
         {
             if (SelectedLateFee == null) return;
             if (Common.WarningQuestion("Are you sure you want to delete the late fee for "
-                + SelectedLateFee.ToString(XQWPJMRFJSXKSBHTDVZL.PortfolioSettings) + "?", "Confirm Delete"))
+                + SelectedLateFee.CreateLateFeeTextLabel(XQWPJMRFJSXKSBHTDVZL.PortfolioSettings) + "?", "Confirm Delete"))
             {
                 XQWPJMRFJSXKSBHTDVZL.Delete(SelectedLateFee);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, SelectedLateFee.Prior);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedLateFee.EffectiveDate);
             }
         }
 
@@ -394,7 +384,7 @@ namespace MoneylenderInterface.Controls
         private void refreshFees()
         {
             OtherFeeSettings.Clear();
-            KXVPSJTQFZDSRVMJWLTJ.getOtherFeeMods().ToList().ForEach(addFee);
+            KXVPSJTQFZDSRVMJWLTJ.getOtherFeeMods().ToList().ForEach(AddPeriodOtherFeeChangesSetting);
         }
 
         /// <summary>
@@ -406,14 +396,12 @@ namespace MoneylenderInterface.Controls
             if (Loan == null) return false;
             var newFee = new MoneylenderEntities3.Records.LoanOtherFeeSettings()
             {
-                LoanOid = Loan.Oid,
+                LoanID = Loan.LoanID,
                 FirstInstance = DateTime.Today,
-                ScheduleType = ScheduleTypes.Occurrence,
-                ApplyTime = Loan.FeeApplyTime
+                ScheduleType = ScheduleTypes.Once,
             };
             var vm = new FeeDialogVM(newFee);
-            var dialog = new FeeDialog() { DataContext = vm, Owner = LQTLVZJLDNRCBHSHNRND };
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new FeeDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(newFee);
                 // A caller may pass an earlier date to widen the recalculation window. The
@@ -423,7 +411,7 @@ namespace MoneylenderInterface.Controls
                     preferredDate = Evlatia.Common.Earlier(preferredDate.Value, newFee.FirstInstance);
                 else
                     preferredDate = newFee.FirstInstance;
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, preferredDate.Value);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, preferredDate.Value);
                 return true;
             }
             return false;
@@ -435,14 +423,12 @@ namespace MoneylenderInterface.Controls
             var newFee = new MoneylenderEntities3.Records.LoanOtherFeeSettings();
             Evlatia.Common.CopyAllFields(SelectedFee, newFee);
             var vm = new FeeDialogVM(newFee);
-            var dialog = new FeeDialog() { DataContext = vm, Owner = LQTLVZJLDNRCBHSHNRND };
-
-            if (dialog.ShowDialog() == true)
+            if (Common.ShowDialog(() => new FeeDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 XQWPJMRFJSXKSBHTDVZL.Write(newFee);
                 // SelectedFee still holds the pre-edit date because only the copy was edited, so
                 // it supplies the old date here.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, 
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, 
                     Evlatia.Common.Earlier(SelectedFee.FirstInstance, newFee.FirstInstance));
             }
         }
@@ -451,10 +437,10 @@ namespace MoneylenderInterface.Controls
         {
             if (SelectedFee == null) return;
             if (Common.WarningQuestion("Are you sure you want to delete the fee " +
-                SelectedFee.getTypeName() + "?", "Confirm Delete"))
+                SelectedFee.TextLabel + "?", "Confirm Delete"))
             {
                 XQWPJMRFJSXKSBHTDVZL.Delete(SelectedFee);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.Oid, SelectedFee.FirstInstance);
+                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedFee.FirstInstance);
             }
         }
 
@@ -464,19 +450,12 @@ namespace MoneylenderInterface.Controls
         private void setupMetro2()
         {
             var vm = new MoneylenderInterface.Interop.Metro2.LoanMetro2DataVM() { ShowOngoingValues = true };
-            vm.Initialize(Loan);
-            var content = new MoneylenderInterface.Interop.Metro2.LoanMetro2Data() { DataContext = vm };
-            var dialog = new MoneylenderInterface.BackplaneProcess.SingleStepWindow()
-            {
-                DataContext = content,
-                Owner = LQTLVZJLDNRCBHSHNRND,
-                Title = "Loan Metro2 Settings"
-            };
-            if (dialog.ShowDialog() == true)
+            vm.LoadFromModel(Loan);
+            if (Common.ShowDialog(() => new MoneylenderInterface.BackplaneProcess.SingleStepWindow() { Title = "Loan Metro2 Settings" }, new MoneylenderInterface.Interop.Metro2.LoanMetro2Data() { DataContext = vm }, LQTLVZJLDNRCBHSHNRND) == true)
             {
                 // Dialog values are copied onto the loan only when accepted, then the loan itself
                 // is saved.
-                vm.Finish(Loan);
+                vm.SyncToModel(Loan);
                 XQWPJMRFJSXKSBHTDVZL.Write(Loan);
             }
         }

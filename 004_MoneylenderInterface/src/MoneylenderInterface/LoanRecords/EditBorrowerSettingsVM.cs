@@ -100,7 +100,7 @@ namespace MoneylenderInterface.LoanRecords
             var borrowerCopy = new Borrower();
             Evlatia.Common.Copy(SelectedBorrower, borrowerCopy);
 
-            if (ViewModels.Wizards.WizardManager.EditBorrower(_portfolioAccess, borrowerCopy, OwnerWindow))
+            if (ViewModels.Wizards.WizardManager.WizardCreateBorrower(_portfolioAccess, borrowerCopy, OwnerWindow))
                 SelectedBorrower = borrowerCopy;
         }
 

@@ -239,7 +239,7 @@ namespace MoneylenderInterface.LoanRecords
 			// Edits go to a copy so a cancelled wizard leaves SelectedLender untouched.
 			Lender clone = new Lender();
 			Evlatia.Common.CopyProperties(this.SelectedLender, clone, Array.Empty<string>());
-			if (WizardManager.CreateAndSaveLender(this._service, clone, this.myView))
+			if (WizardManager.WizardCreateLender(this._service, clone, this.myView))
 			{
 				// Takes the copy only after the wizard reports a save.
 				this.SelectedLender = clone;

@@ -22,7 +22,7 @@ namespace MoneylenderInterface.LoanRecords
 			Common.BindNumber(this.txtAmount, TextBox.TextProperty, false);
 			// Clears designer items so the list holds only the configured descriptions.
 			this.cmbDescription.Items.Clear();
-			(from x in Common.currentSettings.GetLoanExpensesByUse().Split(new char[]
+			(from x in Common.currentSettings.ExpenseCategories.Split(new char[]
 			{
 				'\r',
 				'\n'

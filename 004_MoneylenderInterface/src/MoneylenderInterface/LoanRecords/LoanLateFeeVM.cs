@@ -37,9 +37,9 @@ namespace MoneylenderInterface.LoanRecords
 		{
 			this._loanGrace = LoanGrace;
 			this.Fee = fee;
-			this.DisplayGrace = fee.GetGrace();
+			this.DisplayGrace = fee.GracePeriod;
 			// int.MinValue stored as grace marks a fee that follows the loan's grace.
-			this.UseLoanGrace = (fee.GetGrace() == -2147483648);
+			this.UseLoanGrace = (fee.GracePeriod == -2147483648);
 		}
 
 		public bool UseLoanGrace
@@ -54,7 +54,7 @@ namespace MoneylenderInterface.LoanRecords
 				if (value)
 				{
 					// Stores the marker and shows the loan's grace instead of the fee's own.
-					this.Fee.SetGrace(-2147483648);
+					this.Fee.GracePeriod = -2147483648;
 					this.DisplayGrace = this._loanGrace;
 				}
 			}
@@ -72,7 +72,7 @@ namespace MoneylenderInterface.LoanRecords
 				// While loan grace is in use, the shown value never overwrites the marker.
 				if (!this.UseLoanGrace)
 				{
-					this.Fee.SetGrace(this.DisplayGrace);
+					this.Fee.GracePeriod = this.DisplayGrace;
 				}
 			}
 		}

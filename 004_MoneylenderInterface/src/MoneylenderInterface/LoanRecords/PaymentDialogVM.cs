@@ -28,7 +28,7 @@ namespace MoneylenderInterface.LoanRecords
 			database = Store;
 			// Custom field values are loaded for this payment's record ID, so Payment must be
 			// non-null before this line runs.
-			Customs = new CustomValuesVM(Store, RecordID.CCC_Payment, Payment.GetRecordID());
+			Customs = new CustomValuesVM(Store, RecordID.Payment, Payment.PaymentID);
 		}
 
 		public Payment Payment

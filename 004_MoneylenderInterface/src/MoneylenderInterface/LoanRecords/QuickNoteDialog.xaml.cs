@@ -20,7 +20,7 @@ namespace MoneylenderInterface.LoanRecords
             {
                 // Keeps the note's day and takes only SelectedTime's time of day, so 09:00 with
                 // 14:30 picked becomes 14:30 that same day.
-                model.Note.When = model.Note.When.Date.Add(model.SelectedTime.TimeOfDay);
+                model.Note.NoteDate = model.Note.NoteDate.Date.Add(model.SelectedTime.TimeOfDay);
             }
 
             // Accepts even without a QuickNoteViewModel, leaving everything unchanged.

@@ -27,14 +27,14 @@ namespace MoneylenderInterface.ViewModels.Loans
 
             // Only these derived loan types offer a payment schedule; every other type, including
             // any added later, gets false.
-            LoanType LT = Loan.GetDerivedLoanType();
+            LoanType LT = Loan.LoanType;
             if (
-                LT == LoanType.PAWN ||
-                LT == LoanType.INSTALLMENT ||
-                LT == LoanType.ADB ||
-                LT == LoanType.SALE ||
-                LT == LoanType.PSFILL ||
-                LT == LoanType.SELL_SIGN)
+                LT == LoanType.Payday ||
+                LT == LoanType.Amortized ||
+                LT == LoanType.LineOfCreditADB ||
+                LT == LoanType.Precomputed ||
+                LT == LoanType.FixedSchedule ||
+                LT == LoanType.ExplicitAmortization)
                 AllowSchedule = true;
             else
                 AllowSchedule = false;
@@ -42,10 +42,10 @@ namespace MoneylenderInterface.ViewModels.Loans
             Interest = LoanInterest;
             // Prime indexes are sorted by name, then a placeholder with an empty GUID goes first,
             // so the list always has at least one entry even when none are stored.
-            var PIs = Portfolio.Read<PrimeIndex>().OrderBy(o => o.GetPrimeName()).ToList();
+            var PIs = Portfolio.Read<PrimeIndex>().OrderBy(o => o.IndexName).ToList();
             var NoPrime = new PrimeIndex();
-            NoPrime.SetPrimeIndexGUID(Guid.Empty);
-            NoPrime.SetPrimeName("-does not vary with prime-");
+            NoPrime.PrimeIndexID = Guid.Empty;
+            NoPrime.IndexName = "-does not vary with prime-";
             PIs.Insert(0, NoPrime);
             PrimeIndexes = PIs;
         }
