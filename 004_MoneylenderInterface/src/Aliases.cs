@@ -18,6 +18,17 @@ global using BackgroundRunnerDialog = Moneylender.PortfolioFileOperations.Portfo
 global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioSettings = Preferences;
+global using NetworkListener = MoneylenderEntities3.NetworkListener;
+
+// The report and template screens: their base, command and password names, and the file of
+// templates opened beside the portfolio under the names its callers give it.
+global using BaseNotify = MoneylenderInterface.ViewModelBase;
+global using ActOnIt = Evlatia.RelayCommand;
+global using PasswordData = MoneylenderInterface.Views.File.PasswordPanel;
+global using PortfolioFile = MoneylenderInterface.OneFileStore;
+global using TemplatesPortfolio = MoneylenderInterface.OneFileStore;
+global using MoneylenderStore = MoneylenderInterface.OneFileStore;
+global using PortfolioDatabase = MoneylenderInterface.OneFileStore;
 
 // The loan details panel, its dialogs and escrow.
 global using RCWBLRXZCLWXTDPWVFJL = MoneylenderInterface.ViewModelBase;
@@ -41,3 +52,4 @@ global using ObservableLoanSummary = MoneylenderEntities3.LoanData;
 global using CSGCSRDQRHLLDKVJZVQZ = MoneylenderEntities3.LoanData;
 global using CalculationSettings = Preferences;
 global using ObservableModelBase = MoneylenderInterface.ViewModelBase;
+global using QTVNQGCZHJCZLDNNFDDM = MoneylenderInterface.ViewModels.Wizards.NewLoanWizardVM;

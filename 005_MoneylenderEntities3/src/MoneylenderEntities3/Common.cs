@@ -41,6 +41,7 @@ namespace MoneylenderEntities3
         /// An amount rounded as the open portfolio rounds money.
         /// </summary>
         public static double RoundAmount(double amount) => Settings.RoundAmount(amount);
+        public static double RoundCurrency(double amount) => Settings.RoundCurrency(amount);
 
         /// <summary>
         /// An amount written in the open portfolio's currency format.
@@ -63,6 +64,14 @@ namespace MoneylenderEntities3
                     continue;
                 property.SetValue(target, property.GetValue(source, null), null);
             }
+        }
+
+        /// <summary>
+        /// The WPF colour of a colour stored as ARGB (template items keep their colours so).
+        /// </summary>
+        public static System.Windows.Media.Color GetColor(int argb)
+        {
+            return System.Windows.Media.Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
         }
 
         public void SetDemoMode(bool demoMode)
