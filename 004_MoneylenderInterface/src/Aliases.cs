@@ -53,3 +53,22 @@ global using CSGCSRDQRHLLDKVJZVQZ = MoneylenderEntities3.LoanData;
 global using CalculationSettings = Preferences;
 global using ObservableModelBase = MoneylenderInterface.ViewModelBase;
 global using QTVNQGCZHJCZLDNNFDDM = MoneylenderInterface.ViewModels.Wizards.NewLoanWizardVM;
+// The new-loan, borrower and lender wizards: their base and command names, and the plain schedule
+// the amortized wizard places its first payment with.
+global using BaseViewModel = MoneylenderInterface.ViewModelBase;
+global using DoSomethingCommand = Evlatia.RelayCommand;
+global using DoSomethingCmd = Evlatia.RelayCommand;
+global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
+global using BackplaneBase = MoneylenderInterface.ViewModelBase;
+
+// The Tools menu's windows: their bases and command, the loan records they read (one loan's
+// record set), the portfolio file loans are exported to, and the main view model they are handed.
+global using NotifyingObject = MoneylenderInterface.ViewModelBase;
+global using NotifyBase = MoneylenderInterface.ViewModelBase;
+global using DelegateCommand = Evlatia.RelayCommand;
+global using LoanManager = MoneylenderEntities3.LoanData;
+global using LoanLateFeeSettingsSetter = MoneylenderEntities3.LoanData;
+global using LoanBundle = MoneylenderEntities3.LoanData;
+global using VaultFile = MoneylenderEntities3.FilePortfolio;
+global using MainWindowVM = MoneylenderInterface.MainVM;
+global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;

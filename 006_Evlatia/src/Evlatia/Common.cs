@@ -162,5 +162,19 @@ namespace Evlatia
         public static void CopyPropertiesTo(this object source, object target, params string[] except) { CopyProperties(source, target, except); }
         public static void CopyPublicFieldsTo(this object source, object target) { CopyProperties(source, target); }
         public static DateTime Earliest(this DateTime first, DateTime second) { return MinDate(first, second); }
-}
+
+        /// <summary>
+        /// CopyProperties, and the public fields target has under the same name and type as well.
+        /// </summary>
+        public static void CopyFieldsAndProperties(object source, object target)
+        {
+            CopyProperties(source, target);
+            foreach (var field in source.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+            {
+                var targetField = target.GetType().GetField(field.Name);
+                if (targetField != null && !targetField.IsInitOnly && !targetField.IsStatic && targetField.FieldType == field.FieldType)
+                    targetField.SetValue(target, field.GetValue(source));
+            }
+        }
+    }
 }
