@@ -176,5 +176,24 @@ namespace Evlatia
                     targetField.SetValue(target, field.GetValue(source));
             }
         }
+
+        /// <summary>
+        /// An ABA routing number: nine digits whose check sum (weights 3, 7, 1 repeated) is a
+        /// multiple of ten, e.g. "021000021".
+        /// </summary>
+        public static bool IsValidRoutingNumber(string routing)
+        {
+            if (routing == null || routing.Length != 9)
+                return false;
+            int[] weights = { 3, 7, 1 };
+            int sum = 0;
+            for (int i = 0; i < 9; i++)
+            {
+                if (!char.IsDigit(routing[i]))
+                    return false;
+                sum += weights[i % 3] * (routing[i] - '0');
+            }
+            return sum % 10 == 0;
+        }
     }
 }
