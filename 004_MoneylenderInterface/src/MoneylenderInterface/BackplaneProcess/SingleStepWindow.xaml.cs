@@ -2,12 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Linq.Expressions;
 using System.Windows.Controls.Primitives;
-using Nyx.PluginInterface;
-using Nyx.UI.Pages;
-using Nyx.UI.Controls;
-using Nyx.UI.Model.ViewModel;
-using Nyx.UI.Model.Plugin;
-using Nyx.UI;
 
 namespace MoneylenderInterface.BackplaneProcess
 {
