@@ -72,5 +72,4 @@ global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 
 // Imports, exports and AutoPay.
-global using NotifyPropertyChangedBase = MoneylenderInterface.ViewModelBase;
 global using Metro2Export = Metro2ReportBuilder;
