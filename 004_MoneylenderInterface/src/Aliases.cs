@@ -73,3 +73,10 @@ global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 
 // Imports, exports and AutoPay.
 global using Metro2Export = Metro2ReportBuilder;
+global using Account = MoneylenderEntities3.LoanData;
+global using NotifyPropertyChanged = MoneylenderInterface.ViewModelBase;
+global using AutoPayProtocol = AutoPayTask;
+global using PortfolioActivity = IntegrationStatus;
+global using AutoPayRecurrence = RecurrenceSettings;
+global using BankAccountRequest = AutoPayIntercom.BankAccountInfo;
+global using EditAutoPayment = MoneylenderInterface.Interop.AutoPay.EditRecurringAutoPayment;

@@ -1,4 +1,6 @@
 using System;
+using System.Windows;
+using MoneylenderBusiness.Generic;
 
 namespace MoneylenderInterface
 {
@@ -10,6 +12,8 @@ namespace MoneylenderInterface
         public static void MessageBoxExclaim(string text) => ShowMessage(text);
 
         public static void OpenURL(string url) => BrowseTo(url);
+
+        public static void BindToDependencyProperty(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);
 
         /// <summary>
         /// An amount rounded to the cent, halves away from zero.

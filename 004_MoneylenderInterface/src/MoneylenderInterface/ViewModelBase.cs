@@ -45,5 +45,8 @@ namespace MoneylenderInterface
                 OnPropertyChanged(name);
             return true;
         }
+
+        // The spelling of the AutoPay window.
+        protected bool RaiseAndSetIfChanged<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
     }
 }

@@ -9,9 +9,6 @@ using MoneylenderEntities3.Records;
 using Evlatia;
 using Evlatia.Scheduling;
 using MineDex;
-using Nyx.Validation;
-using Nyx.ViewModels.BaseClasses;
-using Nyx.ViewModels.Commands;
 using Moneylender2;
 using MoneylenderInterface.Interop.AutoPay;
 using MoneylenderInterface.ViewModels.Wizards;
@@ -37,7 +34,7 @@ namespace MoneylenderInterface.Interop.AutoPay
         private bool mConnected;
         private bool mConnectionFailed;
         private List<AutoPayPayment> mActivity;
-        private AutoPayClient mAPcon;
+        private Nyx.Network.NyxConnection mAPcon;
         private AutoPayProtocol mAPp;
         private IdentifyPortfolioResponses mIdentified;
         private string mConnectionError;
@@ -81,8 +78,8 @@ namespace MoneylenderInterface.Interop.AutoPay
             mPayments = new ObservableCollection<AutoPayPayment>();
             mPortfolioActivity = new PortfolioActivity
             {
-                HasActivity = false,
-                LastActivity = DateTime.MinValue
+                IsActive = false,
+                LastInvite = DateTime.MinValue
             };
             mCanInvite = true;
             mTemporaryMessage = "Temporary message goes here to let the user know that Moneylender is requesting info from the AutoPayServer.";
@@ -98,8 +95,8 @@ namespace MoneylenderInterface.Interop.AutoPay
             mPayments = new ObservableCollection<AutoPayPayment>();
             mPortfolioActivity = new PortfolioActivity
             {
-                HasActivity = false,
-                LastActivity = DateTime.MinValue
+                IsActive = false,
+                LastInvite = DateTime.MinValue
             };
             mCanInvite = true;
             mTemporaryMessage = "Temporary message goes here to let the user know that Moneylender is requesting info from the AutoPayServer.";
@@ -120,17 +117,17 @@ namespace MoneylenderInterface.Interop.AutoPay
             // fields below are filled and no connection is attempted.
             if (CheckContactInfo()) return;
 
-            ReturnFee = account.Loan.ReturnFee;
-            EnableAutoPay = account.Loan.AutoPayEnabled;
+            ReturnFee = account.Loan.AutoPaymentReturnFee;
+            EnableAutoPay = account.Loan.AutoPaymentEnabled;
             AccountNumber = account.Loan.AccountNumber;
-            LenderName = account.Lender.Name;
+            LenderName = account.Lender.ToString();
             // Empty values are skipped. The physical address is added only when it differs from
             // the mailing address, so an identical address appears once rather than twice.
             List<string> options = new List<string>();
-            if (!string.IsNullOrEmpty(account.Loan.AutoPayIdentifier))
-                options.Add(account.Loan.AutoPayIdentifier);
-            if (!string.IsNullOrEmpty(account.Loan.Description))
-                options.Add(account.Loan.Description);
+            if (!string.IsNullOrEmpty(account.Loan.AutoPayIdentification))
+                options.Add(account.Loan.AutoPayIdentification);
+            if (!string.IsNullOrEmpty(account.Loan.Collateral))
+                options.Add(account.Loan.Collateral);
             if (!string.IsNullOrEmpty(account.Borrower.MailingAddress))
                 options.Add(account.Borrower.MailingAddress);
             if (!string.IsNullOrEmpty(account.Borrower.PhysicalAddress) &&
@@ -139,7 +136,7 @@ namespace MoneylenderInterface.Interop.AutoPay
             IdentifierOptions = options;
             // This can be null or empty when the loan has no identifier yet, and then it matches
             // none of the options.
-            SelectedIdentifier = account.Loan.AutoPayIdentifier;
+            SelectedIdentifier = account.Loan.AutoPayIdentification;
 
             // This connect runs on the calling thread, before any page is chosen. LoadAutoPay
             // connects again on a worker thread.
@@ -150,11 +147,11 @@ namespace MoneylenderInterface.Interop.AutoPay
                 // which shows the update message that ConnectToServer placed in mConnectionError.
                 switch (mIdentified)
                 {
-                    case IdentifyPortfolioResponses.Failed:
+                    case IdentifyPortfolioResponses.NotFound:
                         TemporaryMessage = "This portfolio is not registered with the AutoPay server.  Register this portfolio to your account from the main menu at Portfolio > AutoPay.";
                         break;
-                    case IdentifyPortfolioResponses.ConnectionFailed:
-                    case IdentifyPortfolioResponses.Exception:
+                    case IdentifyPortfolioResponses.BadToken:
+                    case IdentifyPortfolioResponses.BadHash:
                         TemporaryMessage = "This portfolio's connection to your account does not match the server's records.  Re-connect the portfolio to your account from Portfolio > AutoPay.";
                         break;
                     default:
@@ -182,7 +179,7 @@ namespace MoneylenderInterface.Interop.AutoPay
         private void ReloadAccount()
         {
             WindowInitialize(
-                new Account(mAccount.MoneylenderDatabase, mAccount.Loan.ID));
+                new Account(mAccount.MoneylenderDatabase, mAccount.Loan.LoanID));
         }
 
         /// <summary>
@@ -191,10 +188,10 @@ namespace MoneylenderInterface.Interop.AutoPay
         private void LoadAutoPay()
         {
             // The loan is flagged and written only when it is not already enabled.
-            if (!mAccount.Loan.AutoPayEnabled)
+            if (!mAccount.Loan.AutoPaymentEnabled)
             {
-                mAccount.Loan.AutoPayEnabled = true;
-                mAccount.Loan.AutoPayChanged = true;
+                mAccount.Loan.AutoPaymentEnabled = true;
+                mAccount.Loan.AutoPaymentNeedUpdate = true;
                 ((IDataConnector)mAccount.MoneylenderDatabase).Write(mAccount.Loan);
             }
 
@@ -257,12 +254,12 @@ namespace MoneylenderInterface.Interop.AutoPay
             }
 
             AutoPayProtocol.PortfolioStatus portfolioStatus =
-                mAPp.GetPortfolioStatus(mAccount.Loan.ID);
+                mAPp.GetPortfolioStatus(mAccount.Loan.LoanID);
             if (portfolioStatus == null)
             {
                 return;
             }
-            Activity = portfolioStatus.Activity;
+            Activity = portfolioStatus.BorrowerStatus;
             // mActivity receives the payment list, not the Activity value.
             mActivity = portfolioStatus.Payments;
             Recurrence = portfolioStatus.Recurrence;
@@ -280,26 +277,26 @@ namespace MoneylenderInterface.Interop.AutoPay
             Connecting = true;
             try
             {
-                if (mAPcon != null && mAPcon.State != AutoPayConnection.Disconnected)
+                if (mAPcon != null && mAPcon.GetState() != System.Data.ConnectionState.Closed)
                 {
-                    mAPcon.Disconnect();
+                    mAPcon.Close();
                 }
 
-                mAPcon = new AutoPayClient(null);
-                mAPcon.Connect(AutoPayProtocol.ServerEndpoint);
+                mAPcon = new Nyx.Network.NyxConnection();
+                mAPcon.Connect(AutoPayProtocol.AutoPayEndpoint);
                 mAPp = new AutoPayProtocol();
-                mAPcon.RegisterProtocol(mAPp);
+                mAPcon.RegisterService(mAPp);
                 mIdentified = mAPp.IdentifyPortfolio(
                     mAccount.MoneylenderDatabase.PortfolioID,
-                    mAccount.MoneylenderDatabase.PortfolioSettings.AutoPayKey);
+                    mAccount.MoneylenderDatabase.PortfolioSettings.AutoPayToken);
 
                 if (mIdentified != IdentifyPortfolioResponses.Identified)
                 {
-                    mAPcon.Disconnect();
+                    mAPcon.Close();
                     mAPcon = null;
                 }
 
-                if (mIdentified == IdentifyPortfolioResponses.OutOfDate)
+                if (mIdentified == IdentifyPortfolioResponses.VersionMismatch)
                 {
                     mConnectionError = "Your copy of Moneylender is outdated.  You need to update to the latest version to continue using AutoPay.  From Moneylender's main menu, click File > Update to Latest Version.";
                 }
@@ -363,8 +360,8 @@ namespace MoneylenderInterface.Interop.AutoPay
                 // Only Scheduled or PendingApproval payments may be changed. EditPayment repeats
                 // this check.
                 CanModifyPayment = (SelectedPayment != null) &&
-                                   (SelectedPayment.Status == AutoPaymentStatus.Scheduled ||
-                                    SelectedPayment.Status == AutoPaymentStatus.PendingApproval);
+                                   (SelectedPayment.Status == AutoPaymentStatus.NotSubmitted ||
+                                    SelectedPayment.Status == AutoPaymentStatus.Pending);
             }
         }
 
@@ -545,15 +542,19 @@ namespace MoneylenderInterface.Interop.AutoPay
             if (SelectedPayment == null)
                 return;
 
-            if (SelectedPayment.Status != AutoPaymentStatus.Scheduled &&
-                SelectedPayment.Status != AutoPaymentStatus.PendingApproval) return;
+            if (SelectedPayment.Status != AutoPaymentStatus.NotSubmitted &&
+                SelectedPayment.Status != AutoPaymentStatus.Pending) return;
 
+            // The new payment is drawn from the chosen source of funds, or the borrower's first.
+            AutoPayPaymentMethod source = SelectedPaymentMethod ?? mAPp.GetPaymentMethods(mAccount.Borrower.BorrowerID).FirstOrDefault();
             AddPaymentRequest request = new AddPaymentRequest
             {
                 Amount = SelectedPayment.Amount,
-                PaymentDate = SelectedPayment.PaymentDate,
-                LoanID = mAccount.Loan.ID,
-                TrackingID = Guid.NewGuid()
+                Date = SelectedPayment.Date,
+                LoanID = mAccount.Loan.LoanID,
+                AutoPaymentID = Guid.NewGuid(),
+                FundsSourceID = source?.MethodID ?? Guid.Empty,
+                PaymentAccountType = source?.AccountType ?? PaymentAccountType.BankAccount
             };
             EditAutoPayment editWindow = new EditAutoPayment
             {
@@ -563,9 +564,9 @@ namespace MoneylenderInterface.Interop.AutoPay
             bool? editResult = editWindow.ShowDialog();
             if (editResult == true)
             {
-                if (mAPp.CancelPayment(SelectedPayment.TrackingID) == AutoPaymentStatus.Cancelled)
+                if (mAPp.DeletePayment(SelectedPayment.AutoPayID))
                 {
-                    if (mAPp.AddPayment(request).HasFlag(AddPaymentResponses.TrackingSent))
+                    if (mAPp.AddPayment(request).HasFlag(AddPaymentResponses.Success))
                     {
                         // The index is read before Remove, so the replacement goes back to the
                         // same position and the list stays in date order.
@@ -574,9 +575,9 @@ namespace MoneylenderInterface.Interop.AutoPay
                         Payments.Insert(index, new AutoPayPayment
                         {
                             Amount = request.Amount,
-                            PaymentDate = request.PaymentDate,
-                            TrackingID = request.TrackingID,
-                            Status = AutoPaymentStatus.PendingApproval
+                            Date = request.Date,
+                            AutoPayID = request.AutoPaymentID,
+                            Status = AutoPaymentStatus.Pending
                         });
                     }
                 }
@@ -591,7 +592,7 @@ namespace MoneylenderInterface.Interop.AutoPay
         {
             if (!Connected || SelectedPayment == null)
                 return;
-            if (mAPp.CancelPayment(SelectedPayment.TrackingID) == AutoPaymentStatus.Cancelled)
+            if (mAPp.DeletePayment(SelectedPayment.AutoPayID))
             {
                 Payments.Remove(SelectedPayment);
             }
@@ -601,7 +602,7 @@ namespace MoneylenderInterface.Interop.AutoPay
         {
             if (!Connected)
                 return;
-            if (mAPp.StopRecurrence(mAccount.Loan.ID))
+            if (mAPp.CancelRecurrence(mAccount.Loan.LoanID))
                 Recurrence = null;
         }
 
@@ -613,16 +614,16 @@ namespace MoneylenderInterface.Interop.AutoPay
         public void SaveReturnFee()
         {
             if (mAccount == null) return;
-            Loan loanToUpdate = ((IDataConnector)mAccount.MoneylenderDatabase).Read<Loan>(mAccount.Loan.ID);
-            loanToUpdate.ReturnFee = ReturnFee;
+            Loan loanToUpdate = ((IDataConnector)mAccount.MoneylenderDatabase).Read<Loan>(mAccount.Loan.LoanID);
+            loanToUpdate.AutoPaymentReturnFee = ReturnFee;
             ((IDataConnector)mAccount.MoneylenderDatabase).Write(loanToUpdate);
         }
 
         private void InviteBorrower()
         {
             if (!CanInvite) return;
-            if (mAPp.InviteBorrower(mAccount.Borrower.ID))
-                Common.ShowMessage("Enrollment invitation sent to " + mAccount.Borrower.Email);
+            if (mAccount.MoneylenderDatabase.AutoPayReInvite(mAccount.Loan.LoanID))
+                Common.ShowMessage("Enrollment invitation sent to " + mAccount.Borrower.EmailAddress);
             else
                 Common.ShowMessage("Unable to send invitation email.");
         }
@@ -634,13 +635,13 @@ namespace MoneylenderInterface.Interop.AutoPay
         /// </summary>
         private void EnrollLoan()
         {
-            mAccount.Loan.AutoPayIdentifier = SelectedIdentifier;
+            mAccount.Loan.AutoPayIdentification = SelectedIdentifier;
             ((IDataConnector)mAccount.MoneylenderDatabase).Write(mAccount.Loan);
             string msg;
-            if (mAccount.MoneylenderDatabase.AutoPayEnrollLoan(mAccount.Loan.ID, out msg))
+            if (mAccount.MoneylenderDatabase.AutoPayEnrollLoan(mAccount.Loan.LoanID, out msg))
             {
-                mAccount.MoneylenderDatabase.calculateLoan(mAccount.Loan.ID);
-                mAccount.MoneylenderDatabase.AutoPayReInvite(mAccount.Borrower.ID);
+                mAccount.MoneylenderDatabase.calculateLoan(mAccount.Loan.LoanID);
+                mAccount.MoneylenderDatabase.AutoPayReInvite(mAccount.Loan.LoanID);
                 ReloadAccount();
             }
             else
@@ -655,8 +656,8 @@ namespace MoneylenderInterface.Interop.AutoPay
         /// </summary>
         private void ResendLoan()
         {
-            mAccount.Loan.AutoPayEnabled = true;
-            mAccount.Loan.AutoPayChanged = true;
+            mAccount.Loan.AutoPaymentEnabled = true;
+            mAccount.Loan.AutoPaymentNeedUpdate = true;
             ((IDataConnector)mAccount.MoneylenderDatabase).Write(mAccount.Loan);
 
             Common.ShowMessage("Loan resend signaled.");
@@ -664,8 +665,8 @@ namespace MoneylenderInterface.Interop.AutoPay
 
         private void ResendBorrower()
         {
-            mAccount.Borrower.AutoPayEnabled = true;
-            mAccount.Borrower.AutoPayChanged = true;
+            mAccount.Borrower.AutoPayActive = true;
+            mAccount.Borrower.NeedsSync = true;
             ((IDataConnector)mAccount.MoneylenderDatabase).Write(mAccount.Borrower);
 
             Common.ShowMessage("Borrower resend signaled.");
@@ -673,7 +674,7 @@ namespace MoneylenderInterface.Interop.AutoPay
 
         private void ResendLender()
         {
-            mAccount.Lender.AutoPayChanged = true;
+            mAccount.Lender.NeedsSync = true;
             ((IDataConnector)mAccount.MoneylenderDatabase).Write(mAccount.Lender);
             Common.ShowMessage("Lender resend signaled.");
         }
@@ -681,13 +682,13 @@ namespace MoneylenderInterface.Interop.AutoPay
         private bool CheckContactInfo()
         {
             Borrower bw = mAccount.Borrower;
-            if (string.IsNullOrEmpty(bw.Email) ||
-                bw.Email.Length <= 4 ||
-                !bw.Email.Contains("@") ||
-                !bw.Email.Contains(".") ||
-                (!TextFunctions.IsValidPhone(bw.HomePhone) &&
-                 !TextFunctions.IsValidPhone(bw.WorkPhone) &&
-                 !TextFunctions.IsValidPhone(bw.CellPhone)) ||
+            if (string.IsNullOrEmpty(bw.EmailAddress) ||
+                bw.EmailAddress.Length <= 4 ||
+                !bw.EmailAddress.Contains("@") ||
+                !bw.EmailAddress.Contains(".") ||
+                (!TextFunctions.IsValidPhone(bw.DayPhone) &&
+                 !TextFunctions.IsValidPhone(bw.EveningPhone) &&
+                 !TextFunctions.IsValidPhone(bw.OtherPhone)) ||
                 string.IsNullOrEmpty(bw.MailingAddress) ||
                 string.IsNullOrEmpty(bw.MailingCity) ||
                 string.IsNullOrEmpty(bw.MailingState) ||
@@ -771,7 +772,7 @@ namespace MoneylenderInterface.Interop.AutoPay
 
         private void CopyBorrowerBank()
         {
-            AccountHolder = mAccount.Borrower.BankAccountHolder;
+            AccountHolder = mAccount.Borrower.AccountHolderName;
             RoutingNumber = mAccount.Borrower.BankRoutingNumber;
             BankAccountNumber = mAccount.Borrower.BankAccountNumber;
             IsChecking = mAccount.Borrower.BankIsChecking;
@@ -804,16 +805,16 @@ namespace MoneylenderInterface.Interop.AutoPay
 
             BankAccountRequest newBankAccountRequest = new BankAccountRequest
             {
-                AccountHolder = AccountHolder,
+                AccountHolderName = AccountHolder,
                 AccountNumber = BankAccountNumber,
-                IsBusiness = IsBusiness,
-                IsChecking = IsChecking,
-                Authorized = true,
-                BorrowerID = mAccount.Borrower.ID,
+                BankIsBusiness = IsBusiness,
+                BankIsChecking = IsChecking,
+                IsBorrower = true,
+                OwnerID = mAccount.Borrower.BorrowerID,
                 RoutingNumber = RoutingNumber
             };
 
-            if (!mAPp.SetBankAccount(newBankAccountRequest))
+            if (!mAPp.SendBankAccount(newBankAccountRequest))
             {
                 BankInfoErrors = "Failed to set the bank account at the AutoPay server.";
                 return;
@@ -868,9 +869,9 @@ namespace MoneylenderInterface.Interop.AutoPay
         private void ShowAddPayment()
         {
             TemporaryMessage = "";
-            PaymentAmount = mAccount.Loan.PaymentAmount;
+            PaymentAmount = mAccount.RegularPayments.LastOrDefault()?.PaymentAmount ?? 0;
             PaymentDate = DateTime.Today.AddDays(1);
-            PaymentMethods = mAPp.GetPaymentMethods(mAccount.Borrower.ID);
+            PaymentMethods = mAPp.GetPaymentMethods(mAccount.Borrower.BorrowerID);
 
             AddPaymentPage content = new AddPaymentPage { DataContext = this };
             CurrentContent = content;
@@ -907,22 +908,22 @@ namespace MoneylenderInterface.Interop.AutoPay
             AddPaymentRequest request = new AddPaymentRequest
             {
                 Amount = PaymentAmount,
-                PaymentDate = PaymentDate,
-                LoanID = mAccount.Loan.ID,
-                TrackingID = Guid.NewGuid(),
-                PaymentMethodID = SelectedPaymentMethod.ID,
-                PaymentMethodType = SelectedPaymentMethod.MethodType
+                Date = PaymentDate,
+                LoanID = mAccount.Loan.LoanID,
+                AutoPaymentID = Guid.NewGuid(),
+                FundsSourceID = SelectedPaymentMethod.MethodID,
+                PaymentAccountType = SelectedPaymentMethod.AccountType
             };
             // Without the TrackingSent flag nothing is added locally, but the window still goes
             // home.
-            if (mAPp.AddPayment(request).HasFlag(AddPaymentResponses.TrackingSent))
+            if (mAPp.AddPayment(request).HasFlag(AddPaymentResponses.Success))
             {
                 AutoPayPayment payment = new AutoPayPayment
                 {
                     Amount = request.Amount,
-                    TrackingID = request.TrackingID,
-                    Status = AutoPaymentStatus.PendingApproval,
-                    PaymentDate = request.PaymentDate
+                    AutoPayID = request.AutoPaymentID,
+                    Status = AutoPaymentStatus.Pending,
+                    Date = request.Date
                 };
                 Payments.Add(payment);
             }
@@ -934,17 +935,17 @@ namespace MoneylenderInterface.Interop.AutoPay
         private void ShowAddRecurrence()
         {
             TemporaryMessage = "";
-            PaymentAmount = mAccount.Loan.PaymentAmount;
+            PaymentAmount = mAccount.RegularPayments.LastOrDefault()?.PaymentAmount ?? 0;
             PaymentDate = DateTime.Today.AddDays(1);
             RecurrenceCapped = false;
             // The schedule defaults to the last payment setting's type, or BiWeekly when the loan
             // has none.
-            LoanPaymentSetting existRecurringPayment = mAccount.PaymentSettings.LastOrDefault();
+            LoanPaymentSetting existRecurringPayment = mAccount.RegularPayments.LastOrDefault();
             if (existRecurringPayment != null)
                 RecurrenceSchedule = existRecurringPayment.ScheduleType;
             else
-                RecurrenceSchedule = ScheduleTypes.BiWeekly;
-            PaymentMethods = mAPp.GetPaymentMethods(mAccount.Borrower.ID);
+                RecurrenceSchedule = ScheduleTypes.Biweekly;
+            PaymentMethods = mAPp.GetPaymentMethods(mAccount.Borrower.BorrowerID);
 
             AddRecurrencePage content = new AddRecurrencePage { DataContext = this };
             CurrentContent = content;
@@ -981,14 +982,13 @@ namespace MoneylenderInterface.Interop.AutoPay
             AddRecurrenceRequest args = new AddRecurrenceRequest
             {
                 Amount = PaymentAmount,
-                StartDate = PaymentDate,
-                Schedule = RecurrenceSchedule,
-                LoanID = mAccount.Loan.ID,
+                FirstInstance = PaymentDate,
+                ScheduleType = RecurrenceSchedule,
+                LoanID = mAccount.Loan.LoanID,
                 IsCapped = RecurrenceCapped,
-                HasLimit = RecurrenceCapped,
-                LimitAmount = PaymentAmount,
-                PaymentMethodID = SelectedPaymentMethod.ID,
-                PaymentMethodType = SelectedPaymentMethod.MethodType
+                PaymentCap = PaymentAmount,
+                FundsSourceID = SelectedPaymentMethod.MethodID,
+                PaymentAccountType = SelectedPaymentMethod.AccountType
             };
 
             // The result is not examined, and the window goes home either way.
@@ -1002,7 +1002,7 @@ namespace MoneylenderInterface.Interop.AutoPay
         /// </summary>
         public void Dispose()
         {
-            mAPcon?.Disconnect();
+            mAPcon?.Close();
         }
 
         private void ConnectWorker_DoWork(object sender, DoWorkEventArgs e)
@@ -1019,7 +1019,7 @@ namespace MoneylenderInterface.Interop.AutoPay
             Payments.Clear();
             if (mActivity == null)
                 return;
-            foreach (AutoPayPayment payment in mActivity.OrderBy(p => p.PaymentDate))
+            foreach (AutoPayPayment payment in mActivity.OrderBy(p => p.Date))
                 Payments.Add(payment);
 
             CurrentContent = new Overview {DataContext = this};

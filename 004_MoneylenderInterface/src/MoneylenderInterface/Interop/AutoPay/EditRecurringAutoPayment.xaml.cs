@@ -1,4 +1,3 @@
-using MoneylenderInterface.MoneylenderLite;
 using AutoPayIntercom;
 using System;
 using System.Windows;
