@@ -1,6 +1,4 @@
 using Microsoft.Win32;
-using MoneylenderInterface.Settings.MISMO;
-using MoneylenderResources;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,11 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using MoneylenderEntities;
-using MoneylenderEntities.Models;
-using MoneylenderEntities.Values;
 using MoneylenderInterface.Interop.Excel;
 using FendaFen;
-using EvlatiaNetwork;
 
 namespace MoneylenderInterface.Interop.Excel.Loans
 {

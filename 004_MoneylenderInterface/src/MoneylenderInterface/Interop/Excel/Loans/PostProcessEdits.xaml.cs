@@ -1,13 +1,10 @@
 using Microsoft.Win32;
 using MoneylenderEntities;
-using MoneylenderEntities.Models;
 using MoneylenderInterface.Interop.Excel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Microsoft.Office.Interop.Excel;
 using MineDex;
-using EvlatiaNetwork;
 
 namespace MoneylenderInterface.Interop.Excel.Loans
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using FendaFen;
-using EvlatiaNetwork;
 
 namespace MoneylenderInterface.Interop.Excel.Loans
 {
