@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using FendaFen;
-using EvlatiaBase.ViewModels;
 
 namespace MoneylenderInterface
 {

@@ -16,6 +16,14 @@ namespace Evlatia
             this.execute = execute;
         }
 
+        /// <summary>
+        /// A command whose action takes no parameter.
+        /// </summary>
+        public RelayCommand(Action execute)
+            : this(parameter => execute())
+        {
+        }
+
         public event EventHandler CanExecuteChanged;
 
         public bool CanExecute(object parameter)

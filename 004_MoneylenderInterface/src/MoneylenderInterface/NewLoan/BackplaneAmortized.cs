@@ -4,7 +4,6 @@ using MoneylenderEntities3.Records;
 using MoneylenderInterface.ViewModels.OtherRecords;
 using MoneylenderInterface.ViewModels.Wizards;
 using Evlatia.Scheduling;
-using Nyx.UserInterface.ViewModels;
 using System;
 using System.Windows;
 
@@ -508,11 +507,12 @@ namespace MoneylenderInterface.NewLoan
             get
             {
                 LoanInterestSetting lis = new LoanInterestSetting();
-                lis.Rate(this.InterestRate);
+                lis.Rate = this.InterestRate;
                 lis.FirstInstance = this.InterestStart;
                 lis.NoEnd = this.InterestEndType;
-                lis.Combined(this.ScheduleSelection != InterestScheduleSelection.Separate);
-                lis.InterestType(LoanInterestTypes.AddOn);
+                lis.LastInstance = this.InterestEnd;
+                lis.FollowPaymentSchedule = this.ScheduleSelection != InterestScheduleSelection.Separate;
+                lis.InterestType = LoanInterestTypes.AnnualRate;
                 lis.OccurrenceCount = this.InterestCount;
                 lis.ScheduleType = this.InterestSchedule;
                 return lis;
@@ -525,21 +525,21 @@ namespace MoneylenderInterface.NewLoan
         /// </summary>
         public void _RefreshPaymentAmounts()
         {
-            this.AmortizedPaymentAmount = MoneylenderEntities3.Calculator.CalculatorManager.Amortize(
+            this.AmortizedPaymentAmount = MoneylenderEntities3.Calculator.CalculatorManager.CalculatePaymentAmount(
                     this.PrincipalAmount,
-                    this.ReadOnlyInterestSetting.daysAccrued(this.OpenDate, this._AccessProvider),
+                    this.ReadOnlyInterestSetting.VariableRateAmount(this.OpenDate, this._AccessProvider),
                     this.PaymentSchedule,
                     this.PaymentCount,
                     this.InterestModifier,
-                    (int)this._AccessProvider.PortfolioSettings.Decimals(),
-                    this._AccessProvider.PortfolioSettings.StandardYear());
-            this.InterestOnlyPaymentAmount = MoneylenderEntities3.Calculator.CalculatorManager.InterestOnlyPayment(
+                    (int)this._AccessProvider.PortfolioSettings.CurrencyPrecision,
+                    this._AccessProvider.PortfolioSettings.InterestModifier);
+            this.InterestOnlyPaymentAmount = MoneylenderEntities3.Calculator.CalculatorManager.CalculatePeriodInterest(
                 this.PrincipalAmount,
-                    this.ReadOnlyInterestSetting.daysAccrued(this.OpenDate, this._AccessProvider),
+                    this.ReadOnlyInterestSetting.VariableRateAmount(this.OpenDate, this._AccessProvider),
                     this.PaymentSchedule,
                     this.InterestModifier,
-                    (int)this._AccessProvider.PortfolioSettings.Decimals(),
-                    this._AccessProvider.PortfolioSettings.StandardYear());
+                    (int)this._AccessProvider.PortfolioSettings.CurrencyPrecision,
+                    this._AccessProvider.PortfolioSettings.InterestModifier);
             // The first payment date is adjusted to the payment schedule first. The gap between
             // that adjusted date and OpenDate then decides how the adjusted amortized payment is
             // computed.
@@ -570,16 +570,16 @@ namespace MoneylenderInterface.NewLoan
                 diffVal = 0;
             }
 
-            this.AdvancedPaymentAmount = MoneylenderEntities3.Calculator.CalculatorManager.AdvancedPayment(
+            this.AdvancedPaymentAmount = MoneylenderEntities3.Calculator.CalculatorManager.CalculateLevelPaymentAmount(
                     this.PrincipalAmount,
-                    this.ReadOnlyInterestSetting.daysAccrued(this.OpenDate, this._AccessProvider),
+                    this.ReadOnlyInterestSetting.VariableRateAmount(this.OpenDate, this._AccessProvider),
                     this.PaymentSchedule,
                     this.PaymentCount,
                     this.InterestModifier,
                     diffVal,
                     diffAdvanced,
-                    (int)this._AccessProvider.PortfolioSettings.Decimals(),
-                    this._AccessProvider.PortfolioSettings.StandardYear());
+                    (int)this._AccessProvider.PortfolioSettings.CurrencyPrecision,
+                    this._AccessProvider.PortfolioSettings.InterestModifier);
             this.AmortizedPaymentDescription = "Amortized Payment\r\n" + Common.Format(this.AmortizedPaymentAmount);
             this.InterestOnlyDescription = "Interest Only\r\n" + Common.Format(this.InterestOnlyPaymentAmount);
             this.AdvancedPaymentDescription = "Adjusted Amortized\r\n" + Common.Format(this.AdvancedPaymentAmount);

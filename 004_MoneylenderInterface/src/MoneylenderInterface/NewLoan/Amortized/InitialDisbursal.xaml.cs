@@ -29,7 +29,7 @@ public partial class InitialDisbursal : Page
 	{
 		if (!(schedulePanel == null))
 		{
-			schedulePanel.Visibility = (((ScheduleTypes)scheduleTypeComboBox.SelectedItem == ScheduleTypes.DoDontApply) ? Visibility.Collapsed : Visibility.Visible);
+			schedulePanel.Visibility = (((ScheduleTypes)scheduleTypeComboBox.SelectedItem == ScheduleTypes.Unknown) ? Visibility.Collapsed : Visibility.Visible);
 		}
 	}
 
@@ -42,8 +42,8 @@ public partial class InitialDisbursal : Page
 		if (!(endAmountPanel == null) && !(endDatePanel == null))
 		{
 			ScheduleEndTypes scheduleEndTypes = (ScheduleEndTypes)scheduleEndTypeComboBox.SelectedItem;
-			endAmountPanel.Visibility = ((scheduleEndTypes == ScheduleEndTypes.Amount) ? Visibility.Visible : Visibility.Collapsed);
-			endDatePanel.Visibility = ((scheduleEndTypes == ScheduleEndTypes.Date) ? Visibility.Visible : Visibility.Collapsed);
+			endAmountPanel.Visibility = ((scheduleEndTypes == ScheduleEndTypes.NoEnd) ? Visibility.Visible : Visibility.Collapsed);
+			endDatePanel.Visibility = ((scheduleEndTypes == ScheduleEndTypes.EndingDate) ? Visibility.Visible : Visibility.Collapsed);
 		}
 	}
 

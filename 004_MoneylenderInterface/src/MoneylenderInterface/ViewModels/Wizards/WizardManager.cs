@@ -26,7 +26,7 @@ namespace MoneylenderInterface.ViewModels.Wizards
         {
             BorrowerWizardVM borrowerData = new(newBorrower)
             {
-                Customs = new CustomValuesVM(accessInterface, RecordID.Borrower, newBorrower.ID)
+                Customs = new CustomValuesVM(accessInterface, RecordID.Borrower, newBorrower.BorrowerID)
             };
 
             if (new MainWizardWindow()
@@ -35,12 +35,9 @@ namespace MoneylenderInterface.ViewModels.Wizards
                 Owner = parentWindow
             }.ShowDialog() == true)
             {
-                // The portfolio ID is set before writing so the borrower belongs to the open
-                // portfolio.
-                newBorrower.PortfolioID = accessInterface.PortfolioSettings.ID;
                 accessInterface.Write(newBorrower);
                 // Custom values are saved after the borrower, keyed by its ID.
-                borrowerData.Customs.SaveValues(newBorrower.ID);
+                borrowerData.Customs.Save(newBorrower.BorrowerID);
 
                 return true;
             }
@@ -58,7 +55,7 @@ namespace MoneylenderInterface.ViewModels.Wizards
         {
             LenderWizardVM lenderData = new(newLender)
             {
-                Customs = new CustomValuesVM(accessInterface, RecordID.Lender, newLender.ID)
+                Customs = new CustomValuesVM(accessInterface, RecordID.Lender, newLender.LenderID)
             };
 
             if (new MainWizardWindow()
@@ -67,9 +64,8 @@ namespace MoneylenderInterface.ViewModels.Wizards
                 Owner = parentWindow
             }.ShowDialog() == true)
             {
-                newLender.PortfolioID = accessInterface.PortfolioSettings.ID;
                 accessInterface.Write(newLender);
-                lenderData.Customs.SaveValues(newLender.ID);
+                lenderData.Customs.Save(newLender.LenderID);
 
                 return true;
             }
@@ -112,13 +108,13 @@ namespace MoneylenderInterface.ViewModels.Wizards
 
         public static void TransferTemplate(BackplaneAmortized destination, NewLoanTemplate source)
         {
-            destination.PrincipalAmount = source.AmortizedPrincipal;
-            destination.PointsPaid = source.AmortizedPoints;
+            destination.PrincipalAmount = source.AmortizedPrincipalAmount;
+            destination.PointsPaid = source.AmortizedPointsPaid;
             destination.UsePortfolioGrace = source.AmortizedUsePortfolioGrace;
             destination.LateFeeAmount = source.AmortizedLateFeeAmount;
             destination.ChargeLateFee = source.AmortizedChargeLateFee;
-            destination.GracePeriod = source.AmortizedGracePeriod;
-            destination.InterestModifier = DailyInterestModifier.None;
+            destination.GracePeriod = source.AmortizedDefaultGrace;
+            destination.InterestModifier = DailyInterestModifier.Default;
 
             destination.LateFeeType = source.AmortizedLateFeeType;
             // The settings store compound interest while the view model stores the opposite,
@@ -129,16 +125,16 @@ namespace MoneylenderInterface.ViewModels.Wizards
             // Interest and payments share one schedule type by default; the chosen
             // ScheduleSelection decides below whether interest is daily, separate or paid with
             // payments.
-            destination.InterestSchedule = destination.PaymentSchedule = source.AmortizedSchedule;
+            destination.InterestSchedule = destination.PaymentSchedule = source.AmortizedPaymentSchedule;
 
             destination.PaymentCount = source.AmortizedPaymentCount;
-            destination.PaymentAmount = source.AmortizedPaymentAmount;
+            destination.PaymentAmount = source.AmortizedRegularPayment;
 
             // Daily interest takes precedence over a separate interest schedule when the saved
             // settings turn on both.
             if (source.AmortizedDailyInterest)
                 destination.ScheduleSelection = InterestScheduleSelection.Daily;
-            else if (source.AmortizedSeparateInterestSchedule)
+            else if (source.AmortizedInterestSeparate)
                 destination.ScheduleSelection = InterestScheduleSelection.Separate;
             else
                 destination.ScheduleSelection = InterestScheduleSelection.Payment;
@@ -148,19 +144,15 @@ namespace MoneylenderInterface.ViewModels.Wizards
             Loan newLoan = new Loan()
             {
                 AccountNumber = inVM.AccountNumber,
-                ClosedStatus = inVM.IsApplication ? LoanClosedStatuses.Application : LoanClosedStatuses.Current,
+                Closed = inVM.IsApplication ? LoanClosedStatuses.Application : LoanClosedStatuses.Open,
                 ClosedDate = DateTime.MinValue,
-                CompoundInterest = !inVM.SimpleInterest,
-                InterestModifier = inVM.InterestModifier,
-                OpenDate = inVM.OpenDate,
-                FundedDate = inVM.OpenDate,
+                CompoundingInterest = !inVM.SimpleInterest,
+                DailyInterestModifier = inVM.InterestModifier,
+                OriginationDate = inVM.OpenDate,
+                OwnershipDate = inVM.OpenDate,
                 GracePeriod = inVM.UsePortfolioGrace ? int.MinValue : inVM.GracePeriod,
-                Type = inVM.ScheduleSelection == InterestScheduleSelection.Daily ? LoanType.SimpleDaily : LoanType.Amortized,
-                IsArchived = false,
-                IsLocked = false,
-                PointsPaid = inVM.PointsPaid,
-                OriginalAmount = inVM.PrincipalAmount,
-                MaturityDate = DateTime.MinValue
+                LoanType = inVM.ScheduleSelection == InterestScheduleSelection.Daily ? LoanType.AmortizedDailyInterest : LoanType.Amortized,
+                PointsPaid = inVM.PointsPaid
             };
 
             // The loan is written first so that its ID is set for every setting record below,
@@ -171,32 +163,29 @@ namespace MoneylenderInterface.ViewModels.Wizards
             // holds over the loan's whole life and always receives statements.
             accessInterface.Write(new LoanBorrowerSetting()
             {
-                StartDate = DateTime.MinValue,
-                EndDate = DateTime.MaxValue,
-                BorrowerID = inVM.SelectedBorrower.ID,
+                DateBeginning = DateTime.MinValue,
+                DateEnding = DateTime.MaxValue,
+                BorrowerID = inVM.SelectedBorrower.BorrowerID,
                 IsPrimary = true,
-                ReceivesStatements = true,
-                LoanID = newLoan.ID
+                LoanID = newLoan.LoanID
             });
 
             accessInterface.Write(new LoanLenderSetting()
             {
-                InterestShare = 1.0,
-                StartDate = DateTime.MinValue,
-                EndDate = DateTime.MaxValue,
-                IsPrimary = true,
-                LenderID = inVM.SelectedLender.ID,
-                LoanID = newLoan.ID,
-                PrincipalShare = 1, //All of the loan goes to the primary lender
-                ServiceFee = 0
+                OwnershipRatio = 1.0, //All of the loan goes to the primary lender
+                InterestBegins = DateTime.MinValue,
+                InterestEnds = DateTime.MaxValue,
+                IsServicingLender = true,
+                LenderID = inVM.SelectedLender.LenderID,
+                LoanID = newLoan.LoanID
             });
 
             // The view model's interest setting is reused and its loan ID, payment flag and first
             // instance are overwritten before it is written, so the object it hands back is
             // changed in place.
             LoanInterestSetting interestSettings = inVM.ReadOnlyInterestSetting;
-            interestSettings.LoanID = newLoan.ID;
-            interestSettings.PaidWithPayment = inVM.ScheduleSelection == InterestScheduleSelection.Payment;
+            interestSettings.LoanID = newLoan.LoanID;
+            interestSettings.FollowPaymentSchedule = inVM.ScheduleSelection == InterestScheduleSelection.Payment;
             // Only a separate interest schedule keeps the first instance chosen in the wizard; for
             // daily or with-payment interest the schedule starts on the open date.
             interestSettings.FirstInstance = inVM.ScheduleSelection == InterestScheduleSelection.Separate ? interestSettings.FirstInstance : inVM.OpenDate;
@@ -208,21 +197,21 @@ namespace MoneylenderInterface.ViewModels.Wizards
                 ScheduleType = inVM.PaymentSchedule,
                 OccurrenceCount = inVM.PaymentCount,
                 Description = "",
-                Mode = PaymentMode.Amount,
-                NoEnd = ScheduleEndTypes.Until,
-                Amount = inVM.PaymentAmount,
-                LoanID = newLoan.ID
+                PaymentMode = PaymentMode.FixedAmount,
+                NoEnd = ScheduleEndTypes.OccurrenceCount,
+                PaymentAmount = inVM.PaymentAmount,
+                LoanID = newLoan.LoanID
             };
 
             accessInterface.Write(paymentSettings);
 
             accessInterface.Write(new LoanPrincipalSetting()
             {
-                Date = inVM.OpenDate,
+                DatePaid = inVM.OpenDate,
                 Description = "Loan Disbursed",
-                LoanID = newLoan.ID,
-                Amount = inVM.PrincipalAmount,
-                IsDisbursement = true
+                LoanID = newLoan.LoanID,
+                PrincipalAmount = inVM.PrincipalAmount,
+                ShouldDisburse = true
             });
 
             // A late fee record is written only when the wizard asked for late fees; with none the
@@ -230,17 +219,17 @@ namespace MoneylenderInterface.ViewModels.Wizards
             if (inVM.ChargeLateFee)
                 accessInterface.Write(new LoanLateFeeSetting()
                 {
-                    StartDate = DateTime.MinValue,
-                    Amount = inVM.LateFeeAmount,
+                    EffectiveDate = DateTime.MinValue,
+                    FeeAmount = inVM.LateFeeAmount,
                     FeeType = inVM.LateFeeType,
-                    LoanID = newLoan.ID
+                    LoanID = newLoan.LoanID
                 });
 
             // Recalculation runs last, after every schedule and setting record for the loan
             // exists, so it sees the complete set of terms.
-            accessInterface.calculateLoan(newLoan.ID);
+            accessInterface.calculateLoan(newLoan.LoanID);
 
-            return newLoan.ID;
+            return newLoan.LoanID;
         }
 
         public static Guid WizardCreateLoanRevolving(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template = null)
@@ -266,81 +255,75 @@ namespace MoneylenderInterface.ViewModels.Wizards
         }
         public static void TransferTemplate(BackplaneRevolving destination, NewLoanTemplate source)
         {
-            destination.CreditLimit = source.RevolvingCreditLimit;
-            destination.InterestRate = source.RevolvingInterestRate;
-            destination.UseDailyInterest = source.RevolvingDailyInterest;
-            destination.MinimumInterest = source.RevolvingMinimumInterest;
-            destination.NoInterestIfPaid = source.RevolvingNoInterestIfPaid;
+            destination.CreditLimit = source.LineDefaultLimit;
+            destination.InterestRate = source.LineInterestRate;
+            destination.UseDailyInterest = source.LineUseDailyInterest;
+            destination.MinimumInterest = source.LineMinimumCharge;
+            destination.NoInterestIfPaid = source.LineNoInterestIfPaid;
 
-            destination.CycleSchedule = source.RevolvingCycleSchedule;
-            destination.BasedOnInterest = source.RevolvingBasedOnInterest;
-            destination.FixedPaymentAmount = source.RevolvingFixedPayment;
-            destination.FixedAdditional = source.RevolvingFixedAdditional;
+            destination.CycleSchedule = source.LineDefaultRevolvingCycle;
+            destination.BasedOnInterest = source.LinePaymentFromInterest;
+            destination.FixedPaymentAmount = source.LineFixedPayment;
+            destination.FixedAdditional = source.LineAdditionalPayment;
 
-            destination.InitialDraw = source.RevolvingInitialDraw;
+            destination.InitialDraw = source.LineFirstDraw;
 
-            destination.UsePortfolioGrace = source.RevolvingUsePortfolioGrace;
-            destination.GracePeriod = source.RevolvingGracePeriod;
+            destination.UsePortfolioGrace = source.LineUsePortfolioGrace;
+            destination.GracePeriod = source.LineDefaultGrace;
 
-            destination.ChargeLateFee = source.RevolvingChargeLateFee;
-            destination.LateFeeType = source.RevolvingLateFeeType;
-            destination.LateFeeAmount = source.RevolvingLateFeeAmount;
+            destination.ChargeLateFee = source.LineChargeLateFee;
+            destination.LateFeeType = source.LineLateFeeType;
+            destination.LateFeeAmount = source.LineLateFeeAmount;
         }
         public static Guid WriteToLoan(IPortfolioAccess accessInterface, BackplaneRevolving inVM)
         {
             Loan newLoan = new Loan()
             {
                 AccountNumber = inVM.AccountNumber,
-                ClosedStatus = inVM.IsApplication ? LoanClosedStatuses.Application : LoanClosedStatuses.Current,
+                Closed = inVM.IsApplication ? LoanClosedStatuses.Application : LoanClosedStatuses.Open,
                 ClosedDate = DateTime.MinValue,
-                CompoundInterest = false,
-                InterestModifier = DailyInterestModifier.None,
-                OpenDate = inVM.OpenDate,
-                FundedDate = inVM.OpenDate,
+                CompoundingInterest = false,
+                DailyInterestModifier = DailyInterestModifier.Default,
+                OriginationDate = inVM.OpenDate,
+                OwnershipDate = inVM.OpenDate,
                 GracePeriod = inVM.UsePortfolioGrace ? int.MinValue : inVM.GracePeriod,
-                Type = inVM.UseDailyInterest ? LoanType.DailyRevolving : LoanType.Revolving,
-                IsArchived = false,
-                IsLocked = false,
+                LoanType = inVM.UseDailyInterest ? LoanType.LineOfCreditDaily : LoanType.LineOfCreditADB,
                 PointsPaid = 0,
-                OriginalAmount = inVM.CreditLimit
+                CreditLimit = inVM.CreditLimit
             };
 
             accessInterface.Write(newLoan);
 
             accessInterface.Write(new LoanBorrowerSetting()
             {
-                StartDate = DateTime.MinValue,
-                EndDate = DateTime.MaxValue,
-                BorrowerID = inVM.SelectedBorrower.ID,
+                DateBeginning = DateTime.MinValue,
+                DateEnding = DateTime.MaxValue,
+                BorrowerID = inVM.SelectedBorrower.BorrowerID,
                 IsPrimary = true,
-                ReceivesStatements = true,
-                LoanID = newLoan.ID
+                LoanID = newLoan.LoanID
             });
 
             accessInterface.Write(new LoanLenderSetting()
             {
-                InterestShare = 1.0,
-                StartDate = DateTime.MinValue,
-                EndDate = DateTime.MaxValue,
-                IsPrimary = true,
-                LenderID = inVM.SelectedLender.ID,
-                LoanID = newLoan.ID,
-                PrincipalShare = 1, //All of the loan goes to the primary lender
-                ServiceFee = 0
+                OwnershipRatio = 1.0, //All of the loan goes to the primary lender
+                InterestBegins = DateTime.MinValue,
+                InterestEnds = DateTime.MaxValue,
+                IsServicingLender = true,
+                LenderID = inVM.SelectedLender.LenderID,
+                LoanID = newLoan.LoanID
             });
 
             accessInterface.Write(new LoanInterestSetting()
             {
-                Margin = 0,
                 FirstInstance = inVM.OpenDate,
-                InterestType = LoanInterestTypes.Fixed,
-                LoanID = newLoan.ID,
-                NoEnd = ScheduleEndTypes.Forever,
+                InterestType = LoanInterestTypes.AnnualRate,
+                LoanID = newLoan.LoanID,
+                NoEnd = ScheduleEndTypes.NoEnd,
                 LastInstance = DateTime.MaxValue,
-                MinimumInterest = inVM.MinimumInterest,
+                MinimumCharge = inVM.MinimumInterest,
                 Rate = inVM.InterestRate,
                 ScheduleType = inVM.CycleSchedule,
-                WaiveIfPaid = inVM.NoInterestIfPaid
+                SkipIfPaidInFull = inVM.NoInterestIfPaid
             });
 
             LoanPaymentSetting paymentSettings = new()
@@ -348,19 +331,19 @@ namespace MoneylenderInterface.ViewModels.Wizards
                 Description = "",
                 FirstInstance = inVM.OpenDate,
                 LastInstance = DateTime.MaxValue,
-                NoEnd = ScheduleEndTypes.Forever,
-                Amount = inVM.FixedPaymentAmount,
-                AdditionalAmount = inVM.FixedAdditional,
+                NoEnd = ScheduleEndTypes.NoEnd,
+                PaymentAmount = inVM.FixedPaymentAmount,
+                FixedAdditional = inVM.FixedAdditional,
                 ScheduleType = inVM.CycleSchedule,
-                Mode = inVM.BasedOnInterest ? PaymentMode.AmountAndInterest : PaymentMode.Amount,
-                LoanID = newLoan.ID
+                PaymentMode = inVM.BasedOnInterest ? PaymentMode.InterestIsAmountDue : PaymentMode.FixedAmount,
+                LoanID = newLoan.LoanID
             };
 
             // The payment schedule is seeded at the open date and then moved to its second
             // generated instance, so the first payment falls one cycle after opening rather than
             // on the open date itself. This needs at least two instance dates from the schedule;
             // with fewer the index throws.
-            paymentSettings.FirstInstance = ScheduleManager.GetInstanceDates(paymentSettings)[1];
+            paymentSettings.FirstInstance = ScheduleManager.GetOccurrences(paymentSettings, inVM.OpenDate.AddYears(ScheduleManager.OpenEndYears))[1];
 
             accessInterface.Write(paymentSettings);
 
@@ -370,26 +353,26 @@ namespace MoneylenderInterface.ViewModels.Wizards
             {
                 accessInterface.Write(new LoanPrincipalSetting()
                 {
-                    Date = inVM.DrawDate,
+                    DatePaid = inVM.DrawDate,
                     Description = "Opening Draw",
-                    LoanID = newLoan.ID,
-                    Amount = inVM.InitialDraw,
-                    IsDisbursement = true
+                    LoanID = newLoan.LoanID,
+                    PrincipalAmount = inVM.InitialDraw,
+                    ShouldDisburse = true
                 });
             }
 
             if (inVM.ChargeLateFee)
                 accessInterface.Write(new LoanLateFeeSetting()
                 {
-                    StartDate = DateTime.MinValue,
-                    Amount = inVM.LateFeeAmount,
+                    EffectiveDate = DateTime.MinValue,
+                    FeeAmount = inVM.LateFeeAmount,
                     FeeType = inVM.LateFeeType,
-                    LoanID = newLoan.ID
+                    LoanID = newLoan.LoanID
                 });
 
-            accessInterface.calculateLoan(newLoan.ID);
+            accessInterface.calculateLoan(newLoan.LoanID);
 
-            return newLoan.ID;
+            return newLoan.LoanID;
         }
 
         public static Guid WizardCreateLoanInformal(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template = null)
@@ -415,11 +398,11 @@ namespace MoneylenderInterface.ViewModels.Wizards
         }
         public static void TransferTemplate(BackplaneInformal destination, NewLoanTemplate source)
         {
-            destination.LoanAmount = source.InformalLoanAmount;
-            destination.InterestRate = source.InformalInterestRate;
+            destination.LoanAmount = source.InformalAmount;
+            destination.InterestRate = source.InformalRate;
             destination.UseDailyInterest = source.InformalDailyInterest;
 
-            destination.InterestSchedule = source.InformalInterestSchedule;
+            destination.InterestSchedule = source.InformalSchedule;
             // Informal loans always start today, whatever the template holds.
             destination.LoanDate = DateTime.Today;
         }
@@ -428,44 +411,37 @@ namespace MoneylenderInterface.ViewModels.Wizards
             Loan newLoan = new Loan()
             {
                 AccountNumber = inVM.AccountNumber,
-                ClosedStatus = inVM.IsApplication ? LoanClosedStatuses.Application : LoanClosedStatuses.Current,
+                Closed = inVM.IsApplication ? LoanClosedStatuses.Application : LoanClosedStatuses.Open,
                 ClosedDate = DateTime.MinValue,
-                CompoundInterest = false,
-                InterestModifier = DailyInterestModifier.None,
-                DailyInterest = inVM.UseDailyInterest,
-                OpenDate = inVM.LoanDate,
-                FundedDate = inVM.LoanDate,
+                CompoundingInterest = false,
+                DailyInterestModifier = DailyInterestModifier.Default,
+                UsesDailyInterest = inVM.UseDailyInterest,
+                OriginationDate = inVM.LoanDate,
+                OwnershipDate = inVM.LoanDate,
                 GracePeriod = int.MinValue,
-                Type = LoanType.Informal,
-                IsArchived = false,
-                IsLocked = false,
-                PointsPaid = 0,
-                OriginalAmount = inVM.LoanAmount,
-                IsFlagged = false
+                LoanType = LoanType.Informal,
+                PointsPaid = 0
             };
 
             accessInterface.Write(newLoan);
 
             accessInterface.Write(new LoanBorrowerSetting()
             {
-                StartDate = DateTime.MinValue,
-                EndDate = DateTime.MaxValue,
-                BorrowerID = inVM.SelectedBorrower.ID,
+                DateBeginning = DateTime.MinValue,
+                DateEnding = DateTime.MaxValue,
+                BorrowerID = inVM.SelectedBorrower.BorrowerID,
                 IsPrimary = true,
-                ReceivesStatements = true,
-                LoanID = newLoan.ID
+                LoanID = newLoan.LoanID
             });
 
             accessInterface.Write(new LoanLenderSetting()
             {
-                InterestShare = 1.0,
-                StartDate = DateTime.MinValue,
-                EndDate = DateTime.MaxValue,
-                IsPrimary = true,
-                LenderID = inVM.SelectedLender.ID,
-                LoanID = newLoan.ID,
-                PrincipalShare = 1, //All of the loan goes to the primary lender
-                ServiceFee = 0
+                OwnershipRatio = 1.0, //All of the loan goes to the primary lender
+                InterestBegins = DateTime.MinValue,
+                InterestEnds = DateTime.MaxValue,
+                IsServicingLender = true,
+                LenderID = inVM.SelectedLender.LenderID,
+                LoanID = newLoan.LoanID
             });
 
             // An interest schedule is written only for a positive rate; a zero rate leaves the
@@ -474,32 +450,31 @@ namespace MoneylenderInterface.ViewModels.Wizards
             {
                 accessInterface.Write(new LoanInterestSetting()
                 {
-                    Margin = 0,
                     FirstInstance = inVM.LoanDate,
-                    InterestType = LoanInterestTypes.Fixed,
-                    LoanID = newLoan.ID,
-                    NoEnd = ScheduleEndTypes.Forever,
+                    InterestType = LoanInterestTypes.AnnualRate,
+                    LoanID = newLoan.LoanID,
+                    NoEnd = ScheduleEndTypes.NoEnd,
                     LastInstance = DateTime.MaxValue,
-                    MinimumInterest = 0,
+                    MinimumCharge = 0,
                     Rate = inVM.InterestRate,
                     ScheduleType = inVM.InterestSchedule,
-                    WaiveIfPaid = false,
-                    PaidWithPayment = false
+                    SkipIfPaidInFull = false,
+                    FollowPaymentSchedule = false
                 });
             }
 
             accessInterface.Write(new LoanPrincipalSetting()
             {
-                Date = inVM.LoanDate,
+                DatePaid = inVM.LoanDate,
                 Description = "Loan Funded",
-                LoanID = newLoan.ID,
-                Amount = inVM.LoanAmount,
-                IsDisbursement = true
+                LoanID = newLoan.LoanID,
+                PrincipalAmount = inVM.LoanAmount,
+                ShouldDisburse = true
             });
 
-            accessInterface.calculateLoan(newLoan.ID);
+            accessInterface.calculateLoan(newLoan.LoanID);
 
-            return newLoan.ID;
+            return newLoan.LoanID;
         }
         public static Guid WizardCreateLoanCash(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template = null)
         {
@@ -529,66 +504,59 @@ namespace MoneylenderInterface.ViewModels.Wizards
         public static void ConvertTemplate(BackplaneCash destination, NewLoanTemplate source)
         {
             destination.OpenDate = DateTime.Today;
-            destination.PrincipalAmount = source.CashPrincipal;
+            destination.PrincipalAmount = source.CashAmount;
             destination.FirstPayment = DateTime.Today;
             destination.PaymentCount = source.CashPaymentCount;
-            destination.PaymentSchedule = source.CashPaymentSchedule;
+            destination.PaymentSchedule = source.CashSchedule;
 
             destination.UsePortfolioGrace = source.CashUsePortfolioGrace;
-            destination.GracePeriod = source.CashGracePeriod;
+            destination.GracePeriod = source.CashDefaultGrace;
 
             destination.ChargeLateFee = source.CashChargeLateFee;
             destination.LateFeeType = source.CashLateFeeType;
             destination.LateFeeAmount = source.CashLateFeeAmount;
 
-            destination.InterestRate = source.CashInterestRate;
-            destination.InterestType = source.CashInterestType;
+            destination.InterestRate = source.CashRate;
+            destination.InterestType = source.CashRateType;
 
-            destination.CashLoanEngine = source.CashLoanEngine;
+            destination.CashLoanEngine = source.CashLoanType;
         }
         public static Guid WriteToLoan(IPortfolioAccess accessInterface, BackplaneCash inVM)
         {
             Loan newLoan = new Loan()
             {
                 AccountNumber = inVM.AccountNumber,
-                ClosedStatus = inVM.IsApplication ? LoanClosedStatuses.Application : LoanClosedStatuses.Current,
+                Closed = inVM.IsApplication ? LoanClosedStatuses.Application : LoanClosedStatuses.Open,
                 ClosedDate = DateTime.MinValue,
-                CompoundInterest = false,
-                InterestModifier = DailyInterestModifier.None,
-                DailyInterest = false,
-                OpenDate = inVM.OpenDate,
-                FundedDate = inVM.OpenDate,
+                CompoundingInterest = false,
+                DailyInterestModifier = DailyInterestModifier.Default,
+                UsesDailyInterest = false,
+                OriginationDate = inVM.OpenDate,
+                OwnershipDate = inVM.OpenDate,
                 GracePeriod = inVM.UsePortfolioGrace ? int.MinValue : inVM.GracePeriod,
-                Type = inVM.CashLoanEngine,
-                IsArchived = false,
-                IsLocked = false,
-                PointsPaid = 0,
-                OriginalAmount = inVM.PrincipalAmount,
-                IsFlagged = false
+                LoanType = inVM.CashLoanEngine,
+                PointsPaid = 0
             };
 
             accessInterface.Write(newLoan);
 
             accessInterface.Write(new LoanBorrowerSetting()
             {
-                StartDate = DateTime.MinValue,
-                EndDate = DateTime.MaxValue,
-                BorrowerID = inVM.SelectedBorrower.ID,
+                DateBeginning = DateTime.MinValue,
+                DateEnding = DateTime.MaxValue,
+                BorrowerID = inVM.SelectedBorrower.BorrowerID,
                 IsPrimary = true,
-                ReceivesStatements = true,
-                LoanID = newLoan.ID
+                LoanID = newLoan.LoanID
             });
 
             accessInterface.Write(new LoanLenderSetting()
             {
-                InterestShare = 1.0,
-                StartDate = DateTime.MinValue,
-                EndDate = DateTime.MaxValue,
-                IsPrimary = true,
-                LenderID = inVM.SelectedLender.ID,
-                LoanID = newLoan.ID,
-                PrincipalShare = 1, //All of the loan goes to the primary lender
-                ServiceFee = 0
+                OwnershipRatio = 1.0, //All of the loan goes to the primary lender
+                InterestBegins = DateTime.MinValue,
+                InterestEnds = DateTime.MaxValue,
+                IsServicingLender = true,
+                LenderID = inVM.SelectedLender.LenderID,
+                LoanID = newLoan.LoanID
             });
 
             // As with informal loans, a zero rate writes no interest record; otherwise interest is
@@ -599,38 +567,36 @@ namespace MoneylenderInterface.ViewModels.Wizards
                 {
                     ScheduleType = inVM.PaymentSchedule,
                     Rate = inVM.InterestRate,
-                    PaidWithPayment = true,
-                    Margin = 0,
-                    MinimumInterest = 0,
+                    FollowPaymentSchedule = true,
+                    MinimumCharge = 0,
                     InterestType = inVM.InterestType,
-                    NoEnd = ScheduleEndTypes.Forever,
-                    WaiveIfPaid = false,
-                    Prorated = false,
+                    NoEnd = ScheduleEndTypes.NoEnd,
+                    SkipIfPaidInFull = false,
                     FirstInstance = inVM.OpenDate,
-                    LoanID = newLoan.ID
+                    LoanID = newLoan.LoanID
                 });
             }
 
             accessInterface.Write(new LoanPrincipalSetting()
             {
-                Date = inVM.OpenDate,
+                DatePaid = inVM.OpenDate,
                 Description = "Loan Funded",
-                LoanID = newLoan.ID,
-                Amount = inVM.PrincipalAmount,
-                IsDisbursement = true
+                LoanID = newLoan.LoanID,
+                PrincipalAmount = inVM.PrincipalAmount,
+                ShouldDisburse = true
             });
 
             LoanPaymentSetting paymentSettings = new()
             {
                 Description = "Regular Payment",
-                AdditionalAmount = 0,
+                FixedAdditional = 0,
                 FirstInstance = inVM.FirstPayment,
-                Mode = PaymentMode.Amount,
-                NoEnd = ScheduleEndTypes.Until,
-                Amount = inVM.PaymentAmount,
+                PaymentMode = PaymentMode.FixedAmount,
+                NoEnd = ScheduleEndTypes.OccurrenceCount,
+                PaymentAmount = inVM.PaymentAmount,
                 OccurrenceCount = inVM.PaymentCount,
                 ScheduleType = inVM.PaymentSchedule,
-                LoanID = newLoan.ID
+                LoanID = newLoan.LoanID
             };
 
             accessInterface.Write(paymentSettings);
@@ -638,16 +604,39 @@ namespace MoneylenderInterface.ViewModels.Wizards
             if (inVM.ChargeLateFee)
                 accessInterface.Write(new LoanLateFeeSetting()
                 {
-                    StartDate = DateTime.MinValue,
-                    Amount = inVM.LateFeeAmount,
+                    EffectiveDate = DateTime.MinValue,
+                    FeeAmount = inVM.LateFeeAmount,
                     FeeType = inVM.LateFeeType,
-                    LoanID = newLoan.ID
+                    LoanID = newLoan.LoanID
                 });
 
-            accessInterface.calculateLoan(newLoan.ID);
+            accessInterface.calculateLoan(newLoan.LoanID);
 
-            return newLoan.ID;
+            return newLoan.LoanID;
         }
         #endregion Loans
+
+        #region Other names
+        // The callers name the wizards in several ways; each name runs the wizard above.
+        public static bool NewBorrower(IPortfolioAccess accessInterface, Borrower newBorrower, Window parentWindow) => WizardCreateBorrower(accessInterface, newBorrower, parentWindow);
+        public static bool NewBorrowerWizard(IPortfolioAccess accessInterface, Borrower newBorrower, Window parentWindow) => WizardCreateBorrower(accessInterface, newBorrower, parentWindow);
+        public static bool EditBorrower(IPortfolioAccess accessInterface, Borrower borrower, Window parentWindow) => WizardCreateBorrower(accessInterface, borrower, parentWindow);
+        public static bool NewLender(IPortfolioAccess accessInterface, Lender newLender, Window parentWindow) => WizardCreateLender(accessInterface, newLender, parentWindow);
+        public static bool NewLenderWizard(IPortfolioAccess accessInterface, Lender newLender, Window parentWindow) => WizardCreateLender(accessInterface, newLender, parentWindow);
+        public static bool CreateAndSaveLender(IPortfolioAccess accessInterface, Lender lender, Window parentWindow) => WizardCreateLender(accessInterface, lender, parentWindow);
+
+        public static Guid createStandardLoanApplicationWizard(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanStandard(accessInterface, parentWindow, template);
+        public static Guid CreateAmortizedLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanStandard(accessInterface, parentWindow, template);
+        public static Guid QZVVDGVRMVHBLLRVGCJR(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanStandard(accessInterface, parentWindow, template);
+        public static Guid createLocLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanRevolving(accessInterface, parentWindow, template);
+        public static Guid CreateLineOfCreditLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanRevolving(accessInterface, parentWindow, template);
+        public static Guid VLTKCMPFNZSWXTVZWWGM(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanRevolving(accessInterface, parentWindow, template);
+        public static Guid createInformalLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanInformal(accessInterface, parentWindow, template);
+        public static Guid CreateInformalLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanInformal(accessInterface, parentWindow, template);
+        public static Guid XFHSKJXDFTRZNZTFSZKN(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanInformal(accessInterface, parentWindow, template);
+        public static Guid createCashLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanCash(accessInterface, parentWindow, template);
+        public static Guid CreatePaydayLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanCash(accessInterface, parentWindow, template);
+        public static Guid CTWGMZQHTPRJSFGPQWFT(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanCash(accessInterface, parentWindow, template);
+        #endregion Other names
     }
 }

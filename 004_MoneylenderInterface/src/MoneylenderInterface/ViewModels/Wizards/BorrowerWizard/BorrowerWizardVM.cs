@@ -1,10 +1,7 @@
 using MoneylenderEntities3.Interop.Metro2;
 using MoneylenderEntities3.Records;
 using MoneylenderInterface.Controls;
-using MoneylenderInterface.Interop.Logic.TransactionLogic;
 using MoneylenderInterface.Interop.Metro2;
-using MoneylenderInterface.Views.Express;
-using MoneylenderInterface.Views.LendersPages;
 using MoneylenderInterface.Views.Wizards.BorrowerWizard;
 using MoneylenderInterface.Views.Wizards.LenderWizard;
 using System;
@@ -18,7 +15,7 @@ namespace MoneylenderInterface.ViewModels.Wizards.BorrowerWizard
     /// Drives the borrower wizard: each step swaps CurrentContent for a new page bound to this view
     /// model, except the Metro2 step, which binds to metro2DataVM.
     /// </summary>
-    public class BorrowerWizardVM : ViewModelBase
+    public class BorrowerWizardVM : LenderWizardBase
     {
         private bool _isLender;
         private BorrowerMetro2DataVM metro2DataVM = new BorrowerMetro2DataVM();
@@ -50,15 +47,15 @@ namespace MoneylenderInterface.ViewModels.Wizards.BorrowerWizard
             }
             set {
                 SetProperty(() => Record, ref _borrower, value);
-                // Picks the first list entry that ends with the saved code, so the codes are
-                // expected as each entry's trailing characters.
-                if (!string.IsNullOrEmpty(Record.getState()))
+                // Shows the list entry whose code (its last word) is the saved code; opening
+                // writes nothing back, so a code missing from the list is kept as stored.
+                if (!string.IsNullOrEmpty(Record.M2StateCode))
                 {
-                    State = StateCodes.FirstOrDefault(x => x.EndsWith(Record.getState()));
+                    state = StateCodes.FirstOrDefault(x => x.EndsWith(" " + Record.M2StateCode));
                 }
-                if (!string.IsNullOrEmpty(Record.getCountry()))
+                if (!string.IsNullOrEmpty(Record.M2CountryCode))
                 {
-                    Country = CountryCodes.FirstOrDefault(x => x.EndsWith(Record.getCountry()));
+                    country = CountryCodes.FirstOrDefault(x => x.EndsWith(" " + Record.M2CountryCode));
                 }
             }
         }
@@ -212,13 +209,13 @@ namespace MoneylenderInterface.ViewModels.Wizards.BorrowerWizard
                 if (State == null) 
                 {
                     // Clearing the selection stores an empty code rather than null.
-                    Record.setState("");
+                    Record.M2StateCode = "";
                     return;
                 }
                 // Keeps the last two characters as the code saved on the record; for example, an
                 // entry ending in "TX" stores "TX". A value shorter than two characters throws.
                 var stateShort = State.Substring(State.Length - 2);
-                Record.setState(stateShort);
+                Record.M2StateCode = stateShort;
             }
         }
         public string[] CountryCodes
@@ -233,13 +230,13 @@ namespace MoneylenderInterface.ViewModels.Wizards.BorrowerWizard
                 SetProperty(() => Country, ref country, value);
                 if (Country == null)
                 {
-                    Record.setCountry("");
+                    Record.M2CountryCode = "";
                     return;
                 }
                 // Same two-character rule as State: the last two characters are saved as the
                 // country code.
                 var countryShort = Country.Substring(Country.Length - 2);
-                Record.setCountry(countryShort);
+                Record.M2CountryCode = countryShort;
             }
         }
     }

@@ -1,6 +1,5 @@
 using MoneylenderEntities3.Records;
 using MoneylenderInterface.Controls;
-using MoneylenderInterface.Interop.Logic.TransactionLogic;
 using MoneylenderInterface.Views.Wizards.LenderWizard;
 using System;
 using System.Linq;
@@ -12,7 +11,7 @@ namespace MoneylenderInterface.ViewModels.Wizards.LenderWizard
     /// Drives the lender wizard, moving through steps in a fixed order set in doNext and doBack
     /// rather than by enum arithmetic.
     /// </summary>
-    public class LenderWizardVM : ViewModelBase
+    public class LenderWizardVM : LenderWizardBase
     {
         private DoSomethingCmd _doSomething;
 
@@ -25,8 +24,8 @@ namespace MoneylenderInterface.ViewModels.Wizards.LenderWizard
                 SetProperty(() => Record, ref _lender, value);
                 // Routing through Company and PayableTo updates CanFinish for the loaded record;
                 // Record must not be null here.
-                Company = Record.getCompany();
-                PayableTo = Record.getPayableTo();
+                Company = Record.Company;
+                PayableTo = Record.PayableTo;
             }
         }
         public DoSomethingCmd DoSomething
@@ -74,10 +73,10 @@ namespace MoneylenderInterface.ViewModels.Wizards.LenderWizard
             set
             {
                 SetProperty(() => PayableTo, ref _payableTo, value);
-                Record.setPayableTo(PayableTo);
+                Record.PayableTo = PayableTo;
                 // Finish is allowed only when both the payee and the company are non-empty; this
                 // check is repeated in the Company setter.
-                CanFinish = (!string.IsNullOrEmpty(Record.getPayableTo()) && !string.IsNullOrEmpty(Record.getCompany()));
+                CanFinish = (!string.IsNullOrEmpty(Record.PayableTo) && !string.IsNullOrEmpty(Record.Company));
             }
         }
         private CustomValuesVM _customValuesVM;
@@ -92,8 +91,8 @@ namespace MoneylenderInterface.ViewModels.Wizards.LenderWizard
             set
             {
                 SetProperty(() => Company, ref _company, value);
-                Record.setCompany(Company);
-                CanFinish = (!string.IsNullOrEmpty(Record.getPayableTo()) && !string.IsNullOrEmpty(Record.getCompany()));
+                Record.Company = Company;
+                CanFinish = (!string.IsNullOrEmpty(Record.PayableTo) && !string.IsNullOrEmpty(Record.Company));
             }
         }
 
@@ -129,9 +128,9 @@ namespace MoneylenderInterface.ViewModels.Wizards.LenderWizard
                 case LenderwizardSteps.AutoPay:
                     LenderWizard6AutoPay wiz6AutoPay = new LenderWizard6AutoPay(){ DataContext = this };
                     CurrentContent = wiz6AutoPay;
-                    // Next is allowed past AutoPay when at least one service is enabled under
-                    // RecordID.Services, or when tabout is on. The && is evaluated before the ||.
-                    nextOK = Common.currentSettings.getServicesEnabled().ContainsKey(MoneylenderEntities3.RecordID.Services) && Common.currentSettings.getServicesEnabled()[MoneylenderEntities3.RecordID.Services].Count() > 0 || Common.currentSettings.isTabout();
+                    // Next is allowed past AutoPay when the portfolio uses AutoPay, or when tabout
+                    // is on.
+                    nextOK = Common.currentSettings.EnableAutoPay || Common.currentSettings.isTabout();
                     break;
                 case LenderwizardSteps.Custom:
                     LenderWizard4Custom lenderWizard4Custom = new LenderWizard4Custom();
