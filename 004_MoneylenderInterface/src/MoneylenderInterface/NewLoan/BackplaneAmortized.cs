@@ -4,6 +4,7 @@ using MoneylenderEntities3.Records;
 using MoneylenderInterface.ViewModels.OtherRecords;
 using MoneylenderInterface.ViewModels.Wizards;
 using Evlatia.Scheduling;
+using Nyx.UserInterface.ViewModels;
 using System;
 using System.Windows;
 
