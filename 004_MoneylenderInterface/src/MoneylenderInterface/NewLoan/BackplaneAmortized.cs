@@ -63,7 +63,7 @@ namespace MoneylenderInterface.NewLoan
         private bool useGracePeriod;
         private int gracePeriod = 1;
         private bool chargeLateFee = true;
-        private LateFeeTypes lateFeeType = LateFeeTypes.DailyBalancePercentage;
+        private LateFeeTypes lateFeeType = LateFeeTypes.PercentAmountDue;
         private double lateFeeAmount = 15.0;
 
         public BackplaneAmortized()
