@@ -37,6 +37,43 @@ namespace MoneylenderEntities3
         public static string CurrencyStringTaxFormat => Settings.CurrencyStringTaxFormat;
         public static string GenericCurrencyFormat => Settings.GenericCurrencyFormat;
 
+        /// <summary>
+        /// An amount rounded as the open portfolio rounds money.
+        /// </summary>
+        public static double RoundAmount(double amount) => Settings.RoundAmount(amount);
+        public static double RoundCurrency(double amount) => Settings.RoundCurrency(amount);
+
+        /// <summary>
+        /// An amount written in the open portfolio's currency format.
+        /// </summary>
+        public static string FormatAmount(double amount) => Settings.FormatCurrency(amount);
+
+        // Dates and copies the calculator takes from here.
+        public static DateTime MinDate(DateTime first, DateTime second) => Evlatia.Common.MinDate(first, second);
+        public static DateTime Min(DateTime first, DateTime second) => Evlatia.Common.MinDate(first, second);
+        public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) => Evlatia.Common.MaxDate(first, second);
+
+        /// <summary>
+        /// Copies the public properties of source to target, except the names listed.
+        /// </summary>
+        public static void BTMKFLVFKMJPJJCJXJHG(object source, object target, string[] except)
+        {
+            foreach (var property in source.GetType().GetProperties())
+            {
+                if (Array.IndexOf(except, property.Name) >= 0 || !property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0)
+                    continue;
+                property.SetValue(target, property.GetValue(source, null), null);
+            }
+        }
+
+        /// <summary>
+        /// The WPF colour of a colour stored as ARGB (template items keep their colours so).
+        /// </summary>
+        public static System.Windows.Media.Color GetColor(int argb)
+        {
+            return System.Windows.Media.Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
+        }
+
         public void SetDemoMode(bool demoMode)
         {
             Limits.SetDemoMode(demoMode);

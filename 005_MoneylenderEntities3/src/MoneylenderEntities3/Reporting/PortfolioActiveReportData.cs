@@ -362,9 +362,9 @@ namespace MoneylenderEntities3.Reporting
             columns of the Asset Summary Report. */
         private void addAmountDueColumns(SummaryOfFinancesRecord s, LoanHolding i_loan)
         {
-            // Principal transactions are read from the start of history, so the amount due before
+            // Amount-due transactions are read from the start of history, so the amount due before
             // startDate can be taken from earlier entries.
-            List<LoanTransaction> transactions = getTransactions(i_loan, AccountType.Principal, out Guid principalID, DateTime.MinValue);
+            List<LoanTransaction> transactions = getTransactions(i_loan, AccountType.AmountDue, out Guid principalID, DateTime.MinValue);
             DateTime dt = DateTime.Today;
             Evlatia.Common.MaxDate(dt.AddDays(1), Report.StartDate);
             // Due and aging figures are reset so that a loan with no principal transactions
@@ -525,7 +525,7 @@ namespace MoneylenderEntities3.Reporting
             // Per-diem interest is the daily factor times the rate as a fraction times the owned
             // balance. For example, with a factor of 1/365, a rate of 10 and a balance of 36,500,
             // the result is 10.00. It relies on CurrentInterestRate being set before this call.
-            s.PerDiemInterest = Common.RoundCurrency(CalculatorManager.DailyInterestFactor(g.Loan.DailyInterestModifier) * s.CurrentInterestRate / 100 * loanBalance);
+            s.PerDiemInterest = Common.RoundCurrency(CalculatorManager.GetDailyRateFactor(g.Loan.DailyInterestModifier, Common.Settings.InterestModifier) * s.CurrentInterestRate / 100 * loanBalance);
         }
 
         private void addExtensionColumns(SummaryOfFinancesRecord s, LoanHolding g, int ExtNum)
