@@ -29,3 +29,14 @@ global using PortfolioFile = MoneylenderInterface.OneFileStore;
 global using TemplatesPortfolio = MoneylenderInterface.OneFileStore;
 global using MoneylenderStore = MoneylenderInterface.OneFileStore;
 global using PortfolioDatabase = MoneylenderInterface.OneFileStore;
+
+// The new-loan, borrower and lender wizards: their base and command names, and the plain schedule
+// the amortized wizard places its first payment with.
+global using BaseViewModel = MoneylenderInterface.ViewModelBase;
+global using DelegateCommand = Evlatia.RelayCommand;
+global using DoSomethingCommand = Evlatia.RelayCommand;
+global using DoSomethingCmd = Evlatia.RelayCommand;
+global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
+global using CommandBase = Evlatia.RelayCommand;
+global using CustomLoanTemplatesVM = NewLoanTemplatesViewModel;
+global using CustomLoanVM = NewLoanTemplatesViewModel;

@@ -65,8 +65,8 @@ public class NewLoanTemplatesViewModel : ViewModelBase
         // sort), and within each group they sort by name. Each call replaces the whole array, so
         // the list view rebinds to a fresh copy from the store.
         LoanTemplates = portfolioAccess.Read<NewLoanTemplate>()
-            .OrderByDescending(template => template.GetIsActive())
-            .ThenBy(template => template.GetName())
+            .OrderByDescending(template => template.Visible)
+            .ThenBy(template => template.Name)
             .ToArray();
     }
 
@@ -148,10 +148,10 @@ public class NewLoanTemplatesViewModel : ViewModelBase
         NewLoanTemplate template = new NewLoanTemplate();
         // The new template starts from the portfolio-wide settings, so only the name, description
         // and active flag below differ from the current defaults.
-        portfolioAccess.PortfolioSettings.CopyPropertiesTo(template);
-        template.SetName("New Loan Type");
-        template.SetDescription("A standard type of loan that we occasionally make.");
-        template.SetIsActive(true);
+        Evlatia.Common.CopyProperties(portfolioAccess.PortfolioSettings, template);
+        template.Name = "New Loan Type";
+        template.Description = "A standard type of loan that we occasionally make.";
+        template.Visible = true;
         var dialog = new CustomLoanTemplate { DataContext = template, Owner = Application.Current.MainWindow };
         var result = dialog.ShowDialog();
         // ShowDialog returns a nullable bool, so a closed or cancelled dialog (false or null)
@@ -176,7 +176,7 @@ public class NewLoanTemplatesViewModel : ViewModelBase
         NewLoanTemplate template = new NewLoanTemplate();
         // The dialog edits a copy, so cancelling leaves the listed template untouched; only a
         // confirmed dialog writes the copy back.
-        SelectedTemplate.CopyPropertiesTo(template);
+        Evlatia.Common.CopyProperties(SelectedTemplate, template);
         var dialog = new CustomLoanTemplate { DataContext = template, Owner = Application.Current.MainWindow };
 
         var result = dialog.ShowDialog();
@@ -220,7 +220,7 @@ public class NewLoanTemplatesViewModel : ViewModelBase
 
         // The selected instance is changed in place and saved at once, with no dialog or
         // confirmation.
-        SelectedTemplate.SetIsActive(!SelectedTemplate.GetIsActive());
+        SelectedTemplate.Visible = !SelectedTemplate.Visible;
         portfolioAccess.Write(SelectedTemplate);
         // The reload re-sorts the list, so a toggled template moves between the active and
         // inactive groups.

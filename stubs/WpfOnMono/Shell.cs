@@ -51,6 +51,10 @@ namespace System.Windows
         public static void LoadComponent(object component, Uri resourceLocator)
         {
         }
+
+        public static Application Current { get; set; }
+
+        public Window MainWindow { get; set; }
     }
 }
 

@@ -51,6 +51,14 @@ namespace Moneylender.Tests.MoneylenderInterface
             return wizard;
         }
 
+        private BackplaneAmortized Parties(BackplaneAmortized wizard)
+        {
+            wizard.AccountNumber = portfolio.nextAccountNumber();
+            wizard.SelectedBorrower = borrower;
+            wizard.SelectedLender = lender;
+            return wizard;
+        }
+
         /// <summary>
         /// The loan and every setting written for it, checked for what all loan types share.
         /// </summary>
@@ -73,7 +81,7 @@ namespace Moneylender.Tests.MoneylenderInterface
         public void AnAmortizedLoanTakesTheComputedPaymentForItsCountOfPayments()
         {
             var template = new NewLoanTemplate();
-            Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, template);
+            global::Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, template);
             template.AmortizedChargeLateFee = true;
             template.AmortizedLateFeeAmount = 35;
             var wizard = Parties(new BackplaneAmortized(portfolio, true));
@@ -120,7 +128,7 @@ namespace Moneylender.Tests.MoneylenderInterface
         public void ALineOfCreditIsFirstBilledOneCycleAfterItOpens()
         {
             var template = new NewLoanTemplate();
-            Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, template);
+            global::Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, template);
             template.LineDefaultLimit = 5000;
             template.LineFirstDraw = 1000;
             template.LineInterestRate = 18;
@@ -160,7 +168,7 @@ namespace Moneylender.Tests.MoneylenderInterface
         public void ACashLoanFromACustomLoanTypeHasItsCountOfPayments()
         {
             var custom = new NewLoanTemplate { Name = "Title loan", BaseWizard = LoanWizards.Cash, Visible = true };
-            Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, custom);
+            global::Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, custom);
             custom.CashAmount = 1200;
             custom.CashRate = 0;
             custom.CashSchedule = ScheduleTypes.Biweekly;

@@ -1,5 +1,4 @@
 using MoneylenderEntities3;
-using MoneylenderInterface.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +27,7 @@ namespace MoneylenderInterface.Controls
             this.recordID = ID;
             this.getDate = date;
 
-            bool hasSettings = Common.currentSettings.getCustomFieldDefinitions().ContainsKey(ID);
+            bool hasSettings = Common.currentSettings.CustomFields.ContainsKey(ID);
             Dictionary<string, string> source = access.GetCustomValues(ID, date);
             // A record with neither definitions nor stored values shows no custom section, and
             // Values stays null.
@@ -40,13 +39,13 @@ namespace MoneylenderInterface.Controls
             List<CustomDisplayValue> cdvList = new List<CustomDisplayValue>();
             if (hasSettings)
             {
-                foreach (CustomField ocf in Common.currentSettings.getCustomFieldDefinitions()[ID])
+                foreach (Preferences.CustomField ocf in Common.currentSettings.CustomFields[ID])
                 {
-                    CustomDisplayValue cdv = new CustomDisplayValue { Label = ocf.getCustomLabel(), RowCount = ocf.getRowCount() };
+                    CustomDisplayValue cdv = new CustomDisplayValue { Label = ocf.FieldName, RowCount = ocf.DisplayHeight };
                     // A defined field with no stored value keeps a null Value rather than being
                     // skipped.
-                    if (source.ContainsKey(ocf.getCustomLabel()))
-                        cdv.Value = source[ocf.getCustomLabel()];
+                    if (source.ContainsKey(ocf.FieldName))
+                        cdv.Value = source[ocf.FieldName];
                     cdvList.Add(cdv);
                 }
             }
