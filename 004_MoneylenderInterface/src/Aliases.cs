@@ -33,10 +33,22 @@ global using PortfolioDatabase = MoneylenderInterface.OneFileStore;
 // The new-loan, borrower and lender wizards: their base and command names, and the plain schedule
 // the amortized wizard places its first payment with.
 global using BaseViewModel = MoneylenderInterface.ViewModelBase;
-global using DelegateCommand = Evlatia.RelayCommand;
 global using DoSomethingCommand = Evlatia.RelayCommand;
 global using DoSomethingCmd = Evlatia.RelayCommand;
 global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
+global using BackplaneBase = MoneylenderInterface.ViewModelBase;
+
+// The Tools menu's windows: their bases and command, the loan records they read (one loan's
+// record set), the portfolio file loans are exported to, and the main view model they are handed.
+global using NotifyingObject = MoneylenderInterface.ViewModelBase;
+global using NotifyBase = MoneylenderInterface.ViewModelBase;
+global using DelegateCommand = Evlatia.RelayCommand;
+global using LoanManager = MoneylenderEntities3.LoanData;
+global using LoanLateFeeSettingsSetter = MoneylenderEntities3.LoanData;
+global using LoanBundle = MoneylenderEntities3.LoanData;
+global using VaultFile = MoneylenderEntities3.FilePortfolio;
+global using MainWindowVM = MoneylenderInterface.MainVM;
+global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 global using CommandBase = Evlatia.RelayCommand;
 global using CustomLoanTemplatesVM = NewLoanTemplatesViewModel;
 global using CustomLoanVM = NewLoanTemplatesViewModel;

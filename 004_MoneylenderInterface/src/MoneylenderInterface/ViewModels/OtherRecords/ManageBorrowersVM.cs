@@ -1,48 +1,23 @@
+using System;
+using System.Linq;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
-using MoneylenderInterface.ViewModels.Wizards;
-using System.Linq;
-using System.Windows;
 
 namespace MoneylenderInterface.ViewModels.OtherRecords
 {
     /// <summary>
-    /// The portfolio's borrowers in name order, to pick one (IsSelecting) or to add and edit them
-    /// through the borrower wizard.
+    /// Records ▸ Manage Borrowers, and the list a loan's borrower is picked from.
     /// </summary>
-    public class ManageBorrowersVM : ViewModelBase
+    public class ManageBorrowersVM : ManageRecordsVM<Borrower>
     {
-        private readonly IPortfolioAccess access;
-        private Borrower[] borrowers;
-        private Borrower selectedBorrower;
-        private bool isSelecting;
-        private RelayCommand doSomething;
+        public ManageBorrowersVM(IPortfolioAccess data) : base(data) { }
 
-        public ManageBorrowersVM(IPortfolioAccess access)
-        {
-            this.access = access;
-            Refresh();
-        }
+        public Borrower SelectedBorrower { get => Selected; set => Selected = value; }
 
-        public Borrower[] Borrowers { get => borrowers; set => SetProperty(() => Borrowers, ref borrowers, value); }
-        public Borrower SelectedBorrower { get => selectedBorrower; set => SetProperty(() => SelectedBorrower, ref selectedBorrower, value); }
-        public bool IsSelecting { get => isSelecting; set => SetProperty(() => IsSelecting, ref isSelecting, value); }
+        protected override Guid IdOf(Borrower record) => record.BorrowerID;
 
-        public RelayCommand DoSomething => doSomething ?? (doSomething = new RelayCommand(Command_Process));
+        protected override string Describe(Borrower record) => record.FormattedName;
 
-        private void Refresh()
-        {
-            Borrowers = access.Read<Borrower>().OrderBy(borrower => borrower).ToArray();
-        }
-
-        private void Command_Process(object parameter)
-        {
-            Borrower borrower = (string)parameter == "new" ? new Borrower() : SelectedBorrower;
-            if (borrower != null && WizardManager.WizardCreateBorrower(access, borrower, Application.Current.MainWindow))
-            {
-                Refresh();
-                SelectedBorrower = Borrowers.FirstOrDefault(b => b.BorrowerID == borrower.BorrowerID);
-            }
-        }
+        protected override bool IsInUse(Borrower record) => data.Matches<LoanBorrowerSetting>(setting => setting.BorrowerID == record.BorrowerID).Any();
     }
 }

@@ -1,48 +1,23 @@
+using System;
+using System.Linq;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
-using MoneylenderInterface.ViewModels.Wizards;
-using System.Linq;
-using System.Windows;
 
 namespace MoneylenderInterface.ViewModels.OtherRecords
 {
     /// <summary>
-    /// The portfolio's lenders in name order, to pick one (IsSelecting) or to add and edit them
-    /// through the lender wizard.
+    /// Records ▸ Manage Lenders, and the list a loan's lender is picked from.
     /// </summary>
-    public class ManageLendersVM : ViewModelBase
+    public class ManageLendersVM : ManageRecordsVM<Lender>
     {
-        private readonly IPortfolioAccess access;
-        private Lender[] lenders;
-        private Lender selectedLender;
-        private bool isSelecting;
-        private RelayCommand doSomething;
+        public ManageLendersVM(IPortfolioAccess data) : base(data) { }
 
-        public ManageLendersVM(IPortfolioAccess access)
-        {
-            this.access = access;
-            Refresh();
-        }
+        public Lender SelectedLender { get => Selected; set => Selected = value; }
 
-        public Lender[] Lenders { get => lenders; set => SetProperty(() => Lenders, ref lenders, value); }
-        public Lender SelectedLender { get => selectedLender; set => SetProperty(() => SelectedLender, ref selectedLender, value); }
-        public bool IsSelecting { get => isSelecting; set => SetProperty(() => IsSelecting, ref isSelecting, value); }
+        protected override Guid IdOf(Lender record) => record.LenderID;
 
-        public RelayCommand DoSomething => doSomething ?? (doSomething = new RelayCommand(Command_Process));
+        protected override string Describe(Lender record) => record.Company;
 
-        private void Refresh()
-        {
-            Lenders = access.Read<Lender>().OrderBy(lender => lender).ToArray();
-        }
-
-        private void Command_Process(object parameter)
-        {
-            Lender lender = (string)parameter == "new" ? new Lender() : SelectedLender;
-            if (lender != null && WizardManager.WizardCreateLender(access, lender, Application.Current.MainWindow))
-            {
-                Refresh();
-                SelectedLender = Lenders.FirstOrDefault(b => b.LenderID == lender.LenderID);
-            }
-        }
+        protected override bool IsInUse(Lender record) => data.Matches<LoanLenderSetting>(setting => setting.LenderID == record.LenderID).Any();
     }
 }

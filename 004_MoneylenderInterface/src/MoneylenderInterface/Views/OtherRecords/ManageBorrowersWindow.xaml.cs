@@ -3,7 +3,7 @@ using System.Windows;
 namespace MoneylenderInterface.Views.OtherRecords
 {
     /// <summary>
-    /// The borrower list (ManageBorrowersVM); Select closes it with the selected borrower.
+    /// The portfolio's borrowers (ManageRecordsVM); Select closes it with the selected one picked.
     /// </summary>
     public partial class ManageBorrowersWindow : Window
     {

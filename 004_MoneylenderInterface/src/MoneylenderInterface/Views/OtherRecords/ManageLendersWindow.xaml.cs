@@ -3,7 +3,7 @@ using System.Windows;
 namespace MoneylenderInterface.Views.OtherRecords
 {
     /// <summary>
-    /// The lender list (ManageLendersVM); Select closes it with the selected lender.
+    /// The portfolio's lenders (ManageRecordsVM); Select closes it with the selected one picked.
     /// </summary>
     public partial class ManageLendersWindow : Window
     {
