@@ -95,6 +95,22 @@ namespace System.Windows.Controls
     public class Page : FrameworkElement
     {
     }
+
+    public class TextBox : Control
+    {
+    }
+
+    public class ComboBox : Primitives.Selector
+    {
+    }
+
+    public class DatePicker : Control
+    {
+    }
+
+    public class RadioButton : Control
+    {
+    }
 }
 
 namespace System.Windows.Controls.Primitives

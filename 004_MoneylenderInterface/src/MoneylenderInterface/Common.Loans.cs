@@ -30,5 +30,6 @@ namespace MoneylenderInterface
         public static bool Confirm(string text, string caption) => QueryUser(text, caption);
 
         public static void PrepareInput(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);
+        public static void FormatAsCurrency(DependencyObject target, DependencyProperty property, bool fallbackToStyle) => target.CreateBinding(property, fallbackToStyle);
     }
 }

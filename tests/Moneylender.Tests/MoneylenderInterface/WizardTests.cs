@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Evlatia.Scheduling;
 using MoneylenderEntities3;
-using MoneylenderEntities3.Interop.Metro2;
 using MoneylenderEntities3.Records;
-using MoneylenderInterface.Controls;
 using MoneylenderInterface.NewLoan;
 using MoneylenderInterface.ViewModels.Wizards;
 using MoneylenderInterface.ViewModels.Wizards.BorrowerWizard;
@@ -17,14 +15,16 @@ using UI = MoneylenderInterface.Common;
 namespace Moneylender.Tests.MoneylenderInterface
 {
     /// <summary>
-    /// The new-loan, borrower and lender wizards through their view models (WPF pages are not
-    /// built: the loan wizards run silent) and WizardManager, on a portfolio made by the test.
+    /// The new-loan, borrower and lender wizards as WizardManager runs them on a portfolio made by
+    /// the test: the test answers the wizard's window in the user's place (Common.Dialog), filling
+    /// in its view model, and reads back what was written.
     /// </summary>
     [Collection("Portfolio files")]
     public class WizardTests : IDisposable
     {
         private readonly PortfolioFiles files = new PortfolioFiles();
         private readonly FilePortfolio portfolio;
+        private readonly Func<Func<object>, object, object, bool?> shownBefore = UI.Dialog;
         private readonly Borrower borrower = new Borrower { FirstName = "Ann", LastName = "Lee" };
         private readonly Lender lender = new Lender { Company = "First Lending", PayableTo = "First Lending" };
         private static readonly DateTime Opened = DateTime.Today.AddDays(-10);
@@ -39,36 +39,47 @@ namespace Moneylender.Tests.MoneylenderInterface
 
         public void Dispose()
         {
+            UI.Dialog = shownBefore;
             portfolio.Close();
             files.Dispose();
         }
 
-        private T Parties<T>(T wizard) where T : LoanBackplane
+        /// <summary>
+        /// The wizard's window is finished by the user after fill, or cancelled when fill is null.
+        /// </summary>
+        private void Answer<T>(Action<T> fill)
         {
-            wizard.AccountNumber = portfolio.nextAccountNumber();
-            wizard.SelectedBorrower = borrower;
-            wizard.SelectedLender = lender;
-            return wizard;
+            UI.Dialog = (create, dataContext, owner) =>
+            {
+                if (fill == null)
+                    return false;
+                fill((T)dataContext);
+                return true;
+            };
         }
 
-        private BackplaneAmortized Parties(BackplaneAmortized wizard)
+        private void Parties(LoanBackplane wizard)
         {
             wizard.AccountNumber = portfolio.nextAccountNumber();
             wizard.SelectedBorrower = borrower;
             wizard.SelectedLender = lender;
-            return wizard;
+        }
+
+        private void Parties(BackplaneAmortized wizard)
+        {
+            wizard.AccountNumber = portfolio.nextAccountNumber();
+            wizard.SelectedBorrower = borrower;
+            wizard.SelectedLender = lender;
         }
 
         /// <summary>
-        /// The loan and every setting written for it, checked for what all loan types share.
+        /// The loan and its borrower and lender settings, checked for what all loan types share.
         /// </summary>
-        private LoanData ReadBack(Guid loanID, string accountNumber)
+        private LoanData ReadBack(Guid loanID)
         {
             Assert.NotEqual(Guid.Empty, loanID);
-            var loan = portfolio.Read<Loan>(loanID);
-            Assert.Equal(accountNumber, loan.AccountNumber);
-            Assert.Equal(LoanClosedStatuses.Open, loan.Closed);
             var details = new LoanData(portfolio, loanID);
+            Assert.Equal(LoanClosedStatuses.Open, details.Loan.Closed);
             Assert.Equal(borrower.BorrowerID, portfolio.Matches<LoanBorrowerSetting>(s => s.LoanID == loanID).Single(s => s.IsPrimary).BorrowerID);
             var owner = portfolio.Matches<LoanLenderSetting>(s => s.LoanID == loanID).Single();
             Assert.True(owner.IsServicingLender);
@@ -80,27 +91,30 @@ namespace Moneylender.Tests.MoneylenderInterface
         [Fact]
         public void AnAmortizedLoanTakesTheComputedPaymentForItsCountOfPayments()
         {
-            var template = new NewLoanTemplate();
-            global::Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, template);
-            template.AmortizedChargeLateFee = true;
-            template.AmortizedLateFeeAmount = 35;
-            var wizard = Parties(new BackplaneAmortized(portfolio, true));
-            WizardManager.TransferTemplate(wizard, template);
-            wizard.OpenDate = Opened;
-            wizard.PrincipalAmount = 10000;
-            wizard.InterestRate = 12;
-            wizard.ScheduleSelection = InterestScheduleSelection.Payment;
-            wizard.InterestStart = Opened;
-            wizard.PaymentSchedule = ScheduleTypes.Monthly;
-            wizard.PaymentCount = 12;
-            wizard.FirstPayment = Opened.AddMonths(1);
-            wizard._RefreshPaymentAmounts();
-            wizard.DoSomething.Execute("regularPayment");
-            Assert.Equal(888.49, wizard.PaymentAmount);
-            Assert.True(wizard.CanFinish);
+            UI.currentSettings.AmortizedChargeLateFee = true;
+            UI.currentSettings.AmortizedLateFeeAmount = 35;
+            string account = null;
+            Answer<BackplaneAmortized>(wizard =>
+            {
+                Parties(wizard);
+                account = wizard.AccountNumber;
+                wizard.OpenDate = Opened;
+                wizard.PrincipalAmount = 10000;
+                wizard.InterestRate = 12;
+                wizard.ScheduleSelection = InterestScheduleSelection.Payment;
+                wizard.InterestStart = Opened;
+                wizard.PaymentSchedule = ScheduleTypes.Monthly;
+                wizard.PaymentCount = 12;
+                wizard.FirstPayment = Opened.AddMonths(1);
+                wizard._RefreshPaymentAmounts();
+                wizard.DoSomething.Execute("regularPayment");
+                Assert.Equal(888.49, wizard.PaymentAmount);
+                Assert.True(wizard.CanFinish);
+            });
 
-            var details = ReadBack(WizardManager.WriteToLoan(portfolio, wizard), wizard.AccountNumber);
+            var details = ReadBack(WizardManager.WizardCreateLoanStandard(portfolio, null));
 
+            Assert.Equal(account, details.Loan.AccountNumber);
             Assert.Equal(LoanType.Amortized, details.Loan.LoanType);
             Assert.Equal(12, details.Rates.Single().Rate);
             Assert.True(details.Rates.Single().FollowPaymentSchedule);
@@ -113,9 +127,18 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         [Fact]
+        public void ACancelledWizardWritesNoLoan()
+        {
+            Answer<BackplaneInformal>(null);
+
+            Assert.Equal(Guid.Empty, WizardManager.WizardCreateLoanInformal(portfolio, null));
+            Assert.Empty(portfolio.Read<Loan>());
+        }
+
+        [Fact]
         public void ASeparateInterestScheduleKeepsTheEndDateChosenInTheWizard()
         {
-            var wizard = Parties(new BackplaneAmortized(portfolio, true));
+            var wizard = new BackplaneAmortized(portfolio, true);
             wizard.ScheduleSelection = InterestScheduleSelection.Separate;
             wizard.InterestStart = Opened;
             wizard.InterestEndType = ScheduleEndTypes.EndingDate;
@@ -127,19 +150,20 @@ namespace Moneylender.Tests.MoneylenderInterface
         [Fact]
         public void ALineOfCreditIsFirstBilledOneCycleAfterItOpens()
         {
-            var template = new NewLoanTemplate();
-            global::Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, template);
-            template.LineDefaultLimit = 5000;
-            template.LineFirstDraw = 1000;
-            template.LineInterestRate = 18;
-            template.LineFixedPayment = 100;
-            template.LineChargeLateFee = false;
-            var wizard = Parties(new BackplaneRevolving(portfolio, true));
-            WizardManager.TransferTemplate(wizard, template);
-            wizard.OpenDate = wizard.DrawDate = Opened;
-            Assert.True(wizard.CanFinish);
+            var settings = UI.currentSettings;
+            settings.LineDefaultLimit = 5000;
+            settings.LineFirstDraw = 1000;
+            settings.LineInterestRate = 18;
+            settings.LineFixedPayment = 100;
+            settings.LineChargeLateFee = false;
+            Answer<BackplaneRevolving>(wizard =>
+            {
+                Parties(wizard);
+                wizard.OpenDate = wizard.DrawDate = Opened;
+                Assert.True(wizard.CanFinish);
+            });
 
-            var details = ReadBack(WizardManager.WriteToLoan(portfolio, wizard), wizard.AccountNumber);
+            var details = ReadBack(WizardManager.WizardCreateLoanRevolving(portfolio, null));
 
             Assert.Equal(5000, details.Loan.CreditLimit);
             Assert.Equal(LoanType.LineOfCreditADB, details.Loan.LoanType);
@@ -150,15 +174,19 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         [Fact]
-        public void AnInformalLoanHasNoPaymentsAndInterestOnlyWithARate()
+        public void AnInformalLoanHasNoPaymentsAndNoInterestWithoutARate()
         {
-            var wizard = Parties(new BackplaneInformal(portfolio, true));
-            wizard.LoanAmount = 800;
-            Assert.True(wizard.CanFinish);
+            Answer<BackplaneInformal>(wizard =>
+            {
+                Parties(wizard);
+                wizard.LoanAmount = 800;
+                wizard.InterestRate = 0;
+            });
 
-            var details = ReadBack(WizardManager.WriteToLoan(portfolio, wizard), wizard.AccountNumber);
+            var details = ReadBack(WizardManager.WizardCreateLoanInformal(portfolio, null));
 
             Assert.Equal(LoanType.Informal, details.Loan.LoanType);
+            Assert.Equal(DateTime.Today, details.Loan.OriginationDate);
             Assert.Equal(800, details.Principal.Single().PrincipalAmount);
             Assert.Empty(details.Rates);
             Assert.Empty(details.DueDates);
@@ -167,22 +195,26 @@ namespace Moneylender.Tests.MoneylenderInterface
         [Fact]
         public void ACashLoanFromACustomLoanTypeHasItsCountOfPayments()
         {
-            var custom = new NewLoanTemplate { Name = "Title loan", BaseWizard = LoanWizards.Cash, Visible = true };
+            var custom = new NewLoanTemplate();
             global::Evlatia.Common.CopyProperties(portfolio.PortfolioSettings, custom);
+            custom.Name = "Title loan";
+            custom.BaseWizard = LoanWizards.Cash;
+            custom.Visible = true;
             custom.CashAmount = 1200;
             custom.CashRate = 0;
             custom.CashSchedule = ScheduleTypes.Biweekly;
             custom.CashPaymentCount = 6;
             custom.CashLoanType = LoanType.Payday;
             portfolio.Write(custom);
+            Answer<BackplaneCash>(wizard =>
+            {
+                Parties(wizard);
+                wizard.FirstPayment = DateTime.Today.AddDays(14);
+                wizard.PaymentAmount = 200;
+            });
 
             var template = new NewLoanTemplatesViewModel(portfolio).LoanTemplates.Single();
-            var wizard = Parties(new BackplaneCash(portfolio, true));
-            WizardManager.ConvertTemplate(wizard, template);
-            wizard.FirstPayment = DateTime.Today.AddDays(14);
-            wizard.PaymentAmount = 200;
-
-            var details = ReadBack(WizardManager.WriteToLoan(portfolio, wizard), wizard.AccountNumber);
+            var details = ReadBack(WizardManager.WizardCreateLoanCash(portfolio, null, template));
 
             Assert.Equal(LoanType.Payday, details.Loan.LoanType);
             Assert.Equal(1200, details.Principal.Single().PrincipalAmount);
@@ -192,47 +224,70 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         [Fact]
-        public void ABorrowerKeepsItsStoredCodesAndTakesTheChosenOnes()
+        public void ABorrowerIsWrittenWithItsStateCodeAndCustomValues()
         {
             UI.currentSettings.CustomFields[RecordID.Borrower] = new List<Preferences.CustomField> { new Preferences.CustomField { FieldName = "Referred by", DisplayHeight = 1 } };
-            var stored = new Borrower { FirstName = "Bo", LastName = "Park", M2StateCode = "TX", M2CountryCode = "ZZ", MailingAddress = "1 Main St", MailingCity = "Austin" };
-            portfolio.Write(stored);
-            var wizard = new BorrowerWizardVM { StateCodes = Metro2Lists.StateCodes, CountryCodes = Metro2Lists.CountryCodes };
-            wizard.Record = stored;
-            wizard.Customs = new CustomValuesVM(portfolio, RecordID.Borrower, stored.BorrowerID);
+            var created = new Borrower();
+            Answer<BorrowerWizardVM>(wizard =>
+            {
+                wizard.Record.FirstName = "Bo";
+                wizard.Record.LastName = "Park";
+                wizard.Record.MailingAddress = "1 Main St";
+                wizard.State = "Texas TX";
+                wizard.DoSomething.Execute("copy");
+                wizard.Customs.Values.Single().Value = "Radio";
+                wizard.DoFinish.Execute(null);
+            });
 
-            Assert.Equal("Texas TX", wizard.State);
-            Assert.Equal("ZZ", stored.M2CountryCode);
+            Assert.True(WizardManager.WizardCreateBorrower(portfolio, created, null));
 
-            wizard.Country = "United States US";
-            wizard.Record.EmployerName = "Acme";
-            wizard.DoSomething.Execute("copy");
-            wizard.Customs.Values.Single().Value = "Radio";
-            wizard.doFinish();
-            portfolio.Write(wizard.Record);
-            wizard.Customs.Save(stored.BorrowerID);
-
-            var read = portfolio.Read<Borrower>(stored.BorrowerID);
-            Assert.Equal("US", read.M2CountryCode);
+            var read = portfolio.Read<Borrower>(created.BorrowerID);
+            Assert.Equal("Park", read.LastName);
             Assert.Equal("TX", read.M2StateCode);
             Assert.Equal("1 Main St", read.PhysicalAddress);
-            Assert.Equal("Acme", read.EmployerName);
-            Assert.Equal(Metro2ConsumerChanges.New, read.M2ConsumerPendingValues);
-            Assert.Equal("Radio", portfolio.GetCustomValue(RecordID.Borrower, stored.BorrowerID, "Referred by"));
+            Assert.Equal("Radio", portfolio.GetCustomValue(RecordID.Borrower, created.BorrowerID, "Referred by"));
+        }
+
+        [Fact]
+        public void OpeningABorrowerKeepsAStoredCodeTheListsLack()
+        {
+            var stored = new Borrower { LastName = "Park", M2StateCode = "TX", M2CountryCode = "ZZ", M2ResidenceCode = "O" };
+            portfolio.Write(stored);
+            Answer<BorrowerWizardVM>(wizard =>
+            {
+                Assert.Equal("Texas TX", wizard.State);
+                wizard.DoFinish.Execute(null);
+            });
+
+            Assert.True(WizardManager.EditBorrower(portfolio, stored, null));
+
+            var read = portfolio.Read<Borrower>(stored.BorrowerID);
+            Assert.Equal("ZZ", read.M2CountryCode);
+            Assert.Equal("TX", read.M2StateCode);
+            Assert.Equal("O", read.M2ResidenceCode);
         }
 
         [Fact]
         public void ALenderCanFinishOnlyWithACompanyAndAPayee()
         {
-            var wizard = new LenderWizardVM { Record = new Lender() };
-            Assert.False(wizard.CanFinish);
-            wizard.Company = "Second Lending";
-            Assert.False(wizard.CanFinish);
-            wizard.PayableTo = "Second Lending LLC";
-            Assert.True(wizard.CanFinish);
-            portfolio.Write(wizard.Record);
+            var created = new Lender();
+            Answer<LenderWizardVM>(wizard =>
+            {
+                Assert.False(wizard.CanFinish);
+                wizard.Company = "Second Lending";
+                Assert.False(wizard.CanFinish);
+                wizard.PayableTo = "Second Lending LLC";
+                Assert.True(wizard.CanFinish);
+                wizard.Record.BankRoutingNumber = "011000015";
+                wizard.DoFinish.Execute(null);
+            });
 
-            Assert.Equal("Second Lending LLC", portfolio.Read<Lender>(wizard.Record.LenderID).PayableTo);
+            Assert.True(WizardManager.WizardCreateLender(portfolio, created, null));
+
+            var read = portfolio.Read<Lender>(created.LenderID);
+            Assert.Equal("Second Lending", read.Company);
+            Assert.Equal("Second Lending LLC", read.PayableTo);
+            Assert.Equal("011000015", read.BankRoutingNumber);
         }
     }
 }

@@ -29,11 +29,7 @@ namespace MoneylenderInterface.ViewModels.Wizards
                 Customs = new CustomValuesVM(accessInterface, RecordID.Borrower, newBorrower.BorrowerID)
             };
 
-            if (new MainWizardWindow()
-            {
-                DataContext = borrowerData,
-                Owner = parentWindow
-            }.ShowDialog() == true)
+            if (Common.ShowDialog(() => new MainWizardWindow(), borrowerData, parentWindow) == true)
             {
                 accessInterface.Write(newBorrower);
                 // Custom values are saved after the borrower, keyed by its ID.
@@ -58,11 +54,7 @@ namespace MoneylenderInterface.ViewModels.Wizards
                 Customs = new CustomValuesVM(accessInterface, RecordID.Lender, newLender.LenderID)
             };
 
-            if (new MainWizardWindow()
-            {
-                DataContext = lenderData,
-                Owner = parentWindow
-            }.ShowDialog() == true)
+            if (Common.ShowDialog(() => new MainWizardWindow(), lenderData, parentWindow) == true)
             {
                 accessInterface.Write(newLender);
                 lenderData.Customs.Save(newLender.LenderID);
@@ -94,12 +86,7 @@ namespace MoneylenderInterface.ViewModels.Wizards
 
             TransferTemplate(newLoanVM, template);
 
-            if (new MultistepWindow
-            {
-                DataContext = newLoanVM,
-                Title = "New Amortized Loan",
-                Owner = parentWindow
-            }.ShowDialog() == true)
+            if (Common.ShowDialog(() => new MultistepWindow { Title = "New Amortized Loan" }, newLoanVM, parentWindow) == true)
                 return WriteToLoan(accessInterface, newLoanVM);
             else
                 return Guid.Empty;
@@ -243,12 +230,7 @@ namespace MoneylenderInterface.ViewModels.Wizards
             BackplaneRevolving newLoanVM = new(accessInterface, false);
             TransferTemplate(newLoanVM, template);
 
-            if (new MultistepWindow
-            {
-                DataContext = newLoanVM,
-                Title = "New Line of Credit",
-                Owner = parentWindow
-            }.ShowDialog() == true)
+            if (Common.ShowDialog(() => new MultistepWindow { Title = "New Line of Credit" }, newLoanVM, parentWindow) == true)
                 return WriteToLoan(accessInterface, newLoanVM);
             else
                 return Guid.Empty;
@@ -386,12 +368,7 @@ namespace MoneylenderInterface.ViewModels.Wizards
             BackplaneInformal newLoanVM = new(accessInterface, false);
             TransferTemplate(newLoanVM, template);
 
-            if (new MultistepWindow
-            {
-                DataContext = newLoanVM,
-                Title = "New Informal Loan",
-                Owner = parentWindow
-            }.ShowDialog() == true)
+            if (Common.ShowDialog(() => new MultistepWindow { Title = "New Informal Loan" }, newLoanVM, parentWindow) == true)
                 return WriteToLoan(accessInterface, newLoanVM);
             else
                 return Guid.Empty;
@@ -487,12 +464,7 @@ namespace MoneylenderInterface.ViewModels.Wizards
             BackplaneCash newLoanVM = new(accessInterface, false);
             ConvertTemplate(newLoanVM, template);
 
-            if (new MultistepWindow
-            {
-                DataContext = newLoanVM,
-                Title = "New Cash/Title Loan",
-                Owner = parentWindow
-            }.ShowDialog() == true)
+            if (Common.ShowDialog(() => new MultistepWindow { Title = "New Cash/Title Loan" }, newLoanVM, parentWindow) == true)
                 return WriteToLoan(accessInterface, newLoanVM);
             else
                 return Guid.Empty;
