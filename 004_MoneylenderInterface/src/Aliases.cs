@@ -58,6 +58,9 @@ global using DoSomethingCommand = Evlatia.RelayCommand;
 global using DoSomethingCmd = Evlatia.RelayCommand;
 global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
 global using BackplaneBase = MoneylenderInterface.ViewModelBase;
+global using CommandBase = Evlatia.RelayCommand;
+global using CustomLoanTemplatesVM = NewLoanTemplatesViewModel;
+global using CustomLoanVM = NewLoanTemplatesViewModel;
 
 // The Tools menu's windows: their bases and command, the loan records they read (one loan's
 // record set), the portfolio file loans are exported to, and the main view model they are handed.
@@ -70,9 +73,6 @@ global using LoanBundle = MoneylenderEntities3.LoanData;
 global using VaultFile = MoneylenderEntities3.FilePortfolio;
 global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
-global using CommandBase = Evlatia.RelayCommand;
-global using CustomLoanTemplatesVM = NewLoanTemplatesViewModel;
-global using CustomLoanVM = NewLoanTemplatesViewModel;
 
 // Imports, exports and AutoPay.
 global using Metro2Export = Metro2ReportBuilder;
