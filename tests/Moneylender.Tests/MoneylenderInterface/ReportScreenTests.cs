@@ -180,5 +180,27 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal(2, portfolio.Read<ReportColumn>().Length);
             Assert.Empty(portfolio.Read<ReportFilter>());
         }
+
+        [Fact]
+        public void ResetBringsBackTheReportsThatComeWithMoneylenderAndEachRuns()
+        {
+            var portfolio = files.Open("shipped.mlp3");
+            var loan = AddLoanWithPayments(portfolio, 250, 250);
+            portfolio.Write(new LoanExpense { ExpenseID = Guid.NewGuid(), LoanID = loan.LoanID, ExpenseDate = DateTime.Today, Amount = 40, Category = "Filing" });
+            portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = DateTime.Today, Amount = 250 });
+            portfolio.calculateLoan(loan.LoanID);
+            Guid own = NewPaymentReport(portfolio);
+
+            new ReportManagerVM(portfolio).DoSomething.Execute("ReportRevert");
+
+            var reports = new ReportManagerVM(portfolio).Reports;
+            Assert.DoesNotContain(reports, r => r.ReportTemplateID == own);
+            Assert.Equal(6, reports.Count);
+            foreach (var report in reports)
+            {
+                var results = new ReportViewerVM(portfolio, report, new List<Loan> { loan }).Results;
+                Assert.True(results.Rows.Count > 0, report.ReportName);
+            }
+        }
     }
 }
