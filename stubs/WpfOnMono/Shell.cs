@@ -34,6 +34,12 @@ namespace System.Windows
         public object DataContext { get; set; }
 
         public event RoutedEventHandler Loaded;
+
+        public event DependencyPropertyChangedEventHandler DataContextChanged;
+    }
+
+    public class PropertyPath
+    {
     }
 
     public class Window : Controls.ContentControl
@@ -98,6 +104,11 @@ namespace System.Windows.Controls
 
     public class TextBox : Control
     {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox));
+    }
+
+    public class ListView : ListBox
+    {
     }
 
     public class ComboBox : Primitives.Selector
@@ -117,5 +128,47 @@ namespace System.Windows.Controls.Primitives
 {
     public class Selector : ItemsControl
     {
+    }
+}
+
+namespace System.Windows.Documents
+{
+    public class Run : DependencyObject
+    {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(Run));
+    }
+}
+
+namespace System.Windows.Data
+{
+    public enum BindingMode { TwoWay, OneWay, OneTime, OneWayToSource, Default }
+
+    public enum UpdateSourceTrigger { Default, PropertyChanged, LostFocus, Explicit }
+
+    public abstract class BindingBase
+    {
+        public string StringFormat { get; set; }
+    }
+
+    public class Binding : BindingBase
+    {
+        public PropertyPath Path { get; set; }
+        public BindingMode Mode { get; set; }
+        public UpdateSourceTrigger UpdateSourceTrigger { get; set; }
+        public bool ValidatesOnExceptions { get; set; }
+    }
+
+    public abstract class BindingExpressionBase
+    {
+    }
+
+    /// <summary>
+    /// No element here has a binding: XAML is never read.
+    /// </summary>
+    public static class BindingOperations
+    {
+        public static Binding GetBinding(DependencyObject target, DependencyProperty dp) => null;
+
+        public static BindingExpressionBase SetBinding(DependencyObject target, DependencyProperty dp, BindingBase binding) => null;
     }
 }

@@ -11,25 +11,16 @@ using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using MoneylenderInterface;
 using MoneylenderInterface.BackplaneProcess;
-using MoneylenderInterface.Backup;
-using MoneylenderInterface.Common;
 using MoneylenderInterface.Controls;
-using MoneylenderInterface.File;
-using MoneylenderInterface.Interop.Csv;
 using MoneylenderInterface.Interop.Excel;
 using MoneylenderInterface.Interop.Excel.Borrowers;
 using MoneylenderInterface.Interop.Excel.Loans;
 using MoneylenderInterface.Interop.Excel.Payments;
 using MoneylenderInterface.Interop.ImportMLP2Wizard;
 using MoneylenderInterface.Networking;
-using MoneylenderInterface.ServerAccess;
 using MoneylenderInterface.Views;
 using MoneylenderInterface.Views.File;
-using MoneylenderInterface.Views.Gadgets.Templates;
 using MoneylenderInterface.Views.Wizards;
-using MoneylenderPortfolioServer;
-using Nyx.Core;
-using Nyx.Core.Interop.Forms;
 using MineDex;
 using Common = MoneylenderInterface.Common;
 
@@ -49,7 +40,7 @@ namespace MoneylenderInterface
                     TemplatesPortfolio.CopyOrUpdate(templates, data, t.TemplateID);
 
                 foreach (var t in templates.Read<ReportTemplate>())
-                    TemplatesPortfolio.CopyOrUpdate(templates, data, t.TemplateId);
+                    TemplatesPortfolio.CopyOrUpdate(templates, data, t.ReportTemplateID);
             }
         }
 
@@ -79,7 +70,6 @@ namespace MoneylenderInterface
             }
             var mlp3 = new FilePortfolio();
             mlp3.Open(defaultMLP3FileName);
-            mlp3.OptimizedSave();
             mlp3.OpenActualFileWithPassword(FilePortfolio.DefaultPassword);
 
             data = mlp3;
@@ -101,7 +91,7 @@ namespace MoneylenderInterface
             importWindow.Owner = mainView;
             importWindow.Title = "Import Moneylender 2 Data";
             
-            var importVM = new ImportFromMLP2VM(data, importWindow.AdornerCanvas.Dispatcher, importMLP2FileName);
+            var importVM = new ImportFromMLP2VM(data, importWindow.Dispatcher, importMLP2FileName);
             importWindow.DataContext = importVM;
 
             importWindow.ShowDialog();

@@ -48,5 +48,21 @@ namespace MoneylenderInterface
 
         // The spelling of the AutoPay window.
         protected bool RaiseAndSetIfChanged<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+
+        /// <summary>
+        /// Stores the value and notifies the property when it changed. A window, page or control (a
+        /// DependencyObject) equals only itself, as WPF seals it to be, so it is compared by
+        /// reference; other values as usual.
+        /// </summary>
+        protected new bool SetProperty<T>(Expression<Func<T>> property, ref T field, T value)
+        {
+            if (!(field is System.Windows.DependencyObject) || !(value is System.Windows.DependencyObject))
+                return base.SetProperty(property, ref field, value);
+            if (ReferenceEquals(field, value))
+                return false;
+            field = value;
+            OnPropertyChanged(property);
+            return true;
+        }
     }
 }

@@ -108,12 +108,17 @@ namespace MoneylenderInterface.Interop.Excel
                     Next();
                     break;
                 case "Browse":
-                    var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "Excel Workbook (*.xlsx;*.xls)|*.xlsx;*.xls" };
-                    if (dialog.ShowDialog() == true)
-                        FileName = dialog.FileName;
+                    BrowseForWorkbook();
                     break;
             }
         }));
+
+        private void BrowseForWorkbook()
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "Excel Workbook (*.xlsx;*.xls)|*.xlsx;*.xls" };
+            if (dialog.ShowDialog() == true)
+                FileName = dialog.FileName;
+        }
 
         protected void Start() => GoTo(0);
 
@@ -158,7 +163,8 @@ namespace MoneylenderInterface.Interop.Excel
                     while (reader.Read())
                     {
                         var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
+                        for (int i = 0; i < row.Length; i++)
+                            row[i] = reader.GetValue(i);
                         rows.Add(row);
                     }
                 }
@@ -227,7 +233,7 @@ namespace MoneylenderInterface.Interop.Excel
         /// </summary>
         public void BuildPreview()
         {
-            var table = new DataTable();
+            var table = new System.Data.DataTable();
             foreach (string field in Fields)
                 table.Columns.Add(field);
             foreach (var row in rows)
