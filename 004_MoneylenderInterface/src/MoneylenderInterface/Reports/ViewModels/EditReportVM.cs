@@ -18,7 +18,10 @@ namespace MoneylenderInterface.Reports.ViewModels
         private ReportFilter selectedFilter;
         private RelayCommand doSomething;
 
-        public static Array ReportTypes { get; } = Enum.GetValues(typeof(ReportTemplateTypes));
+        /// <summary>
+        /// The kinds of report that 005 runs.
+        /// </summary>
+        public static ReportTemplateTypes[] ReportTypes { get; } = Enum.GetValues(typeof(ReportTemplateTypes)).Cast<ReportTemplateTypes>().Where(t => ReportRun.Create(t) != null).ToArray();
         public static Array DateTypes { get; } = Enum.GetValues(typeof(ReportFilterDateTypes));
         public static Array LoanStatuses { get; } = Enum.GetValues(typeof(ReportFilterLoanStatus));
         public static Array PrintSettings { get; } = Enum.GetValues(typeof(ReportPrinterDefaults));
