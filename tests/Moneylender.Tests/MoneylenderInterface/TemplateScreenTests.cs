@@ -14,6 +14,7 @@ using ImportTemplatesVM = global::MoneylenderInterface.Templates.ImportTemplates
 using ManageTemplatesVM = global::MoneylenderInterface.Templates.ManageTemplatesVM;
 using OneFileStore = global::MoneylenderInterface.OneFileStore;
 using PrintTemplateVM = global::MoneylenderInterface.Templates.PrintTemplateVM;
+using SelectionChoice = global::MoneylenderInterface.Templates.SelectionChoice;
 
 namespace Moneylender.Tests.MoneylenderInterface
 {
@@ -181,6 +182,32 @@ namespace Moneylender.Tests.MoneylenderInterface
             {
                 Common.DefaultTemplatesFile = saved;
             }
+        }
+
+        [Fact]
+        public void ABatchLetterGoesToTheLoansItsChoiceSelects()
+        {
+            var portfolio = files.Open("batch.mlp3");
+            var first = StatementTests.StatementLoan(portfolio);
+            var second = LoanWithoutEmail(portfolio);
+            second.NextPaymentDue = new DateTime(2024, 6, 1);
+            second.Closed = LoanClosedStatuses.Satisfied;
+            portfolio.Write(second);
+            var vm = new PrintTemplateVM(portfolio, new List<Loan> { first });
+
+            vm.Batch = vm.Batches.Single(b => b.Choice == SelectionChoice.AllLoans);
+            Assert.Equal(new[] { "A-100", "B-200" }, vm.Tasks.Select(t => t.DisplayLabel));
+            vm.Batch = vm.Batches.Single(b => b.Choice == SelectionChoice.ClosedLoans);
+            Assert.Equal("B-200", vm.Tasks.Single().DisplayLabel);
+            vm.Batch = vm.Batches.Single(b => b.Choice == SelectionChoice.NextPaymentBetweenDates);
+            Assert.True(vm.Batch.NeedDates);
+            vm.StartDate = new DateTime(2024, 4, 1);
+            vm.EndDate = new DateTime(2024, 4, 30);
+            Assert.Equal("A-100", vm.Tasks.Single().DisplayLabel);
+            vm.Batch = vm.Batches.Single(b => b.Choice == SelectionChoice.PaymentsRecievedBetweenDates);
+            vm.StartDate = new DateTime(2024, 3, 1);
+            Assert.Equal("A-100", vm.Tasks.Single().DisplayLabel);
+            portfolio.Close();
         }
     }
 }

@@ -5,6 +5,8 @@ using System.Windows;
 using MineDex;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
+using MoneylenderInterface.BackplaneProcess;
+using MoneylenderInterface.Templates.NewTemplate;
 using Forms = System.Windows.Forms;
 
 namespace MoneylenderInterface.Templates
@@ -65,6 +67,7 @@ namespace MoneylenderInterface.Templates
         {
             switch ((string)parameter)
             {
+                case "TemplateNew": New(); break;
                 case "TemplateEdit": Edit(); break;
                 case "TemplateCopy": Copy(); break;
                 case "TemplateDelete": Delete(); break;
@@ -84,6 +87,20 @@ namespace MoneylenderInterface.Templates
             Guid selected = SelectedTemplate?.TemplateID ?? Guid.Empty;
             Templates = portfolio.Read<Template>().OrderByDescending(t => t.ShowOnMenu).ThenBy(t => t.ShowOnMenu ? t.MenuOrder : 0).ThenBy(t => t.Title).ToList();
             SelectedTemplate = Templates.FirstOrDefault(t => t.TemplateID == selected);
+        }
+
+        /// <summary>
+        /// The new-template wizard; on Finish the template is stored and selected.
+        /// </summary>
+        private void New()
+        {
+            var wizard = new BackplaneTemplate(portfolio);
+            wizard.Initialise();
+            if (new MultistepWindow { DataContext = wizard, Title = "New Template", Owner = Application.Current.MainWindow }.ShowDialog() == true)
+            {
+                selectedTemplate = wizard.Finish();
+                Reload();
+            }
         }
 
         private void Edit()

@@ -26,11 +26,17 @@ namespace MoneylenderInterface.Templates
         private Template selectedTemplate;
         private DateTime statementDate = DateTime.Today;
         private RelayCommand doSomething;
+        private readonly List<Loan> chosenLoans;
+        private List<StatementTasksVM> tasks;
+        private BatchWordVM batch;
+        private DateTime startDate = DateTime.Today, endDate = DateTime.Today.AddMonths(1);
 
         public PrintTemplateVM(IPortfolioAccess portfolio, List<Loan> loans)
         {
             this.portfolio = portfolio;
-            Tasks = loans.Select(loan => new StatementTasksVM { Loan = loan, Borrower = new LoanData(portfolio, loan).ServicingBorrower, DisplayLabel = loan.AccountNumber }).ToList();
+            chosenLoans = loans;
+            Batches = Enum.GetValues(typeof(SelectionChoice)).Cast<SelectionChoice>().Select(choice => new BatchWordVM { Choice = choice, Title = choice.ToString(), NeedDates = choice.ToString().EndsWith("BetweenDates") }).ToList();
+            Tasks = MakeTasks(loans);
             Templates = portfolio.Read<Template>().OrderBy(t => t.MenuOrder).ThenBy(t => t.Title).ToList();
             SelectedTemplate = Templates.FirstOrDefault();
         }
@@ -73,7 +79,76 @@ namespace MoneylenderInterface.Templates
             set => SetProperty(() => StatementDate, ref statementDate, value);
         }
 
-        public List<StatementTasksVM> Tasks { get; }
+        public List<StatementTasksVM> Tasks
+        {
+            get => tasks;
+            set => SetProperty(() => Tasks, ref tasks, value);
+        }
+
+        private List<StatementTasksVM> MakeTasks(IEnumerable<Loan> loans) => loans.Select(loan => new StatementTasksVM { Loan = loan, Borrower = new LoanData(portfolio, loan).ServicingBorrower, DisplayLabel = loan.AccountNumber }).ToList();
+
+        /// <summary>
+        /// The batches of loans a letter can go to: the selected loans, all, open or closed loans,
+        /// loans due, or loans with a payment due, next due, currently due or received between the
+        /// start and end dates.
+        /// </summary>
+        public List<BatchWordVM> Batches { get; }
+
+        public BatchWordVM Batch
+        {
+            get => batch;
+            set
+            {
+                SetProperty(() => Batch, ref batch, value);
+                ChooseLoans();
+            }
+        }
+
+        public DateTime StartDate
+        {
+            get => startDate;
+            set
+            {
+                SetProperty(() => StartDate, ref startDate, value);
+                ChooseLoans();
+            }
+        }
+
+        public DateTime EndDate
+        {
+            get => endDate;
+            set
+            {
+                SetProperty(() => EndDate, ref endDate, value);
+                ChooseLoans();
+            }
+        }
+
+        /// <summary>
+        /// Makes the statement tasks of the batch's loans (both dates inclusive).
+        /// </summary>
+        private void ChooseLoans()
+        {
+            if (Batch == null)
+                return;
+            Func<DateTime, bool> between = date => date.Date >= StartDate.Date && date.Date <= EndDate.Date;
+            IEnumerable<Loan> loans = Batch.Choice == SelectionChoice.SelectedLoan ? chosenLoans : portfolio.Read<Loan>();
+            switch (Batch.Choice)
+            {
+                case SelectionChoice.OpenLoans: loans = loans.Where(l => l.Closed == LoanClosedStatuses.Open); break;
+                case SelectionChoice.ClosedLoans: loans = loans.Where(l => l.Closed == LoanClosedStatuses.Satisfied || l.Closed == LoanClosedStatuses.Unsatisfied); break;
+                case SelectionChoice.LoansDue: loans = loans.Where(l => l.Closed == LoanClosedStatuses.Open && l.AmountDue > 0); break;
+                case SelectionChoice.PaymentBetweenDates: loans = loans.Where(l => between(l.AmountDueDate)); break;
+                case SelectionChoice.NextPaymentBetweenDates: loans = loans.Where(l => between(l.NextPaymentDue)); break;
+                case SelectionChoice.CurrentPaymentBetweenDates: loans = loans.Where(l => between(l.CurrentDueDate)); break;
+                case SelectionChoice.PaymentsRecievedBetweenDates:
+                    var paid = new HashSet<Guid>(portfolio.Read<Payment>().Where(p => between(p.PaymentDate)).Select(p => p.LoanID));
+                    loans = loans.Where(l => paid.Contains(l.LoanID));
+                    break;
+            }
+            Tasks = MakeTasks(loans.OrderBy(l => l.AccountNumber));
+            SelectedTemplate = SelectedTemplate;
+        }
 
         public RelayCommand DoSomething => doSomething ?? (doSomething = new RelayCommand(Execute));
 
