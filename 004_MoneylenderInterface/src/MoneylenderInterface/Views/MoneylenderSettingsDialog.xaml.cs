@@ -42,6 +42,14 @@ namespace MoneylenderInterface.Views
         public string BackupFolder { get; set; } = Common.Settings.BackupFolder;
         public AutoBackupSchedule BackupSchedule { get; set; } = Common.Settings.BackupSchedule;
         public int BackupCount { get; set; } = Common.Settings.BackupCount;
+        public MoneylenderEntities3.TemplatePrinter.SmtpEmailParameters EmailSettings { get; set; } = CopyOf(Common.Settings.EmailSettings);
+
+        private static MoneylenderEntities3.TemplatePrinter.SmtpEmailParameters CopyOf(MoneylenderEntities3.TemplatePrinter.SmtpEmailParameters email)
+        {
+            var copy = new MoneylenderEntities3.TemplatePrinter.SmtpEmailParameters();
+            Evlatia.Common.CopyProperties(email, copy);
+            return copy;
+        }
 
         public Array Schedules => Enum.GetValues(typeof(AutoBackupSchedule));
 
@@ -58,6 +66,7 @@ namespace MoneylenderInterface.Views
             settings.BackupFolder = BackupFolder;
             settings.BackupSchedule = BackupSchedule;
             settings.BackupCount = BackupCount;
+            settings.EmailSettings = EmailSettings;
             settings.Save();
         }
     }
