@@ -49,3 +49,10 @@ global using LoanBundle = MoneylenderEntities3.LoanData;
 global using VaultFile = MoneylenderEntities3.FilePortfolio;
 global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
+
+// The Records menu's windows: the rate index manager under the names its callers give it, and its
+// base and command.
+global using ModelObject = MoneylenderInterface.ViewModelBase;
+global using DoStuff = Evlatia.RelayCommand;
+global using IndexManager = PrimeRateViewModel;
+global using IndexManagerVM = PrimeRateViewModel;

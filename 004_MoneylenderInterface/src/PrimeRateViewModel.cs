@@ -177,8 +177,7 @@ public partial class PrimeRateViewModel : ModelObject
         PrimeIndex index = new PrimeIndex();
         // Owner makes the dialog modal over this screen's window, which must be set in MyView
         // first.
-        EditIndex dialog = new EditIndex { DataContext = index, Owner = MyView };
-        bool? result = dialog.ShowDialog();
+        bool? result = MoneylenderInterface.Common.ShowDialog(() => new EditIndex(), index, MyView);
 
         if (result == true)
         {
@@ -197,8 +196,7 @@ public partial class PrimeRateViewModel : ModelObject
         // were. Only a confirmed copy is written. This needs a selected index.
         PrimeIndex index = new PrimeIndex();
         SelectedIndex.CopyTo(index);
-        EditIndex dialog = new EditIndex { DataContext = index, Owner = MyView };
-        bool? result = dialog.ShowDialog();
+        bool? result = MoneylenderInterface.Common.ShowDialog(() => new EditIndex(), index, MyView);
 
         if (result == true)
         {
@@ -217,8 +215,7 @@ public partial class PrimeRateViewModel : ModelObject
         // New entries default to today, and the user can change the date in the dialog before
         // saving.
         rate.SetDate(DateTime.Today);
-        EditRate dialog = new EditRate { DataContext = rate, Owner = MyView };
-        bool? result = dialog.ShowDialog();
+        bool? result = MoneylenderInterface.Common.ShowDialog(() => new EditRate(), rate, MyView);
 
         if (result == true)
         {
@@ -248,8 +245,7 @@ public partial class PrimeRateViewModel : ModelObject
         // true.
         PrimeRate rate = new PrimeRate();
         SelectedRate.CopyTo(rate);
-        EditRate dialog = new EditRate { DataContext = rate, Owner = MyView };
-        bool? result = dialog.ShowDialog();
+        bool? result = MoneylenderInterface.Common.ShowDialog(() => new EditRate(), rate, MyView);
 
         if (result == true)
         {

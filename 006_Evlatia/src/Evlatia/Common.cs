@@ -161,5 +161,10 @@ namespace Evlatia
                     targetField.SetValue(target, field.GetValue(source));
             }
         }
+
+        // Names the rate index and inventory screens give the copy and the earlier date.
+        public static void CopyValues(object source, object target) { CopyProperties(source, target); }
+        public static void CopyTo(this object source, object target) { CopyProperties(source, target); }
+        public static DateTime Merge(this DateTime first, DateTime second) { return MinDate(first, second); }
     }
 }
