@@ -215,9 +215,9 @@ namespace MimeVio.Logic
 				return;
 			}
 			var payoffDay = cont.GetLoan().NextDueDate();
-			// The new end day is the scheduled date right after the current due date. If the due
-			// date is the last entry, posofdue + 1 is past the end of the list.
-			var newendday = cont.NextPaymentSchedule()[posofdue + 1];
+			// The new end day is the scheduled date right after the current due date; after the last
+			// entry it is one period later, where the extended schedule puts its new last date.
+			var newendday = posofdue + 1 < cont.NextPaymentSchedule().Count ? cont.NextPaymentSchedule()[posofdue + 1] : Evlatia.Scheduling.ScheduleManager.GetOccurrences(new Evlatia.Scheduling.Schedule { FirstInstance = payoffDay, ScheduleType = cont.LoanPaymentSettings().Last().ScheduleType, NoEnd = Evlatia.Scheduling.ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 2 })[1];
 			if (!Common.ConfirmAction($"Push the payment on {payoffDay.ToShortDateString()} back to {newendday.ToShortDateString()} and extend the loan by one payment?", "Confirm Delete"))
 			{ return; }
 			// Only the last payment setting gets one more occurrence, so the loan gains one
