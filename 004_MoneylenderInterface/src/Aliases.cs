@@ -77,3 +77,6 @@ global using ModelObject = MoneylenderInterface.ViewModelBase;
 global using DoStuff = Evlatia.RelayCommand;
 global using IndexManager = PrimeRateViewModel;
 global using IndexManagerVM = PrimeRateViewModel;
+
+// Imports, exports and AutoPay.
+global using Metro2Export = Metro2ReportBuilder;
