@@ -90,3 +90,5 @@ global using PortfolioActivity = IntegrationStatus;
 global using AutoPayRecurrence = RecurrenceSettings;
 global using BankAccountRequest = AutoPayIntercom.BankAccountInfo;
 global using EditAutoPayment = MoneylenderInterface.Interop.AutoPay.EditRecurringAutoPayment;
+global using WizardApp = MoneylenderInterface.LenderWizardBase;
+global using ModelBase = MoneylenderInterface.ViewModelBase;

@@ -1,5 +1,7 @@
+using MoneylenderInterface.Interop.AchDisbursement;
 using MoneylenderInterface.Interop.Metro2;
 using MoneylenderInterface.Portfolio;
+using MoneylenderInterface.Views.Wizards;
 
 namespace MoneylenderInterface
 {
@@ -21,6 +23,9 @@ namespace MoneylenderInterface
                     break;
                 case "Metro2":
                     Common.ShowDialog(() => new ExportMetro2(), new ExportMetro2VM(data), mainView);
+                    break;
+                case "AchDisbursements":
+                    Common.ShowDialog(() => new MainWizardWindow { Title = "ACH Disbursements" }, new AchDisbursementVM(data), mainView);
                     break;
             }
         }));

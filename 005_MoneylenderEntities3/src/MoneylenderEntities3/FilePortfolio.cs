@@ -45,7 +45,7 @@ namespace MoneylenderEntities3
             typeof(NetworkUser), typeof(ApiAccessToken), typeof(NewLoanTemplate), typeof(Template),
             typeof(TemplateChain), typeof(ReportTemplate), typeof(ReportColumn), typeof(ReportFilter),
             typeof(TemplateText), typeof(TemplateShape), typeof(TemplateImage),
-            typeof(PrimeIndex), typeof(PrimeRate)
+            typeof(PrimeIndex), typeof(PrimeRate), typeof(FendaFen.NACHA.AchOdfiInfo)
         };
 
         private DatabaseConfig config;

@@ -7,6 +7,8 @@ using MoneylenderEntities3.Records;
 using Moneylender.Tests.MoneylenderEntities3;
 using Xunit;
 using Common = global::MoneylenderInterface.Common;
+using AchDisbursementVM = global::MoneylenderInterface.Interop.AchDisbursement.AchDisbursementVM;
+using AchOdfiInfo = global::FendaFen.NACHA.AchOdfiInfo;
 using ExportMetro2VM = global::MoneylenderInterface.Interop.Metro2.ExportMetro2VM;
 using LoanMetro2DataVM = global::MoneylenderInterface.Interop.Metro2.LoanMetro2DataVM;
 
@@ -79,6 +81,56 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal(new DateTime(2024, 4, 1), loan.M2BoughtFromReported);
             fields.LoadFromModel(loan);
             Assert.Equal("I - Installment", fields.PortfolioType);
+        }
+
+        [Fact]
+        public void TheAchFileCreditsEachBorrowerDebitsTheLenderAndMarksThePrincipalDisbursed()
+        {
+            var lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending", TaxID = "1234567890", AccountHolderName = "First Lending LLC", BankRoutingNumber = "021000021", BankAccountNumber = "555000111" };
+            portfolio.Write(lender);
+            var principals = new List<LoanPrincipalSetting>();
+            foreach (var (first, amount) in new[] { ("Ann", 1000.0), ("Bob", 250.5) })
+            {
+                var borrower = NewBorrower(first, "Lee");
+                borrower.AccountHolderName = first + " Lee";
+                borrower.BankRoutingNumber = "011000015";
+                borrower.BankAccountNumber = "12345" + first;
+                portfolio.Write(borrower);
+                var loan = PortfolioFiles.AddLoan(portfolio, borrower, lender, "A-" + first);
+                var principal = new LoanPrincipalSetting { LoanPrincipalID = Guid.NewGuid(), LoanID = loan.LoanID, PrincipalAmount = amount, DatePaid = DateTime.Today, Description = "Advance" };
+                portfolio.Write(principal);
+                principals.Add(principal);
+            }
+            // A down payment is no disbursement.
+            portfolio.Write(new LoanPrincipalSetting { LoanPrincipalID = Guid.NewGuid(), LoanID = principals[0].LoanID, PrincipalAmount = -100, DatePaid = DateTime.Today, Description = "Down Payment" });
+
+            var vm = new AchDisbursementVM(portfolio);
+            Assert.Equal(new[] { 1000.0, 250.5 }, vm.DisbursementList.OrderByDescending(d => d.Amount).Select(d => d.Amount));
+            Assert.All(vm.DisbursementList, d => Assert.True(d.Included));
+            vm.OdfiInfo.CompanyName = "First Lending";
+            vm.OdfiInfo.OdfiName = "Big Bank";
+            vm.OdfiInfo.OdfiRoutingNumber = "021000021";
+            vm.OdfiInfo.BankIssuedOriginNumber = "1234567890";
+            vm.doNext();
+            vm.doBack();
+            string path = files.PathOf("ach.txt");
+            vm.WriteAchFile(path);
+
+            string[] lines = File.ReadAllLines(path);
+            Assert.All(lines, line => Assert.Equal(94, line.Length));
+            var entries = lines.Where(line => line[0] == '6').ToArray();
+            Assert.Equal(3, entries.Length);
+            // Two credits to the borrowers' checking accounts (22), then the lender's debit (27) of their sum.
+            Assert.Equal(new[] { "22", "22", "27" }, entries.Select(entry => entry.Substring(1, 2)));
+            Assert.Equal("0000125050", entries[2].Substring(29, 10));
+            Assert.Equal("1234567890", lines.Single(line => line[0] == '5').Substring(40, 10));
+            foreach (var principal in principals)
+            {
+                var saved = portfolio.Read<LoanPrincipalSetting>(principal.LoanPrincipalID);
+                Assert.False(saved.ShouldDisburse);
+                Assert.Equal("Advance ACH " + vm.BatchDate.ToString("MM/dd"), saved.Description);
+            }
+            Assert.Equal("Big Bank", portfolio.Read<AchOdfiInfo>().Single().OdfiName);
         }
     }
 }

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace MoneylenderInterface.Interop.AchDisbursement
 {
-	partial class AchDisbursementVM : WizardApp
+	public partial class AchDisbursementVM : WizardApp
 	{
 		private IPortfolioAccess data { get; set; }
 
@@ -88,13 +88,25 @@ namespace MoneylenderInterface.Interop.AchDisbursement
 			};
 			if ( sfd.ShowDialog() == DialogResult.OK )
 			{
+				WriteAchFile(sfd.FileName);
+				Process.Start(sfd.FileName);
+			}
+		}
+
+		/// <summary>
+		/// Writes the NACHA file of the included disbursements: a batch per lender, crediting the
+		/// borrowers and debiting the lender; each principal record is marked disbursed.
+		/// </summary>
+		public void WriteAchFile(string fileName)
+		{
+			{
 				var af = new AchFile {
-					CompanyName = OdfiInfo.Name,
-					CompanyReferencePrefix = OdfiInfo.ReferencePrefix,
-					CreationDate = DateTime.Now,
-					ImmediateDestinationBank = OdfiInfo.Bank,
-					ImmediateDestinationRouting = OdfiInfo.Routing,
-					ImmediateOriginRouting = OdfiInfo.OriginRouting
+					CompanyName = OdfiInfo.CompanyName,
+					ReferenceCode = OdfiInfo.ReferenceCode,
+					GenerationDate = DateTime.Now,
+					OdfiName = OdfiInfo.OdfiName,
+					OdfiRoutingNumber = OdfiInfo.OdfiRoutingNumber,
+					BankIssuedOriginNumber = OdfiInfo.BankIssuedOriginNumber
 				};
 				var dictStageBatch = new Dictionary<Guid, AchBatch>();
 				foreach ( var process in DisbursementList.Where(x => x.Included) )
@@ -102,37 +114,37 @@ namespace MoneylenderInterface.Interop.AchDisbursement
 					AchBatch current;
 					// Entries are grouped by lender ID, so all payouts for one lender share a
 					// single batch and that lender is debited once.
-					if ( dictStageBatch.ContainsKey(process.Bundle.Lender.ID) )
-						current = dictStageBatch[process.Bundle.Lender.ID];
+					if ( dictStageBatch.ContainsKey(process.Bundle.Lender.LenderID) )
+						current = dictStageBatch[process.Bundle.Lender.LenderID];
 					else
 					{
 						current = new AchBatch {
-							EffectiveDate = BatchDate,
-							CompanyName = process.Bundle.Lender.Lastname,
-							BatchDirection = AchDirection.Inbound,
-							TransactionDesc = TextFunctions.ToAchText(process.Bundle.Lender.Firstname),
-							CompanyIdentifier = process.Bundle.Lender.FullName(),
-							PostingOdfi = OdfiInfo.Routing
+							BatchDescDate = BatchDate,
+							CompanyName = process.Bundle.Lender.ToString(),
+							BatchDirection = AchDirection.Debit,
+							BatchDescription = TextFunctions.ToAchText(process.Bundle.Lender.AchBatchDescription),
+							CompanyIdNumber = process.Bundle.Lender.TaxID,
+							ODFINumber = OdfiInfo.OdfiRoutingNumber
 						};
-						dictStageBatch.Add(process.Bundle.Lender.ID, current);
+						dictStageBatch.Add(process.Bundle.Lender.LenderID, current);
 					}
 
 					// The principal is marked not pending and saved before the file is written. If
 					// the write or save fails later, the record is already flagged and will not be
 					// offered again.
-					process.Principal.RecordData = false;
-					process.Principal.Notes += " ACH " + BatchDate.ToString("MM/dd");
+					process.Principal.ShouldDisburse = false;
+					process.Principal.Description += " ACH " + BatchDate.ToString("MM/dd");
 					data.Write(process.Principal);
 
 					var aot = new AchTransaction {
-						Name = process.Bundle.Borrower.AchName,
-						AccountNumber = process.Bundle.Borrower.AchAccount,
-						AccountType = process.Bundle.Borrower.IsChecking ? AchAccountType.Checking : AchAccountType.Savings,
+						AccountHolderName = process.Bundle.Borrower.AccountHolderName,
+						AccountNumber = process.Bundle.Borrower.BankAccountNumber,
+						AccountType = process.Bundle.Borrower.BankIsChecking ? AchAccountType.Checking : AchAccountType.Savings,
 						Amount = (decimal)process.Amount,
-						TransactionType = AchDirection.Outbound,
-						RoutingNumber = process.Bundle.Borrower.AchRouting,
-						Reference = process.Principal.Guid,
-						ReferenceObject = "Principal"
+						Direction = AchDirection.Credit,
+						RoutingNumber = process.Bundle.Borrower.BankRoutingNumber,
+						SponsorRecordID = process.Principal.LoanPrincipalID,
+						SponsorRecordType = "Principal"
 					};
 					current.Transactions.Add(aot);
 				}
@@ -146,22 +158,21 @@ namespace MoneylenderInterface.Interop.AchDisbursement
 					// This is appended after the credits, so the batch nets to zero, for example
 					// credits of 1000.00 and 250.00 give one debit of 1250.00.
 					var temp = new AchTransaction {
-						Name = L.AchName,
-						AccountNumber = L.AchAccount,
-						AccountType = L.IsChecking ? AchAccountType.Checking : AchAccountType.Savings,
+						AccountHolderName = L.AccountHolderName,
+						AccountNumber = L.BankAccountNumber,
+						AccountType = L.BankIsChecking ? AchAccountType.Checking : AchAccountType.Savings,
 						Amount = ach_total,
-						TransactionType = AchDirection.Inbound,
-						RoutingNumber = L.AchRouting,
-						Reference = k,
-						ReferenceObject = "Lender"
+						Direction = AchDirection.Debit,
+						RoutingNumber = L.BankRoutingNumber,
+						SponsorRecordID = k,
+						SponsorRecordType = "Lender"
 					};
 					dictStageBatch[k].Transactions.Add(temp);
 					af.Batches.Add(dictStageBatch[k]);
 				}
-				// The file is written in one call and then opened with the default program for
-				// .txt files.
-				File.WriteAllBytes(sfd.FileName, af.Serialize());
-				Process.Start(sfd.FileName);
+				// The file is written in one call; doFinish then opens it with the default program
+				// for .txt files.
+				File.WriteAllBytes(fileName, af.Render());
 			}
 		}
 
@@ -246,18 +257,18 @@ namespace MoneylenderInterface.Interop.AchDisbursement
 			{
 				Bundle = bundle;
 				Principal = principal;
-				Account = bundle.LoanAccount.NoteNumber;
-				Amount = principal.Amount;
-				Borrower = bundle.Borrower.FullName();
-				Lender = bundle.Lender.FullName();
-				Date = principal.Date;
-				Included =  Principal.RecordData;
-				// Points are taken off only for normal-sign loans. For example 5000.00 with 125.50
-				// excess interest becomes 4874.50.
-				if ( !Bundle.LoanAccount.ReverseCashFlowSign && subtractPoints )
-					Amount = Common.RoundToCents(Amount - bundle.LoanAccount.ExcessInterestBalance);
-				BorrowerBankOK = IsBankInfoValid(Bundle.Borrower.AchRouting, Bundle.Borrower.AchAccount, Bundle.Borrower.AchName);
-				LenderBankOK = IsBankInfoValid(Bundle.Lender.AchRouting, Bundle.Lender.AchAccount, Bundle.Lender.AchName);
+				Account = bundle.Loan.AccountNumber;
+				Amount = principal.PrincipalAmount;
+				Borrower = (bundle.Borrower.FirstName + " " + bundle.Borrower.LastName).Trim();
+				Lender = bundle.Lender.ToString();
+				Date = principal.DatePaid;
+				Included =  Principal.ShouldDisburse;
+				// Points paid are taken off. For example 5000.00 with 125.50 of points becomes
+				// 4874.50.
+				if ( subtractPoints )
+					Amount = Common.RoundToCents(Amount - bundle.Loan.PointsPaid);
+				BorrowerBankOK = IsBankInfoValid(Bundle.Borrower.BankRoutingNumber, Bundle.Borrower.BankAccountNumber, Bundle.Borrower.AccountHolderName);
+				LenderBankOK = IsBankInfoValid(Bundle.Lender.BankRoutingNumber, Bundle.Lender.BankAccountNumber, Bundle.Lender.AccountHolderName);
 				// An item is included by default only when the principal is still pending and both
 				// parties pass the bank check.
 				Included = Included && BorrowerBankOK && LenderBankOK;

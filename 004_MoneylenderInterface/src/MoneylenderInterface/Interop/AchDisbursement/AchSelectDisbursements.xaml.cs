@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace MoneylenderInterface.Interop.AchDisbursement
+{
+    /// <summary>
+    /// A page of the ACH disbursement wizard (AchDisbursementVM).
+    /// </summary>
+    public partial class AchSelectDisbursements : Page
+    {
+        public AchSelectDisbursements()
+        {
+            InitializeComponent();
+        }
+    }
+}
