@@ -41,3 +41,6 @@ global using LoanBundle = MoneylenderEntities3.LoanData;
 global using VaultFile = MoneylenderEntities3.FilePortfolio;
 global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
+
+// The loan actions of the main view model (MainVM.Loans.cs).
+global using LoanDetails = MoneylenderEntities3.LoanData;

@@ -43,10 +43,10 @@ namespace MoneylenderInterface
                     NewScratch();
                     break;
                 case "PayoffCalculator":
-                    PayoffCalculator();
+                    ShowPayoffCalculator();
                     break;
                 case "RefinanceCalculator":
-                    RefinanceCalculator();
+                    ShowRefinanceCalculator();
                     break;
                 case "RecalculateLoan":
                     // Every selected loan is recalculated, not just the one shown in the details
@@ -157,7 +157,7 @@ namespace MoneylenderInterface
                     CustomLoanWizards();
                     break;
                 case "MarkCurrent":
-                    TriggerStateCurrent();
+                    ReinstateLoan();
                     break;
                 case "SelectFirstLoan":
                     if (ListVM != null && ListVM.VisibleLoans != null && ListVM.VisibleLoans.Count > 0)
@@ -166,7 +166,7 @@ namespace MoneylenderInterface
                     }
                     break;
                 case "PushOnePayment":
-                    PushDisbursements();
+                    DeferAndExtendLoan();
                     break;
             }
         }
@@ -473,7 +473,7 @@ namespace MoneylenderInterface
       // untouched.
       if (accepted == true)
       {
-        vm.PayoffPayment();
+        vm.Finish();
         CanOpenLoan = true;
         CanCloseLoan = false;
       }
