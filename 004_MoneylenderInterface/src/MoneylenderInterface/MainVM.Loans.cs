@@ -114,16 +114,18 @@ namespace MoneylenderInterface
         {
             if (!IsOneLoanSelected) return;
             var loanDetails = new LoanDetails(data, ListVM.SelectedLoan.LoanID);
-            // This is -1 when there are no due dates or when NextPaymentDue is not one of the
-            // scheduled dates; the last due date has no following date to move to.
+            // This is -1 when there are no due dates or when NextDueDate is not one of the
+            // scheduled dates.
             int dueIndex = loanDetails.DueDates.IndexOf(loanDetails.Loan.NextPaymentDue);
-            if (dueIndex == -1 || dueIndex == loanDetails.DueDates.Count - 1)
+            if (dueIndex == -1)
             {
                 Common.ShowMessage("This loan cannot be extended automatically because it has no due dates or is due for a date that is not a scheduled due date.  Please adjust the settings on the Settings tab to extend the loan as needed.");
                 return;
             }
             var deferredDate = loanDetails.Loan.NextPaymentDue;
-            var newDueDate = loanDetails.DueDates[dueIndex + 1];
+            // When the deferred date is the last scheduled one, the payment moves one period later,
+            // where the extended schedule puts its new last date.
+            var newDueDate = dueIndex + 1 < loanDetails.DueDates.Count ? loanDetails.DueDates[dueIndex + 1] : Evlatia.Scheduling.ScheduleManager.GetOccurrences(new Evlatia.Scheduling.Schedule { FirstInstance = deferredDate, ScheduleType = loanDetails.RegularPayments.Last().ScheduleType, NoEnd = Evlatia.Scheduling.ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 2 })[1];
             if (!Common.Confirm("Push the payment on " + deferredDate.ToShortDateString() + " back to " + newDueDate.ToShortDateString() + " and extend the loan by one payment?", "Confirm Delete")) return;
 
             var paymentSetting = loanDetails.RegularPayments.Last();
