@@ -73,3 +73,6 @@ global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 
 // The loan actions of the main view model (MainVM.Loans.cs).
 global using LoanDetails = MoneylenderEntities3.LoanData;
+
+// Imports, exports and AutoPay.
+global using Metro2Export = Metro2ReportBuilder;
