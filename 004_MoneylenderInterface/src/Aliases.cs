@@ -16,6 +16,7 @@ global using LoanVMList = Moneylender3.Admin.DataModel;
 global using MoneylenderPortfolio = Preferences;
 global using BackgroundRunnerDialog = Moneylender.PortfolioFileOperations.PortfolioProgress;
 global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
+global using LoanDetails = MoneylenderEntities3.LoanData;
 global using PortfolioLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioSettings = Preferences;
 global using NetworkListener = MoneylenderEntities3.NetworkListener;
@@ -74,8 +75,12 @@ global using VaultFile = MoneylenderEntities3.FilePortfolio;
 global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 
-// The loan actions of the main view model (MainVM.Loans.cs).
-global using LoanDetails = MoneylenderEntities3.LoanData;
+// The Records menu's windows: the rate index manager under the names its callers give it, and its
+// base and command.
+global using ModelObject = MoneylenderInterface.ViewModelBase;
+global using DoStuff = Evlatia.RelayCommand;
+global using IndexManager = PrimeRateViewModel;
+global using IndexManagerVM = PrimeRateViewModel;
 
 // Imports, exports and AutoPay.
 global using Metro2Export = Metro2ReportBuilder;
