@@ -59,6 +59,7 @@ global using DoSomethingCmd = Evlatia.RelayCommand;
 global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
 global using BackplaneBase = MoneylenderInterface.ViewModelBase;
 global using CommandBase = Evlatia.RelayCommand;
+global using SmartCommand = Evlatia.RelayCommand;
 global using CustomLoanTemplatesVM = NewLoanTemplatesViewModel;
 global using CustomLoanVM = NewLoanTemplatesViewModel;
 

@@ -98,21 +98,21 @@ namespace MoneylenderInterface
                 case "NewLoanButton":
                     // Only the four listed wizards are launched. Any other setting value makes the
                     // button do nothing.
-                    MoneylenderEntities3.LoanWizards def = Common.currentSettings.DefaultLoanWizard();
+                    MoneylenderEntities3.LoanWizards def = Common.currentSettings.DefaultWizard;
                     switch (def)
                     {
                         default:
                             break;
-                        case MoneylenderEntities3.LoanWizards.StartLoan:
+                        case MoneylenderEntities3.LoanWizards.Amortized:
                             NewLoan();
                             break;
-                        case MoneylenderEntities3.LoanWizards.CashLoan:
+                        case MoneylenderEntities3.LoanWizards.Cash:
                             NewCash();
                             break;
                         case MoneylenderEntities3.LoanWizards.Informal:
                             NewInformal();
                             break;
-                        case MoneylenderEntities3.LoanWizards.LineOfCredit:
+                        case MoneylenderEntities3.LoanWizards.Revolving:
                             NewLine();
                             break;
                     }
@@ -192,18 +192,18 @@ namespace MoneylenderInterface
         return;
 
       Guid loanID = Guid.Empty;
-      switch (template.WizardType)
+      switch (template.BaseWizard)
       {
-        case LoanWizards.StartLoan:
+        case LoanWizards.Amortized:
           loanID = MoneylenderInterface.ViewModels.Wizards.WizardManager.createStandardLoanApplicationWizard(data, mainView, template);
           break;
-        case LoanWizards.CashLoan:
+        case LoanWizards.Cash:
           loanID = MoneylenderInterface.ViewModels.Wizards.WizardManager.createCashLoan(data, mainView, template);
           break;
         case LoanWizards.Informal:
           loanID = MoneylenderInterface.ViewModels.Wizards.WizardManager.createInformalLoan(data, mainView, template);
           break;
-        case LoanWizards.LineOfCredit:
+        case LoanWizards.Revolving:
           loanID = MoneylenderInterface.ViewModels.Wizards.WizardManager.createLocLoan(data, mainView, template);
           break;
       }
@@ -256,17 +256,17 @@ namespace MoneylenderInterface
 
       // Custom loan types are listed only while a portfolio is open. Otherwise the menu holds just
       // the built-in wizards and setup items.
-      if (null != data && data.ConnectionState == PortfolioConnectionStates.OpenPortfolio)
+      if (null != data && data.ConnectionState == PortfolioConnectionStates.Open)
       {
         // Only templates flagged for the new-loan wizard appear, sorted by name.
-        var test = data.Matches<NewLoanTemplate>(rr => rr.UseDuringNewLoanWizard == true).OrderBy(rr => rr.TemplateName).ToList();
+        var test = data.Matches<NewLoanTemplate>(rr => rr.Visible == true).OrderBy(rr => rr.Name).ToList();
         foreach (NewLoanTemplate item in test)
         {
           MenuItem menuItem = new MenuItem()
           {
             Command = CustomNewLoan,
             CommandParameter = item.NewLoanTemplateID.ToString(),
-            Header = getMenuHeader(item.TemplateName, item.TemplateDescription)
+            Header = getMenuHeader(item.Name, item.Description)
           };
           ret.Add(menuItem);
         }
