@@ -177,6 +177,11 @@ namespace Evlatia
             }
         }
 
+        // Names the rate index and inventory screens give the copy and the earlier date.
+        public static void CopyValues(object source, object target) { CopyProperties(source, target); }
+        public static void CopyTo(this object source, object target) { CopyProperties(source, target); }
+        public static DateTime Merge(this DateTime first, DateTime second) { return MinDate(first, second); }
+
         /// <summary>
         /// An ABA routing number: nine digits whose check sum (weights 3, 7, 1 repeated) is a
         /// multiple of ten, e.g. "021000021".
