@@ -213,3 +213,4 @@ global using LRSGGDHNCZCLKSNBKWPX = DataTable;
 global using WGZFVKWFGFHLTMFTXGJP = MineDex.DynamicRecord;
 global using RLGXRKFPCHHVVDPWPQFZ = MoneylenderEntities3.Records.CalculatedFieldAttribute;
 global using VMNHHNLJFVDJLCDXMFDW = MoneylenderEntities3.Records.DateFieldAttribute;
+global using VWMRWKLRWCNDCTNFNVKC = MoneylenderEntities3.TemplatePrinter;

@@ -20,7 +20,7 @@ public partial class ApiRequestHandler
    //--------------// PRIVATE FIELDS // -----------------//
 
    private MoneylenderEntities3.IPortfolioAccess portfolio;
-   private VWMRWKLRWCNDCTNFNVKC.TJQGNJGTTJWXSQLXKVRG printSettings;
+   private VWMRWKLRWCNDCTNFNVKC.SmtpEmailParameters printSettings;
    private XWHRGCJFZNXSJBTGJVNN server;
 
    // Access-specific log directory name.
@@ -50,7 +50,7 @@ public partial class ApiRequestHandler
    /// <param name="innerMlp">Open Moneylender portfolio.</param>
    /// <param name="printEngine">Print settings to use when statements are sent (will not be disposed by this object).</param>
    /// <param name="logFolder">Directory that receives the daily access logs.</param>
-   public void Initialize(MoneylenderEntities3.IPortfolioAccess innerMlp, VWMRWKLRWCNDCTNFNVKC.TJQGNJGTTJWXSQLXKVRG printEngine, string logFolder)
+   public void Initialize(MoneylenderEntities3.IPortfolioAccess innerMlp, VWMRWKLRWCNDCTNFNVKC.SmtpEmailParameters printEngine, string logFolder)
    {
       this.portfolio = innerMlp;
       this.printSettings = printEngine;
@@ -1573,7 +1573,7 @@ public partial class ApiRequestHandler
          }
 
          // The same address is used as both the sender and the reply address.
-         emailSendSuccess = genEngine.ZCZWRRKPZLTHPRJMFGNR(printSettings.SendEmailFromLender ? context.ServicingLender.EmailAddress : printSettings.SmtpEmailAddress,
+         emailSendSuccess = genEngine.SendEmail(printSettings.SendEmailFromLender ? context.ServicingLender.EmailAddress : printSettings.SmtpEmailAddress,
                                                 toAddresses,
                                                 printSettings.SendEmailFromLender ? context.ServicingLender.EmailAddress : printSettings.SmtpEmailAddress,
                                                 loan,

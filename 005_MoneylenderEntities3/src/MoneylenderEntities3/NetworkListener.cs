@@ -19,6 +19,7 @@ namespace MoneylenderEntities3
         private readonly Dictionary<ClientConnection, PortfolioProtocol> logins = new Dictionary<ClientConnection, PortfolioProtocol>();
         private readonly List<SCXTDLBSVWKNNFKCZTNR> notices = new List<SCXTDLBSVWKNNFKCZTNR>();
         private MultitaskServer server;
+        private ApiRequestHandler api;
 
         public NetworkListener(IPortfolioAccess portfolio)
         {
@@ -35,7 +36,12 @@ namespace MoneylenderEntities3
         /// </summary>
         public int Port => server.LocalEndpoint.Port;
 
-        public void Start()
+        /// <summary>
+        /// Starts hosting, and the API when the settings' EnableApiAccess is set: it sends
+        /// statements with the e-mail settings given and writes its daily access logs into
+        /// logFolder.
+        /// </summary>
+        public void Start(TemplatePrinter.SmtpEmailParameters emailSettings = null, string logFolder = null)
         {
             server = new MultitaskServer(IPAddress.Any, portfolio.PortfolioSettings.NetworkPort);
             server.RegisterTask(254, connection => new ClientUpdateProtocol(MultitaskRoles.Server));
@@ -44,10 +50,17 @@ namespace MoneylenderEntities3
             server.RegisterTask(RecordsConnection.TaskID, connection => LoggedIn(connection, login => new RecordsConnection(portfolio.GetSource())));
 
             server.Start();
+            if (portfolio.PortfolioSettings.EnableApiAccess)
+            {
+                api = new ApiRequestHandler();
+                api.Initialize(portfolio, emailSettings, logFolder);
+            }
         }
 
         public void Stop()
         {
+            api?.Stop();
+            api = null;
             server?.Stop();
             server = null;
         }

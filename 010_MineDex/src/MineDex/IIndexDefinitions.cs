@@ -45,9 +45,10 @@ namespace MineDex
         BulkInsert = 12,
         BulkInsertComplete = 13,
 
-        // Names the callers use: the value is the minimum or maximum of the field.
+        // Names the callers use (the API's search: Greater asks MaximumExclusive, Less asks
+        // MinimumExclusive): the field's values above or below the value.
         Exact = ExactMatch,
-        MaximumExclusive = LessThan, MaximumInclusive = LessThanOrEqual,
-        MinimumExclusive = GreaterThan, MinimumInclusive = GreaterThanOrEqual
+        MaximumExclusive = GreaterThan, MaximumInclusive = GreaterThanOrEqual,
+        MinimumExclusive = LessThan, MinimumInclusive = LessThanOrEqual
     }
 }
