@@ -205,7 +205,9 @@ namespace Moneylender3
                 return;
             }
             var deferredDate = loanDetails.Loan.NextDueDate;
-            var newDueDate = loanDetails.DueDates[dueIndex + 1];
+            // When the deferred date is the last scheduled one, the payment moves one period later,
+            // where the extended schedule puts its new last date.
+            var newDueDate = dueIndex + 1 < loanDetails.DueDates.Count ? loanDetails.DueDates[dueIndex + 1] : Evlatia.Scheduling.ScheduleManager.GetOccurrences(new Evlatia.Scheduling.Schedule { FirstInstance = deferredDate, ScheduleType = loanDetails.PaymentSettings.Last().ScheduleType, NoEnd = Evlatia.Scheduling.ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 2 })[1];
             if (!Common.Confirm("Push the payment on " + deferredDate.ToShortDateString() + " back to " + newDueDate.ToShortDateString() + " and extend the loan by one payment?", "Confirm Delete")) return;
 
             var paymentSetting = loanDetails.PaymentSettings.Last();
