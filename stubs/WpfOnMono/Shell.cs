@@ -51,6 +51,10 @@ namespace System.Windows
         public static void LoadComponent(object component, Uri resourceLocator)
         {
         }
+
+        public static Application Current { get; set; }
+
+        public Window MainWindow { get; set; }
     }
 }
 
@@ -89,6 +93,22 @@ namespace System.Windows.Controls
     }
 
     public class Page : FrameworkElement
+    {
+    }
+
+    public class TextBox : Control
+    {
+    }
+
+    public class ComboBox : Primitives.Selector
+    {
+    }
+
+    public class DatePicker : Control
+    {
+    }
+
+    public class RadioButton : Control
     {
     }
 }
