@@ -70,3 +70,5 @@ global using LoanBundle = MoneylenderEntities3.LoanData;
 global using VaultFile = MoneylenderEntities3.FilePortfolio;
 global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
+global using BorrowerSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.BorrowerItem;
+global using LenderSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.LenderItem;

@@ -1,0 +1,144 @@
+using System;
+using System.Linq;
+using Evlatia.Scheduling;
+using MoneylenderEntities3;
+using MoneylenderEntities3.Records;
+using MoneylenderInterface.Controls;
+using MoneylenderInterface.LoanRecords;
+using Moneylender.Tests.MoneylenderEntities3;
+using Xunit;
+using Common = global::MoneylenderInterface.Common;
+
+namespace Moneylender.Tests.MoneylenderInterface
+{
+    /// <summary>
+    /// The loan details panel's commands on a loan made in a portfolio file: 1000 lent on Jan 1 2024
+    /// at 12%, 88.85 due on the 1st of each month from Feb 1 (12 times), 10 days of grace. The panel
+    /// listens to the portfolio's recalculations as the loan list makes it do; each dialog is
+    /// answered by the test from what it edits.
+    /// </summary>
+    [Collection("Portfolio files")]
+    public sealed class LoanDetailsPanelTests : IDisposable
+    {
+        static readonly DateTime Jan1 = new DateTime(2024, 1, 1), Feb1 = new DateTime(2024, 2, 1), Mar1 = new DateTime(2024, 3, 1), Apr1 = new DateTime(2024, 4, 1);
+        readonly PortfolioFiles files = new PortfolioFiles();
+        readonly FilePortfolio portfolio;
+        readonly Loan loan;
+
+        public LoanDetailsPanelTests()
+        {
+            portfolio = files.Open("panel.mlp3");
+            loan = new Loan { LoanID = Guid.NewGuid(), AccountNumber = "P-1", LoanType = LoanType.Amortized, OriginationDate = Jan1, GracePeriod = 10, DailyInterestModifier = DailyInterestModifier.Days365, PaymentCount = 12 };
+            portfolio.Write(loan);
+            portfolio.Write(new LoanPrincipalSetting { LoanPrincipalID = Guid.NewGuid(), LoanID = loan.LoanID, PrincipalAmount = 1000, DatePaid = Jan1 });
+            portfolio.Write(new LoanInterestSetting { LoanInterestID = Guid.NewGuid(), LoanID = loan.LoanID, Rate = 12, InterestType = LoanInterestTypes.AnnualRate, ScheduleType = ScheduleTypes.Monthly, FirstInstance = Jan1 });
+            portfolio.Write(new LoanPaymentSetting { LoanPaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentAmount = 88.85, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Monthly, FirstInstance = Feb1, NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 12 });
+            Common.Prompt = (text, caption, askYesNo) => true;
+        }
+
+        public void Dispose()
+        {
+            Common.Dialog = (create, dataContext, owner) => false;
+            portfolio.Close();
+            files.Dispose();
+        }
+
+        void Pay(DateTime date, double amount) => portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = date, Amount = amount });
+
+        LoanDetailsPanelVM Panel()
+        {
+            portfolio.calculateLoan(loan.LoanID);
+            var panel = new LoanDetailsPanelVM(portfolio, portfolio.Read<Loan>(loan.LoanID), null);
+            portfolio.LoanRecalculated += panel.OnLoanRecalculated;
+            return panel;
+        }
+
+        Payment PaymentOn(DateTime date) => portfolio.Matches<Payment>(p => p.LoanID == loan.LoanID).Single(p => p.PaymentDate == date);
+
+        [Fact]
+        public void ANewPaymentLowersTheBalance()
+        {
+            var panel = Panel();
+            Assert.Equal(1000, panel.Loan.PrincipalBalance);
+            Common.Dialog = (create, dataContext, owner) =>
+            {
+                var payment = ((PaymentDialogVM)dataContext).Payment;
+                payment.PaymentDate = Feb1;
+                payment.Amount = 88.85;
+                return true;
+            };
+
+            panel.DoSomething.Execute("PaymentNew");
+
+            // 10.00 of interest, 78.85 of principal.
+            Assert.Equal(921.15, panel.Loan.PrincipalBalance, 2);
+            Assert.Contains(panel.Payments, row => row.Payment != null && row.Payment.Amount == 88.85);
+        }
+
+        [Fact]
+        public void ALateFeeIsChargedAfterTheGracePeriod()
+        {
+            Pay(Feb1, 88.85);
+            Pay(new DateTime(2024, 3, 20), 88.85);
+            var panel = Panel();
+            Common.Dialog = (create, dataContext, owner) =>
+            {
+                var fee = ((LoanLateFeeVM)dataContext).Fee;
+                fee.FeeAmount = 25;
+                fee.FeeType = LateFeeTypes.FixedAmount;
+                fee.EffectiveDate = Jan1;
+                return true;
+            };
+
+            panel.DoSomething.Execute("LateFeeNew");
+
+            Assert.Equal(25, panel.LateFeeSettings.Single().FeeAmount);
+            // Due Mar 1, 10 days of grace: the fee comes on Mar 11 and the Mar 20 payment pays it first.
+            Assert.Equal(25, PaymentOn(new DateTime(2024, 3, 20)).Fees);
+            Assert.Contains(panel.Payments, row => row.Late && row.Description == "Late fee on " + new DateTime(2024, 3, 11).ToShortDateString());
+        }
+
+        [Fact]
+        public void ANewRateFromMarch1ChangesTheInterestFromThen()
+        {
+            Pay(Feb1, 88.85); Pay(Mar1, 88.85); Pay(Apr1, 88.85);
+            var panel = Panel();
+            Assert.Equal(8.41, PaymentOn(Apr1).Interest, 2);
+            Common.Dialog = (create, dataContext, owner) =>
+            {
+                // The rate dialog's view model is the program's own (InterestVM); its setting is read
+                // as the dialog binds it.
+                var rate = (LoanInterestSetting)dataContext.GetType().GetProperty("Interest").GetValue(dataContext);
+                rate.Rate = 24;
+                rate.FirstInstance = Mar1;
+                return true;
+            };
+
+            panel.DoSomething.Execute("InterestRateNew");
+
+            Assert.Equal(new[] { 12.0, 24.0 }, panel.InterestRateSettings.Select(r => r.Rate));
+            // 841.51 at 2% a month instead of 1%.
+            Assert.Equal(16.83, PaymentOn(Apr1).Interest, 2);
+            Assert.Equal(9.21, PaymentOn(Mar1).Interest, 2);
+        }
+
+        /// <summary>
+        /// Paid on Feb 1 and Apr 1 only: the history shows both payments, newest first, with the
+        /// missed Mar 1 due date between them, and the later due dates without a payment as one row.
+        /// </summary>
+        [Fact]
+        public void TheHistoryListsPaymentsAndMissedDueDates()
+        {
+            Pay(Feb1, 88.85); Pay(Apr1, 88.85);
+
+            var rows = Panel().Payments;
+
+            Assert.Equal(4, rows.Count);
+            Assert.True(rows[0].Missed);
+            Assert.Equal("No payments for the " + new DateTime(2024, 5, 1).ToShortDateString() + " due date and 8 more", rows[0].Description);
+            Assert.Equal(Apr1, rows[1].Payment.PaymentDate);
+            Assert.Equal("No payments for the " + Mar1.ToShortDateString() + " due date", rows[2].Description);
+            Assert.Equal(Feb1, rows[3].Payment.PaymentDate);
+        }
+    }
+}
