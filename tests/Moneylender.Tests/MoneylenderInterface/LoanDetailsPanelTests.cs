@@ -140,5 +140,25 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal("No payments for the " + Mar1.ToShortDateString() + " due date", rows[2].Description);
             Assert.Equal(Feb1, rows[3].Payment.PaymentDate);
         }
+
+        /// <summary>
+        /// A folder cannot go inside its own subfolder; it can go back to the top.
+        /// </summary>
+        [Fact]
+        public void AnAttachmentFolderMovesAnywhereButIntoItself()
+        {
+            var outer = new AttachmentFolder { AttachmentFolderID = Guid.NewGuid(), LoanID = loan.LoanID, Name = "Deeds" };
+            var inner = new AttachmentFolder { AttachmentFolderID = Guid.NewGuid(), LoanID = loan.LoanID, Name = "Scans", ParentFolderID = outer.AttachmentFolderID };
+            portfolio.Write(outer);
+            portfolio.Write(inner);
+            portfolio.Write(new Attachment { AttachmentID = Guid.NewGuid(), LoanID = loan.LoanID, FileName = "deed.pdf", AttachmentFolderID = inner.AttachmentFolderID, Data = new byte[] { 1 } });
+            var panel = Panel();
+
+            panel.EditFolderDestination(outer, inner.AttachmentFolderID);
+            Assert.Equal(Guid.Empty, portfolio.Read<AttachmentFolder>(outer.AttachmentFolderID).ParentFolderID);
+
+            panel.EditFolderDestination(inner, Guid.Empty);
+            Assert.Equal(Guid.Empty, portfolio.Read<AttachmentFolder>(inner.AttachmentFolderID).ParentFolderID);
+        }
     }
 }
