@@ -88,7 +88,7 @@ namespace MoneylenderInterface.Escrow
 			return new KHWLKLPQRLCCWQSBVQWB
 			{
 				StartDate = TargetRecalcDate,
-				EndDate = TargetRecalcDate.AddYears(1).AddDays(-1),
+				EndDate = TargetRecalcDate.AddYears(1),
 				EscrowCharge = charge,
 				DepositRequired = deposit,
 				OpeningEscrowBalance = OpeningBalance,

@@ -16,7 +16,7 @@ namespace MoneylenderInterface.Escrow
             var analysis = new MoneylenderEntities.EscrowAnalysis
             {
                 StartDate = SelectedCharge.StartDate,
-                EndDate = SelectedCharge.EndDate,
+                EndDate = SelectedCharge.EndDate.AddDays(1),
                 EscrowCharge = SelectedCharge.Amount,
                 OpeningEscrowBalance = loan.EscrowBalance,
             };
