@@ -72,3 +72,6 @@ global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 global using BorrowerSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.BorrowerItem;
 global using LenderSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.LenderItem;
+
+// Imports, exports and AutoPay.
+global using Metro2Export = Metro2ReportBuilder;
