@@ -99,6 +99,24 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         [Fact]
+        public void AWaivedLateFeeIsShownWaivedAndNoLongerDue()
+        {
+            portfolio.Write(new LoanLateFeeSetting { LateFeeID = Guid.NewGuid(), LoanID = loan.LoanID, FeeAmount = 25, FeeType = LateFeeTypes.FixedAmount, EffectiveDate = Jan1 });
+            Pay(Feb1, 88.85);
+            Pay(new DateTime(2024, 3, 20), 88.85);
+            var panel = Panel();
+            panel.SelectedAccount = AccountType.AmountDue;
+            panel.SelectedTransaction = panel.Transactions.Single(t => t.SourceRecordType == RecordID.LoanLateFeeSetting && t.TransactionDate == new DateTime(2024, 3, 11));
+
+            panel.DoSomething.Execute("TransactionCommand");
+
+            var fee = panel.Payments.Single(row => row.Late && row.Description.StartsWith("Late fee on " + new DateTime(2024, 3, 11).ToShortDateString()));
+            Assert.True(fee.Waived);
+            Assert.EndsWith(" (waived)", fee.Description);
+            Assert.Equal(0, PaymentOn(new DateTime(2024, 3, 20)).Fees);
+        }
+
+        [Fact]
         public void ANewRateFromMarch1ChangesTheInterestFromThen()
         {
             Pay(Feb1, 88.85); Pay(Mar1, 88.85); Pay(Apr1, 88.85);
