@@ -58,6 +58,9 @@ global using DoSomethingCommand = Evlatia.RelayCommand;
 global using DoSomethingCmd = Evlatia.RelayCommand;
 global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
 global using BackplaneBase = MoneylenderInterface.ViewModelBase;
+global using CommandBase = Evlatia.RelayCommand;
+global using CustomLoanTemplatesVM = NewLoanTemplatesViewModel;
+global using CustomLoanVM = NewLoanTemplatesViewModel;
 
 // The Tools menu's windows: their bases and command, the loan records they read (one loan's
 // record set), the portfolio file loans are exported to, and the main view model they are handed.
@@ -72,6 +75,13 @@ global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 global using BorrowerSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.BorrowerItem;
 global using LenderSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.LenderItem;
+
+// The Records menu's windows: the rate index manager under the names its callers give it, and its
+// base and command.
+global using ModelObject = MoneylenderInterface.ViewModelBase;
+global using DoStuff = Evlatia.RelayCommand;
+global using IndexManager = PrimeRateViewModel;
+global using IndexManagerVM = PrimeRateViewModel;
 
 // Imports, exports and AutoPay.
 global using Metro2Export = Metro2ReportBuilder;
