@@ -6,7 +6,6 @@ namespace MoneylenderInterface.Controls
     using MoneylenderEntities3.Records;
     using MoneylenderInterface.Escrow.ViewModels;
     using MoneylenderInterface.Escrow.Views;
-    using MoneylenderInterface.Interop.AutoPay;
     using MoneylenderInterface.LoanRecords;
     using MoneylenderInterface.ViewModels.Loans;
     using MoneylenderInterface.Views.Loan;
@@ -666,12 +665,16 @@ namespace MoneylenderInterface.Controls
                     return;
                 }
 
-                var vm = new AutoPayWindowVM(borrowers, LQTLVZJLDNRCBHSHNRND);
-                var result = Common.ShowDialog(() => new AutoPayWindow(), vm, LQTLVZJLDNRCBHSHNRND);
-                // This runs after the window closes, whatever the dialog result.
-                vm.SaveReturnFee();
+                // The window itself lives in LoanDetailsPanel.AutoPay.cs, which joins the build
+                // with the AutoPay window view model (issue 23).
+                bool opened = false;
+                OpenAutoPayWindow(borrowers, ref opened);
+                if (!opened)
+                    Common.ZDFBDPHZCLFBVPQQXRGB("The AutoPay window is not available in this build.");
             }
         }
+
+        partial void OpenAutoPayWindow(LoanData borrowers, ref bool opened);
 
         void NKSPPDRXWZQXSQNVXWGC() // PaymentSplit
         {
