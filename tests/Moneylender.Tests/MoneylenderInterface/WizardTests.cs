@@ -4,6 +4,7 @@ using System.Linq;
 using Evlatia.Scheduling;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
+using MoneylenderInterface.Interop.Metro2;
 using MoneylenderInterface.NewLoan;
 using MoneylenderInterface.ViewModels.Wizards;
 using MoneylenderInterface.ViewModels.Wizards.BorrowerWizard;
@@ -224,8 +225,9 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         [Fact]
-        public void ABorrowerIsWrittenWithItsStateCodeAndCustomValues()
+        public void ABorrowerIsWrittenWithItsMetro2DataAndCustomValues()
         {
+            UI.currentSettings.EnableMetro2 = true;
             UI.currentSettings.CustomFields[RecordID.Borrower] = new List<Preferences.CustomField> { new Preferences.CustomField { FieldName = "Referred by", DisplayHeight = 1 } };
             var created = new Borrower();
             Answer<BorrowerWizardVM>(wizard =>
@@ -234,6 +236,10 @@ namespace Moneylender.Tests.MoneylenderInterface
                 wizard.Record.LastName = "Park";
                 wizard.Record.MailingAddress = "1 Main St";
                 wizard.State = "Texas TX";
+                while (wizard.CanNext && !(wizard.CurrentContent is BorrowerMetro2Data))
+                    wizard.DoNext.Execute(null);
+                var metro2 = (BorrowerMetro2DataVM)((BorrowerMetro2Data)wizard.CurrentContent).DataContext;
+                metro2.ResidenceCode = metro2.ResidenceCodeChoices.Single(choice => choice.StartsWith("R "));
                 wizard.DoSomething.Execute("copy");
                 wizard.Customs.Values.Single().Value = "Radio";
                 wizard.DoFinish.Execute(null);
@@ -245,6 +251,7 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal("Park", read.LastName);
             Assert.Equal("TX", read.M2StateCode);
             Assert.Equal("1 Main St", read.PhysicalAddress);
+            Assert.Equal("R", read.M2ResidenceCode);
             Assert.Equal("Radio", portfolio.GetCustomValue(RecordID.Borrower, created.BorrowerID, "Referred by"));
         }
 
