@@ -107,7 +107,7 @@ public class IrsValidate : RCWBLRXZCLWXTDPWVFJL
             case MoneylenderInterface.Interop.IrsFire.Form1098.ErrorRule.FixSSN:
                 // The length check uses the processed text, but the raw NewValue is what gets
                 // stored.
-                var ss = TextFunctions.KCBQRHVTSPTWRQQRRMWM(NewValue);
+                var ss = TextFunctions.NormalizeDigits(NewValue);
                 if (ss.Length == 9)
                 {
                     Property.SetValue(Record, NewValue);
@@ -137,7 +137,7 @@ public class IrsValidate : RCWBLRXZCLWXTDPWVFJL
                 {
                     // The state counts as valid when the lookup returns a non-empty result for the
                     // entered text.
-                    IsFixed = !string.IsNullOrEmpty(HRGSDFWRNZLCKJTVHWKG.HPTWNTTCXBWKTVZJVCNB(NewValue));
+                    IsFixed = !string.IsNullOrEmpty(MoneylenderEntities3.Interop.Metro2.Metro2Lists.StateCode(NewValue));
                     if (IsFixed)
                     {
                         Property.SetValue(Record, NewValue);
@@ -147,7 +147,7 @@ public class IrsValidate : RCWBLRXZCLWXTDPWVFJL
                 }
 
             case MoneylenderInterface.Interop.IrsFire.Form1098.ErrorRule.ZipCode:
-                var zz = TextFunctions.KCBQRHVTSPTWRQQRRMWM(NewValue);
+                var zz = TextFunctions.NormalizeDigits(NewValue);
                 // Accepts 5 or 9 characters after processing, so "12345" and "12345-6789" both
                 // pass, while "1234" does not.
                 IsFixed = (zz.Length == 5 || zz.Length == 9);

@@ -18,7 +18,7 @@ public class IrsValidatePropertyChoice : IrsValidate
         Borrower = borrower;
         // Each assignment below calls checkValid, which exits until initialized is set. That
         // prevents partial data from being saved while the constructor runs.
-        Collateral = Loan.KNSDDFXFPLDVWMCHJGQL();
+        Collateral = Loan.Collateral;
         PhysicalAddress = Borrower.PhysicalAddress;
         PhysicalCity = Borrower.PhysicalCity;
         PhysicalState = Borrower.PhysicalState;
@@ -144,7 +144,7 @@ public class IrsValidatePropertyChoice : IrsValidate
                     if (!string.IsNullOrEmpty(Collateral))
                     {
                         IsFixed = true;
-                        Loan.WSGJPWDMZZRKWNRCZHJF(Collateral);
+                        Loan.Collateral = Collateral;
                         PortfolioAccess.Write(Loan);
                     }
                     else

@@ -1,4 +1,6 @@
+using MoneylenderInterface.BackplaneProcess;
 using MoneylenderInterface.Interop.AchDisbursement;
+using MoneylenderInterface.Interop.IrsFire.Form1098;
 using MoneylenderInterface.Interop.Metro2;
 using MoneylenderInterface.Portfolio;
 using MoneylenderInterface.Views.Wizards;
@@ -26,6 +28,9 @@ namespace MoneylenderInterface
                     break;
                 case "AchDisbursements":
                     Common.ShowDialog(() => new MainWizardWindow { Title = "ACH Disbursements" }, new AchDisbursementVM(data), mainView);
+                    break;
+                case "Form1098":
+                    Common.ShowDialog(() => new MultistepWindow { Title = "Form 1098" }, new Form1098WizardVM(data), mainView);
                     break;
             }
         }));

@@ -10,6 +10,7 @@ using Common = global::MoneylenderInterface.Common;
 using AchDisbursementVM = global::MoneylenderInterface.Interop.AchDisbursement.AchDisbursementVM;
 using AchOdfiInfo = global::FendaFen.NACHA.AchOdfiInfo;
 using ExportMetro2VM = global::MoneylenderInterface.Interop.Metro2.ExportMetro2VM;
+using Form1098WizardVM = global::MoneylenderInterface.Interop.IrsFire.Form1098.Form1098WizardVM;
 using LoanMetro2DataVM = global::MoneylenderInterface.Interop.Metro2.LoanMetro2DataVM;
 
 namespace Moneylender.Tests.MoneylenderInterface
@@ -48,6 +49,9 @@ namespace Moneylender.Tests.MoneylenderInterface
         {
             var loan = PortfolioFiles.AddLoan(portfolio, borrower, lender, accountNumber);
             portfolio.Write(new LoanPrincipalSetting { LoanPrincipalID = Guid.NewGuid(), LoanID = loan.LoanID, PrincipalAmount = principal, DatePaid = loan.OriginationDate });
+            var rate = portfolio.Matches<LoanInterestSetting>(r => r.LoanID == loan.LoanID).Single();
+            rate.ScheduleType = global::Evlatia.Scheduling.ScheduleTypes.Monthly;
+            portfolio.Write(rate);
             return loan;
         }
 
@@ -131,6 +135,55 @@ namespace Moneylender.Tests.MoneylenderInterface
                 Assert.Equal("Advance ACH " + vm.BatchDate.ToString("MM/dd"), saved.Description);
             }
             Assert.Equal("Big Bank", portfolio.Read<AchOdfiInfo>().Single().OdfiName);
+        }
+
+        [Fact]
+        public void TheForm1098FireFileHasAFormForEachChosenBorrowerOnceTheirDataIsMended()
+        {
+            var lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending", TaxID = "98-7654321", MailingAddress = "1 Bank St", MailingCity = "Albany", MailingState = "NY", MailingPostalCode = "12207", ServicePhone = "518-555-0100" };
+            portfolio.Write(lender);
+            foreach (var (first, zip) in new[] { ("Ann", "62701"), ("Bob", "6270") })
+            {
+                var borrower = NewBorrower(first, "Lee");
+                borrower.MailingPostalCode = zip;
+                portfolio.Write(borrower);
+                var loan = NewLoan(lender, borrower, "T-" + first, 3000);
+                portfolio.Write(new Payment { PaymentID = Guid.NewGuid(), LoanID = loan.LoanID, PaymentDate = new DateTime(2024, 2, 15), Amount = 250 });
+                portfolio.calculateLoan(loan.LoanID);
+            }
+
+            var vm = new Form1098WizardVM(portfolio) { TaxYear = 2024 };
+            vm.DoSomething.Execute("Next");
+            Assert.Equal(2, vm.Statements.Count);
+            // Under 600 of interest no form is due; these are sent anyway.
+            Assert.All(vm.Statements, statement => Assert.False(statement.SendForm));
+            vm.Statements.ForEach(statement => statement.SendForm = true);
+            vm.DoSomething.Execute("Next");
+            var zipCode = Assert.Single(vm.Errors);
+            Assert.Equal("MailingPostalCode", zipCode.Label);
+            Assert.False(vm.CanNext);
+            zipCode.NewValue = "62702";
+            Assert.True(vm.CanNext);
+            Assert.Equal("62702", portfolio.Read<Borrower>().Single(b => b.FirstName == "Bob").MailingPostalCode);
+            vm.DoSomething.Execute("Next");
+            vm.FilingMethod = "SelfFile";
+            vm.DoSomething.Execute("Next");
+            Assert.True(vm.CanFinish);
+            vm.TransmitterControlCode = "ABC12";
+            vm.ContactName = "Ann Clerk";
+            string path = files.PathOf("1098.txt");
+            vm.WriteFireFile(path);
+
+            string[] records = File.ReadAllLines(path);
+            Assert.Equal("TABBCF", string.Concat(records.Select(record => record[0])));
+            Assert.Equal("2024987654321ABC12", records[0].Substring(1, 4) + records[0].Substring(6, 14));
+            Assert.Equal("987654321FIRS", records[1].Substring(11, 13));
+            var payees = records.Where(record => record[0] == 'B').ToArray();
+            Assert.Equal(new[] { "LEE 2123456789T-Ann", "LEE 2123456789T-Bob" }, payees.Select(record => record.Substring(6, 19)));
+            double interest = vm.Statements[0].AmountToReport;
+            Assert.True(interest > 0);
+            Assert.Equal(((long)Math.Round(interest * 100)).ToString("000000000000"), payees[0].Substring(54, 12));
+            Assert.Equal("62702", payees[1].Substring(487, 11).Substring(2).Trim());
         }
     }
 }
