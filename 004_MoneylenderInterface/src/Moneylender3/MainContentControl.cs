@@ -29,41 +29,6 @@ namespace Moneylender3
     {
         #region Loan actions
 
-        void DeleteSelectedLoans()
-        {
-            if (!IsOneOrMoreLoanSelected) return;
-            string question;
-            if (IsOneLoanSelected)
-            {
-                var loan = data.Read<Loan>(ListVM.SelectedLoan.LoanID);
-                // A loan connected to AutoPay is never deleted here. It can only be closed as a
-                // denied application, and the method returns whether or not the user agrees.
-                if (loan.IsAutoPayConnected)
-                {
-                    if (Common.Confirm("The loan is connected to the AutoPay service and cannot be deleted.  Would you like to close this loan as a denied application instead?", "Confirm Delete"))
-                    {
-                        loan.ClosedStatus = LoanClosedStatuses.Denied;
-                        data.Write(loan);
-                        data.calculateLoan(loan.LoanID);
-                    }
-                    return;
-                }
-                question = "Are you sure you want to permanently delete the loan " + loan.LoanName + " and ALL of it's corresponding settings?";
-            }
-            else
-            {
-                question = "Are you sure you want to permanently delete these " + ListVM.SelectedLoans.Count + " loans and ALL corresponding settings?";
-            }
-            if (!Common.Confirm(question, "Confirm Delete")) return;
-
-            // The IDs are copied into a list before any deletion, so SelectedLoans is not
-            // enumerated while loans are removed.
-            foreach (var loanId in ListVM.SelectedLoans.Select(ll => ll.LoanID).ToList())
-            {
-                data.deleteLoan(loanId);
-            }
-        }
-
         void ManageCustomLoanTemplates()
         {
             var vm = new CustomLoanTemplatesVM(data);

@@ -17,6 +17,7 @@ namespace System.Windows
 {
     public class UIElement : Media.Visual
     {
+        public event DependencyPropertyChangedEventHandler IsVisibleChanged;
     }
 
     public class RoutedEventArgs : EventArgs

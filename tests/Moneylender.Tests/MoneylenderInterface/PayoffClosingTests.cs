@@ -1,11 +1,22 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Threading;
 using Evlatia.Scheduling;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Calculator;
 using MoneylenderEntities3.Records;
 using Moneylender.Tests.MoneylenderEntities3;
 using Xunit;
+using Common = global::MoneylenderInterface.Common;
+using Limits = global::MoneylenderEntities3.Common.Limits;
+using MainVM = global::MoneylenderInterface.MainVM;
+using MainWindow = global::MoneylenderInterface.MainWindow;
+using PaymentDialogVM = global::MoneylenderInterface.LoanRecords.PaymentDialogVM;
+using ProgramSettings = global::MoneylenderInterface.ProgramSettings;
 using LoanClosingVM = global::MoneylenderInterface.PayoffClosing.LoanClosingVM;
 using PayoffCalculatorVM = global::MoneylenderInterface.PayoffClosing.PayoffCalculatorVM;
 using RefinanceCalculatorVM = global::MoneylenderInterface.PayoffClosing.RefinanceCalculatorVM;
@@ -25,6 +36,9 @@ namespace Moneylender.Tests.MoneylenderInterface
         readonly FilePortfolio portfolio;
         readonly Borrower borrower = new Borrower { BorrowerID = Guid.NewGuid(), FirstName = "Ann", LastName = "Smith" };
         readonly Lender lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending" };
+        readonly Func<Func<object>, object, object, bool?> dialog = Common.Dialog;
+        readonly List<string> shown = new List<string>();
+        ActivationServer.ActivationServer activation;
 
         public PayoffClosingTests()
         {
@@ -35,8 +49,47 @@ namespace Moneylender.Tests.MoneylenderInterface
 
         public void Dispose()
         {
+            Common.Dialog = dialog;
+            if (activation != null)
+            {
+                Environment.SetEnvironmentVariable("NYX_ACTIVATION_SERVER", null);
+                activation.Dispose();
+            }
             portfolio.Close();
             files.Dispose();
+        }
+
+        /// <summary>
+        /// The main view model as the program starts it (licence refused by the stand-in), with the
+        /// loan selected in its list; its window holds only the details panel's place. Dialogs are
+        /// answered by the handler, messages answered yes.
+        /// </summary>
+        MainVM StartWithLoanSelected(Loan loan, Func<object, bool> answer)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            activation = new ActivationServer.ActivationServer(port);
+            Environment.SetEnvironmentVariable("NYX_ACTIVATION_SERVER", activation.Url);
+            ProgramSettings.FilePath = files.PathOf("Settings.xml");
+            Common.Settings.AutoOpenLastFile = false;
+            SynchronizationContext.SetSynchronizationContext(null);
+            Common.Prompt = (text, caption, askYesNo) => { shown.Add(text); return true; };
+            var vm = new MainVM();
+            Assert.True(Limits.DemoMode);
+            Common.Dialog = (create, dataContext, owner) => answer(dataContext);
+            var window = (MainWindow)FormatterServices.GetUninitializedObject(typeof(MainWindow));
+            window.LoanDetails = new System.Windows.Controls.ContentControl();
+            vm.mainView = window;
+            vm.data = portfolio;
+            Common.currentSettings = portfolio.PortfolioSettings;
+            vm.ListVM = new global::Moneylender3.Admin.DataModel();
+            var row = new global::Moneylender3.Admin.Loan(portfolio.GetLoan(loan.LoanID));
+            vm.ListVM.SelectedLoan = row;
+            vm.ListVM.SelectedLoans.Add(row);
+            Assert.True(vm.IsOneLoanSelected);
+            return vm;
         }
 
         Loan NewLoan(LoanType type, DateTime from)
@@ -160,6 +213,57 @@ namespace Moneylender.Tests.MoneylenderInterface
             old = portfolio.Read<Loan>(old.LoanID);
             Assert.Equal(0, old.OverallBalance, 2);
             Assert.Equal(PaymentTypes.Payoff, portfolio.Matches<Payment>(pp => pp.LoanID == old.LoanID).Single().PaymentType);
+        }
+
+        [Fact]
+        public void MarkCurrentClearsWhatWasPastDueBeforeTheCurrentDueDate()
+        {
+            // Due on the 1st of three months since, none paid: two are past due on the third.
+            var loan = NewLoan(LoanType.Amortized, DateTime.Today.AddMonths(-3).AddDays(-5));
+            portfolio.calculateLoan(loan.LoanID);
+            DateTime current = portfolio.Read<Loan>(loan.LoanID).CurrentDueDate;
+            Assert.Equal(DateTime.Today.AddDays(-5), current);
+            var vm = StartWithLoanSelected(loan, edited => false);
+
+            vm.LoanMenuChoice.Execute("MarkCurrent");
+
+            var reinstated = portfolio.Matches<LoanAdjustment>(aa => aa.LoanID == loan.LoanID).Single();
+            Assert.Equal(AccountType.AmountDue, reinstated.Account);
+            Assert.Equal(-177.70, reinstated.Amount, 2);
+            Assert.Equal(current.AddDays(-1), reinstated.AdjustmentDate);
+            loan = portfolio.Read<Loan>(loan.LoanID);
+            Assert.Equal(current, loan.NextPaymentDue);
+        }
+
+        [Fact]
+        public void ThePayoffChosenInTheCalculatorIsRecordedAndPaysTheLoanOff()
+        {
+            var loan = NewLoan(LoanType.AmortizedDailyInterest, Jan1);
+            Pay(loan, Feb1, 88.85);
+            portfolio.calculateLoan(loan.LoanID);
+            double quoted = 0;
+            var vm = StartWithLoanSelected(loan, edited =>
+            {
+                if (edited is PayoffCalculatorVM calculator)
+                {
+                    calculator.TargetPayoffDate = new DateTime(2024, 2, 20);
+                    calculator.FollowUpAction = PayoffCalculatorVM.Actions.Payoff;
+                    quoted = calculator.PayoffQuote.TotalPayoff;
+                    return true;
+                }
+                return edited is PaymentDialogVM;
+            });
+
+            vm.LoanMenuChoice.Execute("PayoffCalculator");
+
+            var payoff = portfolio.Matches<Payment>(pp => pp.LoanID == loan.LoanID && pp.PaymentType == PaymentTypes.Payoff).Single();
+            Assert.Equal(new DateTime(2024, 2, 20), payoff.PaymentDate);
+            // 921.34 left after Feb 1, with 19 days of interest on it at 12%/365 (5.76).
+            Assert.Equal(927.10, quoted, 2);
+            Assert.Equal(quoted, payoff.Amount, 2);
+            loan = portfolio.Read<Loan>(loan.LoanID);
+            Assert.Equal(0, loan.PrincipalBalance, 2);
+            Assert.Equal(0, loan.OverallBalance, 2);
         }
     }
 }

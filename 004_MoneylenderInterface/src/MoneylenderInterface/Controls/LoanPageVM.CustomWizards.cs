@@ -17,6 +17,10 @@ namespace MoneylenderInterface
 {
   public partial class MainVM
   {
+    private List<FrameworkElement> WFNNHMQGFQCDTZZFVDBP;
+    private bool CWTGQHJBXTHVSRDXSQVD, FJDFGFNTKDFQCNFBLHXB, DPJLKHLCVCMGHXKSSQBM, SNRVPRSGMDNMRTZQBSVX, NGPRPBNNXTRZVCSHPKFQ, KPCBVSFGMKRNWDKNWHTQ;
+    private MoneylenderEntities3.Records.Loan SLZJQZJDDMJTHMJQXMVR;
+
     partial void loanCommandAction(object param)
     {
       // The command parameter must be a string. Any other type throws on this cast, and an unknown
@@ -71,15 +75,15 @@ namespace MoneylenderInterface
                         // The new status is written before recalculation so the calculation sees
                         // an open loan, which is recalculated whole.
                         MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
-                        loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Open;
+                        loan.Closed = MoneylenderEntities3.LoanClosedStatuses.Open;
                         data.Write(loan);
-                        data.calculateLoan(loan.ID);
+                        data.calculateLoan(loan.LoanID);
                         CanCloseLoan = true;
                         CanOpenLoan = false;
                     }
                     break;
                 case "DeleteLoan":
-                    DeleteLoan();
+                    DeleteSelectedLoans();
                     break;
                 case "NewPayment":
                     DetailsVM.XGSWRDCDXZRGHPWGPBJR();
@@ -121,24 +125,24 @@ namespace MoneylenderInterface
                     if (ListVM.SelectedLoan != null)
                     {
                         MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
-                        loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Open;
+                        loan.Closed = MoneylenderEntities3.LoanClosedStatuses.Open;
                         // Approval moves the application to Open and resets the open date to
                         // today, so interest is calculated from the approval date.
-                        loan.DateOpen = DateTime.Today;
+                        loan.OriginationDate = DateTime.Today;
                         data.Write(loan);
-                        data.calculateLoan(loan.ID);
+                        data.calculateLoan(loan.LoanID);
                     }
                     break;
                 case "DenyApplication":
                     if (ListVM.SelectedLoan != null)
                     {
                         MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
-                        loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.ApplicationDenied;
+                        loan.Closed = MoneylenderEntities3.LoanClosedStatuses.DeniedApplication;
                         // Denial stamps today as the closed date. The record stays on file with
                         // ApplicationDenied status.
-                        loan.DateClosed = DateTime.Today;
+                        loan.ClosedDate = DateTime.Today;
                         data.Write(loan);
-                        data.calculateLoan(loan.ID);
+                        data.calculateLoan(loan.LoanID);
                     }
                     break;
                 case "RevertApplication":
@@ -147,9 +151,9 @@ namespace MoneylenderInterface
                         MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
                         // Reverting changes only the status and leaves DateOpen and DateClosed as
                         // they were.
-                        loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Application;
+                        loan.Closed = MoneylenderEntities3.LoanClosedStatuses.Application;
                         data.Write(loan);
-                        data.calculateLoan(loan.ID);
+                        data.calculateLoan(loan.LoanID);
                     }
                     break;
                 case "CustomLoanSetups":
@@ -393,14 +397,14 @@ namespace MoneylenderInterface
       // from SLZJQZJDDMJTHMJQXMVR. Reselecting the same loan keeps the existing panel, and a
       // multi-selection leaves the last single loan's panel in place.
       if (null != theLoan &&
-        SLZJQZJDDMJTHMJQXMVR?.ID != theLoan.ID &&
+        SLZJQZJDDMJTHMJQXMVR?.LoanID != theLoan.LoanID &&
         IsOneLoanSelected)
       {
         SLZJQZJDDMJTHMJQXMVR = theLoan;
 
         // The account tab chosen on the previous panel carries over to the new one, so moving
         // between loans keeps the same view.
-        AccountType acct = AccountType.All;
+        AccountType acct = AccountType.Principal;
         if (null != DetailsVM)
         {
           acct = DetailsVM.SelectedAccount;
@@ -412,7 +416,7 @@ namespace MoneylenderInterface
         };
         mainView.LoanDetails.DataContext = DetailsVM;
 
-        CanOpenLoan = theLoan.ClosedStatus != MoneylenderEntities3.LoanClosedStatuses.Open;
+        CanOpenLoan = theLoan.Closed != MoneylenderEntities3.LoanClosedStatuses.Open;
         CanCloseLoan = !CanOpenLoan;
 
       }
@@ -429,13 +433,13 @@ namespace MoneylenderInterface
       // approve, deny or reopen on the same loan, the buttons still follow the stored status.
       if (null != theLoan)
       {
-        IsApplication = theLoan.ClosedStatus == MoneylenderEntities3.LoanClosedStatuses.Application ||
-          theLoan.ClosedStatus == MoneylenderEntities3.LoanClosedStatuses.ApplicationDenied;
+        IsApplication = theLoan.Closed == MoneylenderEntities3.LoanClosedStatuses.Application ||
+          theLoan.Closed == MoneylenderEntities3.LoanClosedStatuses.DeniedApplication;
         IsNotApplication = !IsApplication;
 
         // Any status other than Open counts as reopenable, including applications and paid-off or
         // charged-off loans.
-        CanOpenLoan = theLoan.ClosedStatus != MoneylenderEntities3.LoanClosedStatuses.Open;
+        CanOpenLoan = theLoan.Closed != MoneylenderEntities3.LoanClosedStatuses.Open;
         CanCloseLoan = !CanOpenLoan;
       }
       else
@@ -515,17 +519,11 @@ namespace MoneylenderInterface
             // The loan is built in memory and passed to the dialog. It is written only when the
             // dialog completes, so cancelling stores nothing.
             MoneylenderEntities3.Records.Loan newLoan = new MoneylenderEntities3.Records.Loan();
-            newLoan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Open;
-            newLoan.DailyInterestCalculationMethod = MoneylenderEntities3.DailyInterestModifier.AnnualRate;
-            newLoan.PreferredDueDay = int.MinValue;
-            newLoan.PreferredDueDayProrates = false;
-            newLoan.DateOpen = DateTime.Today;
-            newLoan.DateClosed = DateTime.Today;
-            newLoan.IsAdvisory = false;
-            newLoan.IsVariable = false;
-            newLoan.MinPayToInterestLag = 0;
-            newLoan.AmortizedPayments = false;
-            newLoan.LoanType = MoneylenderEntities3.Records.LoanType.AmortizedLoan;
+            newLoan.Closed = MoneylenderEntities3.LoanClosedStatuses.Open;
+            newLoan.DailyInterestModifier = MoneylenderEntities3.DailyInterestModifier.Default;
+            newLoan.OriginationDate = DateTime.Today;
+            newLoan.ClosedDate = DateTime.Today;
+            newLoan.LoanType = MoneylenderEntities3.Records.LoanType.Amortized;
             MoneylenderEntities3.Records.Loan newLoanObj = newLoan;
 
             MoneylenderInterface.Views.Loan.LoanDialog wiz = new MoneylenderInterface.Views.Loan.LoanDialog()
@@ -539,7 +537,7 @@ namespace MoneylenderInterface
             if (complete == true)
             {
                 data.Write(newLoanObj);
-                SelectLoan(newLoanObj.ID);
+                SelectLoan(newLoanObj.LoanID);
             }
         }
   }
