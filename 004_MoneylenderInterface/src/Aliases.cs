@@ -41,3 +41,5 @@ global using LoanBundle = MoneylenderEntities3.LoanData;
 global using VaultFile = MoneylenderEntities3.FilePortfolio;
 global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
+global using LoanListItemVM = Moneylender3.Admin.Loan;
+global using PortfolioBase = MoneylenderInterface.ViewModelBase;

@@ -16,35 +16,32 @@ using MoneylenderInterface.Tools;
 using MoneylenderInterface.PayoffClosing;
 using System.Threading;
 
-public partial class MainWindowVM : ViewModelBase
+namespace MoneylenderInterface;
+
+public partial class MainVM
 {
     private void BuildReportsMenu()
     {
         List<FrameworkElement> items = new List<FrameworkElement>();
-        if (data != null && data.ConnectionState == PortfolioConnectionStates.Connected)
+        if (data != null && data.ConnectionState == PortfolioConnectionStates.Open)
         {
             foreach (ReportTemplate template in data.Matches<ReportTemplate>(rr => rr.ShowOnMenu == true).OrderBy(rr => rr.SortOrder).ToList())
             {
-                // A template counts as a loan report if its type is in this set or if it is
-                // flagged IsLoanReport. Either one means it needs the loan-report permission, and
-                // otherwise the portfolio-report permission.
-                bool loanReport = NTLTHHPRZVCRXDFTBRGH.Contains(template.TemplateType);
-                if (!loanReport && template.IsLoanReport)
-                {
-                    loanReport = true;
-                }
-                if (loanReport && !data.CurrentPermissions.HasFlag(UserPermissions.RunLoanReports))
+                // A template counts as a loan report if its type is in this set. It then needs
+                // the loan-report permission, and otherwise the portfolio-report permission.
+                bool loanReport = _reportTemplateTypes.Contains(template.ReportType);
+                if (loanReport && !data.CurrentPermissions.HasFlag(UserPermissions.LoanReports))
                 {
                     continue;
                 }
-                if (!loanReport && !data.CurrentPermissions.HasFlag(UserPermissions.RunPortfolioReports))
+                if (!loanReport && !data.CurrentPermissions.HasFlag(UserPermissions.PortfolioReports))
                 {
                     continue;
                 }
                 MenuItem item = new MenuItem();
                 item.Command = DoReportCommand;
                 item.CommandParameter = template.ReportTemplateID.ToString();
-                item.Header = template.Name;
+                item.Header = template.ReportName;
                 item.HorizontalContentAlignment = HorizontalAlignment.Left;
                 item.VerticalContentAlignment = VerticalAlignment.Center;
                 if (!string.IsNullOrEmpty(template.Description))
@@ -61,7 +58,7 @@ public partial class MainWindowVM : ViewModelBase
             }
             // Customize is shown whenever at least one report permission is held, even if every
             // template was filtered out above.
-            if (data.CurrentPermissions.HasFlag(UserPermissions.RunLoanReports) || data.CurrentPermissions.HasFlag(UserPermissions.RunPortfolioReports))
+            if (data.CurrentPermissions.HasFlag(UserPermissions.LoanReports) || data.CurrentPermissions.HasFlag(UserPermissions.PortfolioReports))
             {
                 items.Add(new Separator());
                 MenuItem customize = new MenuItem() { Header = "Customize...", Command = DoReportCommand, CommandParameter = "Customize" };
@@ -170,9 +167,9 @@ public partial class MainWindowVM : ViewModelBase
                 {
                     break;
                 }
-                TagProcessor tags = new TagProcessor(TemplateType.Letter, data.PortfolioSettings);
-                tags.Load(data.Read<Loan>(ListVM.SelectedLoan.LoanID), data, DateTime.Today);
-                tags.TestTags();
+                StatementData tags = new StatementData(TemplateType.Statement, data.PortfolioSettings);
+                tags.AddLoanData(new StatementPeriodData { StartDate = DateTime.Today }, data.Read<Loan>(ListVM.SelectedLoan.LoanID), data);
+                Common.ShowMessage(tags.ReportTags());
                 break;
             case "ReCloseLoans":
                 ReCloseLoans();
@@ -207,7 +204,7 @@ public partial class MainWindowVM : ViewModelBase
             case "StartRefresh":
                 // Backdating the last refresh to yesterday makes the refresh run even if it
                 // already ran today.
-                data.PortfolioSettings.LastRefreshDate = DateTime.Today.AddDays(-1);
+                data.PortfolioSettings.LastCalculation = DateTime.Today.AddDays(-1);
                 StartRefresh();
                 break;
             case "cancelRefresh":
@@ -250,8 +247,8 @@ public partial class MainWindowVM : ViewModelBase
             return;
         }
         Lender lender = new Lender();
-        lender.Name = "Exemplar Loans";
-        lender.Email = "invalid@notarealemail.eml";
+        lender.Company = "Exemplar Loans";
+        lender.EmailAddress = "invalid@notarealemail.eml";
         lender.MailingAddress = "123 Sample St";
         lender.MailingAddress2 = "Suite 1";
         lender.MailingCity = "Citytown";
@@ -259,7 +256,7 @@ public partial class MainWindowVM : ViewModelBase
         lender.MailingPostalCode = "98765";
         lender.MailingCountry = "USA";
         lender.PayableTo = "Exemplar Loans";
-        lender.Phone = "203-555-1234";
+        lender.ServicePhone = "203-555-1234";
         data.Write(lender);
 
         ProgressMax = 100;
@@ -272,20 +269,18 @@ public partial class MainWindowVM : ViewModelBase
             ProgressVal = i;
             Loan loan = new Loan();
             loan.AccountNumber = data.nextAccountNumber();
-            loan.ClosedStatus = LoanClosedStatuses.Open;
-            loan.IsArchived = false;
-            loan.DailyInterestModifier = DailyInterestModifier.None;
-            loan.LoanType = LoanType.Standard;
-            loan.IsLineOfCredit = false;
+            loan.Closed = LoanClosedStatuses.Open;
+            loan.DailyInterestModifier = DailyInterestModifier.Default;
+            loan.LoanType = LoanType.Amortized;
             data.Write(loan);
 
             LoanLenderSetting lenderSetting = new LoanLenderSetting();
             lenderSetting.LenderID = lender.LenderID;
             lenderSetting.LoanID = loan.LoanID;
-            lenderSetting.StartDate = DateTime.MinValue;
-            lenderSetting.EndDate = DateTime.MaxValue;
-            lenderSetting.IsPrimary = true;
-            lenderSetting.Share = 1;
+            lenderSetting.InterestBegins = DateTime.MinValue;
+            lenderSetting.InterestEnds = DateTime.MaxValue;
+            lenderSetting.IsServicingLender = true;
+            lenderSetting.OwnershipRatio = 1;
             data.Write(lenderSetting);
 
             // The start date falls between 10000 and 31 days before today. Random.Next excludes
@@ -294,21 +289,18 @@ public partial class MainWindowVM : ViewModelBase
 
             LoanPrincipalSetting principal = new LoanPrincipalSetting();
             principal.LoanID = loan.LoanID;
-            principal.Date = startDate;
+            principal.DatePaid = startDate;
             principal.Description = "Initial Principal Balance";
-            principal.IsInitial = true;
             // The multiplier is 1 to 90 in whole steps, giving principals from 55,000 up to
             // 500,000 in steps of 5,000.
-            principal.Amount = Common.RoundCurrency(Math.Floor(Evlatia.TextFunctions.Random.NextDouble() * 90 + 1) * 5000 + 50000);
+            principal.PrincipalAmount = Common.RoundCurrency(Math.Floor(Evlatia.TextFunctions.Random.NextDouble() * 90 + 1) * 5000 + 50000);
             data.Write(principal);
 
             LoanInterestSetting interest = new LoanInterestSetting();
-            interest.Margin = 0;
             interest.FirstInstance = startDate;
-            interest.InterestType = LoanInterestTypes.Fixed;
-            interest.IsInitial = true;
-            interest.Floor = 0;
-            interest.NoEnd = ScheduleEndTypes.Never;
+            interest.InterestType = LoanInterestTypes.AnnualRate;
+            interest.MinVariableRate = 0;
+            interest.NoEnd = ScheduleEndTypes.NoEnd;
             interest.LoanID = loan.LoanID;
             // The rate is in the range 5 to 17, from a NextDouble value in [0,1) times 12.
             interest.Rate = 5 + Evlatia.TextFunctions.Random.NextDouble() * 12;
@@ -322,13 +314,13 @@ public partial class MainWindowVM : ViewModelBase
             // start of 3/17 gives a first payment on 5/1.
             payments.FirstInstance = new DateTime(startDate.AddMonths(2).Year, startDate.AddMonths(2).Month, 1);
             payments.Description = "Regular Payment Schedule";
-            payments.NoEnd = ScheduleEndTypes.AfterOccurrences;
+            payments.NoEnd = ScheduleEndTypes.OccurrenceCount;
             // The term is a multiple of 6 from 180 to 354 payments, because Next(30, 60) returns
             // 30 to 59.
             payments.OccurrenceCount = Evlatia.TextFunctions.Random.Next(30, 60) * 6;
             // The payment is solved from the principal, the initial rate and the term, so
             // scheduled payments amortize the loan over OccurrenceCount periods.
-            payments.Amount = CalculatorManager.CalculatePayment(principal.Amount, interest.GetRateOn(interest.FirstInstance, data), payments.ScheduleType, payments.OccurrenceCount, loan.DailyInterestModifier, (int)data.PortfolioSettings.DaysInYear, data.PortfolioSettings.PaymentRounding);
+            payments.PaymentAmount = CalculatorManager.CalculatePaymentAmount(principal.PrincipalAmount, interest.Rate, payments.ScheduleType, payments.OccurrenceCount, loan.DailyInterestModifier, 2, data.PortfolioSettings.InterestModifier);
             data.Write(payments);
 
             Borrower borrower = new Borrower();
@@ -338,8 +330,8 @@ public partial class MainWindowVM : ViewModelBase
             borrower.MailingCity = "Borrowerville";
             borrower.MailingState = "PL";
             borrower.MailingPostalCode = "12345";
-            borrower.TaxID = "000-00-0000";
-            borrower.IsIndividual = true;
+            borrower.SSN = "000-00-0000";
+            borrower.IsSSN = true;
             borrower.PhysicalAddress = borrower.MailingAddress;
             borrower.PhysicalCity = borrower.MailingCity;
             borrower.PhysicalState = borrower.MailingState;
@@ -349,10 +341,9 @@ public partial class MainWindowVM : ViewModelBase
             LoanBorrowerSetting borrowerSetting = new LoanBorrowerSetting();
             borrowerSetting.LoanID = loan.LoanID;
             borrowerSetting.BorrowerID = borrower.BorrowerID;
-            borrowerSetting.StartDate = DateTime.MinValue;
-            borrowerSetting.EndDate = DateTime.MaxValue;
+            borrowerSetting.DateBeginning = DateTime.MinValue;
+            borrowerSetting.DateEnding = DateTime.MaxValue;
             borrowerSetting.IsPrimary = true;
-            borrowerSetting.IsSigner = true;
             data.Write(borrowerSetting);
 
             List<DateTime> dueDates = ScheduleManager.GetDates(payments);
@@ -366,16 +357,15 @@ public partial class MainWindowVM : ViewModelBase
                 }
                 Payment payment = new Payment();
                 payment.LoanID = loan.LoanID;
-                payment.PaymentSettingID = payments.PaymentSettingID;
                 // The reference is 1-based and counts along the schedule position.
-                payment.Reference = "pmt #" + (j + 1).ToString();
-                payment.Date = dueDates[j];
+                payment.Description = "pmt #" + (j + 1).ToString();
+                payment.PaymentDate = dueDates[j];
                 payment.PaymentType = PaymentTypes.Regular;
                 data.Write(payment);
             }
         }
         progress.Close();
-        RefreshLoans();
+        Refresh();
     }
 
     private void ReCloseLoans()
@@ -397,7 +387,7 @@ public partial class MainWindowVM : ViewModelBase
     {
         // Runs on a background STA thread started by ReCloseLoans, so the progress window opened
         // there stays responsive while each loan is re-closed.
-        Loan[] loans = data.Matches<Loan>(ll => ll.ClosedStatus == LoanClosedStatuses.Unsatisfied);
+        Loan[] loans = data.Matches<Loan>(ll => ll.Closed == LoanClosedStatuses.Unsatisfied);
         // The bar is first set to 100 before the query runs, then resized here to the real loan
         // count; with no unsatisfied loans the loop is skipped and the window just closes.
         ProgressMax = loans.Length;
@@ -409,7 +399,7 @@ public partial class MainWindowVM : ViewModelBase
             DateTime closedDate = loans[i].ClosedDate;
             // The loan is set back to Open and recalculated before the closing wizard is built, so
             // the wizard sees open-loan balances and can compute charge-off amounts again.
-            loans[i].ClosedStatus = LoanClosedStatuses.Open;
+            loans[i].Closed = LoanClosedStatuses.Open;
             data.Write(loans[i]);
             data.calculateLoan(loans[i].LoanID);
             LoanClosingVM closing = new LoanClosingVM(data, loans[i]);
@@ -458,8 +448,8 @@ public partial class MainWindowVM : ViewModelBase
                 // All payments that share the earliest date are converted, not just one. For
                 // example, two payments on 3/1 and one on 4/1 turn both 3/1 payments into prepaid
                 // interest.
-                DateTime firstDate = bundle.Payments.Min(pp => pp.Date);
-                foreach (Payment payment in bundle.Payments.Where(pp => pp.Date == firstDate))
+                DateTime firstDate = bundle.Payments.Min(pp => pp.PaymentDate);
+                foreach (Payment payment in bundle.Payments.Where(pp => pp.PaymentDate == firstDate))
                 {
                     payment.PaymentType = PaymentTypes.PrepaidInterest;
                     data.Write(payment);
@@ -486,10 +476,10 @@ public partial class MainWindowVM : ViewModelBase
                 string accountNumber = line.Trim();
                 foreach (LoanListItemVM item in ListVM.VisibleLoans)
                 {
-                    // Matching uses the third summary column, trimmed, against each trimmed entry.
+                    // Matching uses the account-number column, trimmed, against each trimmed entry.
                     // An account number that appears on several visible loans selects all of them,
                     // and entries with no match are ignored.
-                    if (item.Summary.Columns[2].Trim() == accountNumber)
+                    if (item.Summary.DisplayValues[Common.currentSettings.GetColumnIndex("LoanAccountNumber")].Trim() == accountNumber)
                     {
                         item.IsSelected = true;
                         selected.Add(item);

@@ -3,8 +3,8 @@
 // logic runs: template items return a Grid and a template document keeps a FixedDocument and a FixedPage
 // for XPS output (their PDF and e-mail paths run; these constructors refuse), and the program's view
 // models hold its window, dialogs and controls (with PresentationCore/ beside it: a control keeps its
-// DataContext and is never loaded, no XAML is read, and a dialog, which no one can answer here, closes as
-// cancelled). It draws nothing. The tests copy it beside themselves; on Windows the real WPF in the GAC
+// DataContext and is never loaded, no XAML is read, a window is never shown, and a dialog closes as
+// cancelled unless a test answers it). It draws nothing. The tests copy it beside themselves; on Windows the real WPF in the GAC
 // is loaded instead.
 namespace System.Windows.Controls
 {
@@ -40,9 +40,23 @@ namespace System.Windows
     {
         public Window Owner { get; set; }
 
+        /// <summary>
+        /// How a test answers a dialog (it may fill in the dialog's DataContext first); unset, every
+        /// dialog closes as cancelled.
+        /// </summary>
+        public static Func<Window, bool?> Answer;
+
         public bool? ShowDialog()
         {
-            return false;
+            return Answer?.Invoke(this) ?? false;
+        }
+
+        public void Show()
+        {
+        }
+
+        public void Close()
+        {
         }
     }
 

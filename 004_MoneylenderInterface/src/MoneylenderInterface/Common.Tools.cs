@@ -15,6 +15,11 @@ namespace MoneylenderInterface
         public static void MessageBoxShow(string text) => ShowMessage(text);
         public static void DisplayMessageBox(string text) => ShowMessage(text);
 
+        /// <summary>
+        /// An amount rounded to the cent, halves away from zero.
+        /// </summary>
+        public static double RoundCurrency(double amount) => System.Math.Round(amount, 2, System.MidpointRounding.AwayFromZero);
+
         public static void BindRunOutput(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);
         public static void BindRunOutputText(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);
         public static void DefaultControlBinding(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);

@@ -246,6 +246,7 @@ namespace MoneylenderInterface
         private void PopulateFileMenu()
         {
             getCustomLoanOptions();
+            BuildReportsMenu();
         }
 
         /// <summary>

@@ -122,7 +122,7 @@ namespace MoneylenderInterface
 			_reportMenuChoice ;
 
 		private static MoneylenderEntities3 . ReportTemplateTypes [ ]
-			_reportTemplateTypes ;
+			_reportTemplateTypes = { MoneylenderEntities3 . ReportTemplateTypes . Transaction , MoneylenderEntities3 . ReportTemplateTypes . Payment , MoneylenderEntities3 . ReportTemplateTypes . Amortization , MoneylenderEntities3 . ReportTemplateTypes . LoanExpenses } ;
 
 		private LikeMVVM
 			_toolsMenuChoice ;

@@ -6,30 +6,24 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using NyxNetwork;
 
-using NyxBase;
 using MoneylenderEntities3;
 using MoneylenderInterface;
 using AutoPayIntercom;
 using Microsoft.Win32;
 using System.ComponentModel;
-using MoneylenderInterface.CollateralFolder;
 using MoneylenderInterface.PayoffClosing;
 using System.Xml.Serialization;
-using EmailingFoundation;
 using MoneylenderEntities3.Records;
+using Records = MoneylenderEntities3.Records;
 using IRS_FIRE;
-using MoneylenderInterface.Misc;
-using MoneylenderInterface.Reporting;
 using MoneylenderInterface.Views;
 using System.Data;
 using System.Data.SqlClient;
-using Microsoft.Office.Interop.Excel;
 
 namespace MoneylenderInterface
 {
-    public partial class ToolsViewModel : PortfolioBase
+    public partial class MainVM
     {
         /// <summary>
         /// dev/test code for a user to mark the older open loans a borrower holds with the same lender as consolidated out
@@ -44,7 +38,7 @@ namespace MoneylenderInterface
 
                 Records.Borrower b = bList[i];
 
-                Records.LoanBorrowerSetting[] llb = data.Matches<Records.LoanBorrowerSetting>(ll => ll.BorrowerID() == b.Id());
+                Records.LoanBorrowerSetting[] llb = data.Matches<Records.LoanBorrowerSetting>(ll => ll.BorrowerID == b.BorrowerID);
 
                 // Borrowers linked to fewer than two loans cannot hold duplicates, so they are
                 // skipped before any loan reads.
@@ -53,10 +47,10 @@ namespace MoneylenderInterface
                     List<Records.Loan> lList = new List<Records.Loan>();
                     foreach (var item in llb)
                     {
-                        var l = data.Read<Records.Loan>(item.LoanID());
+                        var l = data.Read<Records.Loan>(item.LoanID);
                         if (l != null)
                         {
-                            if (l.ClosedStatus() == LoanClosedStatuses.NotClosed)
+                            if (l.Closed == LoanClosedStatuses.Open)
                             {
                                 lList.Add(l);
                             }
@@ -72,16 +66,16 @@ namespace MoneylenderInterface
                         {
                             // Only the primary lender setting counts. Loans without one are left
                             // out of every group and are never consolidated.
-                            var lenderSetting = data.FirstOrDefault<Records.LoanLenderSetting>(lls => lls.LoanID() == l.Id() && lls.IsPrimary());
+                            var lenderSetting = data.FirstOrDefault<Records.LoanLenderSetting>(lls => lls.LoanID == l.LoanID && lls.IsServicingLender);
                             if (lenderSetting != null)
                             {
-                                if (pLoansDict.ContainsKey((Guid)lenderSetting.LenderID()))
-                                    pLoansDict[(Guid)lenderSetting.LenderID()].Add(l);
+                                if (pLoansDict.ContainsKey(lenderSetting.LenderID))
+                                    pLoansDict[lenderSetting.LenderID].Add(l);
                                 else
                                 {
                                     var ll = new List<Records.Loan>();
                                     ll.Add(l);
-                                    pLoansDict.Add((Guid)lenderSetting.LenderID(), ll);
+                                    pLoansDict.Add(lenderSetting.LenderID, ll);
                                 }
                             }
                         }
@@ -92,25 +86,25 @@ namespace MoneylenderInterface
                             // lenders are both kept.
                             if (pLoans.Count >= 2)
                             {
-                                pLoans = pLoans.OrderBy(p => p.PerformanceBeginsDate()).ToList();
+                                pLoans = pLoans.OrderBy(p => p.OriginationDate).ToList();
                                 var i2 = 0;
                                 // The loop stops one short of the end, so the last loan in date
                                 // order, the one with the latest PerformanceBeginsDate, is the
                                 // only one left open for this lender.
                                 while (i2 < pLoans.Count - 1)
                                 {
-                                    pLoans[i2].CloseOnMethod(LoanClosedStatuses.ConsolidatedOut);
+                                    pLoans[i2].Closed = LoanClosedStatuses.Satisfied;
 
                                     // Payments are sorted by date so that Last() is the most
-                                    // recent one. A loan with no payments is still marked
-                                    // ConsolidatedOut and written, but gets no ClosedDate.
-                                    var pp = data.Matches<Records.Payment>(p => p.LoanID() == pLoans[i2].Id()).OrderBy(p => p.Date()).ToList();
+                                    // recent one. A loan with no payments is still closed
+                                    // and written, but gets no ClosedDate.
+                                    var pp = data.Matches<Records.Payment>(p => p.LoanID == pLoans[i2].LoanID).OrderBy(p => p.PaymentDate).ToList();
                                     if (pp.Count > 0)
                                     {
                                         var p = pp.Last();
-                                        pLoans[i2].ClosedDate(p.Date());
+                                        pLoans[i2].ClosedDate = p.PaymentDate;
 
-                                        p.PaymentType(PaymentTypes.ConsolidatedOut);
+                                        p.PaymentType = PaymentTypes.Payoff;
                                         data.Write(p);
                                     }
                                     // The index only advances here. Moving the increment elsewhere
@@ -125,7 +119,7 @@ namespace MoneylenderInterface
             }
         }
 
-        private bool findTemplatesToBeResetOnModifierNote(Records.QuickNote n) => n.Id() == SelectedNote.Id();
+        private bool findTemplatesToBeResetOnModifierNote(Records.QuickNote n) => n.QuicknoteID == DetailsVM.SelectedNote.QuicknoteID;
 
         public class ProgressWindowVM : PortfolioBase
         {

@@ -195,6 +195,12 @@ namespace MoneylenderEntities3
         public void QuickBackup(string path) { CreateBackup(path); }
 
         /// <summary>
+        /// Rewrites the file without the gaps deleted records left; the file is first copied to a
+        /// backup beside it.
+        /// </summary>
+        public void CompressFile() { (file as NyxDataFile)?.CompressFile(); }
+
+        /// <summary>
         /// Writes one CSV file per record table into the folder.
         /// </summary>
         public void ExportToCsv(string folder) { file.ExportOptimized(folder); }

@@ -254,6 +254,7 @@ namespace Evlatia
         /// The program's shared pseudo-random generator (delays, sample values).
         /// </summary>
         public static Random RMWZBMWBRXJFKPZMMHKZ() => s_random;
+        public static Random Random => s_random;
 
         /// <summary>
         /// The words of a search text, lower-cased: "Smith  Auto" gives { "smith", "auto" }; empty or

@@ -253,6 +253,27 @@ namespace Moneylender3.Admin
 			SelectedItem = VisibleLoans.FirstOrDefault(L => L.LoanID == loanID)?.Control;
 		}
 
+		/// <summary>
+		/// No loan stays selected.
+		/// </summary>
+		public void ClearSelection()
+		{
+			foreach (Loan loan in SelectedLoans)
+				loan.IsSelected = false;
+			SelectedLoans.Clear();
+		}
+
+		/// <summary>
+		/// Shows the loans flagged IsSelected as selected (the list is drawn again).
+		/// </summary>
+		public void UpdateSelection(bool render) => RenderVisibleLoans(render);
+
+		public void AddSelectedLoan(Loan loan)
+		{
+			if (!SelectedLoans.Contains(loan))
+				SelectedLoans.Add(loan);
+		}
+
 		public void FirePortfolioClosed()
 		{
 			if (PortfolioClosed != null)
