@@ -30,6 +30,38 @@ global using TemplatesPortfolio = MoneylenderInterface.OneFileStore;
 global using MoneylenderStore = MoneylenderInterface.OneFileStore;
 global using PortfolioDatabase = MoneylenderInterface.OneFileStore;
 
+// The loan details panel, its dialogs and escrow.
+global using RCWBLRXZCLWXTDPWVFJL = MoneylenderInterface.ViewModelBase;
+global using UIReadyMVVMBase = MoneylenderInterface.ViewModelBase;
+global using PropertyChangedNotifierBase = MoneylenderInterface.ViewModelBase;
+global using VMBase = MoneylenderInterface.ViewModelBase;
+global using NotifyUIBase = MoneylenderInterface.ViewModelBase;
+global using NotifyPropertyChangedBase = MoneylenderInterface.ViewModelBase;
+global using LQXSSBMXLKKQXVBBVDRD = Evlatia.RelayCommand;
+global using GHLRNBNTXVPNLWKZRHSX = LineItem;
+global using QuickNoteViewModel = QuickNoteVM;
+global using AddEditNoteVM = QuickNoteVM;
+global using RegularPaymentDesignerVM = LoanImport;
+global using AttachmentTreeTest = MoneylenderInterface.Escrow.ViewModels.AttachmentVM;
+global using KHWLKLPQRLCCWQSBVQWB = MoneylenderEntities.EscrowAnalysis;
+global using SPGWJGZSNLTMDNLVFXQF = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
+global using XZFDRMHVSTMDRXGJQWBW = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
+global using ObservableLoanSummary = MoneylenderEntities3.LoanData;
+global using CSGCSRDQRHLLDKVJZVQZ = MoneylenderEntities3.LoanData;
+global using CalculationSettings = Preferences;
+global using ObservableModelBase = MoneylenderInterface.ViewModelBase;
+global using QTVNQGCZHJCZLDNNFDDM = MoneylenderInterface.ViewModels.Wizards.NewLoanWizardVM;
+// The new-loan, borrower and lender wizards: their base and command names, and the plain schedule
+// the amortized wizard places its first payment with.
+global using BaseViewModel = MoneylenderInterface.ViewModelBase;
+global using DoSomethingCommand = Evlatia.RelayCommand;
+global using DoSomethingCmd = Evlatia.RelayCommand;
+global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
+global using BackplaneBase = MoneylenderInterface.ViewModelBase;
+global using CommandBase = Evlatia.RelayCommand;
+global using CustomLoanTemplatesVM = NewLoanTemplatesViewModel;
+global using CustomLoanVM = NewLoanTemplatesViewModel;
+
 // The Tools menu's windows: their bases and command, the loan records they read (one loan's
 // record set), the portfolio file loans are exported to, and the main view model they are handed.
 global using NotifyingObject = MoneylenderInterface.ViewModelBase;
@@ -43,3 +75,6 @@ global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 global using LoanListItemVM = Moneylender3.Admin.Loan;
 global using PortfolioBase = MoneylenderInterface.ViewModelBase;
+
+// Imports, exports and AutoPay.
+global using Metro2Export = Metro2ReportBuilder;

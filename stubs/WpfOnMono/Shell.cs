@@ -65,6 +65,10 @@ namespace System.Windows
         public static void LoadComponent(object component, Uri resourceLocator)
         {
         }
+
+        public static Application Current { get; set; }
+
+        public Window MainWindow { get; set; }
     }
 }
 
@@ -99,6 +103,26 @@ namespace System.Windows.Controls
     }
 
     public class StackPanel : Panel
+    {
+    }
+
+    public class Page : FrameworkElement
+    {
+    }
+
+    public class TextBox : Control
+    {
+    }
+
+    public class ComboBox : Primitives.Selector
+    {
+    }
+
+    public class DatePicker : Control
+    {
+    }
+
+    public class RadioButton : Control
     {
     }
 }

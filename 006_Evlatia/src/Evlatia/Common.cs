@@ -148,6 +148,21 @@ namespace Evlatia
         public static DateTime VBZTVVXNHHMWXJCLDKKD(DateTime first, DateTime second) { return MinDate(first, second); }
         public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) { return MaxDate(first, second); }
 
+        // Names the loan details panel, its dialogs and the escrow screens give the copy and the
+        // earlier date.
+        public static void BTMKFLVFKMJPJJCJXJHG(object source, object target) { CopyProperties(source, target); }
+        public static void CopyAllFields(object source, object target) { CopyProperties(source, target); }
+        public static void OverwriteObject(object source, object target) { CopyProperties(source, target); }
+        public static void copyobject(object source, object target) { CopyProperties(source, target); }
+        public static void Copy(object source, object target) { CopyProperties(source, target); }
+        public static DateTime Earlier(DateTime first, DateTime second) { return MinDate(first, second); }
+        public static DateTime Min(DateTime first, DateTime second) { return MinDate(first, second); }
+        public static DateTime EarliestDate(DateTime first, DateTime second) { return MinDate(first, second); }
+
+        public static void CopyPropertiesTo(this object source, object target, params string[] except) { CopyProperties(source, target, except); }
+        public static void CopyPublicFieldsTo(this object source, object target) { CopyProperties(source, target); }
+        public static DateTime Earliest(this DateTime first, DateTime second) { return MinDate(first, second); }
+
         /// <summary>
         /// CopyProperties, and the public fields target has under the same name and type as well.
         /// </summary>
@@ -160,6 +175,25 @@ namespace Evlatia
                 if (targetField != null && !targetField.IsInitOnly && !targetField.IsStatic && targetField.FieldType == field.FieldType)
                     targetField.SetValue(target, field.GetValue(source));
             }
+        }
+
+        /// <summary>
+        /// An ABA routing number: nine digits whose check sum (weights 3, 7, 1 repeated) is a
+        /// multiple of ten, e.g. "021000021".
+        /// </summary>
+        public static bool IsValidRoutingNumber(string routing)
+        {
+            if (routing == null || routing.Length != 9)
+                return false;
+            int[] weights = { 3, 7, 1 };
+            int sum = 0;
+            for (int i = 0; i < 9; i++)
+            {
+                if (!char.IsDigit(routing[i]))
+                    return false;
+                sum += weights[i % 3] * (routing[i] - '0');
+            }
+            return sum % 10 == 0;
         }
     }
 }

@@ -9,6 +9,10 @@ using SmtpSink;
 using Xunit;
 using Common = global::MoneylenderInterface.Common;
 using Limits = global::MoneylenderEntities3.Common.Limits;
+using BackplaneTemplate = global::MoneylenderInterface.Templates.NewTemplate.BackplaneTemplate;
+using ImportTemplatesVM = global::MoneylenderInterface.Templates.ImportTemplatesVM;
+using ManageTemplatesVM = global::MoneylenderInterface.Templates.ManageTemplatesVM;
+using OneFileStore = global::MoneylenderInterface.OneFileStore;
 using PrintTemplateVM = global::MoneylenderInterface.Templates.PrintTemplateVM;
 
 namespace Moneylender.Tests.MoneylenderInterface
@@ -97,6 +101,85 @@ namespace Moneylender.Tests.MoneylenderInterface
                     Common.Settings.EmailSettings = saved;
                     portfolio.Close();
                 }
+            }
+        }
+
+        [Fact]
+        public void TheNewTemplateWizardSavesTheTemplateWithItsChainedReport()
+        {
+            var portfolio = files.Open("wizard.mlp3");
+            var report = new ReportTemplate { ReportTemplateID = Guid.NewGuid(), ReportName = "Payments", ReportType = ReportTemplateTypes.Payment };
+            portfolio.Write(report);
+            var wizard = new BackplaneTemplate(portfolio);
+
+            // The first page needs a name and a paper, and a custom paper its size.
+            wizard.TemplateName = "Welcome Letter";
+            Assert.False(wizard.CanNext);
+            Assert.False(wizard.CanFinish);
+            wizard.PaperType = TemplatePaperType.Custom;
+            Assert.False(wizard.CanNext);
+            wizard.CustomWidth = 6;
+            wizard.CustomHeight = 4;
+            Assert.True(wizard.CanNext);
+            Assert.Equal(6, wizard.PaperWidth);
+            wizard.TemplateWidth = 6;
+            wizard.TemplateHeight = 4;
+            wizard.EmailSubject = "Welcome, <Borrower1FormattedName>";
+            wizard.SelectedReport = wizard.ReportList.Single();
+            wizard.ChainCommand.Execute("chainReport");
+            var saved = wizard.Finish();
+
+            var template = portfolio.Read<Template>(saved.TemplateID);
+            Assert.Equal("Welcome Letter", template.Title);
+            Assert.Equal(TemplateType.Statement, template.TemplateType);
+            Assert.Equal(new[] { 6d, 4d, 6d, 4d }, new[] { template.PaperWidth, template.PaperHeight, template.Width, template.Height });
+            Assert.Equal("Welcome, <Borrower1FormattedName>", template.EmailSubject);
+            Assert.True(template.ShowOnMenu);
+            var chain = portfolio.Matches<TemplateChain>(c => c.TemplateID == template.TemplateID).Single();
+            Assert.Equal(TemplateChain.ChainTypes.Report, chain.ChainType);
+            Assert.Equal(report.ReportTemplateID, chain.ChildID);
+            Assert.Equal(1, chain.Order);
+            portfolio.Close();
+        }
+
+        [Fact]
+        public void ATemplateIsCopiedExportedImportedElsewhereAndDeletedWithItsItems()
+        {
+            string saved = Common.DefaultTemplatesFile;
+            try
+            {
+                var first = files.Open("first.mlp3");
+                var letter = StatementTests.TextTemplate(first, TemplateType.Statement, "Dear <Borrower1FormattedName>");
+                var manager = new ManageTemplatesVM(first);
+                manager.SelectedTemplates = manager.Templates.ToList();
+                manager.DoSomething.Execute("TemplateCopy");
+                var copy = first.Read<Template>().Single(t => t.TemplateID != letter.TemplateID);
+                Assert.Equal("Statement2", copy.Title);
+                Assert.Equal("Dear <Borrower1FormattedName>", first.Matches<TemplateText>(t => t.TemplateID == copy.TemplateID).Single().Data);
+
+                manager.SelectedTemplates = manager.Templates.Where(t => t.TemplateID == letter.TemplateID).ToList();
+                string exported = files.PathOf("letters.mlp3template");
+                using (var file = new OneFileStore(exported))
+                    manager.Export(file);
+                manager.DoSomething.Execute("TemplateDelete");
+                Assert.Equal(copy.TemplateID, first.Read<Template>().Single().TemplateID);
+                Assert.Single(first.Read<TemplateText>());
+                first.Close();
+
+                var second = files.Open("second.mlp3");
+                Common.DefaultTemplatesFile = exported;
+                using (var import = new ImportTemplatesVM(second) { ShowStatements = true })
+                {
+                    import.DoSomething.Execute("all");
+                    import.DoSomething.Execute("ImportItems");
+                }
+                Assert.Equal("Statement", second.Read<Template>(letter.TemplateID).Title);
+                Assert.Equal("Dear <Borrower1FormattedName>", second.Matches<TemplateText>(t => t.TemplateID == letter.TemplateID).Single().Data);
+                second.Close();
+            }
+            finally
+            {
+                Common.DefaultTemplatesFile = saved;
             }
         }
     }

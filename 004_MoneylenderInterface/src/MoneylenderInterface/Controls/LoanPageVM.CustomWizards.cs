@@ -60,7 +60,7 @@ namespace MoneylenderInterface
                     }
                     break;
                 case "EditLoan":
-                    DetailsVM.EditLoanSettings();
+                    DetailsVM.RLBXBHXKKXTHZCBFWXXL();
                     break;
                 case "CloseLoan":
                     CloseLoan();
@@ -69,12 +69,11 @@ namespace MoneylenderInterface
                     if (ListVM.SelectedLoan != null)
                     {
                         // The new status is written before recalculation so the calculation sees
-                        // an open loan. The loan's own daily interest method is passed along with
-                        // the ID.
+                        // an open loan, which is recalculated whole.
                         MoneylenderEntities3.Records.Loan loan = data.Read<MoneylenderEntities3.Records.Loan>(ListVM.SelectedLoan.LoanID);
                         loan.ClosedStatus = MoneylenderEntities3.LoanClosedStatuses.Open;
                         data.Write(loan);
-                        data.calculateLoan(loan.ID, loan.DailyInterestCalculationMethod);
+                        data.calculateLoan(loan.ID);
                         CanCloseLoan = true;
                         CanOpenLoan = false;
                     }
@@ -83,16 +82,16 @@ namespace MoneylenderInterface
                     DeleteLoan();
                     break;
                 case "NewPayment":
-                    DetailsVM.AddPayment();
+                    DetailsVM.XGSWRDCDXZRGHPWGPBJR();
                     break;
                 case "ChangeRate":
-                    DetailsVM.ChangeRate();
+                    DetailsVM.addInterestRate();
                     break;
                 case "NewFee":
-                    DetailsVM.AddFee(null);
+                    DetailsVM.addFee(null);
                     break;
                 case "ChangeRegularPayment":
-                    DetailsVM.changeRegularPayment();
+                    DetailsVM.HWBWLFQPWSQKCQRFZPCD();
                     break;
                 case "ExportSelected":
                     break;

@@ -1,0 +1,28 @@
+using MoneylenderInterface.Interop.Metro2;
+using MoneylenderInterface.Portfolio;
+
+namespace MoneylenderInterface
+{
+    /// <summary>
+    /// The Portfolio menu of the main view model: the portfolio's AutoPay enrolment and its exports.
+    /// </summary>
+    public partial class MainVM
+    {
+        private LikeMVVM _portfolioMenuChoice;
+
+        public LikeMVVM PortfolioMenuChoice => _portfolioMenuChoice ?? (_portfolioMenuChoice = new LikeMVVM(choice =>
+        {
+            if (data == null)
+                return;
+            switch ((string)choice)
+            {
+                case "AutoPay":
+                    Common.ShowDialog(() => new AutoPayEnroll(), new AutoPayEnrollVM(data), mainView);
+                    break;
+                case "Metro2":
+                    Common.ShowDialog(() => new ExportMetro2(), new ExportMetro2VM(data), mainView);
+                    break;
+            }
+        }));
+    }
+}
