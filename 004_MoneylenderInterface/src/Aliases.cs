@@ -16,6 +16,7 @@ global using LoanVMList = Moneylender3.Admin.DataModel;
 global using MoneylenderPortfolio = Preferences;
 global using BackgroundRunnerDialog = Moneylender.PortfolioFileOperations.PortfolioProgress;
 global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
+global using LoanDetails = MoneylenderEntities3.LoanData;
 global using PortfolioLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioSettings = Preferences;
 global using NetworkListener = MoneylenderEntities3.NetworkListener;
@@ -76,5 +77,19 @@ global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 global using LoanListItemVM = Moneylender3.Admin.Loan;
 global using PortfolioBase = MoneylenderInterface.ViewModelBase;
 
+// The Records menu's windows: the rate index manager under the names its callers give it, and its
+// base and command.
+global using ModelObject = MoneylenderInterface.ViewModelBase;
+global using DoStuff = Evlatia.RelayCommand;
+global using IndexManager = PrimeRateViewModel;
+global using IndexManagerVM = PrimeRateViewModel;
+
 // Imports, exports and AutoPay.
 global using Metro2Export = Metro2ReportBuilder;
+global using Account = MoneylenderEntities3.LoanData;
+global using NotifyPropertyChanged = MoneylenderInterface.ViewModelBase;
+global using AutoPayProtocol = AutoPayTask;
+global using PortfolioActivity = IntegrationStatus;
+global using AutoPayRecurrence = RecurrenceSettings;
+global using BankAccountRequest = AutoPayIntercom.BankAccountInfo;
+global using EditAutoPayment = MoneylenderInterface.Interop.AutoPay.EditRecurringAutoPayment;

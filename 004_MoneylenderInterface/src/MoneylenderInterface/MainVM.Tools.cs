@@ -6,6 +6,7 @@ using MineDex;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using MoneylenderInterface.CustomDataTypes;
+using MoneylenderInterface.Interop.AutoPay;
 using MoneylenderInterface.PayoffClosing;
 using MoneylenderInterface.Tools;
 using MoneylenderInterface.Views.Tools;
@@ -171,6 +172,24 @@ namespace MoneylenderInterface
         private void CloseFromSameBorrower()
         {
             new ProgressWindowVM(mainView, Background_RefreshBalancesHandler);
+        }
+
+        /// <summary>
+        /// The AutoPay window of the one loan selected, as its details panel opens it.
+        /// </summary>
+        private void AutoPayments()
+        {
+            if (ListVM.SelectedLoans.Count != 1 || !data.PortfolioSettings.EnableAutoPay)
+                return;
+            var loan = new LoanData(data, ListVM.SelectedLoans[0].LoanID);
+            if (loan.ServicingBorrower == null || loan.ServicingLender == null)
+            {
+                Common.ShowMessage("AutoPay needs the loan's primary borrower and primary lender.  Please mark them on the Settings tab using the Star button and try again.");
+                return;
+            }
+            var vm = new AutoPayWindowVM(loan, mainView);
+            Common.ShowDialog(() => new AutoPayWindow(), vm, mainView);
+            vm.SaveReturnFee();
         }
 
         /// <summary>
