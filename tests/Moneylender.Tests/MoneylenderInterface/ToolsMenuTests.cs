@@ -193,6 +193,24 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         [Fact]
+        public void TheRecordsOfALoanThatIsGoneAreRemovedAndTheOthersKept()
+        {
+            var gone = NewLoan("500");
+            var kept = NewLoan("501");
+            Pay(gone, Feb1); Pay(kept, Feb1);
+            portfolio.Delete(gone);
+            Select();
+
+            vm.ToolCommand.Execute("removeOrphans");
+
+            Assert.Empty(portfolio.Matches<Payment>(p => p.LoanID == gone.LoanID));
+            Assert.Empty(portfolio.Matches<LoanPaymentSetting>(p => p.LoanID == gone.LoanID));
+            Assert.Empty(portfolio.Matches<LoanBorrowerSetting>(p => p.LoanID == gone.LoanID));
+            Assert.Single(portfolio.Matches<Payment>(p => p.LoanID == kept.LoanID));
+            Assert.Single(portfolio.Matches<LoanPaymentSetting>(p => p.LoanID == kept.LoanID));
+        }
+
+        [Fact]
         public void SampleDataStopsAtTheDemosPaymentLimit()
         {
             Limits.SetDemoMode(true);
