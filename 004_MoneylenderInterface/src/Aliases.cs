@@ -60,6 +60,7 @@ global using DoSomethingCmd = Evlatia.RelayCommand;
 global using MoneylenderSchedule = Evlatia.Scheduling.Schedule;
 global using BackplaneBase = MoneylenderInterface.ViewModelBase;
 global using CommandBase = Evlatia.RelayCommand;
+global using SmartCommand = Evlatia.RelayCommand;
 global using CustomLoanTemplatesVM = NewLoanTemplatesViewModel;
 global using CustomLoanVM = NewLoanTemplatesViewModel;
 
@@ -74,6 +75,8 @@ global using LoanBundle = MoneylenderEntities3.LoanData;
 global using VaultFile = MoneylenderEntities3.FilePortfolio;
 global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
+global using BorrowerSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.BorrowerItem;
+global using LenderSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.LenderItem;
 global using LoanListItemVM = Moneylender3.Admin.Loan;
 global using PortfolioBase = MoneylenderInterface.ViewModelBase;
 
