@@ -14,8 +14,8 @@ using MoneylenderInterface.Views.Tools;
 namespace MoneylenderInterface
 {
     /// <summary>
-    /// The Tools menu's choices that open a window of Tools/ on the loans selected in the list
-    /// (ToolCommand in MainWindowVM.cs dispatches them).
+    /// The Tools menu's choices that MainWindowVM.cs dispatches (ToolCommand) and no other part
+    /// holds: most open a window of Tools/ on the loans selected in the list.
     /// </summary>
     public partial class MainVM
     {
