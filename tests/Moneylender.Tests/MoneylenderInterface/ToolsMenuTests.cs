@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Threading;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
@@ -39,6 +40,10 @@ namespace Moneylender.Tests.MoneylenderInterface
             Environment.SetEnvironmentVariable("NYX_ACTIVATION_SERVER", activation.Url);
             SynchronizationContext.SetSynchronizationContext(null);
             vm = new MainVM();
+            // The window holds only the details panel's place.
+            var window = (global::MoneylenderInterface.MainWindow)FormatterServices.GetUninitializedObject(typeof(global::MoneylenderInterface.MainWindow));
+            window.LoanDetails = new System.Windows.Controls.ContentControl();
+            vm.mainView = window;
             portfolio = files.Open("Menu.mlp3");
             portfolio.Write(lender);
         }
