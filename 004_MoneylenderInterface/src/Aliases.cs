@@ -83,3 +83,6 @@ global using IndexManagerVM = PrimeRateViewModel;
 
 // Imports, exports and AutoPay.
 global using Metro2Export = Metro2ReportBuilder;
+
+// The inventory screen's base.
+global using ObservableObject = MoneylenderInterface.ViewModelBase;

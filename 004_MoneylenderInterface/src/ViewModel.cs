@@ -61,16 +61,16 @@ public class InventoryListViewModel : ObservableObject {
 		// A DefaultWizard value not listed here leaves NewLoanChoice null, and CreateLoan then
 		// does nothing.
 		switch (MoneylenderInterface.Common.currentSettings.DefaultWizard) {
-			case LoanWizards.MoneyLenderWizard:
+			case LoanWizards.Amortized:
 				this.NewLoanChoice = choices[0];
 				break;
-			case LoanWizards.PaydayWizard:
+			case LoanWizards.Cash:
 				this.NewLoanChoice = choices[1];
 				break;
-			case LoanWizards.LocWizard:
+			case LoanWizards.Revolving:
 				this.NewLoanChoice = choices[2];
 				break;
-			case LoanWizards.IOU:
+			case LoanWizards.Informal:
 				this.NewLoanChoice = choices[3];
 				break;
 		}
@@ -141,7 +141,7 @@ public class InventoryListViewModel : ObservableObject {
 	void LoadInventory()
 	{
 		// Items with InStore false sort before those with true, then by description.
-		this.InventoryItems = _pa.Read<InventoryItem>().OrderBy(t => t.InStore).ThenBy(t => t.Description).ToList();
+		this.InventoryItems = _pa.Read<InventoryItem>().OrderBy(t => t.IsSold).ThenBy(t => t.Description).ToList();
 	}
 
 	public RelayCommand DoSomething
@@ -180,9 +180,8 @@ public class InventoryListViewModel : ObservableObject {
 	void AddItem()
 	{
 		InventoryItem ii = new InventoryItem();
-		ii.AvailableDate = DateTime.Today;
-		InventoryItemDialog ienew = new InventoryItemDialog() { Owner = this.MyView, DataContext = ii };
-		if (ienew.ShowDialog() == true) {
+		ii.DateAcquired = DateTime.Today;
+		if (MoneylenderInterface.Common.ShowDialog(() => new InventoryItemDialog(), ii, this.MyView) == true) {
 			_pa.Write(ii);
 			this.LoadInventory();
 		}
@@ -195,8 +194,7 @@ public class InventoryListViewModel : ObservableObject {
 			// Editing a copy keeps a cancelled dialog from changing the listed item. Only the
 			// first selected item is edited.
 			Evlatia.Common.CopyValues(SelectedItems[0], ii);
-			InventoryItemDialog ienew = new InventoryItemDialog() { Owner = this.MyView, DataContext = ii };
-			if (ienew.ShowDialog() == true) {
+			if (MoneylenderInterface.Common.ShowDialog(() => new InventoryItemDialog(), ii, this.MyView) == true) {
 				_pa.Write(ii);
 				this.LoadInventory();
 			}
@@ -225,12 +223,12 @@ public class InventoryListViewModel : ObservableObject {
 		// items: items priced 300 and 200 give 500, described as "X and 1 more".
 		PurchaseWithDownPaymentVM vm = new PurchaseWithDownPaymentVM() {
 			Description = this.SelectedItems[0].Description,
-			SalePrice=this.SelectedItems.Sum(t=>t.SalePrice)
+			SalePrice=this.SelectedItems.Sum(t=>t.TargetSalePrice)
 		};
 		if (SelectedItems.Count > 1) {
 			vm.Description = vm.Description + " and " + (SelectedItems.Count - 1).ToString() + " more";
 		}
-		if (new PurchaseWithDownPayment() { DataContext = vm, Owner = this.MyView }.ShowDialog() != true) {
+		if (MoneylenderInterface.Common.ShowDialog(() => new PurchaseWithDownPayment(), vm, this.MyView) != true) {
 			return;
 		}
 		Guid l = Guid.Empty;
@@ -240,10 +238,10 @@ public class InventoryListViewModel : ObservableObject {
 			// Built-in choices start from the current settings.
 			Evlatia.Common.CopyValues(MoneylenderInterface.Common.currentSettings, basisTemplate);
 
-			basisTemplate.Financing = vm.Financing;
-			basisTemplate.DownPayment = vm.Financing;
-			basisTemplate.TotalLoanedOut = vm.Financing;
-			basisTemplate.TotalOwedToYou = vm.Financing;
+			basisTemplate.AmortizedPrincipalAmount = vm.Financing;
+			basisTemplate.LineFirstDraw = vm.Financing;
+			basisTemplate.InformalAmount = vm.Financing;
+			basisTemplate.CashAmount = vm.Financing;
 
 			switch ((String)NewLoanChoice.Value) {
 				case "a":
@@ -263,22 +261,22 @@ public class InventoryListViewModel : ObservableObject {
 		else {
 			NewLoanTemplate basisTemplate = NewLoanChoice.Value as NewLoanTemplate;
 
-			basisTemplate.Financing = vm.Financing;
-			basisTemplate.DownPayment = vm.Financing;
-			basisTemplate.TotalLoanedOut = vm.Financing;
-			basisTemplate.TotalOwedToYou = vm.Financing;
+			basisTemplate.AmortizedPrincipalAmount = vm.Financing;
+			basisTemplate.LineFirstDraw = vm.Financing;
+			basisTemplate.InformalAmount = vm.Financing;
+			basisTemplate.CashAmount = vm.Financing;
 
-			switch (basisTemplate.DefaultWizard) {
-				case LoanWizards.MoneyLenderWizard:
+			switch (basisTemplate.BaseWizard) {
+				case LoanWizards.Amortized:
 					l = WizardManager.CreateAmortizedLoan(_pa, this.MyView, basisTemplate);
 					break;
-				case LoanWizards.PaydayWizard:
+				case LoanWizards.Cash:
 					l = WizardManager.CreatePaydayLoan(_pa, this.MyView, basisTemplate);
 					break;
-				case LoanWizards.LocWizard:
+				case LoanWizards.Revolving:
 					l = WizardManager.CreateLineOfCreditLoan(_pa, this.MyView, basisTemplate);
 					break;
-				case LoanWizards.IOU:
+				case LoanWizards.Informal:
 					l = WizardManager.CreateInformalLoan(_pa, this.MyView, basisTemplate);
 					break;
 			}
@@ -288,50 +286,50 @@ public class InventoryListViewModel : ObservableObject {
 			return;
 		}
 
-		CalculatedLoan loan = new CalculatedLoan(_pa, l);
-		loan.LoanRecord.InsertNote(String.Join("; ", this.SelectedItems.Select(t=>t.Description)));
-		_pa.Write( loan.LoanRecord);
+		LoanData loan = new LoanData(_pa, l);
+		loan.Loan.Collateral = String.Join("; ", this.SelectedItems.Select(t=>t.Description));
+		_pa.Write( loan.Loan);
 		
 		// The down payment is recorded twice on the loan date: once as a non-principal setting and
 		// once as a payment.
 		LoanPrincipalSetting p = new LoanPrincipalSetting();
-		p.Amount = vm.DownPayment;
-		p.Date = loan.LoanRecord.LoanDate;
+		p.PrincipalAmount = vm.DownPayment;
+		p.DatePaid = loan.Loan.OriginationDate;
 		p.Description = "Down Payment";
-		p.IsPrincipal = false;
-		p.LoanId = l; 
+		p.ShouldDisburse = false;
+		p.LoanID = l; 
 		_pa.Write(p);
 
 		Payment newP = new Payment();
 		newP.Amount = vm.DownPayment;
 		newP.Description = "Down Payment";
-		newP.LoanId = l;
-		newP.PaymentDate = loan.LoanRecord.LoanDate;
-		newP.PaymentType = PaymentTypes.DownPayment;
+		newP.LoanID = l;
+		newP.PaymentDate = loan.Loan.OriginationDate;
+		newP.PaymentType = PaymentTypes.PrincipalOnly;
 		
 		_pa.Write( newP);
 
 		// The primary lender's take is the total cost of the sold items, with a percent of 1.
-		LoanLenderSetting lsetting = loan.LoanSettings.FirstOrDefault(t => t.IsPrimary);
-		lsetting.LenderPercent = 1;
-		lsetting.LenderTake = this.SelectedItems.Sum(t => t.Cost);
+		LoanLenderSetting lsetting = loan.LenderSettings.FirstOrDefault(t => t.IsServicingLender);
+		lsetting.OwnershipRatio = 1;
+		lsetting.PurchasePrice = this.SelectedItems.Sum(t => t.CostBasis);
 		_pa.Write(lsetting);
 
 		foreach (InventoryItem i in this.SelectedItems) {
-			i.SoldDate = loan.LoanRecord.LoanDate;
+			i.DateSold = loan.Loan.OriginationDate;
 			// Each item records the whole sale price, not its own share.
-			i.SoldPrice = vm.SalePrice;
-			i.Sold = true;
-			i.AppliedToLoan = l;
+			i.ActualSalePrice = vm.SalePrice;
+			i.IsSold = true;
+			i.SoldUnderLoanID = l;
 			_pa.Write(i);
 		}
 
-		var quickNote = new QuickNote {LoanId = l, Date = DateTime.Now, Finished = false, Title = vm.Description + " sold from inventory.", Message = "Item(s) sold for " + MoneylenderInterface.Common.ToCurrencyFormat(vm.SalePrice) + "\r\nDown payment of " + MoneylenderInterface.Common.ToCurrencyFormat(vm.DownPayment) + "\r\nAmount financed: " + MoneylenderInterface.Common.ToCurrencyFormat(vm.Financing) };
+		var quickNote = new QuickNote {LoanID = l, NoteDate = DateTime.Now, Reminder = false, Title = vm.Description + " sold from inventory.", Text = "Item(s) sold for " + MoneylenderInterface.Common.ToCurrencyFormat(vm.SalePrice) + "\r\nDown payment of " + MoneylenderInterface.Common.ToCurrencyFormat(vm.DownPayment) + "\r\nAmount financed: " + MoneylenderInterface.Common.ToCurrencyFormat(vm.Financing) };
 		// Note dates are reset before the note is saved, and the loan date is updated only after
 		// the save.
-		quickNote.ResetNoteDates();
+		quickNote.sync_from_raw();
 		_pa.Write(quickNote);
-		quickNote.UpdateLoanDate(_pa);
+		quickNote.SaveExtraBinaryData(_pa);
 
 		// Recalculation runs after every record for the new loan has been written.
 		_pa.calculateLoan(l);
@@ -348,23 +346,23 @@ public class InventoryListViewModel : ObservableObject {
 
 		// SelectedLoan must be non-null here, which CanApplyExisting ensures. Only the first
 		// selected item is tagged.
-		if (MoneylenderInterface.Common.ShowMessage("Mark " + SelectedItems[0].Description + " as sold under loan " + SelectedLoan.ShortId + "?", "Confirm Delete") == false) {
+		if (MoneylenderInterface.Common.ShowMessage("Mark " + SelectedItems[0].Description + " as sold under loan " + SelectedLoan.AccountNumber + "?", "Confirm Delete") == false) {
 			return;
 		}
 
-		CalculatedLoan l = new CalculatedLoan(_pa, SelectedLoan);
+		LoanData l = new LoanData(_pa, SelectedLoan);
 
-		SelectedItems[0].SoldDate = SelectedLoan.LoanDate;
+		SelectedItems[0].DateSold = SelectedLoan.OriginationDate;
 		// The sale price is the sum of the loan's principal amounts.
-		SelectedItems[0].SoldPrice = l.LoanPrincipals.Sum(t => t.Amount);
-		SelectedItems[0].Sold = true;
-		SelectedItems[0].AppliedToLoan = SelectedLoan.Id;
+		SelectedItems[0].ActualSalePrice = l.Principal.Sum(t => t.PrincipalAmount);
+		SelectedItems[0].IsSold = true;
+		SelectedItems[0].SoldUnderLoanID = SelectedLoan.LoanID;
 		_pa.Write(SelectedItems[0]);
 
-		var quickNote = new QuickNote { LoanId = SelectedLoan.Id, Date = DateTime.Now, Finished = false, Title = SelectedItems[0].Description + " sold from inventory.", Message = SelectedItems[0].Description + " from inventory has been tagged to this loan with a sale price of " + MoneylenderInterface.Common.ToCurrencyFormat(SelectedItems[0].SoldPrice) + "." };
-		quickNote.ResetNoteDates();
+		var quickNote = new QuickNote { LoanID = SelectedLoan.LoanID, NoteDate = DateTime.Now, Reminder = false, Title = SelectedItems[0].Description + " sold from inventory.", Text = SelectedItems[0].Description + " from inventory has been tagged to this loan with a sale price of " + MoneylenderInterface.Common.ToCurrencyFormat(SelectedItems[0].ActualSalePrice) + "." };
+		quickNote.sync_from_raw();
 		_pa.Write(quickNote);
-		quickNote.UpdateLoanDate(_pa);
+		quickNote.SaveExtraBinaryData(_pa);
 
 		this.LoadInventory();
 	}

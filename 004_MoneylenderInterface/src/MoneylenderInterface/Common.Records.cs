@@ -15,6 +15,8 @@ namespace MoneylenderInterface
 
         public static bool ShowMessage(string text, string caption) => QueryUser(text, caption);
 
+        public static string ToCurrencyFormat(double amount) => FormatMoney(amount);
+
         // The input helpers of the portfolio settings window (see CreateBinding).
         public static void StandardOverlayTextBox(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);
         public static void DollarsOverlayTextBox(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);

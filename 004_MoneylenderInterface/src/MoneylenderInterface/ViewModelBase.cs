@@ -18,6 +18,7 @@ namespace MoneylenderInterface
         protected bool OnPropertyChanged<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
         protected bool ChangeProperty<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
         protected bool SetNotifyPropertyAction<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool SetAndRaiseIfChanged<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
 
         /// <summary>
         /// Notifies the property named by the expression without setting anything.

@@ -4,16 +4,20 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Evlatia.Scheduling;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using Moneylender.Tests.MoneylenderEntities3;
 using Xunit;
+using BackplaneAmortized = global::MoneylenderInterface.NewLoan.BackplaneAmortized;
 using Common = global::MoneylenderInterface.Common;
 using ChangePasswordVM = global::MoneylenderInterface.ViewModels.File.ChangePasswordVM;
+using InterestScheduleSelection = global::MoneylenderInterface.NewLoan.InterestScheduleSelection;
 using Limits = global::MoneylenderEntities3.Common.Limits;
 using MainVM = global::MoneylenderInterface.MainVM;
 using NetworkUsersVM = global::MoneylenderInterface.Networking.NetworkUsersVM;
 using ProgramSettings = global::MoneylenderInterface.ProgramSettings;
+using PurchaseWithDownPaymentVM = global::MoneylenderInterface.Inventory.PurchaseWithDownPaymentVM;
 
 namespace Moneylender.Tests.MoneylenderInterface
 {
@@ -72,9 +76,159 @@ namespace Moneylender.Tests.MoneylenderInterface
             var vm = new MainVM();
             Assert.True(Limits.DemoMode);
             vm.data = portfolio;
+            vm.IsPortfolioConnected = true;
             Common.currentSettings = portfolio.PortfolioSettings;
-            vm.ListVM = new global::Moneylender3.Admin.DataModel(portfolio);
+            // The list itself follows recalculations through the window's dispatcher, which is not here.
+            vm.ListVM = new global::Moneylender3.Admin.DataModel();
             return vm;
+        }
+
+        static Loan NewLoan(IPortfolioAccess portfolio, out Borrower borrower, out Lender lender)
+        {
+            lender = new Lender { LenderID = Guid.NewGuid(), Company = "First Lending", PayableTo = "First Lending" };
+            borrower = new Borrower { BorrowerID = Guid.NewGuid(), FirstName = "Ann", LastName = "Lee" };
+            portfolio.Write(lender);
+            portfolio.Write(borrower);
+            var loan = PortfolioFiles.AddLoan(portfolio, borrower, lender, "A-1");
+            portfolio.Write(new LoanPrincipalSetting { LoanID = loan.LoanID, PrincipalAmount = 10000, DatePaid = loan.OriginationDate, ShouldDisburse = true });
+            return loan;
+        }
+
+        /// <summary>
+        /// 10,000 lent on Jan 15 2024 at the rate, interest monthly, and its first two payments of
+        /// 300 (a demo portfolio takes three at most).
+        /// </summary>
+        static Loan MonthlyLoan(IPortfolioAccess portfolio, LoanInterestSetting rate)
+        {
+            var from = new DateTime(2024, 1, 15);
+            var loan = new Loan { LoanID = Guid.NewGuid(), AccountNumber = "V-" + portfolio.Count<Loan>(), LoanType = LoanType.Amortized, OriginationDate = from, DailyInterestModifier = DailyInterestModifier.Days365 };
+            portfolio.Write(loan);
+            portfolio.Write(new LoanPrincipalSetting { LoanID = loan.LoanID, PrincipalAmount = 10000, DatePaid = from });
+            rate.LoanID = loan.LoanID;
+            rate.InterestType = LoanInterestTypes.AnnualRate;
+            rate.ScheduleType = ScheduleTypes.Monthly;
+            rate.FirstInstance = from;
+            portfolio.Write(rate);
+            portfolio.Write(new LoanPaymentSetting { LoanID = loan.LoanID, PaymentAmount = 300, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Monthly, FirstInstance = from.AddMonths(1), NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 12 });
+            for (int month = 1; month <= 2; month++)
+                portfolio.Write(new Payment { LoanID = loan.LoanID, PaymentDate = from.AddMonths(month), Amount = 300, PaymentType = PaymentTypes.Regular });
+            portfolio.calculateLoan(loan.LoanID);
+            return loan;
+        }
+
+        static double[] InterestPaid(IPortfolioAccess portfolio, Loan loan)
+        {
+            return portfolio.Matches<Payment>(p => p.LoanID == loan.LoanID).OrderBy(p => p.PaymentDate).Select(p => Math.Round(p.Interest, 2)).ToArray();
+        }
+
+        [Fact]
+        public void APrimeRateChangedInTheIndexManagerRecalculatesTheLoansThatFollowTheIndex()
+        {
+            var portfolio = files.Open("prime.mlp3");
+            var prime = new PrimeIndex { IndexName = "Prime", RateCode = "WSJ" };
+            portfolio.Write(prime);
+            portfolio.Write(new PrimeRate { PrimeIndexID = prime.PrimeIndexID, EffectiveDate = new DateTime(2024, 1, 1), Rate = 5 });
+            // One point over prime, and a loan at a fixed 6 %.
+            var variable = MonthlyLoan(portfolio, new LoanInterestSetting { VariableRate = true, PrimeIndexID = prime.PrimeIndexID, Rate = 1 });
+            var fixedRate = MonthlyLoan(portfolio, new LoanInterestSetting { Rate = 6 });
+            Assert.Equal(new[] { 50.0, 48.75 }, InterestPaid(portfolio, variable));
+            var fixedBefore = InterestPaid(portfolio, fixedRate);
+            var vm = StartProgram(portfolio);
+
+            // In the index manager: the index's one rate, edited from 5 % to 9 %.
+            Answer(edited =>
+            {
+                if (edited is PrimeRateViewModel indexes)
+                {
+                    indexes.SelectedIndex = indexes.PrimeIndexes.Single();
+                    indexes.SelectedRate = indexes.PrimeRates.Single();
+                    indexes.DoSomething.Execute("RateEdit");
+                    Assert.Equal(new DateTime(2024, 1, 1), indexes.IndexEdits[prime.PrimeIndexID]);
+                    return false;
+                }
+                ((PrimeRate)edited).Rate = 9;
+                return true;
+            });
+            vm.RecordsMenuChoice.Execute("ManageRateIndexes");
+
+            Assert.Equal(9, portfolio.Read<PrimeRate>().Single().Rate);
+            Assert.Equal(new[] { 83.33, 81.52 }, InterestPaid(portfolio, variable));
+            Assert.Equal(fixedBefore, InterestPaid(portfolio, fixedRate));
+            vm.data = null;
+        }
+
+        [Fact]
+        public void InventoryItemsAreSoldIntoANewLoanWithTheirDownPayment()
+        {
+            var portfolio = files.Open("inventory.mlp3");
+            NewLoan(portfolio, out Borrower borrower, out Lender lender);
+            var ring = new InventoryItem { Description = "Ring", TargetSalePrice = 1200, CostBasis = 500, DateAcquired = new DateTime(2024, 1, 2) };
+            var watch = new InventoryItem { Description = "Watch", TargetSalePrice = 800, CostBasis = 300, DateAcquired = new DateTime(2024, 1, 3) };
+            var vase = new InventoryItem { Description = "Vase", TargetSalePrice = 90, CostBasis = 20, DateAcquired = new DateTime(2024, 1, 4) };
+            portfolio.Write(ring);
+            portfolio.Write(watch);
+            portfolio.Write(vase);
+            var vm = StartProgram(portfolio);
+            DateTime opened = DateTime.Today;
+
+            Answer(edited =>
+            {
+                switch (edited)
+                {
+                    case InventoryListViewModel inventory:
+                        Assert.Equal(new[] { "Ring", "Vase", "Watch" }, inventory.InventoryItems.Select(i => i.Description));
+                        Assert.Equal("Amortized Loan", inventory.NewLoanChoice.Name);
+                        inventory.SelectedItems = inventory.InventoryItems.Where(i => i.Description != "Vase").ToList();
+                        Assert.True(inventory.CanSell);
+                        Assert.False(inventory.CanApplyExisting);
+                        inventory.DoSomething.Execute("CreateLoan");
+                        // Sold items go after those still in stock.
+                        Assert.Equal(new[] { "Vase", "Ring", "Watch" }, inventory.InventoryItems.Select(i => i.Description));
+                        return false;
+                    case PurchaseWithDownPaymentVM sale:
+                        Assert.Equal("Ring and 1 more", sale.Description);
+                        Assert.Equal(2000, sale.SalePrice);
+                        sale.DownPayment = 250;
+                        Assert.Equal(1750, sale.Financing);
+                        return true;
+                    case BackplaneAmortized wizard:
+                        Assert.Equal(1750, wizard.PrincipalAmount);
+                        wizard.AccountNumber = "INV-1";
+                        wizard.SelectedBorrower = borrower;
+                        wizard.SelectedLender = lender;
+                        wizard.OpenDate = opened;
+                        wizard.InterestRate = 10;
+                        wizard.ScheduleSelection = InterestScheduleSelection.Payment;
+                        wizard.InterestStart = opened;
+                        wizard.PaymentCount = 6;
+                        wizard.FirstPayment = opened.AddMonths(1);
+                        wizard._RefreshPaymentAmounts();
+                        wizard.DoSomething.Execute("regularPayment");
+                        return true;
+                }
+                throw new InvalidOperationException("No dialog expected for " + edited);
+            });
+            vm.RecordsMenuChoice.Execute("ManageInventory");
+
+            var loan = portfolio.Matches<Loan>(l => l.AccountNumber == "INV-1").Single();
+            var sold = portfolio.Read<InventoryItem>().Where(i => i.IsSold).OrderBy(i => i.Description).ToList();
+            Assert.Equal(new[] { "Ring", "Watch" }, sold.Select(i => i.Description));
+            Assert.All(sold, item => Assert.Equal(loan.LoanID, item.SoldUnderLoanID));
+            Assert.All(sold, item => Assert.Equal(opened, item.DateSold));
+            Assert.False(portfolio.Read<InventoryItem>(vase.InventoryItemID).IsSold);
+            Assert.Equal("Ring; Watch", loan.Collateral);
+
+            // The sale: 1750 financed and the 250 down payment as principal, paid on the day.
+            var details = new LoanData(portfolio, loan.LoanID);
+            Assert.Equal(new[] { 250d, 1750d }, details.Principal.Select(p => p.PrincipalAmount).OrderBy(a => a));
+            var down = details.Payments.Single();
+            Assert.Equal(250, down.Amount);
+            Assert.Equal(opened, down.PaymentDate);
+            var owner = details.LenderSettings.Single();
+            Assert.Equal(800, owner.PurchasePrice);
+            var note = portfolio.Matches<QuickNote>(n => n.LoanID == loan.LoanID).Single();
+            Assert.Equal("Ring and 1 more sold from inventory.", note.Title);
+            vm.data = null;
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
+using MoneylenderInterface.ViewModels.Wizards;
+using System.Windows;
 
 namespace MoneylenderInterface.ViewModels.OtherRecords
 {
@@ -14,10 +16,14 @@ namespace MoneylenderInterface.ViewModels.OtherRecords
 
         public Borrower SelectedBorrower { get => Selected; set => Selected = value; }
 
+        protected override Borrower New() => new Borrower();
+
         protected override Guid IdOf(Borrower record) => record.BorrowerID;
 
         protected override string Describe(Borrower record) => record.FormattedName;
 
         protected override bool IsInUse(Borrower record) => data.Matches<LoanBorrowerSetting>(setting => setting.BorrowerID == record.BorrowerID).Any();
+
+        protected override bool RunWizard(Borrower record) => WizardManager.NewBorrower(data, record, Application.Current?.MainWindow);
     }
 }

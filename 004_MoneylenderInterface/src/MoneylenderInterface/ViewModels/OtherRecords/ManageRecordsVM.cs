@@ -5,7 +5,7 @@ using MoneylenderEntities3;
 namespace MoneylenderInterface.ViewModels.OtherRecords
 {
     /// <summary>
-    /// A list of one kind of the portfolio's records, with a command for its buttons (the
+    /// A list of one kind of the portfolio's records, with a command for its buttons (New and Edit through the record's wizard, Delete) (the
     /// ManageButtons, whatever their prefix); while IsSelecting, the window picks one of them.
     /// </summary>
     public abstract class ManageRecordsVM<T> : ViewModelBase where T : class, IComparable
@@ -44,7 +44,11 @@ namespace MoneylenderInterface.ViewModels.OtherRecords
         public RelayCommand DoSomething => doSomething ?? (doSomething = new RelayCommand(choice =>
         {
             string command = (string)choice;
-            if (command.EndsWith("Delete") && HasSelection)
+            if (command.EndsWith("New"))
+                Edit(New());
+            else if (command.EndsWith("Edit") && HasSelection)
+                Edit(Copy(Selected));
+            else if (command.EndsWith("Delete") && HasSelection)
                 Delete();
         }));
 
@@ -55,6 +59,15 @@ namespace MoneylenderInterface.ViewModels.OtherRecords
         {
             Records = data.Read<T>().OrderBy(record => record).ToArray();
             Selected = Records.FirstOrDefault(record => IdOf(record) == keepSelected);
+        }
+
+        /// <summary>
+        /// The record goes through its wizard, which saves it when finished.
+        /// </summary>
+        private void Edit(T record)
+        {
+            if (RunWizard(record))
+                Load(IdOf(record));
         }
 
         /// <summary>
@@ -73,10 +86,21 @@ namespace MoneylenderInterface.ViewModels.OtherRecords
             Load();
         }
 
+        private T Copy(T record)
+        {
+            T copy = New();
+            Evlatia.Common.CopyProperties(record, copy);
+            return copy;
+        }
+
+        protected abstract T New();
+
         protected abstract Guid IdOf(T record);
 
         protected abstract string Describe(T record);
 
         protected abstract bool IsInUse(T record);
+
+        protected abstract bool RunWizard(T record);
     }
 }
