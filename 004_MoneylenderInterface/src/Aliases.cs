@@ -16,6 +16,7 @@ global using LoanVMList = Moneylender3.Admin.DataModel;
 global using MoneylenderPortfolio = Preferences;
 global using BackgroundRunnerDialog = Moneylender.PortfolioFileOperations.PortfolioProgress;
 global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
+global using LoanDetails = MoneylenderEntities3.LoanData;
 global using PortfolioLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using PortfolioSettings = Preferences;
 global using NetworkListener = MoneylenderEntities3.NetworkListener;
