@@ -95,6 +95,8 @@ global using PortfolioActivity = IntegrationStatus;
 global using AutoPayRecurrence = RecurrenceSettings;
 global using BankAccountRequest = AutoPayIntercom.BankAccountInfo;
 global using EditAutoPayment = MoneylenderInterface.Interop.AutoPay.EditRecurringAutoPayment;
+global using WizardApp = MoneylenderInterface.LenderWizardBase;
+global using ModelBase = MoneylenderInterface.ViewModelBase;
 
 // The inventory screen's base.
 global using ObservableObject = MoneylenderInterface.ViewModelBase;
