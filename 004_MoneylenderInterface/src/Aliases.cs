@@ -89,6 +89,7 @@ global using IndexManagerVM = PrimeRateViewModel;
 
 // Imports, exports and AutoPay.
 global using Metro2Export = Metro2ReportBuilder;
+
 global using Account = MoneylenderEntities3.LoanData;
 global using NotifyPropertyChanged = MoneylenderInterface.ViewModelBase;
 global using AutoPayProtocol = AutoPayTask;
@@ -98,3 +99,6 @@ global using BankAccountRequest = AutoPayIntercom.BankAccountInfo;
 global using EditAutoPayment = MoneylenderInterface.Interop.AutoPay.EditRecurringAutoPayment;
 global using WizardApp = MoneylenderInterface.LenderWizardBase;
 global using ModelBase = MoneylenderInterface.ViewModelBase;
+
+// The inventory screen's base.
+global using ObservableObject = MoneylenderInterface.ViewModelBase;
