@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -16,6 +17,7 @@ using Limits = global::MoneylenderEntities3.Common.Limits;
 using MainVM = global::MoneylenderInterface.MainVM;
 using MainWindow = global::MoneylenderInterface.MainWindow;
 using PaymentDialogVM = global::MoneylenderInterface.LoanRecords.PaymentDialogVM;
+using PrintTemplateVM = global::MoneylenderInterface.Templates.PrintTemplateVM;
 using ProgramSettings = global::MoneylenderInterface.ProgramSettings;
 using LoanClosingVM = global::MoneylenderInterface.PayoffClosing.LoanClosingVM;
 using PayoffCalculatorVM = global::MoneylenderInterface.PayoffClosing.PayoffCalculatorVM;
@@ -164,7 +166,7 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         [Fact]
-        public void ClosingALoanThatStillOwesChargesOffItsPrincipal()
+        public void ClosingALoanThatStillOwesChargesOffItsPrincipalUntilItIsReopened()
         {
             var loan = NewLoan(LoanType.Amortized, Jan1);
             Pay(loan, Feb1, 88.85);
@@ -180,6 +182,12 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal(LoanClosedStatuses.Unsatisfied, loan.Closed);
             Assert.Equal(921.15, loan.ChargeOffAmount, 2);
             Assert.Equal(0, loan.PrincipalBalance, 2);
+
+            // Re-opened from the Loan menu, it owes its principal again.
+            StartWithLoanSelected(loan, edited => false).LoanMenuChoice.Execute("ReOpenLoan");
+            loan = portfolio.Read<Loan>(loan.LoanID);
+            Assert.Equal(LoanClosedStatuses.Open, loan.Closed);
+            Assert.Equal(921.15, loan.PrincipalBalance, 2);
         }
 
         [Fact]
@@ -264,6 +272,56 @@ namespace Moneylender.Tests.MoneylenderInterface
             loan = portfolio.Read<Loan>(loan.LoanID);
             Assert.Equal(0, loan.PrincipalBalance, 2);
             Assert.Equal(0, loan.OverallBalance, 2);
+        }
+
+        [Fact]
+        public void TheQuoteSentFromTheCalculatorPrintsItsPayoffFigures()
+        {
+            var loan = NewLoan(LoanType.AmortizedDailyInterest, Jan1);
+            Pay(loan, Feb1, 88.85);
+            portfolio.calculateLoan(loan.LoanID);
+            var template = StatementTests.TextTemplate(portfolio, TemplateType.PayoffQuote, "Payoff <PayoffAmount>, principal <PayoffPrincipalBalance>");
+            string pdf = files.PathOf("quote.pdf");
+            var vm = StartWithLoanSelected(loan, edited =>
+            {
+                if (edited is PayoffCalculatorVM calculator)
+                {
+                    calculator.TargetPayoffDate = new DateTime(2024, 2, 20);
+                    calculator.FollowUpAction = PayoffCalculatorVM.Actions.SendQuote;
+                    return true;
+                }
+                var print = (PrintTemplateVM)edited;
+                print.SelectedTemplate = print.Templates.Single(tt => tt.TemplateID == template.TemplateID);
+                print.SavePdf(pdf);
+                return true;
+            });
+
+            vm.LoanMenuChoice.Execute("PayoffCalculator");
+
+            string text = StatementTests.PdfText(File.ReadAllBytes(pdf), out int pages);
+            Assert.Contains("Payoff $927.10, principal $921.34", text);
+            Assert.Empty(portfolio.Matches<Payment>(pp => pp.LoanID == loan.LoanID && pp.PaymentType == PaymentTypes.Payoff));
+        }
+
+        [Fact]
+        public void PushOnePaymentSkipsTheDuePaymentAndExtendsTheLoanByOne()
+        {
+            var loan = NewLoan(LoanType.Amortized, DateTime.Today.AddMonths(-1).AddDays(-5));
+            portfolio.calculateLoan(loan.LoanID);
+            loan = portfolio.Read<Loan>(loan.LoanID);
+            DateTime due = DateTime.Today.AddDays(-5), next = due.AddMonths(1);
+            Assert.Equal(due, loan.NextPaymentDue);
+            Assert.Equal(88.85, loan.AmountDue, 2);
+            var vm = StartWithLoanSelected(loan, edited => false);
+
+            vm.LoanMenuChoice.Execute("PushOnePayment");
+
+            Assert.Contains("Push the payment on " + due.ToShortDateString() + " back to " + next.ToShortDateString() + " and extend the loan by one payment?", shown);
+            var details = new LoanData(portfolio, loan.LoanID);
+            Assert.Equal(13, details.DueDates.Count);
+            loan = portfolio.Read<Loan>(loan.LoanID);
+            Assert.Equal(next, loan.NextPaymentDue);
+            Assert.Equal(0, loan.AmountDue, 2);
         }
     }
 }
