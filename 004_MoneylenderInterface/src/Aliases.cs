@@ -77,6 +77,8 @@ global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 global using BorrowerSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.BorrowerItem;
 global using LenderSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.LenderItem;
+global using LoanListItemVM = Moneylender3.Admin.Loan;
+global using PortfolioBase = MoneylenderInterface.ViewModelBase;
 
 // The Records menu's windows: the rate index manager under the names its callers give it, and its
 // base and command.
@@ -87,6 +89,7 @@ global using IndexManagerVM = PrimeRateViewModel;
 
 // Imports, exports and AutoPay.
 global using Metro2Export = Metro2ReportBuilder;
+
 global using Account = MoneylenderEntities3.LoanData;
 global using NotifyPropertyChanged = MoneylenderInterface.ViewModelBase;
 global using AutoPayProtocol = AutoPayTask;
@@ -96,3 +99,6 @@ global using BankAccountRequest = AutoPayIntercom.BankAccountInfo;
 global using EditAutoPayment = MoneylenderInterface.Interop.AutoPay.EditRecurringAutoPayment;
 global using WizardApp = MoneylenderInterface.LenderWizardBase;
 global using ModelBase = MoneylenderInterface.ViewModelBase;
+
+// The inventory screen's base.
+global using ObservableObject = MoneylenderInterface.ViewModelBase;
