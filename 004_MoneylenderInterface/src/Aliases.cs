@@ -100,3 +100,6 @@ global using ModelBase = MoneylenderInterface.ViewModelBase;
 
 // The inventory screen's base.
 global using ObservableObject = MoneylenderInterface.ViewModelBase;
+
+// The loan picker's loan: the loan's record set.
+global using LoanViewModel = MoneylenderEntities3.LoanData;

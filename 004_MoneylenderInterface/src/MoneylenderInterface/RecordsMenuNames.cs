@@ -22,5 +22,17 @@ namespace MoneylenderInterface
         public static void SetIndexId(this PrimeRate rate, Guid indexID) => rate.PrimeIndexID = indexID;
         public static DateTime GetDate(this PrimeRate rate) => rate.EffectiveDate;
         public static void SetDate(this PrimeRate rate, DateTime date) => rate.EffectiveDate = date;
+
+        public static string GetLoanNumber(this Loan loan) => loan.AccountNumber;
+        public static string GetPhysicalTag(this Loan loan) => loan.Collateral;
+        public static string GetLastName(this Borrower borrower) => borrower.LastName;
+        public static string GetFirstName(this Borrower borrower) => borrower.FirstName;
+        public static string GetHomePhoneNumber(this Borrower borrower) => borrower.DayPhone;
+        public static string GetMobilePhoneNumber(this Borrower borrower) => borrower.OtherPhone;
+
+        /// <summary>
+        /// The loan's primary borrower (the loan picker's LoanViewModel is the loan's record set).
+        /// </summary>
+        public static Borrower GetBorrower(this LoanData loan) => loan.ServicingBorrower;
     }
 }

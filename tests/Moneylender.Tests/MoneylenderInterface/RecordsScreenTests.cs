@@ -12,6 +12,9 @@ using Xunit;
 using BackplaneAmortized = global::MoneylenderInterface.NewLoan.BackplaneAmortized;
 using Common = global::MoneylenderInterface.Common;
 using ChangePasswordVM = global::MoneylenderInterface.ViewModels.File.ChangePasswordVM;
+using CustomFieldDataAggregatorVM = global::MoneylenderInterface.Views.Tools.CustomFieldDataAggregatorVM;
+using CustomValuesVM = global::MoneylenderInterface.Controls.CustomValuesVM;
+using LoanPickerVM = global::MoneylenderInterface.LoanRecords.LoanPickerVM;
 using InterestScheduleSelection = global::MoneylenderInterface.NewLoan.InterestScheduleSelection;
 using Limits = global::MoneylenderEntities3.Common.Limits;
 using MainVM = global::MoneylenderInterface.MainVM;
@@ -329,6 +332,115 @@ namespace Moneylender.Tests.MoneylenderInterface
             vm.SettingsCommand.Execute("ChangePassword");
             vm.data = null;
             files.Open("locked.mlp3").Close();
+        }
+
+        [Fact]
+        public void CustomFieldValuesSavedOnLoansAreGatheredWithTheirTotals()
+        {
+            var portfolio = files.Open("custom.mlp3");
+            var settings = portfolio.PortfolioSettings;
+            settings.CustomFields[RecordID.Loan] = new List<Preferences.CustomField>
+            {
+                new Preferences.CustomField { FieldName = "Dealer", DisplayHeight = 1 },
+                new Preferences.CustomField { FieldName = "Rebate", DisplayHeight = 1 }
+            };
+            portfolio.PortfolioSettings = settings;
+            var first = NewLoan(portfolio, out Borrower borrower, out Lender lender);
+            var second = PortfolioFiles.AddLoan(portfolio, borrower, lender, "A-2");
+            var vm = StartProgram(portfolio);
+            foreach (var (loan, dealer, rebate) in new[] { (first, "Acme Motors", "125.50"), (second, "Best Cars", "74.50") })
+            {
+                var customs = new CustomValuesVM(portfolio, RecordID.Loan, loan.LoanID);
+                Assert.Equal(new[] { "Dealer", "Rebate" }, customs.Values.Select(v => v.Label));
+                customs.Values[0].Value = dealer;
+                customs.Values[1].Value = rebate;
+                customs.Save(loan.LoanID);
+            }
+            Assert.Equal("Best Cars", new CustomValuesVM(portfolio, RecordID.Loan, second.LoanID).Values[0].Value);
+
+            System.Data.DataTable gathered = null;
+            Answer(shown => { gathered = ((CustomFieldDataAggregatorVM)shown).Values; return false; });
+            vm.ViewMenuChoice.Execute("CustomFieldData");
+
+            var rows = gathered.Rows.Cast<System.Data.DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
+            Assert.Equal(new[] { "A-1|Acme Motors|125.50", "A-2|Best Cars|74.50", "Total||200" }, rows);
+            vm.data = null;
+        }
+
+        [Fact]
+        public void TheLoanPickerFindsALoanByEveryWordAndTheListShowsIt()
+        {
+            var portfolio = files.Open("picker.mlp3");
+            NewLoan(portfolio, out Borrower lee, out Lender lender);
+            var park = new Borrower { BorrowerID = Guid.NewGuid(), FirstName = "Bo", LastName = "Park", DayPhone = "555-0100" };
+            portfolio.Write(park);
+            var parks = PortfolioFiles.AddLoan(portfolio, park, lender, "B-7");
+            var vm = StartProgram(portfolio);
+            foreach (string column in Common.Settings.Columns.Concat(new[] { "LoanAccountNumber" }))
+                portfolio.PortfolioSettings.FlagColumn(column);
+            vm.ListVM = new global::Moneylender3.Admin.DataModel(portfolio);
+
+            Answer(shown =>
+            {
+                var picker = (LoanPickerVM)shown;
+                Assert.Equal(2, picker.VisibleLoans.Count);
+                picker.SearchText = "park 0100";
+                picker.SelectedLoan = picker.VisibleLoans.Single();
+                picker.SearchText = "lee 0100";
+                Assert.Empty(picker.VisibleLoans);
+                return true;
+            });
+            vm.SearchCommand.Execute(null);
+
+            Assert.Equal("B-7", vm.SearchText);
+            Assert.True(vm.ShowClosed);
+            Assert.Equal(parks.LoanID, vm.ListVM.VisibleLoans.Single().LoanID);
+            vm.data = null;
+        }
+
+        [Fact]
+        public void AQuickNoteReminderIsAddedToTheSelectedLoanAndLeavesTheListWhenDone()
+        {
+            var portfolio = files.Open("notes.mlp3");
+            var loan = NewLoan(portfolio, out _, out _);
+            var vm = StartProgram(portfolio);
+            vm.ListVM.SelectedLoans.Add(new global::Moneylender3.Admin.Loan(portfolio.GetLoan(loan.LoanID)));
+            string longText = new string('x', 300);
+
+            Answer(shown =>
+            {
+                if (shown == vm)
+                {
+                    vm.QuickNoteCommand.Execute("NoteNew");
+                    var note = vm.QuickNotes.Single();
+                    Assert.Equal(loan.LoanID, note.LoanID);
+                    vm.CurrentQuickNote = note;
+                    vm.QuickNoteCommand.Execute("NoteEdit");
+                    Assert.Empty(vm.QuickNotes);
+                    return false;
+                }
+                var edit = (QuickNoteVM)shown;
+                if (edit.Note.Reminder && edit.Note.Title == "")
+                {
+                    edit.Note.Title = "Call back";
+                    edit.Note.Text = longText;
+                }
+                else
+                {
+                    // A demo portfolio keeps the first 250 characters of a note.
+                    Assert.Equal(longText.Substring(0, 250), edit.Note.Text);
+                    edit.Note.Reminder = false;
+                }
+                return true;
+            });
+            vm.ViewMenuChoice.Execute("QuickNotes");
+
+            var saved = portfolio.Read<QuickNote>().Single();
+            Assert.Equal("Call back", saved.Title);
+            Assert.False(saved.Reminder);
+            saved.RetrieveExtraBinaryData(portfolio);
+            Assert.Equal(longText.Substring(0, 250), saved.Text);
+            vm.data = null;
         }
     }
 }
