@@ -77,6 +77,8 @@ global using MainWindowVM = MoneylenderInterface.MainVM;
 global using PasswordDialogVM = MoneylenderInterface.Views.File.PasswordPanel;
 global using BorrowerSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.BorrowerItem;
 global using LenderSettingsRecord = MoneylenderInterface.Controls.LoanDetailsPanelVM.LenderItem;
+global using LoanListItemVM = Moneylender3.Admin.Loan;
+global using PortfolioBase = MoneylenderInterface.ViewModelBase;
 
 // The Records menu's windows: the rate index manager under the names its callers give it, and its
 // base and command.
