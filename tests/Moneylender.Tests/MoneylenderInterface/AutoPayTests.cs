@@ -74,12 +74,17 @@ namespace Moneylender.Tests.MoneylenderInterface
 
             var vm = new AutoPayWindowVM(new LoanData(portfolio, loan.LoanID), null);
             Assert.IsType<ReadyToEnroll>(vm.CurrentContent);
+            // Pages shown since; the window loads the loan from the service in the background and
+            // then shows its overview.
+            int pages = 0;
+            vm.PropertyChanged += (sender, e) => { if (e.PropertyName == "CurrentContent") Interlocked.Increment(ref pages); };
             Assert.Equal(new[] { "1 Main St" }, vm.IdentifierOptions);
             vm.SelectedIdentifier = "1 Main St";
             vm.DoSomething.Execute("enable");
             Assert.True(portfolio.Read<Loan>(loan.LoanID).AutoPaymentEnabled);
             Assert.Equal("1 Main St", portfolio.Read<Loan>(loan.LoanID).AutoPayIdentification);
-            WaitFor(() => vm.CurrentContent is Overview && vm.ReadyToManage);
+            WaitFor(() => pages >= 1);
+            Assert.True(vm.CurrentContent is Overview && vm.ReadyToManage);
 
             vm.DoSomething.Execute("newBankAccount");
             vm.SignedAuthorization = true;
@@ -88,7 +93,7 @@ namespace Moneylender.Tests.MoneylenderInterface
             vm.BankAccountNumber = "0001-2345-6789";
             vm.DoSomething.Execute("addBank");
             Assert.Equal("", vm.BankInfoErrors);
-            WaitFor(() => vm.CurrentContent is Overview && vm.ReadyToManage);
+            WaitFor(() => pages >= 4);
 
             vm.DoSomething.Execute("AutoPayNew");
             Assert.IsType<AddPaymentPage>(vm.CurrentContent);
@@ -97,7 +102,9 @@ namespace Moneylender.Tests.MoneylenderInterface
             vm.PaymentDate = DateTime.Today.AddDays(3);
             vm.DoSomething.Execute("savePayment");
             // The window goes home and reloads the loan's payments from the AutoPay service.
-            WaitFor(() => vm.CurrentContent is Overview && vm.Payments.ToList().Any(payment => payment.Amount == 250 && payment.Date == DateTime.Today.AddDays(3)));
+            WaitFor(() => pages >= 7);
+            Assert.IsType<Overview>(vm.CurrentContent);
+            Assert.Contains(vm.Payments, payment => payment.Amount == 250 && payment.Date == DateTime.Today.AddDays(3));
             vm.Dispose();
             portfolio.Close();
         }
