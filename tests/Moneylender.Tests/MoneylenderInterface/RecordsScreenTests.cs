@@ -14,6 +14,9 @@ using Common = global::MoneylenderInterface.Common;
 using ChangePasswordVM = global::MoneylenderInterface.ViewModels.File.ChangePasswordVM;
 using CustomFieldDataAggregatorVM = global::MoneylenderInterface.Views.Tools.CustomFieldDataAggregatorVM;
 using CustomValuesVM = global::MoneylenderInterface.Controls.CustomValuesVM;
+using BorrowerWizardVM = global::MoneylenderInterface.ViewModels.Wizards.BorrowerWizard.BorrowerWizardVM;
+using ManageBorrowersVM = global::MoneylenderInterface.ViewModels.OtherRecords.ManageBorrowersVM;
+using PortfolioSettingsVM = global::MoneylenderInterface.Portfolio.PortfolioSettingsVM;
 using LoanPickerVM = global::MoneylenderInterface.LoanRecords.LoanPickerVM;
 using InterestScheduleSelection = global::MoneylenderInterface.NewLoan.InterestScheduleSelection;
 using Limits = global::MoneylenderEntities3.Common.Limits;
@@ -81,9 +84,19 @@ namespace Moneylender.Tests.MoneylenderInterface
             vm.data = portfolio;
             vm.IsPortfolioConnected = true;
             Common.currentSettings = portfolio.PortfolioSettings;
-            // The list itself follows recalculations through the window's dispatcher, which is not here.
-            vm.ListVM = new global::Moneylender3.Admin.DataModel();
+            foreach (string column in Common.Settings.Columns.Concat(new[] { "LoanAccountNumber" }))
+                portfolio.PortfolioSettings.FlagColumn(column);
+            vm.ListVM = new global::Moneylender3.Admin.DataModel(portfolio);
             return vm;
+        }
+
+        /// <summary>
+        /// The list follows recalculations through the window's dispatcher, which is not here: a test
+        /// that recalculates loans lets the list go.
+        /// </summary>
+        static void WithoutList(MainVM vm)
+        {
+            vm.ListVM = new global::Moneylender3.Admin.DataModel();
         }
 
         static Loan NewLoan(IPortfolioAccess portfolio, out Borrower borrower, out Lender lender)
@@ -137,6 +150,7 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal(new[] { 50.0, 48.75 }, InterestPaid(portfolio, variable));
             var fixedBefore = InterestPaid(portfolio, fixedRate);
             var vm = StartProgram(portfolio);
+            WithoutList(vm);
 
             // In the index manager: the index's one rate, edited from 5 % to 9 %.
             Answer(edited =>
@@ -172,6 +186,7 @@ namespace Moneylender.Tests.MoneylenderInterface
             portfolio.Write(watch);
             portfolio.Write(vase);
             var vm = StartProgram(portfolio);
+            WithoutList(vm);
             DateTime opened = DateTime.Today;
 
             Answer(edited =>
@@ -376,9 +391,6 @@ namespace Moneylender.Tests.MoneylenderInterface
             portfolio.Write(park);
             var parks = PortfolioFiles.AddLoan(portfolio, park, lender, "B-7");
             var vm = StartProgram(portfolio);
-            foreach (string column in Common.Settings.Columns.Concat(new[] { "LoanAccountNumber" }))
-                portfolio.PortfolioSettings.FlagColumn(column);
-            vm.ListVM = new global::Moneylender3.Admin.DataModel(portfolio);
 
             Answer(shown =>
             {
@@ -441,6 +453,70 @@ namespace Moneylender.Tests.MoneylenderInterface
             saved.RetrieveExtraBinaryData(portfolio);
             Assert.Equal(longText.Substring(0, 250), saved.Text);
             vm.data = null;
+        }
+
+        [Fact]
+        public void BorrowersAreAddedThroughTheirWizardAndOnlyThoseOnNoLoanAreDeleted()
+        {
+            var portfolio = files.Open("borrowers.mlp3");
+            NewLoan(portfolio, out Borrower lee, out _);
+            var manager = new ManageBorrowersVM(portfolio);
+            Answer(shown =>
+            {
+                var wizard = (BorrowerWizardVM)shown;
+                wizard.Record.FirstName = "Bo";
+                wizard.Record.LastName = "Park";
+                return true;
+            });
+            manager.DoSomething.Execute("BorrowerNew");
+            Assert.Equal(new[] { "Lee", "Park" }, manager.Records.Select(b => b.LastName));
+            Assert.Equal("Park", manager.SelectedBorrower.LastName);
+
+            manager.DoSomething.Execute("BorrowerDelete");
+            Assert.Equal(new[] { "Lee" }, portfolio.Read<Borrower>().Select(b => b.LastName));
+            manager.SelectedBorrower = manager.Records.Single();
+            manager.DoSomething.Execute("BorrowerDelete");
+            Assert.Single(portfolio.Read<Borrower>());
+            Assert.Contains(shown, text => text.EndsWith("is part of a loan and cannot be deleted."));
+        }
+
+        [Fact]
+        public void PortfolioSettingsEditedInTheirWindowAreSavedWithThePortfolio()
+        {
+            var portfolio = files.Open("settings.mlp3");
+            var vm = StartProgram(portfolio);
+            Answer(shown =>
+            {
+                var edit = (PortfolioSettingsVM)shown;
+                Assert.DoesNotContain(DailyInterestModifier.Default, edit.InterestModifierChoices);
+                edit.DoSomething.Execute("FeeNew");
+                edit.FeeName = "Title search";
+                edit.FeeAmount = 45;
+                edit.DoSomething.Execute("FeeSave");
+                edit.DoSomething.Execute("FeeNew");
+                edit.FeeName = "Title search";
+                edit.DoSomething.Execute("FeeSave");
+                edit.DoSomething.Execute("CustomNew");
+                edit.CustomFieldName = "Dealer";
+                edit.DisplayHeight = 2;
+                edit.DoSomething.Execute("CustomSave");
+                edit.UseComma = true;
+                edit.Settings.DefaultWizard = LoanWizards.Cash;
+                return true;
+            });
+            vm.SettingsCommand.Execute("PortfolioSettings");
+            Assert.Contains("There is already a fee with that name.  Enter a different name for this fee.", shown);
+            vm.data = null;
+
+            var reopened = files.Open("settings.mlp3");
+            var saved = reopened.PortfolioSettings;
+            Assert.Equal(45, saved.FeeSchedule["Title search"]);
+            Assert.Single(saved.FeeSchedule);
+            Assert.Equal("Dealer", saved.CustomFields[RecordID.Loan].Single().FieldName);
+            Assert.Equal(2, saved.CustomFields[RecordID.Loan].Single().DisplayHeight);
+            Assert.Equal(CurrencyAlignment.UseCommas, saved.CurrencyAlignment);
+            Assert.Equal(LoanWizards.Cash, saved.DefaultWizard);
+            reopened.Close();
         }
     }
 }
