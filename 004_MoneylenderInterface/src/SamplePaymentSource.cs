@@ -12,7 +12,7 @@ public class SamplePaymentSource
     private string ownerName = "Alex Example";
     private string firstDisplayNumber = "0000000000000000";
     private string secondDisplayNumber = "";
-    private PaymentAccountType accountType = PaymentAccountType.Checkings;
+    private PaymentAccountType accountType = PaymentAccountType.BankAccount;
     /// <summary>
     /// Unlike the other fields this has no default, so PaymentMethod stays null until something
     /// assigns it.

@@ -17,6 +17,8 @@ namespace MoneylenderInterface
 
         public static string ToCurrencyFormat(double amount) => FormatMoney(amount);
 
+        public static void OpenUrl(string url) => BrowseTo(url);
+
         // The input helpers of the portfolio settings window (see CreateBinding).
         public static void StandardOverlayTextBox(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);
         public static void DollarsOverlayTextBox(DependencyObject target, DependencyProperty property, bool display) => target.CreateBinding(property, display);

@@ -3,13 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Linq.Expressions;
 using System.Windows.Controls.Primitives;
-using Nyx.PluginInterface;
 using MoneylenderInterface;
-using Nyx.CloudHost;
-using Nyx.NoSQL;
-using Nyx.CSV;
 using Evlatia.Scheduling;
-using Nyx.WPF.Controls;
 
 namespace MoneylenderInterface.Controls
 {
@@ -44,8 +39,8 @@ namespace MoneylenderInterface.Controls
             if (this.numberOfPayments == null || this.endDate == null) { return; }
             var selection = (ScheduleEndTypes)this.End.SelectedItem;
             // Exactly one of the two end panels is shown, or neither for any other end type.
-            this.numberOfPayments.Visibility = selection == ScheduleEndTypes.NumberOfOccurences ? Visibility.Visible : Visibility.Collapsed;
-            this.endDate.Visibility = selection == ScheduleEndTypes.EndByDate ? Visibility.Visible : Visibility.Collapsed;
+            this.numberOfPayments.Visibility = selection == ScheduleEndTypes.OccurrenceCount ? Visibility.Visible : Visibility.Collapsed;
+            this.endDate.Visibility = selection == ScheduleEndTypes.EndingDate ? Visibility.Visible : Visibility.Collapsed;
             if (ScheduleChanged != null) { ScheduleChanged(this, new EventArgs()); }
         }
 
@@ -57,7 +52,7 @@ namespace MoneylenderInterface.Controls
             DateTime? DT2 = this.EndDate.SelectedDate;
             // safeEndDate is kept no later than EndDate: picking 10 March when it holds 20 March
             // moves it back to 10 March. If either date is empty, nothing is changed.
-            if (DT1 != null && DT2 != null && DT1 < DT2)
+            if (DT1 != null && DT2 != null && DT1 > DT2)
             {
                 this.safeEndDate.SelectedDate = this.EndDate.SelectedDate;
             }

@@ -2,11 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Linq.Expressions;
 using System.Windows.Controls.Primitives;
-using Nyx.PluginInterface;
 using MoneylenderInterface;
-using Nyx.CloudHost;
-using Nyx.NoSQL;
-using Nyx.CSV;
 
 namespace MoneylenderInterface.Controls.Status
 {
