@@ -160,13 +160,15 @@ namespace MoneylenderInterface
         }
 
         /// <summary>
-        /// Shares the open portfolio with other Moneylender instances on the network.
+        /// Shares the open portfolio with other Moneylender instances on the network; its API (when
+        /// enabled) sends statements with the user's e-mail settings and logs each day's requests
+        /// into "Access Logs" in the default folder.
         /// </summary>
-        private void OpenNetwork()
+        internal void OpenNetwork()
         {
             _networkListener?.Stop();
             _networkListener = new NetworkListener(data);
-            _networkListener.Start();
+            _networkListener.Start(Common.Settings.EmailSettings, Path.Combine(Common.Settings.DefaultFolder, "Access Logs"));
         }
 
         private void SavePortfolioSettings()

@@ -76,6 +76,23 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         [Fact]
+        public void PaymentsChosenTogetherInTheHistoryAreDeletedTogether()
+        {
+            Pay(Feb1, 88.85);
+            Pay(Mar1, 88.85);
+            Pay(Apr1, 88.85);
+            var panel = Panel();
+            var chosen = panel.Payments.Where(row => row.Payment != null && row.Payment.PaymentDate != Apr1).ToList();
+            panel.SelectedPayment = chosen[0];
+            panel.SelectedPayments = chosen.Select(row => row.Payment).ToList();
+
+            panel.DoSomething.Execute("PaymentDelete");
+
+            Assert.Equal(Apr1, portfolio.Matches<Payment>(p => p.LoanID == loan.LoanID).Single().PaymentDate);
+            Assert.Equal(new[] { Apr1 }, panel.Payments.Where(row => row.Payment != null).Select(row => row.Payment.PaymentDate));
+        }
+
+        [Fact]
         public void ALateFeeIsChargedAfterTheGracePeriod()
         {
             Pay(Feb1, 88.85);

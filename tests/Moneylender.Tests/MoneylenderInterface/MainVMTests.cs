@@ -4,10 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using Moneylender.Tests.MoneylenderEntities3;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using Common = global::MoneylenderInterface.Common;
 using Limits = global::MoneylenderEntities3.Common.Limits;
@@ -181,6 +183,38 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal(new[] { paid.LoanID }, Listed(vm));
             Assert.Equal("1 Visible / 3 Loans on File", vm.StatusText);
             vm.data = null;
+        }
+
+        [Fact]
+        public void AHostedPortfolioAnswersItsApiAndLogsTheRequestsInTheDefaultFolder()
+        {
+            var vm = Start();
+            Common.Settings.DefaultFolder = files.PathOf("portfolios");
+            var portfolio = files.Open("Hosted.mlp3");
+            var settings = portfolio.PortfolioSettings;
+            settings.NetworkPort = 0;
+            settings.EnableApiAccess = true;
+            settings.ApiPort = FreePort();
+            portfolio.PortfolioSettings = settings;
+            portfolio.Write(new NetworkUser { UserID = Guid.NewGuid(), LoginID = "robot", PassHash = PasswordHasher.Hash("gears"), Permissions = UserPermissions.ApiLogin | UserPermissions.ApiRead });
+            vm.data = portfolio;
+
+            vm.OpenNetwork();
+            try
+            {
+                var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + settings.ApiPort + "/login?user=robot&password=gears");
+                request.Timeout = 15000;
+                using (var response = request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    Assert.True(JObject.Parse(reader.ReadToEnd()).Value<bool>("success"));
+                string log = Path.Combine(files.PathOf("portfolios"), "Access Logs", "Moneylender API Access Log " + DateTime.Today.ToString("yyyy-MM-dd") + ".log");
+                Assert.Contains("robot", File.ReadAllText(log));
+            }
+            finally
+            {
+                ((NetworkListener)typeof(MainVM).GetField("_networkListener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm)).Stop();
+                vm.data = null;
+            }
         }
 
         static Guid[] Listed(MainVM vm) => vm.ListVM.VisibleLoans.Select(row => row.LoanID).ToArray();

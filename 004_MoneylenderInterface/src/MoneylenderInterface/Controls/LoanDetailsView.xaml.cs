@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 
@@ -12,6 +13,17 @@ namespace MoneylenderInterface.Controls
         public LoanDetailsView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The payments chosen in the history (its late and missed lines can't be chosen) are the
+        /// ones Delete removes together.
+        /// </summary>
+        private void Payments_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var vm = DataContext as LoanDetailsPanelVM;
+            if (vm != null)
+                vm.SelectedPayments = ((ListView)sender).SelectedItems.Cast<LineItem>().Where(item => item.Payment != null).Select(item => item.Payment).ToList();
         }
 
         /// <summary>

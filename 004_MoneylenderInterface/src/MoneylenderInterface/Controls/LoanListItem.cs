@@ -8,7 +8,8 @@ namespace MoneylenderInterface.Controls
 {
     /// <summary>
     /// Draws one loan of the list: the account number, then the list's columns in the widths of the
-    /// header, coloured by the loan's status when due accounts are highlighted.
+    /// header, coloured by the loan's status when due accounts are highlighted, and the badge of
+    /// that status.
     /// </summary>
     public class LoanListItem : UserControl
     {
@@ -42,6 +43,7 @@ namespace MoneylenderInterface.Controls
             panel.Children.Add(Cell(Value(row, "LoanAccountNumber"), Width(widths, 0)));
             for (int i = 0; i < Common.Settings.Columns.Length; i++)
                 panel.Children.Add(Cell(Value(row, Common.Settings.Columns[i]), Width(widths, i + 1)));
+            panel.Children.Add(StatusBadge(row.Summary.DisplayStatus));
             Foreground = StatusBrush(row.Summary.DisplayStatus);
             Content = panel;
         }
@@ -63,6 +65,27 @@ namespace MoneylenderInterface.Controls
                 case LoanDisplayStatus.Denied: return closedBrush;
                 case LoanDisplayStatus.Application: return applicationBrush;
                 default: return currentBrush;
+            }
+        }
+
+        /// <summary>
+        /// The badge of each status the portfolio gives a loan (Controls/Status).
+        /// </summary>
+        private static UserControl StatusBadge(LoanDisplayStatus status)
+        {
+            switch (status)
+            {
+                case LoanDisplayStatus.Shorted: return new Status.LoanClosedUnsatisfied();
+                case LoanDisplayStatus.Satisfied: return new Status.LoanClosedSatisfied();
+                case LoanDisplayStatus.Denied: return new Status.LoanApplicationDenied();
+                case LoanDisplayStatus.Application: return new Status.LoanApplication();
+                case LoanDisplayStatus.Due: return new Status.LoanDue();
+                case LoanDisplayStatus.Late: return new Status.LoanLate();
+                case LoanDisplayStatus.L30: return new Status.LoanLate30();
+                case LoanDisplayStatus.L60: return new Status.LoanLate60();
+                case LoanDisplayStatus.L90: return new Status.LoanLate90();
+                case LoanDisplayStatus.Severe: return new Status.LoanLateSvr();
+                default: return new Status.LoanCurrent();
             }
         }
 
