@@ -10,23 +10,24 @@ using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
 using MoneylenderInterface;
 using MoneylenderInterface.LoanRecords;
-using MoneylenderInterface.OtherRecords;
 using MoneylenderInterface.Templates;
 using MoneylenderInterface.VariableInterest;
 using MoneylenderInterface.Views.OtherRecords;
 using MoneylenderInterface.ViewModels.OtherRecords;
 using Moneylender2;
-using MoneylenderInterface.Borrowers;
 using MoneylenderInterface.Inventory;
 using Evlatia.Scheduling;
 using MoneylenderInterface.NewLoan.Custom;
 using MoneylenderInterface.PayoffClosing;
 using MoneylenderInterface.ViewModels.Wizards;
 
-namespace Moneylender3
+namespace MoneylenderInterface
 {
-    public partial class MainContentControl
+    public partial class MainVM
     {
+        private List<FrameworkElement> TBLMKDGSVLKJKXVDTQHQ;
+        private RelayCommand GHMNQSZTZTNLJKBVWPGX;
+
         #region Loan actions
 
         void ManageCustomLoanTemplates()
@@ -39,7 +40,7 @@ namespace Moneylender3
             };
             win.ShowDialog();
             // Templates are refreshed whether or not the dialog was confirmed.
-            RefreshCustomLoanTemplates();
+            getCustomLoanOptions();
         }
 
         #endregion
@@ -51,9 +52,9 @@ namespace Moneylender3
             var items = new List<FrameworkElement>();
             // Without a connected portfolio, or without the Templates permission, the menu is set
             // to an empty list.
-            if (data != null && data.ConnectionState == PortfolioConnectionStates.Connected)
+            if (data != null && data.ConnectionState == PortfolioConnectionStates.Open)
             {
-                if (!data.CurrentPermissions.HasFlag(UserPermissions.Templates))
+                if (!data.CurrentPermissions.HasFlag(UserPermissions.GenerateStatements))
                 {
                     TemplateMenuItems = items;
                     return;
@@ -66,7 +67,7 @@ namespace Moneylender3
                     {
                         Command = DoTemplateCommand,
                         CommandParameter = template.TemplateID.ToString(),
-                        Header = template.Name,
+                        Header = template.Title,
                         ToolTip = template.Description
                     };
                     // Template entries are enabled only while at least one loan is selected.

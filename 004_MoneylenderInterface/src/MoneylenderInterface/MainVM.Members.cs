@@ -249,6 +249,7 @@ namespace MoneylenderInterface
         {
             getCustomLoanOptions();
             BuildReportsMenu();
+            BuildTemplateMenuItems();
         }
 
         /// <summary>
