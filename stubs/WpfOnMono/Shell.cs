@@ -119,6 +119,12 @@ namespace System.Windows.Controls
     public class TextBox : Control
     {
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox));
+
+        public string Text { get; set; }
+    }
+
+    public class TextChangedEventArgs : RoutedEventArgs
+    {
     }
 
     public class ListView : ListBox

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Evlatia.Scheduling;
 using MoneylenderEntities3;
 using MoneylenderEntities3.Records;
@@ -295,6 +296,28 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal("Second Lending", read.Company);
             Assert.Equal("Second Lending LLC", read.PayableTo);
             Assert.Equal("011000015", read.BankRoutingNumber);
+        }
+
+        [Fact]
+        public void TheAutoPayPageRefusesABadRoutingNumber()
+        {
+            Answer<LenderWizardVM>(wizard =>
+            {
+                wizard.Company = wizard.PayableTo = "Second Lending";
+                var page = new global::MoneylenderInterface.Views.Wizards.LenderWizard.LenderWizard6AutoPay { DataContext = wizard };
+                bool Check(string routing)
+                {
+                    foreach (var box in new[] { "repAcctTxtBxOne", "repAcctTxtBxTwo", "repRoutTxtBxOne", "repRoutTxtBxTwo" })
+                        page.GetType().GetField(box, BindingFlags.Instance | BindingFlags.NonPublic)
+                            .SetValue(page, new System.Windows.Controls.TextBox { Text = box.StartsWith("repAcct") ? "12345" : routing });
+                    page.GetType().GetMethod("TextBox_TextChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { null, null });
+                    return wizard.CanFinish;
+                }
+                Assert.False(Check("011000016"));
+                Assert.True(Check("011000015"));
+            });
+
+            Assert.True(WizardManager.WizardCreateLender(portfolio, new Lender(), null));
         }
     }
 }
