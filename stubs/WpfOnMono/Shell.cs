@@ -2,7 +2,7 @@
 // lets the classes that name WPF types in their fields or method signatures load there, so that their
 // logic runs: template items return a Grid and a template document keeps a FixedDocument and a FixedPage
 // for XPS output (their PDF and e-mail paths run; these constructors refuse), and the program's view
-// models hold its window, dialogs and controls (with PresentationCore/ beside it: a control keeps its
+// models hold its window, menus, dialogs and controls (with PresentationCore/ beside it: a control keeps its
 // DataContext and is never loaded, no XAML is read, a window is never shown, and a dialog closes as
 // cancelled unless a test answers it). It draws nothing. The tests copy it beside themselves; on Windows the real WPF in the GAC
 // is loaded instead.
@@ -33,6 +33,14 @@ namespace System.Windows
     {
         public object DataContext { get; set; }
 
+        public object ToolTip { get; set; }
+
+        public Thickness Margin { get; set; }
+
+        public double MaxWidth { get; set; }
+
+        public Data.BindingExpression SetBinding(DependencyProperty dp, string path) => null;
+
         public event RoutedEventHandler Loaded;
 
         public event DependencyPropertyChangedEventHandler DataContextChanged;
@@ -42,9 +50,28 @@ namespace System.Windows
     {
     }
 
+    public struct Thickness
+    {
+        public Thickness(double left, double top, double right, double bottom)
+        {
+            Left = left; Top = top; Right = right; Bottom = bottom;
+        }
+
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+    }
+
+    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+
+    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
+
     public class Window : Controls.ContentControl
     {
         public Window Owner { get; set; }
+
+        public string Title { get; set; }
 
         /// <summary>
         /// How a test answers a dialog (it may fill in the dialog's DataContext first); unset, every
@@ -82,6 +109,49 @@ namespace System.Windows.Controls
 {
     public class Control : FrameworkElement
     {
+        public HorizontalAlignment HorizontalContentAlignment { get; set; }
+
+        public VerticalAlignment VerticalContentAlignment { get; set; }
+    }
+
+    public class TextBlock : FrameworkElement
+    {
+        public string Text { get; set; }
+
+        public double FontSize { get; set; }
+
+        public TextWrapping TextWrapping { get; set; }
+    }
+
+    public class HeaderedItemsControl : ItemsControl
+    {
+        public object Header { get; set; }
+    }
+
+    public class MenuItem : HeaderedItemsControl
+    {
+        public Input.ICommand Command { get; set; }
+
+        public object CommandParameter { get; set; }
+
+        public bool IsCheckable { get; set; }
+
+        public bool IsChecked { get; set; }
+    }
+
+    public class Separator : Control
+    {
+    }
+
+    public class UIElementCollection
+    {
+        private readonly Collections.Generic.List<UIElement> elements = new Collections.Generic.List<UIElement>();
+
+        public virtual int Add(UIElement element)
+        {
+            elements.Add(element);
+            return elements.Count - 1;
+        }
     }
 
     public class ContentControl : Control
@@ -89,6 +159,10 @@ namespace System.Windows.Controls
     }
 
     public class UserControl : ContentControl
+    {
+    }
+
+    public class Label : ContentControl
     {
     }
 
@@ -106,6 +180,7 @@ namespace System.Windows.Controls
 
     public class Panel : FrameworkElement
     {
+        public UIElementCollection Children { get; } = new UIElementCollection();
     }
 
     public class StackPanel : Panel
@@ -182,6 +257,10 @@ namespace System.Windows.Data
     {
     }
 
+    public class BindingExpression : BindingExpressionBase
+    {
+    }
+
     /// <summary>
     /// No element here has a binding: XAML is never read.
     /// </summary>
@@ -190,5 +269,18 @@ namespace System.Windows.Data
         public static Binding GetBinding(DependencyObject target, DependencyProperty dp) => null;
 
         public static BindingExpressionBase SetBinding(DependencyObject target, DependencyProperty dp, BindingBase binding) => null;
+    }
+}
+
+namespace System.Windows.Shell
+{
+    /// <summary>
+    /// The taskbar's list of recent files: there is no taskbar here.
+    /// </summary>
+    public sealed class JumpList
+    {
+        public static void AddToRecentCategory(string itemPath)
+        {
+        }
     }
 }

@@ -40,6 +40,7 @@ namespace MoneylenderInterface
                 Common.currentSettings = new MoneylenderPortfolio();
                 SetControls(~UserPermissions.None);
                 DetailsVM = new LoanDetailsPanelVM();
+                updateLoanSelection();
 
                 ElectronicPaymentEnabled = false;
 

@@ -17,8 +17,12 @@ namespace System.Windows
 {
     public class UIElement : Media.Visual
     {
+        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Register("IsEnabled", typeof(bool), typeof(UIElement));
+
         public event DependencyPropertyChangedEventHandler IsVisibleChanged;
     }
+
+    public enum TextWrapping { WrapWithOverflow, NoWrap, Wrap }
 
     public class RoutedEventArgs : EventArgs
     {

@@ -373,12 +373,16 @@ namespace Moneylender.Tests.MoneylenderInterface
             }
             Assert.Equal("Best Cars", new CustomValuesVM(portfolio, RecordID.Loan, second.LoanID).Values[0].Value);
 
-            System.Data.DataTable gathered = null;
-            Answer(shown => { gathered = ((CustomFieldDataAggregatorVM)shown).Values; return false; });
+            portfolio.SetCustomValue(RecordID.Borrower, borrower.BorrowerID, "Employer", "Mill");
+
+            CustomFieldDataAggregatorVM gathered = null;
+            Answer(shown => { gathered = (CustomFieldDataAggregatorVM)shown; return false; });
             vm.ViewMenuChoice.Execute("CustomFieldData");
 
-            var rows = gathered.Rows.Cast<System.Data.DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
+            var rows = gathered.Values.Rows.Cast<System.Data.DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
             Assert.Equal(new[] { "A-1|Acme Motors|125.50", "A-2|Best Cars|74.50", "Total||200" }, rows);
+            gathered.SelectedRecordType = RecordID.Borrower;
+            Assert.Equal("Ann Lee|Mill", string.Join("|", gathered.Values.Rows[0].ItemArray));
             vm.data = null;
         }
 
@@ -473,11 +477,12 @@ namespace Moneylender.Tests.MoneylenderInterface
             Assert.Equal("Park", manager.SelectedBorrower.LastName);
 
             manager.DoSomething.Execute("BorrowerDelete");
+            Assert.Contains("Permanently delete Bo Park?", shown);
             Assert.Equal(new[] { "Lee" }, portfolio.Read<Borrower>().Select(b => b.LastName));
             manager.SelectedBorrower = manager.Records.Single();
             manager.DoSomething.Execute("BorrowerDelete");
             Assert.Single(portfolio.Read<Borrower>());
-            Assert.Contains(shown, text => text.EndsWith("is part of a loan and cannot be deleted."));
+            Assert.Contains("Ann Lee is part of a loan and cannot be deleted.", shown);
         }
 
         [Fact]

@@ -201,6 +201,9 @@ namespace Moneylender.Tests.MoneylenderInterface
                 var results = new ReportViewerVM(portfolio, report, new List<Loan> { loan }).Results;
                 Assert.True(results.Rows.Count > 0, report.ReportName);
             }
+            var expenses = new ReportViewerVM(portfolio, reports.Single(r => r.ReportType == ReportTemplateTypes.PortfolioExpenses), new List<Loan> { loan }).Results;
+            Assert.Equal(new object[] { "A-1", DateTime.Today, "Filing", 40.0 }, expenses.Rows.Single().Values);
+            Assert.Equal(40.0, expenses.Totals[3]);
         }
     }
 }

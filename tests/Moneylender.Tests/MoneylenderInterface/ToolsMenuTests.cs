@@ -12,6 +12,7 @@ using Moneylender.Tests.MoneylenderEntities3;
 using Xunit;
 using Common = global::MoneylenderInterface.Common;
 using Limits = global::MoneylenderEntities3.Common.Limits;
+using LoanDetailsPanelVM = global::MoneylenderInterface.Controls.LoanDetailsPanelVM;
 using MainVM = global::MoneylenderInterface.MainVM;
 using ProgramSettings = global::MoneylenderInterface.ProgramSettings;
 
@@ -118,6 +119,19 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         string[] Selected() => vm.ListVM.SelectedLoans.Select(row => portfolio.Read<Loan>(row.LoanID).AccountNumber).OrderBy(a => a).ToArray();
+
+        [Fact]
+        public void FileCloseLeavesTheDetailsPanelEmpty()
+        {
+            var loan = NewLoan("100");
+            Select(loan);
+            Assert.Equal(loan.LoanID, ((LoanDetailsPanelVM)vm.mainView.LoanDetails.DataContext).Loan.LoanID);
+
+            vm.FileMenuChoice.Execute("FileClosePortfolio");
+
+            Assert.False(((LoanDetailsPanelVM)vm.mainView.LoanDetails.DataContext).HasLoan);
+            Assert.False(vm.IsOneLoanSelected);
+        }
 
         [Fact]
         public void SelectingFromAListSelectsTheLoansOfTheListedAccountNumbers()

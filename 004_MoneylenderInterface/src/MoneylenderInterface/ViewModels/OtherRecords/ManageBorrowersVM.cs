@@ -20,7 +20,7 @@ namespace MoneylenderInterface.ViewModels.OtherRecords
 
         protected override Guid IdOf(Borrower record) => record.BorrowerID;
 
-        protected override string Describe(Borrower record) => record.FormattedName;
+        protected override string Describe(Borrower record) => record.FullName();
 
         protected override bool IsInUse(Borrower record) => data.Matches<LoanBorrowerSetting>(setting => setting.BorrowerID == record.BorrowerID).Any();
 

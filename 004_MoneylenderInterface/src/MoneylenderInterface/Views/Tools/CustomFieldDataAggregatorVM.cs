@@ -90,7 +90,7 @@ namespace MoneylenderInterface.Views.Tools
                 case RecordID.Loan:
                     return data.Read<MoneylenderEntities3.Records.Loan>(id)?.AccountNumber ?? id.ToString();
                 case RecordID.Borrower:
-                    return data.Read<Borrower>(id)?.FormattedName ?? id.ToString();
+                    return data.Read<Borrower>(id)?.FullName() ?? id.ToString();
                 case RecordID.Lender:
                     return data.Read<Lender>(id)?.Company ?? id.ToString();
                 default:
