@@ -292,15 +292,15 @@ namespace Moneylender2
                         PF[0] = new PointF(X1, Y1 + SS);
                         PF[1] = new PointF(X1 + SS / 3, Y1 + SS / 3);
                         PF[2] = new PointF(X1 + SS, Y1);
-                        PF[3] = new PointF(X1, Y1 + H - SS);
-                        PF[4] = new PointF(X1 + SS / 3, Y1 + H - SS / 3);
-                        PF[5] = new PointF(X1 + SS, Y1 + H);
-                        PF[6] = new PointF(X1 + W - SS, Y1);
-                        PF[7] = new PointF(X1 + W - SS / 3, Y1 + SS / 3);
-                        PF[8] = new PointF(X1 + W, Y1 + SS);
-                        PF[9] = new PointF(X1 + W, Y1 + H - SS);
-                        PF[10] = new PointF(X1 + W - SS / 3, Y1 + H - SS / 3);
-                        PF[11] = new PointF(X1 + W - SS, Y1 + H);
+                        PF[3] = new PointF(X1 + W - SS, Y1);
+                        PF[4] = new PointF(X1 + W - SS / 3, Y1 + SS / 3);
+                        PF[5] = new PointF(X1 + W, Y1 + SS);
+                        PF[6] = new PointF(X1 + W, Y1 + H - SS);
+                        PF[7] = new PointF(X1 + W - SS / 3, Y1 + H - SS / 3);
+                        PF[8] = new PointF(X1 + W - SS, Y1 + H);
+                        PF[9] = new PointF(X1 + SS, Y1 + H);
+                        PF[10] = new PointF(X1 + SS / 3, Y1 + H - SS / 3);
+                        PF[11] = new PointF(X1, Y1 + H - SS);
                         PageCanvas.FillClosedCurve(Brush1, PF);
                     }
                     else
