@@ -315,7 +315,9 @@ public abstract class TemplateElement : MLP2Record
 				pnl.BorderStyle = BorderStyle.None;
 			}
 		}
-		else if (checked(e.X - pnl.Width > 3 & e.Y - pnl.Height > 3))
+		// The 3x3 handle takes the pointer over its own pixels, so the panel sees the corner
+		// only in the band beside it.
+		else if (checked(pnl.Width - e.X <= 6 & pnl.Height - e.Y <= 6))
 		{
 			resizing = true;
 			Cursor.Current = Cursors.SizeNESW;
