@@ -270,11 +270,15 @@ namespace IRS_FIRE
             }
             else
             {
-                // Only EIN gives type "1". Every other TinType value, including one never set,
-                // gives "2".
+                // Only EIN gives type "1" and Unknown a blank. Every other TinType value gives
+                // "2".
                 if (this.TinType == TinType.EIN)
                 {
                     B1099.Append("1");
+                }
+                else if (this.TinType == TinType.Unknown)
+                {
+                    B1099.Append(" ");
                 }
                 else
                 {
