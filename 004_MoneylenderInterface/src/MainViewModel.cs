@@ -413,9 +413,11 @@ public partial class MainViewModel : ViewModelBase {
         // stamp plus ".mlp3". The stamp is fixed-width, so name order matches age order.
         string backupPath = MoneylenderInterface.Common.Settings.BackupFolder.TrimEnd(new char[] { '\\' }) + "\\" + filePortfolio.GetFileName().Replace(".mlp3", "-" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".mlp3");
         e.BackupSuccessful = filePortfolio.BackupTo(backupPath);
-        // The modified flag is cleared after the attempt. The next scheduled run then takes the
-        // unmodified branch until the portfolio changes again.
-        filePortfolio.SetModified(false);
+        // The modified flag is cleared only after a successful copy. The next scheduled run then
+        // takes the unmodified branch until the portfolio changes again.
+        if (e.BackupSuccessful) {
+            filePortfolio.SetModified(false);
+        }
         // The 14 '?' wildcards match exactly the 14-digit stamp. Only timed copies of this
         // portfolio are counted, never the portfolio itself or copies of other portfolios.
         string[] backups = Directory.GetFiles(MoneylenderInterface.Common.Settings.BackupFolder, filePortfolio.GetFileName().Replace(".mlp3", "-??????????????.mlp3"));

@@ -498,9 +498,9 @@ namespace MoneylenderInterface
 					@"-" + DateTime . Now . ToString ( "yyyyMMddHHmmss" ) + ".mlp3" ) ;
 
 			TOA . BackupSuccessful = d . BackupTo ( tmpFileName ) ;
-			// The flag is cleared whatever ExportPortfolio returned, so the next timer tick skips
+			// The flag is cleared only after a successful copy, so the next timer tick skips
 			// the backup unless the portfolio changes again.
-			d . SetModified ( false ) ;
+			if ( TOA . BackupSuccessful ) d . SetModified ( false ) ;
 
 			// Clean up older backups so we don't fill the user's disk drive!
 
