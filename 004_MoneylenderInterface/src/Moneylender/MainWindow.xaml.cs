@@ -244,6 +244,7 @@ namespace MoneylenderInterface
             if (!OpenPortfolioFileByPath(ptf, fileName))
             {
                 data = null;
+                IsPortfolioOpening = false;
                 return;
             }
 
@@ -253,6 +254,7 @@ namespace MoneylenderInterface
                 if (!Common.QueryUser("This file was closed while in the middle of the compression process.  Some of the data has been lost.  Moneylender creates a backup automatically prior to compressing the file.  It is recommended that you use the backup file instead.  Continue to use this portfolio anyway?", "Open Corrupt Portfolio?"))
                 {
                     data = null;
+                    IsPortfolioOpening = false;
                     ptf.Close();
                     return;
                 }
