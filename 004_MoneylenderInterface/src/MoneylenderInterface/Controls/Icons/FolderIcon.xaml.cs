@@ -13,8 +13,8 @@ namespace MoneylenderInterface.Controls.Icons
 
         public Brush StrokeBrush
         {
-            get { return strokeBrush; }
-            set { strokeBrush = value; }
+            get { return (Brush)GetValue(StrokeBrushProperty); }
+            set { SetValue(StrokeBrushProperty, value); }
         }
 
         /// <summary>
