@@ -195,5 +195,27 @@ namespace Moneylender.Tests.MoneylenderInterface
             panel.EditFolderDestination(inner, Guid.Empty);
             Assert.Equal(Guid.Empty, portfolio.Read<AttachmentFolder>(inner.AttachmentFolderID).ParentFolderID);
         }
+
+        /// <summary>
+        /// A listed setting whose borrower is missing cannot be made primary: the real primary
+        /// borrower stays primary and nothing throws.
+        /// </summary>
+        [Fact]
+        public void ABorrowerSettingWithoutItsBorrowerIsNotMadePrimary()
+        {
+            var lee = new Borrower { BorrowerID = Guid.NewGuid(), LastName = "Lee" };
+            portfolio.Write(lee);
+            var leeSetting = new LoanBorrowerSetting { LoanBorrowerID = Guid.NewGuid(), LoanID = loan.LoanID, BorrowerID = lee.BorrowerID, IsPrimary = true };
+            var orphan = new LoanBorrowerSetting { LoanBorrowerID = Guid.NewGuid(), LoanID = loan.LoanID, BorrowerID = Guid.NewGuid() };
+            portfolio.Write(leeSetting);
+            portfolio.Write(orphan);
+            var panel = Panel();
+
+            panel.SelectedBorrower = panel.BorrowerSettings.Single(b => b.Borrower == null);
+            panel.DoSomething.Execute("BorrowerPrimary");
+
+            Assert.True(portfolio.Read<LoanBorrowerSetting>(leeSetting.LoanBorrowerID).IsPrimary);
+            Assert.False(portfolio.Read<LoanBorrowerSetting>(orphan.LoanBorrowerID).IsPrimary);
+        }
     }
 }

@@ -232,7 +232,7 @@ namespace MoneylenderInterface.Controls
 				Id = Guid.Empty
 			};
 			if (this.SelectedBorrower == null) { return; }
-			if (this.SelectedBorrower.IsPrimary) { return; }
+			if (this.SelectedBorrower.IsPrimary || this.SelectedBorrower.Borrower == null) { return; }
 			// Every other primary row is cleared and written before the selected one is set. This
 			// leaves at most one primary. The in-memory record and the entity are both updated, so
 			// the list shows the change without being rebuilt.
