@@ -38,9 +38,9 @@ namespace MoneylenderInterface.Controls
 
         /// <summary>
         /// InitializeComponent must run first, because every setter below writes straight to a
-        /// named button, and those fields are null until the XAML is loaded. These defaults go
-        /// through the plain setters, not the dependency properties, so each registered default of
-        /// false stays as it is. Since NewEnabled is already true here, a later binding that also
+        /// named button, and those fields are null until the XAML is loaded. NewEnabled is set
+        /// through its dependency property, and the other defaults go through the plain setters, so
+        /// their registered defaults of false stay as they are. Since NewEnabled is already true here, a later binding that also
         /// yields false does change the value and reaches the button. A binding that yields true
         /// does not fire the callback, and the button keeps this constructor value.
         /// </summary>
@@ -50,7 +50,7 @@ namespace MoneylenderInterface.Controls
 
             // Out of the box only New, Edit and Delete are shown, and only New can be clicked.
             // Every other button starts hidden and disabled.
-            NewEnabled = true;
+            SetCurrentValue(NewEnabledProperty, true);
             IsNewVisible = true;
             EditEnabled = false;
             DeleteEnabled = false;
