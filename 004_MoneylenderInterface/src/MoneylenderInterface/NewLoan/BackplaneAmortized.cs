@@ -555,9 +555,9 @@ namespace MoneylenderInterface.NewLoan
                 if (adjDate < this.OpenDate)
                 {
                     diffAdvanced = false;
-                    // This branch measures from the unadjusted FirstPayment, not from adjDate. The
+                    // This branch measures from adjDate up to OpenDate. The
                     // cast to int truncates any fractional day toward zero.
-                    diffVal = (int)this.FirstPayment.Subtract(this.OpenDate).TotalDays;
+                    diffVal = (int)this.OpenDate.Subtract(adjDate).TotalDays;
                 }
                 else
                 {
