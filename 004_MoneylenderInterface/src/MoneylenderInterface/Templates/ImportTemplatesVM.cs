@@ -146,7 +146,7 @@ namespace MoneylenderInterface.Templates
 						{
 							Common.NotifyUser("This file cannot be accessed.  It may be in use by another process, or you may not have access to the file.");
 							pdb.Close();
-							return;
+							break;
 						}
 						// Tries the master password first so the user is only prompted when that
 						// fails. The loop repeats the dialog until a password unlocks the file or
@@ -158,8 +158,7 @@ namespace MoneylenderInterface.Templates
 							result = new Views.File.PasswordDialog() { DataContext = pd, Owner = System.Windows.Application.Current.MainWindow }.ShowDialog();
 							if (result == false)
 							{
-								pdb.Close();
-								return;
+								break;
 							}
 							success = pdb.OpenActualFileWithPassword(pd.Password);
 						}
