@@ -170,9 +170,11 @@ namespace MoneylenderInterface
 
             private void ProgressBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
             {
-                // This runs on success and on error alike. An exception from the work handler only
-                // closes the window.
+                // This runs on success and on error alike. An exception from the work handler closes
+                // the window and is then shown to the user.
                 progressWindow.Close();
+                if (e.Error != null)
+                    Common.ReportError("The operation did not finish: " + e.Error.Message);
             }
         }
     }
