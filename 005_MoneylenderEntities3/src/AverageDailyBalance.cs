@@ -40,16 +40,19 @@ class AverageDailyBalance : ILoanModule
     public void PerformTansaction(CalculatorContext LoanProcessor, DateTime TODAY) {
 
         if (TODAY < nextInterestDate) return;
-        // Advances to the last interest setting whose first instance is strictly before today, so
-        // a setting starting on today is not used until the next charge.
-        while (ptr < interest.Count - 1 && interest[ptr + 1].FirstInstance < TODAY) {
+        // Advances to the last interest setting whose first instance is strictly before the charge
+        // date, so a setting starting on the charge date is not used until the next charge.
+        while (ptr < interest.Count - 1 && interest[ptr + 1].FirstInstance < nextInterestDate) {
             ptr++; 
         }
 
         // Catches up every missed due date in one call; after the last due date the next date
         // becomes DateTime.MaxValue, which ends the loop.
         while (TODAY >= nextInterestDate) {
-            ChargeDaysInterest(LoanProcessor, TODAY);
+            while (ptr < interest.Count - 1 && interest[ptr + 1].FirstInstance < nextInterestDate) {
+                ptr++;
+            }
+            ChargeDaysInterest(LoanProcessor, nextInterestDate);
             lastInterestDate = NextDate;
             payMode++;
             if (payMode < dueDates.Count) nextInterestDate = dueDates[payMode];
@@ -127,14 +130,15 @@ class AverageDailyBalance : ILoanModule
         {
             // Entries dated before the period start count from the period start.
             DateTime curdate = Evlatia.Common.GetMax(context.InterestBearingHistory[i].TransactionDate, lastInterestDate);
+            if (curdate > prevdate) continue;
             k = prevdate.Subtract(curdate);
             int days = k.Days;
             if (days > 0)
                 totalBalance += days * context.InterestBearingHistory[i].AccountBalance;
             prevdate = curdate;
         }
-        // Divides by zero days when both dates are the same day.
-        return totalBalance / daysInterval;
+        // Returns zero when both dates are the same day.
+        return daysInterval > 0 ? totalBalance / daysInterval : 0;
     }
 
 
@@ -163,6 +167,7 @@ class AverageDailyBalance : ILoanModule
         // Accrual runs from the last finance charge on or before the quote date, or from the first
         // balance entry when none has been charged.
         var lastTransaction = context.AllTransactions.LastOrDefault(t => t.TransactionDate <= until && t.SourceRecordType == RecordID.LoanInterestSetting);
+        if (lastTransaction == null && !context.InterestBearingHistory.Any()) return;
         if (lastTransaction == null && context.InterestBearingHistory.Any()) {
             lastInterestDate = context.InterestBearingHistory.First().TransactionDate;
         } else {

@@ -168,10 +168,10 @@ namespace MoneylenderEntities3.Calculator
                 // Clamping to LastInterestDate keeps days before the period out of the sum, and
                 // the loop then ends.
                 DateTime st = Evlatia.Common.MaxDate(dailyInterestPerformer.LoanTransactionList[trNdx].TransactionDate, LastInterestDate);
+                // Transactions after NextDate are skipped, so the period end stays at NextDate.
+                if (st > day) continue;
                 ts = day.Subtract(st);
                 int numDays = ts.Days;
-                // Transactions after NextDate give non-positive spans and are skipped, though day
-                // still moves back to them.
                 if (numDays > 0) adb += numDays * dailyInterestPerformer.LoanTransactionList[trNdx].AccountBalance;
                 day = st;
             }
@@ -206,6 +206,7 @@ namespace MoneylenderEntities3.Calculator
             LoanTransaction lt = dailyInterestPerformer.LedgerTransactionList.LastOrDefault(lr => lr.TransactionDate <= quoteDateRange && lr.SourceRecordType == RecordID.LoanInterestSetting);
             // With no interest booked by the quote date, accrual runs from the first loan
             // transaction.
+            if ((lt == null) && !dailyInterestPerformer.LoanTransactionList.Any()) return;
             if ((lt == null) && dailyInterestPerformer.LoanTransactionList.Any())
             {
                 this.LastInterestDate = dailyInterestPerformer.LoanTransactionList.First().TransactionDate;
