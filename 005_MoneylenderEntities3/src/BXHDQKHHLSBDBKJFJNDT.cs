@@ -52,7 +52,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 								return 0.0;
 
 							if ( XXJJTLTCGHSHDVTCPQJP.Payments.Any( Scope.TGKCVJCXKNRSMDSKTLCR ) )
-								Scope.TLDVMQHRSXMVVPGLXKQB = XXJJTLTCGHSHDVTCPQJP.Payments.Max( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.SVCTVDHCZBLFJLZPWDBQ );
+								Scope.TLDVMQHRSXMVVPGLXKQB = XXJJTLTCGHSHDVTCPQJP.Payments.Where( Scope.TGKCVJCXKNRSMDSKTLCR ).Max( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.SVCTVDHCZBLFJLZPWDBQ );
 
 							// The balance caps the result, so the amount past due can never exceed
 							// what is still owed on the loan at that date.
@@ -65,7 +65,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 					// payment's date, so the amount due is taken as of that payment rather than as
 					// of the previous due date.
 					if ( XXJJTLTCGHSHDVTCPQJP.Payments.Any( Scope.SKSZVBFFDJHSHHRQCFXZ ) )
-						Scope.TLDVMQHRSXMVVPGLXKQB = XXJJTLTCGHSHDVTCPQJP.Payments.Max( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.KLQXHZPDJQQQKSVFBCQM );
+						Scope.TLDVMQHRSXMVVPGLXKQB = XXJJTLTCGHSHDVTCPQJP.Payments.Where( Scope.SKSZVBFFDJHSHHRQCFXZ ).Max( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.KLQXHZPDJQQQKSVFBCQM );
 
 					return RSHNJRCCBSQZMBBFHTZL( AccountType.AmountDue, Scope.TLDVMQHRSXMVVPGLXKQB.Value );
 				}
