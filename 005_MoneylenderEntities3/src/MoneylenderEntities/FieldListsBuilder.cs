@@ -46,7 +46,7 @@ namespace MoneylenderEntities
 			// The help text ties this payment number to the due date given by LoanAmountDueDate,
 			// so a change to how that date is picked also moves this number.
 			Tag("LoanDuePaymentNumber", "The payment number of the payment due on the date specified by LoanAmountDueDate.",
-				LoanValues, DateFormat);
+				LoanValues);
 			// The six future dates count forward from LoanAmountDueDate, so LoanFutureDueDate1 is
 			// the next due date after that one. The numeric suffix is part of the field name that
 			// templates use.

@@ -82,6 +82,11 @@ namespace Moneylender.Tests.MoneylenderEntities3
 
                 Assert.Equal(string.Format("Dear Jane Q. Borrower: balance $9,876.54, next due {0:d}. Paid $260.10 on {1:d}, $250.00 on {2:d}.",
                     new DateTime(2024, 4, 15), new DateTime(2024, 3, 15), new DateTime(2024, 2, 15)), text);
+
+                // With long dates the due payment's number is still printed as a number.
+                portfolio.PortfolioSettings.UseLongDates = true;
+                new TemplateDocument(template, portfolio, DateTime.Today, DateTime.MaxValue).ToPDF(loan, out document, null);
+                Assert.Matches(@"^\d+$", document.ReplaceStringsWith("<LoanDuePaymentNumber>"));
                 portfolio.Close();
             }
         }
