@@ -185,6 +185,12 @@ namespace Moneylender.Tests.MoneylenderEntities3
             // 88.85 a month leaves 88.78 for the 12th payment, 88.84 leaves 88.90; the search ends
             // when the amount between them rounds back to 88.84.
             Assert.Equal(88.84, CalculatorManager.FindLevelPaymentAmount(new LoanData(portfolio, loan)), 2);
+
+            // A payment setting that runs past the loan's 12 payments ends with a smaller one; the
+            // search then still raises the amount.
+            var longer = NewLoan(LoanType.Amortized, payment: 0);
+            portfolio.Write(new LoanPaymentSetting { LoanPaymentID = Guid.NewGuid(), LoanID = longer.LoanID, PaymentAmount = 80, PaymentMode = PaymentMode.FixedAmount, ScheduleType = ScheduleTypes.Monthly, FirstInstance = Feb1, NoEnd = ScheduleEndTypes.OccurrenceCount, OccurrenceCount = 24 });
+            Assert.Equal(88.84, CalculatorManager.FindLevelPaymentAmount(new LoanData(portfolio, longer)), 2);
         }
 
         [Fact]

@@ -497,7 +497,7 @@ namespace MoneylenderEntities3.Calculator
                     // unpaid interest carries to later periods.
                     if (payment > accruedInterest)
                     {
-                        principalPaid = Math.Round(payment - interest, decimals);
+                        principalPaid = Math.Round(payment - accruedInterest, decimals);
                         accruedInterest = 0.0;
                     }
                     else
@@ -583,7 +583,7 @@ namespace MoneylenderEntities3.Calculator
                 if (actualCount > expectedCount || (actualCount == expectedCount && lastDifference > 0.0))
                 {
                     lowerBound = amount;
-                    step = lastDifference / actualCount;
+                    step = Math.Abs(lastDifference) / actualCount;
                     hasLowerBound = true;
                 }
                 else if (actualCount < expectedCount || (actualCount == expectedCount && lastDifference < 0.0))
