@@ -313,5 +313,21 @@ namespace Moneylender.Tests.MoneylenderEntities3
             Assert.Equal(111.15, due.Single(t => t.Description == "Amount Due Adjustment for Overpayment").Amount, 2);
             Assert.Equal(0, paid[1].AmountStillDue, 2);
         }
+
+        /// <summary>
+        /// A recalculation from a date after the loan's one capitalize date capitalizes nothing.
+        /// </summary>
+        [Fact]
+        public void RecalculatingAfterTheLastCapitalizeDateCapitalizesNothing()
+        {
+            var loan = NewLoan(LoanType.Amortized);
+            loan.CapitalizeInterestSchedule = ScheduleTypes.Once;
+            portfolio.Write(loan);
+            Pay(loan, Feb1, 88.85);
+            Calculate(loan);
+            CalculatorManager.RecalculateLoan(portfolio, loan, Apr1);
+            var principal = portfolio.GetTransactions(portfolio.Matches<LoanAccount>(a => a.LoanID == loan.LoanID).Single(a => a.AccountType == AccountType.Principal).AccountID);
+            Assert.DoesNotContain(principal, t => t.Description == "Capitalizing Interest");
+        }
     }
 }

@@ -108,11 +108,12 @@ namespace MoneylenderEntities3.Calculator
             capitalizeDates = ScheduleManager.GetScheduleDates((ISchedule)schedule, endDate);
             ScheduleManager.FilterDates(capitalizeDates, startDate, endDate);
 
-            // If filtering leaves no dates, nextDate and dateIndex keep their earlier values.
+            // If filtering leaves no dates, nextDate is MaxValue, so nothing is capitalized.
+            dateIndex = 0;
+            nextDate = DateTime.MaxValue;
             if (capitalizeDates.Any())
             {
                 nextDate = capitalizeDates[0];
-                dateIndex = 0;
             }
         }
 
