@@ -20,10 +20,12 @@ namespace MoneylenderEntities3.Calculator
         {
             get
             {
-                // No queued payments means no wake-up, even if a once-check date is pending.
-                if (LatedPayments == null) { return DateTime.MaxValue; }
-                if (LatedPayments.Count < 1) { return DateTime.MaxValue; }
-                return Evlatia.Common.SOONEST(nextLateFee, LatedPayments.Peek().PaymentDate);
+                // Held late payments wake on their due date. With no queued payments, a pending
+                // once-check date causes no wake-up.
+                DateTime heldDate = lateDueDates.Count > 0 ? lateDueDates.Peek() : DateTime.MaxValue;
+                if (LatedPayments == null) { return heldDate; }
+                if (LatedPayments.Count < 1) { return heldDate; }
+                return Evlatia.Common.SOONEST(heldDate, Evlatia.Common.SOONEST(nextLateFee, LatedPayments.Peek().PaymentDate));
             }
         }
 
