@@ -73,7 +73,7 @@ namespace MoneylenderEntities3.Calculator.Modules
 
         private void CalculateFinance(EvaluateLoanEventArgs Event, DateTime PostDate)
         {
-            if (PostDate > AccuralStartDate) return;
+            if (PostDate < AccuralStartDate) return;
             int DateDiff = (int)PostDate.Subtract(LastTransactionDate).TotalDays;
 
 
