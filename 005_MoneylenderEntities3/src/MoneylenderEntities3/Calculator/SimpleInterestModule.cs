@@ -85,8 +85,8 @@ namespace MoneylenderEntities3.Calculator
 				return;
 			}
 			// Whole days since the last charge, truncated, so any time-of-day part is dropped. On
-			// the first charge lastInterestDate may still be DateTime.MinValue unless
-			// setStartingDate found an earlier interest posting.
+			// the first charge lastInterestDate is the start date given to setStartingDate unless
+			// it found an earlier interest posting.
 			var days = (int)date.Subtract(lastInterestDate).TotalDays;
 			// With thirty-day months, the days count is adjusted by how far the last charge's
 			// month differs from 30 days. For example, Jan 15 to Feb 15 is 31 days, less (31 - 30)
@@ -256,6 +256,10 @@ namespace MoneylenderEntities3.Calculator
 			if (lastInterest != null)
 			{
 				lastInterestDate = lastInterest.TransactionDate;
+			}
+			else
+			{
+				lastInterestDate = startDate;
 			}
 		}
 	}
