@@ -106,6 +106,9 @@ namespace MoneylenderEntities3.DataStructures
                 LatenessValue = 6;
             }
             changed |= previousLateness != LatenessValue;
+            var previousAutoPayDisabled = AutoPayDisabled;
+            var previousAutoPaySyncNeeded = AutoPaySyncNeeded;
+            var previousAutoPayScheduled = AutoPayScheduled;
             if (!portfolio.Loan.AutoPaymentEnabled)
             {
                 AutoPayDisabled = true;
@@ -118,6 +121,9 @@ namespace MoneylenderEntities3.DataStructures
                 AutoPayScheduled = true;
                 AutoPaySyncNeeded = portfolio.Loan.AutoPaymentNeedUpdate;
             }
+            changed |= previousAutoPayDisabled != AutoPayDisabled ||
+                previousAutoPaySyncNeeded != AutoPaySyncNeeded ||
+                previousAutoPayScheduled != AutoPayScheduled;
             // With three errors the text reads "<first error> and 2 more...".
             var previousErrorMessage = ErrorMessage;
             if (portfolio.Errors.Count < 1)
@@ -200,6 +206,10 @@ namespace MoneylenderEntities3.DataStructures
                 if (value == null)
                 {
                     displayValue = "";
+                    if (DisplayValues != null && DisplayValues[i] != null)
+                    {
+                        changed = true;
+                    }
                 }
                 else
                 {
