@@ -100,7 +100,7 @@ namespace MoneylenderEntities3
                 return servicingBorrower;
             }
         }
-        public bool IsServicingBorrowerLoaded { get => servicingBorrower == null; }
+        public bool IsServicingBorrowerLoaded { get => servicingBorrower != null; }
         public Records.LoanLenderSetting[] LenderSettings
         {
             get
@@ -143,7 +143,7 @@ namespace MoneylenderEntities3
                 return servicingLender;
             }
         }
-        public bool IsServicingLenderLoaded { get => servicingLender == null; }
+        public bool IsServicingLenderLoaded { get => servicingLender != null; }
         public List<Records.LoanAccount> Accounts
         {
             get
