@@ -267,11 +267,11 @@ namespace MoneylenderEntities3.Records
                     break;
 
                 // Any code not listed, including null, empty, "4" and "A", is overwritten with
-                // "2", "3" or "4" by status, so a combined "A" code can start over.
+                // "2", "3" or "5" by status, so a combined "A" code can start over.
                 default:
                     if (NAS == "N") M2ConsumerTransactionType = "2";
                     else if (NAS == "A") M2ConsumerTransactionType = "3";
-                    else if (NAS == "S") M2ConsumerTransactionType = "4";
+                    else if (NAS == "S") M2ConsumerTransactionType = "5";
                     break;
             }
         }
