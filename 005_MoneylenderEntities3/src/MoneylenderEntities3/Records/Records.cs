@@ -77,14 +77,14 @@ namespace MoneylenderEntities3.Records {
 				// Only a record with an identity can own binary data; for an empty ID the tail
 				// stays as it is and Text is just rawText plus it.
 				byte[] buf = access.readBinary(QuicknoteID, RecordID.Quicknote, extensionKey);
+				extraText = null;
 				if (buf != null && buf.Length != 0) {
 					// append two pieces of string here:
-					extraText += System.Text.Encoding.UTF32.GetString(buf);
+					extraText = System.Text.Encoding.UTF32.GetString(buf);
 				}
 			}
-			// Text is rawText plus whatever sits in extraText, so a second call without resetting
-			// extraText appends the stored tail again. It must run after rawText is read, or the
-			// first 250 chars are lost.
+			// Text is rawText plus whatever sits in extraText. It must run after rawText is read,
+			// or the first 250 chars are lost.
 			Text = rawText + extraText;
 		}
 
