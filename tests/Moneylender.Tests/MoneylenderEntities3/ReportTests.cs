@@ -127,5 +127,18 @@ namespace Moneylender.Tests.MoneylenderEntities3
                 portfolio.Close();
             }
         }
+
+        /// <summary>
+        /// A filter on a field of a row's borrower still filters when the first row checked has
+        /// no borrower; rows without one pass.
+        /// </summary>
+        [Fact]
+        public void AFilterOnABorrowerFieldSkipsRowsWithoutABorrower()
+        {
+            var filter = new ReportFilter { FieldName = "Borrower:LastName", FilterType = ReportFilterTypes.Equals, Value = "Lee" };
+            Assert.True(filter.FilterPasses(new { Borrower = (Borrower)null }, DateTime.Today));
+            Assert.False(filter.FilterPasses(new { Borrower = new Borrower { LastName = "Moss" } }, DateTime.Today));
+            Assert.True(filter.FilterPasses(new { Borrower = (Borrower)null }, DateTime.Today));
+        }
     }
 }

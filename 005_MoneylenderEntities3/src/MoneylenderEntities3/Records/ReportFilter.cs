@@ -103,13 +103,21 @@ namespace MoneylenderEntities3.Records
                     if (parentValue != null)
                     {
                         // A sub-property name that the parent's runtime type lacks leaves
-                        // subProperty null, and reading its PropertyType throws.
+                        // subProperty null, and the filter then passes every item.
                         subProperty = parentValue.GetType().GetProperty(parts[1]);
+                        if (subProperty == null)
+                        {
+                            property = null;
+                            return true;
+                        }
                         propertyTypeName = subProperty.PropertyType.Name;
                     }
                     else
                     {
-                        propertyTypeName = property.PropertyType.Name;
+                        // Resolution is retried on the next item; this item passes.
+                        propertyResolved = false;
+                        property = null;
+                        return true;
                     }
                 }
                 else
@@ -128,10 +136,11 @@ namespace MoneylenderEntities3.Records
             object propertyValue = property.GetValue(item);
             Type propertyType = property.PropertyType;
 
-            // A null parent leaves propertyValue null; for a Boolean, Double or DateTime field the
-            // unboxing casts below would then throw.
-            if (subProperty != null && propertyValue != null)
+            // A null parent has no sub-property value, so the item passes, as during resolution.
+            if (subProperty != null)
             {
+                if (propertyValue == null)
+                    return true;
                 propertyValue = subProperty.GetValue(propertyValue);
                 propertyType = subProperty.PropertyType;
             }
@@ -143,8 +152,8 @@ namespace MoneylenderEntities3.Records
                 return Enum_FilterPasses(propertyValue, propertyType);
             }
 
-            // The switch uses the type name captured at resolution time. When the parent value was
-            // null then, this is the parent's type name, not the sub-property's.
+            // The switch uses the type name captured at resolution time. Resolution waits for an
+            // item whose parent value is not null, so this is the sub-property's type name.
             switch (propertyTypeName)
             {
                 case "Boolean":
