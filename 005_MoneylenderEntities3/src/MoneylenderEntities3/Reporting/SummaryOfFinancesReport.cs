@@ -367,7 +367,7 @@ namespace MoneylenderEntities3.Reporting
             paymentSettingsManager.loadPaymentSettings(data, share.Loan);
 
             // If there are no payment dates, the result falls back to DateTime.MaxValue.
-            record.FinalPaymentDate = (DateTime?)paymentSettingsManager.PaymentDates.LastOrDefault() ?? DateTime.MaxValue;
+            record.FinalPaymentDate = paymentSettingsManager.PaymentDates.Select(date => (DateTime?)date).LastOrDefault() ?? DateTime.MaxValue;
         }
         void calculateLoanStatus(SummaryOfFinancesRecord record, LoanShare share)
         {
