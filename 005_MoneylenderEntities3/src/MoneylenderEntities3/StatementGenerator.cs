@@ -193,9 +193,9 @@ namespace MoneylenderEntities3
 				checkData.Amount, (Int32)Common.Settings.CurrencyPrecision);
 			// The cast truncates toward zero, so 12.99 gives a whole part of 12.
 			m_tags["CheckAmountWhole"].TagValue = (Int64)checkData.Amount;
-			// Truncates rather than rounds, so a binary value just under the exact cents can lose
-			// one unit: 12.34 * 100 may give 1233.99..., which becomes 33.
-			m_tags["CheckAmountFraction"].TagValue = ((Int64)(checkData.Amount * multi)) % multi;
+			// Rounds to the nearest unit, so a binary value just under the exact cents keeps
+			// its value: 12.34 * 100 may give 1233.99..., which becomes 34.
+			m_tags["CheckAmountFraction"].TagValue = ((Int64)Math.Round(checkData.Amount * multi)) % multi;
 			m_tags["CheckDate"].TagValue = checkData.Date;
 			m_tags["CheckPayToTheOrderOf"].TagValue = checkData.PayTo;
 			m_tags["CheckNumber"].TagValue = checkData.CheckNumber;
