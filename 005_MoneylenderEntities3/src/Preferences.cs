@@ -53,10 +53,9 @@ public partial class Preferences
         public bool NetworkLogging { get; set; }
 
         /// <summary>
-        /// The complement of zero sets every bit, so by default anonymous users hold every
-        /// permission flag.
+        /// No bit is set, so by default anonymous users hold no permission flag.
         /// </summary>
-        public UserPermissions AnonymousPermission { get; set; } = ~(UserPermissions)0;
+        public UserPermissions AnonymousPermission { get; set; } = UserPermissions.None;
 
 
         public bool EnableApiAccess { get; set; }
