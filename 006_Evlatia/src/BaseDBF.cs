@@ -108,9 +108,9 @@ public class BaseDBF
 				col.Length = colBytes[16];
 				col.Name = Encoding.ASCII.GetString(colBytes, 0, 11).TrimEnd('\0');
 				col.Type = (char)colBytes[11];
-				// Memo columns are always read as 10 bytes here, whatever width the descriptor
-				// gives.
-				if (col.Type == 'M')
+				// Memo columns are read as 10 bytes here unless the descriptor gives a 4-byte
+				// width.
+				if (col.Type == 'M' && col.Length != 4)
 					col.Length = 10;
 				file.Columns.Add(col);
 			}
@@ -156,7 +156,7 @@ public class BaseDBF
 								break;
 							case 'M':
 								// Only the last four bytes of the memo field are kept, as text.
-								var str = Encoding.ASCII.GetString(dataBytes, 6, 4);
+								var str = Encoding.ASCII.GetString(dataBytes, dataBytes.Length - 4, 4);
 								file.Values[i, j] = str;
 								break;
 							case 'L':
