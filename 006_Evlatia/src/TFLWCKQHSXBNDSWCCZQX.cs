@@ -70,7 +70,10 @@ public class BusinessDayValidationRule : System.Windows.Controls.ValidationRule 
         else if (validatedDate.Month == 12 && validatedDate.Day == 26 && validatedDate.DayOfWeek == DayOfWeek.Monday) {
             return new System.Windows.Controls.ValidationResult(false, "Value is not a business day (Christmas).");
         }
-        else if (validatedDate == new DateTime(2022, 6, 20)) {
+        else if (validatedDate.Year >= 2021 && validatedDate.Month == 6 && validatedDate.Day == 19) {
+            return new System.Windows.Controls.ValidationResult(false, "Value is not a business day (Juneteenth).");
+        }
+        else if (validatedDate.Year >= 2021 && validatedDate.Month == 6 && validatedDate.Day == 20 && validatedDate.DayOfWeek == DayOfWeek.Monday) {
             return new System.Windows.Controls.ValidationResult(false, "Value is not a business day (Juneteenth).");
         }
 
