@@ -701,14 +701,19 @@ public partial class DataTable
             }
 
             builder.Append("\"" + GetFieldName(index) + "\":\"");
+            // An unset field is written as its typed default, as WriteValue does.
+            object value = row[index] ?? new DataRow(this)[index];
 
             if (GetFieldType(index) == MineDex.FieldTypes.Binary)
             {
-                builder.Append(System.Convert.ToBase64String((byte[]) row[index]));
+                builder.Append(System.Convert.ToBase64String((byte[]) value));
             }
             else
             {
-                builder.Append(row[index].ToString().Replace("\\", "\\\\").Replace("\"", "\\\""));
+                string text = value is DateTime
+                    ? ((DateTime) value).ToString("yyyy-MM-ddTHH:mm:ss.fffffff", System.Globalization.CultureInfo.InvariantCulture)
+                    : System.Convert.ToString(value);
+                builder.Append(text.Replace("\\", "\\\\").Replace("\"", "\\\""));
             }
 
             builder.Append("\"");
