@@ -102,9 +102,9 @@ namespace MineDex
         public DynamicRecord(DynamicRecord other)
         {
             template = other.Template;
-            // The values array is shared, not copied, so assignments through either record show up
-            // in both.
-            values = other.values;
+            // The values array is copied, so assignments through either record do not affect the
+            // other.
+            values = (object[])other.values.Clone();
         }
 
         /// <summary>
