@@ -512,6 +512,10 @@ public class EncryptedDataFile : DataFile
 		{
 			index.Commit();
 		});
+		// Records past an unreadable one were not moved, so the file keeps them and new records
+		// go after them.
+		if (position < readStream.Length)
+			endOfData = writeStream.Length;
 		writeStream.SetLength(endOfData);
 		writePause.Signal.Release();
 		readPause.Signal.Release();

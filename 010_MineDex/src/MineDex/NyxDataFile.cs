@@ -584,7 +584,8 @@ namespace MineDex
 
                     // Truncating at the write head drops the tail left over after live records
                     // were packed toward the front.
-                    writer.SetLength(move.WriteSpot);
+                    if (!move.ShouldGiveUp)
+                        writer.SetLength(move.WriteSpot);
 
                     // The backup is deleted only when the last move succeeded; otherwise it is
                     // kept together with the still-set dirty flag.
@@ -845,6 +846,8 @@ namespace MineDex
                     // A null value is stored as encrypted empty data.
                     byte[] hData = value ?? new byte[0];
                     byte[] encoded = records.Encrypt(hData);
+                    if (encoded.Length > config.HeaderLength)
+                        throw new ArgumentException("Header data is larger than the configured header length.");
                     writer.Seek(521, SeekOrigin.Begin);
                     writer.Write(BitConverter.GetBytes(encoded.Length), 0, 4);
                     writer.Seek(HEADER_DATA_START, SeekOrigin.Begin);

@@ -97,5 +97,20 @@ namespace Moneylender.Tests.MineDex
                 Assert.Equal(new[] { "\"memo 1\"", "\"memo 2\"", "\"memo 3\"" }, lines.Skip(1).Select(l => l.Split(',')[3]).OrderBy(m => m));
             }
         }
+
+        /// <summary>
+        /// Header data larger than the header area is refused, and the records after it stay.
+        /// </summary>
+        [Fact]
+        public void HeaderDataLargerThanItsAreaIsRefused()
+        {
+            using (var t = new MineDexTestFile())
+            {
+                var file = WithPayments(t, "pw", 3);
+                Assert.Throws<ArgumentException>(() => file.HeaderData = new byte[200000]);
+                Assert.Equal(new[] { 1, 2, 3 }, new DataConnector(file).Read<Payment>().Select(p => p.Number).OrderBy(n => n));
+                file.Close();
+            }
+        }
     }
 }
