@@ -87,14 +87,24 @@ namespace MineDex {
 		public void SetManySorted(T[] SortedKeysToAdd, U[] CommensurateValuesToAdd) {
 			lock (LockObject) {
 				// Few keys into a large store go through Set one by one; otherwise everything is
-				// flattened, appended, re-sorted as one array and re-split. Duplicate keys are not
-				// merged on that path, and a values array shorter than the keys throws.
+				// flattened, appended, re-sorted as one array and re-split. Keys already stored are
+				// updated in place on that path, and a values array shorter than the keys throws.
 				if (SortedKeysToAdd.Length < 100 && Count() > 1000) {//small updates relative to entire size of data
 					for (long z = 0; z < SortedKeysToAdd.Length; z++) {
 						Set(SortedKeysToAdd[z], CommensurateValuesToAdd[z]);
 					}
 					return;
 				}
+				List<T> addKeys = new List<T>();
+				List<U> addVals = new List<U>();
+				for (long z = 0; z < SortedKeysToAdd.Length; z++) {
+					if (!SetWhereKeyExists(SortedKeysToAdd[z], CommensurateValuesToAdd[z])) {
+						addKeys.Add(SortedKeysToAdd[z]);
+						addVals.Add(CommensurateValuesToAdd[z]);
+					}
+				}
+				SortedKeysToAdd = addKeys.ToArray();
+				CommensurateValuesToAdd = addVals.ToArray();
 				T[] existingKeys = ListOfKeys();
 				T[] allKeys = new T[existingKeys.Length + SortedKeysToAdd.Length];
 				Array.Copy(existingKeys, allKeys, existingKeys.Length);
