@@ -105,7 +105,7 @@ namespace MineDex
             Array.Sort(combined);
 
             Data = new T[1][];
-            Data[0] = combined;
+            Data[0] = combined.Distinct().ToArray();
 
             Reindex(true);
         }
