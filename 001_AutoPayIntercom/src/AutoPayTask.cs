@@ -1,4 +1,4 @@
-public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
+public class AutoPayTask : MultitaskHandlerBase
 {
     public const int ProtocolVersion = 2; // Version
     public const int AutoPayPort = 18049; // Port
@@ -40,7 +40,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
 
     private System.Guid _portfolioId = System.Guid.Empty;
 
-    private GNGLHZLMLFHFBVPJLPRD _serializer = new GNGLHZLMLFHFBVPJLPRD();
+    private AutoPaySerializer _serializer = new AutoPaySerializer();
     public AutoPayTask()
         : base(Evlatia.Network.MultitaskRoles.TransactionClient)
     {
@@ -81,7 +81,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         request.MNKQJZPTNTLCSMWTMSCP(identity);
         request.MNKQJZPTNTLCSMWTMSCP(Evlatia.TextFunctions.QNRLHSSDCXVNBTKLMWCG(signedData.HHRKFZFMCQXJDVZLZMTC()));
 
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
         // Any reply that is not exactly one byte is treated as NotFound. A single byte is cast
         // straight to the enum without checking its range.
         if (response == null || response.Length != 1)
@@ -130,7 +130,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
     {
         keepaliveResponse = null;
 
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(new byte[] { (byte)AutoPayIntercom.AutoPayCommand.Keepalive });
+        byte[] response = SendAndWait(new byte[] { (byte)AutoPayIntercom.AutoPayCommand.Keepalive });
 
         if (response.Length != 0)
         {
@@ -156,7 +156,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         request.MNKQJZPTNTLCSMWTMSCP((byte)AutoPayIntercom.AutoPayCommand.MakePayment);
         request.MNKQJZPTNTLCSMWTMSCP(paymentId.ToByteArray());
 
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
 
         // Anything other than a one-byte reply leaves the status as Failed.
         if (response != null && response.Length == 1)
@@ -179,7 +179,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         request.MNKQJZPTNTLCSMWTMSCP((byte)AutoPayIntercom.AutoPayCommand.Unenroll);
         request.MNKQJZPTNTLCSMWTMSCP(portfolioId.ToByteArray());
 
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
         // Success means a reply of exactly one byte with the value 1.
         return response.Length == 1 && response[0] == 1;
     }
@@ -205,7 +205,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         request.MNKQJZPTNTLCSMWTMSCP((byte)AutoPayIntercom.AutoPayCommand.CancelRecurrence);
         request.MNKQJZPTNTLCSMWTMSCP(recurrenceId.ToByteArray());
 
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
 
         if (response.Length == 1 && response[0] == 1)
         {
@@ -221,7 +221,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         request.MNKQJZPTNTLCSMWTMSCP((byte)AutoPayIntercom.AutoPayCommand.CancelPrecalculatedRecurrence);
         request.MNKQJZPTNTLCSMWTMSCP(recurrenceId.ToByteArray());
 
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
 
         if (response.Length == 1 && response[0] == 1)
         {
@@ -241,7 +241,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
             // caller must pass it in whatever time basis the service expects.
             request.MNKQJZPTNTLCSMWTMSCP(System.BitConverter.GetBytes(since.Ticks));
 
-            byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+            byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
 
             // A response equal to this marker is turned into null, so the ToInt32 below throws and
             // the catch returns an empty list, the same as any malformed reply.
@@ -274,7 +274,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
 
                 offset += payloadLength;
 
-                updates.Add(_serializer.RRBDVKGCNTKHDKZNVNJB<AutoPayIntercom.PaymentStatusUpdate>(payload));
+                updates.Add(_serializer.DeserializeItem<AutoPayIntercom.PaymentStatusUpdate>(payload));
             }
 
             return updates;
@@ -293,7 +293,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         TKSBMVBBWQGHLLZBKMCH request = new TKSBMVBBWQGHLLZBKMCH();
         request.MNKQJZPTNTLCSMWTMSCP((byte)AutoPayIntercom.AutoPayCommand.GetPortfolioStatus);
         request.MNKQJZPTNTLCSMWTMSCP(portfolioId.ToByteArray());
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
 
         // An empty reply, or a single zero byte, means no status for this portfolio, and the
         // caller gets null.
@@ -319,7 +319,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         System.Array.Copy(response, offset, buffer, 0, buffer.Length);
         offset += buffer.Length;
 
-        status.BorrowerStatus = _serializer.RRBDVKGCNTKHDKZNVNJB<TVPRLRSXPZNHDRPBKRFQ>(buffer);
+        status.BorrowerStatus = _serializer.DeserializeItem<AutoPayIntegrationStatus>(buffer);
         // The value is converted to local time after deserializing, so callers see LastInvite in
         // the machine's time zone.
         status.BorrowerStatus.LastInvite = status.BorrowerStatus.LastInvite.ToLocalTime();
@@ -341,7 +341,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
             buffer = new byte[length];
             System.Array.Copy(response, offset, buffer, 0, length);
             offset += length;
-            status.Recurrence = _serializer.RRBDVKGCNTKHDKZNVNJB<DKGWLMQNBPVVTNPWWZQV>(buffer);
+            status.Recurrence = _serializer.DeserializeItem<PaymentRecurrenceSettings>(buffer);
         }
 
         // The count itself is not range-checked. A count larger than the data present makes the
@@ -363,7 +363,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
             System.Array.Copy(response, offset, buffer, 0, length);
             offset += length;
 
-            status.Payments.Add(_serializer.RRBDVKGCNTKHDKZNVNJB<AutoPayIntercom.AutoPayPayment>(buffer));
+            status.Payments.Add(_serializer.DeserializeItem<AutoPayIntercom.AutoPayPayment>(buffer));
         }
 
         return status;
@@ -374,7 +374,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         TKSBMVBBWQGHLLZBKMCH request = new TKSBMVBBWQGHLLZBKMCH();
         request.MNKQJZPTNTLCSMWTMSCP((byte)AutoPayIntercom.AutoPayCommand.GetPaymentMethods);
         request.MNKQJZPTNTLCSMWTMSCP(portfolioId.ToByteArray());
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
 
         // An empty or missing reply gives an empty list instead of null.
         if (response == null || response.Length < 1)
@@ -382,10 +382,10 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
             return new System.Collections.Generic.List<AutoPayIntercom.AutoPayPaymentMethod>();
         }
 
-        return _serializer.HQZRGFHLHCFVKWMLTMLV<AutoPayIntercom.AutoPayPaymentMethod>(response);
+        return _serializer.DeserializeItems<AutoPayIntercom.AutoPayPaymentMethod>(response);
     }
 
-    public bool SendBankAccount(KDMSHHFGXGQMNJHDXFZT bankAccount)
+    public bool SendBankAccount(BankAccountDetails bankAccount)
     {
         // Only the SuccessNow result returns true. Any other enrollment result returns false, as
         // does a failed request.
@@ -428,7 +428,7 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         request.MNKQJZPTNTLCSMWTMSCP((byte)command);
         request.MNKQJZPTNTLCSMWTMSCP(id.ToByteArray());
 
-        byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+        byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
         return response.Length == 1 && response[0] == 1;
     }
 
@@ -438,9 +438,9 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
     /// </summary>
     public class PortfolioStatus
     {
-        private TVPRLRSXPZNHDRPBKRFQ _borrowerStatus;
+        private AutoPayIntegrationStatus _borrowerStatus;
 
-        public TVPRLRSXPZNHDRPBKRFQ BorrowerStatus
+        public AutoPayIntegrationStatus BorrowerStatus
         {
             get
             {
@@ -452,9 +452,9 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
             }
         }
 
-        private DKGWLMQNBPVVTNPWWZQV _recurrence;
+        private PaymentRecurrenceSettings _recurrence;
 
-        public DKGWLMQNBPVVTNPWWZQV Recurrence
+        public PaymentRecurrenceSettings Recurrence
         {
             get
             {
@@ -492,9 +492,9 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         {
             TKSBMVBBWQGHLLZBKMCH request = new TKSBMVBBWQGHLLZBKMCH();
             request.MNKQJZPTNTLCSMWTMSCP((byte)command);
-            request.MNKQJZPTNTLCSMWTMSCP(_serializer.KQZGJTNVFJBNCLKSWNJZ<T>(payload));
+            request.MNKQJZPTNTLCSMWTMSCP(_serializer.SerializeItem<T>(payload));
 
-            byte[] response = TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+            byte[] response = SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
 
             if (response == null || response.Length != 1)
             {
@@ -518,9 +518,9 @@ public class AutoPayTask : SQNMJCNGSNFVBTWNKXGD
         {
             TKSBMVBBWQGHLLZBKMCH request = new TKSBMVBBWQGHLLZBKMCH();
             request.MNKQJZPTNTLCSMWTMSCP((byte)command);
-            request.MNKQJZPTNTLCSMWTMSCP(_serializer.KQZGJTNVFJBNCLKSWNJZ<T>(payload));
+            request.MNKQJZPTNTLCSMWTMSCP(_serializer.SerializeItem<T>(payload));
 
-            return TQMHRNCWRMNRWMNWNXGR(request.HHRKFZFMCQXJDVZLZMTC());
+            return SendAndWait(request.HHRKFZFMCQXJDVZLZMTC());
         }
         catch (System.Exception)
         {

@@ -12,16 +12,16 @@ public class IntercomSerializer
     /// </summary>
     public const int FormatVersion = 1;
 
-    private Dictionary<Type, TRJKWFRGCTFHJLXBFKXS> _Descriptors;
+    private Dictionary<Type, TableSchema> _Descriptors;
 
     public IntercomSerializer()
     {
-        _Descriptors = new Dictionary<Type, TRJKWFRGCTFHJLXBFKXS>();
+        _Descriptors = new Dictionary<Type, TableSchema>();
         Register(typeof(AutoPayIntercom.AddPaymentRequest));
         Register(typeof(AutoPayIntercom.AddRecurrenceRequest));
-        Register(typeof(TVPRLRSXPZNHDRPBKRFQ));
+        Register(typeof(AutoPayIntegrationStatus));
         Register(typeof(AutoPayIntercom.AutoPayPaymentMethod));
-        Register(typeof(KDMSHHFGXGQMNJHDXFZT));
+        Register(typeof(BankAccountDetails));
         Register(typeof(AutoPayIntercom.AutoPayLoan));
         Register(typeof(AutoPayIntercom.AutoPayLender));
         Register(typeof(AutoPayIntercom.AutoPayBorrower));
@@ -34,7 +34,7 @@ public class IntercomSerializer
     private void Register(Type type)
     {
         // Dictionary.Add throws if the same type is registered twice.
-        _Descriptors.Add(type, new TRJKWFRGCTFHJLXBFKXS(type));
+        _Descriptors.Add(type, new TableSchema(type));
     }
 
     /// <summary>
@@ -47,8 +47,8 @@ public class IntercomSerializer
         {
             return null;
         }
-        TRJKWFRGCTFHJLXBFKXS descriptor = _Descriptors[typeof(T)];
-        SLTCJQSPGFPXTWNGWXBR record = new SLTCJQSPGFPXTWNGWXBR(descriptor, item);
+        TableSchema descriptor = _Descriptors[typeof(T)];
+        DynamicRow record = new DynamicRow(descriptor, item);
         return descriptor.WritePackedRow(record);
     }
 
@@ -113,9 +113,9 @@ public class IntercomSerializer
         return items;
     }
 
-    public byte[] KQZGJTNVFJBNCLKSWNJZ<T>(T item) => Serialize<T>(item);
+    public byte[] SerializeItem<T>(T item) => Serialize<T>(item);
 
-    public T RRBDVKGCNTKHDKZNVNJB<T>(byte[] data) => Deserialize<T>(data);
+    public T DeserializeItem<T>(byte[] data) => Deserialize<T>(data);
 
-    public List<T> HQZRGFHLHCFVKWMLTMLV<T>(byte[] data) => DeserializeList<T>(data);
+    public List<T> DeserializeItems<T>(byte[] data) => DeserializeList<T>(data);
 }

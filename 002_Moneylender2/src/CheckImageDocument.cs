@@ -11,7 +11,7 @@ public class CheckImageDocument : DocumentObject
 {
     public CheckImageDocument()
     {
-        CSPBZQKJWKKRSTVWZFLL = MLP2ObjectTypes.CheckImage;
+        StoredObjectType = MLP2ObjectTypes.CheckImage;
         InitializeFields();
     }
 
@@ -19,12 +19,12 @@ public class CheckImageDocument : DocumentObject
     {
         base.InitializeFields();
         // The Draw override draws at this same 850 by 400 size, so change both together.
-        WDNFGQDGNFJSNWJFBSMT("Document", MLP2BaseDataTypes.GrayscaleImageType, new Size(850, 400));
+        DefineField("Document", MLP2BaseDataTypes.GrayscaleImageType, new Size(850, 400));
     }
 
     public override void Draw(Graphics graphics, float x, float y)
     {
-        FDGXBXCPGWDZDFPDQWKW tmpPicture = (FDGXBXCPGWDZDFPDQWKW)GetField("Document").RawValue;
+        GrayscaleImage tmpPicture = (GrayscaleImage)GetField("Document").RawValue;
 
         graphics.DrawImage(tmpPicture.Picture,
                            new RectangleF(x,

@@ -6,30 +6,30 @@ using Moneylender2;
 /// Record of one contact with a customer, owned by the parent whose ID is passed in. The objectID
 /// argument is not used in this constructor.
 /// </summary>
-public class CustomerContact : QCJNSZPHHBDPKZDMXVZS
+public class CustomerContact : MLP2RecordBase
 {
 
     public CustomerContact(long objectID = 0L, long parentID = 0L)
     {
-        MKXNPBBNSSWKHDWBQGDH = parentID;
-        CSPBZQKJWKKRSTVWZFLL = MLP2ObjectTypes.CustomerContact;
+        StoredObjectID = parentID;
+        StoredObjectType = MLP2ObjectTypes.CustomerContact;
         InitializeFields();
     }
 
     public override void InitializeFields()
     {
-        WDNFGQDGNFJSNWJFBSMT("Custom1", MLP2BaseDataTypes.TextDataType, 50);
-        WDNFGQDGNFJSNWJFBSMT("Custom2", MLP2BaseDataTypes.TextDataType, 50);
-        WDNFGQDGNFJSNWJFBSMT("Custom3", MLP2BaseDataTypes.TextDataType, 50);
-        WDNFGQDGNFJSNWJFBSMT("Custom4", MLP2BaseDataTypes.TextDataType, 50);
-        WDNFGQDGNFJSNWJFBSMT("BorrowerID", MLP2BaseDataTypes.LongDataType);
-        WDNFGQDGNFJSNWJFBSMT("LoanID", MLP2BaseDataTypes.LongDataType);
-        WDNFGQDGNFJSNWJFBSMT("UserID", MLP2BaseDataTypes.LongDataType);
-        WDNFGQDGNFJSNWJFBSMT("CustomerName", MLP2BaseDataTypes.TextDataType, 50);
-        WDNFGQDGNFJSNWJFBSMT("ReasonForContact", MLP2BaseDataTypes.TextDataType, 500);
-        WDNFGQDGNFJSNWJFBSMT("ContactDate", MLP2BaseDataTypes.DateTimeDataType);
-        WDNFGQDGNFJSNWJFBSMT("Details", MLP2BaseDataTypes.TextDataType, 500);
-        WDNFGQDGNFJSNWJFBSMT("Resolution", MLP2BaseDataTypes.TextDataType, 500);
+        DefineField("Custom1", MLP2BaseDataTypes.TextDataType, 50);
+        DefineField("Custom2", MLP2BaseDataTypes.TextDataType, 50);
+        DefineField("Custom3", MLP2BaseDataTypes.TextDataType, 50);
+        DefineField("Custom4", MLP2BaseDataTypes.TextDataType, 50);
+        DefineField("BorrowerID", MLP2BaseDataTypes.LongDataType);
+        DefineField("LoanID", MLP2BaseDataTypes.LongDataType);
+        DefineField("UserID", MLP2BaseDataTypes.LongDataType);
+        DefineField("CustomerName", MLP2BaseDataTypes.TextDataType, 50);
+        DefineField("ReasonForContact", MLP2BaseDataTypes.TextDataType, 500);
+        DefineField("ContactDate", MLP2BaseDataTypes.DateTimeDataType);
+        DefineField("Details", MLP2BaseDataTypes.TextDataType, 500);
+        DefineField("Resolution", MLP2BaseDataTypes.TextDataType, 500);
     }
 
     /// <summary>

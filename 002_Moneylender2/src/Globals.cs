@@ -206,7 +206,7 @@ public static class Globals
     /// Returns true only when the object's type is one of the five template types. The code clears
     /// the flag on any match and then inverts it.
     /// </summary>
-    public static bool IsTemplateObject(QCJNSZPHHBDPKZDMXVZS item)
+    public static bool IsTemplateObject(MLP2RecordBase item)
     {
         bool Returning = true;
         Returning &= item.ObjectType != MLP2ObjectTypes.Template;

@@ -22,7 +22,7 @@ public abstract class LoanObject : IComparable
 
 	protected MLP2ObjectTypes objectType;
 
-	protected LQLSRKLGMNJMFXSWZKLK parentObject;
+	protected MLP2ParentRecord parentObject;
 
 	protected bool modified;
 
@@ -45,7 +45,7 @@ public abstract class LoanObject : IComparable
 	/// </summary>
 	protected void AddField(string fieldName, MLP2BaseDataTypes dataType, object sizeOrLength = null)
 	{
-		KLKMHKZHJDRQBBNHRLPN field;
+		MLP2Field field;
 		switch (dataType)
 		{
 		case MLP2BaseDataTypes.TextDataType:
@@ -58,7 +58,7 @@ public abstract class LoanObject : IComparable
 			long num = length;
 			// sizeOrLength is the maximum text length here; for example, a length of 50 reserves
 			// room for 50 characters.
-			KLKMHKZHJDRQBBNHRLPN textField = new KLKMHKZHJDRQBBNHRLPN(ref owner, name, type, ref num, Conversions.ToInteger(sizeOrLength));
+			MLP2Field textField = new MLP2Field(ref owner, name, type, ref num, Conversions.ToInteger(sizeOrLength));
 			reference = checked((int)num);
 			field = textField;
 			break;
@@ -76,7 +76,7 @@ public abstract class LoanObject : IComparable
 			object obj;
 			Size maxSize;
 			object obj2;
-			KLKMHKZHJDRQBBNHRLPN imageField;
+			MLP2Field imageField;
 			// An image field added without a size gets a 0 by 0 maximum size.
 			if ((obj = sizeOrLength) == null)
 			{
@@ -90,7 +90,7 @@ public abstract class LoanObject : IComparable
 			}
 
 			{
-				KLKMHKZHJDRQBBNHRLPN newField = new KLKMHKZHJDRQBBNHRLPN(ref owner, name, type, ref num, (Size)obj2);
+				MLP2Field newField = new MLP2Field(ref owner, name, type, ref num, (Size)obj2);
 				reference2 = checked((int)num);
 				imageField = newField;
 			}
@@ -106,13 +106,13 @@ public abstract class LoanObject : IComparable
 			ref int length = ref byteLength;
 			ref int reference3 = ref length;
 			long num = length;
-			KLKMHKZHJDRQBBNHRLPN plainField = new KLKMHKZHJDRQBBNHRLPN(ref owner, name, type, ref num);
+			MLP2Field plainField = new MLP2Field(ref owner, name, type, ref num);
 			reference3 = checked((int)num);
 			field = plainField;
 			break;
 		}
 		}
-		KLKMHKZHJDRQBBNHRLPN newEntry = field;
+		MLP2Field newEntry = field;
 		fields.Add(newEntry, newEntry.Name);
 		fieldNames.Add(newEntry.Name);
 	}
@@ -162,27 +162,27 @@ public abstract class LoanObject : IComparable
 		set => ParentID = value;
 	}
 
-	protected long MKXNPBBNSSWKHDWBQGDH
+	protected long StoredObjectID
 	{
 		get => objectId;
 		set => objectId = value;
 	}
 
-	protected MLP2ObjectTypes CSPBZQKJWKKRSTVWZFLL
+	protected MLP2ObjectTypes StoredObjectType
 	{
 		get => objectType;
 		set => objectType = value;
 	}
 
-	protected bool QXWLBBZHXRSGBXHNRZNK
+	protected bool IsMarked
 	{
 		get => marked;
 		set => marked = value;
 	}
 
-	protected Collection ZCKNXMVXWNNLLMKDBWWQ => fields;
+	protected Collection FieldCollection => fields;
 
-	protected void WDNFGQDGNFJSNWJFBSMT(string fieldName, MLP2BaseDataTypes dataType, object sizeOrLength = null)
+	protected void DefineField(string fieldName, MLP2BaseDataTypes dataType, object sizeOrLength = null)
 	{
 		AddField(fieldName, dataType, sizeOrLength);
 	}
@@ -246,7 +246,7 @@ public abstract class LoanObject : IComparable
 			enumerator.Reset();
 			while (enumerator.MoveNext())
 			{
-				((KLKMHKZHJDRQBBNHRLPN)enumerator.Current).XJHNHFNXCPTMMGTCSZHP(reader, extended);
+				((MLP2Field)enumerator.Current).ReadFieldFrom(reader, extended);
 			}
 		}
 	}
@@ -266,7 +266,7 @@ public abstract class LoanObject : IComparable
 			enumerator.Reset();
 			while (enumerator.MoveNext())
 			{
-				((KLKMHKZHJDRQBBNHRLPN)enumerator.Current).NHNSDDLFSCZXLVKLXFXL(writer, extended);
+				((MLP2Field)enumerator.Current).WriteFieldTo(writer, extended);
 			}
 		}
 	}
@@ -305,17 +305,17 @@ public abstract class LoanObject : IComparable
 
 	[SpecialName]
 	[DebuggerStepThrough]
-	public KLKMHKZHJDRQBBNHRLPN GetField(string name)
+	public MLP2Field GetField(string name)
 	{
-		KLKMHKZHJDRQBBNHRLPN result = (KLKMHKZHJDRQBBNHRLPN)fields[name];
+		MLP2Field result = (MLP2Field)fields[name];
 		return result;
 	}
 
 	[SpecialName]
 	[DebuggerStepThrough]
-	public KLKMHKZHJDRQBBNHRLPN GetField(int index)
+	public MLP2Field GetField(int index)
 	{
-		KLKMHKZHJDRQBBNHRLPN result = (KLKMHKZHJDRQBBNHRLPN)fields[index];
+		MLP2Field result = (MLP2Field)fields[index];
 		return result;
 	}
 

@@ -9,7 +9,7 @@ using Moneylender2;
 /// Base class for documents attached to a loan. Lists of documents sort by date, and then by title
 /// when the dates are equal.
 /// </summary>
-public abstract class DocumentObject : QCJNSZPHHBDPKZDMXVZS
+public abstract class DocumentObject : MLP2RecordBase
 {
     public abstract void Draw(System.Drawing.Graphics graphics, float x, float y);
 
@@ -53,10 +53,10 @@ public abstract class DocumentObject : QCJNSZPHHBDPKZDMXVZS
     /// </summary>
     public override void InitializeFields()
     {
-        WDNFGQDGNFJSNWJFBSMT("LoanID", MLP2BaseDataTypes.LongDataType);
-        WDNFGQDGNFJSNWJFBSMT("DocumentType", MLP2BaseDataTypes.ByteType);
-        WDNFGQDGNFJSNWJFBSMT("Title", MLP2BaseDataTypes.TextDataType, 80);
-        WDNFGQDGNFJSNWJFBSMT("DocumentDate", MLP2BaseDataTypes.DateTimeDataType);
+        DefineField("LoanID", MLP2BaseDataTypes.LongDataType);
+        DefineField("DocumentType", MLP2BaseDataTypes.ByteType);
+        DefineField("Title", MLP2BaseDataTypes.TextDataType, 80);
+        DefineField("DocumentDate", MLP2BaseDataTypes.DateTimeDataType);
     }
 }
 

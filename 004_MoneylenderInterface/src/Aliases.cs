@@ -32,26 +32,26 @@ global using MoneylenderStore = MoneylenderInterface.OneFileStore;
 global using PortfolioDatabase = MoneylenderInterface.OneFileStore;
 
 // The loan details panel, its dialogs and escrow.
-global using RCWBLRXZCLWXTDPWVFJL = MoneylenderInterface.ViewModelBase;
+global using BindableViewModelBase = MoneylenderInterface.ViewModelBase;
 global using UIReadyMVVMBase = MoneylenderInterface.ViewModelBase;
 global using PropertyChangedNotifierBase = MoneylenderInterface.ViewModelBase;
 global using VMBase = MoneylenderInterface.ViewModelBase;
 global using NotifyUIBase = MoneylenderInterface.ViewModelBase;
 global using NotifyPropertyChangedBase = MoneylenderInterface.ViewModelBase;
-global using LQXSSBMXLKKQXVBBVDRD = Evlatia.RelayCommand;
-global using GHLRNBNTXVPNLWKZRHSX = LineItem;
+global using EscrowCommand = Evlatia.RelayCommand;
+global using TransactionLineItem = LineItem;
 global using QuickNoteViewModel = QuickNoteVM;
 global using AddEditNoteVM = QuickNoteVM;
 global using RegularPaymentDesignerVM = LoanImport;
 global using AttachmentTreeTest = MoneylenderInterface.Escrow.ViewModels.AttachmentVM;
-global using KHWLKLPQRLCCWQSBVQWB = MoneylenderEntities.EscrowAnalysis;
-global using SPGWJGZSNLTMDNLVFXQF = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
-global using XZFDRMHVSTMDRXGJQWBW = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
+global using EscrowAnalysisResult = MoneylenderEntities.EscrowAnalysis;
+global using EscrowScheduleLine = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
+global using RepaymentScheduleModule = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
 global using ObservableLoanSummary = MoneylenderEntities3.LoanData;
-global using CSGCSRDQRHLLDKVJZVQZ = MoneylenderEntities3.LoanData;
+global using LoanRecordSet = MoneylenderEntities3.LoanData;
 global using CalculationSettings = Preferences;
 global using ObservableModelBase = MoneylenderInterface.ViewModelBase;
-global using QTVNQGCZHJCZLDNNFDDM = MoneylenderInterface.ViewModels.Wizards.NewLoanWizardVM;
+global using NewLoanWizardModel = MoneylenderInterface.ViewModels.Wizards.NewLoanWizardVM;
 // The new-loan, borrower and lender wizards: their base and command names, and the plain schedule
 // the amortized wizard places its first payment with.
 global using BaseViewModel = MoneylenderInterface.ViewModelBase;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// One borrower's yearly interest statement. Sorted by display name, then by amount to report.
 /// </summary>
-public class InterestStatement : RCWBLRXZCLWXTDPWVFJL, IComparable
+public class InterestStatement : BindableViewModelBase, IComparable
 {
     private string accountNumber;
 
@@ -22,7 +22,7 @@ public class InterestStatement : RCWBLRXZCLWXTDPWVFJL, IComparable
 
     private bool sendForm;
 
-    private CSGCSRDQRHLLDKVJZVQZ bundle;
+    private LoanRecordSet bundle;
 
     private bool reportPremiums;
 
@@ -58,17 +58,17 @@ public class InterestStatement : RCWBLRXZCLWXTDPWVFJL, IComparable
     public double InterestAmount { get => interestAmount; set => interestAmount = value; }
     public double PointsAmount { get => pointsAmount; set => pointsAmount = value; }
 
-    public bool SendForm { get => sendForm; set => LTJJQQTHSVDPMVBBFXHQ(() => SendForm, ref sendForm, value); }
+    public bool SendForm { get => sendForm; set => SetAndNotify(() => SendForm, ref sendForm, value); }
 
     public int NumberOfProperties { get => numberOfProperties; set => numberOfProperties = value; }
 
-    public CSGCSRDQRHLLDKVJZVQZ Bundle { get => bundle; set => bundle = value; }
+    public LoanRecordSet Bundle { get => bundle; set => bundle = value; }
 
-    public bool ReportPremiums { get => reportPremiums; set => LTJJQQTHSVDPMVBBFXHQ(() => ReportPremiums, ref reportPremiums, value); }
+    public bool ReportPremiums { get => reportPremiums; set => SetAndNotify(() => ReportPremiums, ref reportPremiums, value); }
 
     public double MortgageInsurancePremiums { get => mortgageInsurancePremiums; set => mortgageInsurancePremiums = value; }
 
-    public bool ReportTaxes { get => reportTaxes; set => LTJJQQTHSVDPMVBBFXHQ(() => ReportTaxes, ref reportTaxes, value); }
+    public bool ReportTaxes { get => reportTaxes; set => SetAndNotify(() => ReportTaxes, ref reportTaxes, value); }
 
     public double PropertyTaxes { get => propertyTaxes; set => propertyTaxes = value; }
 
@@ -77,7 +77,7 @@ public class InterestStatement : RCWBLRXZCLWXTDPWVFJL, IComparable
         get => propertyAddress;
         set
         {
-            LTJJQQTHSVDPMVBBFXHQ(() => PropertyAddress, ref propertyAddress, value);
+            SetAndNotify(() => PropertyAddress, ref propertyAddress, value);
 
             // Setting the source also copies the matching description into PropertyDisplay. An
             // unrecognized source leaves the previous display text in place.
@@ -98,7 +98,7 @@ public class InterestStatement : RCWBLRXZCLWXTDPWVFJL, IComparable
         }
     }
 
-    public string PropertyDisplay { get => propertyDisplay; set => LTJJQQTHSVDPMVBBFXHQ(() => PropertyDisplay, ref propertyDisplay, value); }
+    public string PropertyDisplay { get => propertyDisplay; set => SetAndNotify(() => PropertyDisplay, ref propertyDisplay, value); }
 
     public string MailingDesc { get => mailingDesc; set => mailingDesc = value; }
 
@@ -164,7 +164,7 @@ public class InterestStatement : RCWBLRXZCLWXTDPWVFJL, IComparable
         return displayName;
     }
 
-    public List<ValidationRules> Errors { get => errors; set => LTJJQQTHSVDPMVBBFXHQ(() => Errors, ref errors, value); }
+    public List<ValidationRules> Errors { get => errors; set => SetAndNotify(() => Errors, ref errors, value); }
 
     /// <summary>
     /// Only the lender rules are removed, and borrower errors stay. A null list is replaced by an

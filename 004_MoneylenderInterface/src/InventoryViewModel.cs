@@ -306,16 +306,16 @@ public class InventoryViewModel : HLKGPSWVGSWJVMZMDBJH
 			switch ((string)NewLoanChoice.RLSDVSRHQNZQPNTJBWBV())
 			{
 			case "a":
-				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.QZVVDGVRMVHBLLRVGCJR(portfolio, MyView, newLoanTemplate);
+				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.NewAmortizedLoanWizard(portfolio, MyView, newLoanTemplate);
 				break;
 			case "p":
-				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.CTWGMZQHTPRJSFGPQWFT(portfolio, MyView, newLoanTemplate);
+				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.NewCashAdvanceWizard(portfolio, MyView, newLoanTemplate);
 				break;
 			case "l":
-				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.VLTKCMPFNZSWXTVZWWGM(portfolio, MyView, newLoanTemplate);
+				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.NewLineOfCreditWizard(portfolio, MyView, newLoanTemplate);
 				break;
 			case "i":
-				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.XFHSKJXDFTRZNZTFSZKN(portfolio, MyView, newLoanTemplate);
+				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.NewInformalLoanWizard(portfolio, MyView, newLoanTemplate);
 				break;
 			}
 		}
@@ -332,16 +332,16 @@ public class InventoryViewModel : HLKGPSWVGSWJVMZMDBJH
 			switch (loanWizards)
 			{
 			case LoanWizards.Amortized:
-				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.QZVVDGVRMVHBLLRVGCJR(portfolio, MyView, newLoanTemplate2);
+				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.NewAmortizedLoanWizard(portfolio, MyView, newLoanTemplate2);
 				break;
 			case LoanWizards.CashAdvance:
-				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.CTWGMZQHTPRJSFGPQWFT(portfolio, MyView, newLoanTemplate2);
+				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.NewCashAdvanceWizard(portfolio, MyView, newLoanTemplate2);
 				break;
 			case LoanWizards.LineOfCredit:
-				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.VLTKCMPFNZSWXTVZWWGM(portfolio, MyView, newLoanTemplate2);
+				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.NewLineOfCreditWizard(portfolio, MyView, newLoanTemplate2);
 				break;
 			case LoanWizards.Informal:
-				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.XFHSKJXDFTRZNZTFSZKN(portfolio, MyView, newLoanTemplate2);
+				empty = MoneylenderInterface.ViewModels.Wizards.WizardManager.NewInformalLoanWizard(portfolio, MyView, newLoanTemplate2);
 				break;
 			}
 		}
@@ -349,7 +349,7 @@ public class InventoryViewModel : HLKGPSWVGSWJVMZMDBJH
 		{
 			// Everything below runs only after the wizard has created a loan, and it is tied to
 			// that loan's id.
-			XBZPXNHZQQRJGDNGPPJR xBZPXNHZQQRJGDNGPPJR = new XBZPXNHZQQRJGDNGPPJR(portfolio, empty);
+			CachedLoanData xBZPXNHZQQRJGDNGPPJR = new CachedLoanData(portfolio, empty);
 			// The item names are joined with "; " into one string, for example "Ring; Watch".
 			xBZPXNHZQQRJGDNGPPJR.KMCWVLRKKRBQLZVLLVMD().DNSGLZQLWTLTWRTQDPSG(string.Join("; ", from anon in SelectedItems
 				select anon.CCCKWNQHGSBMHKBJJSDZ()));

@@ -7,7 +7,7 @@ using System.Reflection;
 /// One correctable problem on a record. The new value is written back through reflection to
 /// Property on Record and saved to the portfolio once it passes the rule.
 /// </summary>
-public class IrsValidate : RCWBLRXZCLWXTDPWVFJL
+public class IrsValidate : BindableViewModelBase
 {
     /// <summary>
     /// Static and shared by every instance. It must be set before any fix is accepted, since saving
@@ -78,7 +78,7 @@ public class IrsValidate : RCWBLRXZCLWXTDPWVFJL
         {
             // Validation runs only when the value actually changes. Reassigning the same text
             // neither revalidates nor saves again.
-            if (LTJJQQTHSVDPMVBBFXHQ(() => NewValue, ref newValue, value))
+            if (SetAndNotify(() => NewValue, ref newValue, value))
             {
                 checkValid();
             }
@@ -91,7 +91,7 @@ public class IrsValidate : RCWBLRXZCLWXTDPWVFJL
 
     private bool overridden;
 
-    public bool Overridden { get => overridden; set => LTJJQQTHSVDPMVBBFXHQ(() => Overridden, ref overridden, value); }
+    public bool Overridden { get => overridden; set => SetAndNotify(() => Overridden, ref overridden, value); }
 
     /// <summary>
     /// Every accepted value is immediately written to Record and saved, so each qualifying edit is
@@ -170,7 +170,7 @@ public class IrsValidate : RCWBLRXZCLWXTDPWVFJL
         get => isFixed;
         set
         {
-            if (LTJJQQTHSVDPMVBBFXHQ(() => IsFixed, ref isFixed, value))
+            if (SetAndNotify(() => IsFixed, ref isFixed, value))
             {
                 if (FixedChanged != null)
                 {

@@ -50,7 +50,7 @@ public class IrsValidatePropertyChoice : IrsValidate
         get => collateral;
         set
         {
-            LTJJQQTHSVDPMVBBFXHQ(() => Collateral, ref collateral, value);
+            SetAndNotify(() => Collateral, ref collateral, value);
             checkValid();
             // Validation runs twice, so a valid collateral value is written and saved twice.
             checkValid();
@@ -64,7 +64,7 @@ public class IrsValidatePropertyChoice : IrsValidate
         get => physicalAddress;
         set
         {
-            LTJJQQTHSVDPMVBBFXHQ(() => PhysicalAddress, ref physicalAddress, value);
+            SetAndNotify(() => PhysicalAddress, ref physicalAddress, value);
             checkValid();
         }
     }
@@ -76,7 +76,7 @@ public class IrsValidatePropertyChoice : IrsValidate
         get => physicalState;
         set
         {
-            LTJJQQTHSVDPMVBBFXHQ(() => PhysicalState, ref physicalState, value);
+            SetAndNotify(() => PhysicalState, ref physicalState, value);
             checkValid();
         }
     }
@@ -88,7 +88,7 @@ public class IrsValidatePropertyChoice : IrsValidate
         get => physicalCity;
         set
         {
-            LTJJQQTHSVDPMVBBFXHQ(() => PhysicalCity, ref physicalCity, value);
+            SetAndNotify(() => PhysicalCity, ref physicalCity, value);
             checkValid();
         }
     }
@@ -100,7 +100,7 @@ public class IrsValidatePropertyChoice : IrsValidate
         get => physicalZip;
         set
         {
-            LTJJQQTHSVDPMVBBFXHQ(() => PhysicalZip, ref physicalZip, value);
+            SetAndNotify(() => PhysicalZip, ref physicalZip, value);
             checkValid();
         }
     }
@@ -112,7 +112,7 @@ public class IrsValidatePropertyChoice : IrsValidate
         get => propertySource;
         set
         {
-            LTJJQQTHSVDPMVBBFXHQ(() => PropertySource, ref propertySource, value);
+            SetAndNotify(() => PropertySource, ref propertySource, value);
             // The choice is pushed to the statement so that its PropertyDisplay follows the
             // selection.
             Selection.PropertyAddress = PropertySource;

@@ -72,19 +72,19 @@ public partial class MainVM
 
     public List<FrameworkElement> ReportsTransaction
     {
-        get { return FXTXHMTFXQCCWDFSSXQX; }
-        set { SetProperty(() => ReportsTransaction, ref FXTXHMTFXQCCWDFSSXQX, value); }
+        get { return reportsMenuItems; }
+        set { SetProperty(() => ReportsTransaction, ref reportsMenuItems, value); }
     }
 
     public RelayCommand DoReportCommand
     {
         get
         {
-            if (HRHQXWLCHZQVDWQPZNMT == null)
+            if (doReportCommand == null)
             {
-                HRHQXWLCHZQVDWQPZNMT = new RelayCommand(DoReport);
+                doReportCommand = new RelayCommand(DoReport);
             }
-            return HRHQXWLCHZQVDWQPZNMT;
+            return doReportCommand;
         }
     }
 
@@ -139,19 +139,19 @@ public partial class MainVM
 
     public bool DebugTesting
     {
-        get { return MLTKTZTVXMBCCJZNRFBK; }
-        set { SetProperty(() => DebugTesting, ref MLTKTZTVXMBCCJZNRFBK, value); }
+        get { return debugTesting; }
+        set { SetProperty(() => DebugTesting, ref debugTesting, value); }
     }
 
     public RelayCommand ToolCommand
     {
         get
         {
-            if (CSWXZGZBNPSGMVLWXWWX == null)
+            if (toolCommand == null)
             {
-                CSWXZGZBNPSGMVLWXWWX = new RelayCommand(DoTool);
+                toolCommand = new RelayCommand(DoTool);
             }
-            return CSWXZGZBNPSGMVLWXWWX;
+            return toolCommand;
         }
     }
 
@@ -376,8 +376,8 @@ public partial class MainVM
         }
         ProgressVal = 0;
         ProgressMax = 100;
-        DQFTXNSTXCXVNCSTNVKN = new ProgressWindow() { DataContext = this, Owner = mainView };
-        DQFTXNSTXCXVNCSTNVKN.Show();
+        toolProgressWindow = new ProgressWindow() { DataContext = this, Owner = mainView };
+        toolProgressWindow.Show();
         Thread worker = new Thread(ReCloseLoansWorker);
         worker.SetApartmentState(ApartmentState.STA);
         worker.Start();
@@ -415,7 +415,7 @@ public partial class MainVM
         // The progress window belongs to the UI thread, so it has to be closed through the
         // dispatcher and not directly from this worker.
         mainView.Dispatcher.Invoke(new Action(CloseProgressWindow));
-        DQFTXNSTXCXVNCSTNVKN = null;
+        toolProgressWindow = null;
         Common.ShowMessage("All unsatisfied loans have been re-closed.");
     }
 

@@ -1,7 +1,7 @@
 // Names under which this assembly's own code calls a class that stands under another name.
 
 // The storage attribute of the records (MineDex reads only MineDex.FieldAttribute).
-global using CXVCSWRNPZTHTGWPPNMQ = MineDex.FieldAttribute;
+global using StoredField = MineDex.FieldAttribute;
 global using FieldDetails = MineDex.FieldAttribute;
 global using DatabaseIndexField = MineDex.FieldAttribute;
 global using RecordStoreField = MineDex.FieldAttribute;
@@ -22,8 +22,8 @@ global using PortfolioConfiguration = Preferences;
 global using IPortfolioSettings = Preferences;
 global using VariablePortfolioSettings = Preferences;
 global using ConfigurationClass = Preferences;
-global using NRKMVGPVDRVPXPDDXCFK = Preferences;
-global using NPGGVTCPXJLFNHGQVSSP = Preferences;
+global using CalculationPreferences = Preferences;
+global using StatementFormatSettings = Preferences;
 global using CompanySettings = Preferences;
 global using ReportHeaderFooter = Preferences;
 global using CurrencyFormatter = Preferences;
@@ -40,7 +40,7 @@ global using CheckPrintData = NewPayment;
 global using PayABillRecord = NewPayment;
 
 // The loan calculator: one class, under the names its modules, engines and callers use.
-global using GGLVLXTZVKQPPWPMKPVM = MoneylenderEntities3.Calculator.LoanCalculator;
+global using LoanCalculatorContext = MoneylenderEntities3.Calculator.LoanCalculator;
 global using LoanTransactionEngine = MoneylenderEntities3.Calculator.LoanCalculator;
 global using TransactionProcessor = MoneylenderEntities3.Calculator.LoanCalculator;
 global using TransactionRecorder = MoneylenderEntities3.Calculator.LoanCalculator;
@@ -54,7 +54,7 @@ global using ProcessedLoan = MoneylenderEntities3.Calculator.LoanCalculator;
 global using BalanceData = MoneylenderEntities3.Calculator.LoanCalculator;
 
 // The payoff quote the modules fill.
-global using RCSFWSBBRVKJTSXRSFVV = PayoffQuote;
+global using QuotedPayoff = PayoffQuote;
 global using LoanQuoteState = PayoffQuote;
 global using ILoanPayment = PayoffQuote;
 global using ILoanTransaction = PayoffQuote;
@@ -65,53 +65,53 @@ global using PayoffComponents = PayoffQuote;
 global using ICharges = PayoffQuote;
 
 // The engines of the amortized and payday, line-of-credit and informal loans.
-global using GGRWSNNNGDFKJHSBZGVW = AmortizedLoanEngine;
-global using ZFJKPBNLGZJBNFBZQHHK = LineOfCreditEngine;
-global using PRXJNFPCDCDFCBSKSHDQ = ScheduledLoanEngine;
+global using AmortizedEngine = AmortizedLoanEngine;
+global using CreditLineEngine = LineOfCreditEngine;
+global using InformalLoanEngine = ScheduledLoanEngine;
 
 // The modules, by the slot the engines put them in (readable and obfuscated names).
 global using ReportSupport = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
-global using XZFDRMHVSTMDRXGJQWBW = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
+global using RepaymentScheduleModule = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
 global using RegularPaymentModule = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
 global using PaymentDateGenerator = MoneylenderEntities3.Calculator.EvergreenPaymentModule;
 global using ScheduledPayment = MoneylenderEntities3.Calculator.EvergreenPaymentModule.ScheduledPaymentItem;
-global using VPVHVQHXPDNQKLJTVBRK = MoneylenderEntities3.Calculator.PaymentDateGeneratorModule;
-global using KZRJKNTWJZMRZXBBLDXZ = MoneylenderEntities3.Calculator.DailyAdbAccrualModule;
+global using ProgressivePaymentModule = MoneylenderEntities3.Calculator.PaymentDateGeneratorModule;
+global using AverageDailyBalanceModule = MoneylenderEntities3.Calculator.DailyAdbAccrualModule;
 global using MonthlyInterestModule = MoneylenderEntities3.Calculator.DailyAdbAccrualModule;
 global using ScheduledInterestModule = MoneylenderEntities3.Calculator.DailyAdbAccrualModule;
-global using LZQFXCDXSGZCFQLFWNDD = MoneylenderEntities3.DailyInterestLoanModule;
+global using DailyInterestAccrualModule = MoneylenderEntities3.DailyInterestLoanModule;
 global using DailyInterestModule = MoneylenderEntities3.DailyInterestLoanModule;
-global using HTHHQHNGPWZVWGHBZCPX = MoneylenderEntities3.Calculator.PrincipalModule;
-global using ZJFRJTZZRHLHKBXTFBLG = MoneylenderEntities3.Calculator.LateFeesv2;
+global using LoanPrincipalModule = MoneylenderEntities3.Calculator.PrincipalModule;
+global using LateFeeModule = MoneylenderEntities3.Calculator.LateFeesv2;
 global using PaymentModule = MoneylenderEntities3.Calculator.LateFeesv2;
-global using PCKBCVSJTWLKDQXZRLPP = MoneylenderEntities3.OtherFees;
+global using ScheduledFeeModule = MoneylenderEntities3.OtherFees;
 global using FeeModule = MoneylenderEntities3.OtherFees;
-global using TPSZRHHNKBTHRKNKHRLW = MoneylenderEntities3.Extension;
+global using ExtensionChargeModule = MoneylenderEntities3.Extension;
 global using CustomChargeModule = MoneylenderEntities3.Extension;
-global using MonthlyEscrowDueModule = MoneylenderEntities3.DPZFMKGZZGZLQMSPJFRJ;
-global using QRWVDKQMTHXQFLDCZHLB = MoneylenderEntities3.Calculator.EscrowDueModule;
+global using MonthlyEscrowDueModule = MoneylenderEntities3.PaymentEscrowDueModule;
+global using EscrowChargeDueModule = MoneylenderEntities3.Calculator.EscrowDueModule;
 global using DailyEscrowDueModule = MoneylenderEntities3.Calculator.EscrowDueModule;
-global using SJFDBVKFNMLGMPWMTSCJ = MoneylenderEntities3.BrameviaDeserialization.Escrow;
+global using EscrowPaymentModule = MoneylenderEntities3.BrameviaDeserialization.Escrow;
 global using EscrowDisbursementModule = MoneylenderEntities3.BrameviaDeserialization.Escrow;
-global using KPMBMRMSVBBJVSMPJRJH = MoneylenderEntities3.Calculator.LoanAdjustmentModule;
+global using AdjustmentPostingModule = MoneylenderEntities3.Calculator.LoanAdjustmentModule;
 global using AdjustmentModule = MoneylenderEntities3.Calculator.LoanAdjustmentModule;
-global using HXHFRTWXMCMCRNJGRTLT = MoneylenderEntities3.Calculator.CapitalizeInterestModule;
+global using InterestCapitalizationModule = MoneylenderEntities3.Calculator.CapitalizeInterestModule;
 global using BalanceModule = MoneylenderEntities3.Calculator.CapitalizeInterestModule;
-global using KSTZFVDBFKRCGGBRGXLD = MoneylenderEntities3.Calculator.LoanTerminationPaymentReader;
-global using WBRNMJKFVCJGTLZNHLCG = MoneylenderEntities3.AmortizedLoan;
+global using PaymentPostingModule = MoneylenderEntities3.Calculator.LoanTerminationPaymentReader;
+global using PaymentHoldingModule = MoneylenderEntities3.AmortizedLoan;
 global using DailyLateFeeModule = MoneylenderEntities3.AmortizedLoan;
 global using MonthlyLateFeeModule = MoneylenderEntities3.AmortizedLoan;
-global using DFTNVBCVWZNCFDQTHHFD = MoneylenderEntities3.Calculator.SpecialCircumstance_Calculator;
+global using SpecialCircumstanceModule = MoneylenderEntities3.Calculator.SpecialCircumstance_Calculator;
 global using DelinquencyModule = MoneylenderEntities3.Calculator.SpecialCircumstance_Calculator;
-global using PMKKWKZQNSTCXRCSXTJW = MoneylenderEntities3.Calculator.CompletePayoff_Calculator;
+global using CompletePayoffModule = MoneylenderEntities3.Calculator.CompletePayoff_Calculator;
 global using PayoffModule = MoneylenderEntities3.Calculator.CompletePayoff_Calculator;
-global using BCBKSMTQKWMKCFJMDHCR = MoneylenderEntities3.Calculator.RuleOf78Module;
+global using RuleOf78InterestModule = MoneylenderEntities3.Calculator.RuleOf78Module;
 global using ScheduleEventSource = Evlatia.Scheduling.Schedule;
 // The cached record set of one loan.
 global using LoanDetails = MoneylenderEntities3.LoanData;
 global using LoanContext = MoneylenderEntities3.LoanData;
-global using CSGCSRDQRHLLDKVJZVQZ = MoneylenderEntities3.LoanData;
-global using XBZPXNHZQQRJGDNGPPJR = MoneylenderEntities3.LoanData;
+global using LoanRecordSet = MoneylenderEntities3.LoanData;
+global using CachedLoanData = MoneylenderEntities3.LoanData;
 global using LoanBalanceSheet = MoneylenderEntities3.LoanData;
 global using LoanGetter = MoneylenderEntities3.LoanData;
 global using LoanTransactionAccessor = MoneylenderEntities3.LoanData;
@@ -131,7 +131,7 @@ global using ByteArrayWrapperList = ByteBuffer;
 global using LoanSummary = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 global using DisplayLoan = MoneylenderEntities3.DataStructures.LoanPortfolioItemsEntity;
 // The portfolio kept in a file.
-global using HTKRPMFLMFMMQMMVKMDG = MoneylenderEntities3.FilePortfolio;
+global using FileBasedPortfolio = MoneylenderEntities3.FilePortfolio;
 
 // Statements, letters and templates.
 global using EscrowAnalysisLine = MoneylenderEntities3.Statements.StatementDataManager.StatementTotalLine;
@@ -173,32 +173,32 @@ global using CalculatedLoan = MoneylenderEntities3.LoanData;
 global using LoanPaymentSettingsManager = MoneylenderEntities3.Reporting.PaymentScheduleLoader;
 
 // Metro 2: the builder's names for the record, its segments and their one field attribute.
-global using SLXWKBFNGDFGNRHVZNVL = Metro2Record;
-global using MKCKNFNJVNSZCWHGZLSN = MoneylenderEntities3.Interop.Metro2.Metro2BaseSegment;
+global using Metro2AccountRecord = Metro2Record;
+global using Metro2BaseRecordSegment = MoneylenderEntities3.Interop.Metro2.Metro2BaseSegment;
 global using Metro2SecondaryBorrowerSegment = MoneylenderEntities3.Interop.Metro2.J2Segment;
-global using JDCLDRJDLGSRFLXKWZQF = MoneylenderEntities3.Interop.Metro2.J2Segment;
+global using Metro2J2Segment = MoneylenderEntities3.Interop.Metro2.J2Segment;
 global using Metro2OriginalCreditorSegment = MoneylenderEntities3.Interop.Metro2.K1Segment;
-global using FDDNSLJHJXKBHJBVLSCJ = MoneylenderEntities3.Interop.Metro2.K1Segment;
+global using Metro2K1Segment = MoneylenderEntities3.Interop.Metro2.K1Segment;
 global using Metro2BoughtSoldSegment = MoneylenderEntities3.Interop.Metro2.K2Segment;
-global using WKNZGCBNFXHDBBFDLLDD = MoneylenderEntities3.Interop.Metro2.K2Segment;
+global using Metro2K2Segment = MoneylenderEntities3.Interop.Metro2.K2Segment;
 global using Metro2MortgageSegment = MoneylenderEntities3.Interop.Metro2.K3Segment;
-global using JBSXPWLCZBWGSPVRKJLB = MoneylenderEntities3.Interop.Metro2.K3Segment;
-global using ZFGRHDCLGBBRTKGVPZVD = Metro2EmployerSegment;
+global using Metro2K3Segment = MoneylenderEntities3.Interop.Metro2.K3Segment;
+global using Metro2N1Segment = Metro2EmployerSegment;
 global using Metro2Attribute = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
-global using QDDPRWPMXJWMGQPSNZRR = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
+global using Metro2FieldAttribute = MoneylenderEntities3.Interop.Metro2.FieldAttribute;
 global using ReportTitlePages = MoneylenderEntities3.Reporting.ReportHeader;
 global using DailyReportDisplayParameters = MoneylenderEntities3.Reporting.ReportDateFilter;
 
 // The network framework under the names the portfolio tasks use.
 global using PersistentNetTask = Evlatia.Network.MultitaskHandler;
-global using PRQSBRGCHLPJNDZPCBXC = Evlatia.Network.MultitaskHandler;
+global using NetworkTaskHandler = Evlatia.Network.MultitaskHandler;
 global using MultitaskRoles = Evlatia.Network.MultitaskRoles;
 global using TaskSignals = Evlatia.Network.TaskSignals;
 
 // The byte packer of the portfolio tasks.
 global using BinaryFormatter = ByteBuffer;
 global using BufferHelper = ByteBuffer;
-global using ZXRTPQPNJSFHWRZFDGSP = ByteBuffer;
+global using NoticeByteBuffer = ByteBuffer;
 global using LocalByteArray = ByteBuffer;
 
 // What the portfolio task of a host serves, the loan package its details request carries (with
@@ -206,11 +206,11 @@ global using LocalByteArray = ByteBuffer;
 global using PortfolioSystemData = MoneylenderEntities3.IPortfolioAccess;
 global using PortfolioDetails = PortableLoan;
 global using CustomValueCollection = DataTable;
-global using WPPVLNRVGKRKVHLZNPNR = MoneylenderEntities3.NetworkPortfolioClient;
+global using RemotePortfolioClient = MoneylenderEntities3.NetworkPortfolioClient;
 
 // The API's names for MineDex's table and row, and for the record markers it reads.
-global using LRSGGDHNCZCLKSNBKWPX = DataTable;
-global using WGZFVKWFGFHLTMFTXGJP = MineDex.DynamicRecord;
-global using RLGXRKFPCHHVVDPWPQFZ = MoneylenderEntities3.Records.CalculatedFieldAttribute;
-global using VMNHHNLJFVDJLCDXMFDW = MoneylenderEntities3.Records.DateFieldAttribute;
-global using VWMRWKLRWCNDCTNFNVKC = MoneylenderEntities3.TemplatePrinter;
+global using ApiRecordTable = DataTable;
+global using ApiRecordRow = MineDex.DynamicRecord;
+global using CalculatedFieldMarker = MoneylenderEntities3.Records.CalculatedFieldAttribute;
+global using DateFieldMarker = MoneylenderEntities3.Records.DateFieldAttribute;
+global using StatementPrinter = MoneylenderEntities3.TemplatePrinter;

@@ -8,18 +8,18 @@ using System.Threading;
 /// worker threads hand each request to the callback and send back the text it returns as HTML,
 /// JSON or plain text.
 /// </summary>
-public class XWHRGCJFZNXSJBTGJVNN
+public class ApiHttpServer
 {
-    public delegate string WHSHHHFBSCWQHPPMJPKK(HttpListenerRequest request);
+    public delegate string ApiRequestCallback(HttpListenerRequest request);
 
     private readonly int workers;
-    private WHSHHHFBSCWQHPPMJPKK callback;
+    private ApiRequestCallback callback;
     private HttpListener listener;
 
     /// <summary>
     /// The server answers that many requests at once.
     /// </summary>
-    public XWHRGCJFZNXSJBTGJVNN(int workers)
+    public ApiHttpServer(int workers)
     {
         this.workers = workers;
     }
@@ -27,7 +27,7 @@ public class XWHRGCJFZNXSJBTGJVNN
     /// <summary>
     /// Sets the callback that answers the requests.
     /// </summary>
-    public void NMXRPMJXBZNDLFPQNMVH(WHSHHHFBSCWQHPPMJPKK requestCallback)
+    public void SetRequestCallback(ApiRequestCallback requestCallback)
     {
         callback = requestCallback;
     }
@@ -35,7 +35,7 @@ public class XWHRGCJFZNXSJBTGJVNN
     /// <summary>
     /// Starts listening on the port.
     /// </summary>
-    public void VQSCSKCBJWXHTZRQXSGJ(int port)
+    public void StartListening(int port)
     {
         listener = new HttpListener();
         listener.Prefixes.Add("http://+:" + port + "/");
@@ -47,7 +47,7 @@ public class XWHRGCJFZNXSJBTGJVNN
     /// <summary>
     /// Stops listening.
     /// </summary>
-    public void FXDVFKNRTZSZPXPFGWWN()
+    public void StopListening()
     {
         listener.Close();
     }

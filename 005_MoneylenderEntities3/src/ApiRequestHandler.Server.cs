@@ -17,7 +17,7 @@ public partial class ApiRequestHandler
    /// Answers one request: the user is the one whose access token the query string carries (none
    /// without a valid one), the access is logged, and the path is routed.
    /// </summary>
-   private string FNPQHHNVBBNRHZCMBRXC(HttpListenerRequest request)
+   private string AnswerRequest(HttpListenerRequest request)
    {
       NetworkUser user = null;
       string token = request.QueryString["token"];
@@ -38,7 +38,7 @@ public partial class ApiRequestHandler
    /// token. A wrong name or password, or a user without that permission, is answered after a
    /// random delay.
    /// </summary>
-   private string BQCLSPWPWWGCVBRSKGWH(NetworkUser authenticatedUser, HttpListenerRequest request, List<string> segments)
+   private string HandleLogin(NetworkUser authenticatedUser, HttpListenerRequest request, List<string> segments)
    {
       string loginID = request.QueryString["user"];
       string password = request.QueryString["password"];
@@ -75,7 +75,7 @@ public partial class ApiRequestHandler
    /// /records/{table}/delete?id= removes the record (API edit permission). A loan goes with all
    /// its records; any other record of a loan has the loan recalculated from its date.
    /// </summary>
-   private string FQNMFCRPNMHTHSFWTPJT(NetworkUser authenticatedUser, HttpListenerRequest request, string templateName, List<string> segments)
+   private string DeleteTableRecord(NetworkUser authenticatedUser, HttpListenerRequest request, string templateName, List<string> segments)
    {
       // Get rid of the first element, which is the command delete.
       segments.RemoveAt(0);
@@ -122,15 +122,15 @@ public partial class ApiRequestHandler
 /// <summary>
 /// A field name with a value (an example field of the edit help page).
 /// </summary>
-public class KSWCFPQLKMRBWXTRSFGD
+public class ExampleFieldValue
 {
    private string name;
    private object value;
 
-   public void JMBZPGPQKRJZGGTCCTLN(string fieldName) { name = fieldName; }
-   public string RHVZBXBHKPTMWGDVTHHT() => name;
-   public void HCHPNTQBBPTFKQDWKRGT(object fieldValue) { value = fieldValue; }
-   public object KKWRGTHRMCTZVSNCDNLG() => value;
+   public void SetExampleFieldName(string fieldName) { name = fieldName; }
+   public string GetExampleFieldName() => name;
+   public void SetExampleValue(object fieldValue) { value = fieldValue; }
+   public object GetExampleValue() => value;
 }
 
 /// <summary>
@@ -138,20 +138,20 @@ public class KSWCFPQLKMRBWXTRSFGD
 /// </summary>
 internal static class ApiRecordNames
 {
-   public static int PNFHVKLSWZVPSZMRWNCF(this DataTable table) => table.FieldCount;
-   public static string WQWNTCFJKXCMQVRNRBSM(this DataTable table, int index) => table.GetFieldName(index);
-   public static FieldTypes ZVQHBZNMBJNSBXNWPVQP(this DataTable table, int index) => table.GetFieldType(index);
-   public static int RWCFMNLDKPWCSMBXBGQK(this DataTable table, int index) => table.GetFieldLength(index);
-   public static IndexTypes GHKSJNQNXPSFDQJWRHMJ(this DataTable table, int index) => table.GetIndexType(index);
-   public static int ZFLNJRWBCHRMGDXNXPFH(this DataTable table, string fieldName) => table.GetFieldIndex(fieldName);
-   public static int HSXWTSFGKDCRSLQXQHTP(this DataTable table) => table.KeyField;
-   public static string BLJNNRFRKVJPZNHWTBPT(this DataTable table) => table.Name;
-   public static object SJGBGPKCCNBZFCDLCZVZ(this DynamicRecord row, int index) => row[index];
-   public static object SJGBGPKCCNBZFCDLCZVZ(this DynamicRecord row, string fieldName) => row[fieldName];
-   public static void FFTKKFDBWZQBFRPVDQJK(this DynamicRecord row, int index, object value) => row[index] = value;
-   public static void FFTKKFDBWZQBFRPVDQJK(this DynamicRecord row, string fieldName, object value) => row[fieldName] = value;
-   public static DataTable BKMWDRBZZRXDZXDPXLSC(this DynamicRecord row) => row.Template;
-   public static Guid[] RMQRPRKGMNKGGBGBXRKB(this TableIndex index, IndexRequestType type, object value, string fieldName) => index.Find(type, value, fieldName);
+   public static int FieldCountOf(this DataTable table) => table.FieldCount;
+   public static string FieldNameAt(this DataTable table, int index) => table.GetFieldName(index);
+   public static FieldTypes FieldTypeAt(this DataTable table, int index) => table.GetFieldType(index);
+   public static int FieldLengthAt(this DataTable table, int index) => table.GetFieldLength(index);
+   public static IndexTypes IndexTypeAt(this DataTable table, int index) => table.GetIndexType(index);
+   public static int FieldIndexOf(this DataTable table, string fieldName) => table.GetFieldIndex(fieldName);
+   public static int KeyFieldIndex(this DataTable table) => table.KeyField;
+   public static string TableNameOf(this DataTable table) => table.Name;
+   public static object GetRowValue(this DynamicRecord row, int index) => row[index];
+   public static object GetRowValue(this DynamicRecord row, string fieldName) => row[fieldName];
+   public static void SetRowValue(this DynamicRecord row, int index, object value) => row[index] = value;
+   public static void SetRowValue(this DynamicRecord row, string fieldName, object value) => row[fieldName] = value;
+   public static DataTable TableOfRow(this DynamicRecord row) => row.Template;
+   public static Guid[] FindRecordIds(this TableIndex index, IndexRequestType type, object value, string fieldName) => index.Find(type, value, fieldName);
 
    /// <summary>
    /// Saves a row of a record table (an API edit) as the record class it stands for, so it is

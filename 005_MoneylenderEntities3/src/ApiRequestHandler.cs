@@ -20,8 +20,8 @@ public partial class ApiRequestHandler
    //--------------// PRIVATE FIELDS // -----------------//
 
    private MoneylenderEntities3.IPortfolioAccess portfolio;
-   private VWMRWKLRWCNDCTNFNVKC.SmtpEmailParameters printSettings;
-   private XWHRGCJFZNXSJBTGJVNN server;
+   private StatementPrinter.SmtpEmailParameters printSettings;
+   private ApiHttpServer server;
 
    // Access-specific log directory name.
    private string logDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "Moneylender Portfolios", "Access Logs");
@@ -50,15 +50,15 @@ public partial class ApiRequestHandler
    /// <param name="innerMlp">Open Moneylender portfolio.</param>
    /// <param name="printEngine">Print settings to use when statements are sent (will not be disposed by this object).</param>
    /// <param name="logFolder">Directory that receives the daily access logs.</param>
-   public void Initialize(MoneylenderEntities3.IPortfolioAccess innerMlp, VWMRWKLRWCNDCTNFNVKC.SmtpEmailParameters printEngine, string logFolder)
+   public void Initialize(MoneylenderEntities3.IPortfolioAccess innerMlp, StatementPrinter.SmtpEmailParameters printEngine, string logFolder)
    {
       this.portfolio = innerMlp;
       this.printSettings = printEngine;
       // The server is created and wired to the callback before it starts listening on the
       // portfolio's configured port, so no request arrives before the callback is in place.
-      this.server = new XWHRGCJFZNXSJBTGJVNN(2);
-      this.server.NMXRPMJXBZNDLFPQNMVH(new XWHRGCJFZNXSJBTGJVNN.WHSHHHFBSCWQHPPMJPKK(FNPQHHNVBBNRHZCMBRXC));
-      this.server.VQSCSKCBJWXHTZRQXSGJ(innerMlp.PortfolioSettings.ApiPort);
+      this.server = new ApiHttpServer(2);
+      this.server.SetRequestCallback(new ApiHttpServer.ApiRequestCallback(AnswerRequest));
+      this.server.StartListening(innerMlp.PortfolioSettings.ApiPort);
       // The log folder passed in replaces the default CommonDocuments path set on the field.
       this.logDirectory = logFolder;
    }
@@ -68,7 +68,7 @@ public partial class ApiRequestHandler
    private void RandomDelay()
    {
       // Sleeps 800 to 1999 ms, since the upper bound of Next is exclusive.
-      System.Threading.Thread.Sleep(Evlatia.TextFunctions.RMWZBMWBRXJFKPZMMHKZ().Next(800, 2000));
+      System.Threading.Thread.Sleep(Evlatia.TextFunctions.GetSharedRandom().Next(800, 2000));
    }
 
    private void LogAccess(HttpListenerRequest web, NetworkUser networkUser)
@@ -141,7 +141,7 @@ public partial class ApiRequestHandler
                   // the login call throws.
                   this.LoginLock.WaitOne();
                   string result;
-                  try { result = BQCLSPWPWWGCVBRSKGWH(authenticatedUser, request, segments); }
+                  try { result = HandleLogin(authenticatedUser, request, segments); }
                   finally { this.LoginLock.Release(); }
 
                   return result;
@@ -204,7 +204,7 @@ public partial class ApiRequestHandler
       // Calling Stop twice is harmless; the second call returns because server is already null.
       if (this.server == null) return;
 
-      this.server.FXDVFKNRTZSZPXPFGWWN();
+      this.server.StopListening();
       this.server = null;
    }
 
@@ -402,14 +402,14 @@ public partial class ApiRequestHandler
 
          if (segments[0] == "delete")
          {
-            return FQNMFCRPNMHTHSFWTPJT(authenticatedUser, request, templateName, segments);
+            return DeleteTableRecord(authenticatedUser, request, templateName, segments);
          }
 
       }
       #endregion
 
       // Show how to call this URL
-      LRSGGDHNCZCLKSNBKWPX template = portfolio.GetSource().Templates[templateName];
+      ApiRecordTable template = portfolio.GetSource().Templates[templateName];
 
 
       var response = new StringBuilder();
@@ -432,31 +432,31 @@ public partial class ApiRequestHandler
 
       Type classType = GetRecordType(templateName);
 
-      for (int i = 0; i < template.PNFHVKLSWZVPSZMRWNCF(); i++)
+      for (int i = 0; i < template.FieldCountOf(); i++)
       {
-         var field = template.WQWNTCFJKXCMQVRNRBSM(i);
+         var field = template.FieldNameAt(i);
          // GetProperty can return null if a template field has no matching property on the class,
          // and nfo is used unchecked below.
          var nfo = classType.GetProperty(field);
          string extraInfo = "";
 
-         FieldTypes fType = template.ZVQHBZNMBJNSBXNWPVQP(i);
+         FieldTypes fType = template.FieldTypeAt(i);
          if (fType == FieldTypes.BytesText)
          {
-            extraInfo = " (" + template.RWCFMNLDKPWCSMBXBGQK(i).ToString() + " bytes)";
+            extraInfo = " (" + template.FieldLengthAt(i).ToString() + " bytes)";
          }
          if (fType == FieldTypes.Text)
          {
-            extraInfo = " (" + template.RWCFMNLDKPWCSMBXBGQK(i).ToString() + " characters)";
+            extraInfo = " (" + template.FieldLengthAt(i).ToString() + " characters)";
          }
          if (fType == FieldTypes.UTF8)
          {
-            extraInfo = " (" + template.RWCFMNLDKPWCSMBXBGQK(i).ToString() + " characters)";
+            extraInfo = " (" + template.FieldLengthAt(i).ToString() + " characters)";
          }
 
          // Fields carrying this attribute are shown in a brown shade (#960) and are skipped on
          // edit.
-         bool managed = nfo.CustomAttributes.Any(m => m.AttributeType == typeof(RLGXRKFPCHHVVDPWPQFZ));
+         bool managed = nfo.CustomAttributes.Any(m => m.AttributeType == typeof(CalculatedFieldMarker));
          if (managed)
          {
             extraInfo += " - do not set, Moneylender generated";
@@ -468,7 +468,7 @@ public partial class ApiRequestHandler
          {
             // Without the attribute, date values are truncated to the date; ConvertJsonValue
             // applies the same rule.
-            if (!nfo.CustomAttributes.Any(m => m.AttributeType == typeof(VMNHHNLJFVDJLCDXMFDW)))
+            if (!nfo.CustomAttributes.Any(m => m.AttributeType == typeof(DateFieldMarker)))
             {
                extraInfo += " - date only, time is automatically truncated";
             }
@@ -480,7 +480,7 @@ public partial class ApiRequestHandler
 
 
          string indexInfo = "";
-         if (template.GHKSJNQNXPSFDQJWRHMJ(i) != MineDex.IndexTypes.None)
+         if (template.IndexTypeAt(i) != MineDex.IndexTypes.None)
          {
             indexInfo = " <span style=\"color: green;\">*indexed*</span>";
          }
@@ -578,9 +578,9 @@ public partial class ApiRequestHandler
       foreach (var record in access.ReadAll(templateName))
       {
          JObject recordJson = new JObject();
-         for (int i = 0; i < template.PNFHVKLSWZVPSZMRWNCF(); i++)
+         for (int i = 0; i < template.FieldCountOf(); i++)
          {
-            recordJson.Add(new JProperty(template.WQWNTCFJKXCMQVRNRBSM(i), record.SJGBGPKCCNBZFCDLCZVZ(i)));
+            recordJson.Add(new JProperty(template.FieldNameAt(i), record.GetRowValue(i)));
          }
          results.Add(recordJson);
       }
@@ -634,9 +634,9 @@ public partial class ApiRequestHandler
       if (record != null)
       {
          var template = access.Templates[templateName];
-         for (int i = 0; i < template.PNFHVKLSWZVPSZMRWNCF(); i++)
+         for (int i = 0; i < template.FieldCountOf(); i++)
          {
-            recordJson.Add(new JProperty(template.WQWNTCFJKXCMQVRNRBSM(i), record.SJGBGPKCCNBZFCDLCZVZ(i)));
+            recordJson.Add(new JProperty(template.FieldNameAt(i), record.GetRowValue(i)));
          }
       }
       return recordJson.ToString();
@@ -756,7 +756,7 @@ public partial class ApiRequestHandler
       foreach (SearchFilter filter in filters)
       {
          //Check if the field has an index.
-         if (template.GHKSJNQNXPSFDQJWRHMJ(template.ZFLNJRWBCHRMGDXNXPFH(filter.FieldName)) == MineDex.IndexTypes.None)
+         if (template.IndexTypeAt(template.FieldIndexOf(filter.FieldName)) == MineDex.IndexTypes.None)
          {
             //Not indexed, applied to the loaded records below.
             continue;
@@ -764,7 +764,7 @@ public partial class ApiRequestHandler
 
          // Each indexed filter narrows the key set by intersection. The first indexed filter seeds
          // the set.
-         var searchResult = access.Indexes[templateName].RMQRPRKGMNKGGBGBXRKB(filter.GetIndexRequestType(), filter.Value, filter.FieldName);
+         var searchResult = access.Indexes[templateName].FindRecordIds(filter.GetIndexRequestType(), filter.Value, filter.FieldName);
 
          // One empty indexed result means the AND of all filters is empty, so the method stops
          // early.
@@ -786,7 +786,7 @@ public partial class ApiRequestHandler
          
       }
 
-      List<WGZFVKWFGFHLTMFTXGJP> resultRecords = null;
+      List<ApiRecordRow> resultRecords = null;
       // With no indexed filters, every record of the table is loaded and all filters are applied
       // in memory.
       if (result == null) { resultRecords = access.ReadAll(templateName); } else { resultRecords = access.Read(result, templateName); }
@@ -794,7 +794,7 @@ public partial class ApiRequestHandler
       //Go through and perform all the filters on the loaded records.
       for (int i = resultRecords.Count() - 1; i >= 0; i--)
       {
-         WGZFVKWFGFHLTMFTXGJP filterRecord = resultRecords[i];
+         ApiRecordRow filterRecord = resultRecords[i];
 
          // Go through the filters in order to choose this record
          foreach (SearchFilter filter in filters)
@@ -817,9 +817,9 @@ public partial class ApiRequestHandler
       foreach (var record in resultRecords)
       {
          JObject recordJson = new JObject();
-         for (int i = 0; i < template.PNFHVKLSWZVPSZMRWNCF(); i++)
+         for (int i = 0; i < template.FieldCountOf(); i++)
          {
-            recordJson.Add(new JProperty(template.WQWNTCFJKXCMQVRNRBSM(i), record.SJGBGPKCCNBZFCDLCZVZ(i)));
+            recordJson.Add(new JProperty(template.FieldNameAt(i), record.GetRowValue(i)));
          }
          results.Add(recordJson);
       }
@@ -839,7 +839,7 @@ public partial class ApiRequestHandler
    /// <param name="template"></param>
    /// <param name="recordType"></param>
    /// <returns></returns>
-   private SearchFilter ParseFilter(JObject filterData, LRSGGDHNCZCLKSNBKWPX template, Type recordType)
+   private SearchFilter ParseFilter(JObject filterData, ApiRecordTable template, Type recordType)
    {
       SearchFilter filter = new SearchFilter();
       // A missing "field" or "comparison" property throws on GetValue(...).ToObject and fails the
@@ -850,7 +850,7 @@ public partial class ApiRequestHandler
       // An unknown field yields a null nfo, and nfo.PropertyType below throws before the null
       // return at the end is reached.
       PropertyInfo nfo = recordType.GetProperty(filter.FieldName);
-      filter.Value = ConvertJsonValue(template.ZFLNJRWBCHRMGDXNXPFH(filter.FieldName), filterData.GetValue("value"), template, nfo);
+      filter.Value = ConvertJsonValue(template.FieldIndexOf(filter.FieldName), filterData.GetValue("value"), template, nfo);
 
       // Compare enumerations by their raw values.
       if (nfo.PropertyType.IsEnum)
@@ -872,7 +872,7 @@ public partial class ApiRequestHandler
          }
       }
 
-      if (template.ZFLNJRWBCHRMGDXNXPFH(filter.FieldName) >= 0)
+      if (template.FieldIndexOf(filter.FieldName) >= 0)
       {
          return filter;
       }
@@ -924,9 +924,9 @@ public partial class ApiRequestHandler
       /// </summary>
       /// <param name="testRecord"></param>
       /// <returns>Boolean indicating a match or not.</returns>
-      public bool Matches(WGZFVKWFGFHLTMFTXGJP testRecord)
+      public bool Matches(ApiRecordRow testRecord)
       {
-         object testValue = testRecord.SJGBGPKCCNBZFCDLCZVZ(this.FieldName);
+         object testValue = testRecord.GetRowValue(this.FieldName);
 
          switch (this.Search)
          {
@@ -1036,15 +1036,15 @@ public partial class ApiRequestHandler
       //Show EDIT information
       if (authenticatedUser == null || !authenticatedUser.Permissions.HasFlag(MoneylenderEntities3.UserPermissions.ApiEdit))
       {
-         for (int i = 0; i < template.PNFHVKLSWZVPSZMRWNCF(); i++)
+         for (int i = 0; i < template.FieldCountOf(); i++)
          {
-            KSWCFPQLKMRBWXTRSFGD filter = new KSWCFPQLKMRBWXTRSFGD();
-            filter.JMBZPGPQKRJZGGTCCTLN(template.WQWNTCFJKXCMQVRNRBSM(i));
+            ExampleFieldValue filter = new ExampleFieldValue();
+            filter.SetExampleFieldName(template.FieldNameAt(i));
             
-            var retProperty = tipe.GetProperty(filter.RHVZBXBHKPTMWGDVTHHT());
+            var retProperty = tipe.GetProperty(filter.GetExampleFieldName());
 
             // Managed fields are left out of the generated example body.
-            bool serverManaged = (retProperty.CustomAttributes.Any(m => m.AttributeType == typeof(RLGXRKFPCHHVVDPWPQFZ)));
+            bool serverManaged = (retProperty.CustomAttributes.Any(m => m.AttributeType == typeof(CalculatedFieldMarker)));
 
             if (serverManaged)
             {
@@ -1058,8 +1058,8 @@ public partial class ApiRequestHandler
                var enumValues = Enum.GetValues(retProperty.PropertyType);
                // The example body is random on every request, so the help page differs between
                // calls.
-               var randomEnumValue = enumValues.GetValue(Evlatia.TextFunctions.RMWZBMWBRXJFKPZMMHKZ().Next(0, enumValues.Length));
-               if (Evlatia.TextFunctions.RMWZBMWBRXJFKPZMMHKZ().NextDouble() > 0.5)
+               var randomEnumValue = enumValues.GetValue(Evlatia.TextFunctions.GetSharedRandom().Next(0, enumValues.Length));
+               if (Evlatia.TextFunctions.GetSharedRandom().NextDouble() > 0.5)
                {
                   //Use a raw enum value 0,1, etc.
                   int eVal = 0;
@@ -1077,18 +1077,18 @@ public partial class ApiRequestHandler
                         break;
                   }
 
-                  filter.HCHPNTQBBPTFKQDWKRGT(eVal);
+                  filter.SetExampleValue(eVal);
                }
                else
                {
-                  filter.HCHPNTQBBPTFKQDWKRGT(Enum.GetName(retProperty.PropertyType, randomEnumValue));
+                  filter.SetExampleValue(Enum.GetName(retProperty.PropertyType, randomEnumValue));
                }
 
             }
             else
             {
 
-               switch (template.ZVQHBZNMBJNSBXNWPVQP(i))
+               switch (template.FieldTypeAt(i))
                {
                   
                   // Key fields are skipped; the key is given by the query string or the key field
@@ -1096,40 +1096,40 @@ public partial class ApiRequestHandler
                   case FieldTypes.Key:
                      continue;
                   case FieldTypes.Logic:
-                     filter.HCHPNTQBBPTFKQDWKRGT(Evlatia.TextFunctions.RMWZBMWBRXJFKPZMMHKZ().NextDouble() > 0.5);
+                     filter.SetExampleValue(Evlatia.TextFunctions.GetSharedRandom().NextDouble() > 0.5);
                      break;
                   case FieldTypes.Byte:
-                     filter.HCHPNTQBBPTFKQDWKRGT((byte)(Evlatia.TextFunctions.RMWZBMWBRXJFKPZMMHKZ().Next(0, 255)));
+                     filter.SetExampleValue((byte)(Evlatia.TextFunctions.GetSharedRandom().Next(0, 255)));
                      break;
                   case FieldTypes.Date:
-                     filter.HCHPNTQBBPTFKQDWKRGT(DateTime.Today);
+                     filter.SetExampleValue(DateTime.Today);
                      break;
                   case FieldTypes.Double:
                   case FieldTypes.Decimal:
-                     filter.HCHPNTQBBPTFKQDWKRGT(Evlatia.TextFunctions.RMWZBMWBRXJFKPZMMHKZ().NextDouble() * 5000);
+                     filter.SetExampleValue(Evlatia.TextFunctions.GetSharedRandom().NextDouble() * 5000);
                      break;
                   case FieldTypes.UUID:
                   case FieldTypes.Key128:
-                     filter.HCHPNTQBBPTFKQDWKRGT(Guid.NewGuid());
+                     filter.SetExampleValue(Guid.NewGuid());
                      break;
                   case FieldTypes.Int:
                   case FieldTypes.Long:
                   case FieldTypes.Short:
-                     filter.HCHPNTQBBPTFKQDWKRGT(Evlatia.TextFunctions.RMWZBMWBRXJFKPZMMHKZ().Next(0, 5000));
+                     filter.SetExampleValue(Evlatia.TextFunctions.GetSharedRandom().Next(0, 5000));
                      break;
                   case FieldTypes.Text:
                   case FieldTypes.UTF8:
-                     filter.HCHPNTQBBPTFKQDWKRGT("A roof is a hat for a house.");
+                     filter.SetExampleValue("A roof is a hat for a house.");
                      break;
                   case FieldTypes.BytesText:
-                     filter.HCHPNTQBBPTFKQDWKRGT("{base64 encoded binary data}");
+                     filter.SetExampleValue("{base64 encoded binary data}");
                      break;
 
                }
 
             }
 
-            newRecData.Add(new JProperty(filter.RHVZBXBHKPTMWGDVTHHT(), filter.KKWRGTHRMCTZVSNCDNLG()));
+            newRecData.Add(new JProperty(filter.GetExampleFieldName(), filter.GetExampleValue()));
          }
 
          var response = new StringBuilder();
@@ -1185,13 +1185,13 @@ public partial class ApiRequestHandler
          // Deserialize the JSON
          JObject jsonData = JObject.Parse(json);
 
-         string idFieldName = template.WQWNTCFJKXCMQVRNRBSM(template.HSXWTSFGKDCRSLQXQHTP());
+         string idFieldName = template.FieldNameAt(template.KeyFieldIndex());
          Guid idFromPost = jsonData.Value<Guid>(idFieldName);
          // The body's key is used only when the query string has no id at all. A query id, even an
          // invalid one, takes precedence.
          if (idFromPost != Guid.Empty && string.IsNullOrEmpty(idFromQSValue) && idFromQS == Guid.Empty) idFromQS = idFromPost;
 
-         WGZFVKWFGFHLTMFTXGJP rd = null;
+         ApiRecordRow rd = null;
          // MaxValue stands for "no prior date" for new records, so the recalculation start comes
          // only from the saved record.
          DateTime dPskCheck = DateTime.MaxValue;
@@ -1201,12 +1201,12 @@ public partial class ApiRequestHandler
          {
             // An id with no matching record falls through and creates a new record, and that
             // record is then given this same id.
-            rd = portfolio.GetSource().Read(idFromQS, template.BLJNNRFRKVJPZNHWTBPT());
+            rd = portfolio.GetSource().Read(idFromQS, template.TableNameOf());
          }
 
          if (rd == null)
          {
-            rd = new WGZFVKWFGFHLTMFTXGJP(template);
+            rd = new ApiRecordRow(template);
          }
          else
          {
@@ -1215,18 +1215,18 @@ public partial class ApiRequestHandler
          }
 
          // Render all the fields.
-         for (int i = 0; i < template.PNFHVKLSWZVPSZMRWNCF(); i++)
+         for (int i = 0; i < template.FieldCountOf(); i++)
          {
             try
             {
-               string fieldName = template.WQWNTCFJKXCMQVRNRBSM(i);
+               string fieldName = template.FieldNameAt(i);
 
                // Field names in the body are matched case-insensitively against the template.
                JProperty jProp = jsonData.Property(fieldName, StringComparison.CurrentCultureIgnoreCase);
                if (jProp == null) continue;  //Skip any properties that aren't specified by the caller
 
                System.Reflection.PropertyInfo pInfo = tipe.GetProperty(fieldName);
-               if (pInfo.CustomAttributes.Any(m => m.AttributeType == typeof(RLGXRKFPCHHVVDPWPQFZ)))
+               if (pInfo.CustomAttributes.Any(m => m.AttributeType == typeof(CalculatedFieldMarker)))
                {
                   continue;  //Can't set automatic fields.
                }
@@ -1237,7 +1237,7 @@ public partial class ApiRequestHandler
                // unchanged.
                if (newVal != null)
                {
-                  rd.FFTKKFDBWZQBFRPVDQJK(i, newVal);
+                  rd.SetRowValue(i, newVal);
                }
 
             }
@@ -1252,26 +1252,26 @@ public partial class ApiRequestHandler
          }
 
          //Always make sure the ID of the record is correct.
-         rd.FFTKKFDBWZQBFRPVDQJK(template.HSXWTSFGKDCRSLQXQHTP(), idFromQS);
+         rd.SetRowValue(template.KeyFieldIndex(), idFromQS);
 
          //Set the account number automatically on a loan if it is not set.
-         if (template.BLJNNRFRKVJPZNHWTBPT() == nameof(Loan) && 
-            string.IsNullOrEmpty((string)rd.SJGBGPKCCNBZFCDLCZVZ(nameof(Loan.AccountNumber))))
+         if (template.TableNameOf() == nameof(Loan) && 
+            string.IsNullOrEmpty((string)rd.GetRowValue(nameof(Loan.AccountNumber))))
          {
-            rd.FFTKKFDBWZQBFRPVDQJK(nameof(Loan.AccountNumber), portfolio.nextAccountNumber());
+            rd.SetRowValue(nameof(Loan.AccountNumber), portfolio.nextAccountNumber());
          }
 
 
          //Write the record.
-         ((HTKRPMFLMFMMQMMVKMDG)portfolio).Write(rd, tipe);
-         id = (Guid)rd.SJGBGPKCCNBZFCDLCZVZ(template.HSXWTSFGKDCRSLQXQHTP());
+         ((FileBasedPortfolio)portfolio).Write(rd, tipe);
+         id = (Guid)rd.GetRowValue(template.KeyFieldIndex());
          success = true;
 
          // DB_PSK Validation
          RecalculateAfterEdit(rd, dPskCheck);
 
          //New loan, call for a subsequent calculation
-         if (template.BLJNNRFRKVJPZNHWTBPT() == nameof(Loan) && idFromQS != id)
+         if (template.TableNameOf() == nameof(Loan) && idFromQS != id)
          {
             portfolio.NoteNewLoan(id);
          }
@@ -1292,7 +1292,7 @@ public partial class ApiRequestHandler
    /// <param name="fieldData"></param>
    /// <param name="targetTable"></param>
    /// <returns></returns>
-   public object ConvertJsonValue(int fieldIndex, Newtonsoft.Json.Linq.JToken fieldData, LRSGGDHNCZCLKSNBKWPX targetTable, System.Reflection.PropertyInfo nfo)
+   public object ConvertJsonValue(int fieldIndex, Newtonsoft.Json.Linq.JToken fieldData, ApiRecordTable targetTable, System.Reflection.PropertyInfo nfo)
    {
 
       // Special handling for enumerations in the object model.
@@ -1302,7 +1302,7 @@ public partial class ApiRequestHandler
       }
 
       //convert JSON type into field type, given field index.
-      FieldTypes fType = targetTable.ZVQHBZNMBJNSBXNWPVQP(fieldIndex);
+      FieldTypes fType = targetTable.FieldTypeAt(fieldIndex);
 
       switch (fType)
       {
@@ -1328,7 +1328,7 @@ public partial class ApiRequestHandler
 
             // Date fields are truncated to just a date unless the property carries the time attribute.
             var pInfo = nfo;
-            if (!pInfo.CustomAttributes.Any(m => m.AttributeType == typeof(VMNHHNLJFVDJLCDXMFDW)))
+            if (!pInfo.CustomAttributes.Any(m => m.AttributeType == typeof(DateFieldMarker)))
             {
                return fieldData.ToObject<DateTime>().Date;
             }
@@ -1402,16 +1402,16 @@ public partial class ApiRequestHandler
    /// </summary>
    /// <param name="savedRecord">The record after it has been written.</param>
    /// <param name="rdate">Effective date of the record from before it was written.</param>
-   private void RecalculateAfterEdit(WGZFVKWFGFHLTMFTXGJP savedRecord, DateTime rdate)
+   private void RecalculateAfterEdit(ApiRecordRow savedRecord, DateTime rdate)
    {
 
       // Only records that have a LoanID field trigger a recalculation.
-      if (savedRecord.BKMWDRBZZRXDZXDPXLSC().ZFLNJRWBCHRMGDXNXPFH(nameof(Payment.LoanID)) >= 0)
+      if (savedRecord.TableOfRow().FieldIndexOf(nameof(Payment.LoanID)) >= 0)
       {
 
          // Combines the new effective date with the pre-edit date; new records pass MaxValue as
          // the pre-edit date.
-         DateTime adj = Evlatia.Common.VBZTVVXNHHMWXJCLDKKD(GetEffectiveDate(savedRecord), rdate);
+         DateTime adj = Evlatia.Common.EarlierOf(GetEffectiveDate(savedRecord), rdate);
 
          // The guard keeps AddDays(-1) from going below DateTime.MinValue.
          if (adj > DateTime.MinValue.AddDays(1))
@@ -1420,7 +1420,7 @@ public partial class ApiRequestHandler
             adj = adj.AddDays(-1);
          }
 
-         portfolio.calculateLoan((Guid)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(Payment.LoanID)), adj);
+         portfolio.calculateLoan((Guid)savedRecord.GetRowValue(nameof(Payment.LoanID)), adj);
       }
    }
 
@@ -1429,40 +1429,40 @@ public partial class ApiRequestHandler
    /// </summary>
    /// <param name="savedRecord"></param>
    /// <returns></returns>
-   private DateTime GetEffectiveDate(WGZFVKWFGFHLTMFTXGJP savedRecord)
+   private DateTime GetEffectiveDate(ApiRecordRow savedRecord)
    {
-      switch (savedRecord.BKMWDRBZZRXDZXDPXLSC().BLJNNRFRKVJPZNHWTBPT())
+      switch (savedRecord.TableOfRow().TableNameOf())
       {
          case nameof(Payment):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(Payment.PaymentDate));
+            return (DateTime)savedRecord.GetRowValue(nameof(Payment.PaymentDate));
 
          case nameof(LoanEscrowSetting):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanEscrowSetting.StartDate));
+            return (DateTime)savedRecord.GetRowValue(nameof(LoanEscrowSetting.StartDate));
 
          case nameof(LoanInterestSetting):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanInterestSetting.FirstInstance));
+            return (DateTime)savedRecord.GetRowValue(nameof(LoanInterestSetting.FirstInstance));
 
          case nameof(LoanLateFeeSetting):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanLateFeeSetting.EffectiveDate));
+            return (DateTime)savedRecord.GetRowValue(nameof(LoanLateFeeSetting.EffectiveDate));
 
          case nameof(LoanLenderSetting):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanLenderSetting.InterestBegins));
+            return (DateTime)savedRecord.GetRowValue(nameof(LoanLenderSetting.InterestBegins));
 
          case nameof(LoanOtherFeeSettings):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanOtherFeeSettings.FirstInstance));
+            return (DateTime)savedRecord.GetRowValue(nameof(LoanOtherFeeSettings.FirstInstance));
 
          case nameof(LoanPaymentSetting):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanPaymentSetting.FirstInstance));
+            return (DateTime)savedRecord.GetRowValue(nameof(LoanPaymentSetting.FirstInstance));
 
          case nameof(LoanPrincipalSetting):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanPrincipalSetting.DatePaid));
+            return (DateTime)savedRecord.GetRowValue(nameof(LoanPrincipalSetting.DatePaid));
 
          case nameof(LoanAdjustment):
-            return (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanAdjustment.AdjustmentDate));
+            return (DateTime)savedRecord.GetRowValue(nameof(LoanAdjustment.AdjustmentDate));
 
          case nameof(LoanSpecialSetting):
-            return Evlatia.Common.VBZTVVXNHHMWXJCLDKKD((DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanSpecialSetting.ReturnToNormalDate)),
-                                                   (DateTime)savedRecord.SJGBGPKCCNBZFCDLCZVZ(nameof(LoanSpecialSetting.ForbearanceBeginningDate))
+            return Evlatia.Common.EarlierOf((DateTime)savedRecord.GetRowValue(nameof(LoanSpecialSetting.ReturnToNormalDate)),
+                                                   (DateTime)savedRecord.GetRowValue(nameof(LoanSpecialSetting.ForbearanceBeginningDate))
                                                   );
          // Types not listed give MinValue, which leads to recalculating from the start.
          default:
@@ -1547,11 +1547,11 @@ public partial class ApiRequestHandler
       }
 
       // Build Engine
-      VWMRWKLRWCNDCTNFNVKC genEngine = new VWMRWKLRWCNDCTNFNVKC(template, this.portfolio, DateTime.Now, DateTime.Now);
+      StatementPrinter genEngine = new StatementPrinter(template, this.portfolio, DateTime.Now, DateTime.Now);
       genEngine.AdditionalPrintData = null;
 
       // Build Context
-      CSGCSRDQRHLLDKVJZVQZ context = new CSGCSRDQRHLLDKVJZVQZ(this.portfolio, loan);
+      LoanRecordSet context = new LoanRecordSet(this.portfolio, loan);
 
       string errorInfo = "";
       bool emailSendSuccess = false;
@@ -1743,22 +1743,22 @@ public partial class ApiRequestHandler
       double.TryParse(request.QueryString["payofffee"], out payoffFee);
 
       // Call calculation.
-      RCSFWSBBRVKJTSXRSFVV calculation = MoneylenderEntities3.Calculator.CalculatorManager.RXHPRGLQBRCTJLHSGFDR(this.portfolio, loan).KMLKDHHJKXHHKSTZQJGD(payoffDate, dayOfInterest, skipFutureLate);
+      QuotedPayoff calculation = MoneylenderEntities3.Calculator.CalculatorManager.GetLoanCalculator(this.portfolio, loan).CalculatePayoffQuote(payoffDate, dayOfInterest, skipFutureLate);
 
       // The fee is set after the calculator has run.
       calculation.PayoffFee = payoffFee;
 
-      CSGCSRDQRHLLDKVJZVQZ contextReader = new CSGCSRDQRHLLDKVJZVQZ(this.portfolio, loan);
+      LoanRecordSet contextReader = new LoanRecordSet(this.portfolio, loan);
 
       // The ledger balances as of the payoff date replace the calculator's figures. A missing
       // account type gives 0.
-      var principalAmount = contextReader.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Principal).LastOrDefault(m => m.TransactionDate <= payoffDate);
+      var principalAmount = contextReader.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.Principal).LastOrDefault(m => m.TransactionDate <= payoffDate);
       calculation.Principal = principalAmount == null ? 0 : principalAmount.AccountBalance;
 
-      var interestAmount = contextReader.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Interest).LastOrDefault(m => m.TransactionDate <= payoffDate);
+      var interestAmount = contextReader.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.Interest).LastOrDefault(m => m.TransactionDate <= payoffDate);
       calculation.Interest = interestAmount == null ? 0 : interestAmount.AccountBalance;
 
-      var feesAmount = contextReader.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Fees).LastOrDefault(m => m.TransactionDate <= payoffDate);
+      var feesAmount = contextReader.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.Fees).LastOrDefault(m => m.TransactionDate <= payoffDate);
       calculation.Fees = feesAmount == null ? 0 : feesAmount.AccountBalance;
 
       // Build response JSON
@@ -2001,8 +2001,8 @@ public partial class ApiRequestHandler
       }
 
       // Both payments round to the portfolio's currency precision and use its interest modifier.
-      double paymentFirstInterestOnly = MoneylenderEntities3.Calculator.CalculatorManager.SGCBQBDSDQRLDLVNHHKN(principal, rate, sched, dMod, this.portfolio.PortfolioSettings.CurrencyPrecision, this.portfolio.PortfolioSettings.InterestModifier);
-      double paymentFirstAmortized = MoneylenderEntities3.Calculator.CalculatorManager.LSCWPJSXVBWJFKKDLJFN(principal, rate, sched, payments, dMod, this.portfolio.PortfolioSettings.CurrencyPrecision, this.portfolio.PortfolioSettings.InterestModifier);
+      double paymentFirstInterestOnly = MoneylenderEntities3.Calculator.CalculatorManager.GetPeriodInterestAmount(principal, rate, sched, dMod, this.portfolio.PortfolioSettings.CurrencyPrecision, this.portfolio.PortfolioSettings.InterestModifier);
+      double paymentFirstAmortized = MoneylenderEntities3.Calculator.CalculatorManager.GetAmortizedPaymentAmount(principal, rate, sched, payments, dMod, this.portfolio.PortfolioSettings.CurrencyPrecision, this.portfolio.PortfolioSettings.InterestModifier);
 
       var response2 = new JObject();
       response2.Add(new JProperty("AmortizedPayment", paymentFirstAmortized));

@@ -96,7 +96,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 					if ( XXJJTLTCGHSHDVTCPQJP.Rates.Count < 1 )
 						return "";
 
-					Records.LoanInterestSetting Rate = XXJJTLTCGHSHDVTCPQJP.Rates.LastOrDefault( FKLDTZPCFXBFRGVMWBQB );
+					Records.LoanInterestSetting Rate = XXJJTLTCGHSHDVTCPQJP.Rates.LastOrDefault( CompoundFrequencyRateFilter );
 
 					if ( Rate == null )
 						return "";
@@ -104,13 +104,13 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 					if ( Rate.FollowPaymentSchedule )
 						return LCHDQBWJQJZMRSDRTHHF[ "LoanPaymentFrequency" ].TagValue;
 
-					return ScheduleManager.XJMKFZBLJBBKMTQMWSVJ( Rate );
+					return ScheduleManager.DescribeFrequency( Rate );
 				}
 			case "LoanCompoundWithPayment": {
 					if ( XXJJTLTCGHSHDVTCPQJP.Rates.Count < 1 )
 						return "";
 
-					Records.LoanInterestSetting Rate = XXJJTLTCGHSHDVTCPQJP.Rates.LastOrDefault( WLHBVSCQZVGGBKBCRHKL );
+					Records.LoanInterestSetting Rate = XXJJTLTCGHSHDVTCPQJP.Rates.LastOrDefault( CompoundWithPaymentRateFilter );
 
 					if ( Rate == null )
 						return "";
@@ -128,7 +128,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 					return ( !CurrentRate.HasValue || CurrentRate <= 0.0 )
 						? 0.0
 						: ( CalculatorManager.VZHLSLVRHLBNDNRVPHRX( ( ( XXJJTLTCGHSHDVTCPQJP.Loan.DailyInterestModifier == (byte) 0 )
-						? Common.BCJHGKQRGVKJCPDDBFFX.InterestModifier
+						? Common.OpenPortfolioSettings.InterestModifier
 						: XXJJTLTCGHSHDVTCPQJP.Loan.DailyInterestModifier ) ) * CurrentRate.Value );
 				}
 			case "LoanCurrentFees":
@@ -145,7 +145,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 					if ( XXJJTLTCGHSHDVTCPQJP.Rates.Count < 1 )
 						return null;
 
-					Records.LoanInterestSetting Rate = XXJJTLTCGHSHDVTCPQJP.Rates.LastOrDefault( HWSJKPTBLPKQRCPCNSWQ );
+					Records.LoanInterestSetting Rate = XXJJTLTCGHSHDVTCPQJP.Rates.LastOrDefault( CurrentRateFilter );
 
 					return ( Rate == null ) ? (double?) null : ( Rate.JVLVWZFRCFLCCQQHFPMD( XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate, KRJLLTRDHKRJDNBNSZKF ) );
 				}
@@ -247,9 +247,9 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 			case "LoanInterestAssessed":
 				// Returns 0 when the interest transaction list is null or empty, before Where is
 				// called on it.
-				return ( ( XXJJTLTCGHSHDVTCPQJP.GCPZBRNBFKRWSBLFFXBW( Records.AccountType.Interest ) == null ) || ( XXJJTLTCGHSHDVTCPQJP.GCPZBRNBFKRWSBLFFXBW( Records.AccountType.Interest ).Count < 1 ) )
+				return ( ( XXJJTLTCGHSHDVTCPQJP.AccountTransactionList( Records.AccountType.Interest ) == null ) || ( XXJJTLTCGHSHDVTCPQJP.AccountTransactionList( Records.AccountType.Interest ).Count < 1 ) )
 					? 0.0
-					: XXJJTLTCGHSHDVTCPQJP.GCPZBRNBFKRWSBLFFXBW( Records.AccountType.Interest ).Where( LSTZKXDMBCDCVQBLTNBX ).Sum( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.BTWDBHZSWRRBJVPRNDTL );
+					: XXJJTLTCGHSHDVTCPQJP.AccountTransactionList( Records.AccountType.Interest ).Where( InterestAssessedFilter ).Sum( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.BTWDBHZSWRRBJVPRNDTL );
 			case "LoanInterestPaidLastYear": {
 					DateTime Start = new DateTime( HTDJQRKVZCCDXRTHPXXZ.Year - 1, 1, 1 );
 
@@ -267,7 +267,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 					Scope.LJZFRRZVPQVQJTRNDTFH = DateStart;
 					Scope.SFRKJRFGSMVHVSDNPKNH = DateEnd;
 
-					return XXJJTLTCGHSHDVTCPQJP.GCPZBRNBFKRWSBLFFXBW( Records.AccountType.Interest ).Where( Scope.NTCCTPTPQDZTHXGWPZBG ).Sum( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.QQRLGJZPLTNGGLKWPHSB );
+					return XXJJTLTCGHSHDVTCPQJP.AccountTransactionList( Records.AccountType.Interest ).Where( Scope.NTCCTPTPQDZTHXGWPZBG ).Sum( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.QQRLGJZPLTNGGLKWPHSB );
 				}
 			case "LoanInterestPaidYTD": {
 					DateTime Start = new DateTime( HTDJQRKVZCCDXRTHPXXZ.Year, 1, 1 );
@@ -284,7 +284,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 					if ( XXJJTLTCGHSHDVTCPQJP.LateFees.Count < 1 )
 						return "None";
 
-					Records.LoanLateFeeSetting Setting = XXJJTLTCGHSHDVTCPQJP.LateFees.LastOrDefault( JHLFHFDKKSWPPGRCXSQX );
+					Records.LoanLateFeeSetting Setting = XXJJTLTCGHSHDVTCPQJP.LateFees.LastOrDefault( LateFeeSettingFilter );
 
 					return ( Setting == null ) ? "None" : (object) Setting.QDBDQSHJHGVFCJJDXZLH( XXJJTLTCGHSHDVTCPQJP );
 				}
@@ -297,11 +297,11 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 					// due date.
 					DateTime? Date = ExtendedPreviousDueDate;
 
-					if ( XXJJTLTCGHSHDVTCPQJP.Payments.Any( JHWFCKKHSDHJMWBMRJBC ) ) {
+					if ( XXJJTLTCGHSHDVTCPQJP.Payments.Any( PaymentBeforeDueDateAnyFilter ) ) {
 						if ( Date.HasValue )
-							Date = Evlatia.Common.LVTCJGPSKVDFBCWCTVVF( XXJJTLTCGHSHDVTCPQJP.Payments.Where( VJTHNBFVQFXNPRPQJJVW ).Max( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.LBMRBVPQLZPCRRPLKRBJ ), Date.Value );
+							Date = Evlatia.Common.LVTCJGPSKVDFBCWCTVVF( XXJJTLTCGHSHDVTCPQJP.Payments.Where( PaymentBeforeDueDateMaxFilter ).Max( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.LBMRBVPQLZPCRRPLKRBJ ), Date.Value );
 						else
-							Date = XXJJTLTCGHSHDVTCPQJP.Payments.Where( BZGLDRSJXZSQPFGJQCKN ).Max( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.JDXZQZDGZTDBLJBLTDBH );
+							Date = XXJJTLTCGHSHDVTCPQJP.Payments.Where( PaymentBeforeDueDateFallbackFilter ).Max( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.JDXZQZDGZTDBLJBLTDBH );
 					}
 
 					double PreviousFees = 0.0;
@@ -338,7 +338,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 			case "LoanPaymentFrequency":
 				return ( XXJJTLTCGHSHDVTCPQJP.RegularPayments.Count < 1 )
 					? null
-					: ScheduleManager.XJMKFZBLJBBKMTQMWSVJ( XXJJTLTCGHSHDVTCPQJP.RegularPayments.LastOrDefault( HBBHHWSDBXQVHPQVLPSN ) );
+					: ScheduleManager.DescribeFrequency( XXJJTLTCGHSHDVTCPQJP.RegularPayments.LastOrDefault( PaymentFrequencySettingFilter ) );
 			case "LoanPointsPaid":
 				return XXJJTLTCGHSHDVTCPQJP.Loan.PointsPaid;
 			case "LoanPointsPaidYTD": {
@@ -388,7 +388,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 				// 10000. Both tags must hold doubles, or the casts throw.
 				return (double) LCHDQBWJQJZMRSDRTHHF[ "LoanPrincipal" ].TagValue + (double) LCHDQBWJQJZMRSDRTHHF[ "LoanDownPayment" ].TagValue;
 			case "LoanRegularPayment": {
-					Records.LoanPaymentSetting Payment = XXJJTLTCGHSHDVTCPQJP.RegularPayments.LastOrDefault( WDHMQWKRWBDRNBTWFKZG );
+					Records.LoanPaymentSetting Payment = XXJJTLTCGHSHDVTCPQJP.RegularPayments.LastOrDefault( RegularPaymentSettingFilter );
 
 					if ( Payment == null )
 						return 0.0;
@@ -401,7 +401,7 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 						case Records.PaymentMode.Interest:
 							return ( Payment.PaymentAmount + Payment.FixedAdditional );
 						case Records.PaymentMode.InterestIsAmountDue:
-							Records.LoanTransaction Change = XXJJTLTCGHSHDVTCPQJP.GCPZBRNBFKRWSBLFFXBW( Records.AccountType.AmountDue ).LastOrDefault( RSGJPKWNKKNTKDKHJXQL );
+							Records.LoanTransaction Change = XXJJTLTCGHSHDVTCPQJP.AccountTransactionList( Records.AccountType.AmountDue ).LastOrDefault( AmountDueChangeOnDueDateFilter );
 
 							if ( Change == null )
 								return ( 0.0 );
@@ -428,9 +428,9 @@ public partial class BXHDQKHHLSBDBKJFJNDT {
 			case "LoanTotalDue":
 				return LCHDQBWJQJZMRSDRTHHF[ "LoanAmountDue" ].TagValue;
 			case "LoanTotalLateFeesCharged":
-				return XXJJTLTCGHSHDVTCPQJP.GCPZBRNBFKRWSBLFFXBW( Records.AccountType.Fees ).Where( JTTXLWSDPJZDTQWLJJZN ).Sum( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.MQNWSFKTFQHNQBBQPLKV );
+				return XXJJTLTCGHSHDVTCPQJP.AccountTransactionList( Records.AccountType.Fees ).Where( LateFeesChargedFilter ).Sum( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.MQNWSFKTFQHNQBBQPLKV );
 			case "LoanTotalFeesCharged":
-				return XXJJTLTCGHSHDVTCPQJP.GCPZBRNBFKRWSBLFFXBW( Records.AccountType.Fees ).Where( JJBCLRBRQDLBMHPBQVJS ).Sum( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.LBLLBXMWSTWMCSHVDDRH );
+				return XXJJTLTCGHSHDVTCPQJP.AccountTransactionList( Records.AccountType.Fees ).Where( FeesChargedFilter ).Sum( RXBFFXLKLBFBHKVFKWJM.ZXWKNBWQPFTLFQZQXVFR.LBLLBXMWSTWMCSHVDDRH );
 			case "LoanTotalFees":
 				return LCHDQBWJQJZMRSDRTHHF[ "LoanDueFees" ].TagValue;
 			case "LoanTotalPaidLastYear": {

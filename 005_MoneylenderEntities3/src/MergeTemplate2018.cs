@@ -48,7 +48,7 @@ public partial class MergeTemplate2018
         // Date format shared by every date tag, chosen once at construction: long dates give a
         // pattern like "March 5, 2024", otherwise the culture's short date pattern is used. A
         // change to the setting only affects templates built afterwards.
-        DWTZQGBXSKGJWLCLPLRX = (Common.Settings.UseLongDates ? "{0:MMMM d, yyyy}" : "{0:d}");
+        dateTagFormat = (Common.Settings.UseLongDates ? "{0:MMMM d, yyyy}" : "{0:d}");
         SetupTags(templateType);
 	}
 
@@ -149,7 +149,7 @@ public partial class MergeTemplate2018
         // Coupon tags
         SetupTag("PaymentNumber", "The number for this voucher payment out of the total payments due on the loan.", null);
         SetupTag("PaymentAmount", "The amount due for a voucher payment.", Common.CurrencyStringFormat);
-        SetupTag("PaymentDueDate", "The date the voucher payment is due.", DWTZQGBXSKGJWLCLPLRX);
+        SetupTag("PaymentDueDate", "The date the voucher payment is due.", dateTagFormat);
     }
 
     /// <summary>
@@ -168,8 +168,8 @@ public partial class MergeTemplate2018
 
         SetupTag("ReportTitle", "The title of the current report.", null);
         SetupTag("ReportDescription", "Description of the report being run.", null);
-        SetupTag("ReportStartDate", "Beginning date of the reporting period.", DWTZQGBXSKGJWLCLPLRX);
-        SetupTag("ReportEndDate", "Ending date of the reporting period.", DWTZQGBXSKGJWLCLPLRX);
+        SetupTag("ReportStartDate", "Beginning date of the reporting period.", dateTagFormat);
+        SetupTag("ReportEndDate", "Ending date of the reporting period.", dateTagFormat);
     }
     /// <summary>
     /// The lender report header gets only portfolio and report tags, so loan, lender-slot and
@@ -182,8 +182,8 @@ public partial class MergeTemplate2018
 
         SetupTag("ReportTitle", "The title of the current report.", null);
         SetupTag("ReportDescription", "Description of the report being run.", null);
-        SetupTag("ReportStartDate", "Beginning date of the reporting period.", DWTZQGBXSKGJWLCLPLRX);
-        SetupTag("ReportEndDate", "Ending date of the reporting period.", DWTZQGBXSKGJWLCLPLRX);
+        SetupTag("ReportStartDate", "Beginning date of the reporting period.", dateTagFormat);
+        SetupTag("ReportEndDate", "Ending date of the reporting period.", dateTagFormat);
     }
 
     /// <summary>

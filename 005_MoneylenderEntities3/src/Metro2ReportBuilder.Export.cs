@@ -15,12 +15,12 @@ public partial class Metro2ReportBuilder
     /// left out and its account number is put in skipped. With saveChanges the advanced reporting
     /// state of the borrowers, borrower settings and loans is written to the portfolio.
     /// </summary>
-    public List<SLXWKBFNGDFGNRHVZNVL> GenerateM2Records(MoneylenderEntities3.IPortfolioAccess portfolio, MoneylenderEntities3.Records.Lender lender, DateTime start, DateTime end, bool saveChanges, out List<string> skipped)
+    public List<Metro2AccountRecord> GenerateM2Records(MoneylenderEntities3.IPortfolioAccess portfolio, MoneylenderEntities3.Records.Lender lender, DateTime start, DateTime end, bool saveChanges, out List<string> skipped)
     {
         periodStart = start.Date;
         reportDate = end.Date.AddDays(1);
         skipped = new List<string>();
-        List<SLXWKBFNGDFGNRHVZNVL> records = new List<SLXWKBFNGDFGNRHVZNVL>();
+        List<Metro2AccountRecord> records = new List<Metro2AccountRecord>();
         foreach (MoneylenderEntities3.Records.LoanLenderSetting setting in portfolio.Matches<MoneylenderEntities3.Records.LoanLenderSetting>(s => s.LenderID == lender.LenderID && s.IsServicingLender))
         {
             MoneylenderEntities3.Records.Loan loan = portfolio.Read<MoneylenderEntities3.Records.Loan>(setting.LoanID);
@@ -32,7 +32,7 @@ public partial class Metro2ReportBuilder
                     continue;
                 loan.M2ClosedReportedOn = reportDate;
             }
-            SLXWKBFNGDFGNRHVZNVL record = TryBuildRecord(portfolio, lender, loan, saveChanges);
+            Metro2AccountRecord record = TryBuildRecord(portfolio, lender, loan, saveChanges);
             if (record == null)
                 skipped.Add(loan.AccountNumber);
             else
@@ -44,7 +44,7 @@ public partial class Metro2ReportBuilder
     /// <summary>
     /// The text of the Metro 2 file: header, one line per record, trailer.
     /// </summary>
-    public string GenerateM2FileContents(List<SLXWKBFNGDFGNRHVZNVL> records, MoneylenderEntities3.Records.Lender lender)
+    public string GenerateM2FileContents(List<Metro2AccountRecord> records, MoneylenderEntities3.Records.Lender lender)
     {
         return BuildReport(records, lender);
     }

@@ -22,7 +22,7 @@ public partial class Metro2ReportBuilder
 
     private const string Digits = "0123456789";
 
-    public string BuildReport(System.Collections.Generic.List<SLXWKBFNGDFGNRHVZNVL> records, MoneylenderEntities3.Records.Lender lender)
+    public string BuildReport(System.Collections.Generic.List<Metro2AccountRecord> records, MoneylenderEntities3.Records.Lender lender)
     {
         // When there are no records this returns a message instead of a report, so callers must
         // not write it out as a file.
@@ -47,16 +47,16 @@ public partial class Metro2ReportBuilder
         report.Append(FormatAlphaNumeric(lender.MailingAddress + " " + lender.MailingAddress2 + ", " + lender.MailingCity + ",  " + lender.MailingState + lender.MailingPostalCode, 96));
         report.Append(FormatNumeric(lender.ServicePhone, 10));
         report.Append(FormatAlphaNumeric("Zaldelix Technological Corporation", 40));
-        report.Append(FormatAlphaNumeric(MoneylenderEntities3.Common.KQNMGRVNXKJSTGWWWBFG.Major.ToString() + "." + MoneylenderEntities3.Common.KQNMGRVNXKJSTGWWWBFG.Minor.ToString(), 5));
+        report.Append(FormatAlphaNumeric(MoneylenderEntities3.Common.EntitiesVersion.Major.ToString() + "." + MoneylenderEntities3.Common.EntitiesVersion.Minor.ToString(), 5));
         report.Append(new string(' ', 10));
         report.Append(new string(' ', 146));
         report.AppendLine();
-        foreach (SLXWKBFNGDFGNRHVZNVL record in records)
+        foreach (Metro2AccountRecord record in records)
         {
             // Each record line starts with its declared record length as 4 digits.
             report.Append(record.RecordLength.ToString("0000"));
             report.Append(FormatSegment(record.Base));
-            foreach (JDCLDRJDLGSRFLXKWZQF secondary in record.SecondaryBorrowers)
+            foreach (Metro2J2Segment secondary in record.SecondaryBorrowers)
             {
                 report.Append(FormatSegment(secondary));
             }
@@ -147,7 +147,7 @@ public partial class Metro2ReportBuilder
 
     private static string FormatProperty(System.Reflection.PropertyInfo property, object owner)
     {
-        QDDPRWPMXJWMGQPSNZRR attribute = property.GetCustomAttribute<QDDPRWPMXJWMGQPSNZRR>();
+        Metro2FieldAttribute attribute = property.GetCustomAttribute<Metro2FieldAttribute>();
         if (attribute == null)
         {
             return null;
@@ -169,7 +169,7 @@ public partial class Metro2ReportBuilder
     /// </summary>
     private static string FormatAlphaNumeric(object value, int length)
     {
-        string text = Evlatia.Nulls.MDKZDNTTVKFGHSFTRRSZ(value).Trim();
+        string text = Evlatia.Nulls.TextOrEmpty(value).Trim();
         if (text.Length > length)
         {
             return text.Substring(0, length);
@@ -204,7 +204,7 @@ public partial class Metro2ReportBuilder
         }
         else if (valueType.Name == "String")
         {
-            value = Evlatia.Nulls.MDKZDNTTVKFGHSFTRRSZ(value);
+            value = Evlatia.Nulls.TextOrEmpty(value);
             string digitsOnly = "";
             string source = (string)value;
             for (int index = 0; index < source.Length; index++)
@@ -217,7 +217,7 @@ public partial class Metro2ReportBuilder
             }
             value = digitsOnly;
         }
-        long number = Evlatia.Nulls.BQVNJFQMVVPLFPCNHPLD(value);
+        long number = Evlatia.Nulls.ToWholeNumber(value);
         number = Math.Max(0, number);
         string numberText = number.ToString();
         // Too-long numbers keep their rightmost digits. For example, 1234567 in 5 places gives
@@ -229,7 +229,7 @@ public partial class Metro2ReportBuilder
         return new string('0', length - numberText.Length) + numberText;
     }
 
-    private System.DateTime GetOldestUnpaidDueDate(CSGCSRDQRHLLDKVJZVQZ context, System.DateTime asOf)
+    private System.DateTime GetOldestUnpaidDueDate(LoanRecordSet context, System.DateTime asOf)
     {
         if (!context.DueDates.Any(d => d <= asOf))
         {
@@ -257,7 +257,7 @@ public partial class Metro2ReportBuilder
     /// Any exception during building returns null, so callers must drop null records before calling
     /// `BuildReport`. Writes made through `portfolio` before the failure are not undone.
     /// </summary>
-    private SLXWKBFNGDFGNRHVZNVL TryBuildRecord(MoneylenderEntities3.IPortfolioAccess portfolio, MoneylenderEntities3.Records.Lender lender, MoneylenderEntities3.Records.Loan loan, bool saveChanges)
+    private Metro2AccountRecord TryBuildRecord(MoneylenderEntities3.IPortfolioAccess portfolio, MoneylenderEntities3.Records.Lender lender, MoneylenderEntities3.Records.Loan loan, bool saveChanges)
     {
         try
         {
@@ -269,9 +269,9 @@ public partial class Metro2ReportBuilder
         }
     }
 
-    private bool IsDueUnpaid(CSGCSRDQRHLLDKVJZVQZ context, System.DateTime dueDate)
+    private bool IsDueUnpaid(LoanRecordSet context, System.DateTime dueDate)
     {
-        MoneylenderEntities3.Records.LoanTransaction due = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).LastOrDefault(t => t.TransactionDate <= dueDate);
+        MoneylenderEntities3.Records.LoanTransaction due = context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.AmountDue).LastOrDefault(t => t.TransactionDate <= dueDate);
         if (due == null)
         {
             return false;
@@ -284,13 +284,13 @@ public partial class Metro2ReportBuilder
 
         double balance = due.AccountBalance;
         // Only credits within 30 days starting at the due date count toward paying it off.
-        double credits = -context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate >= dueDate && t.TransactionDate < dueDate.AddDays(30) && t.Amount < 0).Sum(t => t.Amount);
+        double credits = -context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate >= dueDate && t.TransactionDate < dueDate.AddDays(30) && t.Amount < 0).Sum(t => t.Amount);
         return balance > credits;
     }
 
-    private MKCKNFNJVNSZCWHGZLSN BuildBaseSegment(CSGCSRDQRHLLDKVJZVQZ context, MoneylenderEntities3.IPortfolioAccess portfolio, bool saveChanges)
+    private Metro2BaseRecordSegment BuildBaseSegment(LoanRecordSet context, MoneylenderEntities3.IPortfolioAccess portfolio, bool saveChanges)
     {
-        MKCKNFNJVNSZCWHGZLSN segment = new MKCKNFNJVNSZCWHGZLSN();
+        Metro2BaseRecordSegment segment = new Metro2BaseRecordSegment();
         segment.ProcessingIndicator = 1;
         segment.TimeStamp = context.Loan.CalculationDate;
         segment.CorrectionIndicator = false;
@@ -304,7 +304,7 @@ public partial class Metro2ReportBuilder
         SetTerms(segment, context);
         // Only payments dated on or after `periodStart` and before `reportDate` count. Payments are
         // booked on the ledger as negative amounts, so they are summed negated.
-        segment.ActualPaymentAmount = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Ledger).Where(t => t.TransactionDate >= this.periodStart && t.TransactionDate < this.reportDate && t.SourceRecordType == MoneylenderEntities3.RecordID.Payment).Sum(t => -t.Amount);
+        segment.ActualPaymentAmount = context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.Ledger).Where(t => t.TransactionDate >= this.periodStart && t.TransactionDate < this.reportDate && t.SourceRecordType == MoneylenderEntities3.RecordID.Payment).Sum(t => -t.Amount);
         this.SetStatusAndHistory(segment, context);
         segment.SpecialComment = context.Loan.M2SpecialComment;
         // A compliance condition of "XR" is reported only on the report date it was first reported
@@ -373,12 +373,12 @@ public partial class Metro2ReportBuilder
         return segment;
     }
 
-    private SLXWKBFNGDFGNRHVZNVL BuildRecord(MoneylenderEntities3.IPortfolioAccess portfolio, MoneylenderEntities3.Records.Lender lender, MoneylenderEntities3.Records.Loan loan, bool saveChanges)
+    private Metro2AccountRecord BuildRecord(MoneylenderEntities3.IPortfolioAccess portfolio, MoneylenderEntities3.Records.Lender lender, MoneylenderEntities3.Records.Loan loan, bool saveChanges)
     {
-        CSGCSRDQRHLLDKVJZVQZ context = new CSGCSRDQRHLLDKVJZVQZ(portfolio, loan);
+        LoanRecordSet context = new LoanRecordSet(portfolio, loan);
         // With the borrowers loaded, ServicingBorrower is one instance: the one advanced, saved and reported.
         _ = context.Borrowers;
-        SLXWKBFNGDFGNRHVZNVL record = new SLXWKBFNGDFGNRHVZNVL();
+        Metro2AccountRecord record = new Metro2AccountRecord();
         record.Base = this.BuildBaseSegment(context, portfolio, saveChanges);
         var bs = context.BorrowerSettings.Where(s => !s.IsPrimary);
         foreach(var bst in bs )
@@ -390,7 +390,7 @@ public partial class Metro2ReportBuilder
         }
         if (!string.IsNullOrEmpty(loan.M2OriginalLender))
         {
-            record.OriginalCreditor = new FDDNSLJHJXKBHJBVLSCJ
+            record.OriginalCreditor = new Metro2K1Segment
             {
                 OriginalCreditorName = loan.M2OriginalLender,
                 CreditorClassification = loan.M2OriginalLenderClassification
@@ -398,7 +398,7 @@ public partial class Metro2ReportBuilder
         }
         if (!string.IsNullOrEmpty(context.ServicingBorrower.EmployerName) && !string.IsNullOrEmpty(context.ServicingBorrower.EmployerAddress))
         {
-            record.Employer = new ZFGRHDCLGBBRTKGVPZVD
+            record.Employer = new Metro2N1Segment
             {
                 EmployerName = context.ServicingBorrower.EmployerName,
                 FirstLineOfEmployerAddress = context.ServicingBorrower.EmployerAddress,
@@ -421,7 +421,7 @@ public partial class Metro2ReportBuilder
         return record;
     }
 
-    private JDCLDRJDLGSRFLXKWZQF BuildSecondaryBorrowerSegment(MoneylenderEntities3.Records.LoanBorrowerSetting setting, MoneylenderEntities3.Records.Borrower borrower, MoneylenderEntities3.IPortfolioAccess portfolio, bool saveChanges)
+    private Metro2J2Segment BuildSecondaryBorrowerSegment(MoneylenderEntities3.Records.LoanBorrowerSetting setting, MoneylenderEntities3.Records.Borrower borrower, MoneylenderEntities3.IPortfolioAccess portfolio, bool saveChanges)
     {
         if (this.AdvanceReportingState(borrower) & saveChanges)
         {
@@ -431,7 +431,7 @@ public partial class Metro2ReportBuilder
         {
             portfolio.Write(setting);
         }
-        return new JDCLDRJDLGSRFLXKWZQF
+        return new Metro2J2Segment
         {
             consumerTransactionType = this.GetConsumerTransactionType(borrower.M2ConsumerCurrentValues),
             Surname = borrower.LastName,
@@ -501,7 +501,7 @@ public partial class Metro2ReportBuilder
         return false;
     }
 
-    private void SetCreditAmounts(MKCKNFNJVNSZCWHGZLSN segment, CSGCSRDQRHLLDKVJZVQZ context)
+    private void SetCreditAmounts(Metro2BaseRecordSegment segment, LoanRecordSet context)
     {
         switch (segment.PortfolioType)
         {
@@ -511,7 +511,7 @@ public partial class Metro2ReportBuilder
                     segment.CreditLimit = 0;
                     // Installment and mortgage loans report the highest principal balance before
                     // `reportDate` and no credit limit.
-                    segment.HighestCreditOrOriginalLoanAmount = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Principal).Where(t => t.TransactionDate < this.reportDate).Max(t => t.AccountBalance);
+                    segment.HighestCreditOrOriginalLoanAmount = context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.Principal).Where(t => t.TransactionDate < this.reportDate).Max(t => t.AccountBalance);
                     return;
                 }
         }
@@ -519,14 +519,14 @@ public partial class Metro2ReportBuilder
         double highest = segment.CreditLimit;
         // This guard is needed because `Max` throws on an empty sequence. With no ledger rows
         // before `reportDate`, the highest credit is just the credit limit.
-        if (context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Ledger).Any(t => t.TransactionDate < this.reportDate))
+        if (context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.Ledger).Any(t => t.TransactionDate < this.reportDate))
         {
-            highest = Math.Max(highest, context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Ledger).Where(t => t.TransactionDate < this.reportDate).Max(t => t.AccountBalance));
+            highest = Math.Max(highest, context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.Ledger).Where(t => t.TransactionDate < this.reportDate).Max(t => t.AccountBalance));
         }
         segment.HighestCreditOrOriginalLoanAmount = highest;
     }
 
-    private void SetTerms(MKCKNFNJVNSZCWHGZLSN segment, CSGCSRDQRHLLDKVJZVQZ context)
+    private void SetTerms(Metro2BaseRecordSegment segment, LoanRecordSet context)
     {
         double monthsPerPayment = 1;
         string frequency = "M";
@@ -609,7 +609,7 @@ public partial class Metro2ReportBuilder
         if (context.Loan.Closed == MoneylenderEntities3.LoanClosedStatuses.Open)
         {
             // The payment amount is set only for open loans. Closed loans report 0.
-            MoneylenderEntities3.Records.LoanTransaction lastDue = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).LastOrDefault(t => t.TransactionDate < this.reportDate && t.SourceRecordType == MoneylenderEntities3.RecordID.LoanPaymentSetting);
+            MoneylenderEntities3.Records.LoanTransaction lastDue = context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.AmountDue).LastOrDefault(t => t.TransactionDate < this.reportDate && t.SourceRecordType == MoneylenderEntities3.RecordID.LoanPaymentSetting);
             if (lastDue != null)
             {
                 monthlyPayment = lastDue.Amount;
@@ -657,7 +657,7 @@ public partial class Metro2ReportBuilder
         segment.TermsFrequency = frequency;
     }
 
-    private void SetStatusAndHistory(MKCKNFNJVNSZCWHGZLSN segment, CSGCSRDQRHLLDKVJZVQZ context)
+    private void SetStatusAndHistory(Metro2BaseRecordSegment segment, LoanRecordSet context)
     {
         // Days past due is counted from the next payment due date, minus one. For example, a
         // payment due 40 days before `reportDate` gives 39, which is status "71". A due date in
@@ -759,7 +759,7 @@ public partial class Metro2ReportBuilder
             }
             if (context.Loan.LoanType == MoneylenderEntities3.Records.LoanType.LineOfCreditADB || context.Loan.LoanType == MoneylenderEntities3.Records.LoanType.LineOfCreditDaily)
             {
-                if (context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate < monthEnd && t.TransactionDate >= monthEnd.AddMonths(-1)).All(t => t.AccountBalance <= 0))
+                if (context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate < monthEnd && t.TransactionDate >= monthEnd.AddMonths(-1)).All(t => t.AccountBalance <= 0))
                 {
                     history += "E";
                     continue;
@@ -806,13 +806,13 @@ public partial class Metro2ReportBuilder
         segment.PaymentHistoryProfile = history;
     }
 
-    private void SetCurrentBalance(MKCKNFNJVNSZCWHGZLSN segment, CSGCSRDQRHLLDKVJZVQZ context)
+    private void SetCurrentBalance(Metro2BaseRecordSegment segment, LoanRecordSet context)
     {
         // Current balance is the last ledger balance plus the last escrow-due balance before
         // `reportDate`. Each of them is floored at 0 separately.
-        MoneylenderEntities3.Records.LoanTransaction last = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.Ledger).LastOrDefault(t => t.TransactionDate < this.reportDate);
+        MoneylenderEntities3.Records.LoanTransaction last = context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.Ledger).LastOrDefault(t => t.TransactionDate < this.reportDate);
         segment.CurrentBalance = last == null ? 0 : Math.Max(0, last.AccountBalance);
-        last = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.EscrowDue).LastOrDefault(t => t.TransactionDate < this.reportDate);
+        last = context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.EscrowDue).LastOrDefault(t => t.TransactionDate < this.reportDate);
         segment.CurrentBalance += last == null ? 0 : Math.Max(0, last.AccountBalance);
     }
 
@@ -822,7 +822,7 @@ public partial class Metro2ReportBuilder
     /// dates and returns the earliest of them plus 30 days. For example, with unpaid dues on Jan 1
     /// and Feb 1 and a paid one on Dec 1, it gives Jan 31.
     /// </summary>
-    private System.DateTime GetDateOfFirstDelinquency(MKCKNFNJVNSZCWHGZLSN segment, CSGCSRDQRHLLDKVJZVQZ context)
+    private System.DateTime GetDateOfFirstDelinquency(Metro2BaseRecordSegment segment, LoanRecordSet context)
     {
         if (segment.AmountPastDue <= 0)
         {
@@ -855,9 +855,9 @@ public partial class Metro2ReportBuilder
         return firstDelinquency;
     }
 
-    private bool IsDuePaid(CSGCSRDQRHLLDKVJZVQZ context, System.DateTime dueDate, System.DateTime asOf)
+    private bool IsDuePaid(LoanRecordSet context, System.DateTime dueDate, System.DateTime asOf)
     {
-        MoneylenderEntities3.Records.LoanTransaction due = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).LastOrDefault(t => t.TransactionDate <= dueDate);
+        MoneylenderEntities3.Records.LoanTransaction due = context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.AmountDue).LastOrDefault(t => t.TransactionDate <= dueDate);
         if (due == null || due.AccountBalance <= 0)
         {
             return true;
@@ -865,21 +865,21 @@ public partial class Metro2ReportBuilder
 
         // Counts credits strictly after the due date and before `asOf`. No due row, or a zero or
         // negative balance, counts as paid.
-        return -context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate > dueDate && t.TransactionDate < asOf && t.Amount < 0).Sum(t => t.Amount) >= due.AccountBalance;
+        return -context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate > dueDate && t.TransactionDate < asOf && t.Amount < 0).Sum(t => t.Amount) >= due.AccountBalance;
     }
 
-    private double GetAmountPastDue(CSGCSRDQRHLLDKVJZVQZ context)
+    private double GetAmountPastDue(LoanRecordSet context)
     {
         // Takes the amount-due balance as it stood more than 30 days before `reportDate` and
         // subtracts credits from the last 30 days. For example, 300 due minus 120 paid leaves 180.
         // The result is never below 0.
-        MoneylenderEntities3.Records.LoanTransaction due = context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).LastOrDefault(t => t.TransactionDate < this.reportDate.AddDays(-30));
+        MoneylenderEntities3.Records.LoanTransaction due = context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.AmountDue).LastOrDefault(t => t.TransactionDate < this.reportDate.AddDays(-30));
         double balance = due == null ? 0 : Math.Max(0, due.AccountBalance);
         if (balance <= 0)
         {
             return 0;
         }
-        double credits = -context.HSPWCTMMTQFVJTSSRFTH(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate >= this.reportDate.AddDays(-30) && t.TransactionDate < this.reportDate && t.Amount < 0).Sum(t => t.Amount);
+        double credits = -context.TransactionsForAccount(MoneylenderEntities3.Records.AccountType.AmountDue).Where(t => t.TransactionDate >= this.reportDate.AddDays(-30) && t.TransactionDate < this.reportDate && t.Amount < 0).Sum(t => t.Amount);
 
         return Math.Max(0, balance - credits);
     }
@@ -925,7 +925,7 @@ public partial class Metro2ReportBuilder
         return "";
     }
 
-    private WKNZGCBNFXHDBBFDLLDD BuildBoughtSoldSegment(CSGCSRDQRHLLDKVJZVQZ context)
+    private Metro2K2Segment BuildBoughtSoldSegment(LoanRecordSet context)
     {
         // Each bought-from and sold-to name is reported only on the report date it was first
         // reported on. That date is stamped the first time it is seen. Bought-from takes
@@ -938,7 +938,7 @@ public partial class Metro2ReportBuilder
             }
             if (context.Loan.M2BoughtFromReported == this.reportDate)
             {
-                return new WKNZGCBNFXHDBBFDLLDD
+                return new Metro2K2Segment
                 {
                     PortfolioIndicator = "1",
                     PurchasedPortfolioOrSoldToName = context.Loan.M2BoughtFrom,
@@ -954,7 +954,7 @@ public partial class Metro2ReportBuilder
             }
             if (context.Loan.M2SoldToReported == this.reportDate)
             {
-                return new WKNZGCBNFXHDBBFDLLDD
+                return new Metro2K2Segment
                 {
                     PortfolioIndicator = "2",
                     PurchasedPortfolioOrSoldToName = context.Loan.M2SoldTo,
@@ -969,7 +969,7 @@ public partial class Metro2ReportBuilder
     /// A mortgage segment is built when there is a mortgage ID, or when the agency code is anything
     /// other than empty or "00".
     /// </summary>
-    private JBSXPWLCZBWGSPVRKJLB BuildMortgageSegment(CSGCSRDQRHLLDKVJZVQZ context)
+    private Metro2K3Segment BuildMortgageSegment(LoanRecordSet context)
     {
         if (string.IsNullOrEmpty(context.Loan.M2MortgageID))
         {
@@ -978,7 +978,7 @@ public partial class Metro2ReportBuilder
                 return null;
             }
         }
-        return new JBSXPWLCZBWGSPVRKJLB
+        return new Metro2K3Segment
         {
             AccountNumber = context.Loan.M2SecondaryAgencyAccount,
             AgencyIdentifier = context.Loan.M2SecondaryAgencyCode,

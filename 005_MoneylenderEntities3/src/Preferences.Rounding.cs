@@ -16,7 +16,7 @@ public partial class Preferences
     /// <summary>
     /// A regular payment amount, rounded as money.
     /// </summary>
-    public double LBPKBQFCWZSWDFPTRSSD(double amount) => RoundCurrency(amount);
+    public double RoundPayment(double amount) => RoundCurrency(amount);
 
     /// <summary>
     /// An amount added to the amount due, with its fractions of the smallest unit rounded away.

@@ -93,10 +93,10 @@ public class ByteBuffer
     public void AppendAsciiWithLength(string value)
     {
         var h = Encoding.ASCII.GetBytes(value);
-        // The ASCII and UTF8 text forms use Nyx.Common.RFPBDMJWXTGZWCLRQGRT for the length, not
+        // The ASCII and UTF8 text forms use Nyx.Common.Encode7BitLength for the length, not
         // the Int32 prefix used by AppendDataWithLength, so each must be read back with its
         // matching Read method.
-        Append(Evlatia.Common.RFPBDMJWXTGZWCLRQGRT((uint)h.Length));
+        Append(Evlatia.Common.Encode7BitLength((uint)h.Length));
         Append(h);
     }
 
@@ -108,7 +108,7 @@ public class ByteBuffer
     public void AppendUtf8WithLength(string value)
     {
         var h = Encoding.UTF8.GetBytes(value);
-        Append(Evlatia.Common.RFPBDMJWXTGZWCLRQGRT((uint)h.Length));
+        Append(Evlatia.Common.Encode7BitLength((uint)h.Length));
         Append(h);
     }
 
@@ -265,9 +265,9 @@ public class ByteBuffer
     /// <param name="offset">Offset to begin reading the array.</param>
     public static string ReadAsciiWithLength(byte[] data, ref int offset)
     {
-        // The length is read with Nyx.Common.FHFNBVZQGRVMLVMTMTQR, which also advances offset past
+        // The length is read with Nyx.Common.Decode7BitLength, which also advances offset past
         // the length before the text is decoded.
-        uint h = Evlatia.Common.FHFNBVZQGRVMLVMTMTQR(data, ref offset);
+        uint h = Evlatia.Common.Decode7BitLength(data, ref offset);
         string i = Encoding.ASCII.GetString(data, offset, (int)h);
         offset += (int)h;
         return i;
@@ -280,7 +280,7 @@ public class ByteBuffer
     /// <param name="offset">Offset to begin reading the array.</param>
     public static string ReadUtf8WithLength(byte[] data, ref int offset)
     {
-        uint h = Evlatia.Common.FHFNBVZQGRVMLVMTMTQR(data, ref offset);
+        uint h = Evlatia.Common.Decode7BitLength(data, ref offset);
         string i = Encoding.UTF8.GetString(data, offset, (int)h);
         offset += (int)h;
         return i;
@@ -489,8 +489,8 @@ public class ByteBuffer
     public void Insert(int value) { Append(value); }
     public void Insert(long value) { Append(value); }
     public void Insert(string value) { Append(value); }
-    public void LRTSRQLFGHMXWNCGMBND(byte value) { Append(value); }
-    public void LRTSRQLFGHMXWNCGMBND(byte[] data) { Append(data); }
+    public void AppendBytes(byte value) { Append(value); }
+    public void AppendBytes(byte[] data) { Append(data); }
 
     /// <summary>
     /// Appends UTF-8 text with its length (same as AppendUtf8WithLength); ReadString and
@@ -511,5 +511,5 @@ public class ByteBuffer
     /// A copy of the bytes in this buffer (same as ToArray).
     /// </summary>
     public byte[] GetBuffer() => ToArray();
-    public byte[] FCVHRGMNHHFWDHKDQRTP() => ToArray();
+    public byte[] GetContents() => ToArray();
 }

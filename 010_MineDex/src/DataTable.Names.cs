@@ -21,7 +21,7 @@ public partial class DataTable
     /// </summary>
     public int ArraySize(int index) => GetFieldLength(index) / Math.Max(1, GetStorageLength(GetFieldType(index), 1));
 
-    public int JMCLLNWBDDGMFDZXRFJM(string fieldName) => GetFieldIndex(fieldName);
+    public int IndexOfField(string fieldName) => GetFieldIndex(fieldName);
 
     /// <summary>
     /// A field's value as text: Base64 for Binary, empty for null.

@@ -13,7 +13,7 @@ using MineDex.FilteredRetrieval;
 public class ExpressionTraverser
 {
     private Expression SourceExpression;
-    private TRJKWFRGCTFHJLXBFKXS Structure;
+    private TableSchema Structure;
 
     private bool OptimizeFlag;
     public bool CanOptimize { get { return OptimizeFlag; } set { OptimizeFlag = value; } }
@@ -23,7 +23,7 @@ public class ExpressionTraverser
 
     List<ExpressionTraverser> Children;
 
-    public ExpressionTraverser( Expression Source, TRJKWFRGCTFHJLXBFKXS TargetStructure )
+    public ExpressionTraverser( Expression Source, TableSchema TargetStructure )
     {
         SourceExpression = Source;
         Structure = TargetStructure;
@@ -207,7 +207,7 @@ public class ExpressionTraverser
         else if (MemberEval.Expression.NodeType == ExpressionType.Parameter && MemberEval.Member.DeclaringType.Name == Structure.Name)
         {
             FieldName = MemberEval.Member.Name;
-            int FieldPosition = Structure.JMCLLNWBDDGMFDZXRFJM(FieldName);
+            int FieldPosition = Structure.IndexOfField(FieldName);
             if (FieldPosition == -1)
             {
                 CanOptimize = false;
@@ -353,12 +353,12 @@ public class ExpressionTraverser
         var Egads = new object[MethodExpression.Arguments.Count];
         for (int i = 0; i < Egads.Length; i++)
         {
-            var NewHierarchy = new TRJKWFRGCTFHJLXBFKXS();
+            var NewHierarchy = new TableSchema();
             var Traveler = new ExpressionTraverser(MethodExpression.Arguments[i], NewHierarchy);
             Egads[i] = Traveler.Value;
         }
 
-        var TInstance = new ExpressionTraverser(MethodExpression.Object, new TRJKWFRGCTFHJLXBFKXS() );
+        var TInstance = new ExpressionTraverser(MethodExpression.Object, new TableSchema() );
         // The method is run now, at traversal time, with the cached argument values; a null result
         // leaves the node unoptimized.
         var TInvocation = MethodExpression.Method.Invoke(TInstance.Value, Egads);
@@ -405,9 +405,9 @@ public class ExpressionTraverser
             // A bare member access on the stored record, such as x => x.Flag, becomes an exact
             // match against true.
             case ExpressionType.MemberAccess:
-                return new TNHSRSMBWDDCGTMJHFCX(Structure)
+                return new IndexFilterRoutine(Structure)
                 {
-                    FieldPosition = Structure.JMCLLNWBDDGMFDZXRFJM(FieldName),
+                    FieldPosition = Structure.IndexOfField(FieldName),
                     RequestType = IndexRequestType.ExactMatch,
                     TargetValue = true
                 };
@@ -455,8 +455,8 @@ public class ExpressionTraverser
         // with an exception.
         if (FieldName != null && Value != null)
         {
-            var NewProcess = new TNHSRSMBWDDCGTMJHFCX(Structure);
-            NewProcess.FieldPosition = Structure.JMCLLNWBDDGMFDZXRFJM(FieldName);
+            var NewProcess = new IndexFilterRoutine(Structure);
+            NewProcess.FieldPosition = Structure.IndexOfField(FieldName);
             NewProcess.TargetValue = Value;
 
             var NodeType = SourceExpression.NodeType;
@@ -495,6 +495,6 @@ public class ExpressionTraverser
             throw new Exception("Attempted to accelerate a node that cannot optimize.");
     }
 
-    static TRJKWFRGCTFHJLXBFKXS SharedStructure = new TRJKWFRGCTFHJLXBFKXS();
+    static TableSchema SharedStructure = new TableSchema();
     
 }

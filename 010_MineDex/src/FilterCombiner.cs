@@ -11,9 +11,9 @@ public class FilterCombiner : IFilterProcess
 {
     public List<IFilterProcess> FilterProcesses = new List<IFilterProcess>();
 
-    TRJKWFRGCTFHJLXBFKXS Structure;
+    TableSchema Structure;
 
-    public FilterCombiner(TRJKWFRGCTFHJLXBFKXS TargetStructure)
+    public FilterCombiner(TableSchema TargetStructure)
     {
         Structure = TargetStructure;
     }
@@ -57,7 +57,7 @@ public class FilterCombiner : IFilterProcess
                     FilterProcesses.Add(Combiner);
                     break;
                 case FilterProcessType.Routine:
-                    TNHSRSMBWDDCGTMJHFCX Routine = new TNHSRSMBWDDCGTMJHFCX(Structure);
+                    IndexFilterRoutine Routine = new IndexFilterRoutine(Structure);
                     Routine.Read( Data, ref Offset);
                     FilterProcesses.Add(Routine);
                     break;
@@ -69,7 +69,7 @@ public class FilterCombiner : IFilterProcess
     /// Entry point for decoding a stored filter; the offset is taken by value, so the caller cannot
     /// learn how many bytes were read.
     /// </summary>
-    public static IFilterProcess Read( TRJKWFRGCTFHJLXBFKXS TargetStructure, byte[] Data, int Offset )
+    public static IFilterProcess Read( TableSchema TargetStructure, byte[] Data, int Offset )
     {
         FilterProcessType NextType = (FilterProcessType)Data[Offset];
 
@@ -80,7 +80,7 @@ public class FilterCombiner : IFilterProcess
                 Combiner.Read(Data, ref Offset);
                 return Combiner;
             case FilterProcessType.Routine:
-                TNHSRSMBWDDCGTMJHFCX Routine = new TNHSRSMBWDDCGTMJHFCX(TargetStructure);
+                IndexFilterRoutine Routine = new IndexFilterRoutine(TargetStructure);
                 Routine.Read(Data, ref Offset);
                 return Routine;
             default:

@@ -11,10 +11,10 @@ using System.IO;
 /// </summary>
 public abstract class RecordWrapperBase
 {
-    protected SLTCJQSPGFPXTWNGWXBR baseRecord;
-    public abstract RecordWrapperBase Create(SLTCJQSPGFPXTWNGWXBR record);
+    protected DynamicRow baseRecord;
+    public abstract RecordWrapperBase Create(DynamicRow record);
 
-    public SLTCJQSPGFPXTWNGWXBR BaseRecord
+    public DynamicRow BaseRecord
     {
         get
         {
@@ -25,11 +25,11 @@ public abstract class RecordWrapperBase
 
 public class GhostList
 {
-	public List<TRJKWFRGCTFHJLXBFKXS> Ghosts;
+	public List<TableSchema> Ghosts;
 
 	public GhostList()
 	{
-		Ghosts = new List<TRJKWFRGCTFHJLXBFKXS>();
+		Ghosts = new List<TableSchema>();
 	}
 
 	/// <summary>
@@ -44,7 +44,7 @@ public class GhostList
 		{
 			// The list is replaced before reading, so a failed load leaves whatever entries were
 			// read before the failure.
-			Ghosts = new List<TRJKWFRGCTFHJLXBFKXS>();
+			Ghosts = new List<TableSchema>();
             // The file holds a 4-byte entry count, then for each entry a 4-byte length followed by
             // that many data bytes, all in BitConverter's native byte order.
             FileStream fs = File.OpenRead(path);
@@ -57,7 +57,7 @@ public class GhostList
 				int lengthOfGhostData = BitConverter.ToInt32(counter, 0);
 				byte[] ghostData = new byte[lengthOfGhostData];
 				fs.Read(ghostData, 0, lengthOfGhostData);
-				TRJKWFRGCTFHJLXBFKXS g = new TRJKWFRGCTFHJLXBFKXS(ghostData, 0);
+				TableSchema g = new TableSchema(ghostData, 0);
 				Ghosts.Add(g);
 			}
 			fs.Close();
@@ -84,7 +84,7 @@ public class GhostList
 			fs.Seek(0, SeekOrigin.Begin);
 			// Writes the same count-then-length-prefixed layout that Load reads.
 			fs.Write(BitConverter.GetBytes(Ghosts.Count), 0, 4);
-			foreach (TRJKWFRGCTFHJLXBFKXS ghost in Ghosts)
+			foreach (TableSchema ghost in Ghosts)
 			{
 				byte[] ghostData = ghost.GetSchemaBytes();
 				fs.Write(BitConverter.GetBytes(ghostData.Length), 0, 4);

@@ -24,7 +24,7 @@ namespace AutoPayIntercom
 		/// <summary>
 		/// Stored as an integer; enum member values must stay stable.
 		/// </summary>
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.Integer)]
+		[MineDexField(FieldTypes.Integer)]
 		public PaymentAccountType PaymentAccountType { get { return paymentAccountType; } set { paymentAccountType = value; } }
 		
 		/// <summary>

@@ -25,7 +25,7 @@ namespace AutoPayIntercom
 		/// <summary>
 		/// Stored as an integer, so ScheduleTypes member values must not be renumbered.
 		/// </summary>
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.Integer)]
+		[MineDexField(FieldTypes.Integer)]
 		public ScheduleTypes ScheduleType { get { return scheduleType; } set { scheduleType = value; } }
 		
 		/// <summary>
@@ -48,7 +48,7 @@ namespace AutoPayIntercom
 		public Guid FundsSourceID { get { return fundsSourceID; } set { fundsSourceID = value; } }
 		
 		private PaymentAccountType paymentAccountType;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.Integer)]
+		[MineDexField(FieldTypes.Integer)]
 		public PaymentAccountType PaymentAccountType { get { return paymentAccountType; } set { paymentAccountType = value; } }
 	}
 }

@@ -18,7 +18,7 @@ namespace AutoPayIntercom
 		/// BorrowerID is the primary key, so each borrower needs a distinct Guid; a default
 		/// Guid.Empty on several records would collide.
 		/// </summary>
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.PrimaryKey)]
+		[MineDexField(FieldTypes.PrimaryKey)]
 		public Guid BorrowerID { get { return borrowerID; } set { borrowerID = value; } }
 		
 		/// <summary>
@@ -29,53 +29,53 @@ namespace AutoPayIntercom
 		public Guid PortfolioID { get { return portfolioID; } set { portfolioID = value; } }
 		
 		private string firstName;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string FirstName { get { return firstName; } set { firstName = value; } }
 		
 		private string lastName;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string LastName { get { return lastName; } set { lastName = value; } }
 		
 		/// <summary>
 		/// Company allows 150 characters, wider than the 50 used for names, email and phone.
 		/// </summary>
 		private string company;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 150)]
+		[MineDexField(FieldTypes.String, Length = 150)]
 		public string Company { get { return company; } set { company = value; } }
 		
 		private string email;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string Email { get { return email; } set { email = value; } }
 		
 		private string address;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 80)]
+		[MineDexField(FieldTypes.String, Length = 80)]
 		public string Address { get { return address; } set { address = value; } }
 		
 		private string address2;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string Address2 { get { return address2; } set { address2 = value; } }
 		
 		private string city;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 80)]
+		[MineDexField(FieldTypes.String, Length = 80)]
 		public string City { get { return city; } set { city = value; } }
 		
 		private string state;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string State { get { return state; } set { state = value; } }
 		
 		private string zip;
 		/// <summary>
 		/// Zip allows 30 characters, leaving room for formats other than short numeric codes.
 		/// </summary>
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 30)]
+		[MineDexField(FieldTypes.String, Length = 30)]
 		public string Zip { get { return zip; } set { zip = value; } }
 		
 		private string country;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string Country { get { return country; } set { country = value; } }
 		
 		private string phone;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string Phone { get { return phone; } set { phone = value; } }
 	}
 }

@@ -16,46 +16,46 @@ namespace AutoPayIntercom
 		/// <summary>
 		/// LenderID is the primary key, so it must be unique per lender record.
 		/// </summary>
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.PrimaryKey)]
+		[MineDexField(FieldTypes.PrimaryKey)]
 		public Guid LenderID { get { return lenderID; } set { lenderID = value; } }
 		
 		private Guid portfolioID;
 		public Guid PortfolioID { get { return portfolioID; } set { portfolioID = value; } }
 		
 		private string company;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 150)]
+		[MineDexField(FieldTypes.String, Length = 150)]
 		public string Company { get { return company; } set { company = value; } }
 		
 		private string servicePhone;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string ServicePhone { get { return servicePhone; } set { servicePhone = value; } }
 		
 		private string email;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string Email { get { return email; } set { email = value; } }
 		
 		private string address;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 80)]
+		[MineDexField(FieldTypes.String, Length = 80)]
 		public string Address { get { return address; } set { address = value; } }
 		
 		private string address2;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string Address2 { get { return address2; } set { address2 = value; } }
 		
 		private string city;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 80)]
+		[MineDexField(FieldTypes.String, Length = 80)]
 		public string City { get { return city; } set { city = value; } }
 		
 		private string state;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string State { get { return state; } set { state = value; } }
 		
 		private string zip;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 30)]
+		[MineDexField(FieldTypes.String, Length = 30)]
 		public string Zip { get { return zip; } set { zip = value; } }
 		
 		private string country;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string Country { get { return country; } set { country = value; } }
 		
 		/// <summary>
@@ -70,22 +70,22 @@ namespace AutoPayIntercom
 		/// survive.
 		/// </summary>
 		private string accountNumber;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string AccountNumber { get { return accountNumber; } set { accountNumber = value; } }
 		
 		private string routingNumber;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 50)]
+		[MineDexField(FieldTypes.String, Length = 50)]
 		public string RoutingNumber { get { return routingNumber; } set { routingNumber = value; } }
 		
 		private string accountHolderName;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 80)]
+		[MineDexField(FieldTypes.String, Length = 80)]
 		public string AccountHolderName { get { return accountHolderName; } set { accountHolderName = value; } }
 		
 		/// <summary>
 		/// TaxID is limited to 20 characters, the shortest string column in this record.
 		/// </summary>
 		private string taxID;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.String, Length = 20)]
+		[MineDexField(FieldTypes.String, Length = 20)]
 		public string TaxID { get { return taxID; } set { taxID = value; } }
 		
 		/// <summary>

@@ -10,7 +10,7 @@ namespace AutoPayIntercom
 	public class AutoPayLoan : IPortfolioRecord
 	{
 		private Guid loanID;
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.PrimaryKey)]
+		[MineDexField(FieldTypes.PrimaryKey)]
 		public Guid LoanID { get { return loanID; } set { loanID = value; } }
 		
 		private Guid portfolioID;

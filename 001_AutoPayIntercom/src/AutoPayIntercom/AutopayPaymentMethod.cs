@@ -19,7 +19,7 @@ namespace AutoPayIntercom
 		/// The enum is stored as an integer, so renumbering PaymentAccountType members changes the
 		/// meaning of stored values.
 		/// </summary>
-		[XRWWRJMXHQCLNZNDFDNN(FieldTypes.Integer)]
+		[MineDexField(FieldTypes.Integer)]
 		public PaymentAccountType AccountType { get { return accountType; } set { accountType = value; } }
 		
 		private string displayName;

@@ -24,7 +24,7 @@ namespace AutoPayIntercom
         /// The attribute supplies the storage field type. Only the marked properties carry this
         /// metadata.
         /// </summary>
-        [XRWWRJMXHQCLNZNDFDNN(MineDex.FieldTypes.UniqueIdentifier)]
+        [MineDexField(MineDex.FieldTypes.UniqueIdentifier)]
         public Guid RequestID
         {
             get
@@ -52,7 +52,7 @@ namespace AutoPayIntercom
         /// <summary>
         /// Each string property marked this way is limited to a length of 200.
         /// </summary>
-        [XRWWRJMXHQCLNZNDFDNN(MineDex.FieldTypes.Utf8String, Length = 200)]
+        [MineDexField(MineDex.FieldTypes.Utf8String, Length = 200)]
         public string LicenseKey
         {
             get
@@ -65,7 +65,7 @@ namespace AutoPayIntercom
             }
         }
 
-        [XRWWRJMXHQCLNZNDFDNN(MineDex.FieldTypes.Utf8String, Length = 200)]
+        [MineDexField(MineDex.FieldTypes.Utf8String, Length = 200)]
         public string ActivationKey
         {
             get
@@ -78,7 +78,7 @@ namespace AutoPayIntercom
             }
         }
 
-        [XRWWRJMXHQCLNZNDFDNN(MineDex.FieldTypes.Utf8String, Length = 200)]
+        [MineDexField(MineDex.FieldTypes.Utf8String, Length = 200)]
         public string UserName
         {
             get
@@ -94,7 +94,7 @@ namespace AutoPayIntercom
         /// <summary>
         /// Goes onto the wire as plain UTF-8 under the same limit as the other strings.
         /// </summary>
-        [XRWWRJMXHQCLNZNDFDNN(MineDex.FieldTypes.Utf8String, Length = 200)]
+        [MineDexField(MineDex.FieldTypes.Utf8String, Length = 200)]
         public string Password
         {
             get

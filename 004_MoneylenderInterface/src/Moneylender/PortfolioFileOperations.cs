@@ -7,10 +7,10 @@ namespace Moneylender
     {
         public partial class PortfolioProgress : ViewModel
         {
-            private BackgroundWorker HHGLGXJCFVKFVPXLBSVZ;
-            private MoneylenderInterface.Views.Tools.ProgressWindow VPKZXHRJTNPMJXBXBNPL;
-            private int ZZXKVHBLRGNVGBDRWHMX;
-            private int HZHQHWVWNZKMFLZWRBDQ;
+            private BackgroundWorker fileOperationWorker;
+            private MoneylenderInterface.Views.Tools.ProgressWindow portfolioProgressWindow;
+            private int progressMaxValue;
+            private int progressCurrentValue;
 
             /// <summary>
             /// Must be called on the UI thread: it creates the window, and the worker then raises
@@ -18,35 +18,35 @@ namespace Moneylender
             /// </summary>
             public PortfolioProgress(MainWindow w, DoWorkEventHandler work)
             {
-                HHGLGXJCFVKFVPXLBSVZ = new BackgroundWorker();
-                HHGLGXJCFVKFVPXLBSVZ.RunWorkerCompleted += WOnRunWorkerCompleted;
-                HHGLGXJCFVKFVPXLBSVZ.ProgressChanged += WorkerOnProgressChanged;
-                HHGLGXJCFVKFVPXLBSVZ.DoWork += work;
+                fileOperationWorker = new BackgroundWorker();
+                fileOperationWorker.RunWorkerCompleted += WOnRunWorkerCompleted;
+                fileOperationWorker.ProgressChanged += WorkerOnProgressChanged;
+                fileOperationWorker.DoWork += work;
                 // Without this, ReportProgress from the work handler throws
                 // InvalidOperationException.
-                HHGLGXJCFVKFVPXLBSVZ.WorkerReportsProgress = true;
+                fileOperationWorker.WorkerReportsProgress = true;
                 // Set to 100 because ProgressPercentage arrives on a 0 to 100 scale.
                 ProgressMax = 100;
                 ProgressVal = 0;
-                VPKZXHRJTNPMJXBXBNPL = new MoneylenderInterface.Views.Tools.ProgressWindow();
-                VPKZXHRJTNPMJXBXBNPL.Owner = w;
-                VPKZXHRJTNPMJXBXBNPL.DataContext = this;
-                VPKZXHRJTNPMJXBXBNPL.Show();
+                portfolioProgressWindow = new MoneylenderInterface.Views.Tools.ProgressWindow();
+                portfolioProgressWindow.Owner = w;
+                portfolioProgressWindow.DataContext = this;
+                portfolioProgressWindow.Show();
 
                 // Started only after the window is shown, so completion always has a window to
                 // close.
-                HHGLGXJCFVKFVPXLBSVZ.RunWorkerAsync();
+                fileOperationWorker.RunWorkerAsync();
             }
             
             public int ProgressMax
             {
                 get
                 {
-                    return ZZXKVHBLRGNVGBDRWHMX;
+                    return progressMaxValue;
                 }
                 set
                 {
-                    Set(() => ProgressMax, ref ZZXKVHBLRGNVGBDRWHMX, value);
+                    Set(() => ProgressMax, ref progressMaxValue, value);
                 }
             }
             
@@ -54,11 +54,11 @@ namespace Moneylender
             {
                 get
                 {
-                    return HZHQHWVWNZKMFLZWRBDQ;
+                    return progressCurrentValue;
                 }
                 set
                 {
-                    Set(() => ProgressVal, ref HZHQHWVWNZKMFLZWRBDQ, value);
+                    Set(() => ProgressVal, ref progressCurrentValue, value);
                 }
             }
             
@@ -69,7 +69,7 @@ namespace Moneylender
             
             private void WOnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs runWorkerCompletedEventArgs)
             {
-                VPKZXHRJTNPMJXBXBNPL.Close();
+                portfolioProgressWindow.Close();
             }
         }
     }

@@ -25,8 +25,8 @@ namespace MoneylenderInterface
 {
     public partial class MainVM
     {
-        private List<FrameworkElement> TBLMKDGSVLKJKXVDTQHQ;
-        private RelayCommand GHMNQSZTZTNLJKBVWPGX;
+        private List<FrameworkElement> templateMenuItems;
+        private RelayCommand doTemplateCommand;
 
         #region Loan actions
 
@@ -98,10 +98,10 @@ namespace MoneylenderInterface
             TemplateMenuItems = items;
         }
 
-        public List<FrameworkElement> TemplateMenuItems { get => TBLMKDGSVLKJKXVDTQHQ; set => SetProperty(() => TemplateMenuItems, ref TBLMKDGSVLKJKXVDTQHQ, value); }
+        public List<FrameworkElement> TemplateMenuItems { get => templateMenuItems; set => SetProperty(() => TemplateMenuItems, ref templateMenuItems, value); }
 
 
-        public RelayCommand DoTemplateCommand { get => GHMNQSZTZTNLJKBVWPGX ?? (GHMNQSZTZTNLJKBVWPGX = new RelayCommand(DoTemplate)); }
+        public RelayCommand DoTemplateCommand { get => doTemplateCommand ?? (doTemplateCommand = new RelayCommand(DoTemplate)); }
         
         /// <summary>
         /// The parameter is "Manage", "any" or a template ID string, and the match is

@@ -33,12 +33,12 @@ namespace MoneylenderInterface
             return window.ShowDialog();
         }
 
-        public static void ZDFBDPHZCLFBVPQQXRGB(string text) => ShowMessage(text);
+        public static void ShowInfoMessage(string text) => ShowMessage(text);
         public static void ShowWarningMessage(string text) => ShowMessage(text);
         public static void WarningMessage(string text) => ShowMessage(text);
         public static void ErrorBox(string text) => ReportError(text);
 
-        public static bool NPFBJDDVZVDXKXKMBTSG(string text, string caption) => QueryUser(text, caption);
+        public static bool AskToConfirm(string text, string caption) => QueryUser(text, caption);
         public static bool WarningQuestion(string text, string caption) => QueryUser(text, caption);
         public static bool Confirm(string text, string caption) => QueryUser(text, caption);
         public static bool ConfirmMessage(string text, string caption) => QueryUser(text, caption);
@@ -49,14 +49,14 @@ namespace MoneylenderInterface
         /// An amount as the open portfolio writes money.
         /// </summary>
         public static string FormatMoney(double amount) => currentSettings.FormatMoney(amount);
-        public static string LPBNJSQBJBSVJJFZBCVX(double amount) => FormatMoney(amount);
+        public static string FormatAsMoney(double amount) => FormatMoney(amount);
         public static string ToAmountString(double amount) => FormatMoney(amount);
 
         /// <summary>
         /// An amount rounded to the cent, halves away from zero.
         /// </summary>
         public static double RoundCurrency(double amount) => Math.Round(amount, 2, MidpointRounding.AwayFromZero);
-        public static double CDZFSCTZGSJXBZDHHFNR(double amount) => RoundCurrency(amount);
+        public static double RoundAmountToCents(double amount) => RoundCurrency(amount);
 
         public static DateTime MinDate(DateTime first, DateTime second) => first < second ? first : second;
 

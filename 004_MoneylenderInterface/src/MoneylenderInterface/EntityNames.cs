@@ -12,54 +12,54 @@ namespace MoneylenderInterface
     /// </summary>
     internal static class EntityNames
     {
-        public static Guid ZSJRRGXQXBTZLCJDMPXM(this Loan loan) => loan.LoanID;
+        public static Guid GetLoanID(this Loan loan) => loan.LoanID;
         public static Guid Identifier(this Loan loan) => loan.LoanID;
         public static Guid ID(this Loan loan) => loan.LoanID;
 
-        public static DateTime DZZJRMJWFKNBZZMHBMBB(this EscrowDisbursement disbursement) => disbursement.Date;
-        public static double RFBSLQQKTLKKVDHKMGPK(this EscrowDisbursement disbursement) => disbursement.Amount;
-        public static string ZTSBNRBHJNCFVRHPDKHG(this EscrowDisbursement disbursement) => disbursement.Description;
-        public static EscrowDisbursementType GTNSLBLKRVNSSCHVFCQW(this EscrowDisbursement disbursement) => disbursement.DisbursementType;
+        public static DateTime GetDisbursementDate(this EscrowDisbursement disbursement) => disbursement.Date;
+        public static double GetDisbursementAmount(this EscrowDisbursement disbursement) => disbursement.Amount;
+        public static string GetDisbursementDescription(this EscrowDisbursement disbursement) => disbursement.Description;
+        public static EscrowDisbursementType GetDisbursementType(this EscrowDisbursement disbursement) => disbursement.DisbursementType;
 
-        public static void CDTXRRGKCBSFJKTDVKWH(this LoanEscrowSetting setting, Guid loanID) => setting.LoanID = loanID;
-        public static void RGNMXVMFRMFZKWDMNVTG(this LoanEscrowSetting setting, double amount) => setting.Amount = amount;
-        public static void XBQPJKWKBQQVTPFFFNPT(this LoanEscrowSetting setting, DateTime endDate) => setting.EndDate = endDate;
-        public static void QJCFBSMDQHNQGCHHNBTB(this LoanEscrowSetting setting, DateTime startDate) => setting.StartDate = startDate;
+        public static void SetEscrowLoanID(this LoanEscrowSetting setting, Guid loanID) => setting.LoanID = loanID;
+        public static void SetEscrowAmount(this LoanEscrowSetting setting, double amount) => setting.Amount = amount;
+        public static void SetEscrowEndDate(this LoanEscrowSetting setting, DateTime endDate) => setting.EndDate = endDate;
+        public static void SetEscrowStartDate(this LoanEscrowSetting setting, DateTime startDate) => setting.StartDate = startDate;
 
-        public static double XZQTZXSXWHJFKTZDKBLJ(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.OpeningEscrowBalance;
-        public static double NSFQVWNWWXTQVWDNHGZW(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.DepositRequired;
-        public static double HVZLHMGVQZQSWRLRPJHX(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.EscrowCharge;
-        public static DateTime KZNCTDWDMVGBCGCNCWJM(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.StartDate;
-        public static List<StatementDataManager.StatementTotalLine> PBNJNDZPZPXJXVSLGMKK(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.AnalysisLines;
-        public static void BBBZLHMQLLDDMCPDBNJG(this MoneylenderEntities.EscrowAnalysis analysis, List<StatementDataManager.StatementTotalLine> lines) => analysis.AnalysisLines = lines;
+        public static double GetOpeningEscrowBalance(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.OpeningEscrowBalance;
+        public static double GetDepositRequired(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.DepositRequired;
+        public static double GetAnalysisEscrowCharge(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.EscrowCharge;
+        public static DateTime GetAnalysisStartDate(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.StartDate;
+        public static List<StatementDataManager.StatementTotalLine> GetAnalysisLines(this MoneylenderEntities.EscrowAnalysis analysis) => analysis.AnalysisLines;
+        public static void SetAnalysisLines(this MoneylenderEntities.EscrowAnalysis analysis, List<StatementDataManager.StatementTotalLine> lines) => analysis.AnalysisLines = lines;
 
-        public static void LVBNQVCCZPXGFLVKWRNZ(this StatementDataManager.StatementTotalLine line, string debit) => line.Debit = debit;
-        public static void HNXSHVHWZPLWGBKXKVMS(this StatementDataManager.StatementTotalLine line, string credit) => line.Credit = credit;
-        public static void ZXZLNLRJTTZMGLXMVWHH(this StatementDataManager.StatementTotalLine line, string balance) => line.Balance = balance;
-        public static void JWPGVXZSTMZQKMQHZDKR(this StatementDataManager.StatementTotalLine line, string description) => line.Description = description;
+        public static void SetLineDebit(this StatementDataManager.StatementTotalLine line, string debit) => line.Debit = debit;
+        public static void SetLineCredit(this StatementDataManager.StatementTotalLine line, string credit) => line.Credit = credit;
+        public static void SetLineBalance(this StatementDataManager.StatementTotalLine line, string balance) => line.Balance = balance;
+        public static void SetLineDescription(this StatementDataManager.StatementTotalLine line, string description) => line.Description = description;
 
-        public static DateTime TDBBNVVHVGFQJPTPGTCT(this EvergreenPaymentModule.ScheduledPaymentItem item) => item.Date;
-        public static double VMLLBGMSCRDKJTNWHVLM(this EvergreenPaymentModule.ScheduledPaymentItem item) => item.Amount;
-        public static DateTime ZSQHWHTCFCNXLXCFTRSW(this Loan loan) => loan.CalculationDate;
-        public static DateTime JDJVPBSPQFKWXKJLJXWP(this Loan loan) => loan.CurrentDueDate;
-        public static double DMLVGFVLXMWFFWSCNWKR(this Loan loan) => loan.AmountDue;
+        public static DateTime GetScheduledItemDate(this EvergreenPaymentModule.ScheduledPaymentItem item) => item.Date;
+        public static double GetScheduledItemAmount(this EvergreenPaymentModule.ScheduledPaymentItem item) => item.Amount;
+        public static DateTime GetCalculationDate(this Loan loan) => loan.CalculationDate;
+        public static DateTime GetCurrentDueDate(this Loan loan) => loan.CurrentDueDate;
+        public static double GetAmountDue(this Loan loan) => loan.AmountDue;
 
-        public static Guid KLZRRSNHNZHRNXLVGCNP(this Payment payment) => payment.PaymentID;
-        public static DateTime DNVVPFRHJPHHVKTKBKZH(this Payment payment) => payment.PaymentDate;
-        public static bool VMJBJJCHPCJWFRKKVXDC(this Payment payment) => payment.Returned;
-        public static void QLVGXPNHDNFBKNVTLQPR(this Payment payment, Guid loanID) => payment.LoanID = loanID;
-        public static void XPCLLDLXJRGZRFPCLNXB(this Payment payment, DateTime date) => payment.PaymentDate = date;
-        public static void RCZMXQLTRNRKDKQKPBBW(this Payment payment, double amount) => payment.Amount = amount;
-        public static void WJGGDVXXMCZKDQSFSMSG(this Payment payment, MoneylenderEntities3.PaymentTypes type) => payment.PaymentType = type;
+        public static Guid GetPaymentID(this Payment payment) => payment.PaymentID;
+        public static DateTime GetPaymentDate(this Payment payment) => payment.PaymentDate;
+        public static bool IsPaymentReturned(this Payment payment) => payment.Returned;
+        public static void SetPaymentLoanID(this Payment payment, Guid loanID) => payment.LoanID = loanID;
+        public static void SetPaymentDate(this Payment payment, DateTime date) => payment.PaymentDate = date;
+        public static void SetPaymentAmount(this Payment payment, double amount) => payment.Amount = amount;
+        public static void AssignPaymentType(this Payment payment, MoneylenderEntities3.PaymentTypes type) => payment.PaymentType = type;
 
-        public static DateTime MTLKSHPGQFKQLFGZDKFK(this LoanTransaction transaction) => transaction.TransactionDate;
-        public static MoneylenderEntities3.RecordID CSQZKGPNQPZGBRFMVNLQ(this LoanTransaction transaction) => transaction.SourceRecordType;
-        public static double CPXRXDQXRXNFWMKNHZPT(this LoanTransaction transaction) => transaction.Amount;
+        public static DateTime GetTransactionDate(this LoanTransaction transaction) => transaction.TransactionDate;
+        public static MoneylenderEntities3.RecordID GetSourceRecordType(this LoanTransaction transaction) => transaction.SourceRecordType;
+        public static double GetTransactionAmount(this LoanTransaction transaction) => transaction.Amount;
 
-        public static void RSJKNSNFTTFKZXVWGWSZ(this LoanPaymentSetting setting, Guid loanID) => setting.LoanID = loanID;
-        public static void HKVFZKHVRLPQSXDXJLVC(this LoanPaymentSetting setting, double amount) => setting.PaymentAmount = amount;
+        public static void SetPaymentSettingLoanID(this LoanPaymentSetting setting, Guid loanID) => setting.LoanID = loanID;
+        public static void SetPaymentSettingAmount(this LoanPaymentSetting setting, double amount) => setting.PaymentAmount = amount;
 
-        public static void XVBSHCKNSFPLTNXCSDKQ(this Controls.CustomValuesVM values, Guid recordID) => values.Save(recordID);
+        public static void SaveCustomValues(this Controls.CustomValuesVM values, Guid recordID) => values.Save(recordID);
         public static string Name(this Attachment attachment) => attachment.FileName;
         public static DateTime CreationDate(this Attachment attachment) => attachment.FileDate;
         public static Guid GetFolderID(this Attachment attachment) => attachment.AttachmentFolderID;

@@ -9,7 +9,7 @@ namespace MoneylenderInterface
     /// </summary>
     public partial class MainVM
     {
-        private SmartCommand DGDDQVPJVJJHSKJZSDCG;
+        private SmartCommand customNewLoanCommand;
 
         /// <summary>
         /// Loan ▸ Custom Loan Types: the list of custom loan types; the new-loan menu is rebuilt

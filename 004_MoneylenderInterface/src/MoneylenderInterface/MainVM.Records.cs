@@ -15,11 +15,11 @@ namespace MoneylenderInterface
     /// </summary>
     public partial class MainVM
     {
-        private RelayCommand XKWHVDXQSDTTMQHNNXWQ;
+        private RelayCommand recordsMenuChoiceCommand;
 
         #region New loans
 
-        public RelayCommand RecordsMenuChoice { get => XKWHVDXQSDTTMQHNNXWQ ?? (XKWHVDXQSDTTMQHNNXWQ = new RelayCommand(DoRecordsMenuChoice)); }
+        public RelayCommand RecordsMenuChoice { get => recordsMenuChoiceCommand ?? (recordsMenuChoiceCommand = new RelayCommand(DoRecordsMenuChoice)); }
         
         void DoRecordsMenuChoice(object parameter)
         {

@@ -20,11 +20,11 @@ namespace MoneylenderInterface
     public partial class MainVM
     {
         // The Reports and Tools menus' state (MainWindowVM.cs).
-        private List<FrameworkElement> FXTXHMTFXQCCWDFSSXQX;
-        private RelayCommand HRHQXWLCHZQVDWQPZNMT;
-        private bool MLTKTZTVXMBCCJZNRFBK;
-        private RelayCommand CSWXZGZBNPSGMVLWXWWX;
-        private ProgressWindow DQFTXNSTXCXVNCSTNVKN;
+        private List<FrameworkElement> reportsMenuItems;
+        private RelayCommand doReportCommand;
+        private bool debugTesting;
+        private RelayCommand toolCommand;
+        private ProgressWindow toolProgressWindow;
         private int progressMax;
         private int progressVal;
 
@@ -93,7 +93,7 @@ namespace MoneylenderInterface
 
         private void CloseProgressWindow()
         {
-            DQFTXNSTXCXVNCSTNVKN?.Close();
+            toolProgressWindow?.Close();
         }
 
         private void StartRefresh()

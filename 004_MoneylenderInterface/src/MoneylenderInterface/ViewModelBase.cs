@@ -30,10 +30,10 @@ namespace MoneylenderInterface
         }
 
         // The spellings of the loan details panel, its dialogs and the escrow screens.
-        protected bool LTJJQQTHSVDPMVBBFXHQ<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
+        protected bool SetAndNotify<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
         protected bool SetConditionalProperty<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
         protected bool UpdateAndNotify<T>(Expression<Func<T>> property, ref T field, T value) => SetProperty(property, ref field, value);
-        protected void BVFRMFVBFKBPQHKQXVSS<T>(Expression<Func<T>> property) => OnPropertyChanged(property);
+        protected void NotifyProperty<T>(Expression<Func<T>> property) => OnPropertyChanged(property);
 
         /// <summary>
         /// Sets the property as SetProperty does and, when it changed, also notifies the properties

@@ -6,7 +6,7 @@ using Evlatia;
 
 namespace MoneylenderEntities3
 {
-    public class AmortizedLoan : KSTZFVDBFKRCGGBRGXLD
+    public class AmortizedLoan : PaymentPostingModule
     {
 
         private bool hasDueDates;
@@ -24,14 +24,14 @@ namespace MoneylenderEntities3
         {
         }
 
-        public override void Initialize(GGLVLXTZVKQPPWPMKPVM context, IPortfolioAccess portfolio, Loan loan)
+        public override void Initialize(LoanCalculatorContext context, IPortfolioAccess portfolio, Loan loan)
         {
             base.Initialize(context, portfolio, loan);
             if (loan.Closed != 0)
             {
                 closedDate = loan.ClosedDate;
             }
-            hasDueDates = context.FTBMHFNTMTJRMGZVTLDN.HasDueDates && context.FTBMHFNTMTJRMGZVTLDN.DueDates.Count > 0;
+            hasDueDates = context.CurrentEngine.HasDueDates && context.CurrentEngine.DueDates.Count > 0;
             if (loan.PaymentHoldingOverride)
             {
                 // The override ratio is a percentage, so 25 gives 0.25.
@@ -52,11 +52,11 @@ namespace MoneylenderEntities3
         {
             get
             {
-                return HSSWBJJCTDFDKKPFHHXR;
+                return NextEventDate;
             }
         }
 
-        public override void PerformTansaction(GGLVLXTZVKQPPWPMKPVM context, DateTime date)
+        public override void PerformTansaction(LoanCalculatorContext context, DateTime date)
         {
             // Held payments are released first, each on its due date, so they post before later
             // payments reach the same date.
@@ -64,18 +64,18 @@ namespace MoneylenderEntities3
             {
                 DateTime heldDate = heldDates.Dequeue();
                 Payment payment = heldPayments.Dequeue();
-                VCWPRBZRTZDLZMXPTBFD(context, payment, heldDate);
+                ApplyPaymentRecord(context, payment, heldDate);
             }
 
-            while (QNFPPXGGXFSFPFTJZZXZ < RMWNPKQVCTWTXRZWFFGQ.Count && RMWNPKQVCTWTXRZWFFGQ [ QNFPPXGGXFSFPFTJZZXZ ].PaymentDate <= date)
+            while (NextPaymentPosition < PaymentRecords.Count && PaymentRecords [ NextPaymentPosition ].PaymentDate <= date)
             {
-                Payment current = RMWNPKQVCTWTXRZWFFGQ [ QNFPPXGGXFSFPFTJZZXZ ];
+                Payment current = PaymentRecords [ NextPaymentPosition ];
 
                 // Returned payments are never held and post on the current transaction date.
                 if (current.Returned)
                 {
-                    VCWPRBZRTZDLZMXPTBFD(context, current, date);
-                    QNFPPXGGXFSFPFTJZZXZ++;
+                    ApplyPaymentRecord(context, current, date);
+                    NextPaymentPosition++;
                     continue;
                 }
 
@@ -85,9 +85,9 @@ namespace MoneylenderEntities3
                 if (hasDueDates && (current.PaymentType == PaymentTypes.Regular || current.PaymentType == PaymentTypes.InterestOnly))
                 {
                     double v = 0;
-                    var setting = context.FTBMHFNTMTJRMGZVTLDN.rpMod.HPFZMJKPFQNKMBPNSGSG(date);
+                    var setting = context.CurrentEngine.rpMod.GetPaymentSettingFor(date);
                     if (setting == null)
-                        setting = context.FTBMHFNTMTJRMGZVTLDN.rpMod.FMSZQGPMBVZNWPFWBJFJ();
+                        setting = context.CurrentEngine.rpMod.GetInitialPaymentSetting();
 
                     if (setting.PaymentMode == PaymentMode.FixedAmount)
                     {
@@ -100,19 +100,19 @@ namespace MoneylenderEntities3
                     // on or after the payment exists, and the payment would overpay the balance.
                     // With a zero ratio or a non-debit-billing mode the threshold is 0, so only a
                     // zero or negative balance can hold.
-                    if (context.DTNRXFKJDNKTZGTQKHKK.Balance <= v && context.FTBMHFNTMTJRMGZVTLDN.DueDates.Any(u => u >= current.PaymentDate) && current.Amount > context.DTNRXFKJDNKTZGTQKHKK.Balance)
+                    if (context.DueAmountAccount.Balance <= v && context.CurrentEngine.DueDates.Any(u => u >= current.PaymentDate) && current.Amount > context.DueAmountAccount.Balance)
                     {
-                        next = context.FTBMHFNTMTJRMGZVTLDN.DueDates.First(d => d >= current.PaymentDate);
+                        next = context.CurrentEngine.DueDates.First(d => d >= current.PaymentDate);
 
                         // The first due date always holds; later ones hold only if the payment is
                         // less than one period early.
-                        if (next != context.FTBMHFNTMTJRMGZVTLDN.DueDates.First())
+                        if (next != context.CurrentEngine.DueDates.First())
                         {
                             // Without two schedule dates the period defaults to 30 days; otherwise
                             // it is the gap between the first two.
                             double num = 30;
-                            if (context.FTBMHFNTMTJRMGZVTLDN.rpMod.NCHFJSSFJZMXRBPSJKFF.Count > 1)
-                                num = context.FTBMHFNTMTJRMGZVTLDN.rpMod.NCHFJSSFJZMXRBPSJKFF [ 1 ].Subtract(context.FTBMHFNTMTJRMGZVTLDN.rpMod.NCHFJSSFJZMXRBPSJKFF [ 0 ]).TotalDays;
+                            if (context.CurrentEngine.rpMod.PaymentDueDates.Count > 1)
+                                num = context.CurrentEngine.rpMod.PaymentDueDates [ 1 ].Subtract(context.CurrentEngine.rpMod.PaymentDueDates [ 0 ]).TotalDays;
                             hold = (next.Subtract(current.PaymentDate).TotalDays < num);
                         }
                         else
@@ -131,10 +131,10 @@ namespace MoneylenderEntities3
                 }
                 else
                 {
-                    VCWPRBZRTZDLZMXPTBFD(context, current, current.PaymentDate);
+                    ApplyPaymentRecord(context, current, current.PaymentDate);
                 }
 
-                QNFPPXGGXFSFPFTJZZXZ++;
+                NextPaymentPosition++;
             }
 
             var nxt = DateTime.MaxValue;
@@ -143,24 +143,24 @@ namespace MoneylenderEntities3
 
             // The next date is the earlier of the next unprocessed payment and the oldest held due
             // date.
-            if (QNFPPXGGXFSFPFTJZZXZ == RMWNPKQVCTWTXRZWFFGQ.Count)
+            if (NextPaymentPosition == PaymentRecords.Count)
             {
-                HSSWBJJCTDFDKKPFHHXR = Evlatia.Common.VBZTVVXNHHMWXJCLDKKD(DateTime.MaxValue, nxt);
+                NextEventDate = Evlatia.Common.EarlierOf(DateTime.MaxValue, nxt);
             }
             else
             {
-                HSSWBJJCTDFDKKPFHHXR = Evlatia.Common.VBZTVVXNHHMWXJCLDKKD(RMWNPKQVCTWTXRZWFFGQ [ QNFPPXGGXFSFPFTJZZXZ ].PaymentDate, nxt);
+                NextEventDate = Evlatia.Common.EarlierOf(PaymentRecords [ NextPaymentPosition ].PaymentDate, nxt);
             }
 
         }
 
 
-        public override void QuotePayoff(GGLVLXTZVKQPPWPMKPVM context, DateTime quoteDate, DateTime cutoffDate, RCSFWSBBRVKJTSXRSFVV quote)
+        public override void QuotePayoff(LoanCalculatorContext context, DateTime quoteDate, DateTime cutoffDate, QuotedPayoff quote)
         {
             base.QuotePayoff(context, quoteDate, cutoffDate, quote);
             // Every non-escrow payment dated after the cutoff counts as suspended, whether or not
             // it was held.
-            foreach (Payment payment in RMWNPKQVCTWTXRZWFFGQ.Where(p => p.PaymentDate > cutoffDate && !(p.PaymentType == PaymentTypes.EscrowOnly)))
+            foreach (Payment payment in PaymentRecords.Where(p => p.PaymentDate > cutoffDate && !(p.PaymentType == PaymentTypes.EscrowOnly)))
             {
                 quote.SuspendedPayments += payment.Amount;
             }

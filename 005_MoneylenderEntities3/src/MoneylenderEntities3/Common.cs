@@ -24,14 +24,14 @@ namespace MoneylenderEntities3
         public static Preferences GlobalSettings => Settings;
         public static Preferences Defaults => Settings;
         public static Preferences NumberFormats => Settings;
-        public static Preferences BCJHGKQRGVKJCPDDBFFX => Settings;
+        public static Preferences OpenPortfolioSettings => Settings;
 
         /// <summary>
         /// The version of the running entities, stamped into saved settings.
         /// </summary>
         public static Version ApplicationVersion => typeof(Common).Assembly.GetName().Version;
         public static Version Version => ApplicationVersion;
-        public static Version KQNMGRVNXKJSTGWWWBFG => ApplicationVersion;
+        public static Version EntitiesVersion => ApplicationVersion;
 
         public static string CurrencyStringFormat => Settings.CurrencyStringFormat;
         public static string CurrencyStringTaxFormat => Settings.CurrencyStringTaxFormat;
@@ -51,12 +51,12 @@ namespace MoneylenderEntities3
         // Dates and copies the calculator takes from here.
         public static DateTime MinDate(DateTime first, DateTime second) => Evlatia.Common.MinDate(first, second);
         public static DateTime Min(DateTime first, DateTime second) => Evlatia.Common.MinDate(first, second);
-        public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) => Evlatia.Common.MaxDate(first, second);
+        public static DateTime LaterOf(DateTime first, DateTime second) => Evlatia.Common.MaxDate(first, second);
 
         /// <summary>
         /// Copies the public properties of source to target, except the names listed.
         /// </summary>
-        public static void BTMKFLVFKMJPJJCJXJHG(object source, object target, string[] except)
+        public static void CopyPublicProperties(object source, object target, string[] except)
         {
             foreach (var property in source.GetType().GetProperties())
             {

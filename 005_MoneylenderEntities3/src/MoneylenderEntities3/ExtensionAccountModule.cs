@@ -105,9 +105,9 @@ namespace MoneylenderEntities3
 					{
 						DateTime scheduleEnd = Evlatia.Common.LGLZHZFZFVQFDMSJQBXV(lastDate, farFuture);
 
-						List<DateTime> dates = Evlatia.Scheduling.ScheduleManager.GTHKXGZPPSQTWNWBJZWL(setting, scheduleEnd);
+						List<DateTime> dates = Evlatia.Scheduling.ScheduleManager.GetOccurrencesUntil(setting, scheduleEnd);
 
-						Evlatia.Scheduling.ScheduleManager.ZQGFLXZCTGCXNQCXTQBK(dates, startDate, scheduleEnd);
+						Evlatia.Scheduling.ScheduleManager.KeepDatesBetween(dates, startDate, scheduleEnd);
 
 						foreach (DateTime date in dates)
 						{

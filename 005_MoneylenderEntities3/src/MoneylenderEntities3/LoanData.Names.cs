@@ -15,11 +15,11 @@ namespace MoneylenderEntities3
 
         public List<Records.LoanTransaction> GetTransactions(Records.AccountType account) => AccountTransactions(account);
         public List<Records.LoanTransaction> Transactions(Records.AccountType account) => AccountTransactions(account);
-        public List<Records.LoanTransaction> HSPWCTMMTQFVJTSSRFTH(Records.AccountType account) => AccountTransactions(account);
-        public List<Records.LoanTransaction> GCPZBRNBFKRWSBLFFXBW(Records.AccountType account) => AccountTransactions(account);
-        public void HNTCPNPJSDCQHVRVSLJZ(List<Records.Payment> payments) => AdjustPaymentList(payments);
-        public void MLLMHHSKGNRQKHWNRLPP(List<Records.Payment> payments) => SetPaymentCollection(payments);
-        public IPortfolioAccess RXSGPCKVHNJLGHRQFHTW => Access;
+        public List<Records.LoanTransaction> TransactionsForAccount(Records.AccountType account) => AccountTransactions(account);
+        public List<Records.LoanTransaction> AccountTransactionList(Records.AccountType account) => AccountTransactions(account);
+        public void ReplacePaymentsClearEscrow(List<Records.Payment> payments) => AdjustPaymentList(payments);
+        public void ReplacePaymentsOnly(List<Records.Payment> payments) => SetPaymentCollection(payments);
+        public IPortfolioAccess LoanPortfolio => Access;
 
         // The names the Tools menu's bulk changes read the loan and its settings by.
         public Records.Loan GetBaseSetting() => Loan;

@@ -15,10 +15,10 @@ namespace MoneylenderEntities3
         private List<Records.Attachment> attachments;
         private List<Records.AttachmentFolder> attachmentfolders;
 
-        public List<Records.Payment> CRJKFKHWWCSDZPHHVBBV() => Payments;
-        public List<Records.LoanPaymentSetting> RKJZCBRWMMBWJQGMKNTS() => RegularPayments;
-        public Records.Borrower DBWTHRKPZDMVGLLPWNPN() => ServicingBorrower;
-        public Records.Lender XLSSFCTFHTXXBHZBZXBV() => ServicingLender;
+        public List<Records.Payment> GetLoanPayments() => Payments;
+        public List<Records.LoanPaymentSetting> getRegularPaymentMods() => RegularPayments;
+        public Records.Borrower GetServicingBorrower() => ServicingBorrower;
+        public Records.Lender GetServicingLender() => ServicingLender;
         public List<Records.LoanPrincipalSetting> getPrincipalMods() => Principal;
         public List<Records.LoanAdjustment> getAdjustmentMods() => Adjustments;
         public List<Records.LoanInterestSetting> getInterestRateMods() => Rates;

@@ -82,7 +82,7 @@ namespace MoneylenderEntities3
                 // The comparison is by calendar date, so the work runs at most once per day.
                 if (portfolio.PortfolioSettings.LastCalculation < now)
                 {
-                    DateTime horizonDate = Evlatia.Common.PMTWZCNRHDDXJFKSPMPR(now, now.AddDays(portfolio.PortfolioSettings.DaysUntilCalculationHorizon));
+                    DateTime horizonDate = Evlatia.Common.LaterOf(now, now.AddDays(portfolio.PortfolioSettings.DaysUntilCalculationHorizon));
                     if (portfolio.ConnectionState != PortfolioConnectionStates.Open)
                     {
                         // Returning ends the thread, and no later daily runs happen until Start is
@@ -92,7 +92,7 @@ namespace MoneylenderEntities3
                     var loans = portfolio.Read<Records.Loan>().OrderBy(loan => loan.AccountNumber);
                     int count = loans.Count();
                     int processed = 0;
-                    HTKRPMFLMFMMQMMVKMDG portfolioFile = portfolio as HTKRPMFLMFMMQMMVKMDG;
+                    FileBasedPortfolio portfolioFile = portfolio as FileBasedPortfolio;
                     // The log name is derived from the portfolio file name by swapping its
                     // extension for the suffix.
                     string logPath = portfolioFile.FileName.Replace(".mlp3", "_refresh_errors.log");
@@ -124,7 +124,7 @@ namespace MoneylenderEntities3
                        progressChanged?.Invoke((int)Math.Min(100.0, processed * 100 / count), true);
                        if (loan.CalculatedThrough < horizonDate)
                        {
-                           DateTime calculationDate = Evlatia.Common.VBZTVVXNHHMWXJCLDKKD(portfolio.PortfolioSettings.LastCalculation, loan.CalculatedThrough);
+                           DateTime calculationDate = Evlatia.Common.EarlierOf(portfolio.PortfolioSettings.LastCalculation, loan.CalculatedThrough);
                            // Wait returns false after the timeout while the task itself keeps
                            // running; the loop then moves on to other loans.
                            if (!Task.Run(() =>

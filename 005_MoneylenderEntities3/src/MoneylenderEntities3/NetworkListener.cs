@@ -17,18 +17,18 @@ namespace MoneylenderEntities3
     {
         private readonly IPortfolioAccess portfolio;
         private readonly Dictionary<ClientConnection, PortfolioProtocol> logins = new Dictionary<ClientConnection, PortfolioProtocol>();
-        private readonly List<SCXTDLBSVWKNNFKCZTNR> notices = new List<SCXTDLBSVWKNNFKCZTNR>();
+        private readonly List<PortfolioNoticeTask> notices = new List<PortfolioNoticeTask>();
         private MultitaskServer server;
         private ApiRequestHandler api;
 
         public NetworkListener(IPortfolioAccess portfolio)
         {
             this.portfolio = portfolio;
-            portfolio.LoanRecalculated += id => Announce(n => n.LPTFZMFNTBDLZTPLQGCW(id));
-            portfolio.LoanAdded += id => Announce(n => n.KBQLFNJVJLJDXHLBHHGD(id));
-            portfolio.LoanDeleted += id => Announce(n => n.NHHDDKCTBTXBKSZVCJXC(id));
-            portfolio.NoteCompleted += id => Announce(n => n.NFNZMZDJBBRNFBWRDHVS(id));
-            portfolio.SettingsChanged += (sender, settings) => Announce(n => n.BDNXGZHGFQLTWQHNMZHR(settings));
+            portfolio.LoanRecalculated += id => Announce(n => n.SendLoanModified(id));
+            portfolio.LoanAdded += id => Announce(n => n.SendLoanAdded(id));
+            portfolio.LoanDeleted += id => Announce(n => n.SendLoanDeleted(id));
+            portfolio.NoteCompleted += id => Announce(n => n.SendNoteCompleted(id));
+            portfolio.SettingsChanged += (sender, settings) => Announce(n => n.SendPortfolioSettings(settings));
         }
 
         /// <summary>
@@ -73,8 +73,8 @@ namespace MoneylenderEntities3
             var login = new PortfolioProtocol(portfolio, connection);
             login.PermissionsChanged += (sender, e) =>
             {
-                var notice = new SCXTDLBSVWKNNFKCZTNR();
-                notice.TCSVVNPKMHZHPXVXJBFV();
+                var notice = new PortfolioNoticeTask();
+                notice.EnableNotices();
                 connection.RegisterService(notice);
                 lock (notices)
                     notices.Add(notice);
@@ -95,7 +95,7 @@ namespace MoneylenderEntities3
             return login != null && login.CurrentPermission.HasFlag(UserPermissions.Login) ? task(login) : null;
         }
 
-        private void Announce(Action<SCXTDLBSVWKNNFKCZTNR> send)
+        private void Announce(Action<PortfolioNoticeTask> send)
         {
             lock (notices)
             {

@@ -26,7 +26,7 @@ namespace MoneylenderEntities3
         private readonly PortfolioProtocol login = new PortfolioProtocol();
         private readonly ModernTaskProvider tasks = new ModernTaskProvider();
         private readonly RecordsConnection records = new RecordsConnection();
-        private readonly SCXTDLBSVWKNNFKCZTNR notices;
+        private readonly PortfolioNoticeTask notices;
         private Preferences settings = new Preferences();
         private PortfolioConnectionStates connectionState = PortfolioConnectionStates.NotOpen;
         private string hostName;
@@ -35,7 +35,7 @@ namespace MoneylenderEntities3
 
         public NetworkPortfolioClient()
         {
-            notices = new SCXTDLBSVWKNNFKCZTNR(this);
+            notices = new PortfolioNoticeTask(this);
         }
 
         public event LoanEventHandler LoanRecalculated;
@@ -295,12 +295,12 @@ namespace MoneylenderEntities3
 
         #region Change notices from the host
 
-        internal void STWTLHSKNVPTTCDHBDGL(Guid loanID) => LoanRecalculated?.Invoke(loanID);
-        internal void MSVKPSXWMVBNFFMXVKRJ(Guid loanID) => LoanAdded?.Invoke(loanID);
-        internal void FFMLBKZMXXRVQNRSPJMF(Guid loanID) => LoanDeleted?.Invoke(loanID);
-        internal void KRLHZHCVRGHQCSSQNQRS(Guid noteID) => NoteCompleted?.Invoke(noteID);
+        internal void RaiseLoanRecalculated(Guid loanID) => LoanRecalculated?.Invoke(loanID);
+        internal void RaiseLoanAdded(Guid loanID) => LoanAdded?.Invoke(loanID);
+        internal void RaiseLoanDeleted(Guid loanID) => LoanDeleted?.Invoke(loanID);
+        internal void RaiseNoteCompleted(Guid noteID) => NoteCompleted?.Invoke(noteID);
 
-        internal void JVSTPKKLKNPTTWWKLGNV(Preferences newSettings)
+        internal void ApplyHostSettings(Preferences newSettings)
         {
             settings = newSettings;
             SettingsChanged?.Invoke(this, newSettings);

@@ -122,9 +122,9 @@ namespace MoneylenderEntities3
 					{
 						DateTime scheduleEnd = Evlatia.Common.LGLZHZFZFVQFDMSJQBXV(lastDate, farFuture);
 
-						List<DateTime> dates = Evlatia.Scheduling.ScheduleManager.GTHKXGZPPSQTWNWBJZWL(fee, scheduleEnd);
+						List<DateTime> dates = Evlatia.Scheduling.ScheduleManager.GetOccurrencesUntil(fee, scheduleEnd);
 
-						Evlatia.Scheduling.ScheduleManager.ZQGFLXZCTGCXNQCXTQBK(dates, startDate, scheduleEnd);
+						Evlatia.Scheduling.ScheduleManager.KeepDatesBetween(dates, startDate, scheduleEnd);
 
 						foreach (DateTime date in dates)
 						{

@@ -58,7 +58,7 @@ namespace MoneylenderService3
             this.AddTemplateTag(borrowerKeyName + "Company", "The " + borrowerType + " borrower's company.", null);
             // Birthday is the only borrower tag given a format, the same date format used by Today
             // and TargetDate.
-            this.AddTemplateTag(borrowerKeyName + "Birthday", "The " + borrowerType + " borrower's birthday.", DWTZQGBXSKGJWLCLPLRX);
+            this.AddTemplateTag(borrowerKeyName + "Birthday", "The " + borrowerType + " borrower's birthday.", dateTagFormat);
             this.AddTemplateTag(borrowerKeyName + "Notes", "The contents of the Notes field for the " + borrowerType + " borrower.", null);
             this.AddTemplateTag(borrowerKeyName + "DayPhone", "The " + borrowerType + " borrower's daytime phone number.", null);
             this.AddTemplateTag(borrowerKeyName + "EveningPhone", "The " + borrowerType + " borrower's evening phone number.", null);
@@ -121,8 +121,8 @@ namespace MoneylenderService3
             this.AddTemplateTag("GracePeriod", "The portfolio default grace period in days.  This is different from the <LoanGracePeriod> which is the grace period on specific loans.", null);
             this.AddTemplateTag("PageNumber", "The current page number.", null);
             this.AddTemplateTag("TotalPages", "The total number of pages in the template.", null);
-            this.AddTemplateTag("Today", "Statement / Printing Date", DWTZQGBXSKGJWLCLPLRX);
-            this.AddTemplateTag("TargetDate", "Date used for determining the current borrowers, lenders, and other values on the statement.", DWTZQGBXSKGJWLCLPLRX);
+            this.AddTemplateTag("Today", "Statement / Printing Date", dateTagFormat);
+            this.AddTemplateTag("TargetDate", "Date used for determining the current borrowers, lenders, and other values on the statement.", dateTagFormat);
             this.AddTemplateTag("ThisYear", "The Current Year, determined from the target for printing statements.", null);
             this.AddTemplateTag("LastYear", "The Previous Year.  One less than the value for <ThisYear>.", null);
             this.AddTemplateTag("LastYearShort", "Last two digits of the previous year.", null);
@@ -147,7 +147,7 @@ namespace MoneylenderService3
         private void UsePayoffTags()
         {
             this.AddTemplateTag("PayoffBalanceAmount", "The overall balance used to generate the payoff quote.", Common.CurrencyStringFormat);
-            this.AddTemplateTag("PayoffBalanceDate", "The date for the overall balance used to generate the payoff quote.", DWTZQGBXSKGJWLCLPLRX);
+            this.AddTemplateTag("PayoffBalanceDate", "The date for the overall balance used to generate the payoff quote.", dateTagFormat);
             this.AddTemplateTag("PayoffPerDiemInterest", "The amount of interest that accrues daily as of the payoff date.", Common.CurrencyStringFormat);
             this.AddTemplateTag("PayoffDailyInterestAmount", "The amount of the per-diem in terest that is added to the balance for the payoff quote.", Common.CurrencyStringFormat);
             this.AddTemplateTag("PayoffDailyInterestDescription", "A detailed description of the per-diem interest added to the balance for this payoff quote.", null);
@@ -155,7 +155,7 @@ namespace MoneylenderService3
             this.AddTemplateTag("PayoffPenaltyDescription", "A description of the penalty that applies and triggers the amount added to the payoff quote.", null);
             this.AddTemplateTag("PayoffNegativeEscrowAmount", "Any negative escrow balance that will need to be collected to close the escrow account.", Common.CurrencyStringFormat);
             this.AddTemplateTag("PayoffAmount", "The amount needed to pay the account in full by the specified date.", Common.CurrencyStringFormat);
-            this.AddTemplateTag("PayoffDate", "The date the payoff payment must be received by to pay off the loan in full.", DWTZQGBXSKGJWLCLPLRX);
+            this.AddTemplateTag("PayoffDate", "The date the payoff payment must be received by to pay off the loan in full.", dateTagFormat);
             this.AddTemplateTag("PayoffSuspendedPayments", "The amount of all payment that were applied after the balance date on the loan, and have been subtracted from the total payoff amount.", Common.CurrencyStringFormat);
             this.AddTemplateTag("PayoffAmountMinusEscrow", "The full payoff amount minus the current escrow balance.", Common.CurrencyStringFormat);
             this.AddTemplateTag("PayoffPrincipalBalance", "The principal balance on the loan for the payoff.", Common.CurrencyStringFormat);
@@ -188,7 +188,7 @@ namespace MoneylenderService3
             this.AddTemplateTag("CheckAmountWrittenFraction", "The fractional amount of the check, written out in words.", null);
             this.AddTemplateTag("CheckAmountWhole", "The whole currency amount of the check as a number.", null);
             this.AddTemplateTag("CheckAmountFraction", "The fractional amount of the check as a number.", null);
-            this.AddTemplateTag("CheckDate", "Date of the check as set in the underlying record.  To always use the current date use the <Today> tag.", DWTZQGBXSKGJWLCLPLRX);
+            this.AddTemplateTag("CheckDate", "Date of the check as set in the underlying record.  To always use the current date use the <Today> tag.", dateTagFormat);
             this.AddTemplateTag("CheckPayToTheOrderOf", "Payee name - recipient of funds.", null);
             this.AddTemplateTag("CheckNumber", "The number of the check being printed.", null);
             this.AddTemplateTag("CheckNote", "Information to be written on the Notes line of the check.", null);

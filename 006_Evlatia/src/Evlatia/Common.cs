@@ -10,7 +10,7 @@ namespace Evlatia
         /// <summary>
         /// Writes a length as a 7-bit variable-length number, the form BinaryWriter uses for string lengths.
         /// </summary>
-        public static byte[] RFPBDMJWXTGZWCLRQGRT(uint value)
+        public static byte[] Encode7BitLength(uint value)
         {
             var bytes = new System.Collections.Generic.List<byte>(5);
             while (value >= 0x80)
@@ -23,9 +23,9 @@ namespace Evlatia
         }
 
         /// <summary>
-        /// Reads a 7-bit variable-length number written by RFPBDMJWXTGZWCLRQGRT and moves offset past it.
+        /// Reads a 7-bit variable-length number written by Encode7BitLength and moves offset past it.
         /// </summary>
-        public static uint FHFNBVZQGRVMLVMTMTQR(byte[] data, ref int offset)
+        public static uint Decode7BitLength(byte[] data, ref int offset)
         {
             uint value = 0;
             int shift = 0;
@@ -41,11 +41,11 @@ namespace Evlatia
     
 
         /// <summary>
-        /// The 7-bit variable-length form of a length (same as RFPBDMJWXTGZWCLRQGRT).
+        /// The 7-bit variable-length form of a length (same as Encode7BitLength).
         /// </summary>
         public static byte[] Compress(uint value)
         {
-            return RFPBDMJWXTGZWCLRQGRT(value);
+            return Encode7BitLength(value);
         }
 
         /// <summary>
@@ -145,12 +145,12 @@ namespace Evlatia
         }
 
         // Names the loan calculator and the refresh scheduler call.
-        public static DateTime VBZTVVXNHHMWXJCLDKKD(DateTime first, DateTime second) { return MinDate(first, second); }
-        public static DateTime PMTWZCNRHDDXJFKSPMPR(DateTime first, DateTime second) { return MaxDate(first, second); }
+        public static DateTime EarlierOf(DateTime first, DateTime second) { return MinDate(first, second); }
+        public static DateTime LaterOf(DateTime first, DateTime second) { return MaxDate(first, second); }
 
         // Names the loan details panel, its dialogs and the escrow screens give the copy and the
         // earlier date.
-        public static void BTMKFLVFKMJPJJCJXJHG(object source, object target) { CopyProperties(source, target); }
+        public static void CopyPublicProperties(object source, object target) { CopyProperties(source, target); }
         public static void CopyAllFields(object source, object target) { CopyProperties(source, target); }
         public static void OverwriteObject(object source, object target) { CopyProperties(source, target); }
         public static void copyobject(object source, object target) { CopyProperties(source, target); }

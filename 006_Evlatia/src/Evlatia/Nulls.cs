@@ -35,7 +35,7 @@ namespace Evlatia
         /// <summary>
         /// The value's text, or "" for null (the name the Metro 2 builder calls).
         /// </summary>
-        public static string MDKZDNTTVKFGHSFTRRSZ(object value)
+        public static string TextOrEmpty(object value)
         {
             return Nullify(value);
         }
@@ -44,7 +44,7 @@ namespace Evlatia
         /// The value as a whole number (numbers rounded, text of digits read), or 0 for null or
         /// a value that is no number.
         /// </summary>
-        public static long BQVNJFQMVVPLFPCNHPLD(object value)
+        public static long ToWholeNumber(object value)
         {
             try
             {

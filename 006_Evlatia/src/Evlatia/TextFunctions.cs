@@ -253,7 +253,7 @@ namespace Evlatia
         /// <summary>
         /// The program's shared pseudo-random generator (delays, sample values).
         /// </summary>
-        public static Random RMWZBMWBRXJFKPZMMHKZ() => s_random;
+        public static Random GetSharedRandom() => s_random;
         public static Random Random => s_random;
 
         /// <summary>

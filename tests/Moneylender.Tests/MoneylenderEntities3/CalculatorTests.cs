@@ -207,7 +207,7 @@ namespace Moneylender.Tests.MoneylenderEntities3
         {
             var loan = NewLoan(LoanType.Amortized);
             Pay(loan, Feb1, 88.85); Pay(loan, Mar1, 88.85);
-            var quote = CalculatorManager.RXHPRGLQBRCTJLHSGFDR(portfolio, loan).KMLKDHHJKXHHKSTZQJGD(new DateTime(2024, 3, 16), false, false);
+            var quote = CalculatorManager.GetLoanCalculator(portfolio, loan).CalculatePayoffQuote(new DateTime(2024, 3, 16), false, false);
             // 15 days on 841.51 at 12%/365 = 4.1499 -> 4.14.
             Assert.Equal(841.51, quote.OverallBalance, 2);
             Assert.Equal(4.14, quote.DailyInterest, 2);

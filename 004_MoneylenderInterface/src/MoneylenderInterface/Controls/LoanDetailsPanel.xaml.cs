@@ -19,13 +19,13 @@ namespace MoneylenderInterface.Controls
     using System.Linq;
     using System.Windows;
 
-    public partial class LoanDetailsPanelVM : RCWBLRXZCLWXTDPWVFJL
+    public partial class LoanDetailsPanelVM : BindableViewModelBase
     {
         /// <summary>
         /// Returns without doing anything when no loan is loaded, so the dialog never opens on an
         /// empty panel.
         /// </summary>
-        public void RLBXBHXKKXTHZCBFWXXL() // EditLoan
+        public void EditLoanDetails() // EditLoan
         {
             if (Loan == null)
                 return;
@@ -33,31 +33,31 @@ namespace MoneylenderInterface.Controls
             // The dialog edits a copy, so cancelling leaves the bound Loan untouched. The copy is
             // written back into Loan only after the dialog returns true.
             var newLoan = new Loan();
-            Evlatia.Common.BTMKFLVFKMJPJJCJXJHG(Loan, newLoan);
-            var newLoanVM = new QTVNQGCZHJCZLDNNFDDM(XQWPJMRFJSXKSBHTDVZL, newLoan);
+            Evlatia.Common.CopyPublicProperties(Loan, newLoan);
+            var newLoanVM = new NewLoanWizardModel(panelPortfolio, newLoan);
 
-            var result = Common.ShowDialog(() => new MoneylenderInterface.Views.Loan.LoanDialog(), newLoanVM, LQTLVZJLDNRCBHSHNRND);
+            var result = Common.ShowDialog(() => new MoneylenderInterface.Views.Loan.LoanDialog(), newLoanVM, ownerWindow);
 
             if (result == true)
             {
                 // The edits are copied back into the existing Loan instance rather than replacing
                 // it, so anything still holding that reference sees the new values.
-                Evlatia.Common.BTMKFLVFKMJPJJCJXJHG(newLoan, Loan);
-                ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Write(Loan);
+                Evlatia.Common.CopyPublicProperties(newLoan, Loan);
+                ((IDataConnector)panelPortfolio).Write(Loan);
                 // Custom values are saved against the loan's key after the loan itself is written.
                 // The recalculation then runs on the stored data.
-                newLoanVM.Customs.XVBSHCKNSFPLTNXCSDKQ(Loan.ZSJRRGXQXBTZLCJDMPXM());
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.ZSJRRGXQXBTZLCJDMPXM());
+                newLoanVM.Customs.SaveCustomValues(Loan.GetLoanID());
+                panelPortfolio.calculateLoan(Loan.GetLoanID());
                 // Escrow availability is re-evaluated after the edit, because the edited loan may
                 // now qualify or stop qualifying.
-                CanEscrow = CalculatorManager.KSRSWPRVJMMWBSSPGMZJ(Loan);
+                CanEscrow = CalculatorManager.IsAmortizingLoan(Loan);
             }
         }
 
-        void KZKBFMJSRMHQGWDBMRQJ() // ManageEscrow
+        void OpenEscrowManager() // ManageEscrow
         {
-            var evm = new ManageEscrowAccountVM(XQWPJMRFJSXKSBHTDVZL, Loan);
-            Common.ShowDialog(() => new ManageEscrowAccount(), evm, LQTLVZJLDNRCBHSHNRND);
+            var evm = new ManageEscrowAccountVM(panelPortfolio, Loan);
+            Common.ShowDialog(() => new ManageEscrowAccount(), evm, ownerWindow);
         }
 
         /// <summary>
@@ -65,41 +65,41 @@ namespace MoneylenderInterface.Controls
         /// date order, runs of missed due dates and late fees are collapsed, and the result is set
         /// on Payments newest first.
         /// </summary>
-        void NDLJSNFSRZZXNCPRCBSN() // BuildTimeline
+        void BuildPaymentHistory() // BuildTimeline
         {
-            LoanDetailsPanelVM.NKCFSNLDBCJQTVSGGGHJ m = new LoanDetailsPanelVM.NKCFSNLDBCJQTVSGGGHJ(); // timeline 
+            LoanDetailsPanelVM.PaymentHistoryMerge m = new LoanDetailsPanelVM.PaymentHistoryMerge(); // timeline 
 
-            CSGCSRDQRHLLDKVJZVQZ tl = new CSGCSRDQRHLLDKVJZVQZ(XQWPJMRFJSXKSBHTDVZL, Loan); // timeline
+            LoanRecordSet tl = new LoanRecordSet(panelPortfolio, Loan); // timeline
             // The merge below walks this list once through the shared index. It relies on the
             // timeline and the payments both coming in ascending date order.
-            m.PKNBZPVZLGKVWVZVGTXD = tl.HSPWCTMMTQFVJTSSRFTH(AccountType.AmountDue);
+            m.TimelinePostings = tl.TransactionsForAccount(AccountType.AmountDue);
 
-            m.TCQPLDKJVMGFRPTZFFJS = 0;
+            m.PostingIndex = 0;
 
 
-            List<GHLRNBNTXVPNLWKZRHSX> loanTransactions = new List<GHLRNBNTXVPNLWKZRHSX>();
+            List<TransactionLineItem> loanTransactions = new List<TransactionLineItem>();
 
             bool paymentEffectLate;
 
-            foreach (Payment payment in KXVPSJTQFZDSRVMJWLTJ.CRJKFKHWWCSDZPHHVBBV())
+            foreach (Payment payment in loanRecords.GetLoanPayments())
             {
                 // Timeline entries dated on or before this payment are emitted first. An event on
                 // the same day as a payment is therefore listed ahead of it in the oldest-first
                 // list.
-                while (m.TCQPLDKJVMGFRPTZFFJS < m.PKNBZPVZLGKVWVZVGTXD.Count 
-                    && m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].MTLKSHPGQFKQLFGZDKFK() <= payment.DNVVPFRHJPHHVKTKBKZH())
+                while (m.PostingIndex < m.TimelinePostings.Count 
+                    && m.TimelinePostings[m.PostingIndex].GetTransactionDate() <= payment.GetPaymentDate())
                 {
 
-                    RecordID id = m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].CSQZKGPNQPZGBRFMVNLQ();
+                    RecordID id = m.TimelinePostings[m.PostingIndex].GetSourceRecordType();
                     switch (id)
                     {
                         case RecordID.LoanLateFeeSetting:
-                            var Late = new GHLRNBNTXVPNLWKZRHSX() { Late = true };
-                            Late.Description = "Late fee on " + m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].MTLKSHPGQFKQLFGZDKFK().ToShortDateString();
+                            var Late = new TransactionLineItem() { Late = true };
+                            Late.Description = "Late fee on " + m.TimelinePostings[m.PostingIndex].GetTransactionDate().ToShortDateString();
                             var charge = Late;
                             // A late fee is flagged as waived when any timeline entry matches the
                             // model's waiver predicate.
-                            charge.Waived = m.PKNBZPVZLGKVWVZVGTXD.Any(m.RCJMNZTWDWLLLZCFQMNB);
+                            charge.Waived = m.TimelinePostings.Any(m.WaivesLateFee);
                             if (charge.Waived)
                             {
                                 charge.Description += " (waived)";
@@ -113,24 +113,24 @@ namespace MoneylenderInterface.Controls
 
                             // A non-positive value on the due-date entry counts as nothing owed,
                             // so no missed row is added.
-                            if (m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].CPXRXDQXRXNFWMKNHZPT() > 0.0)
+                            if (m.TimelinePostings[m.PostingIndex].GetTransactionAmount() > 0.0)
                             {
                                 // Scans forward to the next deciding entry. A Payoff, or an entry
                                 // with a non-positive value, means the due date was covered.
                                 // Reaching another Principal entry first, or the end of the list,
                                 // leaves it reported as missed.
-                                for (int j = m.TCQPLDKJVMGFRPTZFFJS + 1; j < m.PKNBZPVZLGKVWVZVGTXD.Count; j++)
+                                for (int j = m.PostingIndex + 1; j < m.TimelinePostings.Count; j++)
                                 {
-                                    if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.Loan)
+                                    if (m.TimelinePostings[j].GetSourceRecordType() == RecordID.Loan)
                                     {
                                         paymentEffectLate = true;
                                         break;
                                     }
-                                    else if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.LoanPaymentSetting)
+                                    else if (m.TimelinePostings[j].GetSourceRecordType() == RecordID.LoanPaymentSetting)
                                     {
                                         break;
                                     }
-                                    else if (m.PKNBZPVZLGKVWVZVGTXD[j].CPXRXDQXRXNFWMKNHZPT() <= 0.0)
+                                    else if (m.TimelinePostings[j].GetTransactionAmount() <= 0.0)
                                     {
                                         paymentEffectLate = true;
                                         break;
@@ -144,7 +144,7 @@ namespace MoneylenderInterface.Controls
 
                             if (!paymentEffectLate)
                             {
-                                loanTransactions.Add(new GHLRNBNTXVPNLWKZRHSX() { Missed = true, Description = "No payments for the " + m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].MTLKSHPGQFKQLFGZDKFK().ToShortDateString() + " due date" });
+                                loanTransactions.Add(new TransactionLineItem() { Missed = true, Description = "No payments for the " + m.TimelinePostings[m.PostingIndex].GetTransactionDate().ToShortDateString() + " due date" });
 
                             }
                             break;
@@ -152,50 +152,50 @@ namespace MoneylenderInterface.Controls
 
                     // The index always advances, including for record types the switch ignores, so
                     // every timeline entry is consumed exactly once.
-                    m.TCQPLDKJVMGFRPTZFFJS++;
+                    m.PostingIndex++;
                 }
 
                 // The payment row is added after the timeline events that precede or share its
                 // date.
-                loanTransactions.Add(new GHLRNBNTXVPNLWKZRHSX(payment));
+                loanTransactions.Add(new TransactionLineItem(payment));
             }
 
             // Timeline events after the last payment are still emitted, but only those strictly
             // before the loan's cut-off date. This lets trailing missed due dates and late fees
             // show up.
-            while (m.TCQPLDKJVMGFRPTZFFJS < m.PKNBZPVZLGKVWVZVGTXD.Count 
-                && m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].MTLKSHPGQFKQLFGZDKFK() < Loan.ZSQHWHTCFCNXLXCFTRSW())
+            while (m.PostingIndex < m.TimelinePostings.Count 
+                && m.TimelinePostings[m.PostingIndex].GetTransactionDate() < Loan.GetCalculationDate())
             {
                 // This applies the same missed and late-fee rules as the loop above, for events
                 // with no later payment.
-                RecordID id = m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].CSQZKGPNQPZGBRFMVNLQ();
+                RecordID id = m.TimelinePostings[m.PostingIndex].GetSourceRecordType();
                 switch (id)
                 {
                     case RecordID.LoanLateFeeSetting:
-                        var Late = new GHLRNBNTXVPNLWKZRHSX() { Late = true };
-                        Late.Description = "Late fee on " + m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].MTLKSHPGQFKQLFGZDKFK().ToShortDateString();
+                        var Late = new TransactionLineItem() { Late = true };
+                        Late.Description = "Late fee on " + m.TimelinePostings[m.PostingIndex].GetTransactionDate().ToShortDateString();
                         var charge = Late;
-                        charge.Waived = m.PKNBZPVZLGKVWVZVGTXD.Any(m.GGDTTTVPKKRGLHSSLMSD);
+                        charge.Waived = m.TimelinePostings.Any(m.IsLateFeeWaiver);
                         if (charge.Waived)
                             charge.Description += " (waived)";
                         loanTransactions.Add(charge);
                         break;
                     case RecordID.LoanPaymentSetting:
                         bool effectLate = false;
-                        if (m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].CPXRXDQXRXNFWMKNHZPT() > 0.0)
+                        if (m.TimelinePostings[m.PostingIndex].GetTransactionAmount() > 0.0)
                         {
-                            for (int j = m.TCQPLDKJVMGFRPTZFFJS + 1; j < m.PKNBZPVZLGKVWVZVGTXD.Count; j++)
+                            for (int j = m.PostingIndex + 1; j < m.TimelinePostings.Count; j++)
                             {
-                                if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.Loan)
+                                if (m.TimelinePostings[j].GetSourceRecordType() == RecordID.Loan)
                                 {
                                     effectLate = true;
                                     break;
                                 }
-                                else if (m.PKNBZPVZLGKVWVZVGTXD[j].CSQZKGPNQPZGBRFMVNLQ() == RecordID.LoanPaymentSetting)
+                                else if (m.TimelinePostings[j].GetSourceRecordType() == RecordID.LoanPaymentSetting)
                                 {
                                     break;
                                 }
-                                else if (m.PKNBZPVZLGKVWVZVGTXD[j].CPXRXDQXRXNFWMKNHZPT() <= 0.0)
+                                else if (m.TimelinePostings[j].GetTransactionAmount() <= 0.0)
                                 {
                                     effectLate = true;
                                     break;
@@ -208,11 +208,11 @@ namespace MoneylenderInterface.Controls
                         }
                         if (!effectLate)
                         {
-                            loanTransactions.Add(new GHLRNBNTXVPNLWKZRHSX() { Missed = true, Description = "No payments for the " + m.PKNBZPVZLGKVWVZVGTXD[m.TCQPLDKJVMGFRPTZFFJS].MTLKSHPGQFKQLFGZDKFK().ToShortDateString() + " due date" });
+                            loanTransactions.Add(new TransactionLineItem() { Missed = true, Description = "No payments for the " + m.TimelinePostings[m.PostingIndex].GetTransactionDate().ToShortDateString() + " due date" });
                         }
                         break;
                 }
-                m.TCQPLDKJVMGFRPTZFFJS++;
+                m.PostingIndex++;
             }
             // Collapses each run of missed rows, and each run of late-fee rows, into the first row
             // of the run. A run ends at the next normal row. The merged rows are counted in
@@ -268,7 +268,7 @@ namespace MoneylenderInterface.Controls
         /// Routes panel commands by name. The parameter must be a string, otherwise the cast
         /// throws. Unknown names are silently ignored.
         /// </summary>
-        private void SLNNXWTRMBQDLWJDBSTT(object parameter)
+        private void ExecutePanelCommand(object parameter)
         {
             string cmd = (string)parameter;
 
@@ -278,32 +278,32 @@ namespace MoneylenderInterface.Controls
                 //Loan
                 //############
                 case "EditLoan":
-                    RLBXBHXKKXTHZCBFWXXL();
+                    EditLoanDetails();
                     break;
                 //############
                 //Payments
                 //############
                 case "NewPayment":
                     // "NewPayment" and "PaymentNew" both open the same new-payment dialog.
-                    XGSWRDCDXZRGHPWGPBJR();
+                    AddPaymentWithDefaults();
                     break;
                 case "ManagePayments":
-                    BXVNBGHGFPVBKTFHTJKS();
+                    OpenManagePayments();
                     break;
                 case "PaymentNew":
-                    XGSWRDCDXZRGHPWGPBJR();
+                    AddPaymentWithDefaults();
                     break;
                 case "PaymentEdit":
-                    JPBRNKDDHLZMZCKJLPRP();
+                    EditSelectedPayment();
                     break;
                 case "PaymentDelete":
-                    MCTSJTQXFKDBRBGKGCKH();
+                    DeleteSelectedPayments();
                     break;
                 case "PaymentSplit":
-                    NKSPPDRXWZQXSQNVXWGC();
+                    SplitPayment();
                     break;
                 case "AutoPay":
-                    TFZXJXTXVBCJFLPPGHRC();
+                    OpenAutoPay();
                     break;
                 //############
                 //Adjustments
@@ -321,10 +321,10 @@ namespace MoneylenderInterface.Controls
                 //Regular Payments
                 //##################
                 case "RegularPaymentNew":
-                    HWBWLFQPWSQKCQRFZPCD();
+                    AddRegularPayment();
                     break;
                 case "RegularPaymentEdit":
-                    JSSGZDHLLDKNNBTPHNTJ();
+                    EditRegularPayment();
                     break;
                 case "RegularPaymentDelete":
                     removeRegularPayment();
@@ -426,7 +426,7 @@ namespace MoneylenderInterface.Controls
                 //ひ Escrow
                 //#######################
                 case "ManageEscrow":
-                    KZKBFMJSRMHQGWDBMRQJ();
+                    OpenEscrowManager();
                     break;
                 //#####################
                 //ひ Metro2
@@ -498,14 +498,14 @@ namespace MoneylenderInterface.Controls
         /// Pre-fills a new payment from the user's default settings. It writes and recalculates
         /// only when the dialog is confirmed.
         /// </summary>
-        public void XGSWRDCDXZRGHPWGPBJR() // NewPayment
+        public void AddPaymentWithDefaults() // NewPayment
         {
             if (Loan == null)
                 return;
 
             // Create a new payment
             var newPayment = new Payment();
-            newPayment.QLVGXPNHDNFBKNVTLQPR(Loan.ZSJRRGXQXBTZLCJDMPXM());
+            newPayment.SetPaymentLoanID(Loan.GetLoanID());
 
             //Determine the date
             var date = Common.currentSettings.PaymentDefaultDate;
@@ -514,10 +514,10 @@ namespace MoneylenderInterface.Controls
             switch (date)
             {
                 case PaymentDefaultDate.DateToday:
-                    newPayment.XPCLLDLXJRGZRFPCLNXB(DateTime.Today);
+                    newPayment.SetPaymentDate(DateTime.Today);
                     break;
                 case PaymentDefaultDate.DateDue:
-                    newPayment.XPCLLDLXJRGZRFPCLNXB(Loan.JDJVPBSPQFKWXKJLJXWP());
+                    newPayment.SetPaymentDate(Loan.GetCurrentDueDate());
                     break;
             }
 
@@ -529,31 +529,31 @@ namespace MoneylenderInterface.Controls
             switch (amount)
             {
                 case PaymentDefaultAmount.AmountZero:
-                    newPayment.RCZMXQLTRNRKDKQKPBBW(0D);
+                    newPayment.SetPaymentAmount(0D);
                     break;
                 case PaymentDefaultAmount.AmountDue:
-                    newPayment.RCZMXQLTRNRKDKQKPBBW(Loan.DMLVGFVLXMWFFWSCNWKR());
+                    newPayment.SetPaymentAmount(Loan.GetAmountDue());
                     break;
             }
 
-            newPayment.WJGGDVXXMCZKDQSFSMSG(Common.currentSettings.PaymentDefaultType);
+            newPayment.AssignPaymentType(Common.currentSettings.PaymentDefaultType);
 
             //Open the window for editing the new payment.
-            var vm = new PaymentDialogVM(newPayment, XQWPJMRFJSXKSBHTDVZL);
-            var result = Common.ShowDialog(() => new PaymentDialog(), vm, LQTLVZJLDNRCBHSHNRND);
+            var vm = new PaymentDialogVM(newPayment, panelPortfolio);
+            var result = Common.ShowDialog(() => new PaymentDialog(), vm, ownerWindow);
 
             if (result == true)
             {
-                ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Write(newPayment);
-                vm.Customs.XVBSHCKNSFPLTNXCSDKQ(newPayment.KLZRRSNHNZHRNXLVGCNP());
+                ((IDataConnector)panelPortfolio).Write(newPayment);
+                vm.Customs.SaveCustomValues(newPayment.GetPaymentID());
                 // Recalculation starts at the new payment's date, so earlier results are left as
                 // they are.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.ZSJRRGXQXBTZLCJDMPXM(), newPayment.DNVVPFRHJPHHVKTKBKZH());
+                panelPortfolio.calculateLoan(Loan.GetLoanID(), newPayment.GetPaymentDate());
             }
 
         }
 
-        void JPBRNKDDHLZMZCKJLPRP() // PaymentEdit
+        void EditSelectedPayment() // PaymentEdit
         {
             // Edits a copy of the selected payment, so a cancelled dialog changes nothing.
             Payment oldPayment = SelectedPayment.Payment;
@@ -563,25 +563,25 @@ namespace MoneylenderInterface.Controls
             }
 
             var newPayment = new Payment();
-            Evlatia.Common.BTMKFLVFKMJPJJCJXJHG(oldPayment, newPayment);
-            var vm = new PaymentDialogVM(newPayment, XQWPJMRFJSXKSBHTDVZL);
+            Evlatia.Common.CopyPublicProperties(oldPayment, newPayment);
+            var vm = new PaymentDialogVM(newPayment, panelPortfolio);
 
             // The original date is captured before the dialog, so the recalculation can take both
             // the old and the new payment date into account.
-            DateTime lowestDate = oldPayment.DNVVPFRHJPHHVKTKBKZH();
-            oldPayment.VMJBJJCHPCJWFRKKVXDC();
-            var result = Common.ShowDialog(() => new PaymentDialog(), vm, LQTLVZJLDNRCBHSHNRND);
+            DateTime lowestDate = oldPayment.GetPaymentDate();
+            oldPayment.IsPaymentReturned();
+            var result = Common.ShowDialog(() => new PaymentDialog(), vm, ownerWindow);
 
             if (result == true)
             {
-                ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Write(newPayment);
-                vm.Customs.XVBSHCKNSFPLTNXCSDKQ(newPayment.KLZRRSNHNZHRNXLVGCNP());
+                ((IDataConnector)panelPortfolio).Write(newPayment);
+                vm.Customs.SaveCustomValues(newPayment.GetPaymentID());
 
-                DateTime date = Evlatia.Common.VBZTVVXNHHMWXJCLDKKD(lowestDate, newPayment.DNVVPFRHJPHHVKTKBKZH());
+                DateTime date = Evlatia.Common.EarlierOf(lowestDate, newPayment.GetPaymentDate());
 
                 bool refreshGrid = false;
                 //If changed was made from unlocked to locked, recalculates
-                if (!oldPayment.VMJBJJCHPCJWFRKKVXDC() && newPayment.VMJBJJCHPCJWFRKKVXDC())
+                if (!oldPayment.IsPaymentReturned() && newPayment.IsPaymentReturned())
                 {
                     refreshGrid = addFee(date);
                 }
@@ -590,12 +590,12 @@ namespace MoneylenderInterface.Controls
                 // refreshed.
                 if (!refreshGrid)
                 {
-                    XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.ZSJRRGXQXBTZLCJDMPXM(), date);
+                    panelPortfolio.calculateLoan(Loan.GetLoanID(), date);
                 }
             }
         }
 
-        void MCTSJTQXFKDBRBGKGCKH() //PaymentDelete
+        void DeleteSelectedPayments() //PaymentDelete
         {
             List<Payment> list = SelectedPayments;
             Payment payment = SelectedPayment.Payment;
@@ -610,73 +610,73 @@ namespace MoneylenderInterface.Controls
             // is deleted, whatever the list holds.
             if (list != null && list.Count > 1)
             {
-                if (!Common.NPFBJDDVZVDXKXKMBTSG("Are you sure you want to permanently delete these " + list.Count.ToString() + " payments?", "Confirm Delete"))
+                if (!Common.AskToConfirm("Are you sure you want to permanently delete these " + list.Count.ToString() + " payments?", "Confirm Delete"))
                     return;
 
                 foreach (Payment pay in list)
                 {
-                    if (pay.DNVVPFRHJPHHVKTKBKZH() < deleteLowestDate)
-                        deleteLowestDate = pay.DNVVPFRHJPHHVKTKBKZH();
+                    if (pay.GetPaymentDate() < deleteLowestDate)
+                        deleteLowestDate = pay.GetPaymentDate();
 
-                    ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Delete(pay);
+                    ((IDataConnector)panelPortfolio).Delete(pay);
                 } // foreach
             } // if
             else
             {
-                if (!Common.NPFBJDDVZVDXKXKMBTSG("Are you sure you want to permanently delete the payment " + payment + "?", "Confirm Delete"))
+                if (!Common.AskToConfirm("Are you sure you want to permanently delete the payment " + payment + "?", "Confirm Delete"))
                     return;
 
-                deleteLowestDate = payment.DNVVPFRHJPHHVKTKBKZH();
-                ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Delete(payment);
+                deleteLowestDate = payment.GetPaymentDate();
+                ((IDataConnector)panelPortfolio).Delete(payment);
             } // else
 
             // Recalculates from the earliest affected date after all deletions are done.
-            XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.ZSJRRGXQXBTZLCJDMPXM(), deleteLowestDate);
+            panelPortfolio.calculateLoan(Loan.GetLoanID(), deleteLowestDate);
         } // PaymentDelete
 
-        void BXVNBGHGFPVBKTFHTJKS() // ManagePayments
+        void OpenManagePayments() // ManagePayments
         {
-            var vm = new ManagePaymentsVM(XQWPJMRFJSXKSBHTDVZL, Loan);
-            var result = Common.ShowDialog(() => new ManagePaymentsDialog(), vm, LQTLVZJLDNRCBHSHNRND);
+            var vm = new ManagePaymentsVM(panelPortfolio, Loan);
+            var result = Common.ShowDialog(() => new ManagePaymentsDialog(), vm, ownerWindow);
 
             // The loan is reloaded whatever the dialog result, because the dialog may already have
             // saved changes. Setting Loan and raising the change notification refreshes the panel.
-            Loan = ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Read<Loan>(Loan.ZSJRRGXQXBTZLCJDMPXM());
-            BVFRMFVBFKBPQHKQXVSS(() => Loan);
+            Loan = ((IDataConnector)panelPortfolio).Read<Loan>(Loan.GetLoanID());
+            NotifyProperty(() => Loan);
         }
 
 
-        void TFZXJXTXVBCJFLPPGHRC() // AutoPay
+        void OpenAutoPay() // AutoPay
         {
             // AutoPay is offered only when the portfolio setting allows it.
-            if (XQWPJMRFJSXKSBHTDVZL.PortfolioSettings.EnableAutoPay)
+            if (panelPortfolio.PortfolioSettings.EnableAutoPay)
             {
-                var borrowers = new CSGCSRDQRHLLDKVJZVQZ(XQWPJMRFJSXKSBHTDVZL, Loan);
+                var borrowers = new LoanRecordSet(panelPortfolio, Loan);
 
                 // A primary borrower and a primary lender are both required before the AutoPay
                 // window opens. The user is told which one is missing.
-                if (borrowers.DBWTHRKPZDMVGLLPWNPN() == null)
+                if (borrowers.GetServicingBorrower() == null)
                 {
-                    Common.ZDFBDPHZCLFBVPQQXRGB("This loan is missing a primary borrower.  Please mark a primary borrower on the Settings tab using the Star button and try again.");
+                    Common.ShowInfoMessage("This loan is missing a primary borrower.  Please mark a primary borrower on the Settings tab using the Star button and try again.");
                     return;
                 }
-                if (borrowers.XLSSFCTFHTXXBHZBZXBV() == null)
+                if (borrowers.GetServicingLender() == null)
                 {
-                    Common.ZDFBDPHZCLFBVPQQXRGB("This loan is missing a primary lender.  Please mark a primary lender on the Settings tab using the Star button and try again.");
+                    Common.ShowInfoMessage("This loan is missing a primary lender.  Please mark a primary lender on the Settings tab using the Star button and try again.");
                     return;
                 }
 
-                var vm = new AutoPayWindowVM(borrowers, LQTLVZJLDNRCBHSHNRND);
-                var result = Common.ShowDialog(() => new AutoPayWindow(), vm, LQTLVZJLDNRCBHSHNRND);
+                var vm = new AutoPayWindowVM(borrowers, ownerWindow);
+                var result = Common.ShowDialog(() => new AutoPayWindow(), vm, ownerWindow);
                 // This runs after the window closes, whatever the dialog result.
                 vm.SaveReturnFee();
             }
         }
 
-        void NKSPPDRXWZQXSQNVXWGC() // PaymentSplit
+        void SplitPayment() // PaymentSplit
         {
-            var vm = new SplitPaymentsVM(XQWPJMRFJSXKSBHTDVZL, Loan);
-            var result = Common.ShowDialog(() => new SplitPayments(), vm, LQTLVZJLDNRCBHSHNRND);
+            var vm = new SplitPaymentsVM(panelPortfolio, Loan);
+            var result = Common.ShowDialog(() => new SplitPayments(), vm, ownerWindow);
 
             if (result == true)
             {
@@ -685,22 +685,22 @@ namespace MoneylenderInterface.Controls
                 if (vm.Payments != null && vm.Payments.Count > 0)
                 {
                     foreach (Payment pay in vm.Payments)
-                        ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Write(pay);
+                        ((IDataConnector)panelPortfolio).Write(pay);
 
                     // Recalculation starts at the earliest date among the split payments.
-                    XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.ZSJRRGXQXBTZLCJDMPXM(), vm.Payments.Min(x => x.DNVVPFRHJPHHVKTKBKZH()));
+                    panelPortfolio.calculateLoan(Loan.GetLoanID(), vm.Payments.Min(x => x.GetPaymentDate()));
                 }
             }
         }
 
-        void LJKFNMVZFQBMQHFKLKKF() //BuildRegularPayment
+        void BuildRegularPayments() //BuildRegularPayment
         {
             // The list is cleared first so that rebuilding it does not duplicate entries.
             RegularPaymentSettings.Clear();
-            (KXVPSJTQFZDSRVMJWLTJ.RKJZCBRWMMBWJQGMKNTS()).ToList().ForEach(AddPeriodPaymentSetting);
+            (loanRecords.getRegularPaymentMods()).ToList().ForEach(AddPeriodPaymentSetting);
         }
 
-        public void HWBWLFQPWSQKCQRFZPCD() // RegularPaymentNew
+        public void AddRegularPayment() // RegularPaymentNew
         {
             if (Loan == null)
                 return;
@@ -708,22 +708,22 @@ namespace MoneylenderInterface.Controls
             // A new schedule defaults to the loan's amortized amount and starts today. The
             // recalculation below starts from its first instance.
             var setting = new LoanPaymentSetting();
-            setting.RSJKNSNFTTFKZXVWGWSZ(Loan.ZSJRRGXQXBTZLCJDMPXM());
-            setting.HKVFZKHVRLPQSXDXJLVC(Loan.DMLVGFVLXMWFFWSCNWKR());
+            setting.SetPaymentSettingLoanID(Loan.GetLoanID());
+            setting.SetPaymentSettingAmount(Loan.GetAmountDue());
             setting.FirstInstance = DateTime.Today;
             setting.NoEnd = ScheduleEndTypes.NoEnd;
 
-            var vm = new RegularPaymentVM(XQWPJMRFJSXKSBHTDVZL, setting);
-            var result = Common.ShowDialog(() => new RegularPaymentDialog(), vm, LQTLVZJLDNRCBHSHNRND);
+            var vm = new RegularPaymentVM(panelPortfolio, setting);
+            var result = Common.ShowDialog(() => new RegularPaymentDialog(), vm, ownerWindow);
 
             if (result == true)
             {
-                ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Write(setting);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(this.Loan.ZSJRRGXQXBTZLCJDMPXM(), setting.FirstInstance);
+                ((IDataConnector)panelPortfolio).Write(setting);
+                panelPortfolio.calculateLoan(this.Loan.GetLoanID(), setting.FirstInstance);
             }
         }
 
-        void JSSGZDHLLDKNNBTPHNTJ() // RegularPaymentEdit
+        void EditRegularPayment() // RegularPaymentEdit
         {
 
             if (SelectedRegularPayment == null)
@@ -736,15 +736,15 @@ namespace MoneylenderInterface.Controls
 
             var setting = new LoanPaymentSetting();
             // The dialog edits a copy of the selected schedule, so cancelling leaves it unchanged.
-            Evlatia.Common.BTMKFLVFKMJPJJCJXJHG(SelectedRegularPayment, setting);
+            Evlatia.Common.CopyPublicProperties(SelectedRegularPayment, setting);
             setting.NoEnd = ScheduleEndTypes.NoEnd;
-            var vm = new RegularPaymentVM(XQWPJMRFJSXKSBHTDVZL, setting);
-            var result = Common.ShowDialog(() => new RegularPaymentDialog(), vm, LQTLVZJLDNRCBHSHNRND);
+            var vm = new RegularPaymentVM(panelPortfolio, setting);
+            var result = Common.ShowDialog(() => new RegularPaymentDialog(), vm, ownerWindow);
 
             if (result == true)
             {
-                ((IDataConnector)XQWPJMRFJSXKSBHTDVZL).Write(setting);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(this.Loan.ZSJRRGXQXBTZLCJDMPXM(), Evlatia.Common.VBZTVVXNHHMWXJCLDKKD(setting.FirstInstance, date));
+                ((IDataConnector)panelPortfolio).Write(setting);
+                panelPortfolio.calculateLoan(this.Loan.GetLoanID(), Evlatia.Common.EarlierOf(setting.FirstInstance, date));
             }
         }
     }

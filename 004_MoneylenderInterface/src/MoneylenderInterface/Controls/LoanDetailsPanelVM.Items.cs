@@ -10,8 +10,8 @@ namespace MoneylenderInterface.Controls
         {
             public string Display
             {
-                get { return this.CPSPNDKGNRJSGWBRMZDT; }
-                set { this.CPSPNDKGNRJSGWBRMZDT = value; }
+                get { return this._DisplayText; }
+                set { this._DisplayText = value; }
             }
 
             /// <summary>

@@ -19,9 +19,9 @@ namespace MoneylenderInterface.Controls
     /// </summary>
     public partial class LoanDetailsPanelVM : ViewModelBase
     {
-        private IPortfolioAccess XQWPJMRFJSXKSBHTDVZL;
-        private Window LQTLVZJLDNRCBHSHNRND;
-        private LoanData KXVPSJTQFZDSRVMJWLTJ;
+        private IPortfolioAccess panelPortfolio;
+        private Window ownerWindow;
+        private LoanData loanRecords;
         private readonly SynchronizationContext context = SynchronizationContext.Current;
         private RelayCommand doSomething;
         private Loan loan;
@@ -40,15 +40,15 @@ namespace MoneylenderInterface.Controls
         private LoanOtherFeeSettings selectedFee;
 
         // The names the panel's pieces give the portfolio, the owner window and the loan's records.
-        private IPortfolioAccess _entities => XQWPJMRFJSXKSBHTDVZL;
-        private IPortfolioAccess db => XQWPJMRFJSXKSBHTDVZL;
-        private IPortfolioAccess PortfolioAccess => XQWPJMRFJSXKSBHTDVZL;
-        private Window _mainWindow => LQTLVZJLDNRCBHSHNRND;
-        private Window mainWindow => LQTLVZJLDNRCBHSHNRND;
-        private Window CallingWindow => LQTLVZJLDNRCBHSHNRND;
-        private LoanData _loanVM => KXVPSJTQFZDSRVMJWLTJ;
-        private LoanData fLoanPhase => KXVPSJTQFZDSRVMJWLTJ;
-        private LoanData _Loan => KXVPSJTQFZDSRVMJWLTJ;
+        private IPortfolioAccess _entities => panelPortfolio;
+        private IPortfolioAccess db => panelPortfolio;
+        private IPortfolioAccess PortfolioAccess => panelPortfolio;
+        private Window _mainWindow => ownerWindow;
+        private Window mainWindow => ownerWindow;
+        private Window CallingWindow => ownerWindow;
+        private LoanData _loanVM => loanRecords;
+        private LoanData fLoanPhase => loanRecords;
+        private LoanData _Loan => loanRecords;
 
         // Backing fields of the pieces' properties.
         private List<BorrowerSettingsRecord> _borrowerSettings = new List<BorrowerSettingsRecord>();
@@ -101,8 +101,8 @@ namespace MoneylenderInterface.Controls
         public LoanDetailsPanelVM(IPortfolioAccess portfolio, Loan loan, object owner)
             : this()
         {
-            XQWPJMRFJSXKSBHTDVZL = portfolio;
-            LQTLVZJLDNRCBHSHNRND = owner as Window;
+            panelPortfolio = portfolio;
+            ownerWindow = owner as Window;
             Loan = loan;
             Refresh();
         }
@@ -117,9 +117,9 @@ namespace MoneylenderInterface.Controls
         public bool CanEscrow { get => canEscrow; set => SetProperty(() => CanEscrow, ref canEscrow, value); }
 
         /// <summary>
-        /// The panel's commands; the parameter names the command (see SLNNXWTRMBQDLWJDBSTT).
+        /// The panel's commands; the parameter names the command (see ExecutePanelCommand).
         /// </summary>
-        public RelayCommand DoSomething => doSomething ?? (doSomething = new RelayCommand(SLNNXWTRMBQDLWJDBSTT));
+        public RelayCommand DoSomething => doSomething ?? (doSomething = new RelayCommand(ExecutePanelCommand));
 
         /// <summary>
         /// The payment history, newest first: payments, missed due dates and late fees.
@@ -181,10 +181,10 @@ namespace MoneylenderInterface.Controls
             AllowExpenses = HasLoan;
             if (!HasLoan)
                 return;
-            KXVPSJTQFZDSRVMJWLTJ = new LoanData(XQWPJMRFJSXKSBHTDVZL, Loan);
-            CanEscrow = CalculatorManager.KSRSWPRVJMMWBSSPGMZJ(Loan);
-            NDLJSNFSRZZXNCPRCBSN();
-            LJKFNMVZFQBMQHFKLKKF();
+            loanRecords = new LoanData(panelPortfolio, Loan);
+            CanEscrow = CalculatorManager.IsAmortizingLoan(Loan);
+            BuildPaymentHistory();
+            BuildRegularPayments();
             refreshPrincipalDisbursed();
             refreshAdjustments();
             refreshInterestRates();
@@ -214,7 +214,7 @@ namespace MoneylenderInterface.Controls
                 context.Post(_ => OnLoanRecalculated(loanID), null);
                 return;
             }
-            Loan = XQWPJMRFJSXKSBHTDVZL.Read<Loan>(loanID);
+            Loan = panelPortfolio.Read<Loan>(loanID);
             Refresh();
         }
 
@@ -223,7 +223,7 @@ namespace MoneylenderInterface.Controls
         /// </summary>
         private void RecalcTransactions()
         {
-            Transactions = KXVPSJTQFZDSRVMJWLTJ == null ? new List<LoanTransaction>() : new LoanData(XQWPJMRFJSXKSBHTDVZL, Loan).GetTransactions(SelectedAccount);
+            Transactions = loanRecords == null ? new List<LoanTransaction>() : new LoanData(panelPortfolio, Loan).GetTransactions(SelectedAccount);
         }
 
         private void RefreshLoanTransactionsList() => RecalcTransactions();
@@ -235,19 +235,19 @@ namespace MoneylenderInterface.Controls
         /// position reached in them, and whether a posting waives the late fee at that position (an
         /// adjustment of the opposite amount on the same day).
         /// </summary>
-        public class NKCFSNLDBCJQTVSGGGHJ
+        public class PaymentHistoryMerge
         {
-            public List<LoanTransaction> PKNBZPVZLGKVWVZVGTXD;
-            public int TCQPLDKJVMGFRPTZFFJS;
+            public List<LoanTransaction> TimelinePostings;
+            public int PostingIndex;
 
-            public bool RCJMNZTWDWLLLZCFQMNB(LoanTransaction transaction)
+            public bool WaivesLateFee(LoanTransaction transaction)
             {
-                LoanTransaction fee = PKNBZPVZLGKVWVZVGTXD[TCQPLDKJVMGFRPTZFFJS];
+                LoanTransaction fee = TimelinePostings[PostingIndex];
                 return transaction.SourceRecordType == RecordID.LoanAdjustment && transaction.TransactionDate == fee.TransactionDate
                     && Math.Abs(transaction.Amount + fee.Amount) < 0.005;
             }
 
-            public bool GGDTTTVPKKRGLHSSLMSD(LoanTransaction transaction) => RCJMNZTWDWLLLZCFQMNB(transaction);
+            public bool IsLateFeeWaiver(LoanTransaction transaction) => WaivesLateFee(transaction);
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace MoneylenderInterface.Controls
         /// </summary>
         public partial class BorrowerItem
         {
-            private string CPSPNDKGNRJSGWBRMZDT;
+            private string _DisplayText;
 
             public bool IsPrimaryBorrower => IsPrimary;
         }

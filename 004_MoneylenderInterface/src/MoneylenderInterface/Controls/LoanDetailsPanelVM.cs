@@ -21,10 +21,10 @@ namespace MoneylenderInterface.Controls
             // read after deletion to set the recalculation start.
             if (Common.WarningQuestion("Are you sure you want to delete the payment setting for " + SelectedRegularPayment.TextLabel + "?", "Confirm Delete"))
             {
-                XQWPJMRFJSXKSBHTDVZL.Delete(SelectedRegularPayment);
+                panelPortfolio.Delete(SelectedRegularPayment);
                 // Recalculation runs from the deleted setting's first date, since earlier periods
                 // are unaffected.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedRegularPayment.FirstInstance);
+                panelPortfolio.calculateLoan(Loan.LoanID, SelectedRegularPayment.FirstInstance);
             }
         }
 
@@ -93,7 +93,7 @@ namespace MoneylenderInterface.Controls
             PrincipalSettings.Clear();
             // Each stored principal modification is re-added through addPrincipalDisbursed after
             // the list is cleared.
-            KXVPSJTQFZDSRVMJWLTJ.getPrincipalMods().ToList().ForEach(AddPeriodPrincipalChangesSetting);
+            loanRecords.getPrincipalMods().ToList().ForEach(AddPeriodPrincipalChangesSetting);
         }
 
         public void addPrincipalDisbursed()
@@ -106,10 +106,10 @@ namespace MoneylenderInterface.Controls
                 Description = "Principal Disbursed", 
                 ShouldDisburse = true 
             };
-            if (Common.ShowDialog(() => new PrincipalDialog(), principalSetting, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new PrincipalDialog(), principalSetting, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(principalSetting);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, principalSetting.DatePaid);
+                panelPortfolio.Write(principalSetting);
+                panelPortfolio.calculateLoan(Loan.LoanID, principalSetting.DatePaid);
             }
         }
 
@@ -123,12 +123,12 @@ namespace MoneylenderInterface.Controls
             // The dialog edits a copy, so cancelling leaves the selected record unchanged. Only an
             // accepted dialog writes the copy.
             Evlatia.Common.CopyAllFields(SelectedPrincipal, newMod);
-            if (Common.ShowDialog(() => new PrincipalDialog(), newMod, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new PrincipalDialog(), newMod, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(newMod);
+                panelPortfolio.Write(newMod);
                 // Recalculating from the earlier of the two dates covers both the old position,
                 // whose effect is removed, and the new one.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(newMod.DatePaid, oldDate));
+                panelPortfolio.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(newMod.DatePaid, oldDate));
             }
         }
 
@@ -138,8 +138,8 @@ namespace MoneylenderInterface.Controls
             if (Common.WarningQuestion("Are you sure you want to delete the principal disbursal for " +
                 SelectedPrincipal.TextLabel + "?", "Confirm Delete"))
             {
-                XQWPJMRFJSXKSBHTDVZL.Delete(SelectedPrincipal);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedPrincipal.DatePaid);
+                panelPortfolio.Delete(SelectedPrincipal);
+                panelPortfolio.calculateLoan(Loan.LoanID, SelectedPrincipal.DatePaid);
             }
         }
 
@@ -159,8 +159,8 @@ namespace MoneylenderInterface.Controls
                 WrittenDate = DateTime.Today,
                 Borrower = borrower
             };
-            var template = new MoneylenderInterface.Templates.PrintTemplateVM(XQWPJMRFJSXKSBHTDVZL, Loan, context);
-            Common.ShowDialog(() => new MoneylenderInterface.Templates.PrintTemplate(), template, LQTLVZJLDNRCBHSHNRND);
+            var template = new MoneylenderInterface.Templates.PrintTemplateVM(panelPortfolio, Loan, context);
+            Common.ShowDialog(() => new MoneylenderInterface.Templates.PrintTemplate(), template, ownerWindow);
         }
 
         #endregion
@@ -169,7 +169,7 @@ namespace MoneylenderInterface.Controls
         private void refreshAdjustments()
         {
             Adjustments.Clear();
-            KXVPSJTQFZDSRVMJWLTJ.getAdjustmentMods().ToList().ForEach(AddPeriodAdjustment);
+            loanRecords.getAdjustmentMods().ToList().ForEach(AddPeriodAdjustment);
         }
 
         public void addAdjustment()
@@ -183,11 +183,11 @@ namespace MoneylenderInterface.Controls
                 SpecialMarker = MoneylenderEntities3.AdjustmentSpecialMarkers.None,
                 Amount = 0,
             };
-            if (Common.ShowDialog(() => new AdjustmentDialog(), adjustment, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new AdjustmentDialog(), adjustment, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(adjustment);
+                panelPortfolio.Write(adjustment);
                 // Adjustments recalculate from their own date.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, adjustment.AdjustmentDate);
+                panelPortfolio.calculateLoan(Loan.LoanID, adjustment.AdjustmentDate);
             }
         }
 
@@ -199,10 +199,10 @@ namespace MoneylenderInterface.Controls
             var oldPrior = SelectedAdjustment.AdjustmentDate;
             var newAdjustment = new MoneylenderEntities3.Records.LoanAdjustment();
             Evlatia.Common.CopyAllFields(SelectedAdjustment, newAdjustment);
-            if (Common.ShowDialog(() => new AdjustmentDialog(), newAdjustment, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new AdjustmentDialog(), newAdjustment, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(newAdjustment);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(oldPrior, newAdjustment.AdjustmentDate));
+                panelPortfolio.Write(newAdjustment);
+                panelPortfolio.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(oldPrior, newAdjustment.AdjustmentDate));
             }
         }
 
@@ -216,8 +216,8 @@ namespace MoneylenderInterface.Controls
                 if (Common.WarningQuestion("Are you sure you want to delete the adjustment "
                     + SelectedAdjustment.TextLabel + "?", "Confirm Delete"))
                 {
-                    XQWPJMRFJSXKSBHTDVZL.Delete(SelectedAdjustment);
-                    XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedAdjustment.AdjustmentDate);
+                    panelPortfolio.Delete(SelectedAdjustment);
+                    panelPortfolio.calculateLoan(Loan.LoanID, SelectedAdjustment.AdjustmentDate);
                 }
             }
             else
@@ -232,9 +232,9 @@ namespace MoneylenderInterface.Controls
                     foreach (var ld in SelectedAdjustments)
                     {
                         prior = Evlatia.Common.Earlier(prior, ld.AdjustmentDate);
-                        XQWPJMRFJSXKSBHTDVZL.Delete(ld);
+                        panelPortfolio.Delete(ld);
                     }
-                    XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, prior);
+                    panelPortfolio.calculateLoan(Loan.LoanID, prior);
                 }
             }
         }
@@ -245,7 +245,7 @@ namespace MoneylenderInterface.Controls
         private void refreshInterestRates()
         {
             InterestRateSettings.Clear();
-            KXVPSJTQFZDSRVMJWLTJ.getInterestRateMods().ToList().ForEach(AddPeriodInterestChangesSetting);
+            loanRecords.getInterestRateMods().ToList().ForEach(AddPeriodInterestChangesSetting);
         }
 
         public void addInterestRate()
@@ -273,11 +273,11 @@ namespace MoneylenderInterface.Controls
                 newRate.PrimeIndexID = last.PrimeIndexID;
                 newRate.ScheduleType = last.ScheduleType;
             }
-            var vm = new InterestVM(XQWPJMRFJSXKSBHTDVZL, Loan, newRate);
-            if (Common.ShowDialog(() => new InterestDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
+            var vm = new InterestVM(panelPortfolio, Loan, newRate);
+            if (Common.ShowDialog(() => new InterestDialog(), vm, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(newRate);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, newRate.FirstInstance);
+                panelPortfolio.Write(newRate);
+                panelPortfolio.calculateLoan(Loan.LoanID, newRate.FirstInstance);
             }
         }
 
@@ -289,8 +289,8 @@ namespace MoneylenderInterface.Controls
             // The old date is kept so that moving the effective date in either direction is
             // recalculated from the earliest affected point.
             var oldDate = SelectedInterestRate.FirstInstance;
-            var vm = new InterestVM(XQWPJMRFJSXKSBHTDVZL, Loan, editRate);
-            if (Common.ShowDialog(() => new InterestDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
+            var vm = new InterestVM(panelPortfolio, Loan, editRate);
+            if (Common.ShowDialog(() => new InterestDialog(), vm, ownerWindow) == true)
             {
                 // A non-advance, non-constant rate on the Occurrence (Once) schedule that starts
                 // on or after the first principal disbursal produces zero interest. The user is
@@ -304,8 +304,8 @@ namespace MoneylenderInterface.Controls
                         + "Once schedule type.  If you do not want the interest to be zero, set the Effective Date "
                         + "on this record to the date of the first payment.");
                 
-                XQWPJMRFJSXKSBHTDVZL.Write(editRate);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(editRate.FirstInstance, oldDate));
+                panelPortfolio.Write(editRate);
+                panelPortfolio.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(editRate.FirstInstance, oldDate));
             }
         }
 
@@ -315,8 +315,8 @@ namespace MoneylenderInterface.Controls
             if (Common.WarningQuestion("Are you sure you want to delete the interest rate " +
                 SelectedInterestRate.TextLabel + "?", "Confirm Delete"))
             {
-                XQWPJMRFJSXKSBHTDVZL.Delete(SelectedInterestRate);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedInterestRate.FirstInstance);
+                panelPortfolio.Delete(SelectedInterestRate);
+                panelPortfolio.calculateLoan(Loan.LoanID, SelectedInterestRate.FirstInstance);
             }
         }
 
@@ -326,7 +326,7 @@ namespace MoneylenderInterface.Controls
         private void refreshLateFees()
         {
             LateFeeSettings.Clear();
-            KXVPSJTQFZDSRVMJWLTJ.getLateFeeMods().ToList().ForEach(AddPeriodLateFeeChangesSetting);
+            loanRecords.getLateFeeMods().ToList().ForEach(AddPeriodLateFeeChangesSetting);
         }
 
         public void addLateFee()
@@ -341,10 +341,10 @@ namespace MoneylenderInterface.Controls
             var vm = new LoanLateFeeVM(newFee,
                 Loan.GracePeriod == int.MinValue
                 ? Common.currentSettings.GracePeriod : Loan.GracePeriod);
-            if (Common.ShowDialog(() => new LoanLateFeeDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new LoanLateFeeDialog(), vm, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(newFee);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, newFee.EffectiveDate);
+                panelPortfolio.Write(newFee);
+                panelPortfolio.calculateLoan(Loan.LoanID, newFee.EffectiveDate);
             }
         }
 
@@ -360,10 +360,10 @@ namespace MoneylenderInterface.Controls
             var oldRealPrior = newFee.EffectiveDate;
             // Captured before the dialog opens, because the dialog edits newFee in place and its
             // date may change; recalculation starts from the earlier of the old and new date.
-            if (Common.ShowDialog(() => new LoanLateFeeDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new LoanLateFeeDialog(), vm, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(newFee);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(newFee.EffectiveDate, oldRealPrior));
+                panelPortfolio.Write(newFee);
+                panelPortfolio.calculateLoan(Loan.LoanID, Evlatia.Common.Earlier(newFee.EffectiveDate, oldRealPrior));
             }
         }
 
@@ -371,10 +371,10 @@ namespace MoneylenderInterface.Controls
         {
             if (SelectedLateFee == null) return;
             if (Common.WarningQuestion("Are you sure you want to delete the late fee for "
-                + SelectedLateFee.CreateLateFeeTextLabel(XQWPJMRFJSXKSBHTDVZL.PortfolioSettings) + "?", "Confirm Delete"))
+                + SelectedLateFee.CreateLateFeeTextLabel(panelPortfolio.PortfolioSettings) + "?", "Confirm Delete"))
             {
-                XQWPJMRFJSXKSBHTDVZL.Delete(SelectedLateFee);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedLateFee.EffectiveDate);
+                panelPortfolio.Delete(SelectedLateFee);
+                panelPortfolio.calculateLoan(Loan.LoanID, SelectedLateFee.EffectiveDate);
             }
         }
 
@@ -384,7 +384,7 @@ namespace MoneylenderInterface.Controls
         private void refreshFees()
         {
             OtherFeeSettings.Clear();
-            KXVPSJTQFZDSRVMJWLTJ.getOtherFeeMods().ToList().ForEach(AddPeriodOtherFeeChangesSetting);
+            loanRecords.getOtherFeeMods().ToList().ForEach(AddPeriodOtherFeeChangesSetting);
         }
 
         /// <summary>
@@ -401,9 +401,9 @@ namespace MoneylenderInterface.Controls
                 ScheduleType = ScheduleTypes.Once,
             };
             var vm = new FeeDialogVM(newFee);
-            if (Common.ShowDialog(() => new FeeDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new FeeDialog(), vm, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(newFee);
+                panelPortfolio.Write(newFee);
                 // A caller may pass an earlier date to widen the recalculation window. The
                 // recalculation always starts from the earlier of that date and the fee's own
                 // date.
@@ -411,7 +411,7 @@ namespace MoneylenderInterface.Controls
                     preferredDate = Evlatia.Common.Earlier(preferredDate.Value, newFee.FirstInstance);
                 else
                     preferredDate = newFee.FirstInstance;
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, preferredDate.Value);
+                panelPortfolio.calculateLoan(Loan.LoanID, preferredDate.Value);
                 return true;
             }
             return false;
@@ -423,12 +423,12 @@ namespace MoneylenderInterface.Controls
             var newFee = new MoneylenderEntities3.Records.LoanOtherFeeSettings();
             Evlatia.Common.CopyAllFields(SelectedFee, newFee);
             var vm = new FeeDialogVM(newFee);
-            if (Common.ShowDialog(() => new FeeDialog(), vm, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new FeeDialog(), vm, ownerWindow) == true)
             {
-                XQWPJMRFJSXKSBHTDVZL.Write(newFee);
+                panelPortfolio.Write(newFee);
                 // SelectedFee still holds the pre-edit date because only the copy was edited, so
                 // it supplies the old date here.
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, 
+                panelPortfolio.calculateLoan(Loan.LoanID, 
                     Evlatia.Common.Earlier(SelectedFee.FirstInstance, newFee.FirstInstance));
             }
         }
@@ -439,8 +439,8 @@ namespace MoneylenderInterface.Controls
             if (Common.WarningQuestion("Are you sure you want to delete the fee " +
                 SelectedFee.TextLabel + "?", "Confirm Delete"))
             {
-                XQWPJMRFJSXKSBHTDVZL.Delete(SelectedFee);
-                XQWPJMRFJSXKSBHTDVZL.calculateLoan(Loan.LoanID, SelectedFee.FirstInstance);
+                panelPortfolio.Delete(SelectedFee);
+                panelPortfolio.calculateLoan(Loan.LoanID, SelectedFee.FirstInstance);
             }
         }
 
@@ -451,12 +451,12 @@ namespace MoneylenderInterface.Controls
         {
             var vm = new MoneylenderInterface.Interop.Metro2.LoanMetro2DataVM() { ShowOngoingValues = true };
             vm.LoadFromModel(Loan);
-            if (Common.ShowDialog(() => new MoneylenderInterface.BackplaneProcess.SingleStepWindow() { Title = "Loan Metro2 Settings" }, new MoneylenderInterface.Interop.Metro2.LoanMetro2Data() { DataContext = vm }, LQTLVZJLDNRCBHSHNRND) == true)
+            if (Common.ShowDialog(() => new MoneylenderInterface.BackplaneProcess.SingleStepWindow() { Title = "Loan Metro2 Settings" }, new MoneylenderInterface.Interop.Metro2.LoanMetro2Data() { DataContext = vm }, ownerWindow) == true)
             {
                 // Dialog values are copied onto the loan only when accepted, then the loan itself
                 // is saved.
                 vm.SyncToModel(Loan);
-                XQWPJMRFJSXKSBHTDVZL.Write(Loan);
+                panelPortfolio.Write(Loan);
             }
         }
         #endregion

@@ -17,9 +17,9 @@ namespace MoneylenderInterface
 {
   public partial class MainVM
   {
-    private List<FrameworkElement> WFNNHMQGFQCDTZZFVDBP;
-    private bool CWTGQHJBXTHVSRDXSQVD, FJDFGFNTKDFQCNFBLHXB, DPJLKHLCVCMGHXKSSQBM, SNRVPRSGMDNMRTZQBSVX, NGPRPBNNXTRZVCSHPKFQ, KPCBVSFGMKRNWDKNWHTQ;
-    private MoneylenderEntities3.Records.Loan SLZJQZJDDMJTHMJQXMVR;
+    private List<FrameworkElement> newLoanOptions;
+    private bool canCloseLoan, canOpenLoan, isLoanApplication, isNotLoanApplication, isOneLoanSelected, isOneOrMoreLoanSelected;
+    private MoneylenderEntities3.Records.Loan detailsPanelLoan;
 
     partial void loanCommandAction(object param)
     {
@@ -64,7 +64,7 @@ namespace MoneylenderInterface
                     }
                     break;
                 case "EditLoan":
-                    DetailsVM.RLBXBHXKKXTHZCBFWXXL();
+                    DetailsVM.EditLoanDetails();
                     break;
                 case "CloseLoan":
                     CloseLoan();
@@ -86,7 +86,7 @@ namespace MoneylenderInterface
                     DeleteSelectedLoans();
                     break;
                 case "NewPayment":
-                    DetailsVM.XGSWRDCDXZRGHPWGPBJR();
+                    DetailsVM.AddPaymentWithDefaults();
                     break;
                 case "ChangeRate":
                     DetailsVM.addInterestRate();
@@ -95,7 +95,7 @@ namespace MoneylenderInterface
                     DetailsVM.addFee(null);
                     break;
                 case "ChangeRegularPayment":
-                    DetailsVM.HWBWLFQPWSQKCQRFZPCD();
+                    DetailsVM.AddRegularPayment();
                     break;
                 case "ExportSelected":
                     break;
@@ -178,9 +178,9 @@ namespace MoneylenderInterface
     {
       get
       {
-        if (DGDDQVPJVJJHSKJZSDCG == null)
-          DGDDQVPJVJJHSKJZSDCG = new SmartCommand(customNewLoanAction);
-        return DGDDQVPJVJJHSKJZSDCG;
+        if (customNewLoanCommand == null)
+          customNewLoanCommand = new SmartCommand(customNewLoanAction);
+        return customNewLoanCommand;
       }
     }
 
@@ -339,34 +339,34 @@ namespace MoneylenderInterface
 
     public List<FrameworkElement> NewLoanOptions
     {
-      get { return WFNNHMQGFQCDTZZFVDBP; }
-      set { SetVal(() => NewLoanOptions, ref WFNNHMQGFQCDTZZFVDBP, value); }
+      get { return newLoanOptions; }
+      set { SetVal(() => NewLoanOptions, ref newLoanOptions, value); }
     }
 
     public bool CanCloseLoan
     {
       // Both flags are also gated by AllowCloseLoans, so the stored values can be true while the
       // buttons stay disabled.
-      get { return CWTGQHJBXTHVSRDXSQVD && AllowCloseLoans; }
-      set { SetVal(() => CanCloseLoan, ref CWTGQHJBXTHVSRDXSQVD, value); }
+      get { return canCloseLoan && AllowCloseLoans; }
+      set { SetVal(() => CanCloseLoan, ref canCloseLoan, value); }
     }
 
     public bool CanOpenLoan
     {
-      get { return FJDFGFNTKDFQCNFBLHXB && AllowCloseLoans; }
-      set { SetVal(() => CanOpenLoan, ref FJDFGFNTKDFQCNFBLHXB, value); }
+      get { return canOpenLoan && AllowCloseLoans; }
+      set { SetVal(() => CanOpenLoan, ref canOpenLoan, value); }
     }
 
     public bool IsApplication
     {
-      get { return DPJLKHLCVCMGHXKSSQBM; }
-      set { SetVal(() => IsApplication, ref DPJLKHLCVCMGHXKSSQBM, value); }
+      get { return isLoanApplication; }
+      set { SetVal(() => IsApplication, ref isLoanApplication, value); }
     }
 
     public bool IsNotApplication
     {
-      get { return SNRVPRSGMDNMRTZQBSVX; }
-      set { SetVal(() => IsNotApplication, ref SNRVPRSGMDNMRTZQBSVX, value); }
+      get { return isNotLoanApplication; }
+      set { SetVal(() => IsNotApplication, ref isNotLoanApplication, value); }
     }
 
 
@@ -394,13 +394,13 @@ namespace MoneylenderInterface
 
 
       // The details panel is rebuilt only when exactly one loan is selected and it differs by ID
-      // from SLZJQZJDDMJTHMJQXMVR. Reselecting the same loan keeps the existing panel, and a
+      // from detailsPanelLoan. Reselecting the same loan keeps the existing panel, and a
       // multi-selection leaves the last single loan's panel in place.
       if (null != theLoan &&
-        SLZJQZJDDMJTHMJQXMVR?.LoanID != theLoan.LoanID &&
+        detailsPanelLoan?.LoanID != theLoan.LoanID &&
         IsOneLoanSelected)
       {
-        SLZJQZJDDMJTHMJQXMVR = theLoan;
+        detailsPanelLoan = theLoan;
 
         // The account tab chosen on the previous panel carries over to the new one, so moving
         // between loans keeps the same view.
@@ -420,12 +420,12 @@ namespace MoneylenderInterface
         CanCloseLoan = !CanOpenLoan;
 
       }
-      else if (null == theLoan && null != SLZJQZJDDMJTHMJQXMVR)
+      else if (null == theLoan && null != detailsPanelLoan)
       {
         DetailsVM = new MoneylenderInterface.Controls.LoanDetailsPanelVM();
         mainView.LoanDetails.DataContext = DetailsVM;
 
-        SLZJQZJDDMJTHMJQXMVR = null;
+        detailsPanelLoan = null;
         CanOpenLoan = CanCloseLoan = false;
       }
 
@@ -451,14 +451,14 @@ namespace MoneylenderInterface
 
     public bool IsOneLoanSelected
     {
-      get { return NGPRPBNNXTRZVCSHPKFQ; }
-      set { SetVal(() => IsOneLoanSelected, ref NGPRPBNNXTRZVCSHPKFQ, value); }
+      get { return isOneLoanSelected; }
+      set { SetVal(() => IsOneLoanSelected, ref isOneLoanSelected, value); }
     }
 
     public bool IsOneOrMoreLoanSelected
     {
-      get { return KPCBVSFGMKRNWDKNWHTQ; }
-      set { SetVal(() => IsOneOrMoreLoanSelected, ref KPCBVSFGMKRNWDKNWHTQ, value); }
+      get { return isOneOrMoreLoanSelected; }
+      set { SetVal(() => IsOneOrMoreLoanSelected, ref isOneOrMoreLoanSelected, value); }
     }
 
 

@@ -21,8 +21,8 @@ namespace MoneylenderInterface
     private string searchText = "";
     private string statusText = "No Portfolio Open";
     private LoanVMList listVM;
-    private long VJBPCFCRRGLJPNGPKSGN;
-    private MoneylenderInterface.Controls.LoanDetailsPanelVM LVFKTJZFTBBPJFJXDPWV;
+    private long loansOnFileCount;
+    private MoneylenderInterface.Controls.LoanDetailsPanelVM detailsPanelVM;
 
     // Written with the Loan menu (LoanPageVM.CustomWizards.cs).
     partial void loanCommandAction(object param);
@@ -105,17 +105,17 @@ namespace MoneylenderInterface
 
     private MoneylenderInterface.Controls.LoanDetailsPanelVM DetailsVM
     {
-      get { return LVFKTJZFTBBPJFJXDPWV; }
+      get { return detailsPanelVM; }
       // The old panel's handler is detached before the swap. Without this, replaced panels would
       // keep receiving LoanRecalculated events and stay alive. A null value would throw on the
       // subscribe below.
       set
       {
-        if (null != LVFKTJZFTBBPJFJXDPWV && null != data)
-          data.LoanRecalculated -= LVFKTJZFTBBPJFJXDPWV.OnLoanRecalculated;
-        LVFKTJZFTBBPJFJXDPWV = value;
+        if (null != detailsPanelVM && null != data)
+          data.LoanRecalculated -= detailsPanelVM.OnLoanRecalculated;
+        detailsPanelVM = value;
         if (null != data)
-          data.LoanRecalculated += LVFKTJZFTBBPJFJXDPWV.OnLoanRecalculated;
+          data.LoanRecalculated += detailsPanelVM.OnLoanRecalculated;
       }
     }
 
@@ -158,10 +158,10 @@ namespace MoneylenderInterface
         ListVM.ApplyCollection(loans, Evlatia.TextFunctions.GetSearchTerms(SearchText));
 
         // This counts every loan on file, regardless of the status filter or the search text.
-        VJBPCFCRRGLJPNGPKSGN = data.Count<MoneylenderEntities3.Records.Loan>();
+        loansOnFileCount = data.Count<MoneylenderEntities3.Records.Loan>();
         // With 3 loans passing the filter and 10 on file, this reads "3 Visible / 10 Loans on
         // File". With exactly 1 on file, the word is "Loan".
-        StatusText = ListVM.VisibleItems.Count().ToString() + " Visible / " + VJBPCFCRRGLJPNGPKSGN.ToString() + " Loan" + (VJBPCFCRRGLJPNGPKSGN == 1 ? "" : "s") + " on File";
+        StatusText = ListVM.VisibleItems.Count().ToString() + " Visible / " + loansOnFileCount.ToString() + " Loan" + (loansOnFileCount == 1 ? "" : "s") + " on File";
         return;
       }
 

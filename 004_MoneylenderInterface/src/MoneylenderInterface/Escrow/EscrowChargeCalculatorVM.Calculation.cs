@@ -16,7 +16,7 @@ namespace MoneylenderInterface.Escrow
 		/// prorated one spreads that shortfall over all the year's payments. With no payment or no
 		/// disbursement in the year nothing is proposed and the four analyses stay empty.
 		/// </summary>
-		private void HMPDMDXLSHTMLBDQQGGN()
+		private void CalculateChargeProposals()
 		{
 			// The parameterless constructor has no loan, and the target date is set before the
 			// schedule can be read; both leave the proposals as they are.
@@ -83,9 +83,9 @@ namespace MoneylenderInterface.Escrow
 			return Math.Ceiling(Math.Round(amount * 100d, 6)) / 100d;
 		}
 
-		private KHWLKLPQRLCCWQSBVQWB Analysis(double charge, double deposit, double shortfall, int dues)
+		private EscrowAnalysisResult Analysis(double charge, double deposit, double shortfall, int dues)
 		{
-			return new KHWLKLPQRLCCWQSBVQWB
+			return new EscrowAnalysisResult
 			{
 				StartDate = TargetRecalcDate,
 				EndDate = TargetRecalcDate.AddYears(1),

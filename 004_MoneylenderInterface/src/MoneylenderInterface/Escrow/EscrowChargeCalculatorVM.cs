@@ -12,13 +12,13 @@ using MoneylenderInterface.Escrow;
 
 namespace MoneylenderInterface.Escrow
 {
-	public partial class EscrowChargeCalculatorVM : RCWBLRXZCLWXTDPWVFJL
+	public partial class EscrowChargeCalculatorVM : BindableViewModelBase
 	{
 		private MoneylenderEntities3.IPortfolioAccess loanFile;
 		private Loan loan;
 		private double recalcBalance;
 		private List<System.DateTime> ddates;
-		private List<XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem> instruments;
+		private List<RepaymentScheduleModule.ScheduledPaymentItem> instruments;
 		private System.DateTime tDate;
 		private double openingBalance;
 		private double totalDisbursals;
@@ -30,11 +30,11 @@ namespace MoneylenderInterface.Escrow
 		private double depositCharge;
 		private double proratedCharge;
 		private EscrowDisbursement[] disbursements;
-		private LQXSSBMXLKKQXVBBVDRD _doSomething;
-		private KHWLKLPQRLCCWQSBVQWB normalEscrow;
-		private KHWLKLPQRLCCWQSBVQWB safetyEscrow;
-		private KHWLKLPQRLCCWQSBVQWB depositEscrow;
-		private KHWLKLPQRLCCWQSBVQWB proratedEscrow;
+		private EscrowCommand _doSomething;
+		private EscrowAnalysisResult normalEscrow;
+		private EscrowAnalysisResult safetyEscrow;
+		private EscrowAnalysisResult depositEscrow;
+		private EscrowAnalysisResult proratedEscrow;
 
 		public EscrowChargeCalculatorVM() { }
 		public EscrowChargeCalculatorVM(MoneylenderEntities3.IPortfolioAccess loanFile, Loan loan)
@@ -52,7 +52,7 @@ namespace MoneylenderInterface.Escrow
 			// The TargetRecalcDate setter above already ran both steps. They run again here so the
 			// results reflect any state that pass loaded.
 			this.UpdateRecalcBalance();
-			this.HMPDMDXLSHTMLBDQQGGN();
+			this.CalculateChargeProposals();
 		}
 
 
@@ -78,7 +78,7 @@ namespace MoneylenderInterface.Escrow
 		/// </summary>
 		private List<DateTime> LoadDueDates()
 		{
-			var settings = new XZFDRMHVSTMDRXGJQWBW();
+			var settings = new RepaymentScheduleModule();
 			settings.loadPaymentSettings(this.loanFile, this.loan);
 			instruments = settings.GetScheduledPayments();
 			return settings.DueDates;
@@ -89,9 +89,9 @@ namespace MoneylenderInterface.Escrow
 		{
 			get { return this.tDate; }
 			set {
-				this.LTJJQQTHSVDPMVBBFXHQ<System.DateTime>(() => this.TargetRecalcDate, ref this.tDate, value);
+				this.SetAndNotify<System.DateTime>(() => this.TargetRecalcDate, ref this.tDate, value);
 				this.UpdateRecalcBalance();
-				this.HMPDMDXLSHTMLBDQQGGN();
+				this.CalculateChargeProposals();
 			}
 		}
 
@@ -107,11 +107,11 @@ namespace MoneylenderInterface.Escrow
 				return;
 			}
 
-			XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem thLine = this.instruments.FirstOrDefault(this.IsOnOrAfterTargetDate);
+			RepaymentScheduleModule.ScheduledPaymentItem thLine = this.instruments.FirstOrDefault(this.IsOnOrAfterTargetDate);
 			// the first scheduled line on or after the target recalculation date gives the balance to work from.
 
 			if (thLine != null) {
-				this.recalcBalance = thLine.VMLLBGMSCRDKJTNWHVLM();
+				this.recalcBalance = thLine.GetScheduledItemAmount();
 			} else {
 				this.recalcBalance = 0d;
 			}
@@ -121,56 +121,56 @@ namespace MoneylenderInterface.Escrow
 		public double OpeningBalance
 		{
 			get { return openingBalance; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<double>(() => this.OpeningBalance, ref this.openingBalance, value); }
+			set { this.SetAndNotify<double>(() => this.OpeningBalance, ref this.openingBalance, value); }
 		}
 
 		public double TotalDisbursals
 		{
 			get { return totalDisbursals; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<double>(() => this.TotalDisbursals, ref this.totalDisbursals, value); }
+			set { this.SetAndNotify<double>(() => this.TotalDisbursals, ref this.totalDisbursals, value); }
 		}
 
 		public double PermittedMinimum
 		{
 			get { return minimum; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<double>(() => this.PermittedMinimum, ref this.minimum, value); }
+			set { this.SetAndNotify<double>(() => this.PermittedMinimum, ref this.minimum, value); }
 		}
 
 		public double RecommendedCharge
 		{
 			get { return recommendedCharge; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<double>(() => this.RecommendedCharge, ref this.recommendedCharge, value); }
+			set { this.SetAndNotify<double>(() => this.RecommendedCharge, ref this.recommendedCharge, value); }
 		}
 
 		public double WellFundedCharge
 		{
 			get { return wellFilledCharge; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<double>(() => this.WellFundedCharge, ref this.wellFilledCharge, value); }
+			set { this.SetAndNotify<double>(() => this.WellFundedCharge, ref this.wellFilledCharge, value); }
 		}
 
 
 		public bool IsDepositRecommended
 		{
 			get { return isDepositRecommended; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<bool>(() => this.IsDepositRecommended, ref this.isDepositRecommended, value); }
+			set { this.SetAndNotify<bool>(() => this.IsDepositRecommended, ref this.isDepositRecommended, value); }
 		}
 
 		public double RecommendedDeposit
 		{
 			get { return recommendedDeposit; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<double>(() => this.RecommendedDeposit, ref this.recommendedDeposit, value); }
+			set { this.SetAndNotify<double>(() => this.RecommendedDeposit, ref this.recommendedDeposit, value); }
 		}
 
 		public double DepositCharge
 		{
 			get { return depositCharge; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<double>(() => this.DepositCharge, ref this.depositCharge, value); }
+			set { this.SetAndNotify<double>(() => this.DepositCharge, ref this.depositCharge, value); }
 		}
 
 		public double ProratedCharge
 		{
 			get { return proratedCharge; }
-			set { this.LTJJQQTHSVDPMVBBFXHQ<double>(() => this.ProratedCharge, ref this.proratedCharge, value); }
+			set { this.SetAndNotify<double>(() => this.ProratedCharge, ref this.proratedCharge, value); }
 		}
 
 
@@ -195,9 +195,9 @@ namespace MoneylenderInterface.Escrow
 
 				// Every disbursement dated before the boundary is subtracted, with no lower bound
 				// at the target date.
-				needed -= disbursements.Where(de => de.DZZJRMJWFKNBZZMHBMBB() < month).Sum(de => de.RFBSLQQKTLKKVDHKMGPK());
+				needed -= disbursements.Where(de => de.GetDisbursementDate() < month).Sum(de => de.GetDisbursementAmount());
 
-				needed = Common.CDZFSCTZGSJXBZDHHFNR(needed);
+				needed = Common.RoundAmountToCents(needed);
 				// The comparison is strict, so a tie keeps the earlier boundary. With 12 passes,
 				// smallestAmount never comes back as double.MaxValue.
 				if (needed < smallestAmount) {
@@ -209,9 +209,9 @@ namespace MoneylenderInterface.Escrow
 		}
 
 
-		public LQXSSBMXLKKQXVBBVDRD DoSomething
+		public EscrowCommand DoSomething
 		{
-			get { return _doSomething ?? (_doSomething = new LQXSSBMXLKKQXVBBVDRD(this.ExecuteCommand)); }
+			get { return _doSomething ?? (_doSomething = new EscrowCommand(this.ExecuteCommand)); }
 		}
 
 
@@ -256,45 +256,45 @@ namespace MoneylenderInterface.Escrow
 		{
 			MoneylenderEntities3.IPortfolioAccess portfolio = loanFile;
 			LoanEscrowSetting setting = new LoanEscrowSetting();
-			setting.CDTXRRGKCBSFJKTDVKWH(loan.ZSJRRGXQXBTZLCJDMPXM());
-			setting.RGNMXVMFRMFZKWDMNVTG(RecommendedCharge);
+			setting.SetEscrowLoanID(loan.GetLoanID());
+			setting.SetEscrowAmount(RecommendedCharge);
 			// The setting covers one year ending the day before the anniversary. For example, a
 			// target of 2025-01-01 gives an end of 2025-12-31.
-			setting.XBQPJKWKBQQVTPFFFNPT(TargetRecalcDate.AddYears(1).AddDays(-1));
-			setting.QJCFBSMDQHNQGCHHNBTB(TargetRecalcDate);
+			setting.SetEscrowEndDate(TargetRecalcDate.AddYears(1).AddDays(-1));
+			setting.SetEscrowStartDate(TargetRecalcDate);
 			((IDataConnector)portfolio).Write(setting);
 			// The recalculation runs after the write so that it picks up the new escrow setting.
-			loanFile.calculateLoan(loan.ZSJRRGXQXBTZLCJDMPXM(), TargetRecalcDate);
+			loanFile.calculateLoan(loan.GetLoanID(), TargetRecalcDate);
 
-			Common.ZDFBDPHZCLFBVPQQXRGB("The escrow charge has been set to " + Common.LPBNJSQBJBSVJJFZBCVX(RecommendedCharge) + ".");
+			Common.ShowInfoMessage("The escrow charge has been set to " + Common.FormatAsMoney(RecommendedCharge) + ".");
 		}
 
 		private void SetWellFundedCharge()
 		{
 			MoneylenderEntities3.IPortfolioAccess portfolio = loanFile;
 			LoanEscrowSetting setting = new LoanEscrowSetting();
-			setting.CDTXRRGKCBSFJKTDVKWH(loan.ZSJRRGXQXBTZLCJDMPXM());
-			setting.RGNMXVMFRMFZKWDMNVTG(WellFundedCharge);
-			setting.XBQPJKWKBQQVTPFFFNPT(TargetRecalcDate.AddYears(1).AddDays(-1));
-			setting.QJCFBSMDQHNQGCHHNBTB(TargetRecalcDate);
+			setting.SetEscrowLoanID(loan.GetLoanID());
+			setting.SetEscrowAmount(WellFundedCharge);
+			setting.SetEscrowEndDate(TargetRecalcDate.AddYears(1).AddDays(-1));
+			setting.SetEscrowStartDate(TargetRecalcDate);
 			((IDataConnector)portfolio).Write(setting);
-			loanFile.calculateLoan(loan.ZSJRRGXQXBTZLCJDMPXM(), TargetRecalcDate);
+			loanFile.calculateLoan(loan.GetLoanID(), TargetRecalcDate);
 
-			Common.ZDFBDPHZCLFBVPQQXRGB("The escrow charge has been set to " + Common.LPBNJSQBJBSVJJFZBCVX(WellFundedCharge) + ".");
+			Common.ShowInfoMessage("The escrow charge has been set to " + Common.FormatAsMoney(WellFundedCharge) + ".");
 		}
 
 		private void SetDepositCharge()
 		{
 			MoneylenderEntities3.IPortfolioAccess portfolio = loanFile;
 			LoanEscrowSetting setting = new LoanEscrowSetting();
-			setting.CDTXRRGKCBSFJKTDVKWH(loan.ZSJRRGXQXBTZLCJDMPXM());
-			setting.RGNMXVMFRMFZKWDMNVTG(DepositCharge);
-			setting.XBQPJKWKBQQVTPFFFNPT(TargetRecalcDate.AddYears(1).AddDays(-1));
-			setting.QJCFBSMDQHNQGCHHNBTB(TargetRecalcDate);
+			setting.SetEscrowLoanID(loan.GetLoanID());
+			setting.SetEscrowAmount(DepositCharge);
+			setting.SetEscrowEndDate(TargetRecalcDate.AddYears(1).AddDays(-1));
+			setting.SetEscrowStartDate(TargetRecalcDate);
 			((IDataConnector)portfolio).Write(setting);
-			loanFile.calculateLoan(loan.ZSJRRGXQXBTZLCJDMPXM(), TargetRecalcDate);
+			loanFile.calculateLoan(loan.GetLoanID(), TargetRecalcDate);
 
-			Common.ZDFBDPHZCLFBVPQQXRGB("The escrow charge has been set to " + Common.LPBNJSQBJBSVJJFZBCVX(DepositCharge) + ".");
+			Common.ShowInfoMessage("The escrow charge has been set to " + Common.FormatAsMoney(DepositCharge) + ".");
 		}
 
 
@@ -302,14 +302,14 @@ namespace MoneylenderInterface.Escrow
 		{
 			MoneylenderEntities3.IPortfolioAccess portfolio = loanFile;
 			LoanEscrowSetting setting = new LoanEscrowSetting();
-			setting.CDTXRRGKCBSFJKTDVKWH(loan.ZSJRRGXQXBTZLCJDMPXM());
-			setting.RGNMXVMFRMFZKWDMNVTG(ProratedCharge);
-			setting.XBQPJKWKBQQVTPFFFNPT(TargetRecalcDate.AddYears(1).AddDays(-1));
-			setting.QJCFBSMDQHNQGCHHNBTB(TargetRecalcDate);
+			setting.SetEscrowLoanID(loan.GetLoanID());
+			setting.SetEscrowAmount(ProratedCharge);
+			setting.SetEscrowEndDate(TargetRecalcDate.AddYears(1).AddDays(-1));
+			setting.SetEscrowStartDate(TargetRecalcDate);
 			((IDataConnector)portfolio).Write(setting);
-			loanFile.calculateLoan(loan.ZSJRRGXQXBTZLCJDMPXM(), TargetRecalcDate);
+			loanFile.calculateLoan(loan.GetLoanID(), TargetRecalcDate);
 
-			Common.ZDFBDPHZCLFBVPQQXRGB("The escrow charge has been set to " + Common.LPBNJSQBJBSVJJFZBCVX(ProratedCharge) + ".");
+			Common.ShowInfoMessage("The escrow charge has been set to " + Common.FormatAsMoney(ProratedCharge) + ".");
 		}
 
 
@@ -317,116 +317,116 @@ namespace MoneylenderInterface.Escrow
 		/// A null option means nothing was calculated for it, so the user gets a message instead of
 		/// a schedule.
 		/// </summary>
-		private void PrintSchedule(KHWLKLPQRLCCWQSBVQWB printThis)  // the one to print
+		private void PrintSchedule(EscrowAnalysisResult printThis)  // the one to print
 		{
 			if (printThis == null) {
-				Common.ZDFBDPHZCLFBVPQQXRGB("No escrow details to print.  Please enter paid or estimated disbursements and/or choose a different date range and try again.");
+				Common.ShowInfoMessage("No escrow details to print.  Please enter paid or estimated disbursements and/or choose a different date range and try again.");
 				return;
 			}
 
-			double bal = printThis.XZQTZXSXWHJFKTZDKBLJ();
+			double bal = printThis.GetOpeningEscrowBalance();
 
-			printThis.NSFQVWNWWXTQVWDNHGZW();
-			printThis.HVZLHMGVQZQSWRLRPJHX();
+			printThis.GetDepositRequired();
+			printThis.GetAnalysisEscrowCharge();
 			
 			// loop through each month, add each interim to a list to send off.
-			printThis.BBBZLHMQLLDDMCPDBNJG(new List<SPGWJGZSNLTMDNLVFXQF>());
+			printThis.SetAnalysisLines(new List<EscrowScheduleLine>());
 
 			for (int i = 0; i < 12; i++) {
-				var klist = printThis.PBNJNDZPZPXJXVSLGMKK();
+				var klist = printThis.GetAnalysisLines();
 
 				// beginning balance
-				var blang = new SPGWJGZSNLTMDNLVFXQF();
-				blang.LVBNQVCCZPXGFLVKWRNZ("");
-				blang.HNXSHVHWZPLWGBKXKVMS("");
-				blang.ZXZLNLRJTTZMGLXMVWHH(Common.LPBNJSQBJBSVJJFZBCVX(bal));
-				blang.JWPGVXZSTMZQKMQHZDKR(printThis.KZNCTDWDMVGBCGCNCWJM().AddMonths(i).ToString("MMMM") + " Beginning Balance");
+				var blang = new EscrowScheduleLine();
+				blang.SetLineDebit("");
+				blang.SetLineCredit("");
+				blang.SetLineBalance(Common.FormatAsMoney(bal));
+				blang.SetLineDescription(printThis.GetAnalysisStartDate().AddMonths(i).ToString("MMMM") + " Beginning Balance");
 
 				klist.Add(blang);
 
 				// The required deposit is added only in the first month, before the regular
 				// payment, so that payment's running balance includes it.
-				if ((i == 0) && printThis.NSFQVWNWWXTQVWDNHGZW() > 0) {         // deposits costs
-					bal = Common.CDZFSCTZGSJXBZDHHFNR(bal + printThis.NSFQVWNWWXTQVWDNHGZW());
+				if ((i == 0) && printThis.GetDepositRequired() > 0) {         // deposits costs
+					bal = Common.RoundAmountToCents(bal + printThis.GetDepositRequired());
 
-					var klang = printThis.PBNJNDZPZPXJXVSLGMKK();
+					var klang = printThis.GetAnalysisLines();
 
-					var llang = new SPGWJGZSNLTMDNLVFXQF();
-					llang.LVBNQVCCZPXGFLVKWRNZ("");
-					llang.HNXSHVHWZPLWGBKXKVMS(Common.LPBNJSQBJBSVJJFZBCVX(printThis.NSFQVWNWWXTQVWDNHGZW()));
-					llang.ZXZLNLRJTTZMGLXMVWHH(Common.LPBNJSQBJBSVJJFZBCVX(bal));
-					llang.JWPGVXZSTMZQKMQHZDKR("Escrow Deposit Required");
+					var llang = new EscrowScheduleLine();
+					llang.SetLineDebit("");
+					llang.SetLineCredit(Common.FormatAsMoney(printThis.GetDepositRequired()));
+					llang.SetLineBalance(Common.FormatAsMoney(bal));
+					llang.SetLineDescription("Escrow Deposit Required");
 
 					klang.Add(llang);
 				}
 
 				// First throws when no due date falls on or after the schedule start, so at least
 				// one such date must exist before printing.
-				if ((i == 0) && DueDates.First(d => d >= printThis.KZNCTDWDMVGBCGCNCWJM()).Month != printThis.KZNCTDWDMVGBCGCNCWJM().Month) {
+				if ((i == 0) && DueDates.First(d => d >= printThis.GetAnalysisStartDate()).Month != printThis.GetAnalysisStartDate().Month) {
 					// don't add regular escrow payment, as the first payment falls in a later month
 				} else {
 					// regular escrow deposit costs
-					bal = Common.CDZFSCTZGSJXBZDHHFNR(bal + printThis.HVZLHMGVQZQSWRLRPJHX());
+					bal = Common.RoundAmountToCents(bal + printThis.GetAnalysisEscrowCharge());
 
-					var klang = printThis.PBNJNDZPZPXJXVSLGMKK();
+					var klang = printThis.GetAnalysisLines();
 
-					var llang = new SPGWJGZSNLTMDNLVFXQF();
-					llang.LVBNQVCCZPXGFLVKWRNZ("");
-					llang.HNXSHVHWZPLWGBKXKVMS(Common.LPBNJSQBJBSVJJFZBCVX(printThis.HVZLHMGVQZQSWRLRPJHX()));
-					llang.ZXZLNLRJTTZMGLXMVWHH(Common.LPBNJSQBJBSVJJFZBCVX(bal));
-					llang.JWPGVXZSTMZQKMQHZDKR("Regular Escrow Payment");
+					var llang = new EscrowScheduleLine();
+					llang.SetLineDebit("");
+					llang.SetLineCredit(Common.FormatAsMoney(printThis.GetAnalysisEscrowCharge()));
+					llang.SetLineBalance(Common.FormatAsMoney(bal));
+					llang.SetLineDescription("Regular Escrow Payment");
 
 					klang.Add(llang);
 				}
 
 
-				int month = printThis.KZNCTDWDMVGBCGCNCWJM().AddMonths(i).Month;
+				int month = printThis.GetAnalysisStartDate().AddMonths(i).Month;
 				// from disbursements
 				foreach (var dis in this.disbursements) {
 					// Disbursements are matched by calendar month only, ignoring the year. Across
 					// 12 consecutive months each month number appears once, so a disbursement is
 					// listed at most once.
-					if (dis.DZZJRMJWFKNBZZMHBMBB().Month == month) {     // disbursals
-						bal = Common.CDZFSCTZGSJXBZDHHFNR(bal - dis.RFBSLQQKTLKKVDHKMGPK());
+					if (dis.GetDisbursementDate().Month == month) {     // disbursals
+						bal = Common.RoundAmountToCents(bal - dis.GetDisbursementAmount());
 
-						string descr = dis.ZTSBNRBHJNCFVRHPDKHG();
+						string descr = dis.GetDisbursementDescription();
 						// An empty description falls back to the display text of the disbursement
 						// type.
 						if (String.IsNullOrEmpty(descr)) {
 							var ec = new EnumDescriptionTypeConverter(typeof(EscrowDisbursementType));
-							descr = (string)ec.ConvertTo(dis.GTNSLBLKRVNSSCHVFCQW(), typeof(string));
+							descr = (string)ec.ConvertTo(dis.GetDisbursementType(), typeof(string));
 						}
 
-						var klang = printThis.PBNJNDZPZPXJXVSLGMKK();
+						var klang = printThis.GetAnalysisLines();
 
-						var llang = new SPGWJGZSNLTMDNLVFXQF();
-						llang.LVBNQVCCZPXGFLVKWRNZ(Common.LPBNJSQBJBSVJJFZBCVX(dis.RFBSLQQKTLKKVDHKMGPK()));
-						llang.HNXSHVHWZPLWGBKXKVMS("");
-						llang.ZXZLNLRJTTZMGLXMVWHH(Common.LPBNJSQBJBSVJJFZBCVX(bal));
-						llang.JWPGVXZSTMZQKMQHZDKR(descr);
+						var llang = new EscrowScheduleLine();
+						llang.SetLineDebit(Common.FormatAsMoney(dis.GetDisbursementAmount()));
+						llang.SetLineCredit("");
+						llang.SetLineBalance(Common.FormatAsMoney(bal));
+						llang.SetLineDescription(descr);
 
 						klang.Add(llang);
 					}
 				}
 
-				var elang = printThis.PBNJNDZPZPXJXVSLGMKK();
+				var elang = printThis.GetAnalysisLines();
 
-				var dlang = new SPGWJGZSNLTMDNLVFXQF();
-				dlang.HNXSHVHWZPLWGBKXKVMS("");
-				dlang.LVBNQVCCZPXGFLVKWRNZ("");
-				dlang.ZXZLNLRJTTZMGLXMVWHH(Common.LPBNJSQBJBSVJJFZBCVX(bal));
-				dlang.JWPGVXZSTMZQKMQHZDKR(printThis.KZNCTDWDMVGBCGCNCWJM().AddMonths(i).ToString("MMMM") + " Ending Balance");
+				var dlang = new EscrowScheduleLine();
+				dlang.SetLineCredit("");
+				dlang.SetLineDebit("");
+				dlang.SetLineBalance(Common.FormatAsMoney(bal));
+				dlang.SetLineDescription(printThis.GetAnalysisStartDate().AddMonths(i).ToString("MMMM") + " Ending Balance");
 
 				elang.Add(dlang);
 
 				// An all-blank row separates one month from the next in the printed schedule.
-				var flang = printThis.PBNJNDZPZPXJXVSLGMKK();
+				var flang = printThis.GetAnalysisLines();
 
-				var glang = new SPGWJGZSNLTMDNLVFXQF();
-				glang.LVBNQVCCZPXGFLVKWRNZ("");
-				glang.HNXSHVHWZPLWGBKXKVMS("");
-				glang.ZXZLNLRJTTZMGLXMVWHH("");
-				glang.JWPGVXZSTMZQKMQHZDKR("");
+				var glang = new EscrowScheduleLine();
+				glang.SetLineDebit("");
+				glang.SetLineCredit("");
+				glang.SetLineBalance("");
+				glang.SetLineDescription("");
 				flang.Add(glang);
 			}
 
@@ -434,9 +434,9 @@ namespace MoneylenderInterface.Escrow
 			Common.ShowDialog(() => new PrintTemplate(), dc);
 		}
 
-		private bool IsOnOrAfterTargetDate(XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem line)
+		private bool IsOnOrAfterTargetDate(RepaymentScheduleModule.ScheduledPaymentItem line)
 		{
-			return line.TDBBNVVHVGFQJPTPGTCT() >= TargetRecalcDate;
+			return line.GetScheduledItemDate() >= TargetRecalcDate;
 		}
 
 

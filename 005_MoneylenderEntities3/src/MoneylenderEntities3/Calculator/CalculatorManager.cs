@@ -13,9 +13,9 @@ namespace MoneylenderEntities3.Calculator
     /// </summary>
     public static class CalculatorManager
     {
-        private static NRKMVGPVDRVPXPDDXCFK calculationSettings;
+        private static CalculationPreferences calculationSettings;
 
-        public static NRKMVGPVDRVPXPDDXCFK CalculationSettings
+        public static CalculationPreferences CalculationSettings
         {
             // Created on first read, so callers never see null unless null is assigned through the
             // setter.
@@ -23,7 +23,7 @@ namespace MoneylenderEntities3.Calculator
             {
                 if (calculationSettings == null)
                 {
-                    calculationSettings = new NRKMVGPVDRVPXPDDXCFK();
+                    calculationSettings = new CalculationPreferences();
                 }
                 return calculationSettings;
             }
@@ -59,11 +59,11 @@ namespace MoneylenderEntities3.Calculator
 
             if (toDate != null)
             {
-                calculator.ZSRCFBSVBGSNSGRXQZSB(fromDate, (DateTime)toDate);
+                calculator.RunRecalculation(fromDate, (DateTime)toDate);
             }
             else
             {
-                calculator.ZSRCFBSVBGSNSGRXQZSB(fromDate);
+                calculator.RunRecalculation(fromDate);
             }
         }
 
@@ -72,28 +72,28 @@ namespace MoneylenderEntities3.Calculator
         /// Projects the full schedule from the loan's own due dates and scheduled amounts, merged
         /// with any prepaid-interest payments.
         /// </summary>
-        public static CSGCSRDQRHLLDKVJZVQZ BuildAmortizationSchedule(IPortfolioAccess portfolio,
+        public static LoanRecordSet BuildAmortizationSchedule(IPortfolioAccess portfolio,
             Loan loan)
         {
             // The schedule and calculator work on loanCopy, not on the loan passed in.
             var loanCopy = new Loan();
-            Common.BTMKFLVFKMJPJJCJXJHG(loan, loanCopy, Array.Empty<string>());
-            var schedule = new CSGCSRDQRHLLDKVJZVQZ(portfolio, loanCopy);
-            GGLVLXTZVKQPPWPMKPVM calculator = CreateCalculator(portfolio, loanCopy);
-            calculator.RBLKFMNRWXBJPXWSBCDV = schedule;
+            Common.CopyPublicProperties(loan, loanCopy, Array.Empty<string>());
+            var schedule = new LoanRecordSet(portfolio, loanCopy);
+            LoanCalculatorContext calculator = CreateCalculator(portfolio, loanCopy);
+            calculator.ProjectedSchedule = schedule;
             // A loan with no due dates gets an empty payment list.
-            if (!calculator.FTBMHFNTMTJRMGZVTLDN.HasDueDates)
+            if (!calculator.CurrentEngine.HasDueDates)
             {
-                schedule.HNTCPNPJSDCQHVRVSLJZ(new List<Payment>());
+                schedule.ReplacePaymentsClearEscrow(new List<Payment>());
                 return schedule;
             }
 
             var payments = new List<Payment>();
             // PreInitialize has to run before Initialize, and both before GetScheduledPayments
             // reads the scheduled dates and amounts.
-            calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.PreInitialize(calculator, portfolio, loanCopy);
-            calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.Initialize(calculator, portfolio, loanCopy);
-            foreach (XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments()
+            calculator.CurrentEngine.rpMod.PreInitialize(calculator, portfolio, loanCopy);
+            calculator.CurrentEngine.rpMod.Initialize(calculator, portfolio, loanCopy);
+            foreach (RepaymentScheduleModule.ScheduledPaymentItem scheduled in calculator.CurrentEngine.rpMod.GetScheduledPayments()
             )
             {
                 payments.Add(new Payment
@@ -124,8 +124,8 @@ namespace MoneylenderEntities3.Calculator
             // Payments are sorted by date before the schedule takes them, so the recalculation
             // sees them in date order.
             payments = payments.OrderBy(payment => payment.PaymentDate).ToList();
-            schedule.HNTCPNPJSDCQHVRVSLJZ(payments);
-            calculator.ZSRCFBSVBGSNSGRXQZSB(DateTime.MinValue, DateTime.Today.AddYears(200));
+            schedule.ReplacePaymentsClearEscrow(payments);
+            calculator.RunRecalculation(DateTime.MinValue, DateTime.Today.AddYears(200));
 
             // Walks back from the end and drops trailing payments that were never needed. A
             // payment of 50 that leaves a balance of -60 is removed. The loop stops at the first
@@ -158,29 +158,29 @@ namespace MoneylenderEntities3.Calculator
         /// Same projection as the overload above, but every regular payment uses paymentAmount in
         /// place of the scheduled amount.
         /// </summary>
-        public static CSGCSRDQRHLLDKVJZVQZ BuildAmortizationSchedule(IPortfolioAccess portfolio, Loan loan,
+        public static LoanRecordSet BuildAmortizationSchedule(IPortfolioAccess portfolio, Loan loan,
             double paymentAmount)
         {
             var loanCopy = new Loan();
-            Common.BTMKFLVFKMJPJJCJXJHG(loan, loanCopy, Array.Empty<string>());
-            var schedule = new CSGCSRDQRHLLDKVJZVQZ(portfolio, loanCopy);
-            GGLVLXTZVKQPPWPMKPVM calculator =
+            Common.CopyPublicProperties(loan, loanCopy, Array.Empty<string>());
+            var schedule = new LoanRecordSet(portfolio, loanCopy);
+            LoanCalculatorContext calculator =
                 CreateCalculator(portfolio, loanCopy);
-            calculator.RBLKFMNRWXBJPXWSBCDV = schedule;
-            if (!calculator.FTBMHFNTMTJRMGZVTLDN.HasDueDates)
+            calculator.ProjectedSchedule = schedule;
+            if (!calculator.CurrentEngine.HasDueDates)
             {
-                schedule.HNTCPNPJSDCQHVRVSLJZ(new List<Payment>());
+                schedule.ReplacePaymentsClearEscrow(new List<Payment>());
                 return schedule;
             }
 
             var payments = new List<Payment>();
 
-            calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.PreInitialize(calculator, portfolio, loanCopy);
-            calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.Initialize(calculator, portfolio, loanCopy);
+            calculator.CurrentEngine.rpMod.PreInitialize(calculator, portfolio, loanCopy);
+            calculator.CurrentEngine.rpMod.Initialize(calculator, portfolio, loanCopy);
             // The amount is set on the first entry after Initialize, so Initialize cannot replace
             // it before the payments are generated.
-            calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.QKGXVHVSRZFTDQXTLSCQ[0].PaymentAmount = paymentAmount;
-            foreach (XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments())
+            calculator.CurrentEngine.rpMod.PaymentSettingList[0].PaymentAmount = paymentAmount;
+            foreach (RepaymentScheduleModule.ScheduledPaymentItem scheduled in calculator.CurrentEngine.rpMod.GetScheduledPayments())
             {
                 payments.Add(new Payment
                 {
@@ -205,8 +205,8 @@ namespace MoneylenderEntities3.Calculator
             }
 
             payments = payments.OrderBy(payment => payment.PaymentDate).ToList();
-            schedule.HNTCPNPJSDCQHVRVSLJZ(payments);
-            calculator.ZSRCFBSVBGSNSGRXQZSB(DateTime.MinValue, DateTime.MaxValue);
+            schedule.ReplacePaymentsClearEscrow(payments);
+            calculator.RunRecalculation(DateTime.MinValue, DateTime.MaxValue);
 
             for (int index = schedule.Payments.Count - 1; index >= 0; index--)
             {
@@ -233,17 +233,17 @@ namespace MoneylenderEntities3.Calculator
         /// Keeps the payments already on the schedule and adds only the scheduled payments on or
         /// after AmortizationPaymentBeginDate.
         /// </summary>
-        public static CSGCSRDQRHLLDKVJZVQZ BuildRemainingSchedule(IPortfolioAccess portfolio,
+        public static LoanRecordSet BuildRemainingSchedule(IPortfolioAccess portfolio,
             Loan loan)
         {
             var loanCopy = new Loan();
-            Common.BTMKFLVFKMJPJJCJXJHG(loan, loanCopy, Array.Empty<string>());
-            var schedule = new CSGCSRDQRHLLDKVJZVQZ(portfolio, loanCopy);
-            GGLVLXTZVKQPPWPMKPVM calculator = CreateCalculator(portfolio, loanCopy);
-            calculator.RBLKFMNRWXBJPXWSBCDV = schedule;
-            if (!calculator.FTBMHFNTMTJRMGZVTLDN.HasDueDates)
+            Common.CopyPublicProperties(loan, loanCopy, Array.Empty<string>());
+            var schedule = new LoanRecordSet(portfolio, loanCopy);
+            LoanCalculatorContext calculator = CreateCalculator(portfolio, loanCopy);
+            calculator.ProjectedSchedule = schedule;
+            if (!calculator.CurrentEngine.HasDueDates)
             {
-                schedule.HNTCPNPJSDCQHVRVSLJZ(new List<Payment>());
+                schedule.ReplacePaymentsClearEscrow(new List<Payment>());
                 return schedule;
             }
 
@@ -260,7 +260,7 @@ namespace MoneylenderEntities3.Calculator
                     schedule.AmortizationPaymentBeginDate = dayAfterLastPayment.AddDays(1.0);
                 }
 
-                schedule.AmortizationPaymentBeginDate = Common.PMTWZCNRHDDXJFKSPMPR(
+                schedule.AmortizationPaymentBeginDate = Common.LaterOf(
                     payments.Max(payment => payment.PaymentDate).AddDays(1.0),
                     DateTime.Today.AddDays(1.0));
             }
@@ -270,9 +270,9 @@ namespace MoneylenderEntities3.Calculator
                 schedule.AmortizationPaymentBeginDate = DateTime.Today;
             }
 
-            calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.PreInitialize(calculator, portfolio, loanCopy);
-            calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.Initialize(calculator, portfolio, loanCopy);
-            foreach (XZFDRMHVSTMDRXGJQWBW.ScheduledPaymentItem scheduled in calculator.FTBMHFNTMTJRMGZVTLDN.rpMod.GetScheduledPayments()
+            calculator.CurrentEngine.rpMod.PreInitialize(calculator, portfolio, loanCopy);
+            calculator.CurrentEngine.rpMod.Initialize(calculator, portfolio, loanCopy);
+            foreach (RepaymentScheduleModule.ScheduledPaymentItem scheduled in calculator.CurrentEngine.rpMod.GetScheduledPayments()
                          .Where(item =>
                              item.Date >= schedule.AmortizationPaymentBeginDate))
             {
@@ -288,8 +288,8 @@ namespace MoneylenderEntities3.Calculator
             payments = payments.OrderBy(payment => payment.PaymentDate).ToList();
             // This call differs from the full projections because the list holds existing payments
             // as well as projected ones.
-            schedule.MLLMHHSKGNRQKHWNRLPP(payments);
-            calculator.ZSRCFBSVBGSNSGRXQZSB(DateTime.MinValue, DateTime.MaxValue);
+            schedule.ReplacePaymentsOnly(payments);
+            calculator.RunRecalculation(DateTime.MinValue, DateTime.MaxValue);
 
             for (int index = schedule.Payments.Count - 1; index >= 0; index--)
             {
@@ -313,7 +313,7 @@ namespace MoneylenderEntities3.Calculator
             return schedule;
         }
 
-        public static GGLVLXTZVKQPPWPMKPVM GetCalculator(
+        public static LoanCalculatorContext GetCalculator(
             IPortfolioAccess portfolio, Loan loan)
         {
             return CreateCalculator(portfolio, loan);
@@ -322,7 +322,7 @@ namespace MoneylenderEntities3.Calculator
         /// <summary>
         /// Returns null for any loan type not listed here.
         /// </summary>
-        private static GGLVLXTZVKQPPWPMKPVM CreateCalculator(
+        private static LoanCalculatorContext CreateCalculator(
             IPortfolioAccess portfolio, Loan loan)
         {
             switch (loan.LoanType)
@@ -348,55 +348,55 @@ namespace MoneylenderEntities3.Calculator
             }
         }
 
-        private static GGLVLXTZVKQPPWPMKPVM CreateAmortizedCalculator(IPortfolioAccess portfolio,
+        private static LoanCalculatorContext CreateAmortizedCalculator(IPortfolioAccess portfolio,
             Loan loan)
         {
-            var calculator = new GGLVLXTZVKQPPWPMKPVM(portfolio, loan);
+            var calculator = new LoanCalculatorContext(portfolio, loan);
             // Only AmortizedDailyInterest passes true as the first argument. Amortized,
             // AmortizedSuspense and Payday pass false.
-            calculator.XHMGTHGJGFCHRTDDJHBZ(new GGRWSNNNGDFKJHSBZGVW(loan.LoanType == LoanType.AmortizedDailyInterest,
+            calculator.SetEngine(new AmortizedEngine(loan.LoanType == LoanType.AmortizedDailyInterest,
                 loan.MatchMlp2DailyCalculations));
             return calculator;
         }
 
-        private static GGLVLXTZVKQPPWPMKPVM CreateLineOfCreditCalculator(IPortfolioAccess portfolio,
+        private static LoanCalculatorContext CreateLineOfCreditCalculator(IPortfolioAccess portfolio,
             Loan loan)
         {
-            var calculator = new GGLVLXTZVKQPPWPMKPVM(portfolio, loan);
+            var calculator = new LoanCalculatorContext(portfolio, loan);
             // Only LineOfCreditDaily passes true. LineOfCreditADB passes false.
-            calculator.XHMGTHGJGFCHRTDDJHBZ(new ZFJKPBNLGZJBNFBZQHHK(loan.LoanType == LoanType.LineOfCreditDaily));
+            calculator.SetEngine(new CreditLineEngine(loan.LoanType == LoanType.LineOfCreditDaily));
             return calculator;
         }
 
-        private static GGLVLXTZVKQPPWPMKPVM CreateInformalCalculator(IPortfolioAccess portfolio,
+        private static LoanCalculatorContext CreateInformalCalculator(IPortfolioAccess portfolio,
             Loan loan)
         {
-            var calculator = new GGLVLXTZVKQPPWPMKPVM(portfolio, loan);
-            calculator.XHMGTHGJGFCHRTDDJHBZ(new PRXJNFPCDCDFCBSKSHDQ(loan.UsesDailyInterest));
+            var calculator = new LoanCalculatorContext(portfolio, loan);
+            calculator.SetEngine(new InformalLoanEngine(loan.UsesDailyInterest));
             return calculator;
         }
 
-        private static GGLVLXTZVKQPPWPMKPVM CreatePrecomputedCalculator(IPortfolioAccess portfolio,
+        private static LoanCalculatorContext CreatePrecomputedCalculator(IPortfolioAccess portfolio,
             Loan loan)
         {
-            var calculator = new GGLVLXTZVKQPPWPMKPVM(portfolio, loan);
-            calculator.XHMGTHGJGFCHRTDDJHBZ(new FRTBSRNRLFWBCGKNBSFR());
+            var calculator = new LoanCalculatorContext(portfolio, loan);
+            calculator.SetEngine(new PrecomputedLoanEngine());
             return calculator;
         }
 
-        private static GGLVLXTZVKQPPWPMKPVM CreateFixedScheduleCalculator(IPortfolioAccess portfolio,
+        private static LoanCalculatorContext CreateFixedScheduleCalculator(IPortfolioAccess portfolio,
             Loan loan)
         {
-            var calculator = new GGLVLXTZVKQPPWPMKPVM(portfolio, loan);
-            calculator.XHMGTHGJGFCHRTDDJHBZ(new SGVNNHZXXRGSDXTHPMJW(loan.UsesDailyInterest));
+            var calculator = new LoanCalculatorContext(portfolio, loan);
+            calculator.SetEngine(new FixedScheduleLoanEngine(loan.UsesDailyInterest));
             return calculator;
         }
 
-        private static GGLVLXTZVKQPPWPMKPVM CreateExplicitAmortizationCalculator(IPortfolioAccess portfolio,
+        private static LoanCalculatorContext CreateExplicitAmortizationCalculator(IPortfolioAccess portfolio,
             Loan loan)
         {
-            var calculator = new GGLVLXTZVKQPPWPMKPVM(portfolio, loan);
-            calculator.XHMGTHGJGFCHRTDDJHBZ(new CHQCLPMPXSSRLGLTQVZG(loan.UsesDailyInterest,
+            var calculator = new LoanCalculatorContext(portfolio, loan);
+            calculator.SetEngine(new ExplicitAmortizationLoanEngine(loan.UsesDailyInterest,
                 loan.MatchMlp2DailyCalculations));
             return calculator;
         }
@@ -542,14 +542,14 @@ namespace MoneylenderEntities3.Calculator
         /// Loan.PaymentCount payments, with the last payment equal to the one before it. Returns 0
         /// unless the schedule has exactly one regular payment.
         /// </summary>
-        public static double FindLevelPaymentAmount(CSGCSRDQRHLLDKVJZVQZ schedule)
+        public static double FindLevelPaymentAmount(LoanRecordSet schedule)
         {
             if (schedule.RegularPayments.Count != 1)
             {
                 return 0.0;
             }
 
-            CSGCSRDQRHLLDKVJZVQZ projected = BuildAmortizationSchedule(schedule.RXSGPCKVHNJLGHRQFHTW,
+            LoanRecordSet projected = BuildAmortizationSchedule(schedule.LoanPortfolio,
                 schedule.Loan);
             if (projected.Payments.Count < 1)
             {
@@ -557,7 +557,7 @@ namespace MoneylenderEntities3.Calculator
             }
 
             // The search starts from the first amount of the loan's own projection.
-            projected = BuildAmortizationSchedule(projected.RXSGPCKVHNJLGHRQFHTW,
+            projected = BuildAmortizationSchedule(projected.LoanPortfolio,
                 projected.Loan, projected.Payments[0].Amount);
             int expectedCount = schedule.Loan.PaymentCount;
             int actualCount = projected.Payments.Count;
@@ -614,7 +614,7 @@ namespace MoneylenderEntities3.Calculator
                     amount += step;
                 }
 
-                amount = schedule.RXSGPCKVHNJLGHRQFHTW.PortfolioSettings.LBPKBQFCWZSWDFPTRSSD(amount);
+                amount = schedule.LoanPortfolio.PortfolioSettings.RoundPayment(amount);
                 // The search stops when rounding lands on a bound already tried, or after 50
                 // tries.
                 if (amount == upperBound || amount == lowerBound)
@@ -627,7 +627,7 @@ namespace MoneylenderEntities3.Calculator
                     break;
                 }
 
-                projected = BuildAmortizationSchedule(projected.RXSGPCKVHNJLGHRQFHTW,
+                projected = BuildAmortizationSchedule(projected.LoanPortfolio,
                     projected.Loan, amount);
                 expectedCount = schedule.Loan.PaymentCount;
                 actualCount = projected.Payments.Count;
@@ -638,7 +638,7 @@ namespace MoneylenderEntities3.Calculator
                 }
             }
 
-            return schedule.RXSGPCKVHNJLGHRQFHTW.PortfolioSettings.LBPKBQFCWZSWDFPTRSSD(amount);
+            return schedule.LoanPortfolio.PortfolioSettings.RoundPayment(amount);
         }
 
         /// <summary>
@@ -783,20 +783,20 @@ namespace MoneylenderEntities3.Calculator
         public static double GetDailyModifier(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
         public static double GetDailyFactor(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
         public static double GetDailyFactor(ScheduleTypes scheduleType, DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetPeriodRateFactor(scheduleType, dailyInterestModifier, defaultModifier); }
-        public static GGLVLXTZVKQPPWPMKPVM RXHPRGLQBRCTJLHSGFDR(IPortfolioAccess portfolio, Loan loan) { return GetCalculator(portfolio, loan); }
-        public static double SGCBQBDSDQRLDLVNHHKN(double amount, double rate, ScheduleTypes scheduleType, DailyInterestModifier dailyInterestModifier, int decimals, DailyInterestModifier defaultModifier) { return CalculatePeriodInterest(amount, rate, scheduleType, dailyInterestModifier, decimals, defaultModifier); }
-        public static double LSCWPJSXVBWJFKKDLJFN(double principal, double rate, ScheduleTypes scheduleType, int paymentCount, DailyInterestModifier dailyInterestModifier, int decimals, DailyInterestModifier defaultModifier) { return CalculatePaymentAmount(principal, rate, scheduleType, paymentCount, dailyInterestModifier, decimals, defaultModifier); }
+        public static LoanCalculatorContext GetLoanCalculator(IPortfolioAccess portfolio, Loan loan) { return GetCalculator(portfolio, loan); }
+        public static double GetPeriodInterestAmount(double amount, double rate, ScheduleTypes scheduleType, DailyInterestModifier dailyInterestModifier, int decimals, DailyInterestModifier defaultModifier) { return CalculatePeriodInterest(amount, rate, scheduleType, dailyInterestModifier, decimals, defaultModifier); }
+        public static double GetAmortizedPaymentAmount(double principal, double rate, ScheduleTypes scheduleType, int paymentCount, DailyInterestModifier dailyInterestModifier, int decimals, DailyInterestModifier defaultModifier) { return CalculatePaymentAmount(principal, rate, scheduleType, paymentCount, dailyInterestModifier, decimals, defaultModifier); }
 
         // Names the statements, reports and the loan details panel call.
-        public static CSGCSRDQRHLLDKVJZVQZ GetAmortizationSchedule(IPortfolioAccess portfolio, Loan loan) { return BuildAmortizationSchedule(portfolio, loan); }
-        public static CSGCSRDQRHLLDKVJZVQZ CreateLoanCalculator(IPortfolioAccess portfolio, Loan loan) { return BuildAmortizationSchedule(portfolio, loan); }
+        public static LoanRecordSet GetAmortizationSchedule(IPortfolioAccess portfolio, Loan loan) { return BuildAmortizationSchedule(portfolio, loan); }
+        public static LoanRecordSet CreateLoanCalculator(IPortfolioAccess portfolio, Loan loan) { return BuildAmortizationSchedule(portfolio, loan); }
         public static double GetYearsPerPeriod(ScheduleTypes scheduleType) { return GetPeriodYearFraction(scheduleType); }
         public static double BetaRatio(ScheduleTypes scheduleType) { return GetPeriodYearFraction(scheduleType); }
         public static double GetPeriodsPerDay(ScheduleTypes scheduleType) { return GetPeriodDayFactor(scheduleType); }
         public static double AccrualBasis(ScheduleTypes scheduleType) { return GetPeriodDayFactor(scheduleType); }
         public static double GetDailyInterestFactor(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
         public static double GetIntervalFactor(DailyInterestModifier dailyInterestModifier, DailyInterestModifier defaultModifier) { return GetDailyRateFactor(dailyInterestModifier, defaultModifier); }
-        public static bool KSRSWPRVJMMWBSSPGMZJ(Loan loan) { return IsAmortizing(loan); }
+        public static bool IsAmortizingLoan(Loan loan) { return IsAmortizing(loan); }
 
         /// <summary>
         /// Line-of-credit, informal, payday and explicit-amortization loans return false, and so
@@ -826,7 +826,7 @@ namespace MoneylenderEntities3.Calculator
         {
             // A loan type with no calculator makes CreateCalculator return null, and the loan is
             // written as it is.
-            CreateCalculator(portfolio, loan)?.TZRHNZFGXFDCRWWPMQTV(portfolio);
+            CreateCalculator(portfolio, loan)?.RecalculateAndStore(portfolio);
             portfolio.Write(loan);
         }
 
@@ -834,10 +834,10 @@ namespace MoneylenderEntities3.Calculator
         /// The loan calculated and saved, with its records (the daily transaction report reads its
         /// payments).
         /// </summary>
-        public static CSGCSRDQRHLLDKVJZVQZ Calculate(IPortfolioAccess portfolio, Loan loan)
+        public static LoanRecordSet Calculate(IPortfolioAccess portfolio, Loan loan)
         {
             RecalculateAndSave(portfolio, loan);
-            return new CSGCSRDQRHLLDKVJZVQZ(portfolio, loan);
+            return new LoanRecordSet(portfolio, loan);
         }
     }
 }

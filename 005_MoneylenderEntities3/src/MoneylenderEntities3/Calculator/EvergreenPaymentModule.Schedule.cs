@@ -29,10 +29,10 @@ namespace MoneylenderEntities3.Calculator
         }
 
         // Names the engines, CalculatorManager and the payment modules use.
-        public List<DateTime> NCHFJSSFJZMXRBPSJKFF => this.DueDates;
-        public List<LoanPaymentSetting> QKGXVHVSRZFTDQXTLSCQ => this.PaymentSettings;
+        public List<DateTime> PaymentDueDates => this.DueDates;
+        public List<LoanPaymentSetting> PaymentSettingList => this.PaymentSettings;
         public List<LoanPaymentSetting> LoanPaymentSettings => this.PaymentSettings;
-        public LoanPaymentSetting HPFZMJKPFQNKMBPNSGSG(DateTime TI_Date) { return GetPaymentSetting( TI_Date ); }
-        public LoanPaymentSetting FMSZQGPMBVZNWPFWBJFJ() { return GetFirstPaymentSetting(); }
+        public LoanPaymentSetting GetPaymentSettingFor(DateTime TI_Date) { return GetPaymentSetting( TI_Date ); }
+        public LoanPaymentSetting GetInitialPaymentSetting() { return GetFirstPaymentSetting(); }
   }
 }

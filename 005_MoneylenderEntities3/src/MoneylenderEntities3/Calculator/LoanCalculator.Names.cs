@@ -10,15 +10,15 @@ namespace MoneylenderEntities3.Calculator
     public partial class LoanCalculator
     {
         // The engine.
-        public void XHMGTHGJGFCHRTDDJHBZ(ILoanEngine engine) { Engine = engine; }
-        public ILoanEngine FTBMHFNTMTJRMGZVTLDN => Engine;
+        public void SetEngine(ILoanEngine engine) { Engine = engine; }
+        public ILoanEngine CurrentEngine => Engine;
         public ILoanEngine RawLoan => Engine;
         public ILoanEngine LoanCalculation => Engine;
         public ILoanEngine RecordConfig => Engine;
         public ILoanEngine LoanDue => Engine;
 
         // The projected schedule.
-        public LoanData RBLKFMNRWXBJPXWSBCDV { get => Amortization; set => Amortization = value; }
+        public LoanData ProjectedSchedule { get => Amortization; set => Amortization = value; }
         public LoanData amortization => Amortization;
 
         // The loan and the portfolio.
@@ -27,15 +27,15 @@ namespace MoneylenderEntities3.Calculator
         public IPortfolioAccess PortfolioInterface => Portfolio;
 
         // Runs.
-        public void ZSRCFBSVBGSNSGRXQZSB(DateTime from) { Recalculate(from); }
-        public void ZSRCFBSVBGSNSGRXQZSB(DateTime from, DateTime to) { Recalculate(from, to); }
-        public void TZRHNZFGXFDCRWWPMQTV(IPortfolioAccess portfolio) { RecalculateAndSave(portfolio); }
-        public PayoffQuote KMLKDHHJKXHHKSTZQJGD(DateTime payoffDate, bool interestOnDayOfClosing, bool skipFutureLateFees) { return GetPayoffQuote(payoffDate, interestOnDayOfClosing, skipFutureLateFees); }
+        public void RunRecalculation(DateTime from) { Recalculate(from); }
+        public void RunRecalculation(DateTime from, DateTime to) { Recalculate(from, to); }
+        public void RecalculateAndStore(IPortfolioAccess portfolio) { RecalculateAndSave(portfolio); }
+        public PayoffQuote CalculatePayoffQuote(DateTime payoffDate, bool interestOnDayOfClosing, bool skipFutureLateFees) { return GetPayoffQuote(payoffDate, interestOnDayOfClosing, skipFutureLateFees); }
         public void AdjustInterestSetting(Guid sourceId, RecordID sourceType, string message) { Warn(sourceId, sourceType, message); }
         public void SummaryEscrowAccount(bool applied, double amount, DateTime date, PaymentTypes paymentType, Payment payment) { ApplyingPayment(applied, amount, date, paymentType, payment); }
 
         // Postings.
-        public void VSZMHLVBVZTFLKKVLFVP(AccountType type, double amount, DateTime date, Guid sourceId, RecordID sourceType, string description) { Post(type, amount, date, sourceId, sourceType, description); }
+        public void PostToAccount(AccountType type, double amount, DateTime date, Guid sourceId, RecordID sourceType, string description) { Post(type, amount, date, sourceId, sourceType, description); }
         public void AddTransaction(AccountType type, double amount, DateTime date, Guid sourceId, RecordID sourceType, string description) { Post(type, amount, date, sourceId, sourceType, description); }
         public void PostTransaction(AccountType type, double amount, DateTime date, Guid sourceId, RecordID sourceType, string description) { Post(type, amount, date, sourceId, sourceType, description); }
         public void IssueTransaction(AccountType type, double amount, DateTime date, Guid sourceId, RecordID sourceType, string description) { Post(type, amount, date, sourceId, sourceType, description); }
@@ -46,7 +46,7 @@ namespace MoneylenderEntities3.Calculator
         public void RecordFinancialEvent(AccountType type, double amount, DateTime date, Guid sourceId, RecordID sourceType, string description) { Post(type, amount, date, sourceId, sourceType, description); }
 
         // The posting and payment events.
-        public event LoanReleasedEvent GWRJGBRZSLMJBXKVGRHR { add => TransactionPosted += value; remove => TransactionPosted -= value; }
+        public event LoanReleasedEvent TransactionRecorded { add => TransactionPosted += value; remove => TransactionPosted -= value; }
         public event LoanReleasedEvent CommitTransaction { add => TransactionPosted += value; remove => TransactionPosted -= value; }
         public event LoanReleasedEvent TransactionIssued { add => TransactionPosted += value; remove => TransactionPosted -= value; }
         public event LoanReleasedEvent BalanceComputed { add => TransactionPosted += value; remove => TransactionPosted -= value; }
@@ -57,11 +57,11 @@ namespace MoneylenderEntities3.Calculator
         // Accounts.
         public LoanAccount amountDue => GetAccount(AccountType.AmountDue);
         public LoanAccount AmountDueAccount => GetAccount(AccountType.AmountDue);
-        public LoanAccount DTNRXFKJDNKTZGTQKHKK => GetAccount(AccountType.AmountDue);
+        public LoanAccount DueAmountAccount => GetAccount(AccountType.AmountDue);
         public LoanAccount DollarBalance => GetAccount(AccountType.AmountDue);
         public LoanAccount escrowDue => GetAccount(AccountType.EscrowDue);
         public LoanAccount EscrowDue => GetAccount(AccountType.EscrowDue);
-        public LoanAccount QQBLBJDJJVZWFJLDRTFR => GetAccount(AccountType.EscrowDue);
+        public LoanAccount EscrowDueAccount => GetAccount(AccountType.EscrowDue);
         public LoanAccount escrowBalance => GetAccount(AccountType.Escrow);
         public LoanAccount EscrowBalance => GetAccount(AccountType.Escrow);
         public LoanAccount feesDue => GetAccount(AccountType.Fees);

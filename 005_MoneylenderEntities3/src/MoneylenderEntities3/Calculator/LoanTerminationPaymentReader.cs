@@ -54,10 +54,10 @@ namespace MoneylenderEntities3.Calculator
         }
 
         // The names under which the payment-holding module derived from this one reaches it.
-        protected List<Payment> RMWNPKQVCTWTXRZWFFGQ => paymentsCollection;
-        protected int QNFPPXGGXFSFPFTJZZXZ { get => nextPaymentIndex; set => nextPaymentIndex = value; }
-        protected DateTime HSSWBJJCTDFDKKPFHHXR { get => nextDate; set => nextDate = value; }
-        protected void VCWPRBZRTZDLZMXPTBFD(LoanCalculatorProcessor loanAccount, Payment paymentRecord, DateTime currentDate) { ApplyPayment(loanAccount, paymentRecord, currentDate); }
+        protected List<Payment> PaymentRecords => paymentsCollection;
+        protected int NextPaymentPosition { get => nextPaymentIndex; set => nextPaymentIndex = value; }
+        protected DateTime NextEventDate { get => nextDate; set => nextDate = value; }
+        protected void ApplyPaymentRecord(LoanCalculatorProcessor loanAccount, Payment paymentRecord, DateTime currentDate) { ApplyPayment(loanAccount, paymentRecord, currentDate); }
 
         /// <summary>
         /// Performs the transaction expected

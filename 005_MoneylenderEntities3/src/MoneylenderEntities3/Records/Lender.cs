@@ -16,7 +16,7 @@ namespace MoneylenderEntities3.Records
         /// Field types and maximum lengths are declared through attributes on each stored property.
         /// Values longer than a declared length do not fit the stored column.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Guid)]
+        [StoredField(MineDex.FieldTypes.Guid)]
         public Guid LenderID { get { return lenderID; } set { lenderID = value; } }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace MoneylenderEntities3.Records
         /// The exact name that checks must be made payable to or for
         /// disbursement.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 150)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 150)]
         public string PayableTo { get { return payableTo; } set { payableTo = value; } }
 
         /// <summary>
@@ -38,128 +38,128 @@ namespace MoneylenderEntities3.Records
         /// <summary>
         /// The corporate name of this lender.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 150)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 150)]
         public string Company { get { return company; } set { company = value; } }
 
         string servicePhone;
         /// <summary>
         /// Telephone number listed as general customer service support.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 50)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 50)]
         public string ServicePhone { get { return servicePhone; } set { servicePhone = value; } }
 
         string otherPhone;
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 50)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 50)]
         public string OtherPhone { get { return otherPhone; } set { otherPhone = value; } }
 
         string fax;
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 50)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 50)]
         public string Fax { get { return fax; } set { fax = value; } }
 
         string emailAddress;
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 50)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 50)]
         public string EmailAddress { get { return emailAddress; } set { emailAddress = value; } }
 
         string physicalAddress;
         /// <summary>
         /// This lender's physical address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 80)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 80)]
         public string PhysicalAddress { get { return physicalAddress; } set { physicalAddress = value; } }
 
         string physicalAddress2;
         /// <summary>
         /// Second line for physical address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 50)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 50)]
         public string PhysicalAddress2 { get { return physicalAddress2; } set { physicalAddress2 = value; } }
 
         string physicalCity;
         /// <summary>
         /// City for the physical address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 80)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 80)]
         public string PhysicalCity { get { return physicalCity; } set { physicalCity = value; } }
 
         string physicalState;
         /// <summary>
         /// State for the physical address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 50)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 50)]
         public string PhysicalState { get { return physicalState; } set { physicalState = value; } }
 
         string physicalCountry;
         /// <summary>
         /// Country for the physical address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 50)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 50)]
         public string PhysicalCountry { get { return physicalCountry; } set { physicalCountry = value; } }
 
         string physicalPostalCode;
         /// <summary>
         /// Postal code for the physical address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 30)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 30)]
         public string PhysicalPostalCode { get { return physicalPostalCode; } set { physicalPostalCode = value; } }
 
         string mailingAddress;
         /// <summary>
         /// This lender's mailing address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 80)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 80)]
         public string MailingAddress { get { return mailingAddress; } set { mailingAddress = value; } }
 
         string mailingAddress2;
         /// <summary>
         /// Second line for mailing address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 50)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 50)]
         public string MailingAddress2 { get { return mailingAddress2; } set { mailingAddress2 = value; } }
 
         string mailingCity;
         /// <summary>
         /// City for the mailing address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 80)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 80)]
         public string MailingCity { get { return mailingCity; } set { mailingCity = value; } }
 
         string mailingState;
         /// <summary>
         /// State for the mailing address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 50)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 50)]
         public string MailingState { get { return mailingState; } set { mailingState = value; } }
 
         string mailingCountry;
         /// <summary>
         /// Country for the mailing address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.VarChar, Length = 50)]
+        [StoredField(MineDex.FieldTypes.VarChar, Length = 50)]
         public string MailingCountry { get { return mailingCountry; } set { mailingCountry = value; } }
 
         string mailingPostalCode;
         /// <summary>
         /// Postal code for the mailing address.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 30)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 30)]
         public string MailingPostalCode { get { return mailingPostalCode; } set { mailingPostalCode = value; } }
 
         /// <summary>
         /// Text of up to 20 characters; the previous value is kept separately in M2OldIDNumber.
         /// </summary>
         string m2IDNumber;
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 20)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 20)]
         public string M2IDNumber { get { return m2IDNumber; } set { m2IDNumber = value; } }
 
         string m2OldIDNumber;
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 20)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 20)]
         public string M2OldIDNumber { get { return m2OldIDNumber; } set { m2OldIDNumber = value; } }
 
         /// <summary>
         /// The cycle code is limited to 2 characters.
         /// </summary>
         string m2CycleCode;
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 2)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 2)]
         public string M2CycleCode { get { return m2CycleCode; } set { m2CycleCode = value; } }
 
         /// <summary>
@@ -187,14 +187,14 @@ namespace MoneylenderEntities3.Records
         /// <summary>
         /// Innovis Credit Code
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 10)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 10)]
         public string InnovisID { get { return innovisID; } set { innovisID = value; } }
 
         string equifaxID;
         /// <summary>
         /// Equifax Credit Code
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 10)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 10)]
         public string EquifaxID { get { return equifaxID; } set { equifaxID = value; } }
 
         /// <summary>
@@ -204,28 +204,28 @@ namespace MoneylenderEntities3.Records
         /// <summary>
         /// Experian Credit Code
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 5)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 5)]
         public string ExperianID { get { return experianID; } set { experianID = value; } }
 
         string transUnionID;
         /// <summary>
         /// TransUnion Credit Code
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 10)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 10)]
         public string TransUnionID { get { return transUnionID; } set { transUnionID = value; } }
 
         string notes;
         /// <summary>
         /// Any free text notes for this lender.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 500)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 500)]
         public string Notes { get { return notes; } set { notes = value; } }
 
         string taxID;
         /// <summary>
         /// The lender's corporate tax ID (Federal Employee Identification Number).
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 50)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 50)]
         public string TaxID { get { return taxID; } set { taxID = value; } }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace MoneylenderEntities3.Records
         /// lender is needed to disburse loan funds electronically when performing
         /// transfers.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 50)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 50)]
         public string BankRoutingNumber { get { return bankRoutingNumber; } set { bankRoutingNumber = value; } }
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace MoneylenderEntities3.Records
         /// lender is needed to disburse loan funds electronically when performing
         /// transfers.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 50)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 50)]
         public string BankAccountNumber { get { return bankAccountNumber; } set { bankAccountNumber = value; } }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace MoneylenderEntities3.Records
         /// The exact name of this lender's bank account, as known to their
         /// banker with any punctuation.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 80)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 80)]
         public string AccountHolderName { get { return accountHolderName; } set { accountHolderName = value; } }
 
         bool needsSync;
@@ -303,11 +303,11 @@ namespace MoneylenderEntities3.Records
         /// The default "Loan Funds" is exactly 10 characters, which fills the declared field
         /// length. A longer description would exceed that length.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 10)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 10)]
         public string AchBatchDescription { get { return achBatchDescription; } set { achBatchDescription = value; } }
 
         string bankReferenceID;
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Char, Length = 20)]
+        [StoredField(MineDex.FieldTypes.Char, Length = 20)]
         public string BankReferenceID { get { return bankReferenceID; } set { bankReferenceID = value; } }
 
         /// <summary>

@@ -199,7 +199,7 @@ namespace MoneylenderEntities3.Reporting
         /// <summary>
         /// This attribute marks only CreditLimit. The other money amounts carry no such attribute.
         /// </summary>
-        [CXVCSWRNPZTHTGWPPNMQ(MineDex.FieldTypes.Currency)]
+        [StoredField(MineDex.FieldTypes.Currency)]
         public double CreditLimit
         {
             get

@@ -12,7 +12,7 @@ namespace MoneylenderEntities3.Statements {
         /// <summary>
         /// The format specifier pattern used to output date-typed tags.
         /// </summary>
-        private static string DWTZQGBXSKGJWLCLPLRX = Common.BCJHGKQRGVKJCPDDBFFX.UseLongDates ? "{0:MMMM d, yyyy}" : "{0:d}";
+        private static string dateTagFormat = Common.OpenPortfolioSettings.UseLongDates ? "{0:MMMM d, yyyy}" : "{0:d}";
         #endregion
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace MoneylenderEntities3.Statements {
         /// </summary>
         /// <param name="loanData">The loan information.</param>
         /// <param name="date">The date for which to calculate accrued interest.</param>
-        public static double HBJJVNFPNHWNFZCFGZKR(XBZPXNHZQQRJGDNGPPJR loanData, DateTime date) {
+        public static double GetInterestPaidWithLateFees(CachedLoanData loanData, DateTime date) {
             // With no payment on or before the date, the result is always 0, even if fees were
             // charged.
             var payments = loanData.Payments.Where(p => p.PaymentDate <= date);
@@ -30,7 +30,7 @@ namespace MoneylenderEntities3.Statements {
 
             // The order matters: each payment settles only the fees posted before it in sortable
             // order.
-            var feeTransactions = loanData.GCPZBRNBFKRWSBLFFXBW(AccountType.Fees).Where(t => t.TransactionDate <= date).OrderBy(t => t.TransactionSortableNumber);
+            var feeTransactions = loanData.AccountTransactionList(AccountType.Fees).Where(t => t.TransactionDate <= date).OrderBy(t => t.TransactionSortableNumber);
             double lateFees = 0, otherFees = 0, lateFeesPaid = 0;
             bool paymentFound = false, done = false;
             foreach (var transaction in feeTransactions) {
@@ -132,76 +132,76 @@ namespace MoneylenderEntities3.Statements {
 
         #region Filters
 
-        private bool FKLDTZPCFXBFRGVMWBQB(LoanInterestSetting setting) {
+        private bool CompoundFrequencyRateFilter(LoanInterestSetting setting) {
             return setting.FirstInstance <= XXJJTLTCGHSHDVTCPQJP.Loan.CurrentDueDate;
         }
 
-        private bool WLHBVSCQZVGGBKBCRHKL(LoanInterestSetting setting) {
+        private bool CompoundWithPaymentRateFilter(LoanInterestSetting setting) {
             return setting.FirstInstance <= XXJJTLTCGHSHDVTCPQJP.Loan.CurrentDueDate;
         }
 
-        private bool HWSJKPTBLPKQRCPCNSWQ(LoanInterestSetting setting) {
+        private bool CurrentRateFilter(LoanInterestSetting setting) {
             return setting.FirstInstance <= XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate;
         }
 
-        private bool LSTZKXDMBCDCVQBLTNBX(LoanTransaction transaction) {
+        private bool InterestAssessedFilter(LoanTransaction transaction) {
             return transaction.TransactionDate <= XXJJTLTCGHSHDVTCPQJP.Loan.CurrentDueDate && transaction.SourceRecordType == RecordID.LoanInterestSetting;
         }
 
-        private bool JHLFHFDKKSWPPGRCXSQX(LoanLateFeeSetting setting) {
+        private bool LateFeeSettingFilter(LoanLateFeeSetting setting) {
             return setting.EffectiveDate <= XXJJTLTCGHSHDVTCPQJP.Loan.CurrentDueDate;
         }
 
-        private bool JHWFCKKHSDHJMWBMRJBC(Payment payment) {
+        private bool PaymentBeforeDueDateAnyFilter(Payment payment) {
             // This is a strict comparison, so a payment made on the amount-due date is left out,
             // unlike the setting filters, which use "<=".
             return payment.PaymentDate < XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate;
         }
 
-        private bool VJTHNBFVQFXNPRPQJJVW(Payment payment) {
+        private bool PaymentBeforeDueDateMaxFilter(Payment payment) {
             return payment.PaymentDate < XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate;
         }
 
-        private bool BZGLDRSJXZSQPFGJQCKN(Payment payment) {
+        private bool PaymentBeforeDueDateFallbackFilter(Payment payment) {
             return payment.PaymentDate < XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate;
         }
 
-		private bool HBBHHWSDBXQVHPQVLPSN(LoanPaymentSetting setting) {
+		private bool PaymentFrequencySettingFilter(LoanPaymentSetting setting) {
 			return setting.FirstInstance <= XXJJTLTCGHSHDVTCPQJP.Loan.CurrentDueDate;
 		}
 
-		private bool WDHMQWKRWBDRNBTWFKZG(LoanPaymentSetting setting) {
+		private bool RegularPaymentSettingFilter(LoanPaymentSetting setting) {
 			return setting.FirstInstance <= XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate;
 		}
 
-		private bool RSGJPKWNKKNTKDKHJXQL(LoanTransaction transaction) {
+		private bool AmountDueChangeOnDueDateFilter(LoanTransaction transaction) {
 			// Only a payment setting transaction dated exactly on the amount-due date matches.
 			return transaction.TransactionDate == XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate &&
 				transaction.SourceRecordType == RecordID.LoanPaymentSetting;
 		}
 
-		private bool JTTXLWSDPJZDTQWLJJZN(LoanTransaction transaction) {
+		private bool LateFeesChargedFilter(LoanTransaction transaction) {
 			return transaction.TransactionDate <= XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate &&
 				transaction.SourceRecordType == RecordID.LoanLateFeeSetting &&
 				transaction.Amount > 0;
 		}
 
-		private bool JJBCLRBRQDLBMHPBQVJS(LoanTransaction transaction) {
+		private bool FeesChargedFilter(LoanTransaction transaction) {
 			return transaction.TransactionDate <= XXJJTLTCGHSHDVTCPQJP.Loan.AmountDueDate && transaction.Amount > 0;
 		}
 
-		private bool STFMFWLWPCFRDSDLVCQJ(LoanBorrowerSetting setting) {
+		private bool BorrowerSettingInEffectFilter(LoanBorrowerSetting setting) {
             // Both ends are inclusive, so a setting that ends on this date still matches.
             return setting.DateBeginning <= HTDJQRKVZCCDXRTHPXXZ && setting.DateEnding >= HTDJQRKVZCCDXRTHPXXZ;
         }
 
-        private bool QDCNWHSFJTTGLFGKQPHR(EscrowDisbursement disbursement) {
+        private bool MortgageInsuranceInYearFilter(EscrowDisbursement disbursement) {
             // The window is half-open and one year long: it includes its start date and excludes
             // the same date a year later.
             return disbursement.Date >= QPCNCHRVTMGMTQGVXXKG && disbursement.Date < QPCNCHRVTMGMTQGVXXKG.AddYears(1) && disbursement.DisbursementType == Records.EscrowDisbursementType.MortgageInsurance;
         }
 
-        private bool TZSJGMFCGQZDTDTHKNFG(EscrowDisbursement disbursement) {
+        private bool PropertyTaxInYearFilter(EscrowDisbursement disbursement) {
             return disbursement.Date >= QPCNCHRVTMGMTQGVXXKG && disbursement.Date < QPCNCHRVTMGMTQGVXXKG.AddYears(1) && disbursement.DisbursementType == Records.EscrowDisbursementType.PropertyTax;
         }
         #endregion

@@ -168,21 +168,21 @@ namespace MoneylenderEntities3.Statements
             AddTemplateTag("EscrowChargeExpiresDate", "The last date of the escrow analysis period.",
                 GetEscrowAnalysisTags, WCCKTGNGTQLBLSLTNFTL);
             AddTemplateTag("EscrowChargeAmount", "The selected escrow charge amount.",
-                GetEscrowAnalysisTags, NPGGVTCPXJLFNHGQVSSP.CurrencyStringFormat);
+                GetEscrowAnalysisTags, StatementFormatSettings.CurrencyStringFormat);
             AddTemplateTag("EscrowOpeningBalance", "The amount already in the escrow account at teh start of the analysis period.",
-                GetEscrowAnalysisTags, NPGGVTCPXJLFNHGQVSSP.CurrencyStringFormat);
+                GetEscrowAnalysisTags, StatementFormatSettings.CurrencyStringFormat);
             AddTemplateTag("EscrowEstimatedDisbursals", "Total scheduled disbursements for the period in question.",
-                GetEscrowAnalysisTags, NPGGVTCPXJLFNHGQVSSP.CurrencyStringFormat);
+                GetEscrowAnalysisTags, StatementFormatSettings.CurrencyStringFormat);
             AddTemplateTag("EscrowTargetMinimumBalance", "Two months worth of expenses, or one sixth of the total scheduled disbursments.",
-                GetEscrowAnalysisTags, NPGGVTCPXJLFNHGQVSSP.CurrencyStringFormat);
+                GetEscrowAnalysisTags, StatementFormatSettings.CurrencyStringFormat);
             AddTemplateTag("EscrowForecastedShortfall", "The amount below the target balance that the escrow balance is expected to drop.",
-                GetEscrowAnalysisTags, NPGGVTCPXJLFNHGQVSSP.CurrencyStringFormat);
+                GetEscrowAnalysisTags, StatementFormatSettings.CurrencyStringFormat);
             AddTemplateTag("EscrowProratedShortfall", "Per-payment amount split across all the scheduled payments.",
-                GetEscrowAnalysisTags, NPGGVTCPXJLFNHGQVSSP.CurrencyStringFormat);
+                GetEscrowAnalysisTags, StatementFormatSettings.CurrencyStringFormat);
             AddTemplateTag("EscrowNewRegularPayment", "The normal payment plus the new escrow charge.",
-                GetEscrowAnalysisTags, NPGGVTCPXJLFNHGQVSSP.CurrencyStringFormat);
+                GetEscrowAnalysisTags, StatementFormatSettings.CurrencyStringFormat);
             AddTemplateTag("EscrowDepositRequired", "The amount the borrower needs to pay immediately to fund the escrow account due to an expected shortfall.",
-                GetEscrowAnalysisTags, NPGGVTCPXJLFNHGQVSSP.CurrencyStringFormat);
+                GetEscrowAnalysisTags, StatementFormatSettings.CurrencyStringFormat);
             AddTemplateTag("EscrowTrialBalanceDebit", "Debit column for the escrow analysis trial balance table.",
                 GetEscrowAnalysisTags, null);
             AddTemplateTag("EscrowTrialBalanceCredit", "Credit column for the escrow analysis trial balance table.",
@@ -358,7 +358,7 @@ namespace MoneylenderEntities3.Statements
 
                     // Convergence tolerance in percentage points. For example, InterestPrecision 3
                     // gives 0.1^3 / 100 = 0.00001.
-                    double delta = Math.Pow(0.1, NPGGVTCPXJLFNHGQVSSP.InterestPrecision) / 100;
+                    double delta = Math.Pow(0.1, StatementFormatSettings.InterestPrecision) / 100;
 
 
                     int idx = 0;
@@ -446,7 +446,7 @@ namespace MoneylenderEntities3.Statements
                             {
                                 if (qcount > 0)
                                     spmts += qcount.ToString() + " payment" + (qcount == 1 ? "" : "s") + " of " +
-                                        NPGGVTCPXJLFNHGQVSSP.CurrencyToString(lastPay) + "\r\n";
+                                        StatementFormatSettings.CurrencyToString(lastPay) + "\r\n";
                                 qcount = 1;
                                 lastPay = VPPTNWPNPWWNPRPLGQPR.Payments[pIdx].Amount;
                             }
@@ -458,7 +458,7 @@ namespace MoneylenderEntities3.Statements
                         // Flushes the final run, which the loop never writes because no change of
                         // amount follows it.
                         if (qcount > 0)
-                            spmts += qcount.ToString() + " payment" + (qcount == 1 ? "" : "s") + " of " + NPGGVTCPXJLFNHGQVSSP.CurrencyToString(lastPay) + "\r\n";
+                            spmts += qcount.ToString() + " payment" + (qcount == 1 ? "" : "s") + " of " + StatementFormatSettings.CurrencyToString(lastPay) + "\r\n";
 
                         return spmts.Trim();
                     }
@@ -471,7 +471,7 @@ namespace MoneylenderEntities3.Statements
                 case "LoanAmortizedFinanceCharge":
                     // The finance charge reuses the stored interest and fees tag values plus
                     // points, rounded to currency. Those two tags must already be evaluated.
-                    return NPGGVTCPXJLFNHGQVSSP.RoundCurrency((double)KGGKRFTKNWDKXWZSRSDJ["LoanAmortizedInterest"].TagValue + (double)KGGKRFTKNWDKXWZSRSDJ["LoanAmortizedFees"].TagValue + MFRXMBDNSRCVBLXTBBNW.Loan.PointsPaid);
+                    return StatementFormatSettings.RoundCurrency((double)KGGKRFTKNWDKXWZSRSDJ["LoanAmortizedInterest"].TagValue + (double)KGGKRFTKNWDKXWZSRSDJ["LoanAmortizedFees"].TagValue + MFRXMBDNSRCVBLXTBBNW.Loan.PointsPaid);
             }
 
             return null;

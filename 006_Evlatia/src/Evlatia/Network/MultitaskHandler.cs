@@ -69,7 +69,7 @@ namespace Evlatia.Network
 
         protected byte[] ActivateConnection(byte[] data, int timeoutMs = DefaultTimeout) => SendWaitForReply(data, timeoutMs);
 
-        protected byte[] TQMHRNCWRMNRWMNWNXGR(byte[] data) => SendWaitForReply(data);
+        protected byte[] SendAndWait(byte[] data) => SendWaitForReply(data);
 
         protected byte[] SendToClient(byte[] data, int timeoutMs = DefaultTimeout) => SendWaitForReply(data, timeoutMs);
 
@@ -85,7 +85,7 @@ namespace Evlatia.Network
             Connection?.Send(this, NyxConnection.FrameKind.Command, 0, data);
         }
 
-        protected void GRSGRJGKDQQPRFTFLRXZ(byte[] data) => SendCommand(data);
+        protected void SendWithoutReply(byte[] data) => SendCommand(data);
 
         /// <summary>
         /// Takes the task off its connection and tells the other side why.

@@ -93,7 +93,7 @@ namespace Evlatia.Scheduling
         public static List<DateTime> GetScheduleDates(ISchedule schedule, DateTime end) { return GetOccurrences(schedule, end); }
 
         /// <summary>Same as GetOccurrences(schedule, end).</summary>
-        public static List<DateTime> GTHKXGZPPSQTWNWBJZWL(ISchedule schedule, DateTime end) { return GetOccurrences(schedule, end); }
+        public static List<DateTime> GetOccurrencesUntil(ISchedule schedule, DateTime end) { return GetOccurrences(schedule, end); }
 
         /// <summary>
         /// Removes from the list every date before min or after max; both bounds are kept.
@@ -107,7 +107,7 @@ namespace Evlatia.Scheduling
         public static void FilterDates(List<DateTime> dates, DateTime min, DateTime max) { TrimDates(dates, min, max); }
 
         /// <summary>Same as TrimDates.</summary>
-        public static void ZQGFLXZCTGCXNQCXTQBK(List<DateTime> dates, DateTime min, DateTime max) { TrimDates(dates, min, max); }
+        public static void KeepDatesBetween(List<DateTime> dates, DateTime min, DateTime max) { TrimDates(dates, min, max); }
 
         /// <summary>
         /// The frequency of a schedule in words: the type's name ("Monthly", "Semimonthly"), or
@@ -126,7 +126,7 @@ namespace Evlatia.Scheduling
         }
 
         /// <summary>Same as GetScheduleAsText.</summary>
-        public static string XJMKFZBLJBBKMTQMWSVJ(ISchedule schedule) { return GetScheduleAsText(schedule); }
+        public static string DescribeFrequency(ISchedule schedule) { return GetScheduleAsText(schedule); }
 
         /// <summary>
         /// The number of whole unit periods of the schedule type between two dates, counted back

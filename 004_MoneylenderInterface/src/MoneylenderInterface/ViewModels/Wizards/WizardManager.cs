@@ -599,16 +599,16 @@ namespace MoneylenderInterface.ViewModels.Wizards
 
         public static Guid createStandardLoanApplicationWizard(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanStandard(accessInterface, parentWindow, template);
         public static Guid CreateAmortizedLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanStandard(accessInterface, parentWindow, template);
-        public static Guid QZVVDGVRMVHBLLRVGCJR(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanStandard(accessInterface, parentWindow, template);
+        public static Guid NewAmortizedLoanWizard(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanStandard(accessInterface, parentWindow, template);
         public static Guid createLocLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanRevolving(accessInterface, parentWindow, template);
         public static Guid CreateLineOfCreditLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanRevolving(accessInterface, parentWindow, template);
-        public static Guid VLTKCMPFNZSWXTVZWWGM(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanRevolving(accessInterface, parentWindow, template);
+        public static Guid NewLineOfCreditWizard(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanRevolving(accessInterface, parentWindow, template);
         public static Guid createInformalLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanInformal(accessInterface, parentWindow, template);
         public static Guid CreateInformalLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanInformal(accessInterface, parentWindow, template);
-        public static Guid XFHSKJXDFTRZNZTFSZKN(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanInformal(accessInterface, parentWindow, template);
+        public static Guid NewInformalLoanWizard(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanInformal(accessInterface, parentWindow, template);
         public static Guid createCashLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanCash(accessInterface, parentWindow, template);
         public static Guid CreatePaydayLoan(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanCash(accessInterface, parentWindow, template);
-        public static Guid CTWGMZQHTPRJSFGPQWFT(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanCash(accessInterface, parentWindow, template);
+        public static Guid NewCashAdvanceWizard(IPortfolioAccess accessInterface, Window parentWindow, NewLoanTemplate? template) => WizardCreateLoanCash(accessInterface, parentWindow, template);
         #endregion Other names
     }
 }

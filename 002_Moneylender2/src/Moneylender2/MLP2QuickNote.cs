@@ -13,11 +13,11 @@ namespace Moneylender2
     /// Dated note on a loan; its stored text can be decoded and a record read only within a date
     /// range.
     /// </summary>
-    public class XLVFSKTFSCVXGHDXQVVD : QCJNSZPHHBDPKZDMXVZS
+    public class MLP2QuickNote : MLP2RecordBase
     {
-        public XLVFSKTFSCVXGHDXQVVD()
+        public MLP2QuickNote()
         {
-            CSPBZQKJWKKRSTVWZFLL = MLP2ObjectTypes.QuickNote;
+            StoredObjectType = MLP2ObjectTypes.QuickNote;
             InitializeFields();
         }
 
@@ -52,40 +52,40 @@ namespace Moneylender2
 
         public override void InitializeFields()
         {
-            WDNFGQDGNFJSNWJFBSMT("LoanID", MLP2BaseDataTypes.LongDataType, null);
-            WDNFGQDGNFJSNWJFBSMT("TemplateID", MLP2BaseDataTypes.LongDataType, null);
-            WDNFGQDGNFJSNWJFBSMT("NoteDate", MLP2BaseDataTypes.DateTimeDataType, null);
-            WDNFGQDGNFJSNWJFBSMT("ShortDesc", MLP2BaseDataTypes.TextDataType, (object)50);
-            WDNFGQDGNFJSNWJFBSMT("Field1", MLP2BaseDataTypes.TextDataType, (object)3000);
-            WDNFGQDGNFJSNWJFBSMT("Field2", MLP2BaseDataTypes.TextDataType, (object)500);
+            DefineField("LoanID", MLP2BaseDataTypes.LongDataType, null);
+            DefineField("TemplateID", MLP2BaseDataTypes.LongDataType, null);
+            DefineField("NoteDate", MLP2BaseDataTypes.DateTimeDataType, null);
+            DefineField("ShortDesc", MLP2BaseDataTypes.TextDataType, (object)50);
+            DefineField("Field1", MLP2BaseDataTypes.TextDataType, (object)3000);
+            DefineField("Field2", MLP2BaseDataTypes.TextDataType, (object)500);
         }
 
         /// <summary>
         /// Reads one record from the stream and returns true only if its NoteDate falls after
         /// startDate and on or before endDate.
         /// </summary>
-        public bool LVKNTTWFDLWHXTCTQLND(BinaryReader reader, DateTime startDate, DateTime endDate)
+        public bool ReadIfDatedWithin(BinaryReader reader, DateTime startDate, DateTime endDate)
         {
             // The id, type and flag are read first, in this order, before any field value.
-            MKXNPBBNSSWKHDWBQGDH = reader.ReadInt64();
-            CSPBZQKJWKKRSTVWZFLL = (MLP2ObjectTypes)reader.ReadByte();
-            QXWLBBZHXRSGBXHNRZNK = reader.ReadBoolean();
+            StoredObjectID = reader.ReadInt64();
+            StoredObjectType = (MLP2ObjectTypes)reader.ReadByte();
+            IsMarked = reader.ReadBoolean();
 
             bool result;
 
             // Fields are read in the collection's own order, which must match the order they were
             // written.
-            lock (ZCKNXMVXWNNLLMKDBWWQ)
+            lock (FieldCollection)
             {
-                IEnumerator enumerator = ZCKNXMVXWNNLLMKDBWWQ.GetEnumerator();
+                IEnumerator enumerator = FieldCollection.GetEnumerator();
                 enumerator.Reset();
 
                 while (enumerator.MoveNext())
                 {
-                    KLKMHKZHJDRQBBNHRLPN field = (KLKMHKZHJDRQBBNHRLPN)enumerator.Current;
+                    MLP2Field field = (MLP2Field)enumerator.Current;
                     // Reading stops as soon as NoteDate is read, so fields after it are not loaded
                     // and the stream is left part-way through the record.
-                    field.XJHNHFNXCPTMMGTCSZHP(reader, false);
+                    field.ReadFieldFrom(reader, false);
 
                     if (Operators.CompareString(field.Name, "NoteDate", false) == 0)
                     {
@@ -111,7 +111,7 @@ namespace Moneylender2
         /// Decodes text of the form "values%4template": values split on "%3" replace the
         /// placeholders %A, %B and so on in the template.
         /// </summary>
-        public static string RTRGPDLVVJZMFVDQMVLG(string encoded)
+        public static string DecodeNoteText(string encoded)
         {
             string result;
             try

@@ -7,38 +7,38 @@ namespace MoneylenderEntities3
 	/// Modules run in list order, and escrow comes before the repayment module, so reordering
 	/// changes what each step sees on a date.
 	/// </summary>
-	public class FRTBSRNRLFWBCGKNBSFR : ILoanEngine
+	public class PrecomputedLoanEngine : ILoanEngine
 	{
 		private List<ILoanModule> modules;
-		private XZFDRMHVSTMDRXGJQWBW repaymentModule;
-		private DPZFMKGZZGZLQMSPJFRJ escrowModule;
+		private RepaymentScheduleModule repaymentModule;
+		private PaymentEscrowDueModule escrowModule;
 		/// <summary>
 		/// Due dates are read straight from the repayment module, so they reflect whatever that
 		/// module currently holds.
 		/// </summary>
-		public List<DateTime> DueDates => repaymentModule.NCHFJSSFJZMXRBPSJKFF;
+		public List<DateTime> DueDates => repaymentModule.PaymentDueDates;
 		public bool HasDueDates => true;
 		public List<ILoanModule> Modules => modules;
-		public XZFDRMHVSTMDRXGJQWBW rpMod => repaymentModule;
-		public FRTBSRNRLFWBCGKNBSFR()
+		public RepaymentScheduleModule rpMod => repaymentModule;
+		public PrecomputedLoanEngine()
 		{
 			modules = new List<ILoanModule>();
-			repaymentModule = new XZFDRMHVSTMDRXGJQWBW();
-			escrowModule = new DPZFMKGZZGZLQMSPJFRJ();
-			modules.Add(new BCBKSMTQKWMKCFJMDHCR());
-			modules.Add(new HTHHQHNGPWZVWGHBZCPX());
-			modules.Add(new ZJFRJTZZRHLHKBXTFBLG());
-			modules.Add(new PCKBCVSJTWLKDQXZRLPP());
-			modules.Add(new TPSZRHHNKBTHRKNKHRLW(1));
-			modules.Add(new TPSZRHHNKBTHRKNKHRLW(2));
-			modules.Add(new TPSZRHHNKBTHRKNKHRLW(3));
+			repaymentModule = new RepaymentScheduleModule();
+			escrowModule = new PaymentEscrowDueModule();
+			modules.Add(new RuleOf78InterestModule());
+			modules.Add(new LoanPrincipalModule());
+			modules.Add(new LateFeeModule());
+			modules.Add(new ScheduledFeeModule());
+			modules.Add(new ExtensionChargeModule(1));
+			modules.Add(new ExtensionChargeModule(2));
+			modules.Add(new ExtensionChargeModule(3));
 			modules.Add(escrowModule);
-			modules.Add(new SJFDBVKFNMLGMPWMTSCJ());
-			modules.Add(new KPMBMRMSVBBJVSMPJRJH());
+			modules.Add(new EscrowPaymentModule());
+			modules.Add(new AdjustmentPostingModule());
 			modules.Add(repaymentModule);
-			modules.Add(new HXHFRTWXMCMCRNJGRTLT());
-			modules.Add(new KSTZFVDBFKRCGGBRGXLD(true));
-			modules.Add(new DFTNVBCVWZNCFDQTHHFD());
+			modules.Add(new InterestCapitalizationModule());
+			modules.Add(new PaymentPostingModule(true));
+			modules.Add(new SpecialCircumstanceModule());
 		}
 		/// <summary>
 		/// Returns 0 when no escrow module is set, otherwise the escrow amount in effect on the

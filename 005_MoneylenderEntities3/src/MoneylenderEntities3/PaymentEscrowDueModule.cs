@@ -10,31 +10,31 @@ namespace MoneylenderEntities3
 	/// balance on the close date. NextDate is MaxValue, so this module never schedules a date of
 	/// its own.
 	/// </summary>
-	public class DPZFMKGZZGZLQMSPJFRJ : ILoanModule, IEscrowDueModule
+	public class PaymentEscrowDueModule : ILoanModule, IEscrowDueModule
 	{
 		private int settingIndex;
 		private List<LoanEscrowSetting> escrowSettings;
 		private DateTime closeDate;
 		private Guid loanId;
 		public DateTime NextDate => DateTime.MaxValue;
-		public void PreInitialize(GGLVLXTZVKQPPWPMKPVM ledger, IPortfolioAccess portfolio, Loan loan)
+		public void PreInitialize(LoanCalculatorContext ledger, IPortfolioAccess portfolio, Loan loan)
 		{
 		}
 		/// <summary>
 		/// Takes the loan's escrow charges and its closing date, and charges escrow with each regular
 		/// payment billed.
 		/// </summary>
-		public void Initialize(GGLVLXTZVKQPPWPMKPVM ledger, IPortfolioAccess portfolio, Loan loan)
+		public void Initialize(LoanCalculatorContext ledger, IPortfolioAccess portfolio, Loan loan)
 		{
 			escrowSettings = ledger.Data.EscrowCharges;
 			closeDate = loan.Closed != LoanClosedStatuses.Open ? loan.ClosedDate : DateTime.MaxValue;
 			loanId = loan.LoanID;
 			if (escrowSettings.Count > 0)
 			{
-				ledger.GWRJGBRZSLMJBXKVGRHR += OnTransactionPosted;
+				ledger.TransactionRecorded += OnTransactionPosted;
 			}
 		}
-		private void OnTransactionPosted(GGLVLXTZVKQPPWPMKPVM ledger, AccountType accountType, double amount, DateTime date, RecordID recordType, Guid recordId)
+		private void OnTransactionPosted(LoanCalculatorContext ledger, AccountType accountType, double amount, DateTime date, RecordID recordType, Guid recordId)
 		{
 			if (recordType != RecordID.LoanPaymentSetting)
 			{
@@ -58,25 +58,25 @@ namespace MoneylenderEntities3
 				if (!(loanEscrowSetting.StartDate > date) && !(loanEscrowSetting.EndDate < date))
 				{
 					// The same amount goes to both AmountDue and EscrowDue.
-					ledger.VSZMHLVBVZTFLKKVLFVP(AccountType.AmountDue, loanEscrowSetting.Amount, date, loanEscrowSetting.LoanEscrowID, RecordID.LoanEscrowSetting, "Escrow");
-					ledger.VSZMHLVBVZTFLKKVLFVP(AccountType.EscrowDue, loanEscrowSetting.Amount, date, loanEscrowSetting.LoanEscrowID, RecordID.LoanEscrowSetting, "Escrow Due");
+					ledger.PostToAccount(AccountType.AmountDue, loanEscrowSetting.Amount, date, loanEscrowSetting.LoanEscrowID, RecordID.LoanEscrowSetting, "Escrow");
+					ledger.PostToAccount(AccountType.EscrowDue, loanEscrowSetting.Amount, date, loanEscrowSetting.LoanEscrowID, RecordID.LoanEscrowSetting, "Escrow Due");
 				}
 			}
 		}
-		public void PerformTansaction(GGLVLXTZVKQPPWPMKPVM ledger, DateTime date)
+		public void PerformTansaction(LoanCalculatorContext ledger, DateTime date)
 		{
-			if (date == closeDate && ledger.QQBLBJDJJVZWFJLDRTFR.Balance != 0.0)
+			if (date == closeDate && ledger.EscrowDueAccount.Balance != 0.0)
 			{
 				// Posting the negated balance brings it to zero. For example, a balance of 250
 				// gets a posting of -250.
-				ledger.VSZMHLVBVZTFLKKVLFVP(AccountType.EscrowDue, 0.0 - ledger.QQBLBJDJJVZWFJLDRTFR.Balance, date, loanId, RecordID.Loan, "Loan Closed");
+				ledger.PostToAccount(AccountType.EscrowDue, 0.0 - ledger.EscrowDueAccount.Balance, date, loanId, RecordID.Loan, "Loan Closed");
 			}
 		}
-		public void Unload(GGLVLXTZVKQPPWPMKPVM ledger, IPortfolioAccess portfolio)
+		public void Unload(LoanCalculatorContext ledger, IPortfolioAccess portfolio)
 		{
 			if (escrowSettings.Count > 0)
 			{
-				ledger.GWRJGBRZSLMJBXKVGRHR -= OnTransactionPosted;
+				ledger.TransactionRecorded -= OnTransactionPosted;
 			}
 		}
 		public double CurrentEscrowCharge(DateTime date)
@@ -85,10 +85,10 @@ namespace MoneylenderEntities3
 			// is 0.
 			return escrowSettings.LastOrDefault((LoanEscrowSetting setting) => setting.StartDate <= date && setting.EndDate >= date)?.Amount ?? 0.0;
 		}
-		public void QuotePayoff(GGLVLXTZVKQPPWPMKPVM ledger, DateTime fromDate, DateTime toDate, RCSFWSBBRVKJTSXRSFVV quote)
+		public void QuotePayoff(LoanCalculatorContext ledger, DateTime fromDate, DateTime toDate, QuotedPayoff quote)
 		{
 		}
-		public void setStartingDate(GGLVLXTZVKQPPWPMKPVM ledger, DateTime startDate, DateTime firstDueDate)
+		public void setStartingDate(LoanCalculatorContext ledger, DateTime startDate, DateTime firstDueDate)
 		{
 		}
 	}

@@ -7,13 +7,13 @@ namespace Moneylender2
     /// Greyscale image field (check images): a palette image that keeps only the grey level of
     /// each pixel.
     /// </summary>
-    public class FDGXBXCPGWDZDFPDQWKW : PaletteImage
+    public class GrayscaleImage : PaletteImage
     {
-        public FDGXBXCPGWDZDFPDQWKW(int width, int height) : base(width, height)
+        public GrayscaleImage(int width, int height) : base(width, height)
         {
         }
 
-        public void VHHKQFDMQLRRNVPKXQDP(Bitmap source)
+        public void LoadAsGrayscale(Bitmap source)
         {
             using (Bitmap grey = new Bitmap(source.Width, source.Height))
             {

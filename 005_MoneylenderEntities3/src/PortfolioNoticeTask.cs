@@ -5,13 +5,13 @@ using System;
 /// <summary>
 /// The task that processes notices from the LMS hosting system.
 /// </summary>
-public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
+public class PortfolioNoticeTask : NetworkTaskHandler
 {
 
     /// <summary>
     /// Reference to the LMS instance that this task is processing data for.
     /// </summary>
-    private WPPVLNRVGKRKVHLZNPNR lmsInstance;
+    private RemotePortfolioClient lmsInstance;
 
     /// <summary>
     /// Whether this task is enabled to send notices.
@@ -43,7 +43,7 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
     /// <summary>
     /// Empty constructor used on the instance side.
     /// </summary>
-    public SCXTDLBSVWKNNFKCZTNR() : base(MultitaskRoles.InstanceSide)
+    public PortfolioNoticeTask() : base(MultitaskRoles.InstanceSide)
     {
 
     }
@@ -51,18 +51,18 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
     /// <summary>
     /// The standard constructor used on the client and server sides.
     /// </summary>
-    /// <param name="MKBWLBTTTXDRNLLVBGHG">Reference to the LMS instance.</param>
-    public SCXTDLBSVWKNNFKCZTNR(WPPVLNRVGKRKVHLZNPNR MKBWLBTTTXDRNLLVBGHG) : base(MultitaskRoles.GenericSide)
+    /// <param name="portfolioClient">Reference to the LMS instance.</param>
+    public PortfolioNoticeTask(RemotePortfolioClient portfolioClient) : base(MultitaskRoles.GenericSide)
     {
         // Only this constructor sets the LMS instance; the handlers call into it, so a task built
         // with the empty constructor has no instance to apply notices to.
-        lmsInstance = MKBWLBTTTXDRNLLVBGHG;
+        lmsInstance = portfolioClient;
     }
 
     /// <summary>
     /// Enables this task so that it can send notices.
     /// </summary>
-    public void TCSVVNPKMHZHPXVXJBFV()
+    public void EnableNotices()
     {
         isEnabled = true;
     }
@@ -70,28 +70,28 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
     /// <summary>
     /// Sends a message to all LMS instances that the given LMS instance was modified and must be refreshed.
     /// </summary>
-    /// <param name="LKJNXVCPPMNBCMVFHPVK">Unique key of the LMS instance that was modified.</param>
-    public void LPTFZMFNTBDLZTPLQGCW(Guid LKJNXVCPPMNBCMVFHPVK)
+    /// <param name="modifiedLoanId">Unique key of the LMS instance that was modified.</param>
+    public void SendLoanModified(Guid modifiedLoanId)
     {
-        SendNotice(LKJNXVCPPMNBCMVFHPVK, NoticeType.LoanModified);
+        SendNotice(modifiedLoanId, NoticeType.LoanModified);
     }
 
     /// <summary>
     /// Sends a message to all LMS instances that the given LMS instance was added and must be refreshed.
     /// </summary>
-    /// <param name="KPZJNCKNZLDBKSNKTWJL">Unique key of the LMS instance that was added.</param>
-    public void KBQLFNJVJLJDXHLBHHGD(Guid KPZJNCKNZLDBKSNKTWJL)
+    /// <param name="addedLoanId">Unique key of the LMS instance that was added.</param>
+    public void SendLoanAdded(Guid addedLoanId)
     {
-        SendNotice(KPZJNCKNZLDBKSNKTWJL, NoticeType.LoanAdded);
+        SendNotice(addedLoanId, NoticeType.LoanAdded);
     }
 
     /// <summary>
     /// Sends a message to all LMS instances that the given LMS instance was deleted and must be refreshed.
     /// </summary>
-    /// <param name="FTVXJHTFTBHKXVQDJVFF">Unique key of the LMS instance that was deleted.</param>
-    public void NHHDDKCTBTXBKSZVCJXC(Guid FTVXJHTFTBHKXVQDJVFF)
+    /// <param name="deletedLoanId">Unique key of the LMS instance that was deleted.</param>
+    public void SendLoanDeleted(Guid deletedLoanId)
     {
-        SendNotice(FTVXJHTFTBHKXVQDJVFF, NoticeType.LoanDeleted);
+        SendNotice(deletedLoanId, NoticeType.LoanDeleted);
     }
 
     /// <summary>
@@ -104,42 +104,42 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
         // Notices are only sent after the enable method has run; until then every send request is
         // silently discarded.
         if (!isEnabled) { return; }
-        ZXRTPQPNJSFHWRZFDGSP stack = new ZXRTPQPNJSFHWRZFDGSP();
+        NoticeByteBuffer stack = new NoticeByteBuffer();
         // The type byte must be written first, because the receiving side switches on byte 0 and
         // reads the key starting at offset 1.
-        stack.LRTSRQLFGHMXWNCGMBND((byte)noticeType);
+        stack.AppendBytes((byte)noticeType);
         // Guid.ToByteArray always yields 16 bytes, which is what makes the 17-byte minimum on the
         // receiving side hold.
-        stack.LRTSRQLFGHMXWNCGMBND(key.ToByteArray());
-        GRSGRJGKDQQPRFTFLRXZ(stack.FCVHRGMNHHFWDHKDQRTP());
+        stack.AppendBytes(key.ToByteArray());
+        SendWithoutReply(stack.GetContents());
     }
 
     /// <summary>
     /// Sends a message to all instances that the portfolio settings have been changed and to refresh their portfolio.
     /// </summary>
-    /// <param name="DKZGDNJWGZCWXMDMPMVT">The new settings to apply to all instances upon refresh.</param>
-    public void BDNXGZHGFQLTWQHNMZHR(NRKMVGPVDRVPXPDDXCFK DKZGDNJWGZCWXMDMPMVT)
+    /// <param name="newPreferences">The new settings to apply to all instances upon refresh.</param>
+    public void SendPortfolioSettings(CalculationPreferences newPreferences)
     {
         if (!isEnabled) { return; }
-        ZXRTPQPNJSFHWRZFDGSP stack = new ZXRTPQPNJSFHWRZFDGSP();
+        NoticeByteBuffer stack = new NoticeByteBuffer();
         // Settings notices carry a variable-length payload after the type byte instead of a Guid,
         // so they are built here rather than through SendNotice.
-        stack.LRTSRQLFGHMXWNCGMBND((byte)NoticeType.PortfolioSettings);
-        stack.LRTSRQLFGHMXWNCGMBND(DKZGDNJWGZCWXMDMPMVT.Serialize());
-        GRSGRJGKDQQPRFTFLRXZ(stack.FCVHRGMNHHFWDHKDQRTP());
+        stack.AppendBytes((byte)NoticeType.PortfolioSettings);
+        stack.AppendBytes(newPreferences.Serialize());
+        SendWithoutReply(stack.GetContents());
     }
 
     /// <summary>
     /// Sends a message to all LMS instances that the given LMS instance has completed a quickloan and must refresh.
     /// </summary>
-    /// <param name="RLZGNNVKNTXZDMDXWBTF">Unique key of the LMS instance that has completed a quickloan.</param>
-    public void NFNZMZDJBBRNFBWRDHVS(Guid RLZGNNVKNTXZDMDXWBTF)
+    /// <param name="completedNoteId">Unique key of the LMS instance that has completed a quickloan.</param>
+    public void SendNoteCompleted(Guid completedNoteId)
     {
         if (!isEnabled) { return; }
-        ZXRTPQPNJSFHWRZFDGSP stack = new ZXRTPQPNJSFHWRZFDGSP();
-        stack.LRTSRQLFGHMXWNCGMBND((byte)NoticeType.QuicknoteCompleted);
-        stack.LRTSRQLFGHMXWNCGMBND(RLZGNNVKNTXZDMDXWBTF.ToByteArray());
-        GRSGRJGKDQQPRFTFLRXZ(stack.FCVHRGMNHHFWDHKDQRTP());
+        NoticeByteBuffer stack = new NoticeByteBuffer();
+        stack.AppendBytes((byte)NoticeType.QuicknoteCompleted);
+        stack.AppendBytes(completedNoteId.ToByteArray());
+        SendWithoutReply(stack.GetContents());
     }
 
     /// <summary>
@@ -158,42 +158,42 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
     /// <summary>
     /// Handles data sent from the LMS instance to the remote server about a modification, deletion, or the period being completed.
     /// </summary>
-    /// <param name="WXTBLRHZKBSPPVBQFPDP">The data to be handled.</param>
+    /// <param name="noticeData">The data to be handled.</param>
     /// <returns>The data to return to the sender.</returns>
-    public override byte[] ServerHandleData(byte[] WXTBLRHZKBSPPVBQFPDP)
+    public override byte[] ServerHandleData(byte[] noticeData)
     {
 
         // Byte 0 is read as the notice type below, so a null or empty message returns null before
         // any indexing.
-        if (WXTBLRHZKBSPPVBQFPDP == null || WXTBLRHZKBSPPVBQFPDP.Length < 1) { return null; }
+        if (noticeData == null || noticeData.Length < 1) { return null; }
 
         if (DebugLogging.Enabled)
         {
             // The type name is logged before dispatch; an unknown byte value appears as its
             // number.
-            DebugLogging.Log("PFLNOTE_HANDLE\t" + ((NoticeType)WXTBLRHZKBSPPVBQFPDP[0]).ToString() + "\t" + LocalIndex.ToString() + "\t" + RemoteIndex.ToString());
+            DebugLogging.Log("PFLNOTE_HANDLE\t" + ((NoticeType)noticeData[0]).ToString() + "\t" + LocalIndex.ToString() + "\t" + RemoteIndex.ToString());
         }
 
         // Types with no case here, including Invalid and PortfolioClosing, fall through and get an
         // empty reply rather than null.
-        switch ((NoticeType)WXTBLRHZKBSPPVBQFPDP[0])
+        switch ((NoticeType)noticeData[0])
         {
 
             case NoticeType.LoanModified:
                 // All three loan types share one handler that re-dispatches on the same type byte.
-                return HandleLoanNotice(WXTBLRHZKBSPPVBQFPDP, (NoticeType)WXTBLRHZKBSPPVBQFPDP[0]);
+                return HandleLoanNotice(noticeData, (NoticeType)noticeData[0]);
 
             case NoticeType.LoanAdded:
-                return HandleLoanNotice(WXTBLRHZKBSPPVBQFPDP, (NoticeType)WXTBLRHZKBSPPVBQFPDP[0]);
+                return HandleLoanNotice(noticeData, (NoticeType)noticeData[0]);
 
             case NoticeType.LoanDeleted:
-                return HandleLoanNotice(WXTBLRHZKBSPPVBQFPDP, (NoticeType)WXTBLRHZKBSPPVBQFPDP[0]);
+                return HandleLoanNotice(noticeData, (NoticeType)noticeData[0]);
 
             case NoticeType.QuicknoteCompleted:
-                return HandleQuicknoteCompleted(WXTBLRHZKBSPPVBQFPDP);
+                return HandleQuicknoteCompleted(noticeData);
 
             case NoticeType.PortfolioSettings:
-                return HandlePortfolioSettings(WXTBLRHZKBSPPVBQFPDP);
+                return HandlePortfolioSettings(noticeData);
         }
 
         return new byte[] { };
@@ -218,15 +218,15 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
         {
 
             case NoticeType.LoanModified:
-                lmsInstance.STWTLHSKNVPTTCDHBDGL(key);
+                lmsInstance.RaiseLoanRecalculated(key);
                 break;
 
             case NoticeType.LoanAdded:
-                lmsInstance.MSVKPSXWMVBNFFMXVKRJ(key);
+                lmsInstance.RaiseLoanAdded(key);
                 break;
 
             case NoticeType.LoanDeleted:
-                lmsInstance.FFMLBKZMXXRVQNRSPJMF(key);
+                lmsInstance.RaiseLoanDeleted(key);
                 break;
         }
 
@@ -247,7 +247,7 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
 
         Guid key = Common.ReadGuid(message, 1);
 
-        lmsInstance.KRLHZHCVRGHQCSSQNQRS(key);
+        lmsInstance.RaiseNoteCompleted(key);
 
         return null;
     }
@@ -263,9 +263,9 @@ public class SCXTDLBSVWKNNFKCZTNR : PRQSBRGCHLPJNDZPCBXC
         // bytes yields N-1 settings bytes; a one-byte message gives an empty array.
         byte[] settingsData = new byte[message.Length - 1];
         Array.Copy(message, 1, settingsData, 0, settingsData.Length);
-        NRKMVGPVDRVPXPDDXCFK settings = new NRKMVGPVDRVPXPDDXCFK();
+        CalculationPreferences settings = new CalculationPreferences();
         settings.Deserialize(settingsData);
-        lmsInstance.JVSTPKKLKNPTTWWKLGNV(settings);
+        lmsInstance.ApplyHostSettings(settings);
         return null;
     }
 }

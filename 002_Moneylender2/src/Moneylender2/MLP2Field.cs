@@ -9,9 +9,9 @@ using System.Windows.Forms;
 
 namespace Moneylender2
 {
-	public class KLKMHKZHJDRQBBNHRLPN
+	public class MLP2Field
 	{
-		private QCJNSZPHHBDPKZDMXVZS owner;
+		private MLP2RecordBase owner;
 		private string fieldName;
 		private MLP2BaseDataTypes fieldType;
 		private object fieldValue;
@@ -20,7 +20,7 @@ namespace Moneylender2
 
 		[MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
 		[DebuggerStepThrough()]
-		public KLKMHKZHJDRQBBNHRLPN(ref QCJNSZPHHBDPKZDMXVZS parent, string name, MLP2BaseDataTypes type, ref long recordLength)
+		public MLP2Field(ref MLP2RecordBase parent, string name, MLP2BaseDataTypes type, ref long recordLength)
 		{
 			// The record layout is built by calling these constructors in field order. Each one
 			// adds this field's byte width to recordLength, so the widths below must match exactly
@@ -87,7 +87,7 @@ namespace Moneylender2
 
 		[MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
 		[DebuggerStepThrough()]
-		public KLKMHKZHJDRQBBNHRLPN(ref QCJNSZPHHBDPKZDMXVZS parent, string name, MLP2BaseDataTypes type, ref long recordLength, int textLength)
+		public MLP2Field(ref MLP2RecordBase parent, string name, MLP2BaseDataTypes type, ref long recordLength, int textLength)
 		{
 			fieldType = MLP2BaseDataTypes.NotInitialized;
 			fieldValue = null;
@@ -110,7 +110,7 @@ namespace Moneylender2
 		}
 
 		[DebuggerStepThrough()]
-		public KLKMHKZHJDRQBBNHRLPN(ref QCJNSZPHHBDPKZDMXVZS parent, string name, MLP2BaseDataTypes type, ref long recordLength, Size imageSize)
+		public MLP2Field(ref MLP2RecordBase parent, string name, MLP2BaseDataTypes type, ref long recordLength, Size imageSize)
 		{
 			fieldType = MLP2BaseDataTypes.NotInitialized;
 			fieldValue = null;
@@ -127,12 +127,12 @@ namespace Moneylender2
 			{
 				case MLP2BaseDataTypes.ImageType:
 					{
-						fieldValue = new NQBDPBGRNRPJJFBMNNFT(imageSize.Width, imageSize.Height);
+						fieldValue = new MLP2PaletteImage(imageSize.Width, imageSize.Height);
 						break;
 					}
 				case MLP2BaseDataTypes.GrayscaleImageType:
 					{
-						fieldValue = new FDGXBXCPGWDZDFPDQWKW(imageSize.Width, imageSize.Height);
+						fieldValue = new GrayscaleImage(imageSize.Width, imageSize.Height);
 						break;
 					}
 			}
@@ -170,7 +170,7 @@ namespace Moneylender2
 				// Both image types return their Picture instead of the wrapper object.
 				if (fieldType == MLP2BaseDataTypes.ImageType | fieldType == MLP2BaseDataTypes.GrayscaleImageType)
 				{
-					result = ((NQBDPBGRNRPJJFBMNNFT)fieldValue).Picture;
+					result = ((MLP2PaletteImage)fieldValue).Picture;
 				}
 				else
 				{
@@ -237,15 +237,15 @@ namespace Moneylender2
 						{
 							// Each assignment builds a new image of the stored size rather than
 							// changing the current one.
-							NQBDPBGRNRPJJFBMNNFT image = checked(new NQBDPBGRNRPJJFBMNNFT((int)fieldLength, (int)fieldHeight));
+							MLP2PaletteImage image = checked(new MLP2PaletteImage((int)fieldLength, (int)fieldHeight));
 							image.LoadFromFile(Conversions.ToString(value));
 							fieldValue = image;
 							break;
 						}
 					case MLP2BaseDataTypes.GrayscaleImageType:
 						{
-							FDGXBXCPGWDZDFPDQWKW grayImage = checked(new FDGXBXCPGWDZDFPDQWKW((int)fieldLength, (int)fieldHeight));
-							grayImage.VHHKQFDMQLRRNVPKXQDP((Bitmap)value);
+							GrayscaleImage grayImage = checked(new GrayscaleImage((int)fieldLength, (int)fieldHeight));
+							grayImage.LoadAsGrayscale((Bitmap)value);
 							fieldValue = grayImage;
 							break;
 						}
@@ -273,7 +273,7 @@ namespace Moneylender2
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
-		public void XJHNHFNXCPTMMGTCSZHP(BinaryReader reader, bool compressed)
+		public void ReadFieldFrom(BinaryReader reader, bool compressed)
 		{
 			switch (fieldType)
 			{
@@ -329,14 +329,14 @@ namespace Moneylender2
 					}
 				case MLP2BaseDataTypes.ImageType:
 					{
-						NQBDPBGRNRPJJFBMNNFT image = checked(new NQBDPBGRNRPJJFBMNNFT((int)fieldLength, (int)fieldHeight));
+						MLP2PaletteImage image = checked(new MLP2PaletteImage((int)fieldLength, (int)fieldHeight));
 						image.ReadFrom(reader, compressed);
 						fieldValue = image;
 						break;
 					}
 				case MLP2BaseDataTypes.GrayscaleImageType:
 					{
-						FDGXBXCPGWDZDFPDQWKW grayImage = checked(new FDGXBXCPGWDZDFPDQWKW((int)fieldLength, (int)fieldHeight));
+						GrayscaleImage grayImage = checked(new GrayscaleImage((int)fieldLength, (int)fieldHeight));
 						grayImage.ReadFrom(reader, compressed);
 						fieldValue = grayImage;
 						break;
@@ -384,7 +384,7 @@ namespace Moneylender2
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
-		public void NHNSDDLFSCZXLVKLXFXL(BinaryWriter writer, bool compressed)
+		public void WriteFieldTo(BinaryWriter writer, bool compressed)
 		{
 			switch (fieldType)
 			{
@@ -415,7 +415,7 @@ namespace Moneylender2
 				case MLP2BaseDataTypes.ImageType:
 				case MLP2BaseDataTypes.GrayscaleImageType:
 					{
-						((NQBDPBGRNRPJJFBMNNFT)fieldValue).WriteTo(writer, compressed);
+						((MLP2PaletteImage)fieldValue).WriteTo(writer, compressed);
 						break;
 					}
 				case MLP2BaseDataTypes.IntegerDataType:

@@ -10,12 +10,12 @@ namespace Moneylender2
     /// <summary>
     /// Extra payment posted to a loan, typed as a regular payment.
     /// </summary>
-    public class VTVWZWQJWFMXDLJRPGJC : QCJNSZPHHBDPKZDMXVZS
+    public class MLP2RegularPayment : MLP2RecordBase
     {
-        public VTVWZWQJWFMXDLJRPGJC(long unusedId = 0L, long objectId = 0L)
+        public MLP2RegularPayment(long unusedId = 0L, long objectId = 0L)
         {
-            MKXNPBBNSSWKHDWBQGDH = objectId;
-            CSPBZQKJWKKRSTVWZFLL = MLP2ObjectTypes.RegularPayment;
+            StoredObjectID = objectId;
+            StoredObjectType = MLP2ObjectTypes.RegularPayment;
             InitializeFields();
         }
 
@@ -79,12 +79,12 @@ namespace Moneylender2
 
         public override void InitializeFields()
         {
-            WDNFGQDGNFJSNWJFBSMT("LoanID", MLP2BaseDataTypes.LongDataType, null);
-            WDNFGQDGNFJSNWJFBSMT("EffectiveDate", MLP2BaseDataTypes.DateTimeDataType, null);
-            WDNFGQDGNFJSNWJFBSMT("Amount", MLP2BaseDataTypes.DoubleDataType, null);
+            DefineField("LoanID", MLP2BaseDataTypes.LongDataType, null);
+            DefineField("EffectiveDate", MLP2BaseDataTypes.DateTimeDataType, null);
+            DefineField("Amount", MLP2BaseDataTypes.DoubleDataType, null);
             // Custom1 holds at most 49 characters.
-            WDNFGQDGNFJSNWJFBSMT("Custom1", MLP2BaseDataTypes.TextDataType, (object)Conversions.ToInteger(49));
-            WDNFGQDGNFJSNWJFBSMT("ForceIntOnly", MLP2BaseDataTypes.ByteType, null);
+            DefineField("Custom1", MLP2BaseDataTypes.TextDataType, (object)Conversions.ToInteger(49));
+            DefineField("ForceIntOnly", MLP2BaseDataTypes.ByteType, null);
         }
     }
 }
