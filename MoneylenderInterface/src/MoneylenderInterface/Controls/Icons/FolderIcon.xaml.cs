@@ -9,8 +9,6 @@ namespace MoneylenderInterface.Controls.Icons
     /// </summary>
     public partial class FolderIcon : UserControl
     {
-        private Brush strokeBrush;
-
         public Brush StrokeBrush
         {
             get { return (Brush)GetValue(StrokeBrushProperty); }
