@@ -197,6 +197,24 @@ namespace Moneylender.Tests.MoneylenderInterface
         }
 
         /// <summary>
+        /// An attachment of an executable type is not written out and opened: the user is told to
+        /// export it instead.
+        /// </summary>
+        [Fact]
+        public void AnExecutableAttachmentIsNotOpened()
+        {
+            portfolio.Write(new Attachment { AttachmentID = Guid.NewGuid(), LoanID = loan.LoanID, FileName = "Invoice.SCR", Data = new byte[] { 1 } });
+            var panel = Panel();
+            var shown = new System.Collections.Generic.List<string>();
+            Common.Prompt = (text, caption, askYesNo) => { shown.Add(text); return true; };
+
+            panel.SelectedAttachment = panel.Attachments.Single(a => !a.IsGroup);
+            panel.OpenSelectedAttachment();
+
+            Assert.Contains(shown, text => text.Contains("potentially dangerous file type"));
+        }
+
+        /// <summary>
         /// A listed setting whose borrower is missing cannot be made primary: the real primary
         /// borrower stays primary and nothing throws.
         /// </summary>

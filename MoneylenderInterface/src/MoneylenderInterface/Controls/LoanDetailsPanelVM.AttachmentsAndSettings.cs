@@ -395,7 +395,9 @@ namespace MoneylenderInterface.Controls
 										                new String[] {
 											                             ".exe", ".msi", ".bat", ".vb", ".dll", ".tmp", ".py", ".vbs",
                                                                          ".vba", ".msp", ".cmd", ".vbe", ".js", ".jse",
-                                                                         ".ps1", ".ps1xml", ".ps2", ".ps2xml", ".psc1", ".psc2", ".scf", ".inf"
+                                                                         ".ps1", ".ps1xml", ".ps2", ".ps2xml", ".psc1", ".psc2", ".scf", ".inf",
+                                                                         ".com", ".scr", ".pif", ".cpl", ".msc", ".jar", ".hta", ".wsf", ".wsh", ".wsc", ".ws",
+                                                                         ".lnk", ".reg", ".psm1", ".psd1", ".sct", ".shs", ".shb", ".chm", ".application", ".appref-ms", ".gadget"
 											                             };
 		#endregion
 
