@@ -176,6 +176,8 @@ namespace Moneylender2
         {
             if (!MoneylenderInterface.Common.Settings.BackupEnabled)
             {
+                // No backup is due while they are disabled; enabling them again reschedules it.
+                BackupTimer.Stop();
                 StatusCode = StatusCodes.NoBackup;
                 MainLabel = "Backups Disabled";
                 StatusMessage = "Click the edit button to the right to review backup settings.";

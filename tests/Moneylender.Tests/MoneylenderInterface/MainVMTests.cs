@@ -115,6 +115,12 @@ namespace Moneylender.Tests.MoneylenderInterface
             vm.BackupNotifier.DoSomething.Execute("backup");
             Assert.Equal(3, Directory.GetFiles(backups, "Loans-*.mlp3").Length);
             Assert.Contains("Backup skipped because portfolio was unmodified.", vm.BackupNotifier.ToolTip);
+
+            // Backups turned off in the settings: the timer stops.
+            Common.Settings.BackupEnabled = false;
+            Common.Settings.Save();
+            Assert.Equal("Backups Disabled", vm.BackupNotifier.MainLabel);
+            Assert.False(((System.Timers.Timer)vm.BackupNotifier.GetType().GetField("BackupTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm.BackupNotifier)).Enabled);
             vm.IsFilePortfolioConnected = false;
             vm.data = null;
         }
