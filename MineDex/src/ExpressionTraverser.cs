@@ -348,17 +348,19 @@ public class ExpressionTraverser
         }
 
         // Arguments are traversed against a fresh, empty structure, so a record field used as an
-        // argument cannot match the stored type, and only its computed value (possibly null) is
-        // passed along.
+        // argument cannot match the stored type and has no value here: such a call depends on the
+        // record and is left unoptimized, as is one on a record field's value.
         var Egads = new object[MethodExpression.Arguments.Count];
         for (int i = 0; i < Egads.Length; i++)
         {
             var NewHierarchy = new TableSchema();
             var Traveler = new ExpressionTraverser(MethodExpression.Arguments[i], NewHierarchy);
+            if (!Traveler.CanOptimize) return;
             Egads[i] = Traveler.Value;
         }
 
         var TInstance = new ExpressionTraverser(MethodExpression.Object, new TableSchema() );
+        if (MethodExpression.Object != null && !TInstance.CanOptimize) return;
         // The method is run now, at traversal time, with the cached argument values; a null result
         // leaves the node unoptimized.
         var TInvocation = MethodExpression.Method.Invoke(TInstance.Value, Egads);

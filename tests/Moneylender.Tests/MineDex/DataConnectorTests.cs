@@ -52,6 +52,8 @@ namespace Moneylender.Tests.MineDex
 
                 // A long constant cannot be put into the Int32 index, so the index lookup fails.
                 Assert.Equal(new[] { 4, 5 }, store.Matches<Payment>(p => p.Number > 3L).Select(p => p.Number).OrderBy(n => n));
+                // A call on the record's own field has no value before a record is read.
+                Assert.Equal(5, store.Matches<Payment>(p => p.Number == Math.Abs(p.Number)).Length);
                 file.Close();
             }
         }
