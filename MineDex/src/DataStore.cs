@@ -345,36 +345,41 @@ internal partial class DataStore
             }
 
             RecordTemplate template = templatesByName[request.TemplateName];
-            if (caches.ContainsKey(template.ID))
+            // The read and write threads share the caches and indexes, so each handles a whole
+            // request under this lock, and a read cannot cache a record older than a write's.
+            lock (caches)
             {
-                object cached = caches[template.ID].Get(request.Id);
-                if (cached != null)
+                if (caches.ContainsKey(template.ID))
                 {
-                    request.Result = (Record)cached;
+                    object cached = caches[template.ID].Get(request.Id);
+                    if (cached != null)
+                    {
+                        request.Result = (Record)cached;
+                        request.Done.Release();
+                        continue;
+                    }
+                }
+
+                long position = indexesByName[request.TemplateName].GetPosition(request.Id);
+                if (position < 0)
+                {
+                    request.Result = null;
                     request.Done.Release();
                     continue;
                 }
-            }
 
-            long position = indexesByName[request.TemplateName].GetPosition(request.Id);
-            if (position < 0)
-            {
-                request.Result = null;
-                request.Done.Release();
-                continue;
-            }
+                readStream.Seek(position, SeekOrigin.Begin);
+                byte[] data = new byte[GetPaddedLength(template.Length)];
+                readStream.Read(data, 0, data.Length);
+                data = Decrypt(data);
+                request.Result = template.Deserialize(data);
+                if (!caches.ContainsKey(template.ID))
+                {
+                    caches.Add(template.ID, new RecordCache(CacheSize));
+                }
 
-            readStream.Seek(position, SeekOrigin.Begin);
-            byte[] data = new byte[GetPaddedLength(template.Length)];
-            readStream.Read(data, 0, data.Length);
-            data = Decrypt(data);
-            request.Result = template.Deserialize(data);
-            if (!caches.ContainsKey(template.ID))
-            {
-                caches.Add(template.ID, new RecordCache(CacheSize));
+                caches[template.ID].Put(request.Result, request.Id);
             }
-
-            caches[template.ID].Put(request.Result, request.Id);
             if (request.Done != null)
             {
                 request.Done.Release();
@@ -437,55 +442,58 @@ internal partial class DataStore
             }
 
             RecordTemplate template = request.Record.Template;
-            RecordIndex index = indexesByName[template.Name];
-            long position = index.GetPosition(request.Record);
-            bool appended = false;
-            if (position < 1)
+            lock (caches)
             {
-                position = index.GetFreePosition();
-            }
+                RecordIndex index = indexesByName[template.Name];
+                long position = index.GetPosition(request.Record);
+                bool appended = false;
+                if (position < 1)
+                {
+                    position = index.GetFreePosition();
+                }
 
-            if (position < 1)
-            {
-                position = writePosition;
-                appended = true;
-            }
+                if (position < 1)
+                {
+                    position = writePosition;
+                    appended = true;
+                }
 
-            Guid id = index.AssignPosition(request.Record, position);
-            byte[] data = template.WriteRow(request.Record);
-            data = Encrypt(data);
-            lock (writeStream)
-            {
-                writeStream.Seek(position, SeekOrigin.Begin);
-                writeStream.Write(data, 0, data.Length);
-                writeStream.Flush();
-            }
+                Guid id = index.AssignPosition(request.Record, position);
+                byte[] data = template.WriteRow(request.Record);
+                data = Encrypt(data);
+                lock (writeStream)
+                {
+                    writeStream.Seek(position, SeekOrigin.Begin);
+                    writeStream.Write(data, 0, data.Length);
+                    writeStream.Flush();
+                }
 
-            if (appended)
-            {
-                writePosition = position + data.Length;
-            }
-            else if (request.Record.IsDeleted)
-            {
-                index.MarkDeleted(request.Record);
-            }
-            else
-            {
-                index.MarkUpdated(request.Record);
-            }
+                if (appended)
+                {
+                    writePosition = position + data.Length;
+                }
+                else if (request.Record.IsDeleted)
+                {
+                    index.MarkDeleted(request.Record);
+                }
+                else
+                {
+                    index.MarkUpdated(request.Record);
+                }
 
-            if (!caches.ContainsKey(template.ID))
-            {
-                caches.Add(template.ID, new RecordCache(CacheSize));
-            }
+                if (!caches.ContainsKey(template.ID))
+                {
+                    caches.Add(template.ID, new RecordCache(CacheSize));
+                }
 
-            if (request.Record.IsDeleted)
-            {
-                caches[template.ID].Remove(id);
-            }
-            else
-            {
-                caches[template.ID].Put(request.Record, id);
+                if (request.Record.IsDeleted)
+                {
+                    caches[template.ID].Remove(id);
+                }
+                else
+                {
+                    caches[template.ID].Put(request.Record, id);
+                }
             }
 
 
