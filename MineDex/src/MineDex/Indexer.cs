@@ -111,8 +111,8 @@ namespace MineDex
             indexThread = new System.Threading.Thread(ProcessRequests);
             indexThread.Start();
 
-            // isRunning is set only after the thread starts, so two callers that reach Submit at
-            // once can both call Start and create two threads and two semaphores.
+            // isRunning is set only after the thread starts; Submit calls Start under its lock, so
+            // two callers that reach it at once do not create two threads and two semaphores.
             isRunning = true;
         }
 
@@ -126,14 +126,15 @@ namespace MineDex
             // a queue that is about to be set to null.
             if (isAccepting)
             {
-                // The first Submit starts processing on demand, so Start need not be called first.
-                if (!isRunning)
-                {
-                    Start();
-                }
-
                 lock (pendingRequests)
                 {
+                    // The first Submit starts processing on demand, so Start need not be called
+                    // first; under the lock only one of two first Submits starts it.
+                    if (!isRunning)
+                    {
+                        Start();
+                    }
+
                     pendingRequests.Enqueue(request);
                 }
                 // The release follows the enqueue so the worker never wakes to an empty queue for
