@@ -240,7 +240,8 @@ public partial class Metro2ReportBuilder
         System.DateTime oldest = asOf;
 
         // Walks back through consecutive unpaid due dates and stops at the first paid one or the
-        // earliest one. It returns the oldest due date in that unpaid run. If the latest due date
+        // earliest one (itself unpaid when the run reaches it). It returns the oldest due date in
+        // that unpaid run. If the latest due date
         // on or before `asOf` is already paid, it returns `asOf` itself, so the caller's days-late
         // is -1 and the month rates "0". For example, with dues on the 1st of each month where
         // March and February are unpaid and January is paid, an `asOf` of March 20 returns
@@ -249,6 +250,10 @@ public partial class Metro2ReportBuilder
         {
             oldest = dueDate;
             dueDate = context.DueDates.Last(d => d < dueDate);
+        }
+        if (!IsDuePaid(context, dueDate, asOf))
+        {
+            oldest = dueDate;
         }
         return oldest;
     }

@@ -25,7 +25,7 @@ namespace Moneylender.Tests.MoneylenderEntities3
         /// transactions the calculator books: 10,000 lent on 15 January, then payments due and paid
         /// on the 15th of each month.
         /// </summary>
-        static Loan AddReportedLoan(IPortfolioAccess portfolio, Lender lender, string accountNumber, ScheduleTypes schedule, double payment, DateTime[] paid)
+        static Loan AddReportedLoan(IPortfolioAccess portfolio, Lender lender, string accountNumber, ScheduleTypes schedule, double payment, DateTime[] paid, DateTime[] unpaid = null)
         {
             var borrower = new Borrower { BorrowerID = Guid.NewGuid(), FirstName = "Ann", LastName = "Lee", SSN = "123-45-6789", IsSSN = true, DOB = new DateTime(1980, 5, 6), DayPhone = "(555) 987-6543", MailingAddress = "1 Main St", MailingCity = "Springfield", M2StateCode = "IL", MailingPostalCode = "62701", M2AddressIndicator = "Y", M2ResidenceCode = "O" };
             portfolio.Write(borrower);
@@ -60,6 +60,8 @@ namespace Moneylender.Tests.MoneylenderEntities3
                 Book(AccountType.Ledger, date, -payment, RecordID.Payment);
                 Book(AccountType.Principal, date, -payment, RecordID.Payment);
             }
+            foreach (var date in unpaid ?? new DateTime[0])
+                Book(AccountType.AmountDue, date, payment, RecordID.LoanPaymentSetting);
             return loan;
         }
 
@@ -159,6 +161,11 @@ namespace Moneylender.Tests.MoneylenderEntities3
                 Assert.Equal("L", closed.PaymentRating);
                 Assert.Equal(24, closed.PaymentHistoryProfile.Length);
                 Assert.StartsWith("LL", closed.PaymentHistoryProfile);
+
+                // Nothing paid since the first due on 15 February: at 1 May it is 75 days late.
+                AddReportedLoan(portfolio, lender, "UN-1", ScheduleTypes.Monthly, 250, new DateTime[0], new[] { new DateTime(2024, 2, 15), new DateTime(2024, 3, 15), new DateTime(2024, 4, 15) });
+                records = new Metro2ReportBuilder().GenerateM2Records(portfolio, lender, new DateTime(2024, 5, 1), new DateTime(2024, 5, 31), false, out skipped);
+                Assert.StartsWith("2", records.Single(r => r.Base.ConsumerAccountNumber == "UN-1").Base.PaymentHistoryProfile);
                 portfolio.Close();
             }
         }
