@@ -117,6 +117,9 @@ namespace Moneylender.Tests.MoneylenderInterface
             vm.OdfiInfo.BankIssuedOriginNumber = "1234567890";
             vm.doNext();
             vm.doBack();
+            // A file that cannot be written leaves the payouts to be offered again.
+            Assert.ThrowsAny<IOException>(() => vm.WriteAchFile(Path.Combine(files.PathOf("missing"), "ach.txt")));
+            Assert.All(principals, principal => Assert.True(portfolio.Read<LoanPrincipalSetting>(principal.LoanPrincipalID).ShouldDisburse));
             string path = files.PathOf("ach.txt");
             vm.WriteAchFile(path);
 

@@ -129,13 +129,6 @@ namespace MoneylenderInterface.Interop.AchDisbursement
 						dictStageBatch.Add(process.Bundle.Lender.LenderID, current);
 					}
 
-					// The principal is marked not pending and saved before the file is written. If
-					// the write or save fails later, the record is already flagged and will not be
-					// offered again.
-					process.Principal.ShouldDisburse = false;
-					process.Principal.Description += " ACH " + BatchDate.ToString("MM/dd");
-					data.Write(process.Principal);
-
 					var aot = new AchTransaction {
 						AccountHolderName = process.Bundle.Borrower.AccountHolderName,
 						AccountNumber = process.Bundle.Borrower.BankAccountNumber,
@@ -173,6 +166,14 @@ namespace MoneylenderInterface.Interop.AchDisbursement
 				// The file is written in one call; doFinish then opens it with the default program
 				// for .txt files.
 				File.WriteAllBytes(fileName, af.Render());
+				// The principals are marked not pending and saved only once the file is written, so
+				// a failed write leaves them to be offered again.
+				foreach ( var process in DisbursementList.Where(x => x.Included) )
+				{
+					process.Principal.ShouldDisburse = false;
+					process.Principal.Description += " ACH " + BatchDate.ToString("MM/dd");
+					data.Write(process.Principal);
+				}
 			}
 		}
 
