@@ -820,8 +820,11 @@ public class EncryptedDataFile : DataFile
 			array = Encrypt(array);
 			lock (writeStream)
 			{
-				if (closing)
+				// Close lets the queued writes finish; only a stream it has already closed ends
+				// the worker, and the waiting caller is let go.
+				if (!writeStream.CanWrite)
 				{
+					request.Signal?.Release();
 					break;
 				}
 				writeStream.Seek(position, SeekOrigin.Begin);
