@@ -60,7 +60,8 @@ namespace MoneylenderEntities3
             // Stops any earlier loop first so only one refresh thread exists.
             Stop();
             stopRequested = false;
-            refreshThread = new Thread(RefreshLoop);
+            // A background thread, so its sleep until the next day does not keep the program open.
+            refreshThread = new Thread(RefreshLoop) { IsBackground = true };
             refreshThread.Start();
         }
 
@@ -168,7 +169,8 @@ namespace MoneylenderEntities3
                 // Reached on every pass, including days with nothing to recalculate, so listeners
                 // always see running = false.
                 progressChanged?.Invoke(0, false);
-                if (portfolio.ConnectionState != PortfolioConnectionStates.Open)
+                // A stopped pass leaves the day to be calculated again.
+                if (portfolio.ConnectionState != PortfolioConnectionStates.Open || stopRequested)
                 {
                     return;
                 }
