@@ -421,10 +421,6 @@ namespace MoneylenderInterface.Portfolio
 			{
 				StoreLocation storeLocation;
 				X509Certificate cert = certDialog.DoWork(out storeLocation);
-				// Only location and subject are taken from the dialog; StoreName keeps its prior
-				// value. Location is stored as a byte and cast back to StoreLocation for display.
-				Settings.StoreLocation = (byte)storeLocation;
-				Settings.Subject = cert.Subject;
 
 				// remove old cert from network
 				Process p = new Process();
@@ -454,7 +450,17 @@ namespace MoneylenderInterface.Portfolio
 				p.WaitForExit();
 				result = p.ExitCode == 0;
 				output = p.StandardOutput.ReadToEnd();
+				// A refused binding (e.g. without administrator rights) is shown and changes no setting.
+				if (!result)
+				{
+					Common.ShowMessage("The certificate could not be bound to port " + Settings.Port.ToString() + ". " + output);
+					return;
+				}
 
+				// Only location and subject are taken from the dialog; StoreName keeps its prior
+				// value. Location is stored as a byte and cast back to StoreLocation for display.
+				Settings.StoreLocation = (byte)storeLocation;
+				Settings.Subject = cert.Subject;
 				CertDescription = ((StoreLocation)Settings.StoreLocation).ToString() + "/" + Settings.StoreName + "/" + Settings.Subject;
 			}
 		} // ChooseCert
